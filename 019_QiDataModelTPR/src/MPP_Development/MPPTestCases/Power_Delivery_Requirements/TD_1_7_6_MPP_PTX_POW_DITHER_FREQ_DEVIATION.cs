@@ -119,11 +119,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                             // The Fop sample must follow the stabilisation point, must not be a
                             // "Depth" message, and must carry at least one period.
                             AssersionMsg FOpAssertionmsg = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.FOP_NORMAL && x.iMsgInd > XCEIdealAssertionmsg.iMsgInd && !x.MsgDesc.Contains("Depth") && x.Fop_Tperiod.Count > 0);
-                            // At least 16 periods are needed here. The filter below returns an
+                            // More than 16 periods are needed here. The filter below returns an
                             // empty list unless there are more than 16, and its pattern search
-                            // needs more than 17. With 16 or 17 periods, Average() throws, and the
-                            // outer catch logs the error without adding Freqvalues.
-                            if(FOpAssertionmsg!=null && FOpAssertionmsg.Fop_Tperiod.Count>= 16)
+                            // needs more than 17. With 17 periods the first 16 raw periods are
+                            // used unfiltered.
+                            if(FOpAssertionmsg!=null && FOpAssertionmsg.Fop_Tperiod.Count> 16)
                             {
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Freqvalues, FOpAssertionmsg, "Fop packet at " + StaticHelpers.FormatTime(FOpAssertionmsg.dStartTime, Units.SECONDS) + ".");
                                 List<int> timeperiod = GetFreqValueWithoutGlitch_TottimePeriodApproach(FOpAssertionmsg.Fop_Tperiod);
