@@ -164,7 +164,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                     // Only XCE packets after the 15 V target message are searched,
                                     // so packets from the 14.75 V step can't satisfy this step.
                                     QImsg1 = EPTメ.qIMsgs.FindAll(x => x.iMsgInd > msgVoltReg_2.iMsgInd && x.msgType == MsgType.Extended_Control_Error);
-                                    int Consecutive_IndexAfter15v = ObjComm.obj_MPPhelper.IsconsecutiveXCE(ResTest3, QImsg1, 3);
+                                    int Consecutive_IndexAfter15v = ObjComm.obj_MPPhelper.IsconsecutiveXCE(ResTest5, QImsg1, 3);
                                     if (Consecutive_IndexAfter15v > 0)
                                     {
                                         ResTest5.UpdateTestResult(TestResult.PASS);
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                             // As above, the search is limited to packets after the
                                             // 15.25 V target.
                                             QImsg1 = EPTメ.qIMsgs.FindAll(x => x.iMsgInd > msgVoltReg_3.iMsgInd && x.msgType == MsgType.Extended_Control_Error);
-                                            int Consecutive_IndexAfter15_25v = ObjComm.obj_MPPhelper.IsconsecutiveXCE(ResTest3, QImsg1, 3);
+                                            int Consecutive_IndexAfter15_25v = ObjComm.obj_MPPhelper.IsconsecutiveXCE(ResTest7, QImsg1, 3);
                                             if (Consecutive_IndexAfter15_25v > 0)
                                             {
                                                 ResTest7.UpdateTestResult(TestResult.PASS);
