@@ -151,9 +151,9 @@ namespace QiDataModelTPR
                     if (validPingAfterIllegal != null)
                     {
                         // FindLast picks the latest attach assertion before the valid ping. This
-                        // assertion must also come after the illegal packet, but the code does not
-                        // require it to come after the detach.
-                        if ((attachCoilAssertMsg = assertMsgs.FindLast(x => x.msgType == MsgType.COIL_CONDITION && x.dStartTime > illegalPkt.dStopTime && x.voltRegulationVal_mV >= expectedmV_Attach && x.dStartTime < validPingAfterIllegal.dStartTime)) != null)
+                        // assertion must also come after the illegal packet and must not start
+                        // before the detach ends.
+                        if ((attachCoilAssertMsg = assertMsgs.FindLast(x => x.msgType == MsgType.COIL_CONDITION && x.dStartTime > illegalPkt.dStopTime && x.dStartTime >= detachCoilAssertMsg.dStopTime && x.voltRegulationVal_mV >= expectedmV_Attach && x.dStartTime < validPingAfterIllegal.dStartTime)) != null)
                         {
                             double detachCoilStartTime = detachCoilAssertMsg.dStopTime;
                             double attachCoilStartTime = attachCoilAssertMsg.dStartTime;
