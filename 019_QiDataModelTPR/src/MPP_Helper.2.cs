@@ -144,8 +144,8 @@ namespace QiDataModelTPR
             QIMsg qmsg = null;
 
             // When index is given, only packets whose iMsgInd is greater than index are
-            // considered. In this branch a matching packet is chosen only if a packet follows it
-            // in the list.
+            // considered. In this branch a matching packet is chosen when its run of equal values
+            // ends, including at the end of the list.
             if (index != -1)
             {
                 for (int ind = 0; ind < qIMsgs.Count; ind++)
@@ -180,6 +180,11 @@ namespace QiDataModelTPR
                                         qmsg = qIMsgs[ind];
                                         break;
                                     }
+                                }
+                                else
+                                {
+                                    qmsg = qIMsgs[ind];
+                                    break;
                                 }
                             }
                         }
@@ -442,7 +447,7 @@ namespace QiDataModelTPR
         {
             List<double> result = new List<double> { -1, -1, -1 };
 
-            var nextItem = getPTXResponsePattern(qIMsgs, msg);
+            var nextItem = getPTXResponsePattern(qIMsgs, msg, expectedResponeMsgtype);
 
             if (nextItem != null)
             {
