@@ -81,16 +81,24 @@ namespace QiDataModelTPR
                 if (cloakphase != null)
                 {
                     var cloak = cloakphase.qIMsgs.Find(x => x.msgType == MsgType.Cloak && x.IsTesterMsg && x.iMsgElements.GetMsgElement(MsgDecodedEnum.CLOAK_LISTEN).ParamValue == 0); //query cloak packet of length 0 i.e (CLOAK,0,0) 
-                    // If no tester CLOAK with a listen value of 0 is in the phase, nothing is
-                    // added for this slot, while the ping and detach are still added. That shifts
-                    // the three-packet grouping the verifiers rely on.
-                    if (cloak != null)
-                        cLoakSeq.Add(cloak);
+                    // If no tester CLOAK with a listen value of 0 is in the phase, the three-packet
+                    // grouping the verifiers rely on cannot be built, so it is reported as missing.
+                    if (cloak == null)
+                    {
+                        itest.UpdateTestDesc("cloak packet was not found in cloaking sequence" , -1);
+                        return null;
+                    }
+                    cLoakSeq.Add(cloak);
                     QIPhaseControl pingPhase = GetExpectedQIphase(phases, Phase_Type.SSAPing, cloakphase.index, 0, MsgType.SSA_Ping);
                     if (pingPhase != null)
                     {
                         var ping = pingPhase.qIMsgs.Find(x => x.msgType == MsgType.SSA_Ping);//query 2D packet
-                        // Find can return null here, and that null is added to the list anyway.
+                        // Find can return null here, and then the sequence is reported as missing.
+                        if (ping == null)
+                        {
+                            itest.UpdateTestDesc("ping packet was not found in cloaking sequence" , -1);
+                            return null;
+                        }
                         cLoakSeq.Add(ping);
                         QIPhaseControl phasedetach = GetExpectedQIphase(phases, Phase_Type.Detach, pingPhase.index, 0, MsgType.DETACH);
                         if (phasedetach != null)
@@ -175,9 +183,10 @@ namespace QiDataModelTPR
                 {
                     if (!bresult)
                     {
-                        // pingAfter holds the result from the last group, and it can be null if
-                        // that detach had no following ping.
-                        UpdateTestResultswithMapping(itest, cLoakSeq[i - 1].GlobalPktIndex, cLoakSeq[i - 1].dStartTime, pingAfter.dStartTime, "");
+                        // pingAfter holds the result from the last group, and the mapping is skipped
+                        // if that detach had no following ping.
+                        if (pingAfter != null)
+                            UpdateTestResultswithMapping(itest, cLoakSeq[i - 1].GlobalPktIndex, cLoakSeq[i - 1].dStartTime, pingAfter.dStartTime, "");
                         itest.UpdateTestResult(TestResult.PASS);
                     }
                     else itest.UpdateTestResult(TestResult.FAIL);
