@@ -20,9 +20,8 @@ namespace QiDataModelTPR
             // callers cannot tell a failure from no matches.
             try
             {
-                // The index bound applies only to idle-timeout entries; because of the operator
-                // grouping, every XCE entry in the list is returned regardless of startImsgInd.
-                Xceideal_or_timeoutSeq = maxXCEidelsmgslist.FindAll(x => (x.iMsgInd > startImsgInd && x.msgType == MsgType.VALIDATION_XceIdelTOEntry) || x.msgType == MsgType.VALIDATION_XceEntry);
+                // The index bound applies to both idle-timeout entries and XCE entries.
+                Xceideal_or_timeoutSeq = maxXCEidelsmgslist.FindAll(x => x.iMsgInd > startImsgInd && (x.msgType == MsgType.VALIDATION_XceIdelTOEntry || x.msgType == MsgType.VALIDATION_XceEntry));
             }
             catch (Exception e)
             {
