@@ -113,10 +113,9 @@ namespace QiDataModelTPR
                         // rounded to two decimals before they are compared.
                         FinalTargets.FinalVrect1 = Math.Round(neg360_qIMsgs.Average(x => x.iMsgElements.GetMsgElement(MsgDecodedEnum.VRECT_2_b).DecodedVal),2);
                         FinalTargets.FinalPrect1 = Math.Round(neg360_qIMsgs.Average(x => x.iMsgElements.GetMsgElement(MsgDecodedEnum.PRECT_2_b).DecodedVal), 2);
-                        // Arguments are passed in Prect, Vrect order, and the parameters of
-                        // VerifyTestResults have the matching swapped names, so each value arrives
-                        // at the check with the correct meaning.
-                        VerifyTestResults(itest, FinalTargets.FinalPrect1, FinalTargets.FinalVrect1, VrectTagret, PrectTarget, StartTime, StopTime, FirstMsg, Prectstring, Vrectstring, isPrectVrect2Calculation, tolerance, testCase);                        
+                        // Arguments are passed in Vrect, Prect order, matching the parameters of
+                        // VerifyTestResults, so each value arrives at the check with the correct meaning.
+                        VerifyTestResults(itest, FinalTargets.FinalVrect1, FinalTargets.FinalPrect1, VrectTagret, PrectTarget, StartTime, StopTime, FirstMsg, Prectstring, Vrectstring, isPrectVrect2Calculation, tolerance, testCase);                        
                     }
                     else
                     {
@@ -268,9 +267,9 @@ namespace QiDataModelTPR
                     }
                     else
                     {
-                        // The tuple is taken in the opposite order from the second-target branch,
+                        // The tuple is taken in the same order as the second-target branch,
                         // so the helper's return order decides which field feeds which target.
-                        var (prectDecEnum, vrectDecEnum) = ObjComm.obj_MPPhelper.GetVrectAndPrectTargetForPhylayerTestCase(TestCaseEnum, isSecondTargetData);
+                        var (vrectDecEnum, prectDecEnum) = ObjComm.obj_MPPhelper.GetVrectAndPrectTargetForPhylayerTestCase(TestCaseEnum, isSecondTargetData);
                         //Get Prect from the PRU static config
                         QIMsg GetExtendedPowerCapPkt = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < PT360.qIMsgs.First().iMsgInd && x.msgType == MsgType.PRU_STAT);
                         if (GetExtendedPowerCapPkt != null)
