@@ -83,7 +83,7 @@ namespace QiDataModelTPR
             startInfo.FileName = "cmd.exe";
             // The settings file is loaded first; Run is pressed only if that command exits within
             // the 30 s wait.
-            startInfo.Arguments = "picoscope " + FWAppObj.FWHost.AppDataFolder + @"PicoScope_Settings\5_2_2_Highsample.pssettings";
+            startInfo.Arguments = "/c picoscope " + FWAppObj.FWHost.AppDataFolder + @"PicoScope_Settings\5_2_2_Highsample.pssettings";
 
             if (SendCommad(startInfo))
             {
@@ -94,7 +94,7 @@ namespace QiDataModelTPR
                 startInfo.RedirectStandardInput = false;
                 startInfo.RedirectStandardOutput = true;
                 startInfo.FileName = "cmd.exe";
-                startInfo.Arguments = "PicoScope /a Run.Pressed=True";
+                startInfo.Arguments = "/c PicoScope /a Run.Pressed=True";
                 SendCommad(startInfo);
             }
         }
@@ -108,7 +108,7 @@ namespace QiDataModelTPR
             startInfo.RedirectStandardInput = false;
             startInfo.RedirectStandardOutput = true;
             startInfo.FileName = "cmd.exe";
-            startInfo.Arguments = "PicoScope /a File.SaveAs.IO=" + strFileloaciton + ".psdata";
+            startInfo.Arguments = "/c PicoScope /a File.SaveAs.IO=" + strFileloaciton + ".psdata";
 
             SendCommad(startInfo);
             // Each save is followed by a 10 s wait so the file can finish writing before the next
@@ -122,7 +122,7 @@ namespace QiDataModelTPR
             startInfo.RedirectStandardInput = false;
             startInfo.RedirectStandardOutput = true;
             startInfo.FileName = "cmd.exe";
-            startInfo.Arguments = "PicoScope /a File.SaveAs.IO=" + strFileloaciton + ".CSV";
+            startInfo.Arguments = "/c PicoScope /a File.SaveAs.IO=" + strFileloaciton + ".CSV";
             SendCommad(startInfo);
             // The stored base name has no extension; DecodeSignalPlot adds .CSV to it.
             m_Filename = strFileloaciton;
@@ -182,20 +182,21 @@ namespace QiDataModelTPR
         }
 
         /// <summary>
-        /// A start or stop at or below zero means the first or last sample. The stop bound is
+        /// A start or duration at or below zero means the first or last sample. The stop bound is
         /// exclusive, so with defaults the final sample is left out. Samples without the requested
         /// channel are skipped.
         /// </summary>
         public List<double> GetDecodedVoltage(int ichannel, double dstartTime_uS = -1, double timeDuration_us = -1)
         {
             List<double> signalList = new List<double>();
-            // Stop is computed before the defaults are filled in. Example: start 100 with duration
-            // -1 gives stop 99, which is positive and so is kept, and no samples are returned.
-            double stopTime_us = dstartTime_uS + timeDuration_us;
+            // Stop is computed after the start default is filled in; a duration at or below zero
+            // runs to the last sample.
+            double stopTime_us = -1;
             if (PicoScopSignalData?.Count > 0)
             {
                 if (dstartTime_uS <= 0) dstartTime_uS = PicoScopSignalData.First().dTimestamp_uS;
-                if (stopTime_us <= 0) stopTime_us = PicoScopSignalData.Last().dTimestamp_uS;
+                stopTime_us = dstartTime_uS + timeDuration_us;
+                if (timeDuration_us <= 0) stopTime_us = PicoScopSignalData.Last().dTimestamp_uS;
 
                 for (int iIndex = 0; iIndex < PicoScopSignalData.Count; iIndex++)
                 {
