@@ -512,7 +512,7 @@ namespace QiDataModelTPR
                     clonedPackets = FWAppObj.FWHost.RTDataManager.RTCCLinePktStore.GetRange(FWAppObj.FWHost.RTDataManager.RTCCLinePktStore.Count - 1000, 1000);
                 else
                     clonedPackets = FWAppObj.FWHost.RTDataManager.RTCCLinePktStore;                
-                if (clonedPackets.Count > 0)
+                if (clonedPackets?.Count > 0)
                     packets = clonedPackets.Select(packet => new CClinePacket(packet)).ToList();
             }
             return packets;
