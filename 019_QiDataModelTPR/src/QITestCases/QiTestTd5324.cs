@@ -133,6 +133,13 @@ namespace QiDataModelTPR.QITestCases
                     pingsphase = m_ObjComm.objhelper.GetPreviousQIPhase(ipktdata.QIPhaseControl, Phase_Type.Digital_Ping, pingsphase.index);
 
                     QIMsg iProprietarymsg = ObjComm.objhelper.GetExpectedPacketfromPhase(pingsphase, MsgType.ProprietaryPacket);
+                    if (iProprietarymsg == null)
+                    {
+                        testResObj.UpdateTestResult(TestResult.NoMessagesCapturedInReceiver);
+                        testResObj.UpdateTestDesc("Tester could not send Proprietary packet in Digital Ping phase, verify setup and re-run again.");
+                        testObj.AddTest(testResObj, true);
+                        return false;
+                    }
 
                     // This searches again for a Negotiation phase starting from the Digital Ping
                     // index. The End Power Transfer packet is expected here, after the ping the
@@ -166,9 +173,7 @@ namespace QiDataModelTPR.QITestCases
 
                         // Elapsed time from the end of the proprietary packet captured in the
                         // Digital Ping phase to the header start of the End Power Transfer packet.
-                        // iProprietarymsg is not null-checked, so a capture without that packet
-                        // throws here and the catch only logs it, leaving later subtests
-                        // unrecorded.
+                        // iProprietarymsg has been checked for null above.
                         dactualPingterm1 = iPackets.dStartheaderTime - iProprietarymsg.dStopTime;
                         dPingterm1 = 40;
                         // The target is 40 ms converted to seconds (0.040), with a window of ±0.25
