@@ -55,7 +55,7 @@ namespace QiDataModelTPR.QITestCases
         public bool ExecuteTestcase()
         {
             bool retVal = false;
-            if (QIHelper._dutProfile == DutProfile.Base_Profile)
+            if (QIHelper._dutProfile != DutProfile.Base_Profile)
             {
                 if (testCase.TestResultObject.m_IsSelected)
                 {
