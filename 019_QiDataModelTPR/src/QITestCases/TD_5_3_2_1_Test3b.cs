@@ -199,8 +199,7 @@ namespace QiDataModelTPR.QITestCases
                     double dOperfreq = -1;
                     AssersionMsg ackMsg = null;
                     double refVltime = -1;
-                    // refVltime is the timestamp used later for the rectified voltage sample, even
-                    // if ackMsg is replaced below.
+                    // refVltime receives the Ack message's timestamp; ackMsg may be replaced below.
                     ackMsg = m_ObjComm.objhelper.GetFrequencymsg(assersionMsgs, ActivePing.iMsgInd, out refVltime, MsgType.ACK);
 
 
@@ -292,9 +291,9 @@ namespace QiDataModelTPR.QITestCases
                     {
                         //Validate Rectified Voltage
                         double vr = -1;
-                        // Vr is averaged over 0.01 s at refVltime, not at SampledRefVoltage's
-                        // time, while the report text quotes ackMsg's start time.
-                        vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)FWPropertyEnumList.Converter_TypeEnum.Voltage, refVltime, 0.01, "");
+                        // Vr is averaged over 0.01 s at SampledRefVoltage's time, which is the
+                        // start time of the chosen ackMsg quoted in the report text.
+                        vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)FWPropertyEnumList.Converter_TypeEnum.Voltage, SampledRefVoltage.Item2, 0.01, "");
 
                         #region [4.4.10.1_Test:	Rectified voltage during matching]
 
