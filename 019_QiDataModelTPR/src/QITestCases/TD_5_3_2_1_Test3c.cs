@@ -190,8 +190,8 @@ namespace QiDataModelTPR.QITestCases
                     double dOperfreq = -1;
                     AssersionMsg ackMsg = null;
                     double refVltime = -1;
-                    // refVltime stays the Ack timestamp and is used for Vr even after ackMsg is
-                    // replaced.
+                    // refVltime holds the Ack timestamp; Vr is sampled at the selected message's
+                    // time.
                     ackMsg = m_ObjComm.objhelper.GetFrequencymsg(assersionMsgs, ActivePing.iMsgInd, out refVltime, MsgType.ACK);
 
 
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.QITestCases
                     {
                         //Validate Rectified Voltage
                         double vr = -1;
-                        vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)FWPropertyEnumList.Converter_TypeEnum.Voltage, refVltime, 0.01, "");
+                        vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)FWPropertyEnumList.Converter_TypeEnum.Voltage, SampledRefVoltage.Item2, 0.01, "");
 
                         #region [4.4.10.1_Test:	Rectified voltage during matching]
 
