@@ -216,11 +216,9 @@ FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.HostAPI, testCase.TestId + " ->
                     if (Maxab != null)
                     {
                         double tempvr = -1;
-                        // The voltage is averaged from dstarttime, the start time returned with
-                        // the message found after the digital ping. A maximum found above does not
-                        // move this point, so the reported "Measured at" time may differ from
-                        // where the voltage was sampled.
-                        tempvr = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, dstarttime, 0.01, "");
+                        // The voltage is averaged from the time of the maximum found above, so the
+                        // reported "Measured at" time matches where the voltage was sampled.
+                        tempvr = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, Maxab.Item2, 0.01, "");
 
                         if (coilType == CoilType.TPR_Coil)
                         {
