@@ -137,9 +137,23 @@ System.Environment.NewLine;
                 {
                     //take next  phase as digital phase
                     qIPhaseControl = m_ObjComm.objhelper.GetPreviousQIPhase(ipacketdata.QIPhaseControl, Phase_Type.Digital_Ping, qIPhaseControl.index);//get the digital phase
-                    // qIMsgP5 is used below without a null check, both in the timing difference
+                    if (qIPhaseControl == null)
+                    {
+                        stest1.UpdateTestResult(TestResult.Undefined);
+                        stest1.UpdateTestDesc("BSUT could not initiate digital ping , verify setup and re-run again..", (int)resultDescType.MessageNotReceived);
+                        testObj.AddTest(stest1);
+                        return false;
+                    }
+                    // qIMsgP5 is checked here before it is used in the timing difference
                     // and in the Tpingterm1 report.
                     QIMsg qIMsgP5 = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.ProprietaryPacketpingterm1Ext);//get the previous proprietery packet
+                    if (qIMsgP5 == null)
+                    {
+                        stest1.UpdateTestResult(TestResult.Undefined);
+                        stest1.UpdateTestDesc("Proprietary ping-term packet not found before Selection phase, verify capture and re-run if required.", (int)resultDescType.MessageNotReceived);
+                        testObj.AddTest(stest1);
+                        return false;
+                    }
 
                     // A second Selection search starting at the Digital Ping index, which should
                     // give the Selection phase that follows that ping.
