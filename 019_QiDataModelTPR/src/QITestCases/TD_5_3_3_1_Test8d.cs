@@ -239,10 +239,10 @@ System.Environment.NewLine +
 
                         
                         // The search starts from the Selection phase index so that only a Control
-                        // phase after identification is examined. Its result is not null-checked
-                        // before the loop.
+                        // phase after identification is examined. A missing result skips the loop
+                        // and leaves the step unresolved.
                         qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Control_Phase, qIPhaseControl.index, 5);
-                        for (int i=0;i<qIPhaseControl.qIMsgs.Count;i++)
+                        for (int i=0;qIPhaseControl != null && i<qIPhaseControl.qIMsgs.Count;i++)
                         {
                             QIMsg t = qIPhaseControl.qIMsgs[i];
                             if (t.msgType == MsgType.Control_Error)
