@@ -178,12 +178,13 @@ namespace QiDataModelTPR.QITestCases
                 identificationPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(idConphObj, MsgType.Identification);
                 ConfigPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(idConphObj, MsgType.Configuration);
                 m_ObjComm.objhelper.VerifyIdentificationPacket(subtest4, identificationPkt, -1, -1, -1, 0);
-                // identificationPkt is used here without a null check, so a capture that lacks it
-                // throws at this point.
-                byte cksum = ObjComm.objhelper.CalculateChecksum(identificationPkt.PktByteList);
+                // A capture that lacks identificationPkt is recorded as failed.
+                byte cksum = identificationPkt != null ? ObjComm.objhelper.CalculateChecksum(identificationPkt.PktByteList) : (byte)0;
                 // The packet is meant to be malformed, so a checksum that does not match is the
                 // pass condition.
-                if (cksum != identificationPkt.Checksum)
+                if (identificationPkt == null)
+                    subtest4.UpdateTestResult(TestResult.TestCriteriaNotMet);
+                else if (cksum != identificationPkt.Checksum)
                     subtest4.UpdateTestResult(TestResult.TestCriteriaMet);
                 else
                 {
@@ -221,7 +222,8 @@ namespace QiDataModelTPR.QITestCases
                 {
                     QIMsg receivedata = ObjComm.objhelper.GetExpectedPacketfromPhase(idConphObj, MsgType.Recieved_Power);
                     double calTime = 0;
-                    calTime = ObjComm.objhelper.Get50perStabletime(pktPing, receivedata, false, false);
+                    if (pktPing != null && receivedata != null)
+                        calTime = ObjComm.objhelper.Get50perStabletime(pktPing, receivedata, false, false);
                     // The lower bound is inclusive and the upper bound exclusive, in seconds:
                     // 0.118 passes and 0.152 does not. A value outside the range is reported as
                     // NotTested rather than as a failure.
@@ -230,9 +232,12 @@ namespace QiDataModelTPR.QITestCases
                     else
                         subtest7.UpdateTestResult(TestResult.NotTested);
                     subtest7.UpdateTestDesc(" Time interval (Tcommerror) of AC signal is " + StaticHelpers.FormatTime(calTime, Units.mS)  + "Limit [118ms ~ 152ms]", -1);
-                    // pktPing and receivedata are dereferenced without null checks.
-                    ModuleHelperTPR.Map_TestResult_Timing(subtest7, pktPing.dStartTime, receivedata.dStopTime);
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tcommerror", pktPing.dStartTime.ToString(), calTime.ToString(), Measurement_Unit.mSec, "None"));
+                    // pktPing and receivedata are only read when both were captured.
+                    if (pktPing != null && receivedata != null)
+                    {
+                        ModuleHelperTPR.Map_TestResult_Timing(subtest7, pktPing.dStartTime, receivedata.dStopTime);
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tcommerror", pktPing.dStartTime.ToString(), calTime.ToString(), Measurement_Unit.mSec, "None"));
+                    }
                     testobj.AddTest(subtest7, true);
                 }
                 else
