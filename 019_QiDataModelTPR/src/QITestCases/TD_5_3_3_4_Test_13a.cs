@@ -277,9 +277,16 @@ namespace QiDataModelTPR.QITestCases
                 else
                 {
                     AcEnd_Packet = ObjComm.objhelper.GetExpectedPacketfromPhase(DigitalPingPhase1, MsgType.ACSignalEnd);
+                    if (Sspacket == null || AcEnd_Packet == null)
+                    {
+                        testcase_Toutofrange.UpdateTestResult(TestResult.FAIL);
+                        testcase_Toutofrange.UpdateTestDesc("Signal Strength or AC signal end packet not found, Toutofrange could not be measured.");
+                        testobj.AddTest(testcase_Toutofrange);
+                        return Function_res;
+                    }
                     // Measured from the signal strength packet to the end of the AC signal at its
-                    // 50% level, in seconds. Sspacket and AcEnd_Packet are dereferenced below
-                    // without a null check.
+                    // 50% level, in seconds. Sspacket and AcEnd_Packet are both present at this
+                    // point.
                     double time_percent = ObjComm.objhelper.Get50perStabletime(Sspacket, AcEnd_Packet, false, false);
 
                     // Lower bound inclusive, upper bound exclusive: 0.149 passes and 0.239 fails.
@@ -362,6 +369,13 @@ namespace QiDataModelTPR.QITestCases
                     else
                     {
                         AcEnd_Packet = ObjComm.objhelper.GetExpectedPacketfromPhase(DigitalPingPhase1, MsgType.ACSignalEnd);
+                        if (Sspacket == null || AcEnd_Packet == null)
+                        {
+                            testcase_Toutofrange.UpdateTestResult(TestResult.FAIL);
+                            testcase_Toutofrange.UpdateTestDesc("Signal Strength or AC signal end packet not found, Toutofrange could not be measured.");
+                            testobj.AddTest(testcase_Toutofrange);
+                            return Function_res;
+                        }
                         double time_percent = ObjComm.objhelper.Get50perStabletime(Sspacket, AcEnd_Packet, false, false);
 
                         if (time_percent >= 0.149 && time_percent < 0.239)
