@@ -268,7 +268,14 @@ namespace QiDataModelTPR.QITestCases
                 else
                 {
                     AcEnd_Packet = ObjComm.objhelper.GetExpectedPacketfromPhase(DigitalPingPhase3, MsgType.ACSignalEnd);
-                    // Sspacket is dereferenced below without a null check.
+                    if (Sspacket == null || AcEnd_Packet == null)
+                    {
+                        testcase_Tcountlow.UpdateTestResult(TestResult.COMMUNICATION_ERROR);
+                        testcase_Tcountlow.UpdateTestDesc("Could not capture Signal Strength or AC signal end, verify setup and re-run.");
+                        testobj.AddTest(testcase_Tcountlow);
+                        return Function_res;
+                    }
+                    // Sspacket and AcEnd_Packet are known to be present below.
                     double time_percent = ObjComm.objhelper.Get50perStabletime(Sspacket, AcEnd_Packet, false, false);
 
                     // 0.201 passes and 0.239 fails; this window is narrower than the 149 ms lower
