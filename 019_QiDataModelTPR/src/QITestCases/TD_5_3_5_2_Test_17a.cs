@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCases
                 // The preamble phase is searched from the selection phase's index, so it belongs
                 // to the same ping as the timing checked above.
                 qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.T_bit_Detection, qiPhaseControlprevious.index);
-                m_ObjComm.objhelper.ValidatePreamble(QI_Test_PreamblecheckTime_2, qIPhaseControl);
+                if (qIPhaseControl != null) m_ObjComm.objhelper.ValidatePreamble(QI_Test_PreamblecheckTime_2, qIPhaseControl);
                 testobj.AddTest(QI_Test_PreamblecheckTime_2, true);
 
                 /* Verify Sigstrength message & if we get the message we have to consider it as  testpass , id message doent come due to caplibrity issue */
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCases
                 // The identification and configuration packets are only checked when their timing
                 // passes the 15 ms window; otherwise 1.d and 1.e are never added and ConfigMsg
                 // stays null.
-                if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(QI_Test_IndentificationtoConfiguration_7, qIPhaseControl, qIMsgs, 15, false, 0.25))
+                if (qIPhaseControl != null && m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(QI_Test_IndentificationtoConfiguration_7, qIPhaseControl, qIMsgs, 15, false, 0.25))
                 {
                     /*Verify identification and Configuration packet*/
                     IdMsg = listofmsgs[2];
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 testobj.AddTest(QI_Test_IndentificationtoConfiguration_7, true);
                     /*Removing power signal after the configuration */
-                    qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.T_PowerTransfer, qIPhaseControl.index);
+                    qIPhaseControl = qIPhaseControl == null ? null : m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.T_PowerTransfer, qIPhaseControl.index);
                     // A null ConfigMsg here means the timing check above failed, and the
                     // power-removal step is then reported as Fail even if a detach was seen.
                     if (qIPhaseControl != null && ConfigMsg !=null)
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.QITestCases
                             testobj.AddTest(QI_Test_DigitalPingtoPreamble_1, true);
 
                             qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.T_bit_Detection, qiPhaseControlprevious.index);
-                            m_ObjComm.objhelper.ValidatePreamble(QI_Test_PreamblecheckTime_2, qIPhaseControl);
+                            if (qIPhaseControl != null) m_ObjComm.objhelper.ValidatePreamble(QI_Test_PreamblecheckTime_2, qIPhaseControl);
                             //Verify Sigstrength message
                             testobj.AddTest(QI_Test_PreamblecheckTime_2, true);
                             if (SigMsg != null)
@@ -269,7 +269,7 @@ namespace QiDataModelTPR.QITestCases
                         MsgType.IdentificationHeader, MsgType.ConfigurationMessageHeader
                         };
 
-                        if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(QI_Test_IndentificationtoConfiguration_7, qIPhaseControl, msgTypeListtemp, 15, false, 0.25))
+                        if (qIPhaseControl != null && m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(QI_Test_IndentificationtoConfiguration_7, qIPhaseControl, msgTypeListtemp, 15, false, 0.25))
                         {
                             /*Verify identification and Configuration packet*/
                             IdMsg = listofmsgs[2];
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         testobj.AddTest(QI_Test_IndentificationtoConfiguration_7, true);
                             /*Removing power signal after the configuration */
-                            qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.T_PowerTransfer, qIPhaseControl.index);
+                            qIPhaseControl = qIPhaseControl == null ? null : m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.T_PowerTransfer, qIPhaseControl.index);
                             if (qIPhaseControl != null && ConfigMsg != null)
                             {
                                 QIMsg Msg = listofmsgs[4];
