@@ -123,8 +123,8 @@ namespace QiDataModelTPR.QITestCases
                 QIMsg SControlEMsg = listofmsgs.Find(x => x.msgType == MsgType.ControlErrorMessageHeader);
                 QIMsg DetachMsg = listofmsgs.Find(x => x.msgType == MsgType.HostDetachMsg);
 
-                // If the second ping phase is missing, nothing is recorded for the 7-message case
-                // and the method still returns.
+                // If the second ping phase is missing, the 7-message case is reported as
+                // NotValidated against sub-test 1.a.
                 QIPhaseControl qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type._2_PING, 0);
                 if (qIPhaseControl != null)
                 {
@@ -180,6 +180,12 @@ namespace QiDataModelTPR.QITestCases
                             + ", Limit: [700ms ~ 1828ms], measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.SECONDS));
                     }
                     testobj.AddTest(QI_Test_Configtodetach_8, true);
+                }
+                else
+                {
+                    QI_Test_DigitalPingtoPreamble_b.UpdateTestResult(TestResult.NotValidated);
+                    QI_Test_DigitalPingtoPreamble_b.UpdateTestDesc("BSUT could not enter into power transfer phase , Verify and re-run the setup");
+                    testobj.AddTest(QI_Test_DigitalPingtoPreamble_b, true);
                 }
                 return result;
             }
