@@ -133,9 +133,16 @@ namespace QiDataModelTPR.QITestCases
                     qiTest3.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run.", -1);
                 }
                 testobj.AddTest(qiTest3);
-                // If no PTtr phase is found here, qIPhase becomes null and the qIPhase.index reads
-                // further down will throw.
+                // If no PTtr phase is found here, the remaining checks cannot run and a tester
+                // failure is reported.
                 qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.PTtr, qIPhase.index);
+                if (qIPhase == null)
+                {
+                    qiTest2.UpdateTestResult(TestResult.FAIL);
+                    qiTest2.UpdateTestDesc("Tester could not enter into identification and configuration phase, Verify and re-run the setup", -1);
+                    testobj.AddTest(qiTest2);
+                    return ret;
+                }
                 m_ObjComm.objhelper.ValidatePreamble(qiTest2, qIPhase, 11);
                 testobj.AddTest(qiTest2);
                 List<AppFrameWork.MsgType> compMsgs = new List<MsgType>() { AppFrameWork.MsgType.RPHeader, AppFrameWork.MsgType.ConfigHeader};
