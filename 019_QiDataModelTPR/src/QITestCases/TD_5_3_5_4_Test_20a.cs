@@ -258,8 +258,8 @@ namespace QiDataModelTPR.QITestCases
                         // used later as their timestamps.
                         AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue(2, nextmsg.dStopTime + 0.050, 0.073, out d_lowestvalue, out d_highestvalue, out start_t, out stop_t, 10);
 
-                        // When a +60 packet is found, 3f is marked as passed here, but it is never
-                        // added to testobj in this branch.
+                        // When a +60 packet is found, 3f is marked as passed here and is added to
+                        // testobj after the voltage subtests.
                         testResult_TD_5_3_5_4_20_a_3f.UpdateTestResult(TestResult.TESTRESULT_PASS);
 
                         testResult_TD_5_3_5_4_20_a_3f.UpdateTestDesc("Control error packet with value +60 is measured at : " + StaticHelpers.FormatTime(nextmsg.dStartTime, Units.MILLI) + " measured value is " + StaticHelpers.FormatVolt(FWAppObj.FWHost.RTDataManager.GetAverageValue(2, nextmsg.dStartTime, 0.05, ""), Units.MILLI, 3));
@@ -328,6 +328,7 @@ namespace QiDataModelTPR.QITestCases
                         testobj.AddTest(testResult_TD_5_3_5_4_20_a_3c);
                         testobj.AddTest(testResult_TD_5_3_5_4_20_a_3d);
                         testobj.AddTest(testResult_TD_5_3_5_4_20_a_3e);
+                        testobj.AddTest(testResult_TD_5_3_5_4_20_a_3f);
 
                     }
                     else
