@@ -330,6 +330,7 @@ namespace QiDataModelTPR.QITestCases
                     testobj.AddTest(test9);
                     testobj.AddTest(test10);
                     testobj.AddTest(test11);
+                    testobj.AddTest(test12);
 
                 }
                 else
