@@ -218,12 +218,13 @@ namespace QiDataModelTPR.QITestCases
                 }
 
                 // When no -60 qualifies, phase4 is added as aborted and no voltages are measured.
-                // On success, phase4 is set to pass but is not added to the results.
+                // On success, phase4 is set to pass and added to the results.
                 if (CE_n60 != null)
                 {
                     phase4.UpdateTestResult(TestResult.PASS);
                     phase4.UpdateTestDesc("Control error packet with value -60 is measured at : " + StaticHelpers.FormatTime(CE_n60.dStartTime), -1);
                     phase4.UpdateTestDesc("Control error packet with value 0 is measured at : " + StaticHelpers.FormatTime(CE_0.dStartTime), -1);
+                    testobj.AddTest(phase4);
 
                     double V_min, V_max, min, max;
                     // Sample times are offsets in seconds from the end of the -60 packet: V1 at
