@@ -247,6 +247,7 @@ namespace QiDataModelTPR.QITestCases
                         QiMsgObj.UpdateTestResult(TestResult.PASS);
                         QiMsgObj.UpdateTestDesc("Control error packet with value -60 is measured at : " + StaticHelpers.FormatTime(ceQiMsg.dStartTime), -1);
                         QiMsgObj.UpdateTestDesc("Control error packet with value 0 is measured at : " + StaticHelpers.FormatTime(dummyQiMsg.dStartTime), -1);
+                        testobj.AddTest(QiMsgObj);
 
                         #region Logging waveform details                         
                         double train_aveg_vmin = 0;
