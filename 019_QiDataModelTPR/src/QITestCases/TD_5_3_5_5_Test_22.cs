@@ -182,16 +182,21 @@ namespace QiDataModelTPR.QITestCases
                 qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.PowerTransferPhase_6, qIPhase.index, 0);
 
                 EPPPkt_Chk = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.END_POW_TRANSFER_2);
-                // EPP_Vrfy is filled in here but added to testobj only on the branch where no
-                // power transfer phase was found.
+                // EPP_Vrfy is filled in here and added to testobj.
                 m_ObjComm.objhelper.VerifyEndPowerTransferPacket(EPP_Vrfy, EPPPkt_Chk);
+                testobj.AddTest(EPP_Vrfy, true);
 
                 qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.DET_PHASE_8, qIPhase.index, 0);
-                EPPPkt_Det = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.PROP_DETECTED);
+                EPPPkt_Det = qIPhase != null ? m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.PROP_DETECTED) : null;
                 // Times are in seconds, so 0.028 is the 28 ms limit; for example, stop times of
                 // 1.500 and 1.520 give 0.020, which passes.
-                double val = EPPPkt_Det.dStopTime - EPPPkt_Chk.dStopTime;
-                if (val <= 0.028)
+                double val = (EPPPkt_Det != null && EPPPkt_Chk != null) ? EPPPkt_Det.dStopTime - EPPPkt_Chk.dStopTime : 0;
+                if (EPPPkt_Det == null || EPPPkt_Chk == null)
+                {
+                    TEndPower.UpdateTestResult(TestResult.FAIL);
+                    TEndPower.UpdateTestDesc("Could not find End Power Transfer packet or following detect, verify setup and re-run.", -1);
+                }
+                else if (val <= 0.028)
                 {
                     TEndPower.UpdateTestResult(TestResult.PASS);
                     TEndPower.UpdateTestDesc("Measured Tendpower value is: " + StaticHelpers.FormatTime(val, Units.mS) + ", Limit : <=28mS", -1);
