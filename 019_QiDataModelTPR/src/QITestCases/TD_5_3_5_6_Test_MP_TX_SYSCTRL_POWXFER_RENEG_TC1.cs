@@ -60,9 +60,9 @@ namespace QiDataModelTPR.QITestCases
         {
             bool retVal = false;
 
-            // As written, the capture runs only for Base Power Profile DUTs; every other profile
-            // is marked Pass with a not-applicable description.
-            if (QIHelper._dutProfile == DutProfile.Base_Power_Profile_BPP)
+            // The capture runs only for non Base Power Profile DUTs; Base Power Profile DUTs
+            // are marked Pass with a not-applicable description.
+            if (QIHelper._dutProfile != DutProfile.Base_Power_Profile_BPP)
             {
                 if (testCase.TestResultObject.m_IsSelected)
                 {
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCases
                     testResult.TestResult = TestResult.INCOMPLETE;
                 else
                 {
-                    // This throws when nothing was captured, for example for a non-BPP DUT; the
+                    // This throws when nothing was captured, for example for a BPP DUT; the
                     // catch only logs it and leaves the earlier result in place.
                     ValidateTest(testResult, qIvalidationhelpers[0]);
                     testCase.TestResultObject.UpdateTestResult(testResult.TestResult);
