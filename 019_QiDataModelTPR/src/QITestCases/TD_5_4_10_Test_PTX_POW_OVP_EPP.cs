@@ -69,7 +69,7 @@ namespace QiDataModelTPR.QITestCases
 
             if (testCase.TestResultObject.m_IsSelected)
             {
-                if (QIHelper._dutProfile == DutProfile.Base_Power_Profile_BPP)
+                if (QIHelper._dutProfile != DutProfile.Base_Power_Profile_BPP)
                 {
                     RUN_5_4_10();
                     if (CommonHelper.IsSkip_testCase)
