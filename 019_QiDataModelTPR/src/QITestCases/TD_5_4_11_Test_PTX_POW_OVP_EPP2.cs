@@ -275,12 +275,11 @@ namespace QiDataModelTPR.QITestCases
                         rectVoltage2400 = 0;
                         if (FirstLoadMsg2400 != null)
                         {
-                            foreach (QIMsg item in similar)
+                            foreach (QIMsg item in ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QiPktData.qIMsgs, MsgType.Control_Error))
                             {
-                                // Ignores the first 0.5 after the 2.4 kΩ switch starts. The same
-                                // list is used as before, but every packet in it starts before the
-                                // switch, so this condition is never true and the 16 V check
-                                // always ends as Passed.
+                                // Ignores the first 0.5 after the 2.4 kΩ switch starts. All
+                                // control-error packets in the capture are scanned, so packets
+                                // after the switch are checked against the 16 V limit.
                                 if (item.dStartTime > FirstLoadMsg2400.dStartTime + 0.5)
                                 {
                                     rectVoltage2400 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, item.dStartTime + 0.010, 0.1);
