@@ -265,11 +265,10 @@ namespace QiDataModelTPR.QITestCases
                         TPR_voltage = 0;
                         if (asr2400ohms != null)
                         {
-                            foreach (QIMsg kvp in Cepackets)
+                            foreach (QIMsg kvp in ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QiPktData.qIMsgs, MsgType.Ctrl).FindAll(x => x.phaseType == Phase_Type.Power_transfer_Phase))
                             {
-                                // Cepackets only holds packets from before the 2.4K ohm command,
-                                // so this condition never matches and the 16 V check always ends
-                                // in PASS.
+                                // Checks power-transfer control packets that start more than
+                                // 0.5 s after the 2.4K ohm command.
                                 if (kvp.dStartTime > asr2400ohms.dStartTime+0.5)
                                 {
                                     TPR_voltage = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataDictionary.DataType.Voltage,
