@@ -495,6 +495,7 @@ namespace QiDataModelTPR.QITestCases
                                                 EPP1_16.UpdateTestDesc("BSUT could not regulate voltage at Final load", -1);
                                                 EPP1_16.UpdateTestResult(TestResult.NO_RESPONSE_FROM_BSUT);
                                             }
+                                            testobj.AddTest(EPP1_16);
                                         }
                                     }
                                     else
