@@ -153,9 +153,9 @@ namespace QiDataModelTPR.QITestCases {
                                         testCase.TestResultObject.UpdateTestDesc("Measured Ambient temperature is : " + lastAmbTemp.ToString("##.##") + " deg.", -1);
                                         testCase.TestResultObject.UpdateTestDesc("Difference in Temperature is : " + Math.Abs(lastCoiltemp - lastAmbTemp).ToString("0.##") + "°C.", -1);
                                         // This break leaves the while loop, not just the if.
-                                        // Because of it, no validation helper is added for this
-                                        // run, so ValidateTest later finds an empty list and marks
-                                        // the test aborted.
+                                        // A validation helper is added first, so ValidateTest
+                                        // clears the force-stop flag and keeps the FAIL result.
+                                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Subtest5_4_2, coilType));
                                         break;
                                     }
 
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCases {
             bool res = false;
          
             // An empty helper list means the transfer never completed. That covers cancel,
-            // force-stop, a thermo mux error, or an exception.
+            // a thermo mux error, or an exception.
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult testdata = testCase.TestResultObject;
