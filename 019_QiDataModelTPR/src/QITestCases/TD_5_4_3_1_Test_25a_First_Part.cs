@@ -209,9 +209,11 @@ namespace QiDataModelTPR.QITestCases
             }
             catch (Exception eX)
             {
-                // Exceptions from any run, such as Last() on an empty list, end the test with only
-                // a log entry.
+                // Exceptions from any run, such as Last() on an empty list, end the test with a
+                // log entry and an Abort result.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " -> ValidateTest()" + eX);
+                qITestResult.UpdateTestResult(AppFrameWork.TestResult.Aborted);
+                qITestResult.UpdateTestDesc("Test aborted !", -1);
             }
             return RetValue;
         }
@@ -280,18 +282,27 @@ namespace QiDataModelTPR.QITestCases
 
 
                 //Hook for FOD at Max current wait for 10 mins 
-                if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Fault && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.PassPhase2) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.AbotPhase2) == null && !ModuleHelperTPR.fodReachedMaxTemp)
+                try
                 {
-                    // Last() throws if no CC-measurement phase exists. The exception is caught in
-                    // RunFOD.
-                    List<QIMsg> phase = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.CCMeasurement).Last().qIMsgs;
-                    double icurmsgs = phase.Last().dStopTime - phase.First().dStartTime;
-                    int idelt = 0;
-                    // Only the time still missing is waited, plus a margin of 10. Example: if the
-                    // phase has run for 7 minutes, the extra wait is 3 minutes plus 10.
-                    if (icurmsgs < ObjComm.QITimingParameters._10_MinutesDelay)
-                        idelt = ObjComm.QITimingParameters._10_MinutesDelay - (int)icurmsgs;
-                    ObjComm.waitforvalidMsgsFOD(10, idelt + 10, iFWmsgCount, null, maxTemp);
+                    if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Fault && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.PassPhase2) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.AbotPhase2) == null && !ModuleHelperTPR.fodReachedMaxTemp)
+                    {
+                        // Last() throws if no CC-measurement phase exists. The exception is caught in
+                        // RunFOD.
+                        List<QIMsg> phase = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.CCMeasurement).Last().qIMsgs;
+                        double icurmsgs = phase.Last().dStopTime - phase.First().dStartTime;
+                        int idelt = 0;
+                        // Only the time still missing is waited, plus a margin of 10. Example: if the
+                        // phase has run for 7 minutes, the extra wait is 3 minutes plus 10.
+                        if (icurmsgs < ObjComm.QITimingParameters._10_MinutesDelay)
+                            idelt = ObjComm.QITimingParameters._10_MinutesDelay - (int)icurmsgs;
+                        ObjComm.waitforvalidMsgsFOD(10, idelt + 10, iFWmsgCount, null, maxTemp);
+                    }
+                }
+                catch
+                {
+                    AppFrameWork.FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
+                    ObjComm.Stop_Service($"{testCase.TestId}{icount}");
+                    throw;
                 }
                 AppFrameWork.FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
                 //Get Max Temp reached during test case 
