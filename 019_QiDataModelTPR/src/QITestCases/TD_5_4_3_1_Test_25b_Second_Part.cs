@@ -225,6 +225,10 @@ namespace QiDataModelTPR.QITestCases
       catch (Exception ex)
       {
         FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.CONSOLE, testCase.TestId + " -> ValidateTest()" + ex);
+        AppFrameWork.FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
+        ObjComm.Stop_Service(testCase.TestId + icount.ToString(), null, false);
+        qITestResult.UpdateTestResult(TestResult.Aborted);
+        qITestResult.UpdateTestDesc("unable to run complete Test case.", -1);
         returnValue = bretVal;
       }
       return returnValue;
