@@ -237,6 +237,8 @@ namespace QiDataModelTPR.QITestCases
             // only this run.
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
             ObjComm.Start_Service(testCase.TestId + icount.ToString(), listmeasure, true, 495);
+            try
+            {
             if (FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable && FWAppObj.FWHost.RTDataManager.TemperatureDataEnabled)
             {
                 functionReturnValue = true;
@@ -337,10 +339,15 @@ namespace QiDataModelTPR.QITestCases
                 detachCurrent = dmaxcurrent_mA;
                 functionReturnValue = false;
             }
-            // Stop_Service uses the same name as Start_Service, so icount must not change between
-            // the two calls.
-            CommonHelper.IsTestcasesavin = false;
-            ObjComm.Stop_Service(testCase.TestId + icount.ToString());
+            }
+            finally
+            {
+                FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
+                // Stop_Service uses the same name as Start_Service, so icount must not change between
+                // the two calls.
+                CommonHelper.IsTestcasesavin = false;
+                ObjComm.Stop_Service(testCase.TestId + icount.ToString());
+            }
             return functionReturnValue;
         }
 
