@@ -35,8 +35,8 @@ namespace QiDataModelTPR.QITestCases
         int iFWmsgCount = 0;
 
         /// <summary>
-        /// Run number (icount) to the highest temperature seen in that run. It is never cleared, so
-        /// it accumulates across ExecuteTestcase calls on the same instance.
+        /// Run number (icount) to the highest temperature seen in that run. It is cleared at the
+        /// start of each ExecuteTestcase call, so only runs of the current execution are kept.
         /// </summary>
         Dictionary<int,double> itempvalues = new Dictionary<int, double>();
 
@@ -52,6 +52,7 @@ namespace QiDataModelTPR.QITestCases
         {
             bool bResult = false;
             iFWmsgCount = 0;
+            itempvalues.Clear();
             // The temperature stream must be on before any run. RunFODtestCase checks it, and it
             // is switched off at the end.
             FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable = true;
