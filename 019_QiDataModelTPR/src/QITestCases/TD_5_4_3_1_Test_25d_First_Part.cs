@@ -183,10 +183,10 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            // This branch compares against a fixed 60 °C rather than maxtemp,
-                            // while the description text still quotes maxtemp as the limit.
+                            // This branch compares against maxtemp, the same limit that the
+                            // description text quotes.
                             double dmaxtemp = itempvalues.Values.Max();
-                            if (dmaxtemp <= 60)
+                            if (dmaxtemp <= maxtemp)
                             {
                                 qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
