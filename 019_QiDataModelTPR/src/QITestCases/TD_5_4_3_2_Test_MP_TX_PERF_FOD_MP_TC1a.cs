@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCases
                                     // itempvalues holds one entry per run, so the result is the
                                     // hottest reading over all retries, not just the last run. If
                                     // the list were empty, Max() would throw, and the catch below
-                                    // would only log it.
+                                    // would log it and record an error verdict.
                                     double dmaxtemp = itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
@@ -237,6 +237,8 @@ namespace QiDataModelTPR.QITestCases
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG_LOG_EXCEPTION_MSGS, testCase.TestId + " -> ValidateTest()" + ex);
+                qITestResult.UpdateTestResult(TestResult.TEST_ERROR_UNSPECIFIED);
+                qITestResult.UpdateTestDesc("unable to run complete Test case.");
             }
             return bReturnVal;
         }
