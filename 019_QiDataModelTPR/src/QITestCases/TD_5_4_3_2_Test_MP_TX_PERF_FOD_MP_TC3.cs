@@ -283,6 +283,8 @@ namespace QiDataModelTPR.QITestCases
             catch (Exception e)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " -> ValidateTest()" + e);
+                qITestResult.UpdateTestResult(TestResult.BENCH_ERROR);
+                qITestResult.UpdateTestDesc("Unable to run complete Test case, Verify setup and re-run again.");
                 return ret;
             }
 
@@ -317,6 +319,8 @@ namespace QiDataModelTPR.QITestCases
             // message lists hold only this run.
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
             ObjComm.Start_Service(testCase.TestId + icount, measurementChannels, true, PktIdentifierType.FODtestcases);
+            try
+            {
             // Both the stream flag set by ExecuteTestcase and live thermomux data are required.
             // Without temperature the run is not performed and false is returned.
             if (FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable && FWAppObj.FWHost.RTDataManager.TemperatureDataEnabled)
@@ -438,11 +442,15 @@ namespace QiDataModelTPR.QITestCases
                 detachCurrent = dmaxcurrent_mA;//internal command configure Eload
                 ret = false;
             }
-
-            // Runs on both paths so the capture is always stopped under the same per-attempt name
-            // it was started with.
-            CommonHelper.IsTestcasesavin = false;
-            ObjComm.Stop_Service(testCase.TestId + icount, null, false);
+            }
+            finally
+            {
+                // Runs on both paths so the capture is always stopped under the same per-attempt name
+                // it was started with.
+                FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
+                CommonHelper.IsTestcasesavin = false;
+                ObjComm.Stop_Service(testCase.TestId + icount, null, false);
+            }
             return ret;
         }
 
