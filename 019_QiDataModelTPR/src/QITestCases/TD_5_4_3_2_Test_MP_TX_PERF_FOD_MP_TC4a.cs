@@ -240,6 +240,8 @@ namespace QiDataModelTPR.QITestCases
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.StackTrace, testCase.TestId + " -> ValidateTest()" + ex);
+                qITestResult.UpdateTestResult(TestResult.Error);
+                qITestResult.UpdateTestDesc("unable to run complete Test case.");
             }
             return ret;
         }
@@ -306,7 +308,7 @@ namespace QiDataModelTPR.QITestCases
                 // This second wait happens only when the session is still in control with no
                 // abort, failure or over-temperature. It tops the total load phase up to the
                 // ten-minute limit.
-                if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.QiCTrl && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Aborted) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Failed) == null && !ModuleHelperTPR.fodReachedMaxTemp)
+                if (ObjComm.m_StrmSrv.QiMsgList.Any() && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.QiCTrl && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Aborted) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Failed) == null && !ModuleHelperTPR.fodReachedMaxTemp)
 
                 {
                     List<QIMsg> allQIControlMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.LoadModulation).Last().qIMsgs;
