@@ -264,6 +264,8 @@ namespace QiDataModelTPR.QITestCases
             catch (Exception e)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.None, testCase.TestId + " -> " + "ValidateTest()" + e);
+                qITestResult.UpdateTestResult(TestResult.ERRTR);
+                qITestResult.UpdateTestDesc("unable to run complete Test case.", -1);
             }
 
             return fbRetValue;
