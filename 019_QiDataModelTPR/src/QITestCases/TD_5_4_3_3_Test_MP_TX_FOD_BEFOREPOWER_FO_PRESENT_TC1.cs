@@ -168,8 +168,15 @@ namespace QiDataModelTPR.QITestCases
                             QIMsg pNpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(power_null_phase_control, MsgType.PowerTransmission_END_POWER_TRANSFER_ERR_FOD, 1);
                             // The removal time runs from the end of the NAK response to the start
                             // of the end-power-transfer packet, in seconds. For example, 12.40
-                            // minus 12.35 gives 0.05, which is reported as 50 ms. pNpkt is
-                            // dereferenced without a null check.
+                            // minus 12.35 gives 0.05, which is reported as 50 ms. A missing
+                            // pNpkt is reported as a failed removal.
+                            if (pNpkt == null)
+                            {
+                                timingsub.UpdateTestResult(TestResult.FailNonCrit);
+                                timingsub.UpdateTestDesc("BSUT failed to detach , Verify the setup and rerun");
+                                qitest.AddTest(timingsub);
+                                return tcs;
+                            }
                             time = pNpkt.dStartTime - qImsgresp.dStopTime;
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_removal", pNpkt.dStartTime.ToString(), time.ToString(), Measurement_Unit.Second, "None"));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(timingsub, pNpkt.GlobalPktIndex, pNpkt.dStartTime, qImsgresp.dStopTime);
