@@ -156,9 +156,9 @@ namespace QiDataModelTPR.QITestCases
                         // The removal is searched for only after the negotiation phase's index, so
                         // that an earlier power-null phase cannot match.
                         QIPhaseControl power_null_phase_control = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.RPP_Null, phase_control.index);
-                        if (power_null_phase_control != null)
+                        QIMsg pNpkt = power_null_phase_control != null ? ObjComm.objhelper.GetExpectedPacketfromPhase(power_null_phase_control, MsgType.PowerTransmission_END_POWER_TRANSFER_ERR_FOD, 1) : null;
+                        if (pNpkt != null)
                         {
-                            QIMsg pNpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(power_null_phase_control, MsgType.PowerTransmission_END_POWER_TRANSFER_ERR_FOD, 1);
                             // Computes seconds from the end of the NAK to the start of
                             // end-power-transfer. For example, 0.008 s is formatted as 8 ms. Under
                             // 10 passes.
