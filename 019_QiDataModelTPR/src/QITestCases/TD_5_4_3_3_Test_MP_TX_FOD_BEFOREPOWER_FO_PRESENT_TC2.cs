@@ -194,6 +194,13 @@ namespace QiDataModelTPR.QITestCases
                             if (TransferPhase != null)
                             {
                                 QIMsg transmittreduceControlerror = ObjComm.objhelper.GetExpectedPacketfromPhase(TransferPhase, MsgType.receivedpowerpacket, 1);
+                                if (transmittreduceControlerror == null)
+                                {
+                                    qItestChildchild3.UpdateTestResult(TestResult.WR_FAIL);
+                                    qItestChildchild3.UpdateTestDesc("No received power packet is observed in Transfer phase, Verify the setup and rerun.");
+                                    qitest.AddTest(qItestChildchild3, true);
+                                    return ret;
+                                }
                                 // The time from Negotiation End to the first received-power packet
                                 // in Transfer, in seconds. For example, 1.250 s minus 1.232 s
                                 // gives 0.018 s, which is under 0.03 and passes.
