@@ -203,9 +203,9 @@ namespace QiDataModelTPR.QITestCases
                             // The Transfer phase is searched for from the Negotiation phase index
                             // onward, so only one that follows this Negotiation counts.
                             QIPhaseControl TransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TRANSFER, NegotiationPhase.index);
-                            if (TransferPhase != null)
+                            QIMsg transmittreduceControlerror = TransferPhase != null ? ObjComm.objhelper.GetExpectedPacketfromPhase(TransferPhase, MsgType.receivedpowerpacket, 1) : null;
+                            if (transmittreduceControlerror != null)
                             {
-                                QIMsg transmittreduceControlerror = ObjComm.objhelper.GetExpectedPacketfromPhase(TransferPhase, MsgType.receivedpowerpacket, 1);
                                 // The time from Negotiation End to the first received-power packet
                                 // in Transfer, in seconds. For example, 2.040 s minus 2.000 s
                                 // gives 0.040 s, which fails the 0.03 limit.
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.QITestCases
                             }
                             else
                             {
-                                // No Transfer phase after Negotiation is graded FAIL, not WR_FAIL.
+                                // No Transfer phase after Negotiation, or no received-power packet in it, is graded FAIL, not WR_FAIL.
                                 qItestChildchild3.UpdateTestResult(TestResult.FAIL);
                                 qItestChildchild3.UpdateTestDesc("BSUT failed to detach , Verify the setup and rerun");
                                 qitest.AddTest(qItestChildchild3, true);
