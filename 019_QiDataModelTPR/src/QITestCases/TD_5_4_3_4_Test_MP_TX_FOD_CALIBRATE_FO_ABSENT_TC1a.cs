@@ -230,15 +230,15 @@ namespace QiDataModelTPR.QITestCases
                 QIMsg Received_Msgpkt_to_RPP2 = null;
                 double Timing = 0;
 
-                // Scans every acknowledged RP packet and keeps the last one with RP mode 2 that
-                // has a predecessor. Its predecessor is taken as the mode 1 packet. A mode 2
+                // Scans every acknowledged RP packet and keeps the first one with RP mode 2 whose
+                // predecessor is not mode 2. Its predecessor is taken as the mode 1 packet. A mode 2
                 // packet at index 0 is skipped, because it has no earlier packet to time from.
                 for (int i = 0; i < RP1_Mode.Count; i++)
                 {
                     QIMsgElement RP_Mode = ObjComm.objhelper.GetQIdecodedElement(RP1_Mode[i].iMsgElements, MsgDecodedEnum.RP_MODE);
                     if (RP_Mode?.DecodedVal == 2)
                     {
-                        if (!(i - 1 < 0))
+                        if (!(i - 1 < 0) && firstmsgpkt_RPP2 == null && ObjComm.objhelper.GetQIdecodedElement(RP1_Mode[i - 1].iMsgElements, MsgDecodedEnum.RP_MODE)?.DecodedVal != 2)
                         {
                             firstmsgpkt_RPP2 = RP1_Mode[i - 1];
                             Received_Msgpkt_to_RPP2 = RP1_Mode[i];
