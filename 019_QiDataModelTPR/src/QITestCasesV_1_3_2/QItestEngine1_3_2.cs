@@ -99,7 +99,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         }
                                     }
                                     CommonHelper.TestStartTime = DateTime.Now;
-                                    ObjTestCase.ExecuteTestcase();
+                                    try
+                                    {
+                                        ObjTestCase.ExecuteTestcase();
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Summary, "QiTestEngine13 -> ExecuteTestcase()" + ex);
+                                        testObj.TestResultObject.UpdateTestResult(TestResult.Error);
+                                    }
                                     CommonHelper.TestStopTime = DateTime.Now;
                                     // Full-load resistance applied during the test is released
                                     // before the next test.
