@@ -212,13 +212,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhaseControl.index);
 
-                                if (qIPhaseControl1 != null)
+                                QIMsg qIMsg1 = qIPhaseControl1 != null ? ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl1, MsgType.qiMsgEndPowerTransfer, 1) : null;
+                                if (qIMsg1 != null)
                                 {
                                     // The gap is measured from the end of the reply to the start
                                     // of End Power Transfer in the following PowerTransfer phase.
                                     // For example, reply stop 2.0 and EPT start 6.5 give 4.5,
                                     // which passes, since the limit is 5 inclusive.
-                                    QIMsg qIMsg1 = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl1, MsgType.qiMsgEndPowerTransfer, 1);
                                     double sep = qIMsg1.dStartTime - qIMsgr.dStopTime;
                                     if (sep <= 5)
                                         qITesttimepck.UpdateTestResult(TestResult.PASS);
