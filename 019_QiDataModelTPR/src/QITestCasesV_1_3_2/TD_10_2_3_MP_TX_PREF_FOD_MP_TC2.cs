@@ -331,11 +331,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 double QFactor = ObjComm.objhelper.updateCoilQFactor(CoilType.MA12);
                 double Resonenefreq = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.MA12);
-                QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.BPP_NEGO);
+                QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.MP_NEGO);
                 if (qIPhaseControl1 != null)
                 {
                     List<QIMsg> qIMsgs1 = new List<QIMsg>();
-                    // The last FOD packets with index 0 and 1 are fetched from the BPP negotiation
+                    // The last FOD packets with index 0 and 1 are fetched from the MP negotiation
                     // phase. They are matched by their decoded FodQualityFactor field, 0 for the
                     // Q-factor packet and 1 for the resonance-frequency packet.
                     QIMsg FodQF = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControl1.qIMsgs, MsgType.FOD_walkin_1n8, MsgDecodedEnum.FodQualityFactor, 0, -1);
@@ -363,14 +363,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // which accepts 44 to 46.
                                     int min = ObjComm.objhelper.nearestNumberToDouble(((QFactor) - ((QFactor * 10) / 100)));
                                     QIMsgElement currentprop = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.CurrentProp);
-                                    // If CurrentProp is missing, both lifted comparisons are
-                                    // false, so the packet is marked passed. The description line
-                                    // then dereferences the null element.
-                                    if (currentprop?.DecodedVal < (min - 1) || currentprop?.DecodedVal > (min + 1))
+                                    // If CurrentProp is missing, the packet is marked failed.
+                                    if (currentprop == null || currentprop.DecodedVal < (min - 1) || currentprop.DecodedVal > (min + 1))
                                         qITestResult.UpdateTestResult(TestResult.FAIL);
                                     else
                                         qITestResult.UpdateTestResult(TestResult.PASS);
-                                    qITestResult.UpdateTestDesc("Tester set FOD/QF value to " + currentprop.DecodedVal.ToString("#0.##"),-1);
+                                    qITestResult.UpdateTestDesc("Tester set FOD/QF value to " + (currentprop == null ? "not found" : currentprop.DecodedVal.ToString("#0.##")),-1);
                                     continue;
                                 }
                                 else if (qIMsgElement.DecodedVal == 1)
@@ -381,11 +379,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     int Resonenefreqto = ObjComm.objhelper.nearestNumberToDouble(((Resonenefreq) + ((Resonenefreq * 2) / 100)));
                                     QIMsgElement currentprop = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.CurrentProp);
 
-                                    if (currentprop?.DecodedVal < (Resonenefreqto - 1) || currentprop?.DecodedVal > (Resonenefreqto + 1))
+                                    if (currentprop == null || currentprop.DecodedVal < (Resonenefreqto - 1) || currentprop.DecodedVal > (Resonenefreqto + 1))
                                         qITestResult.UpdateTestResult(TestResult.FAIL);
                                     else
                                         qITestResult.UpdateTestResult(TestResult.PASS);
-                                    qITestResult.UpdateTestDesc("Tester set FOD/RF value to " + currentprop.DecodedVal.ToString("#0.##"),-1);
+                                    qITestResult.UpdateTestDesc("Tester set FOD/RF value to " + (currentprop == null ? "not found" : currentprop.DecodedVal.ToString("#0.##")),-1);
                                     continue;
                                 }
 
