@@ -229,7 +229,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // transmitter reached power transfer, which shows as a test signal in that
                     // phase. It is also scored if the last FOD/NAK is followed by a COMM_ERROR.
                     var msg = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.sendTestSignal && x.phaseType == Phase_Type.Power_transfer_Phase);
-                    var assrtmsg = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.sendFOD_NAK);
+                    var assrtmsg = ObjComm.m_StrmSrv.QiMsgList.FindLast(x => x.msgType == MsgType.sendFOD_NAK);
                     var liAssntmsgerrcount = false;
                     if (assrtmsg != null)
                     {
