@@ -397,10 +397,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // the run.
                                     int coilqFactor = ObjComm.objhelper.nearestNumberToDouble(QFactor - (QFactor * 10 / 100));
                                     var qFodValue = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FOD_COEFFICIENT);
-                                    // If the FOD coefficient element is missing, both lifted
-                                    // comparisons are false and the result is NotApplicable. The
-                                    // description line that follows then dereferences null.
-                                    if (qFodValue?.DecodedVal < coilqFactor - 1 | qFodValue?.DecodedVal > coilqFactor + 1)
+                                    // If the FOD coefficient element is missing, the result is
+                                    // Inconclusive and the description reports the missing value.
+                                    if (qFodValue == null || qFodValue.DecodedVal < coilqFactor - 1 | qFodValue.DecodedVal > coilqFactor + 1)
                                         test1.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     else
                                         test1.UpdateTestResult(TestResult.NA);
@@ -409,7 +408,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // of the later packet are also applied to test1; whether they
                                     // overwrite or accumulate depends on UpdateTestResult and
                                     // UpdateTestDesc.
-                                    test1.UpdateTestDesc("Tester set FOD/QF value to " + qFodValue.DecodedVal.ToString("#0.##"));
+                                    test1.UpdateTestDesc(qFodValue == null ? "Tester failed to send FOD/QF value" : "Tester set FOD/QF value to " + qFodValue.DecodedVal.ToString("#0.##"));
                                 }
                                 else if (qimmsg.DecodedVal == 1)
                                 {
@@ -420,12 +419,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     int coilFResonanse = ObjComm.objhelper.nearestNumberToDouble(ResonenseFreq + (ResonenseFreq * 2 / 100));
                                     var qFodValue = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FOD_COEFFICIENT);
 
-                                    if (qFodValue?.DecodedVal < coilFResonanse - 1 | qFodValue?.DecodedVal > coilFResonanse + 1)
+                                    if (qFodValue == null || qFodValue.DecodedVal < coilFResonanse - 1 | qFodValue.DecodedVal > coilFResonanse + 1)
                                         test1.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     else
                                         test1.UpdateTestResult(TestResult.NA);
 
-                                    test1.UpdateTestDesc("Tester set FOD/RF value to " + qFodValue.DecodedVal.ToString("#0.##"));
+                                    test1.UpdateTestDesc(qFodValue == null ? "Tester failed to send FOD/RF value" : "Tester set FOD/RF value to " + qFodValue.DecodedVal.ToString("#0.##"));
                                 }
 
                             }
