@@ -376,7 +376,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     mTresult.UpdateTestResult(TestResult.FAIL);
                                 else
                                     mTresult.UpdateTestResult(TestResult.PASS);
-                                mTresult.UpdateTestDesc("Tester set FOD/QF value to " + MStp_fod_resfreqval.DecodedVal.ToString("#0.##"));
+                                mTresult.UpdateTestDesc("Tester set FOD/QF value to " + MStp_fod_resfreqval?.DecodedVal.ToString("#0.##"));
                             }
                             else if (Ntc_reqid != null && Ntc_reqid.DecodedVal == 1)
                             {
@@ -389,7 +389,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     mTresult.UpdateTestResult(TestResult.FAIL);
                                 else
                                     mTresult.UpdateTestResult(TestResult.PASS);
-                                mTresult.UpdateTestDesc("Tester set FOD/RF value to " + MStp_fod_resfreqval.DecodedVal.ToString("#0.##"));
+                                mTresult.UpdateTestDesc("Tester set FOD/RF value to " + MStp_fod_resfreqval?.DecodedVal.ToString("#0.##"));
                             }
                         }
                     }
