@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            test3.UpdateTestResult(TestResult.NA);
+                            test3.UpdateTestResult(resQIMsg != null ? TestResult.FAIL : TestResult.NA);
                             test3.UpdateTestDesc("No ACK response is generated for RP/2 data packet ", -1);
                             qITest.AddTest(test3, true);
                         }
