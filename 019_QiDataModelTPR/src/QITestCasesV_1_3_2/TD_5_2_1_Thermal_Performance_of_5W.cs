@@ -344,7 +344,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (ce > 4 || ce < -4)
                                 {
                                     // Averaged over 10 ms starting 100 ms after the packet ends.
-                                    double read = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LoadProfile, qIMsg.dStopTime + 0.1, 0.01);
+                                    double read = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.I_out, qIMsg.dStopTime + 0.1, 0.01);
                                     // 1.14 to 1.26 is 1.2 A ± 5%; the first out-of-range sample
                                     // marks the subtest and stops the scan.
                                     if (read <= (1.26) && read >= (1.14))
