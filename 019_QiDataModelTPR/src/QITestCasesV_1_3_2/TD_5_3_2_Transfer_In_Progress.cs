@@ -107,6 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     result1.UpdateTestResult(TestResult.FAIL);
                     result1.UpdateTestDesc("Tester could not enter into power transfer phase,Verify the setup and re-run.");
+                    testobj.AddTest(result1, true);
                 }
             }
             catch (Exception ex)
