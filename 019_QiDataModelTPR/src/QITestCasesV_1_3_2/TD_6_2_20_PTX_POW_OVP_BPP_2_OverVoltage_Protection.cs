@@ -134,12 +134,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 			QIPhaseControl PTO_With_Given_Load = m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_transfer_Phase, 0, 0, 820);
 			if (PTO_With_Given_Load != null)
 			{
-				testCasetest_1.UpdateTestResult(TestResult.OUTCOME_FAIL);
+				testCasetest_1.UpdateTestResult(TestResult.OUTCOME_PASS);
 				testobj.AddTest(testCasetest_1);
 				AssersionMsg asr820ohms = ObjComm.objhelper.GetloadMessage(QiPktData.FWassersionMsgs, 820d, EloadMode.Resistive, -1);
 				if (asr820ohms != null)
 				{
-					testCasetest_2.UpdateTestResult(TestResult.OUTCOME_FAIL);
+					testCasetest_2.UpdateTestResult(TestResult.OUTCOME_PASS);
 					testCasetest_2.UpdateTestDesc("TPR Switched its load to 820ohms. Observed at " + (StaticHelpers.FormatTime(asr820ohms.dStartTime, Units.UNIT_S)), -1);
 					testobj.AddTest(testCasetest_2);
 					ModuleHelperTPR.Map_TestResult_Index_Timing(testCasetest_2,asr820ohms.GlobalPktIndex, asr820ohms.dStartTime, asr820ohms.dStartTime);
@@ -172,12 +172,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 						foreach (QIMsg data in QiPktData.qIMsgs)
 						{
 
-							if (data.msgType == MsgType.SIG_STRGTH_COMM_ERR_PHSE_4066)
+							if (data.msgType == MsgType.SIG_STRGTH_COMM_ERR_PHSE_4066 && data.dStartTime > asr820ohms.dStartTime)
 							{
 								break;
 							}
 							// Only packets between 0.5 s and 1 s after the switch are sampled. The
-							// scan stops at the first error packet or at the 1 s limit.
+							// scan stops at the first error packet after the switch or at the 1 s limit.
 							if (data.dStartTime >= asr820ohms.dStartTime + 1)
 							{
 								break;
