@@ -254,12 +254,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 							foreach (QIMsg data in QiPktData.qIMsgs)
 							{
 
-								if (data.msgType == MsgType.SIG_STRGTH_COMM_ERR_PHSE_4066)
+								if (data.msgType == MsgType.SIG_STRGTH_COMM_ERR_PHSE_4066 && data.dStartTime > asr2400ohms.dStartTime)
 								{
 									break;
 								}
 								// Only packets between 0.5 s and 1 s after the switch are sampled.
-								// The scan stops at the first error packet or at the 1 s limit.
+								// The scan stops at the first error packet after the switch or at the 1 s limit.
 								if (data.dStartTime >= asr2400ohms.dStartTime + 1)
 								{
 									break;
