@@ -134,6 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             m_ObjComm.objhelper.VerifyIdentificationPacket(_IdentificationPacket, _Identification);
                             m_ObjComm.objhelper.VerifyConfigurationPacket(_ConfigurationPacket, _Config, 1);
                             m_ObjComm.objhelper.VerifyPowerControlHoldOffPacket(_PowerControlHoldOffPacket, _PCHoldoff, 50);
+                            testobj.AddTest(_IdentificationPacket);
                             testobj.AddTest(_PowerControlHoldOffPacket);
                             testobj.AddTest(_ConfigurationPacket);
                         }
