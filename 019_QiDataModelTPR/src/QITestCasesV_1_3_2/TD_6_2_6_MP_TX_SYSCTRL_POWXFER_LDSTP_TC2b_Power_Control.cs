@@ -146,6 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     m_ObjComm.objhelper.VerifyConfigurationPacket(_config, cfgMsg, 1);
                     m_ObjComm.objhelper.VerifyPowerControlHoldOffPacket(_powerctrl, primsg, 50);
 
+                    testobj.AddTest(_ident);
                     testobj.AddTest(_powerctrl);
                     testobj.AddTest(_config);
                 }
