@@ -124,9 +124,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             bool isValidate = false;
             // The overall result copies TestList[0]. If fewer than three runs were captured, no
-            // subtests are added and this index would throw.
+            // subtests are added and the result set by the validation is kept.
             isValidate = ValidateTest(testCase.TestResultObject);
-            testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestList[0].TestResult);
+            if (testCase.TestResultObject.TestList.Any())
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestList[0].TestResult);
             return isValidate;
         }
         /// <summary>
