@@ -51,7 +51,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3(3, tCoil, SectionID.S11, true, true,bPackets);
 
                 //Generate Alert,Detach and Attach.
-                ObjComm.Pol_UserInteractions(TestAction.Detach, CoilType.DC_62, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.Detach, tCoil, true, true);
                 // The re-attach must use the same coil as the start call, so that the capture is
                 // tagged with the coil actually in place.
                 ObjComm.Pol_UserInteractions(TestAction.Attach, tCoil,true,true);
