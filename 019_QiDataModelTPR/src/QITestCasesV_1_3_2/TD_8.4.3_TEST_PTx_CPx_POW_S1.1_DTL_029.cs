@@ -51,7 +51,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3(3, tCoil, SectionID.S11, true, true, bPackets);
 
                 //Generate Alert,Detach and Attach.
-                ObjComm.Pol_UserInteractions(TestAction.Detach, CoilType.DC_62, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.Detach, tCoil, true, true);
                 // The re-attach must use the same coil as the start call, so that the capture is
                 // tagged with the coil actually in place.
                 ObjComm.Pol_UserInteractions(TestAction.Attach, tCoil, true, true);
@@ -155,14 +155,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                 }
                                 // The fail list holds the message types the helper could not
-                                // match. More than one entry fails the sequence, and this result
-                                // replaces the RP verdict set just above.
+                                // match. More than one entry fails the sequence. Otherwise a pass
+                                // is recorded unless the RP check just above failed.
                                 if (fail.Count > 1)
                                 {
                                     qIValidateIndvPacketes.UpdateTestResult(TestResult.FAIL);
                                     qIValidateIndvPacketes.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                 }
-                                else
+                                else if (qIValidateIndvPacketes.TestResult != TestResult.FAIL)
                                 {
                                     qIValidateIndvPacketes.UpdateTestResult(TestResult.PASS);
                                     qIValidateIndvPacketes.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(msgs.First().dStartTime));
