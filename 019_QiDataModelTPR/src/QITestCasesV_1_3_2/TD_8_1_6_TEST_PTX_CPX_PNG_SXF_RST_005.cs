@@ -117,7 +117,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // The data packet's stop time is the start of T_nopower; prevPkt is
                             // the message before it.
                             var dataPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(readPhaseCntrlRptCnTY, MsgType.PTData, 0x1);
-                            var prevPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, dataPkt);
+                            var prevPkt = dataPkt != null ? ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, dataPkt) : null;
+                            if (prevPkt == null)
+                            {
+                                level3_2.UpdateTestResult(TestResult.Warning);
+                                level3_2.UpdateTestDesc("Tester data packets not found after SRQ/en packet, Verify the setup and rerun");
+                                qITest.AddTest(level3_2);
+                                return retVal;
+                            }
                             // Times are in seconds: the last data packet must start between 2.5 s
                             // and 3.5 s after the SRQ stops, i.e. 3000 ± 500 ms. Both bounds are
                             // exclusive, so exactly 2.5 s is a warning.
