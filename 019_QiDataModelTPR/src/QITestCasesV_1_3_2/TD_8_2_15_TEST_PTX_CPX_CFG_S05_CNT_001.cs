@@ -198,11 +198,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIPhaseControl qISidle = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ATTACH, conphase.index,1);
                             // With no interface assertion, the first EOI in the following attach
                             // phase is used as the termination point.
-                            if (qISidle != null)
+                            QIMsg _EOI = qISidle != null ? ObjComm.objhelper.GetExpectedPacketfromPhase(qISidle, MsgType.EOI, 1) : null;
+                            if (_EOI != null)
                             {
-                                QIMsg _EOI = ObjComm.objhelper.GetExpectedPacketfromPhase(qISidle, MsgType.EOI, 1);
-                                // Assumes the attach phase holds an EOI; a null here throws and is
-                                // caught below, which leaves the result without qITest2.
                                 teminateVal = _EOI.dStartTime - Config_pkt.dStopTime;
                                 if (teminateVal <= 0.028)
                                 {
@@ -245,7 +243,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
 
-                                // With neither an interface assertion nor an attach phase, the
+                                // With neither an interface assertion nor an EOI in an attach phase, the
                                 // base is taken as never detaching, which is reported as exceeding
                                 // the limit.
                                 qITest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
