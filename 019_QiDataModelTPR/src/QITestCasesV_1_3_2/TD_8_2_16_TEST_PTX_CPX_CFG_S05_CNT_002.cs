@@ -246,9 +246,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // This runs when no NEGOTIATE assertion followed CFG. It searches for
                             // a CNT_RESP phase starting from the detach phase index. If
-                            // GetExpectedQIphase found no detach phase, detach is null here,
-                            // detach.index throws, and the outer catch only logs the exception.
-                            QIPhaseControl cnt = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CNT_RESP, detach.index, 1);
+                            // GetExpectedQIphase found no detach phase, no CNT_RESP phase is
+                            // searched for and cnt stays null.
+                            QIPhaseControl cnt = detach == null ? null : ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CNT_RESP, detach.index, 1);
 
                             if (cnt != null)
                             {
