@@ -167,8 +167,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 var Immediatemsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, objPkt_cfg, true, MsgDecodedEnum.QiMsgRecord);
                                 if (Immediatemsg?.msgType == Illegal_pkt.msgType)
                                 {
-                                    qITestGRQ.UpdateTestResult(TestResult.PASS);
-                                    qITestGRQ.UpdateTestDesc("GRQ packet is sent next immediate to CFG packet");
+                                    if (qITestGRQ.TestResult != TestResult.FAIL)
+                                    {
+                                        qITestGRQ.UpdateTestResult(TestResult.PASS);
+                                        qITestGRQ.UpdateTestDesc("GRQ packet is sent next immediate to CFG packet");
+                                    }
                                     qITest.AddTest(qITestGRQ);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestGRQ, Immediatemsg.GlobalPktIndex, Immediatemsg.dStartTime, Immediatemsg.dStopTime);
                                 }
@@ -196,9 +199,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         // With neither an ASK nor an END after the illegal packet,
-                                        // termination is reported as NA, not FAIL.
+                                        // termination is reported as FAIL.
                                         qITesttermination.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        qITesttermination.UpdateTestResult(TestResult.NA);
+                                        qITesttermination.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(qITesttermination);
