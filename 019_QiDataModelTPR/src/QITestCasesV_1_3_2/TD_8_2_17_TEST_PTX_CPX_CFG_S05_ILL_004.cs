@@ -158,8 +158,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 var Immediatemsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, objPkt_cfg, true, MsgDecodedEnum.QiMsgRecord);
                                 if (Immediatemsg?.msgType == Illegal_pkt.msgType)
                                 {
-                                    qITestSRQ.UpdateTestResult(TestResult.PASS);
-                                    qITestSRQ.UpdateTestDesc("SRQ packet is sent next immediate to CFG packet");
+                                    if (value?.DecodedVal == 1)
+                                    {
+                                        qITestSRQ.UpdateTestResult(TestResult.PASS);
+                                        qITestSRQ.UpdateTestDesc("SRQ packet is sent next immediate to CFG packet");
+                                    }
                                     qITest.AddTest(qITestSRQ);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSRQ, Immediatemsg.GlobalPktIndex, Immediatemsg.dStartTime, Immediatemsg.dStopTime);
                                 }
@@ -186,9 +189,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         // With neither an ASK nor an END after the illegal packet,
-                                        // termination is reported as NA, not FAIL.
+                                        // termination is reported as FAIL.
                                         qITesttermination.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        qITesttermination.UpdateTestResult(TestResult.NA);
+                                        qITesttermination.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(qITesttermination);
