@@ -160,8 +160,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 var Immediatemsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, objPkt_cfg, true, MsgDecodedEnum.QiMsgRecord);
                                 if (Immediatemsg?.msgType == Illegal_pkt.msgType)
                                 {
-                                    qITestFOD.UpdateTestResult(TestResult.PASS);
-                                    qITestFOD.UpdateTestDesc("FOD packet is send next immediate to CFG packet");
+                                    if (qITestFOD.TestResult != TestResult.FAIL)
+                                    {
+                                        qITestFOD.UpdateTestResult(TestResult.PASS);
+                                        qITestFOD.UpdateTestDesc("FOD packet is send next immediate to CFG packet");
+                                    }
                                     qITest.AddTest(qITestFOD);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestFOD, Immediatemsg.GlobalPktIndex, Immediatemsg.dStartTime, Immediatemsg.dStopTime);
                                 }
@@ -188,9 +191,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         // With neither an ASK nor an END after the illegal packet,
-                                        // termination is reported as NA, not FAIL.
+                                        // termination is reported as FAIL.
                                         qITesttermination.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        qITesttermination.UpdateTestResult(TestResult.NA);
+                                        qITesttermination.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(qITesttermination);
