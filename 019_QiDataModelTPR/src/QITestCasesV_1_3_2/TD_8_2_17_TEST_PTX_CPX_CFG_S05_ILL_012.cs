@@ -134,15 +134,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 //ADC next immediate to CFG
                                 QIMsg nextmsg_cfg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, CFG_pkt, true, MsgDecodedEnum.MS_DEVICE_CLASS);
-                                // A PASS here replaces a failed payload result, so testfa's final
-                                // state depends on ordering alone.
+                                // A failed payload result is kept here, so testfa's final
+                                // state depends on both payload and ordering.
                                 if (nextmsg_cfg?.msgType == Illegal_pkt.msgType)
                                 {
-                                    testfa.UpdateTestResult(TestResult.PASS);
-                                    // The reported time is the ADC packet's start, while the index
-                                    // and timing mapped below come from the message found after
-                                    // CFG. When this branch passes, both are the same type.
-                                    testfa.UpdateTestDesc("ADC packet is sent next immediate to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
+                                    if (testfa.TestResult == TestResult.PASS)
+                                    {
+                                        testfa.UpdateTestResult(TestResult.PASS);
+                                        // The reported time is the ADC packet's start, while the index
+                                        // and timing mapped below come from the message found after
+                                        // CFG. When this branch passes, both are the same type.
+                                        testfa.UpdateTestDesc("ADC packet is sent next immediate to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
+                                    }
                                     qITest.AddTest(testfa);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(testfa, nextmsg_cfg.GlobalPktIndex, nextmsg_cfg.dStartTime, nextmsg_cfg.dStopTime);
                                 }
