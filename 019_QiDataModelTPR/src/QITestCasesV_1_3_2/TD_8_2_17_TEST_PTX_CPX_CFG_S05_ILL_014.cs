@@ -132,8 +132,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Illegal_pkt != null)
                     {
                         QIMsgElement Data = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.DataDSR);
-                        // A null element makes this FAIL, but the adjacency check below can
-                        // overwrite that verdict.
+                        // A null element makes this FAIL, and the adjacency check below keeps
+                        // that verdict.
                         if (Data?.ParamValue == 51)
                         {
                             qInterRetry.UpdateTestResult(TestResult.PASS);
@@ -157,8 +157,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // type.
                                 if (ImmIllpkt?.msgType == Illegal_pkt.msgType)
                                 {
-                                    qInterRetry.UpdateTestResult(TestResult.PASS);
-                                    qInterRetry.UpdateTestDesc("DSR packet is sent immediate after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
+                                    if (Data?.ParamValue == 51)
+                                    {
+                                        qInterRetry.UpdateTestResult(TestResult.PASS);
+                                        qInterRetry.UpdateTestDesc("DSR packet is sent immediate after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
+                                    }
                                     qITest.AddTest(qInterRetry);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qInterRetry, ImmIllpkt.GlobalPktIndex, ImmIllpkt.dStartTime, ImmIllpkt.dStopTime);
                                 }
