@@ -124,15 +124,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     qITestResult.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + support_data.ParamValue.ToString("X") + ", expected is 0x39", -1);
                                 }
 
-                                // The sequence check overrides the support-data result; a missing
+                                // The sequence check keeps a support-data error; a missing
                                 // next packet throws and is logged by the catch.
                                 QIMsg NextMsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, CFGpkt_recvd, true, AppFrameWork.MsgDecodedEnum.ASK);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult, NextMsg.GlobalPktIndex, NextMsg.dStartTime, NextMsg.dStopTime);
 
                                 if (NextMsg.msgType == Illegal_pkt.msgType)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.PASS);
-                                    qITestResult.UpdateTestDesc("FOD packet is sent next after to CFG packet", -1);
+                                    if (support_data.DecodedVal == 0x39)
+                                    {
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
+                                        qITestResult.UpdateTestDesc("FOD packet is sent next after to CFG packet", -1);
+                                    }
 
                                     qITest.AddTest(qITestResult);
                                 }
