@@ -179,8 +179,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qiphase_reservedpkt != null)
                             {
                                 QIMsg Reserved = ObjComm.objhelper.GetExpectedPacketfromPhase(qiphase_reservedpkt, MsgType.M4066, 1);
-                                // Reserved is not null-checked; a missing packet throws, is caught
-                                // and logged, and no T_total result is added.
+                                // A missing packet is reported the same way as a missing Post phase.
+                                if (Reserved == null)
+                                {
+                                    qITest_T_total.UpdateTestResult(TestResult.FAIL);
+                                    qITest_T_total.UpdateTestDesc("BSUT failed to detach, T_next + T_terminate > 53ms");
+                                    qITest.AddTest(qITest_T_total);
+                                    return isSuccess;
+                                }
                                 Timing_TTOtal = (Reserved.dStartTime - Id_pkt.dStopTime);
                             }
                             else
