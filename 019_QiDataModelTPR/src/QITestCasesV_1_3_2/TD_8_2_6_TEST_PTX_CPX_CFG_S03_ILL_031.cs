@@ -129,10 +129,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // runs and only sub-result 1 is recorded as not run.
                 if (Ph_Idle != null)
                 {
-                    // After coil detect - CONGIGURATION UPDATE PHASE message. 
-                    QIPhaseControl Ph_config = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ConfigurationUpdatePhase, Ph_Idle.index, 1, MsgType.ADT_ILLEGAL_ADT_CONFIG);
-                    // Here the search is for ConfigurationUpdatePhase. Files 030 and 029 search
-                    // for ConfigurationPhase instead.
+                    // After coil detect - CONGIGURATION PHASE message. 
+                    QIPhaseControl Ph_config = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Ph_Idle.index, 1, MsgType.ADT_ILLEGAL_ADT_CONFIG);
+                    // Here the search is for Identification_And_Configuration_Phase, as in files 030 and 029.
                     if (Ph_config != null)
                     {
                         QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Ph_config, MsgType.ADT_ILLEGAL_ADT_CONFIG);
