@@ -134,9 +134,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (Negotiaiton_Phase != null)
                             {
                                 QIMsg CPQ_Pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Negotiaiton_Phase, MsgType.CPQ, 1);
-                                // CPQ_Pkt is used without a null check; a Negotiation phase
-                                // without a CPQ throws into the catch and no timing sub-test is
-                                // added.
+                                // A Negotiation phase without a CPQ is reported as a failed
+                                // timing sub-test.
+                                if (CPQ_Pkt == null)
+                                {
+                                    qITest_T_Total.UpdateTestDesc("No CPQ packet detected in Negotiation phase,Verify the setup and re run");
+                                    qITest_T_Total.UpdateTestResult(TestResult.FAIL);
+                                    qITest.AddTest(qITest_T_Total);
+                                    return retVal;
+                                }
                                 deltatiming = CPQ_Pkt.dStartTime - CFG_Response.dStopTime;
                                 // The limit is the sum t_Negotiate + t_Terminate; for example, 0.3
                                 // s and 0.2 s allow a T_total of at most 0.5 s.
