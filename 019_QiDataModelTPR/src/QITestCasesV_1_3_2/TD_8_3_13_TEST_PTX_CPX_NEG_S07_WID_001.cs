@@ -184,9 +184,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 _VerifyWPID.UpdateTestResult(TestResult.Fail_Tester_Action);
-                                // When no message follows CFG, WPID_HI_Pkt is null and this line
-                                // throws. The catch below logs the exception.
-                                _VerifyWPID.UpdateTestDesc("Tester sent " + WPID_HI_Pkt.msgType.ToString() + " as next immediate to FOD packet");
+                                // When no message follows CFG, WPID_HI_Pkt is null and no packet
+                                // type is reported.
+                                _VerifyWPID.UpdateTestDesc("Tester sent " + (WPID_HI_Pkt != null ? WPID_HI_Pkt.msgType.ToString() : "no packet") + " as next immediate to FOD packet");
                                 qITest.AddTest(_VerifyWPID, true);
                             }
                         }
@@ -219,6 +219,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.Fail_Tester_Action);
+                qITest.UpdateTestDesc("Could not validate captured messages, Verify the setup and rerun");
             }
             return Val;
         }
