@@ -132,8 +132,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (WPID_LO_Pkt != null && WPID_LO_Pkt.msgType == MsgType.WPID_LO)
                             {
                                 // This reads the WbyWPID_hi element even on the WPID/lo packet. If
-                                // that element is missing, the exception is caught below and no
-                                // results are added.
+                                // that element is missing, the exception is caught below and a
+                                // failure result is added.
                                 QIMsgElement wpidElement = ObjComm.objhelper.GetQIdecodedElement(WPID_LO_Pkt.iMsgElements, MsgDecodedEnum.WbyWPID_hi);
                                 // The value check happens here, before VerifyWPIDPacket is called
                                 // with the same value and its companion.
@@ -185,9 +185,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 _VerifyWPID.UpdateTestResult(TestResult.Fail_Tester_Action);
-                                // A null WPID_LO_Pkt reaches this branch too, and dereferencing it
-                                // throws. The exception is logged by the catch below.
-                                _VerifyWPID.UpdateTestDesc("Tester sent " + WPID_LO_Pkt.msgType.ToString() + " as next immediate to FOD packet");
+                                // A null WPID_LO_Pkt reaches this branch too, and is reported as
+                                // no packet sent.
+                                if (WPID_LO_Pkt != null)
+                                    _VerifyWPID.UpdateTestDesc("Tester sent " + WPID_LO_Pkt.msgType.ToString() + " as next immediate to FOD packet");
+                                else
+                                    _VerifyWPID.UpdateTestDesc("Tester did not send any packet next immediate to CFG packet");
                                 qITest.AddTest(_VerifyWPID, true);
                             }
 
@@ -221,6 +224,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + ex);
+                QITestResult _ValidationError = new QITestResult("TD_8_3_13 : Verify WPID/lo packet", 2);
+                _ValidationError.UpdateTestResult(TestResult.FAIL);
+                _ValidationError.UpdateTestDesc("Validation could not be completed, Verify the setup and rerun");
+                qITest.AddTest(_ValidationError, true);
             }
             return Val;
         }
