@@ -184,9 +184,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             //failed for not sending SRQ msg Immediate
                             GRQdataPkt.UpdateTestResult(TestResult.RETEST);
                             // This branch is also taken when qIMsgimm is null, and
-                            // qIMsgimm.msgType then throws; the exception is caught and logged,
-                            // and GRQdataPkt is never added.
-                            GRQdataPkt.UpdateTestDesc("Tester sent " + qIMsgimm.msgType.ToString() + " as next immediate to GRQ/cap packet");
+                            // that case is reported as no packet following the GRQ/cap packet.
+                            GRQdataPkt.UpdateTestDesc("Tester sent " + (qIMsgimm != null ? qIMsgimm.msgType.ToString() : "no packet") + " as next immediate to GRQ/cap packet");
                         }
                         qITest.AddTest(GRQdataPkt, true);
                         // The response is only searched for when the inserted packet was
