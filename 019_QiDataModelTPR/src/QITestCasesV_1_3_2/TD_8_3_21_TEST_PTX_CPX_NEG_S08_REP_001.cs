@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             qiQESR.UpdateTestResult(TestResult.FAIL);
-                            qiQESR.UpdateTestDesc("Tester sent " + impQImsg.msgType + " as next immediate to SRQ/rpr packet");
+                            qiQESR.UpdateTestDesc(impQImsg != null ? "Tester sent " + impQImsg.msgType + " as next immediate to SRQ/rpr packet" : "Tester sent no packet next immediate to SRQ/rpr packet");
 
                         }
 
