@@ -189,9 +189,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             //failed for not sending WPID msg Immediate
                             WPIDpkt.UpdateTestResult(TestResult.RETEST);
                             WPIDpkt.UpdateTestDesc("WPID/hi is not sent next immediate to SRQ/rpr packet");
-                            // If qIMsgimm is null, this line throws; the catch logs it and WPIDpkt
-                            // is not added.
-                            WPIDpkt.UpdateTestDesc("Tester sent " + qIMsgimm.msgType.ToString() + " as next immediate to SRQ/rpr packet");  
+                            // The next message is named only when one follows the SRQ/rpr packet.
+                            if (qIMsgimm != null)
+                                WPIDpkt.UpdateTestDesc("Tester sent " + qIMsgimm.msgType.ToString() + " as next immediate to SRQ/rpr packet");  
                         }
                         qITest.AddTest(WPIDpkt, true);
                         if (WPID_PktQimsg != null)
