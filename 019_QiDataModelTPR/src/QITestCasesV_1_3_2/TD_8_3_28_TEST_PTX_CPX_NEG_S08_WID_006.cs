@@ -190,9 +190,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             //failed for not sending WPID msg Immediate
                             WPIDpkt.UpdateTestResult(TestResult.RETEST);
                             WPIDpkt.UpdateTestDesc("WPID/lo is not sent next immediate to SRQ/rpr packet");
-                            // Reached also when qIMsgimm is null; the resulting exception is
-                            // caught and logged, and WPIDpkt is not added.
-                            WPIDpkt.UpdateTestDesc("Tester sent " + qIMsgimm.msgType.ToString() + " as next immediate to SRQ/rpr packet");
+                            // Reached also when qIMsgimm is null; then no sent type is reported.
+                            if (qIMsgimm != null)
+                                WPIDpkt.UpdateTestDesc("Tester sent " + qIMsgimm.msgType.ToString() + " as next immediate to SRQ/rpr packet");
                         }
                         qITest.AddTest(WPIDpkt, true);
                         if (WPID_PktQimsg != null)
@@ -240,6 +240,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.RETEST);
+                qITest.UpdateTestDesc("Could not validate captured messages, Verify the setup and rerun");
             }
             return retval;
         }
