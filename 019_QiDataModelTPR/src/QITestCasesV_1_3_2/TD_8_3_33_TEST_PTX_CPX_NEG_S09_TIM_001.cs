@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3(33, CoilType.PRIMARY, SectionID.NULLTIME , false, true, grqHeader, true, 6, true);
                 // The device is moved away and then back onto the primary coil so that negotiation
                 // starts again while the inserted sequence is armed. The order matters.
-                ObjComm.Pol_UserInteractions(TestAction.MOVE_AWAY, CoilType.LEFT, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.MOVE_AWAY, CoilType.PRIMARY, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.MOVE_TO, CoilType.PRIMARY, true, true);
                 // Blocks until the status messages from AddStatusMsgs are seen or the wait limits
                 // are reached. Whatever was captured is stored in either case.
