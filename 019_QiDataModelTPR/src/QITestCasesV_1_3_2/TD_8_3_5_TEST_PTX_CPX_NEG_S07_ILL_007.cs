@@ -215,10 +215,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 ObjComm.objhelper.GetT_terminate(tc_T_terminate1, cfg_pkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
 
-                            var prev_sec11_pkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Results, MsgCategory.Status, 0, cfg_pkt.iMsgInd);
+                            var prev_sec11_pkt = cfg_pkt == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Results, MsgCategory.Status, 0, cfg_pkt.iMsgInd);
                             // If no earlier Results status packet is found, disttfw is null and
                             // the comparison below is false, so no message is added.
-                            double? disttfw = (cfg_pkt.dStartTime - prev_sec11_pkt?.dStartTime);
+                            double? disttfw = (cfg_pkt?.dStartTime - prev_sec11_pkt?.dStartTime);
                             double tt_limit = 60;
                             // Only a gap strictly above 60 marks the case Not_Tested. For example,
                             // 61 triggers it and 60 does not.
