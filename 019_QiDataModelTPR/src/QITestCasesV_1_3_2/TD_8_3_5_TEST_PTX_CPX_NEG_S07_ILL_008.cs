@@ -142,8 +142,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Finds the last end-of-status message from the base before the
                             // configuration packet, to measure how long the base kept the link up
                             // before it restarted.
-                            var prevost = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.QI_END_OF_STATUS, MsgCategory.BSUT_MSG_CATEGORY, 0, startcfgpkt.iMsgInd);
-                            double startcfgtime = startcfgpkt.dStartTime;
+                            var prevost = startcfgpkt == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.QI_END_OF_STATUS, MsgCategory.BSUT_MSG_CATEGORY, 0, startcfgpkt.iMsgInd);
+                            double? startcfgtime = startcfgpkt?.dStartTime;
                             var prevosttime = prevost?.dStartTime;
                             // With a nullable operand the difference is null, and a null
                             // difference never exceeds the limit, so an absent end-of-status
