@@ -205,10 +205,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 ObjComm.objhelper.GetT_terminate(tc_T_terminate1, cfg_pkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
 
-                            var prev_sec11_pkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Results, MsgCategory.Status, 0, cfg_pkt.iMsgInd);
+                            var prev_sec11_pkt = cfg_pkt == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Results, MsgCategory.Status, 0, cfg_pkt.iMsgInd);
                             // A missing earlier Results packet makes disttfw null, and the check
                             // below then does nothing.
-                            double? disttfw = (cfg_pkt.dStartTime - prev_sec11_pkt?.dStartTime);
+                            double? disttfw = (cfg_pkt?.dStartTime - prev_sec11_pkt?.dStartTime);
                             double tt_limit = 60;
                             // The case is Not_Tested only when the gap is strictly above 60.
                             if (disttfw > tt_limit)
