@@ -190,14 +190,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             // Looks backwards from the CFG message index for the nearest
                             // asynchronous large MP2A packet.
-                            QIMsg mp2a_pkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.MP2A_LARGE_ASYNC, MsgCategory.ASYNC, 0, CFG_msg.iMsgInd); // Step 13.g.iv
+                            QIMsg mp2a_pkt = CFG_msg == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.MP2A_LARGE_ASYNC, MsgCategory.ASYNC, 0, CFG_msg.iMsgInd); // Step 13.g.iv
 
 
 
                             // If no MP2A packet is found, the nullable difference is null. The
                             // comparison below is then false and the result set by the T_terminate
                             // helpers stays unchanged.
-                            double? Time_SincePrevPkt = CFG_msg.dStartTime - mp2a_pkt?.dStartTime;
+                            double? Time_SincePrevPkt = CFG_msg?.dStartTime - mp2a_pkt?.dStartTime;
                             // Compared against the difference of start times. The description
                             // below calls this limit one minute.
                             double MaxTimetoDetach = 60;
@@ -460,13 +460,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 ObjComm.objhelper.GetT_terminate(T_terminate, CFG_msg, Illegal_pkt, ObjComm.m_MeasurementObj); // Step 13.g
                             }
-                            QIMsg mp2a_pkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.MP2A_LARGE_ASYNC, MsgCategory.ASYNC, 0, CFG_msg.iMsgInd); // Step 13.g.iv
+                            QIMsg mp2a_pkt = CFG_msg == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.MP2A_LARGE_ASYNC, MsgCategory.ASYNC, 0, CFG_msg.iMsgInd); // Step 13.g.iv
 
 
 
                             // A missing MP2A packet makes this null, so the limit check below is
                             // skipped.
-                            double? Time_SincePrevPkt = CFG_msg.dStartTime - mp2a_pkt?.dStartTime;
+                            double? Time_SincePrevPkt = CFG_msg?.dStartTime - mp2a_pkt?.dStartTime;
                             double MaxTimetoDetach = 60;
 
                             // Exceeding the limit sets UI even if T_terminate had passed.
