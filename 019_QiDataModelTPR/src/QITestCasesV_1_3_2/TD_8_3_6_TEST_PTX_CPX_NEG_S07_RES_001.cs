@@ -88,7 +88,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
         /// <summary>
         /// Grades three sub-tests in order (negotiation, FOD packet, response), and each later step
-        /// runs only when the earlier one found its packet. Exceptions are logged and swallowed, so
+        /// runs only when the earlier one found its packet. Exceptions are logged and graded Error;
         /// a failure part way leaves only the sub-tests added so far.
         /// </summary>
         public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
@@ -188,6 +188,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.Error);
+                qITest.UpdateTestDesc("Could not validate captured messages, verify setup and re-run", -1);
             }
             return iValidate;
         }
