@@ -60,6 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Continue_HS, CoilType.HTX_CPX);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one capture is stored; ValidateTest uses index 0.
+                qIvalidationhelpers.Clear();
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.All, CoilType.HTX_CPX));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
