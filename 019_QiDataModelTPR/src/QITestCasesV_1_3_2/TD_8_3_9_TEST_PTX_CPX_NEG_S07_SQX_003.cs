@@ -134,10 +134,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // a packet missing either element is skipped.
                     if ( SRQ_data != null && SRQ_data.DecodedVal == 2 && SRQ_data_val != null && SRQ_data_val.DecodedVal == 0x31)
                     {
-                        // The previous-message lookup is given the whole capture, not elem, so it
-                        // returns the same result on every iteration; in effect the first matching
-                        // packet is taken whenever a configuration packet is found.
-                        var prevQImessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AT_CX_BYTE_COLLECTION, MsgCategory.TX_MSG);
+                        // The previous-message lookup is given only the capture before elem, so a
+                        // packet is taken only when a configuration packet was transmitted before
+                        // it.
+                        var prevQImessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs.GetRange(0, qIvalidationhelper.qIMsgs.IndexOf(elem)), false, MsgType.AT_CX_BYTE_COLLECTION, MsgCategory.TX_MSG);
                         if(prevQImessage != null && prevQImessage.msgType == MsgType.AT_CX_BYTE_COLLECTION)
                         {
                             qIMsg = elem;
