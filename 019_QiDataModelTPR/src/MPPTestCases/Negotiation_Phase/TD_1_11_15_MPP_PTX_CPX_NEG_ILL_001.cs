@@ -168,11 +168,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         }
                         else
                         {
-                            // Illegal_Packet_Verification was already added as Pass above. This
-                            // adds the same object again with an N/A result.
-                            Illegal_Packet_Verification.UpdateTestResult(TestResult.NA);
-                            Illegal_Packet_Verification.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
-                            testobj.AddTest(Illegal_Packet_Verification);
+                            T_terminate.UpdateTestResult(TestResult.NA);
+                            T_terminate.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
+                            testobj.AddTest(T_terminate);
                         }
                     }
                     else

@@ -170,9 +170,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         }
                         else
                         {
-                            _qitestresult2.UpdateTestResult(TestResult.Undefined);
-                            _qitestresult2.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
-                            testobj.AddTest(_qitestresult2);
+                            _qitestresult3.UpdateTestResult(TestResult.Undefined);
+                            _qitestresult3.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
+                            testobj.AddTest(_qitestresult3);
                         }
                     }
                     else

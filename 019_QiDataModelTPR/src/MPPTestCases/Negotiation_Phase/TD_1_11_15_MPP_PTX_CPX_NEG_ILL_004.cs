@@ -221,12 +221,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         }
                         else
                         {
-                            // When no shutdown message is found, the illegal-packet subtest is
-                            // first marked PASS and added, then changed to NA. The same object is
-                            // added a second time.
-                            testlet_Ill_Pkt.UpdateTestResult(TestResult.NA);
-                            testlet_Ill_Pkt.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
-                            testobj.AddTest(testlet_Ill_Pkt);
+                            testlet_shut_Check.UpdateTestResult(TestResult.NA);
+                            testlet_shut_Check.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
+                            testobj.AddTest(testlet_shut_Check);
                         }
 
                     }

@@ -176,11 +176,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     }
                     else
                     {
-                        // A missing shutdown downgrades the illegal-packet result to Error, and
-                        // the timing result is never added.
-                        TestResult_6.UpdateTestResult(TestResult.Error);
-                        TestResult_6.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun", -1);
-                        testobj.AddTest(TestResult_6);
+                        TestResult_7.UpdateTestResult(TestResult.Error);
+                        TestResult_7.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun", -1);
+                        testobj.AddTest(TestResult_7);
                     }
 
 

@@ -164,11 +164,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     }
                     else
                     {
-                        // With no shutdown, the first result becomes Error and the timing result
-                        // is never added.
-                        TestResult_8.UpdateTestResult(TestResult.Error);
-                        TestResult_8.UpdateTestDesc(" Detach not observed after Illegal packet, verify & rerun", -1);
-                        testobj.AddTest(TestResult_8);
+                        TestResult_9.UpdateTestResult(TestResult.Error);
+                        TestResult_9.UpdateTestDesc(" Detach not observed after Illegal packet, verify & rerun", -1);
+                        testobj.AddTest(TestResult_9);
                     }
 
 

@@ -177,11 +177,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                     }
                     else
                     {
-                        // The missing shutdown is reported on ResTest2, which was already added as
-                        // Passed above.
-                        ResTest2.UpdateTestResult(TestResult.Error);
-                        ResTest2.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
-                        testobj.AddTest(ResTest2);
+                        ResTest3.UpdateTestResult(TestResult.Error);
+                        ResTest3.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
+                        testobj.AddTest(ResTest3);
                     }
                     
                 }

@@ -222,9 +222,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                         }                       
                         else
                         {
-                            testcase2.UpdateTestResult(TestResult.INCONCLUSIVE);
-                            testcase2.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
-                            testobj.AddTest(testcase2);
+                            testcase3.UpdateTestResult(TestResult.INCONCLUSIVE);
+                            testcase3.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
+                            testobj.AddTest(testcase3);
                         }
                         
                     }
