@@ -276,9 +276,13 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
             }
             catch (Exception ex)
             {
-                // Any exception is only logged, so the steps that were already added stay in the
-                // report.
+                // Any exception is logged and reported as a step that was not performed; the steps
+                // that were already added stay in the report.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ERROR, testCase.TestId + " --> ValidateTest()" + ex?.ToString());
+                QITestResult validationError = new QITestResult("TD_1_8_2 : Validation", 8);
+                validationError.UpdateTestResult(TestResult.NOT_PERFORMED);
+                validationError.UpdateTestDesc("Validation could not be completed, Verify setup and rerun", -1);
+                testobj.AddTest(validationError);
             }
             return b_bool;
         }
