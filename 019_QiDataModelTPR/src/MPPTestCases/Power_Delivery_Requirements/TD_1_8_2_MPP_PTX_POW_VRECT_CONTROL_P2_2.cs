@@ -251,8 +251,11 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
             }
             catch (Exception ex)
             {
-                // Logged only; the subtests added before the exception remain in the report.
+                // Logged and marks the overall result INCONCLUSIVE; the subtests added before the
+                // exception remain in the report.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
+                testobj.UpdateTestDesc("Validation could not be completed, Verify setup and rerun");
             }
 
             return iRetVal;
