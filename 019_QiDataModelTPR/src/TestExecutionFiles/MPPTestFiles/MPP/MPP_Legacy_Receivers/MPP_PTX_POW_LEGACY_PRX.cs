@@ -282,7 +282,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
                                                             testobj.AddTest(QITest_observedRP8, true);
 
                                                             // Frequency
-                                                            AssersionMsg msgFrequency = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.MPP_ASSERT_FREQ_VALUES && x.iMsgInd > msgRP8.First().iMsgInd && x.iMsgInd < objConfigPhase.qIMsgs.Last().iMsgInd);
+                                                            AssersionMsg msgFrequency = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.MPP_ASSERT_FREQ_VALUES && msgRP8.Count > 0 && x.iMsgInd > msgRP8.First().iMsgInd && x.iMsgInd < objConfigPhase.qIMsgs.Last().iMsgInd);
                                                             if (msgFrequency != null)
                                                             {
                                                                 // Rounding to two places happens before the limit
