@@ -98,9 +98,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         // Report, even if that Report was answered.
                         foreach (var item in CloakPhases)
                         {
-                            reportPkt = item.qIMsgs.Find(x => x.msgType == MsgType.Report);
-                            if (reportPkt != null)
+                            QIMsg report = item.qIMsgs.Find(x => x.msgType == MsgType.Report);
+                            if (report != null)
                             {
+                                reportPkt = report;
                                 reportResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(item.qIMsgs, reportPkt, MsgDecodedEnum.CMD);
                                 reportPhase = item;
                                 if (reportResponse == null)
