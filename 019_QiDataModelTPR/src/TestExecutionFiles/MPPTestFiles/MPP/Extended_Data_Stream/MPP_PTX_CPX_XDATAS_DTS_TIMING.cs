@@ -229,8 +229,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
         }
         /// <summary>
         /// Checks every adjacent pair of the time-ordered SED/ADE list against the 5000 ms limit.
-        /// An empty list gives Manual. A single packet has no pair, so it passes with nothing
-        /// recorded.
+        /// Fewer than two packets give no pair to measure, so they give Manual.
         /// </summary>
         public void verifyTDTS(List<QIMsg> tdtsList, QITestResult itest)
         {
@@ -239,7 +238,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
             QIMsg sdtqimsg = null;
             bool Fail=false;
             List<List<QIMsg>> valList = new List<List<QIMsg>>();
-            if(tdtsList.Count==0)
+            if(tdtsList.Count<2)
             {
                 itest.UpdateTestResult(TestResult.MANUAL);
                 itest.UpdateTestDesc("Insufficient SADC & SADT packet was found, verify setup and rerun");
