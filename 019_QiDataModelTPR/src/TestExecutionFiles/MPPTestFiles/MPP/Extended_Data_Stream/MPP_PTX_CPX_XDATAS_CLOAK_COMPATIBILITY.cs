@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                     testobj.AddTest(SADC_OPEN_1, true);
                                     QIPhaseControl cloakphase = null;
                                     List<QIPhaseControl> CloakPhase = QIPktData.QIPhaseControl.FindAll(x => x.qIMsgs.First().iMsgInd > GETCERTIFICATE.QiMsgs.Last().iMsgInd && x.PhaseType == Phase_Type.Cloak_Phase);
-                                    if (CloakPhase.Count > 2)
+                                    if (CloakPhase.Count >= 2)
                                     {
                                         QIMsg cloakinit = null;
                                         foreach (QIPhaseControl Sadc in CloakPhase)
