@@ -309,11 +309,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                 tVerifyPLAafter360kHz.UpdateTestResult(TestResult.Error);
                                                 tVerifyPLAafter360kHz.UpdateTestDesc("TPR unable to monitor PLA packets for at least 1 minute after stabilizing.");
                                                 // QIMSGPLAResp holds the response to the last PLA
-                                                // packet examined and can be null when that packet
-                                                // had no response.
+                                                // packet examined; when that packet had no response
+                                                // the last PLA packet is mapped instead.
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                           tVerifyPLAafter360kHz,
-                                        QIMSGPLAResp.GlobalPktIndex,
+                                        (QIMSGPLAResp ?? msgPLAPackets.Last()).GlobalPktIndex,
                                         msgPLAPackets.First().dStartTime, msgPLAPackets.Last().dStopTime);
                                             }
                                             else
