@@ -115,23 +115,31 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             QIMsg BSutDelayend = null;
                             double Avgup = 0;
                             double Avgdn = 0;
+                            int matched = 0;
                             foreach (var item in qIMsgs)
                             {
                                 // The before-response level is a 2 ms average on channel 2,
-                                // starting 10 ms before each packet. It is added for every packet,
-                                // even when no CLE reply is found.
-                                Avgup += FWAppObj.FWHost.RTDataManager.GetAverageValue(2, item.dStartTime - .01, .002);
+                                // starting 10 ms before each packet. It is added only for
+                                // packets with a CLE reply.
                                 BSutDelayend = ObjComm.obj_MPPhelper.GetQImessageResponse(Ptransfer.qIMsgs, item, MsgDecodedEnum.CloakMode);
 
-                                // A reply of any other type adds nothing to Avgdn. Each missing
-                                // CLE reply therefore raises diff by a full pre-response level.
+                                // A reply of any other type adds to neither sum.
                                 if (BSutDelayend!=null && BSutDelayend.msgType == MsgType.CLE_43751)
+                                {
+                                    Avgup += FWAppObj.FWHost.RTDataManager.GetAverageValue(2, item.dStartTime - .01, .002);
                                     Avgdn += FWAppObj.FWHost.RTDataManager.GetAverageValue(2, item.dStopTime + .027, .002);
+                                    matched++;
+                                }
                             }
 
+                            if (matched > 0)
+                            {
+                                Avgup /= matched;
+                                Avgdn /= matched;
+                            }
 
-                            // The raw sums are scaled by 1/1000, with no per-packet averaging,
-                            // before being compared against the limit of 100.
+                            // The sums are averaged over the matched packets and scaled by
+                            // 1/1000 before being compared against the limit of 100.
                             double diff =( Avgup - Avgdn) / 1000;
                             Delay.UpdateTestResult(diff < 100 ? TestResult.PASS : TestResult.FAIL);
                             Delay.UpdateTestDesc("Difference between measured Uro1− Uro2 is " + diff.FormatTime(Units.u_Sec));
