@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                         foreach (List<iMsg> Xsig_iter in Xsignals_PTX_ch1)
                         {
                             List<iMsg> temp = Xsig_iter.FindAll(x => x.msgType == MsgType.ConfigurationMessage || x.msgType == MsgType.EndPowerTransferMessage);
-                            if (temp.Count > Xsig_max_ch1.Count)
+                            if (temp.Count > Xsig_max_ch1.Count(x => x.msgType == MsgType.ConfigurationMessage || x.msgType == MsgType.EndPowerTransferMessage))
                             {
                                 Xsig_max_ch1 = Xsig_iter;
                             }
@@ -125,11 +125,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
 
                         if (targetVoltages.Length == 3)
                         {
-                            // Because of the parentheses, only configuration messages must come
-                            // after the negotiation phase starts; end-power-transfer messages are
-                            // taken from anywhere in the group.
-                            var xid2_ch1 = Xsig_max_ch1.FindAll(x => ((x.iMsgInd > NegPhase_neg_ch1.qIMsgs.First().iMsgInd && x.msgType == MsgType.ConfigurationMessage))
-                            || x.msgType == MsgType.EndPowerTransferMessage);
+                            // Both configuration and end-power-transfer messages must come after
+                            // the negotiation phase starts.
+                            var xid2_ch1 = Xsig_max_ch1.FindAll(x => x.iMsgInd > NegPhase_neg_ch1.qIMsgs.First().iMsgInd
+                            && (x.msgType == MsgType.ConfigurationMessage || x.msgType == MsgType.EndPowerTransferMessage));
                             if (xid2_ch1.Count > 0)
                             {
                                 double startTime = 0;
