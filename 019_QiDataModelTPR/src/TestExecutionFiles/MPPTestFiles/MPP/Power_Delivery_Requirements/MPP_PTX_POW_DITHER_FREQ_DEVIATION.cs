@@ -100,15 +100,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                             // skipped, and the first one after stabilisation with period data is
                             // taken.
                             AssersionMsg msgFrequencyValues = QiPktData.FWassersionMsgs.Find((x => (x.msgType == MsgType.Dither && x.iMsgInd > XCE_Ideal_assertion.iMsgInd && !x.MsgDesc.Contains("Depth") && x.Fop_Tperiod.Count > 0)));                            
-                            // At least 16 periods are needed because the glitch filter and its
-                            // fallback both work on 16-sample windows.
-                            if (msgFrequencyValues != null && msgFrequencyValues.Fop_Tperiod.Count >= 16)
+                            // More than 16 periods are needed because the glitch filter and its
+                            // fallback both work on 16-sample windows and return nothing for 16.
+                            if (msgFrequencyValues != null && msgFrequencyValues.Fop_Tperiod.Count > 16)
                             {
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(frequency_Verification, msgFrequencyValues, "Fop packet at " + msgFrequencyValues.dStartTime.FormatTime() + ".");
 
-                                // The filter can return an empty list, for example with exactly 16
-                                // periods. Average, Max and Min then throw, and the catch below
-                                // only logs.
+                                // With more than 16 periods the filter or its fallback always
+                                // returns a non-empty list.
                                 List<int> totPeriodList = GetFreqValueWithoutGlitch_TottimePeriodApproach(msgFrequencyValues.Fop_Tperiod);
 
                                 double dNominalfreq = 2777.777777777778;
