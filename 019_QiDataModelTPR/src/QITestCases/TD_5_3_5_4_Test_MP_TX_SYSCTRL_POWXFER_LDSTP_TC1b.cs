@@ -259,8 +259,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                     }
                     // The V1 to Vmax subtests are added only when a qualifying +60 was found.
-                    // Subtest 12 is added only when it was not, so the two report sets never
-                    // appear together.
+                    // Subtest 12 is added in both cases, as Pass or as Missing.
                     if (desiredQIMsg != null)
                     {
                         Subtest_Verify_PWCTRLError.UpdateTestResult(AppFrameWork.TestResult.PASS);
@@ -342,6 +341,7 @@ namespace QiDataModelTPR.QITestCases
                         testobj.AddTest(SubTest_VerifyRectifiedVoltage_V3, true);//9
                         testobj.AddTest(SubTest_VerifyRectifiedVoltage_Vmin, true);//10
                         testobj.AddTest(SubTest_VerifyRectifiedVoltage_Vmax, true);//11
+                        testobj.AddTest(Subtest_Verify_PWCTRLError, true);//12
                     }
                     else
                     {
