@@ -194,6 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 {
                     Configurationperiodverify.UpdateTestResult(TestResult.TestExecutedandPassed);
                     Configurationperiodverify.UpdateTestDesc("TPR send ten CE/0 data packets, one CE/-60 data packet, and ten CE/0 data packets at " + StaticHelpers.FormatTime(maxQimsg.dStartTime));
+                    testobj.AddTest(Configurationperiodverify);
 
                     double avgval = 0.0, StdDev = 0.0, max = maxQimsg.dStopTime, min = maxQimsg.dStopTime;
                     // The three samples are each a 2 ms average, taken 30 ms apart after the
