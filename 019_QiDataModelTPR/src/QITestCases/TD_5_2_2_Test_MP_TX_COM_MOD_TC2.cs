@@ -54,9 +54,9 @@ namespace QiDataModelTPR.QITestCases
         {
             bool RetVal = false;
 
-            // Only Base-profile devices run this case. Any other profile is marked not applicable
-            // and never touches the tester.
-            if (QIHelper._dutProfile == DutProfile.Base)
+            // Only non Base-profile devices run this case. A Base-profile device is marked not
+            // applicable and never touches the tester.
+            if (QIHelper._dutProfile != DutProfile.Base)
             {
                 if (testCase.TestResultObject.m_IsSelected)
                 {
