@@ -260,10 +260,15 @@ namespace QiDataModelTPR
                     {
                         double RPP = 0;
                         StoppktPhase = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase, MsgType.LFDPP, 1);
+                        if (signalpktCnfPhase == null || StoppktPhase == null)
+                        {
+                            SubTest4_3.UpdateTestResult(TestResult.Error);
+                            SubTest4_3.UpdateTestDesc("Could not capture the packets to measure Tcountlow, verify setup and re-run.", -1);
+                            testobj.AddTest(SubTest4_3, true);
+                            return _result;
+                        }
                         // Measures from the first PT packet of the ping phase to the LFDPP packet
-                        // in the cable-detect phase, which gives Tcountlow. A null
-                        // signalpktCnfPhase or StoppktPhase also reaches the measurement and
-                        // Map_TestResult_Index_Timing calls.
+                        // in the cable-detect phase, which gives Tcountlow.
                         RPP = ObjComm.objhelper.Get50perStabletime(signalpktCnfPhase, StoppktPhase, false, false);
 
                         // Lower bound is inclusive and upper bound exclusive: 0.201 s passes,
