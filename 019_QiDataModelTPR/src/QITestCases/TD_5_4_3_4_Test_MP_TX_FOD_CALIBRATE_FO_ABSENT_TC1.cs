@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCases
                 QIMsg validrp_2pkt = null;
                 QIMsg validprevpacket = null;
                 double timediff = 0;
-                // Keeps the last mode-2 packet that has a predecessor in the list, and that
+                // Keeps the first mode-2 packet whose predecessor in the list is not mode 2, and that
                 // predecessor is used as the timing reference. A mode-2 packet at index 0 is
                 // ignored.
                 for (int m=0;m< receivedrphonpackets.Count; m++)
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCases
                     QIMsgElement rpmode = ObjComm.objhelper.GetQIdecodedElement(receivedrphonpackets[m].iMsgElements, MsgDecodedEnum.Communications_Mode);
                     if (rpmode != null && rpmode.DecodedVal == 2)
                     {
-                        if (!(m - 1 < 0))
+                        if (!(m - 1 < 0) && validrp_2pkt == null && ObjComm.objhelper.GetQIdecodedElement(receivedrphonpackets[m - 1].iMsgElements, MsgDecodedEnum.Communications_Mode)?.DecodedVal != 2)
                         {
                             validprevpacket = receivedrphonpackets[m - 1];
                             validrp_2pkt = receivedrphonpackets[m];
