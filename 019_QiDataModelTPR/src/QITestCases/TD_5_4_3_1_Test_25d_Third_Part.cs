@@ -219,9 +219,9 @@ namespace QiDataModelTPR.QITestCases
                     {
                         double dmaxtemp = itempvalues.Values.Max();
 
-                        // This branch checks against a fixed 60 °C while the description still
-                        // prints maxtemp as the limit.
-                        if (dmaxtemp <= 60)
+                        // This branch checks against maxtemp, the same limit that the
+                        // description prints.
+                        if (dmaxtemp <= maxtemp)
                         {
                             qITestResult.UpdateTestResult(TestResult.PASS);
                             qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
