@@ -218,6 +218,8 @@ namespace QiDataModelTPR.QITestCases
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " -> ValidateTest()" + ex);
+                qITestResult.UpdateTestResult(TestResult.Testresult_NotFinished);
+                qITestResult.UpdateTestDesc("unable to run complete Test case.");
             }
 
             return bRetvalb;

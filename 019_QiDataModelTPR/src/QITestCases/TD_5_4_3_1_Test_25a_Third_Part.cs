@@ -181,6 +181,8 @@ namespace QiDataModelTPR.QITestCases
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.LogInfo, testCase.TestId + " -> ValidateTest()" + ex);
+                qITestResult.UpdateTestResult(TestResult.Abort_Flow);
+                qITestResult.UpdateTestDesc("unable to run complete Test case.");
             }
             
             return ret;
