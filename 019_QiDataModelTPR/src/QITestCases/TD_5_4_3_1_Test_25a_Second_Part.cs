@@ -218,6 +218,8 @@ namespace QiDataModelTPR.QITestCases
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " -> ValidateTest()" + ex);
+                FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
+                ObjComm.Stop_Service(testCase.TestId + icount);
                 qITestResult.UpdateTestResult(TestResult.Testresult_NotFinished);
                 qITestResult.UpdateTestDesc("unable to run complete Test case.");
             }

@@ -181,6 +181,8 @@ namespace QiDataModelTPR.QITestCases
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.LogInfo, testCase.TestId + " -> ValidateTest()" + ex);
+                FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
+                ObjComm.Stop_Service(testCase.TestId + icount.ToString(), null, false);
                 qITestResult.UpdateTestResult(TestResult.Abort_Flow);
                 qITestResult.UpdateTestDesc("unable to run complete Test case.");
             }
