@@ -174,9 +174,9 @@ namespace QiDataModelTPR.QITestCases
                                     lastAmbTemp = FWAppObj.FWHost.PacketDataManager._AMbTemp;
 
                                     // The test is marked Fail when the tester stopped early
-                                    // because the coil-ambient gap went past 12 °C. The break
-                                    // exits the polling loop without adding a validation helper,
-                                    // so ValidateTest later takes its empty-list branch.
+                                    // because the coil-ambient gap went past 12 °C. A validation
+                                    // helper is added before the break exits the polling loop, so
+                                    // ValidateTest clears the flag and keeps the Fail result.
                                     if (ModuleHelperTPR.fodReachedMaxTemp)
                                     {
                                         testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
@@ -184,6 +184,7 @@ namespace QiDataModelTPR.QITestCases
                                         testCase.TestResultObject.UpdateTestDesc("Measured Coil temperature is : " + lastCoiltemp.ToString("##.##") + " deg.", -1);
                                         testCase.TestResultObject.UpdateTestDesc("Measured Ambient temperature is : " + lastAmbTemp.ToString("##.##") + " deg.", -1);
                                         testCase.TestResultObject.UpdateTestDesc("Difference in Temperature is : " + (Math.Abs(lastCoiltemp - lastAmbTemp)).ToString("0.##") + "°C.", -1);
+                                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._28, coilType));
                                         break;
                                     }
 
