@@ -651,6 +651,7 @@ namespace QiDataModelTPR.QITestCases
                                                 s11.UpdateTestDesc("BSUT could not regulate voltage at Final load", CollectionEnum.neg1);
                                                 s11.UpdateTestResult(TestResult.Error);
                                             }
+                                            testobj.AddTest(s11);
                                         }
 
                                     }

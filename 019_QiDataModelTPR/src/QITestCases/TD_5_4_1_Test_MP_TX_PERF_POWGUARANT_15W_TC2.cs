@@ -652,6 +652,7 @@ namespace QiDataModelTPR.QITestCases
                                             subTestResult12.UpdateTestDesc("BSUT could not regulate voltage at Final load");
                                             subTestResult12.UpdateTestResult(TestResult.Invalid);
                                         }
+                                        testobj.AddTest(subTestResult12);
                                     }
                                 }
                                 else
