@@ -175,11 +175,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qit_1, qIMsg_Res.GlobalPktIndex, qIMsg_Res.dStartTime, qIMsg_Res.dStartTime);
                                 //Getting AlgorithmFODTask Phase
                                 QIPhaseControl AFODTask = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.AlgorithmFODTask, qip.index, 0, MsgType.ACK);
-                                if (AFODTask != null)
+                                // No phase, or no unpowered status packet in it, is graded as a
+                                // failed power removal.
+                                QIMsg TX_Unpwered = ObjComm.objhelper.GetExpectedPacketfromPhase(AFODTask, MsgType.StatusPkt_TX_Unpowered, 1);
+                                if (TX_Unpwered != null)
                                 {
-                                    // If the phase has no unpowered status packet, the next line
-                                    // throws, and the catch leaves qit_1 and qit_3 unadded.
-                                    QIMsg TX_Unpwered = ObjComm.objhelper.GetExpectedPacketfromPhase(AFODTask, MsgType.StatusPkt_TX_Unpowered, 1);
                                     double tTremoval = TX_Unpwered.dStartTime - qIMsg_Res.dStopTime;
                                     // Power must be removed within 5 of the time units in use,
                                     // measured from the end of the response to the start of the

@@ -194,13 +194,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
 
 
                                 // Looks for the power-transfer phase that follows the negotiation
-                                // phase at qiPC.index; if there is none, the transmitter is taken
-                                // to have failed to cut power.
+                                // phase at qiPC.index; if there is none, or it holds no zero-grant
+                                // packet, the transmitter is taken to have failed to cut power.
                                 QIPhaseControl QInegphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qiPC.index);
-                                if (QInegphase != null)
+                                QIMsg EPTzerograntcfg = ObjComm.objhelper.GetExpectedPacketfromPhase(QInegphase, MsgType.EPTPacketZeroGrant, 1);
+                                if (EPTzerograntcfg != null)
                                 {
 
-                                    QIMsg EPTzerograntcfg = ObjComm.objhelper.GetExpectedPacketfromPhase(QInegphase, MsgType.EPTPacketZeroGrant, 1);
                                     // Tremoval is the start of the zero-grant packet minus the
                                     // stop of the NAK. It passes at 5 or less in the capture's
                                     // time units, and the value is scaled by 1000 when stored as
