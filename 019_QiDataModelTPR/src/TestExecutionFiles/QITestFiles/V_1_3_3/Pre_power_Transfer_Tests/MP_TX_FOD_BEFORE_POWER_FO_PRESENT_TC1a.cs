@@ -192,13 +192,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
 
 
                                 QIPhaseControl QInegphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qiPC.index);
-                                if (QInegphase != null)
+                                QIMsg EPTzerograntcfg = ObjComm.objhelper.GetExpectedPacketfromPhase(QInegphase, MsgType.EPTPacketZeroGrant, 1);
+                                if (EPTzerograntcfg != null)
                                 {
 
-                                    QIMsg EPTzerograntcfg = ObjComm.objhelper.GetExpectedPacketfromPhase(QInegphase, MsgType.EPTPacketZeroGrant, 1);
-                                    // Same 5-unit limit as TC1; if the zero-grant packet is
-                                    // missing, the exception is caught and the timing sub-result
-                                    // is never added.
+                                    // Same 5-unit limit as TC1; a missing zero-grant packet is
+                                    // graded as a failed power removal.
                                     double dTime = EPTzerograntcfg.dStartTime - FODpkt.dStopTime;
 
                                     if (dTime <= 5)
