@@ -180,9 +180,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhaseControl.index);
 
-                                if (qIPhaseControl1 != null)
+                                QIMsg qIMsg1 = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl1, MsgType.qiMsgEndPowerTransfer, 1);
+                                if (qIMsg1 != null)
                                 {
-                                    QIMsg qIMsg1 = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl1, MsgType.qiMsgEndPowerTransfer, 1);
                                     // The timing passes when End Power Transfer starts no more
                                     // than 5 after the reply ends. For example, a gap of 5.2
                                     // fails.

@@ -168,9 +168,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 // Looks for the Ping phase that follows the pre-power phase, where
                                 // the power signal is expected to stop.
                                 QIPhaseControl qIPhaseControlTermination = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, PrePowerQIphase.index);
-                                if (qIPhaseControlTermination != null)
+                                var qIMsgLastPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControlTermination, MsgType.QiPowerSignalPacket, 1);
+                                if (qIMsgLastPacket != null)
                                 {
-                                    var qIMsgLastPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControlTermination, MsgType.QiPowerSignalPacket, 1);
                                     // Tremoval runs from the end of the NAK to the start of the
                                     // power signal packet; 5 or less passes, in the same units as
                                     // the time stamps.
