@@ -187,9 +187,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // The search for the next phase starts from the index of the FOD
                                 // phase, so it only looks at phases captured after it.
                                 var nextPhaseObj = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_4, phase4.index, 0);
-                                if (nextPhaseObj != null)
+                                var nextqiMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(nextPhaseObj, MsgType.QiCableLoss, 1);
+                                if (nextqiMsg != null)
                                 {
-                                    var nextqiMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(nextPhaseObj, MsgType.QiCableLoss, 1);
                                     // The time to remove power is measured from the end of the
                                     // response packet to the start of the first cable-loss packet
                                     // in the next phase. It passes at 5 or less, in the units of

@@ -153,9 +153,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 // The power removal is looked for in the Ping phase after the
                                 // pre-power phase.
                                 QIPhaseControl qIPhaseControlTermination = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, PrePowerQIphase.index);
-                                if (qIPhaseControlTermination != null)
+                                var qIMsgLastPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControlTermination, MsgType.QiPowerSignalPacket, 1);
+                                if (qIMsgLastPacket != null)
                                 {
-                                    var qIMsgLastPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControlTermination, MsgType.QiPowerSignalPacket, 1);
                                     {
                                         // Tremoval is the start of the power signal packet less
                                         // the end of the NAK; a value of 5 or less passes.
