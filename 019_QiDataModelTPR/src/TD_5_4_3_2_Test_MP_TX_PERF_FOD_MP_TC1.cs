@@ -236,6 +236,8 @@ namespace QiDataModelTPR
                 catch (Exception ex)
                 {
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.eExceptionOnly, testCase.TestId + " -> ValidateTest()" + ex);
+                    qITestResult.UpdateTestResult(TestResult.eUnableToRunCompleteTest);
+                    qITestResult.UpdateTestDesc("unable to run complete Test case.", -1);
                 }
                 return iRet;
             }
