@@ -250,6 +250,8 @@ namespace QiDataModelTPR.QITestCases
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.EXCEPTION, testCase.TestId
                     + " -> ValidateTest()" + ex);
+                qITestResult.UpdateTestResult(TestResult.PARTIAL);
+                qITestResult.UpdateTestDesc("unable to run complete Test case.");
             }
             return bRet;
         }
