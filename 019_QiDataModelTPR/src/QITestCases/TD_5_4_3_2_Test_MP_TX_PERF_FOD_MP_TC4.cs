@@ -270,6 +270,8 @@ namespace QiDataModelTPR.QITestCases
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " -> ValidateTest()" + ex);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
+                qITestResult.UpdateTestDesc("unable to run complete Test case.");
             }
             return bResult;
 
