@@ -276,6 +276,8 @@ namespace QiDataModelTPR.QITestCases
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Internal, testCase.TestId + " -> ValidateTest()" + ex.ToString());
+                qITestResult.UpdateTestResult(TestResult.Aborted);
+                qITestResult.UpdateTestDesc("unable to run complete Test case.");
             }
             return retValue;
         }
