@@ -288,6 +288,8 @@ namespace QiDataModelTPR.QITestCases
             // belongs to this run alone.
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
             m_ObjComm.Start_Service(testCase.TestId + icount.ToString(), lstLogRes, true, 223);
+            try
+            {
             if (FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable && FWAppObj.FWHost.RTDataManager.TemperatureDataEnabled)
             {
                 bRet = true;
@@ -404,10 +406,15 @@ namespace QiDataModelTPR.QITestCases
                 detachCurrent = dmaxcurrent_mA;
                 bRet = false;
             }
-            // The service is stopped on every path that gets past the early returns, including
-            // when temperature data was not available.
-            CommonHelper.IsTestcasesavin = false;
-            m_ObjComm.Stop_Service(testCase.TestId + icount.ToString(), null, false);
+            }
+            finally
+            {
+                // The service is stopped on every path that gets past the early returns, including
+                // when temperature data was not available or the run threw.
+                FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
+                CommonHelper.IsTestcasesavin = false;
+                m_ObjComm.Stop_Service(testCase.TestId + icount.ToString(), null, false);
+            }
             return bRet;
         }
 
