@@ -342,7 +342,7 @@ namespace QiDataModelTPR.QITestCases
                 // or stop failure has been asserted, and the temperature limit was not hit. In
                 // that case power transfer is assumed still active, and the remaining part of the
                 // ten-minute window is waited out.
-                if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Qi_ID && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.test_capture_fail) == null
+                if (ObjComm.m_StrmSrv.QiMsgList.Any() && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Qi_ID && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.test_capture_fail) == null
                     && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.test_stop_fail) == null && ModuleHelperTPR.fodReachedMaxTemp == false)
                 {
                     List<QIMsg> updatedmessagelist = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Operational_Phase).Last().qIMsgs;
