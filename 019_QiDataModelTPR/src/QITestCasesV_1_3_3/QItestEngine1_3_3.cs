@@ -117,7 +117,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                                         }
                                     }
                                     CommonHelper.TestStartTime = DateTime.Now;
-                                    ObjTestCase.ExecuteTestcase();
+                                    try
+                                    {
+                                        ObjTestCase.ExecuteTestcase();
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Summary, "QiTestEngine133 -> ExecuteTestcase()" + ex);
+                                        testObj.TestResultObject.UpdateTestResult(TestResult.Error);
+                                    }
                                     CommonHelper.TestStopTime = DateTime.Now;
                                     // Full-load resistance left on by a test is switched off here,
                                     // so the next test starts without it.

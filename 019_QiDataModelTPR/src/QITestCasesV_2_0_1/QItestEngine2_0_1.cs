@@ -466,7 +466,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     // Only ExecuteTestcase falls inside this timed window;
                                     // validation runs after it and is not counted.
                                     CommonHelper.TestStartTime = DateTime.Now;
-                                    _iTestObj.ExecuteTestcase();
+                                    try
+                                    {
+                                        _iTestObj.ExecuteTestcase();
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "QItestEngine2_0_1 -> ExecuteTestcase()" + ex);
+                                        testObj.TestResultObject.UpdateTestResult(TestResult.Error);
+                                    }
                                     CommonHelper.TestStopTime = DateTime.Now;
                                     // Full-load resistance left on by a case is turned off here,
                                     // so the next case starts without it.
