@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhaseControl.index);
 
-                                QIMsg qIMsg1 = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl1, MsgType.qiMsgEndPowerTransfer, 1);
+                                QIMsg qIMsg1 = qIPhaseControl1 != null ? ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl1, MsgType.qiMsgEndPowerTransfer, 1) : null;
                                 if (qIMsg1 != null)
                                 {
                                     // The timing passes when End Power Transfer starts no more
