@@ -160,19 +160,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         var cfgpkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(ptphases, MsgType.Configuration, 1);
                         var pchofdpkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(ptphases, MsgType.PC, 1);
 
-                        // The Identification result is filled in but never added to testobj, so it
-                        // does not appear in the reported subtests.
                         m_ObjComm.objhelper.VerifyIdentificationPacket(IdntfctnCfgPktref, idpkt, 0, -1, -1, 0);
                         //Configuration Packet Validation.
                         m_ObjComm.objhelper.VerifyConfigurationPacket(Cfgpktref, cfgpkt, 1);
                         //Validate Power control hold off Packet
                         m_ObjComm.objhelper.VerifyPowerControlHoldOffPacket(PCHOffpktref, pchofdpkt, 50);
 
+                        testobj.AddTest(IdntfctnCfgPktref, true);
                         testobj.AddTest(PCHOffpktref, true);
                         testobj.AddTest(Cfgpktref, true);
                     }
-                    // Tstart is reported even when the phase validation fails. The hold off and
-                    // Configuration entries appear only when it passes.
+                    // Tstart is reported even when the phase validation fails. The Identification,
+                    // hold off and Configuration entries appear only when it passes.
                     testobj.AddTest(PcminTstrt, true);
 
                     //Capture CE  -60 packet

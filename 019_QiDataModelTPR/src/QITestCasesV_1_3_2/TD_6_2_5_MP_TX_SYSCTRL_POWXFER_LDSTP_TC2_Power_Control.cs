@@ -125,8 +125,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     Phase_Type.Identification_And_Configuration_Phase, objPreviousPC.index, 0, MsgType.Not_Specified);
                 List<MsgType> expectedMsgs = new List<MsgType>() { MsgType.Identification, MsgType.Power_Control_Hold_off, MsgType.Configuration };
                 // The 15 and 0.25 are passed to the Tstart check of this phase; packet checks run
-                // only when that validation succeeds, and the ID packet item is never added to the
-                // report.
+                // only when that validation succeeds.
                 if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(qIitemTstart, objphase4, expectedMsgs, 15, false, 0.25))
                 {
                     objIdmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(objphase4, MsgType.Identification, 1);
@@ -137,6 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // 50 is the expected hold off value handed to the helper for this test; the
                     // 6.2.4 test passes 100.
                     m_ObjComm.objhelper.VerifyPowerControlHoldOffPacket(qIitemholdoff, objHoldOffmsg, 50);
+                    testobj.AddTest(qIitemIdpkt, true);
                     testobj.AddTest(qIitemholdoff, true);
                     testobj.AddTest(qIitemconfigpkt, true);
                 }
