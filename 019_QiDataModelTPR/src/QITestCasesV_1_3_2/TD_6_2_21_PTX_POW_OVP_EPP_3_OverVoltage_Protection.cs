@@ -221,12 +221,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         var asrdet = QiPktData.qIMsgs.Find(x => x.dStartTime > asr2400.dStartTime);
                         if (asrdet is null || asrdet.msgType != MsgType.Signal_Strength)
                         {
-                            // The scan stops at the first signal strength packet or at 1 s after
-                            // the switch; only packets later than 0.5 s after the switch are
+                            // The scan stops at the first signal strength packet after the switch
+                            // or at 1 s after the switch; only packets later than 0.5 s after the switch are
                             // sampled.
                             foreach (var item in QiPktData.qIMsgs)
                             {
-                                if (item.msgType == MsgType.Signal_Strength)
+                                if (item.msgType == MsgType.Signal_Strength && item.dStartTime > asr2400.dStartTime)
                                 {
                                     break;
                                 }

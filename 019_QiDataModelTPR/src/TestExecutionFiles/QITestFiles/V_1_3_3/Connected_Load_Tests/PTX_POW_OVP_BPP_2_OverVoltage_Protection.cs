@@ -118,14 +118,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         //Check Load after switching to 820OHM till lost power signal occurs
                         for (int i = 0; i < QiPktData.qIMsgs.Count; i++)
                         {
-                            if (QiPktData.qIMsgs[i].msgType == MsgType.LOST_POWER_SIGNAL)
+                            if (QiPktData.qIMsgs[i].msgType == MsgType.LOST_POWER_SIGNAL && QiPktData.qIMsgs[i].dStartTime > asr820ohms.dStartTime)
                             {
                                 break;
                             }
 
                             // The loop scans from the start of the list. Only packets from 0.5 s
                             // to 1 s after the switch are sampled, and it stops at the first
-                            // LOST_POWER_SIGNAL or once past 1 s. For example, with the switch at
+                            // LOST_POWER_SIGNAL after the switch or once past 1 s. For example, with the switch at
                             // 10.0 s, packets between 10.5 s and 11.0 s are checked.
                             if (QiPktData.qIMsgs[i].dStartTime >= asr820ohms.dStartTime + 1)//loadmodulation message time
                             {

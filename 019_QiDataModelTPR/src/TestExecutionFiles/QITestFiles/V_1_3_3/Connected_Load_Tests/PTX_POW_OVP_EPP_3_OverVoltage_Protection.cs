@@ -159,7 +159,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         {
                             foreach (QIMsg item in QiPktData.qIMsgs)
                             {
-                                if (item.msgType == MsgType.HEADER)
+                                if (item.msgType == MsgType.HEADER && item.dStartTime > asr2400ohms.dStartTime)
                                 {
                                     break; ;
                                 }

@@ -189,11 +189,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                         if (qIphase2FordPower == null || qIphase2FordPower.msgType != MsgType.DataReceived)
                         {
                             // Scans only from 0.5 to 1 after the switch and stops at the first
-                            // DataReceived. With dStartTime in seconds, this is a window from 500
+                            // DataReceived after the switch. With dStartTime in seconds, this is a window from 500
                             // ms to 1 s.
                             foreach (var MsgData in QiPktData.qIMsgs)
                             {
-                                if (MsgData.msgType == MsgType.DataReceived) { break; }
+                                if (MsgData.msgType == MsgType.DataReceived && MsgData.dStartTime > asr2400ohms.dStartTime) { break; }
                                 if (MsgData.dStartTime >= (asr2400ohms.dStartTime + 1)) { break; }
                                 if (MsgData.dStartTime > (asr2400ohms.dStartTime + 0.5))
                                 {
