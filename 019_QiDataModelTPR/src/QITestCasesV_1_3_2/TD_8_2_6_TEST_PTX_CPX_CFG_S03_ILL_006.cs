@@ -173,9 +173,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                // If neither marker is found, the result is Info, not Fail.
+                                // If neither marker is found, the result is Fail.
                                 TestTermiTime.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                TestTermiTime.UpdateTestResult(TestResult.Info);
+                                TestTermiTime.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(TestTermiTime, true);
