@@ -129,15 +129,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
 
                                 // The packet following the configuration packet decides this
-                                // sub-result, overriding the value check above; a missing NextMsg
-                                // throws and ends validation in the catch.
+                                // sub-result, keeping an error of the value check above; a missing
+                                // NextMsg throws and ends validation in the catch.
                                 QIMsg NextMsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, CFGpkt_recvd, true, AppFrameWork.MsgDecodedEnum.ASK);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult, NextMsg.GlobalPktIndex, NextMsg.dStartTime, NextMsg.dStopTime);
 
                                 if (NextMsg.msgType == Illegal_pkt.msgType)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.PASS);
-                                    qITestResult.UpdateTestDesc("WPID packet is sent next after to CFG packet", -1);
+                                    if (WPIDelement.ParamValue == 0x238EA1 && CRCelement.ParamValue == 0x53C6)
+                                    {
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
+                                        qITestResult.UpdateTestDesc("WPID packet is sent next after to CFG packet", -1);
+                                    }
 
                                     qITest.AddTest(qITestResult);
                                 }

@@ -142,8 +142,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
 
                                 // The packet immediately after the configuration packet must be
-                                // the illegal packet; the PASS or ERROR result set here overrides
-                                // the WPID value result above.
+                                // the illegal packet; a PASS set here keeps an ERROR of the WPID
+                                // value result above.
                                 QIMsg NextMsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, CFGpkt_recvd, true, AppFrameWork.MsgDecodedEnum.ASK);
                                 // NextMsg is dereferenced without a null check; if there is no
                                 // following packet, the catch block logs it and the remaining
@@ -152,8 +152,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 if (NextMsg.msgType == Illegal_pkt.msgType)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.PASS);
-                                    qITestResult.UpdateTestDesc("WPID packet is sent next after to CFG packet", -1);
+                                    if (WPIDelement.ParamValue == 0x238EA1 && CRCelement.ParamValue == 0x53C6)
+                                    {
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
+                                        qITestResult.UpdateTestDesc("WPID packet is sent next after to CFG packet", -1);
+                                    }
 
                                     qITest.AddTest(qITestResult);
                                 }
