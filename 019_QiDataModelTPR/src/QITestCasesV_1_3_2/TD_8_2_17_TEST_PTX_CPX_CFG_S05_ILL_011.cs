@@ -150,13 +150,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 //RP next immediate to CFG
                                 QIMsg nextmsg_cfg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, CFG_pkt, true, MsgDecodedEnum.MS_DEVICE_CLASS);
-                                // Compares only message types. The earlier payload result on
-                                // testfa is overwritten here, so only ordering decides its final
-                                // state.
+                                // Compares only message types. A failed payload result on testfa
+                                // is kept here, so payload and ordering both decide its final state.
                                 if (nextmsg_cfg?.msgType == Illegal_pkt.msgType)
                                 {
-                                    testfa.UpdateTestResult(TestResult.PASS);
-                                    testfa.UpdateTestDesc("RP packet is sent next immediate to CFG packet");
+                                    if (testfa.TestResult == TestResult.PASS)
+                                    {
+                                        testfa.UpdateTestResult(TestResult.PASS);
+                                        testfa.UpdateTestDesc("RP packet is sent next immediate to CFG packet");
+                                    }
                                     qITest.AddTest(testfa);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(testfa, nextmsg_cfg.GlobalPktIndex, nextmsg_cfg.dStartTime, nextmsg_cfg.dStopTime);
                                 }
