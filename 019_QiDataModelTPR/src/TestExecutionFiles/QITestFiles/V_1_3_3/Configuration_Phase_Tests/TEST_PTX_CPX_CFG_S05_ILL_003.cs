@@ -114,12 +114,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
                                 //verify order
                                 QIMsg ImemediateMsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, Configpkt, true);
-                                // This check runs after the value check and overwrites t1 with its
-                                // own result. Only the order decides what t1 ends up as.
+                                // This check runs after the value check and keeps a failed value
+                                // result on t1, so the value and the order decide what t1 ends up as.
                                 if (ImemediateMsg?.msgType == Illegal_pkt.msgType)
                                 {
-                                    t1.UpdateTestResult(TestResult.PASS);
-                                    t1.UpdateTestDesc("GRQ packet is sent next immediate to CFG packet");
+                                    if (t1.TestResult == TestResult.PASS)
+                                    {
+                                        t1.UpdateTestResult(TestResult.PASS);
+                                        t1.UpdateTestDesc("GRQ packet is sent next immediate to CFG packet");
+                                    }
                                     qITest.AddTest(t1, true);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(t1, ImemediateMsg.GlobalPktIndex, ImemediateMsg.dStartTime, ImemediateMsg.dStopTime);
                                 }
