@@ -108,13 +108,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
 
                                 QIMsg ImemediateMsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, Configpkt, true);
-                                // This order check overwrites t1, so the final t1 result depends
-                                // only on whether the Specific Request came right after the
-                                // configuration packet.
+                                // This order check keeps a failed value result on t1, so the final
+                                // t1 result also depends on whether the Specific Request came right
+                                // after the configuration packet.
                                 if (ImemediateMsg?.msgType == Illegal_pkt.msgType)
                                 {
-                                    t1.UpdateTestResult(TestResult.PASS);
-                                    t1.UpdateTestDesc("SRQ packet is sent next immediate to CFG packet");
+                                    if (t1.TestResult == TestResult.PASS)
+                                    {
+                                        t1.UpdateTestResult(TestResult.PASS);
+                                        t1.UpdateTestDesc("SRQ packet is sent next immediate to CFG packet");
+                                    }
                                     qITest.AddTest(t1, true);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(t1, ImemediateMsg.GlobalPktIndex, ImemediateMsg.dStartTime, ImemediateMsg.dStopTime);
                                 }
