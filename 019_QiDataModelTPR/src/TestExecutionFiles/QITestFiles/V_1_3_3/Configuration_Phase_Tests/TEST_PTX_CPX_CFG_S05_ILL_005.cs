@@ -106,12 +106,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
 
                                 QIMsg ImemediateMsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, Configpkt, true);
-                                // This order check overwrites t1, so the final t1 result depends
-                                // only on the packet order.
+                                // This order check keeps a failed value result on t1, so the final
+                                // t1 result depends on the value and the packet order.
                                 if (ImemediateMsg?.msgType == Illegal_pkt.msgType)
                                 {
-                                    t1.UpdateTestResult(TestResult.PASS);
-                                    t1.UpdateTestDesc("FOD packet is send next immediate to CFG packet");
+                                    if (t1.TestResult == TestResult.PASS)
+                                    {
+                                        t1.UpdateTestResult(TestResult.PASS);
+                                        t1.UpdateTestDesc("FOD packet is send next immediate to CFG packet");
+                                    }
                                     qITest.AddTest(t1, true);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(t1, ImemediateMsg.GlobalPktIndex, ImemediateMsg.dStartTime, ImemediateMsg.dStopTime);
                                 }
