@@ -122,8 +122,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 //comparing same thing but below condition is to rule out null error and also as this is not expected to execute ever.
                                 if (ConfigMsg?.msgType == Illegal_pkt.msgType)
                                 {
-                                    qIResult1.UpdateTestResult(TestResult.PASS);
-                                   qIResult1.UpdateTestDesc("ADC packet is sent next immediate to CFG packet at "+StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
+                                    if (qIResult1.TestResult == TestResult.PASS)
+                                    {
+                                        qIResult1.UpdateTestResult(TestResult.PASS);
+                                        qIResult1.UpdateTestDesc("ADC packet is sent next immediate to CFG packet at "+StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
+                                    }
                                     qITest.AddTest(qIResult1);
                                     // Links this sub-result to the configuration packet's index
                                     // and timing so the report can point at it.
