@@ -111,8 +111,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 //comparing same thing but below condition is to rule out null error and also as this is not expected to execute ever.
                                 if (ConfigMsg?.msgType == Illegal_pkt.msgType)
                                 {
-                                    qIResult1.UpdateTestResult(TestResult.PASS);
-                                    qIResult1.UpdateTestDesc("DSR packet is sent immediate after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
+                                    if (qIResult1.TestResult == TestResult.PASS)
+                                    {
+                                        qIResult1.UpdateTestResult(TestResult.PASS);
+                                        qIResult1.UpdateTestDesc("DSR packet is sent immediate after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
+                                    }
                                     qITest.AddTest(qIResult1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qIResult1, ConfigMsg.GlobalPktIndex, ConfigMsg.dStartTime, ConfigMsg.dStopTime);
                                     //After the above fn we get QIconformance messages as important and to be packaged to scrollviewerDescription.This is done from Testexeabstract
