@@ -122,8 +122,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 //After Config service, non zero parameter data packet is expected.
                                 if (Previousmsg.msgType == Illegal_pkt.msgType)
                                 {
-                                    objqitest.UpdateTestResult(TestResult.PASS);
-                                    objqitest.UpdateTestDesc("FOD packet is sent next after to CFG packet", -1);
+                                    if (objqitest.TestResult == TestResult.PASS)
+                                    {
+                                        objqitest.UpdateTestResult(TestResult.PASS);
+                                        objqitest.UpdateTestDesc("FOD packet is sent next after to CFG packet", -1);
+                                    }
                                     qITest.AddTest(objqitest);
                                 }
                                 else
