@@ -155,8 +155,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 qITestResult2.UpdateTestResult(TestResult.NotTested);
                                 // The description calls the preceding packet FOD, although the one
                                 // checked is CFG. If no next packet exists, qImsgNiPkt is null
-                                // here, this line throws, and the catch ends validation.
-                                qITestResult2.UpdateTestDesc("Tester sent " + qImsgNiPkt.msgType.ToString() + " as next immediate to FOD packet");
+                                // here and no packet type is reported.
+                                qITestResult2.UpdateTestDesc("Tester sent " + (qImsgNiPkt != null ? qImsgNiPkt.msgType.ToString() : "no packet") + " as next immediate to FOD packet");
                                 qITest.AddTest(qITestResult2, true);
                             }
                         }
