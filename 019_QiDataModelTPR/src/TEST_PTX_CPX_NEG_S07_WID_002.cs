@@ -159,9 +159,8 @@ namespace QiDataModelTPR
                                 {
                                     QITest_Q7_2_0.UpdateTestResult(TestResult.IN_VALID);
                                     // This branch is also reached when no message follows CFG, and
-                                    // then WPID_LO_DATAPACKET is null, so its msgType cannot be
-                                    // read; the outer catch only logs the exception.
-                                    QITest_Q7_2_0.UpdateTestDesc("Tester sent "+WPID_LO_DATAPACKET.msgType.ToString() +" as next immediate to FOD packet");                                   
+                                    // then WPID_LO_DATAPACKET is null and no packet type is reported.
+                                    QITest_Q7_2_0.UpdateTestDesc("Tester sent "+(WPID_LO_DATAPACKET != null ? WPID_LO_DATAPACKET.msgType.ToString() : "no packet") +" as next immediate to FOD packet");                                   
                                     qITest.AddTest(QITest_Q7_2_0);
                                 }
 
