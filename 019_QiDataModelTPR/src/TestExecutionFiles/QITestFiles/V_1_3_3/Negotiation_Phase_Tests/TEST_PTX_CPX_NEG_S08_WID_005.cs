@@ -97,9 +97,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (ExpectedSRQIDT != null)
                     {
                         QIMsg SRQIDT = ObjComm.objhelper.GetImmediateQImsg(Negphase.qIMsgs, ExpectedSRQIDT, true, MsgDecodedEnum.Power_TX_ID);
-                        // When no next message exists, this is false. The else branch then
-                        // dereferences SRQIDT, and the resulting exception is logged by the catch
-                        // before sentWPIDHI is added.
+                        // When no next message exists, this is false, and the else branch then
+                        // names no sent packet.
                         if (SRQIDT?.msgType == MsgType.Negotiation_WPID_hi_Req_Ack)
                         {
                             ExpectedWPIDHIMsg = SRQIDT;
@@ -128,7 +127,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             sentWPIDHI.UpdateTestResult(TestResult.FAIL);
                             sentWPIDHI.UpdateTestDesc("WPID/hi is not sent next immediate to SRQ/rpr packet");
-                            sentWPIDHI.UpdateTestDesc("Tester sent " + SRQIDT.msgType.ToString() + " as next immediate to SRQ/rpr packet");
+                            if (SRQIDT != null)
+                                sentWPIDHI.UpdateTestDesc("Tester sent " + SRQIDT.msgType.ToString() + " as next immediate to SRQ/rpr packet");
                         }
                         qITest.AddTest(sentWPIDHI);
                         // Non-null only when the hi packet directly followed the ID request.
