@@ -95,8 +95,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (ExpectedSRQIDT != null)
                     {
                         QIMsg SRQIDT = ObjComm.objhelper.GetImmediateQImsg(Negphase.qIMsgs, ExpectedSRQIDT, true, MsgDecodedEnum.Power_TX_ID);
-                        // A missing next message makes this false, and the else branch then throws
-                        // on SRQIDT.msgType. The catch logs it.
+                        // A missing next message makes this false, and the else branch then names
+                        // no sent packet.
                         if (SRQIDT?.msgType == MsgType.Negotiation_WPID_hi_lo_Req_Ack)
                         {
                             ExpectedWPIDHIMsg = SRQIDT;
@@ -125,7 +125,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             sentWPIDHI.UpdateTestResult(TestResult.FAIL);
                             sentWPIDHI.UpdateTestDesc("WPID/lo is not sent next immediate to SRQ/rpr packet");
-                            sentWPIDHI.UpdateTestDesc("Tester sent " + SRQIDT.msgType.ToString() + " as next immediate to SRQ/rpr packet");
+                            if (SRQIDT != null)
+                                sentWPIDHI.UpdateTestDesc("Tester sent " + SRQIDT.msgType.ToString() + " as next immediate to SRQ/rpr packet");
                         }
                         qITest.AddTest(sentWPIDHI);
                         // Set only when the request directly followed the ID request. Otherwise
