@@ -355,9 +355,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIMsg QImeesageEn = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, qiMessage_SRQ_en_1, MsgDecodedEnum.DECODED_AFTER_DIGITAL_PING);
                         if (QImeesageEn != null)
                         {
-                            // Only an SRQ_fsk answer counts as Pass. Any other decoded type fails
+                            // Only an ACK answer counts as Pass. Any other decoded type fails
                             // and is named in the description.
-                            if (QImeesageEn.msgType == MsgType.SRQ_fsk)
+                            if (QImeesageEn.msgType == MsgType.ACK)
                                 qITest3.UpdateTestResult(TestResult.PASS);
                             else
                                 qITest3.UpdateTestResult(TestResult.FAIL);
