@@ -216,11 +216,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         }
                         else
                         {
-                            // The illegal-packet subtest, already added as PASS, is changed to NA
-                            // and added again.
-                            testlet_Ill_Pkt.UpdateTestResult(TestResult.NA);
-                            testlet_Ill_Pkt.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
-                            testobj.AddTest(testlet_Ill_Pkt);
+                            testlet_shut_Check.UpdateTestResult(TestResult.NA);
+                            testlet_shut_Check.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
+                            testobj.AddTest(testlet_shut_Check);
                         }
 
                     }

@@ -183,9 +183,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         }
                         else
                         {
-                            TD_1_11_15_Sub2.UpdateTestResult(TestResult.TestNotSupported);
-                            TD_1_11_15_Sub2.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
-                            testobj.AddTest(TD_1_11_15_Sub2);
+                            TD_1_11_15_Sub3.UpdateTestResult(TestResult.TestNotSupported);
+                            TD_1_11_15_Sub3.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
+                            testobj.AddTest(TD_1_11_15_Sub3);
                         }
                     }
                     else
