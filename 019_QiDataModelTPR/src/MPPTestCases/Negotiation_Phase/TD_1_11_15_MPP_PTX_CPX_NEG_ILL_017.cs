@@ -299,6 +299,10 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             {
 
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Prints, testCase.TestId + " --> ValidateSubtest()" + e);
+                QITestResult validationError = new QITestResult("TD_1_11_15 : Validation", 1);
+                validationError.UpdateTestResult(TestResult.IDEnm_Result_ERROR);
+                validationError.UpdateTestDesc("Validation could not complete, verify & rerun", -1);
+                testobj.AddTest(validationError);
             }
 
             return ret;
