@@ -640,6 +640,7 @@ namespace QiDataModelTPR.QITestCases
                                                 ttestVr.UpdateTestDesc("BSUT could not regulate voltage at Final load", -1);
                                                 ttestVr.UpdateTestResult(TestResult.Error);
                                             }
+                                            testobj.AddTest(ttestVr);
                                         }
                                     }
                                     else
