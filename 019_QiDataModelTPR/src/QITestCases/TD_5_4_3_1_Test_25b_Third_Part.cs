@@ -211,6 +211,8 @@ namespace QiDataModelTPR.QITestCases
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " -> ValidateTest()" + ex);
+                qITestResult.UpdateTestResult(TestResult.Aborted);
+                qITestResult.UpdateTestDesc("unable to run complete Test case.");
             }
             return functionReturnValue;
         }

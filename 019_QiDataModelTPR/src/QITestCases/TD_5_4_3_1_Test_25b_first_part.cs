@@ -196,9 +196,11 @@ namespace QiDataModelTPR.QITestCases
             }
             catch (Exception ex)
             {
-                // Exceptions are only logged, so the result keeps whatever state it had when the
-                // exception happened.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " -> ValidateTest()" + ex);
+                FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
+                ObjComm.Stop_Service(testCase.TestId + icount.ToString(), null, false);
+                qITestResult.UpdateTestResult(TestResult.Aborted);
+                qITestResult.UpdateTestDesc("unable to run complete Test case.", -1);
 
             }
             return bResult;
