@@ -138,8 +138,8 @@ namespace QiDataModelTPR.QITestCases
             // detach is then at index 5, not 4.
             if (listofmsgs.Count == 6)
             {
-                // If the second ping phase is not found, no sub-result is added at all and the
-                // method returns with nothing recorded.
+                // If the second ping phase is not found, the 6-message case is reported as
+                // NotValidated against sub-test 1.a.
                 QIPhaseControl qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type._2_PING, 0, 1, 0);
                 if(qIPhaseControl !=null)
                 { 
@@ -227,6 +227,12 @@ namespace QiDataModelTPR.QITestCases
                     } 
                 testobj.AddTest(QI_Test_Configtodetach_8, true);
                 }
+                else
+                {
+                    QI_Test_DigitalPingtoPreamble_1.UpdateTestResult(TestResult.NotValidated);
+                    QI_Test_DigitalPingtoPreamble_1.UpdateTestDesc("BSUT could not enter into power transfer phase , Verify and re-run the setup");
+                    testobj.AddTest(QI_Test_DigitalPingtoPreamble_1, true);
+                }
                 return result;
             }
             else
@@ -309,6 +315,12 @@ namespace QiDataModelTPR.QITestCases
                                 QI_Test_Configtodetach_8.UpdateTestDesc("BSUT could not able to detach.");
                             }
                         testobj.AddTest(QI_Test_Configtodetach_8, true);
+                    }
+                    else
+                    {
+                        QI_Test_DigitalPingtoPreamble_1.UpdateTestResult(TestResult.NotValidated);
+                        QI_Test_DigitalPingtoPreamble_1.UpdateTestDesc("BSUT could not enter into power transfer phase , Verify and re-run the setup");
+                        testobj.AddTest(QI_Test_DigitalPingtoPreamble_1, true);
                     }
                         return result;
 
