@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 			QIPhaseControl PTO_With_Given_Load = m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_transfer_Phase, 0, 0, 2400);
 			if (PTO_With_Given_Load != null)
 			{
-				testCasetest_1.UpdateTestResult(TestResult.OUTCOME_FAIL);
+				testCasetest_1.UpdateTestResult(TestResult.OUTCOME_PASS);
 				testobj.AddTest(testCasetest_1);
 				double max_value = QIHelper.PotentialPowerValue;
 				// The potential power comes from the proprietary packet in the negotiation phase
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 				AssersionMsg asrohms = ObjComm.objhelper.GetloadMessage(QiPktData.FWassersionMsgs, max_value, EloadMode.Resistive, -1);
 				if (asrohms != null)
 				{
-					testCasetest_3.UpdateTestResult(TestResult.OUTCOME_FAIL);
+					testCasetest_3.UpdateTestResult(TestResult.OUTCOME_PASS);
 					testCasetest_3.UpdateTestDesc("TPR_MP1A Switched its load to " + max_value.ToString() + " ohms. observed at " + (StaticHelpers.FormatTime(asrohms.dStartTime, Units.UNIT_S)), -1);
 					ModuleHelperTPR.Map_TestResult_Index_Timing(testCasetest_3,asrohms.GlobalPktIndex, asrohms.dStartTime, asrohms.dStartTime);
 					m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asrohms.dStartTime.ToString(), max_value.ToString(), Measurement_Unit.Ohm, "None"));
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 					AssersionMsg asr2400ohms = ObjComm.objhelper.GetloadMessage(QiPktData.FWassersionMsgs, 2400, EloadMode.Resistive, max_value);
 					if (asr2400ohms != null)
 					{
-						testCasetest_5.UpdateTestResult(TestResult.OUTCOME_FAIL);
+						testCasetest_5.UpdateTestResult(TestResult.OUTCOME_PASS);
 						testCasetest_5.UpdateTestDesc("TPR_MP1A Switched its load to 2.4Kohms. Observed at " + (StaticHelpers.FormatTime(asr2400ohms.dStartTime, Units.UNIT_S)), -1);
 						ModuleHelperTPR.Map_TestResult_Index_Timing(testCasetest_5, asr2400ohms.GlobalPktIndex, asr2400ohms.dStartTime, asr2400ohms.dStartTime);
 						m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr2400ohms.dStartTime.ToString(), "2400", Measurement_Unit.Ohm, "None"));
