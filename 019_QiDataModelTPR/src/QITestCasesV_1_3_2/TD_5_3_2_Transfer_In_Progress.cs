@@ -240,6 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     subtest1.UpdateTestResult(TestResult.NA);
                     subtest1.UpdateTestDesc("Tester could not enter into power transfer phase , verify the setup and re-run.");
+                    testobj.AddTest(subtest1, true);
                 }
             }
             catch (Exception ex)
@@ -354,6 +355,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     subtest1.UpdateTestResult(TestResult.NA);
                     subtest1.UpdateTestDesc("Tester could not enter into power transfer phase , verify the setup and re-run.");
+                    testobj.AddTest(subtest1, true);
 
                 }
             }
@@ -468,6 +470,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // is not checked.
                     subtest1.UpdateTestResult(TestResult.NA);
                     subtest1.UpdateTestDesc("Tester could not enter into power transfer phase , verify the setup and re-run.");
+                    testobj.AddTest(subtest1, true);
 
                 }
             }
