@@ -204,6 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     _ctrlerr.UpdateTestResult(TestResult.PASS);
                     _ctrlerr.UpdateTestDesc("TPR send ten CE/0 data packets, one CE/-60 data packet, and ten CE/0 data packets at " + StaticHelpers.FormatTime(_fopt_ten_Packet.dStartTime, Units.SECONDS), -1);
+                    testobj.AddTest(_ctrlerr);
 
                     double _min1 = 0;
                     double _max1 = 0;
