@@ -138,8 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     ObjComm.objhelper.VerifyConfigurationPacket(tr_cfg, cfgpkt, 1);
                     // 50 is the hold-off value the hold-off packet is checked against.
                     ObjComm.objhelper.VerifyPowerControlHoldOffPacket(tr_hldoff, holdoff, 50);
-                    // tr_id is filled in above but never added to testobj, so no identification
-                    // result is reported.
+                    testobj.AddTest(tr_id);
                     testobj.AddTest(tr_hldoff);
                     testobj.AddTest(tr_cfg);
                 }
