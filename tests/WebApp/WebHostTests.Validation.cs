@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using AppFrameWork;
+using QiDataModelTPR;
+using QiDataResultsModel;
+using Xunit;
+
+namespace Tests.WebApp
+{
+    /// <summary>
+    /// Older-framework TPR tests judged on supplied packets, as ValidateOlderTest drives them, and
+    /// the MPP helper rule that the MPP illegal-packet tests rest on.
+    /// </summary>
+    public partial class WebHostTests
+    {
+        [Fact]
+        public void RenegotiationTestRunsForANonBasePowerProfileDut()
+        {
+            TestCaseDetails test = null;
+            int started = 0;
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                DutProfile profile = LordeLix.QIHelper._dutProfile;
+                try
+                {
+                    SelectCertification(url, client, QIAppMode.V_1_2_4);
+                    LordeLix.QIHelper._dutProfile = DutProfile.EPP;
+                    RunSelected(QIAppMode.V_1_2_4, () => test = CatalogueTest("TD_5_3_5_6_Test_MP_TX_SYSCTRL_POWXFER_RENEG_TC1", "V_1_2_4", QIAppMode.V_1_2_4));
+                    started = server.TestCaseNo;
+                }
+                finally
+                {
+                    LordeLix.QIHelper._dutProfile = profile;
+                }
+            });
+
+            // An EPP DUT can renegotiate, so the test starts its tester test (26) instead of being
+            // passed as not applicable; the capture holds no renegotiation phase.
+            Assert.Equal(26, started);
+            Assert.Equal(TestResult.FAIL, test.TestResultObject.TestResult);
+            Assert.Equal("BSUT couldnot enter into Renegotiation phase,Verify the setup and re-run it again.", test.TestResultObject.TestList[0].TestDesc);
+        }
+
+        /// <summary>
+        /// A missing packet is graded on the sub-result that measures it: the sub-result is
+        /// reported, not lost with an exception or skipped.
+        /// </summary>
+        [Fact]
+        public void MissingPacketIsGradedOnItsOwnSubResult()
+        {
+            TestCaseDetails endPower = null, foPresent = null;
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                // Ping, identification and configuration, then a power transfer phase with no End
+                // Power Transfer packet and no detection phase after it.
+                endPower = ValidateOlderTest("QiDataModelTPR.QITestCases.TD_5_3_5_5_Test_22", "V_1_2_4", new List<iMsg>
+                {
+                    InPhase(Packet(MsgType.SIG_STRENGTH_1, 1.000, 1.010), Phase_Type.DIG_POW_PHASE_3),
+                    InPhase(Packet(MsgType.PROP_ID_113, 1.025, 1.035), Phase_Type.IDNT_CFG_PHASE_4),
+                    InPhase(Packet(MsgType.PROP_CFG_81, 1.050, 1.060), Phase_Type.IDNT_CFG_PHASE_4),
+                    InPhase(Packet(MsgType.Control_Error, 1.100, 1.110), Phase_Type.PowerTransferPhase_6),
+                });
+
+                // Negotiation (ten packets at least): seven requests, the FOD status packet, its NAK
+                // and the SRQ/en; then a Transfer phase without a received-power packet.
+                List<iMsg> packets = Enumerable.Range(0, 7).Select(i => (iMsg)InPhase(Packet(MsgType.Specific_Request, 0.1 * i, 0.1 * i + 0.01), Phase_Type.Negotiation_phase)).ToList();
+                packets.Add(InPhase(Packet(MsgType.foreignobjectstatuspacket, 1.000, 1.010), Phase_Type.Negotiation_phase));
+                packets.Add(InPhase(Packet(MsgType.ctrlerror_nak, 1.015, 1.020), Phase_Type.Negotiation_phase, MsgCategory.Response));
+                packets.Add(InPhase(Packet(MsgType.NegotiationEndPacket, 1.100, 1.110, MsgDecodedEnum.Neg), Phase_Type.Negotiation_phase));
+                packets.Add(InPhase(Packet(MsgType.Control_Error, 1.200, 1.210), Phase_Type.TRANSFER));
+                foPresent = ValidateOlderTest("QiDataModelTPR.QITestCases.TD_5_4_3_3_Test_MP_TX_FOD_BEFOREPOWER_FO_PRESENT_TC2a", "V_1_2_4", packets);
+            });
+
+            QITestResult endPowerTransfer = endPower.TestResultObject.TestList.Find(t => t.TestName == "TD 5_3_5_5 : Verify End power transfer packet");
+            Assert.Equal(TestResult.FAIL, endPowerTransfer.TestResult);
+            Assert.Equal("Tester failed to send End Power Transfer Packet , verify setup and rerun.", endPowerTransfer.TestDesc);
+            Assert.Equal(TestResult.FAIL, endPower.TestResultObject.TestList.Find(t => t.TestName == "TD 5_3_5_5 : Measure Tendpower ").TestResult);
+            Assert.Equal(TestResult.FAIL, foPresent.TestResultObject.TestList.Find(t => t.TestName == "TD_5_4_3_3 : Verify timing of power signal removal").TestResult);
+        }
+
+        /// <summary>
+        /// The calibration phase's RP/2 packet: its timing runs from the RP/1 packet before the
+        /// first RP/2, and only an ACK answers it.
+        /// </summary>
+        [Fact]
+        public void CalibrationRp2PacketIsTimedFromTheRp1AndAnsweredOnlyByAnAck()
+        {
+            TestCaseDetails timed = null, nak = null;
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                // RP/1 and RP/2, each acknowledged, the RP/2 response 0.51 s after the RP/1; then
+                // the RP/2 sent again and acknowledged 11 s later.
+                Phase_Type cal = Phase_Type.FOD_CALIBRATION;
+                timed = ValidateOlderTest("QiDataModelTPR.QITestCases.TD_5_4_3_4_Test_MP_TX_FOD_CALIBRATE_FO_ABSENT_TC1a", "V_1_2_4", new List<iMsg>
+                {
+                    InPhase(Packet(MsgType.Power_Transmitter_Data_Not_Available, 0.000, 0.005), cal),
+                    InPhase(Packet(MsgType.RP2_8PP, 0.010, 0.020, MsgDecodedEnum.RP_MODE, 1), cal),
+                    InPhase(Packet(MsgType.ACK, 0.025, 0.030), cal, MsgCategory.Response),
+                    InPhase(Packet(MsgType.RP2_8PP, 0.500, 0.510, MsgDecodedEnum.RP_MODE, 2), cal),
+                    InPhase(Packet(MsgType.ACK, 0.530, 0.535), cal, MsgCategory.Response),
+                    InPhase(Packet(MsgType.RP2_8PP, 11.500, 11.510, MsgDecodedEnum.RP_MODE, 2), cal),
+                    InPhase(Packet(MsgType.ACK, 11.530, 11.535), cal, MsgCategory.Response),
+                });
+
+                // The RP/2 packet (XID 2), which the transmitter answers with a NAK.
+                nak = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_10_2_5_MP_TX_FOD_CALIBRATE_FO_ABSENT_TC1", "V_1_3_3", new List<iMsg>
+                {
+                    InPhase(Packet(MsgType.Received_Power, 1.000, 1.020, MsgDecodedEnum.XID, 2), Phase_Type.Calibrate),
+                    InPhase(Packet(MsgType.NAK, 1.030, 1.035), Phase_Type.Calibrate, MsgCategory.Response),
+                });
+            });
+
+            Assert.Equal(TestResult.PASS, timed.TestResultObject.TestList.Find(t => t.TestName == "TD_5_4_3_4 : Verify timing between RP/1 packet and response of next RP/2 packet").TestResult);
+            QITestResult rp2 = nak.TestResultObject.TestList.Find(t => t.TestName == "TD_10_2_5 : Verify RP/2 data packet");
+            Assert.Equal(TestResult.FAIL, rp2.TestResult);
+            Assert.Equal("No ACK response is generated for RP/2 data packet ", rp2.TestDesc);
+        }
+
+        /// <summary>
+        /// Negotiation and configuration tests fail a base that misbehaves: one that never
+        /// terminates power after an illegal packet, one whose negotiation holds no CPQ; and pass
+        /// the ACK to the final SRQ/en of the S10 sequence tests.
+        /// </summary>
+        [Fact]
+        public void NegotiationAndConfigurationTestsJudgeTheBasesAnswers()
+        {
+            TestCaseDetails illegal = null, timing = null;
+            List<QITestResult> sequences = new List<QITestResult>();
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                // The identification packet, then the illegal CHS packet with the payload the test
+                // expects; no coil-voltage assertion and no end marker follow it.
+                illegal = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_2_6_TEST_PTX_CPX_CFG_S03_ILL_005", "V_1_3_3", new List<iMsg>
+                {
+                    InPhase(Packet(MsgType.Identification, 0.500, 0.520), Phase_Type.Identification_And_Configuration_Phase),
+                    InPhase(Packet(MsgType.Charge_Status, 1.000, 1.010, MsgDecodedEnum.Charge_Status, 0x52), Phase_Type.In_Data),
+                });
+
+                // The answered CFG, then a negotiation phase that holds no CPQ.
+                Phase_Type idcfg = Phase_Type.Identification_And_Configuration_Phase;
+                timing = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_3_11_TEST_PTX_CPX_NEG_S07_TIM_002", "V_1_3_3", new List<iMsg>
+                {
+                    InPhase(Packet(MsgType.Identification, 1.000, 1.010), idcfg),
+                    InPhase(Packet(MsgType.Configuration, 1.015, 1.025), idcfg),
+                    InPhase(Packet(MsgType.ACK, 1.030, 1.040), idcfg, MsgCategory.Response),
+                    InPhase(Packet(MsgType.Specific_Request, 1.100, 1.110), Phase_Type.Negotiation_phase),
+                });
+
+                // The inserted sequence fsk, gp, rep, rp, rpr, gp, en, then the charger's ACK.
+                foreach (string name in new[] { "TD_8_3_36_TEST_PTX_CPX_NEG_S10_ACK_003", "TD_8_3_37_TEST_PTX_CPX_NEG_S10_ACK_004" })
+                {
+                    int[] requests = { 3, 1, 5, 4, 2, 1, 0 };
+                    List<iMsg> packets = requests.Select((request, i) => (iMsg)InPhase(Packet(MsgType.Specific_Request, 1.0 + 0.1 * i, 1.02 + 0.1 * i, MsgDecodedEnum.MSG_SRQ_FSK1_ld, request), Phase_Type.Negonn)).ToList();
+                    packets.Add(InPhase(Packet(MsgType.ACK, 1.75, 1.76), Phase_Type.Negonn, MsgCategory.Response));
+                    sequences.Add(ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2." + name, "V_1_3_3", packets).TestResultObject);
+                }
+            });
+
+            Assert.Equal(TestResult.FAIL, illegal.TestResultObject.TestResult);
+            Assert.Equal(TestResult.FAIL, illegal.TestResultObject.TestList.Last().TestResult);
+            Assert.Equal(3, timing.TestResultObject.TestList.Count);
+            Assert.Equal(TestResult.FAIL, timing.TestResultObject.TestList[2].TestResult);
+            Assert.Equal(TestResult.FAIL, timing.TestResultObject.TestResult);
+            foreach (QITestResult result in sequences)
+            {
+                Assert.Equal("Response obtained for SRQ/en data packet is ACK", result.TestList.Last().TestDesc);
+                Assert.Equal(TestResult.PASS, result.TestList.Last().TestResult);
+            }
+        }
+
+        /// <summary>
+        /// trestart_after_illegal runs from the end of the detach-level coil assertion to the start
+        /// of the attach-level one: an attach-level assertion before the detach cannot end it.
+        /// </summary>
+        [Fact]
+        public void RestartAfterIllegalIsMeasuredOnlyToAnAttachAfterTheDetach()
+        {
+            QIMsg illegal = Packet(MsgType.End_Power_Transfer, 1.000, 1.010);
+            QIMsg ping = Packet(MsgType.DPING, 2.000, 2.070);
+            AssersionMsg attachBefore = CoilAssertion(1.050, 1.090, 5000);
+            AssersionMsg detach = CoilAssertion(1.100, 1.200, 100);
+            AssersionMsg attachAfter = CoilAssertion(1.500, 1.600, 5000);
+
+            QITestResult onlyBefore = null, after = null;
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                onlyBefore = new QITestResult("trestart_after_illegal");
+                new MPP_Helper().Validate_tRestartAftIllegal(new List<AssersionMsg> { attachBefore, detach }, illegal, 200, 4000, onlyBefore, ping);
+                after = new QITestResult("trestart_after_illegal");
+                new MPP_Helper().Validate_tRestartAftIllegal(new List<AssersionMsg> { attachBefore, detach, attachAfter }, illegal, 200, 4000, after, ping);
+            });
+
+            Assert.Equal(TestResult.Invalid, onlyBefore.TestResult);
+            Assert.Contains("Unable to measure trestart_after_illegal", onlyBefore.TestDesc);
+            Assert.Equal(TestResult.PASS, after.TestResult);
+            Assert.Equal(1.200, after.dStartCapTime, 3);
+            Assert.Equal(1.500, after.dStopCapTime, 3);
+        }
+
+        /// <summary>The packet in the given phase, of the given category.</summary>
+        private static QIMsg InPhase(QIMsg packet, Phase_Type phase, MsgCategory category = MsgCategory.RPP)
+        {
+            packet.phaseType = phase;
+            packet.msgCategory = category;
+            return packet;
+        }
+
+        private static AssersionMsg CoilAssertion(double start, double stop, double mV)
+        {
+            return new AssersionMsg { msgType = MsgType.COIL_CONDITION, dStartTime = start, dStopTime = stop, voltRegulationVal_mV = mV };
+        }
+
+        /// <summary>As ValidateOlderTest, for a test of the given catalogue version.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static TestCaseDetails ValidateOlderTest(string className, string ctsVersion, List<iMsg> packets)
+        {
+            iTestCase testcase = (iTestCase)Activator.CreateInstance(typeof(QI_TesterCommCfg).Assembly.GetType(className));
+            TestCaseDetails test = CatalogueTest(testcase.GetType().Name, ctsVersion, (QIAppMode)Enum.Parse(typeof(QIAppMode), ctsVersion));
+            testcase.ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            testcase.testCase = test;
+            testcase.qIvalidationhelpers.Add(new QIvalidationhelper(packets, default(ComplianceSubtestEnum), CoilType.Primary_Cell_PTx));
+            testcase.ValidateTest();
+            return test;
+        }
+    }
+}
