@@ -60,11 +60,11 @@ namespace Tests.WebApp
                 Assert.Equal("[]", client.GetStringAsync(api + "TestConfiguration/GetTestCaseList/BPP").Result);
 
                 string started = "Automation Test Execution started";
-                int runsBefore = Occurrences(client.GetStringAsync(api + "App/GetDebugLogs").Result, started);
+                int runsBefore = Occurrences(DebugLogs(client, api), started);
                 Send(client, HttpMethod.Post, api + "TestConfiguration/PostTestListToExecute/1/false", "[\"TD_5_3_2_4_Test6\"]");
                 int runsAfter = runsBefore;
                 for (int i = 0; i < 100 && runsAfter == runsBefore; i++, Thread.Sleep(200))
-                    runsAfter = Occurrences(client.GetStringAsync(api + "App/GetDebugLogs").Result, started);
+                    runsAfter = Occurrences(DebugLogs(client, api), started);
                 Assert.True(runsAfter > runsBefore, "the run did not start");
 
                 // The unlicensed test is not in the run: no result.
@@ -455,6 +455,18 @@ namespace Tests.WebApp
         private static HostState AppState(HttpClient client, string api)
         {
             return JsonConvert.DeserializeObject<StatusModel>(client.GetStringAsync(api + "App/GetAppState").Result, new StringEnumConverter()).AppState;
+        }
+
+        /// <summary>
+        /// The back end's debug log. A run's start rewrites the log file, and a read at that moment
+        /// fails and answers 500: the log is read again.
+        /// </summary>
+        private static string DebugLogs(HttpClient client, string api)
+        {
+            HttpResponseMessage log = client.GetAsync(api + "App/GetDebugLogs").Result;
+            for (int i = 0; i < 20 && log.StatusCode == HttpStatusCode.InternalServerError; i++, Thread.Sleep(100))
+                log = client.GetAsync(api + "App/GetDebugLogs").Result;
+            return log.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
         }
 
         private static int Occurrences(string text, string part)
