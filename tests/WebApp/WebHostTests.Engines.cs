@@ -409,10 +409,10 @@ namespace Tests.WebApp
         /// QiTestEngine sets it up and its capture holding the given packets.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static TestCaseDetails ValidateOlderTest(string className, List<iMsg> packets)
+        private static TestCaseDetails ValidateOlderTest(string className, List<iMsg> packets, string ctsVersion = "V_1_3_3")
         {
             iTestCase testcase = (iTestCase)Activator.CreateInstance(typeof(QI_TesterCommCfg).Assembly.GetType(className));
-            TestCaseDetails test = CatalogueTest(testcase.GetType().Name, "V_1_3_3", QIAppMode.V_1_3_3);
+            TestCaseDetails test = CatalogueTest(testcase.GetType().Name, ctsVersion, (QIAppMode)Enum.Parse(typeof(QIAppMode), ctsVersion));
             testcase.ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             testcase.testCase = test;
             testcase.qIvalidationhelpers.Add(new QIvalidationhelper(packets, default(ComplianceSubtestEnum), CoilType.Primary_Cell_PTx));

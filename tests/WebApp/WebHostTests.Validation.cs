@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using AppFrameWork;
 using QiDataModelTPR;
 using QiDataResultsModel;
@@ -55,13 +53,13 @@ namespace Tests.WebApp
             {
                 // Ping, identification and configuration, then a power transfer phase with no End
                 // Power Transfer packet and no detection phase after it.
-                endPower = ValidateOlderTest("QiDataModelTPR.QITestCases.TD_5_3_5_5_Test_22", "V_1_2_4", new List<iMsg>
+                endPower = ValidateOlderTest("QiDataModelTPR.QITestCases.TD_5_3_5_5_Test_22", new List<iMsg>
                 {
                     InPhase(Packet(MsgType.SIG_STRENGTH_1, 1.000, 1.010), Phase_Type.DIG_POW_PHASE_3),
                     InPhase(Packet(MsgType.PROP_ID_113, 1.025, 1.035), Phase_Type.IDNT_CFG_PHASE_4),
                     InPhase(Packet(MsgType.PROP_CFG_81, 1.050, 1.060), Phase_Type.IDNT_CFG_PHASE_4),
                     InPhase(Packet(MsgType.Control_Error, 1.100, 1.110), Phase_Type.PowerTransferPhase_6),
-                });
+                }, "V_1_2_4");
 
                 // Negotiation (ten packets at least): seven requests, the FOD status packet, its NAK
                 // and the SRQ/en; then a Transfer phase without a received-power packet.
@@ -70,7 +68,7 @@ namespace Tests.WebApp
                 packets.Add(InPhase(Packet(MsgType.ctrlerror_nak, 1.015, 1.020), Phase_Type.Negotiation_phase, MsgCategory.Response));
                 packets.Add(InPhase(Packet(MsgType.NegotiationEndPacket, 1.100, 1.110, MsgDecodedEnum.Neg), Phase_Type.Negotiation_phase));
                 packets.Add(InPhase(Packet(MsgType.Control_Error, 1.200, 1.210), Phase_Type.TRANSFER));
-                foPresent = ValidateOlderTest("QiDataModelTPR.QITestCases.TD_5_4_3_3_Test_MP_TX_FOD_BEFOREPOWER_FO_PRESENT_TC2a", "V_1_2_4", packets);
+                foPresent = ValidateOlderTest("QiDataModelTPR.QITestCases.TD_5_4_3_3_Test_MP_TX_FOD_BEFOREPOWER_FO_PRESENT_TC2a", packets, "V_1_2_4");
             });
 
             QITestResult endPowerTransfer = endPower.TestResultObject.TestList.Find(t => t.TestName == "TD 5_3_5_5 : Verify End power transfer packet");
@@ -93,7 +91,7 @@ namespace Tests.WebApp
                 // RP/1 and RP/2, each acknowledged, the RP/2 response 0.51 s after the RP/1; then
                 // the RP/2 sent again and acknowledged 11 s later.
                 Phase_Type cal = Phase_Type.FOD_CALIBRATION;
-                timed = ValidateOlderTest("QiDataModelTPR.QITestCases.TD_5_4_3_4_Test_MP_TX_FOD_CALIBRATE_FO_ABSENT_TC1a", "V_1_2_4", new List<iMsg>
+                timed = ValidateOlderTest("QiDataModelTPR.QITestCases.TD_5_4_3_4_Test_MP_TX_FOD_CALIBRATE_FO_ABSENT_TC1a", new List<iMsg>
                 {
                     InPhase(Packet(MsgType.Power_Transmitter_Data_Not_Available, 0.000, 0.005), cal),
                     InPhase(Packet(MsgType.RP2_8PP, 0.010, 0.020, MsgDecodedEnum.RP_MODE, 1), cal),
@@ -102,10 +100,10 @@ namespace Tests.WebApp
                     InPhase(Packet(MsgType.ACK, 0.530, 0.535), cal, MsgCategory.Response),
                     InPhase(Packet(MsgType.RP2_8PP, 11.500, 11.510, MsgDecodedEnum.RP_MODE, 2), cal),
                     InPhase(Packet(MsgType.ACK, 11.530, 11.535), cal, MsgCategory.Response),
-                });
+                }, "V_1_2_4");
 
                 // The RP/2 packet (XID 2), which the transmitter answers with a NAK.
-                nak = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_10_2_5_MP_TX_FOD_CALIBRATE_FO_ABSENT_TC1", "V_1_3_3", new List<iMsg>
+                nak = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_10_2_5_MP_TX_FOD_CALIBRATE_FO_ABSENT_TC1", new List<iMsg>
                 {
                     InPhase(Packet(MsgType.Received_Power, 1.000, 1.020, MsgDecodedEnum.XID, 2), Phase_Type.Calibrate),
                     InPhase(Packet(MsgType.NAK, 1.030, 1.035), Phase_Type.Calibrate, MsgCategory.Response),
@@ -132,7 +130,7 @@ namespace Tests.WebApp
             {
                 // The identification packet, then the illegal CHS packet with the payload the test
                 // expects; no coil-voltage assertion and no end marker follow it.
-                illegal = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_2_6_TEST_PTX_CPX_CFG_S03_ILL_005", "V_1_3_3", new List<iMsg>
+                illegal = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_2_6_TEST_PTX_CPX_CFG_S03_ILL_005", new List<iMsg>
                 {
                     InPhase(Packet(MsgType.Identification, 0.500, 0.520), Phase_Type.Identification_And_Configuration_Phase),
                     InPhase(Packet(MsgType.Charge_Status, 1.000, 1.010, MsgDecodedEnum.Charge_Status, 0x52), Phase_Type.In_Data),
@@ -140,7 +138,7 @@ namespace Tests.WebApp
 
                 // The answered CFG, then a negotiation phase that holds no CPQ.
                 Phase_Type idcfg = Phase_Type.Identification_And_Configuration_Phase;
-                timing = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_3_11_TEST_PTX_CPX_NEG_S07_TIM_002", "V_1_3_3", new List<iMsg>
+                timing = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_3_11_TEST_PTX_CPX_NEG_S07_TIM_002", new List<iMsg>
                 {
                     InPhase(Packet(MsgType.Identification, 1.000, 1.010), idcfg),
                     InPhase(Packet(MsgType.Configuration, 1.015, 1.025), idcfg),
@@ -154,7 +152,7 @@ namespace Tests.WebApp
                     int[] requests = { 3, 1, 5, 4, 2, 1, 0 };
                     List<iMsg> packets = requests.Select((request, i) => (iMsg)InPhase(Packet(MsgType.Specific_Request, 1.0 + 0.1 * i, 1.02 + 0.1 * i, MsgDecodedEnum.MSG_SRQ_FSK1_ld, request), Phase_Type.Negonn)).ToList();
                     packets.Add(InPhase(Packet(MsgType.ACK, 1.75, 1.76), Phase_Type.Negonn, MsgCategory.Response));
-                    sequences.Add(ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2." + name, "V_1_3_3", packets).TestResultObject);
+                    sequences.Add(ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2." + name, packets).TestResultObject);
                 }
             });
 
@@ -210,19 +208,6 @@ namespace Tests.WebApp
         private static AssersionMsg CoilAssertion(double start, double stop, double mV)
         {
             return new AssersionMsg { msgType = MsgType.COIL_CONDITION, dStartTime = start, dStopTime = stop, voltRegulationVal_mV = mV };
-        }
-
-        /// <summary>As ValidateOlderTest, for a test of the given catalogue version.</summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static TestCaseDetails ValidateOlderTest(string className, string ctsVersion, List<iMsg> packets)
-        {
-            iTestCase testcase = (iTestCase)Activator.CreateInstance(typeof(QI_TesterCommCfg).Assembly.GetType(className));
-            TestCaseDetails test = CatalogueTest(testcase.GetType().Name, ctsVersion, (QIAppMode)Enum.Parse(typeof(QIAppMode), ctsVersion));
-            testcase.ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            testcase.testCase = test;
-            testcase.qIvalidationhelpers.Add(new QIvalidationhelper(packets, default(ComplianceSubtestEnum), CoilType.Primary_Cell_PTx));
-            testcase.ValidateTest();
-            return test;
         }
     }
 }
