@@ -124,10 +124,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     var SRQ_data = ObjComm.objhelper.GetQIdecodedElement(elem.iMsgElements, MsgDecodedEnum.CPX_RC_REQUEST);
                     if (SRQ_data != null && SRQ_data.DecodedVal == 252)
                     {
-                        // Uses the whole capture, not elem, so the outcome is the same for every
-                        // candidate; the first packet with request 252 is picked whenever a
-                        // configuration packet is found.
-                        var prev_qimessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AT_CX_BYTE_COLLECTION, MsgCategory.TX_MSG);
+                        // Uses only the capture before elem, so the check applies to this
+                        // candidate.
+                        var prev_qimessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs.GetRange(0, qIvalidationhelper.qIMsgs.IndexOf(elem)), false, MsgType.AT_CX_BYTE_COLLECTION, MsgCategory.TX_MSG);
                         if (prev_qimessage != null && prev_qimessage.msgType == MsgType.AT_CX_BYTE_COLLECTION)
                         {
                             qIMsg = elem;
