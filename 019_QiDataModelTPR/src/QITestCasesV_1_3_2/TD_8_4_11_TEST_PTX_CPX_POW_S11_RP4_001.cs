@@ -137,16 +137,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             var rprxmsg = ObjComm.objhelper.GetQImessageResponse(PTPhase.qIMsgs, rpex, MsgDecodedEnum.Preamble);
                             if (rprxmsg == null)
                             {
-                                // Every packet overwrites test3, so only the result for the 15th
-                                // packet remains.
+                                // Each packet without a reply records Pass; the loop stops at the
+                                // first packet that gets a reply, whose None replaces that Pass.
                                 test3.UpdateTestResult(TestResult.PASS);
                                 test3.UpdateTestDesc("No response is observed for RP/4 packet at " + StaticHelpers.FormatTime(rpex.dStartTime));
                             }
                             else
                             {
                                 // A reply records None (neutral), not Error.
-                                test3.UpdateTestResult(TestResult.NONE);
+                                test3.TestResult = TestResult.NONE;
                                 test3.UpdateTestDesc("Response obtained for RP/4 packet at " + StaticHelpers.FormatTime(rpex.dStartTime) + " is " + rprxmsg.msgType.ToString());
+                                break;
                             }
                         }
                         qITest.AddTest(test3,true);
