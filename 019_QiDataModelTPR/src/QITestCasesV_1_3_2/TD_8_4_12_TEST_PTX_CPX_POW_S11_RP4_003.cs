@@ -149,9 +149,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             //Check for the response
                             double elapsedtime = 0.0;
-                            // Each consecutive pair overwrites test3, so only the last gap decides
-                            // the recorded result. For example, gaps of 7.96 s and then 8.10 s
-                            // record Error.
+                            // Each passing pair records Pass, and the first gap out of limits
+                            // replaces it with Error and ends the loop. For example, gaps of 7.96 s and then
+                            // 8.10 s record Error.
                             for (int i = 0; i < lstrp.Count - 1; i++)
                             {
                                 elapsedtime = lstrp[i + 1].dStartTime - lstrp[i].dStartTime;
@@ -164,8 +164,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    test3.UpdateTestResult(TestResult.Error);
+                                    test3.TestResult = TestResult.Error;
                                     test3.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(lstrp[i].dStartTime) + " is " + StaticHelpers.FormatTime(elapsedtime) + "Limits[7.957S ~ 7.977S]");
+                                    break;
                                 }
                             }
                             qITest.AddTest(test3, true);
