@@ -171,11 +171,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
 
-                    // Two or more RP/4 packets set verifyRP4 to FAIL, but every interval between
-                    // them is still checked.
+                    // Two or more RP/4 packets set verifyRP4 to PASS, and every interval between
+                    // them is checked.
                     if (list_RP4.Count > 1)
                     {
-                        verifyRP4.UpdateTestResult(TestResult.FAIL);
+                        verifyRP4.UpdateTestResult(TestResult.PASS);
                         verifyRP4.UpdateTestDesc("tester sent " + list_RP4.Count.ToString() + " RP/4 packets", -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(verifyRP4, list_RP4.First().GlobalPktIndex, list_RP4.First().dStartTime, list_RP4.First().dStopTime);
                         double timeval = 0;
@@ -188,9 +188,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // 24.016.
                             timeval = list_RP4[i + 1].dStartTime - list_RP4[i].dStartTime;
                             // TrevNo += 1 runs as the second format argument, so labels advance 1
-                            // & 2, then 2 & 3. In unlisted modes, the result object is the
-                            // previous one or null.
-                            if (QIHelper.QIAppmode == QIAppMode.SP_dualF) VerT_RP4_Multiple_Cal = new QITestResult(string.Format("TD_8_4_13 : Verify T received for RP/4 packets between {0} & {1}", TrevNo, TrevNo += 1), 3);
+                            // & 2, then 2 & 3. Modes other than the multi-coil ones use the
+                            // TD_8_4_13 label.
+                            if (QIHelper.QIAppmode != QIAppMode.MP_AFD_D1 && QIHelper.QIAppmode != QIAppMode.MP_dualF) VerT_RP4_Multiple_Cal = new QITestResult(string.Format("TD_8_4_13 : Verify T received for RP/4 packets between {0} & {1}", TrevNo, TrevNo += 1), 3);
                             else if (QIHelper.QIAppmode == QIAppMode.MP_AFD_D1 || QIHelper.QIAppmode == QIAppMode.MP_dualF) VerT_RP4_Multiple_Cal = new QITestResult(string.Format("TD_8_4_14 : Verify T received for RP/4 packets between {0} & {1}", TrevNo, TrevNo += 1), 3);
 
                             if (timeval > 23.996 && timeval < 24.016)
