@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                     Last_RP8 = CurruptedPackets[i + 4];
                                                     SENT_RP8_TEST.UpdateTestResult(TestResult.QI_PASS);
                                                     SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP8 at " + StaticHelpers.FormatTime(CurruptedPackets[i + 1].dStartTime, Units.SECONDS));
-                                                    i = i + 4;
+                                                    i = i + 3;
                                                 }
                                                 else
                                                 {
@@ -335,11 +335,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     QIMsg DetPackets = m_ObjComm.objhelper.GetExpectedPacketfromPhase(sqkkphase, MsgType.QIMSG_POL_SIGNAL_END, 1);
                                     double Tterminate = 0;
-                                    if (Last_RP8 != null)
+                                    if (DetPackets == null)
                                     {
-                                        // DetPackets is not null-checked; if no signal-end packet
-                                        // is found, this throws, and the catch logs the error
-                                        // without adding MEAS_TTERMINATE.
+                                        MEAS_TTERMINATE.UpdateTestResult(TestResult.QI_INVALID);
+                                        MEAS_TTERMINATE.UpdateTestDesc("BSUT didn't removed power signal");
+                                    }
+                                    else if (Last_RP8 != null)
+                                    {
+                                        // DetPackets is known to be present here, so the
+                                        // T_terminate measurement is always added below.
                                         Tterminate = DetPackets.dStartTime - Last_RP8.dStopTime;
 
                                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", DetPackets.dStartTime.ToString(), Tterminate.ToString(), Measurement_Unit.Second, "None"));
