@@ -160,11 +160,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // the same object again.
                             qITest.AddTest(qITest_reqained_adc_0F);
                         }
-                        if (expectedQIpacket_ADCout != null && expectedQIpacket != null)
+                        if (expectedQIpacket_ADCout != null && expectedQIpacket != null && qITest_reqained_adc_0F.TestResult == TestResult.PASS)
                         {
-                            // Timing overrides the 0x0F verdict. The ADC packet must start
+                            // Timing is judged only after the 0x0F check passed. The ADC packet must start
                             // strictly between 1 and 5 time units after the authentication-control
-                            // packet; with control at 10.0 only 11.0 to 15.0 exclusive passes.
+                            // packet; with control at 10.0 only 11.0 to 15.0 exclusive passes. A
+                            // time outside it is noted in the description; the Pass stays.
                             if (expectedQIpacket.dStartTime > expectedQIpacket_ADCout.dStartTime + 1 && expectedQIpacket.dStartTime < expectedQIpacket_ADCout.dStartTime + 5)
                                 qITest_reqained_adc_0F.UpdateTestResult(TestResult.PASS);
                             else
