@@ -281,8 +281,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                // Any exception is only logged; the sub-results added before it stay in qITest.
+                // Any exception is logged and the case is marked Error unless it already failed; the
+                // sub-results added before it stay in qITest.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, this.testCase.TestId + "--> ValidateTest()" + ex);
+                if (qITest.TestResult != TestResult.FAIL)
+                    qITest.TestResult = TestResult.Error;
+                qITest.UpdateTestDesc("Validation could not complete, verify setup and re-run");
             }
             return ret;
         }
