@@ -228,17 +228,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (qIadt.Count >= 5)
                         {
                             /*Get captured responses after ADT/4e packet sent from Gat PPR 1.3.1*/
+                            QITestResult qITestResultTiming = qITestResult;
 
                             for (int j = 0; j < 5; j++)
                             {
                                 // The last index is skipped so that qIadt[j + 1] stays within the
                                 // first five packets.
                                 if (j != 4)
-                                    m_ObjComm.objhelper.validateTimingbetweenMsgs(qITestResult, qIadt[j], qIadt[j + 1], 3, false, 2);
+                                    m_ObjComm.objhelper.validateTimingbetweenMsgs(qITestResultTiming, qIadt[j], qIadt[j + 1], 3, false, 2);
 
-                                // After the first pass, qITestResult holds the previous packet's
-                                // response sub-result, so spacing and index mapping attach there.
-                                ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult, qIadt[j].GlobalPktIndex, qIadt[j].dStartTime, qIadt[j].dStopTime);
+                                // Spacing and index mapping attach to the timing sub-result on
+                                // every pass.
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResultTiming, qIadt[j].GlobalPktIndex, qIadt[j].dStartTime, qIadt[j].dStopTime);
 
                                 /* --------------------------------QITestResult3---------------------------------------*/
                                 /*Verify Response of ADT/4e data packet */
