@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // transfer is reached.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(true, default(ModeFieldValues), lstSendPkts);
                 ObjComm.StartTestCase_V_1_3(24,csttype, SectionID.sPOWTRANS, true);
-                ObjComm.Pol_UserInteractions(TestAction.StartTest, CoilType.Coil_1, true);
+                ObjComm.Pol_UserInteractions(TestAction.StartTest, csttype, true);
                 ObjComm.Pol_UserInteractions(TestAction.StopTest, csttype, true);
                 // The two-minute wait ends early once the status messages below are seen; the
                 // capture is taken either way.
