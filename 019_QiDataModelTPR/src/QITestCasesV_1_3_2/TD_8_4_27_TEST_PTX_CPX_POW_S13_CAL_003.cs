@@ -125,8 +125,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
 
-                    // Every packet of type RP_2 is collected here whatever its mode, so the count
-                    // further down includes all modes.
+                    // Every packet of type RP_2 is collected here whatever its mode; the count
+                    // further down uses only the mode 2 packets kept in lstRp2Pkts.
                     List<QIMsg> lstRpPkts = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QIPhase_PowerTransferPhase.qIMsgs, MsgType.RP_2);
 
                     foreach (QIMsg msg in lstRpPkts)
@@ -190,14 +190,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     testRes = new QITestResult("TD_8_4_27 : Verify RP/2 packets count", 2);
                     if (LordeLix.QIHelper.QIAppmode == QIAppMode.Piuma || LordeLix.QIHelper.QIAppmode == QIAppMode.PiumaWPC)
                         testRes = new QITestResult("TD_8_4_28 : Verify RP/2 packets count", 2);
-                    // The count covers every RP_2 packet found, not only mode 2. Six or more pass,
+                    // The count covers only the mode 2 packets checked above. Six or more pass,
                     // so five fail.
-                    if (lstRpPkts.Count > 5)
+                    if (lstRp2Pkts.Count > 5)
                         testRes.UpdateTestResult(TestResult.P);
                     else
                         testRes.UpdateTestResult(TestResult.F);
 
-                    testRes.UpdateTestDesc($"Tester sent {lstRpPkts.Count.ToString()} RP/2 packets");
+                    testRes.UpdateTestDesc($"Tester sent {lstRp2Pkts.Count.ToString()} RP/2 packets");
                     // On an empty list the count result gets no timing instead of failing on
                     // First.
                     if (lstRpPkts.Count > 0)
