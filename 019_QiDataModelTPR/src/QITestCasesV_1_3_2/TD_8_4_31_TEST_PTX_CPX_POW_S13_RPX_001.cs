@@ -133,15 +133,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // 6 down to 2, reading indexes 5 to 1.
                         for (int i = RPidentificationCount.Count; i > RPidentificationCount.Count-5; i--)
                         {
-                            // Every iteration overwrites testobjfinal, so only the oldest of the
-                            // five checked packets sets the final result.
+                            // The loop stops at the first packet that does not pass, so its
+                            // Warning or FAIL replaces any Pass of a newer packet and is kept.
                             var ref_alert = m_ObjComm.objhelper.GetQImessageResponse(valRPfragPhase.qIMsgs,RPidentificationCount[i - 1], MsgDecodedEnum.Time_Stamp);
                             if (ref_alert != null)
                             {
                                 // Only RefPingRes or RefPingReq_AE passes; other replies give
                                 // WARNING.
                                 if (ref_alert.msgType == MsgType.RefPingRes || ref_alert.msgType == MsgType.RefPingReq_AE) testobjfinal.UpdateTestResult(TestResult.PASS);
-                                else testobjfinal.UpdateTestResult(TestResult.Warning);
+                                else testobjfinal.TestResult = TestResult.Warning;
                                 testobjfinal.UpdateTestDesc("Response observed for RP/3 packet at " + StaticHelpers.FormatTime(ref_alert.dStartTime) + " is " + ref_alert.msgType);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(testobjfinal, ref_alert.GlobalPktIndex, ref_alert.dStartTime, ref_alert.dStopTime);
                             }
@@ -150,6 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 testobjfinal.UpdateTestResult(TestResult.FAIL);
                                 testobjfinal.UpdateTestDesc("BSUT failed to send response for RP/3 packet at " + StaticHelpers.FormatTime(RPidentificationCount[i - 1].dStartTime));
                             }
+                            if (testobjfinal.TestResult != TestResult.PASS) break;
                         }
                     }
                     else
