@@ -162,19 +162,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qmsg != null)
                             {
                                 // A NAK or UNDEFINED answer passes and any other answer only
-                                // warns. Each pass overwrites the result, so the earliest of the
-                                // five packets sets the final status.
+                                // warns. The walk stops at the first packet that does not pass, so
+                                // its warning, or the fail of a missing response, is kept.
                                 if (qmsg != null && qmsg.msgType == MsgType.NAK || (qmsg != null && qmsg.msgType == MsgType.Unknown))
                                     RPResponsetest.UpdateTestResult(TestResult.PASS);
                                 else
-                                    RPResponsetest.UpdateTestResult(TestResult.Warning);
+                                    RPResponsetest.TestResult = TestResult.Warning;
                                 RPResponsetest.UpdateTestDesc("Response observed for RP/6 packet at " + qmsg.dStartTime.FormatTime(Units.mSec) + " is " + qmsg.msgType);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(RPResponsetest, qmsg.GlobalPktIndex, qmsg.dStartTime, qmsg.dStopTime);
+                                if (RPResponsetest.TestResult != TestResult.PASS) break;
                             }
                             else
                             {
                                 RPResponsetest.UpdateTestResult(TestResult.FAIL);
                                 RPResponsetest.UpdateTestDesc("BSUT failed to send response for RP/6 packet at " + Filltermsgs[i - 1].dStartTime.FormatTime(Units.mSec));
+                                break;
                             }
                         }
                     }
