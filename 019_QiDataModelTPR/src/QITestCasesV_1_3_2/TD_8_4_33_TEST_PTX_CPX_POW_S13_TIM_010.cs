@@ -147,9 +147,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // check for this pass.
                             if (qImsg.Count == lmsgtypes.Count) //if expected number of packets found
                             {
-                                // More than one mismatched type counts as a broken sequence, but
+                                // Any mismatched type counts as a broken sequence, but
                                 // the response timing is still measured.
-                                if (lampmsgtype.Count > 1) //amp sequence is not same
+                                if (lampmsgtype.Count > 0) //amp sequence is not same
                                 {
                                     qIT3.UpdateTestResult(TestResult.FatalError);
                                     qIT3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4o");
