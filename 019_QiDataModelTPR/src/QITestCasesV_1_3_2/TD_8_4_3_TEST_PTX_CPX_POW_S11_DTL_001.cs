@@ -212,8 +212,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         measureResult_3.UpdateTestDesc("Tester unable to send ADC/end in the sequence, at " + StaticHelpers.FormatTime(checkMsgs[2].dStartTime, Units.MilliSeconds));
                                     }
                                 }
-                                // This verdict overwrites the RP/0 and ADC/end results set above;
-                                // only its result and description remain on measureResult_3.
+                                // A FAIL from the RP/0 or ADC/end check above stays, as a later
+                                // PASS does not replace a FAIL; the descriptions add up.
                                 if (foundMsgTypes.Count > 1)
                                 {
                                     measureResult_3.UpdateTestResult(TestResult.FAIL);
