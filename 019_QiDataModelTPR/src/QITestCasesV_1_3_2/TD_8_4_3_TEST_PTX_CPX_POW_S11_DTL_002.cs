@@ -192,14 +192,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 if (sequencelist[ConstantsProvider.INT_ZERO].msgType == MsgType._191_12)
                                 {
-                                    // A null decode would throw here; the catch below only logs
-                                    // it, and the remaining groups are skipped.
+                                    // A missing decode fails this sub-result, and the remaining
+                                    // groups are still checked.
                                     QIMsgElement decode = ObjComm.objhelper.GetQIdecodedElement(sequencelist[ConstantsProvider.INT_ZERO].iMsgElements, MsgDecodedEnum.LONGPRESS_UEVENT_INSERTION_61_1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(_resadcalert, sequencelist[ConstantsProvider.INT_ZERO].GlobalPktIndex, sequencelist[ConstantsProvider.INT_ZERO].dStartTime, sequencelist[ConstantsProvider.INT_ZERO].dStopTime);
 
                                     // A parameter value of 0 is reported as RP/0. Any other value
                                     // fails this sub-result.
-                                    if (decode.ParamValue == ConstantsProvider.INT_ZERO)
+                                    if (decode != null && decode.ParamValue == ConstantsProvider.INT_ZERO)
                                     {
                                         _resadcalert.UpdateTestResult(TestResult.PASS);
                                         _resadcalert.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(sequencelist.First().dStartTime));
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         _resadcalert.UpdateTestResult(TestResult.FAIL);
-                                        _resadcalert.UpdateTestDesc("Tester sent RP/" + decode.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(sequencelist.First().dStartTime));
+                                        _resadcalert.UpdateTestDesc("Tester sent RP/" + decode?.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(sequencelist.First().dStartTime));
                                     }
                                 }
                                 if (sequencelist[ConstantsProvider.INT_TWO].msgType == MsgType.ADC_Authentication_ALERT)
@@ -229,9 +229,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                 }
 
-                                // More than one out-of-order element overrides the earlier pass or
-                                // fail of this sub-result, because this check runs last. A single
-                                // stray element is tolerated.
+                                // More than one out-of-order element fails this sub-result; otherwise
+                                // it passes, but a FAIL set above stays, as a later PASS does not
+                                // replace a FAIL. A single stray element is tolerated.
                                 if (unOrderedElements.Count > ConstantsProvider.INT_ONE)
                                 {
                                     _resadcalert.UpdateTestResult(TestResult.FAIL);
@@ -298,9 +298,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                // Exceptions are only logged, and bRetValue is always false here; the outcome is
-                // carried by the sub-results already added to qITest.
+                // Exceptions are logged and fail the overall result, and bRetValue is always false
+                // here; details are carried by the sub-results already added to qITest.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Development, testCase.TestId + "--> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.FAIL);
             }
             return bRetValue;
         }
