@@ -192,8 +192,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                 }
 
-                                // This check comes after the RP check and overwrites its verdict:
-                                // one or fewer reported messages means pass, more means fail.
+                                // This check comes after the RP check: more than one reported
+                                // message means fail, otherwise pass; a FAIL from the RP check
+                                // stays, as a later PASS does not replace a FAIL.
                                 if (recv_msg_sequence.Count > 1)
                                 {
                                     qITest3_Verify_SequenceOfPkt.UpdateTestResult(TestResult.FAIL);
