@@ -172,8 +172,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // error branch.
                             if (lineo?.Count == Expectedmsgsseq.Count)
                             {
-                                // This RP verdict is replaced by the missingMsgs check right
-                                // after, because the last UpdateTestResult call wins.
+                                // An RP error verdict here is kept by the missingMsgs check
+                                // right after, which only sets Passed when no error is recorded.
                                 if (lineo[0].msgType == MsgType._24_bit_Received_Power)
                                 {
                                     var dec = ObjComm.objhelper.GetQIdecodedElement(lineo[0].iMsgElements, MsgDecodedEnum.RP_TesterSends);
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     Ipkttest.UpdateTestResult(TestResult.ErrorFindings);
                                     Ipkttest.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/3o");
                                 }
-                                else
+                                else if (Ipkttest.TestResult != TestResult.ErrorFindings)
                                 {
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Ipkttest, lineo.First().GlobalPktIndex, lineo.First().dStartTime, lineo.First().dStopTime);
 
