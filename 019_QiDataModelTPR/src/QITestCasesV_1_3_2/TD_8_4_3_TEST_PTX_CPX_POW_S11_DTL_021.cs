@@ -124,6 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // instead of throwing.
                             if (decodedqis?.Count == qISeq.Count)
                             {
+                                bool rpValid = true;
                                 if (decodedqis[0].msgType == (MsgType)MsgType.MT_FREE_PB)
                                 {
                                     QIMsgElement RP = ObjComm.objhelper.GetQIdecodedElement(decodedqis[0].iMsgElements, MsgDecodedEnum.ReqPow);
@@ -140,17 +141,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         subPhase2.UpdateTestResult(TestResult.TR_INVALID);
                                         subPhase2.UpdateTestDesc("Tester sent RP/" + RP.DecodedVal + " in the sequence, at " + decodedqis.First().dStartTime.FormatTime());
+                                        rpValid = false;
                                     }
                                 }
-                                // This check always runs after the RP check and overwrites its
-                                // result and description. A RP value other than 0 is therefore
-                                // masked when msgTypes has one entry or none.
+                                // This check always runs after the RP check. It sets PASS only
+                                // when the RP check did not report a value other than 0.
                                 if (msgTypes.Count > 1)
                                 {
                                     subPhase2.UpdateTestResult(TestResult.TR_INVALID);
                                     subPhase2.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/7e");
                                 }
-                                else
+                                else if (rpValid)
                                 {
                                     subPhase2.UpdateTestResult(TestResult.TR_PASS);
                                     subPhase2.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/7e at " + decodedqis.First().dStartTime.FormatTime());
