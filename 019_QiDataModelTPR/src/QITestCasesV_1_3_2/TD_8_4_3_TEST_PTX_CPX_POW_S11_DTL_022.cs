@@ -109,6 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             subPhase3 = new QITestResult("TD_8_4_3 : Verify Response of " + (i + 1).nthDescription() + " ADT/7o Packet", 4);
                             if (decodedqis?.Count == qISeq.Count)
                             {
+                                bool rpValid = true;
                                 if (decodedqis[0].msgType == (MsgType)MsgType.MT_FREE_PB)
                                 {
                                     QIMsgElement RP = ObjComm.objhelper.GetQIdecodedElement(decodedqis[0].iMsgElements, MsgDecodedEnum.ReqPow);
@@ -122,18 +123,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                     else
                                     {
+                                        rpValid = false;
                                         subPhase2.UpdateTestResult(TestResult.TR_INVALID);
                                         subPhase2.UpdateTestDesc("Tester sent RP/" + RP.DecodedVal + " in the sequence, at " + decodedqis.First().dStartTime.FormatTime());
                                     }
                                 }
-                                // This overwrites the RP/0 verdict set just above, so a bad RP
-                                // value does not survive when msgTypes has one entry or none.
+                                // A broken sequence overrides the RP/0 verdict set just above,
+                                // and a bad RP value is kept when msgTypes has one entry or none.
                                 if (msgTypes.Count > 1)
                                 {
                                     subPhase2.UpdateTestResult(TestResult.TR_INVALID);
                                     subPhase2.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/7o");
                                 }
-                                else
+                                else if (rpValid)
                                 {
                                     subPhase2.UpdateTestResult(TestResult.TR_PASS);
                                     subPhase2.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/7o at " + decodedqis.First().dStartTime.FormatTime());
