@@ -145,8 +145,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(qIMsgs[0].iMsgElements, MsgDecodedEnum.CTL_dec);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiSeq, qIMsgs[0].GlobalPktIndex, qIMsgs[0].dStartTime, qIMsgs[0].dStopTime);
                                         // RP/0 is expected ahead of the packet; any other value
-                                        // fails the step, but the error-count check below
-                                        // overwrites that result.
+                                        // fails the step, and that FAIL stays through the
+                                        // error-count check below, as a PASS does not replace it.
                                         if (qIMsgElement.ParamValue == 0)
                                         {
                                             qiSeq.UpdateTestResult(TestResult.PASS);
