@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 										QITest3.UpdateTestDesc("Tester sent RP/" + qIdecodedElement.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(ChkQImsgs_3.First().dStartTime));
 									}
 								}
-								// This check runs after the RP/0 check and overrides it. Zero or
+								// This check runs after the RP/0 check; a FAIL from it stays. Zero or
 								// one inserted packet passes; two or more fail.
 								if (insertedPkts_3.Count > 1)
 								{
