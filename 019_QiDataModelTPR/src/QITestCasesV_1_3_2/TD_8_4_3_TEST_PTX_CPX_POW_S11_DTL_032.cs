@@ -209,8 +209,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         tempres3.UpdateTestDesc("Tester sent RP/" + element0.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(Ltemp.First().dStartTime, Units.mSec));
                                         }
                                     }
-                                // This check runs after the RP/0 check, so its result replaces the
-                                // one set above. Zero or one entry in err counts as a pass.
+                                // This check runs after the RP/0 check. Zero or one entry in err
+                                // counts as a pass, but a FAIL set above stays, as a later PASS
+                                // does not replace a FAIL.
                                 if (err.Count > 1)
                                     {
                                     tempres3.UpdateTestResult(TestResult.FAIL);
