@@ -170,8 +170,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                        if (Adt_Adc_Packets.Count > 0)
                         {
-                            // Compares each adjacent pair of packets. Every pair overwrites
-                            // qITest2, so the final status reflects the last pair only. Example:
+                            // Compares each adjacent pair of packets. A pair over the limit fails
+                            // qITest2, and a later pair within it does not undo that FAIL. Example:
                             // start times 2.000 s and 3.200 s give a gap of 1.2 s, which passes
                             // against the 1.5 s limit. With a single packet, no pair is compared
                             // and qITest2 keeps its initial state.
@@ -263,7 +263,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (offSet70msgElement?.ParamValue == 0x00)
             {
                 testRes.UpdateTestDesc($"Offset70 field was updated as 0 in Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.PASS);
+                if (testRes.TestResult != TestResult.Blocked)
+                    testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -273,7 +274,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (offSet98msgElement?.ParamValue == 0x00)
             {
                 testRes.UpdateTestDesc($"Offset98 field was updated as 0 in Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.PASS);
+                if (testRes.TestResult != TestResult.Blocked)
+                    testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -283,7 +285,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (length98msgElement?.ParamValue == 0x00)
             {
                 testRes.UpdateTestDesc($"Length98 field was updated as 0", -1);
-                testRes.UpdateTestResult(TestResult.PASS);
+                if (testRes.TestResult != TestResult.Blocked)
+                    testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -293,7 +296,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (length70msgElement?.ParamValue == 0x40)
             {
                 testRes.UpdateTestDesc($"Length70 field was updated as 64", -1);
-                testRes.UpdateTestResult(TestResult.PASS);
+                if (testRes.TestResult != TestResult.Blocked)
+                    testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
