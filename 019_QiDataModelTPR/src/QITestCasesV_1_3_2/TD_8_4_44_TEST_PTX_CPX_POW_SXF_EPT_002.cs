@@ -146,11 +146,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // EPT packet's index and timing, not to the previous end-power
                             // message.
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test_3, EPTpackets.GlobalPktIndex, EPTpackets.dStartTime, EPTpackets.dStopTime);
-                            // A missing previous end-power message makes time_elapsed null; the
-                            // comparison is then false and the test passes.
+                            // A missing previous end-power message makes time_elapsed null, and
+                            // the test then fails.
                             var time_elapsed = packet.dStartTime - prevPacket?.dStartTime;
                             double t_detach_end_EPT = 60;
-                            if (time_elapsed > t_detach_end_EPT)
+                            if (time_elapsed == null || time_elapsed > t_detach_end_EPT)
                             {
                                 test_3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 test_3.UpdateTestResult(TestResult.OTHER_FAILURE);
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Example: ping at 330.0 s, EPT ending at 20.0 s gives 310 s, which
                             // meets the 300 s limit. No packet index is mapped on this path.
                             test_1_ret = pkt.dStartTime - EPTpackets.dStopTime;
-                            if (test_1_ret >= 300) test_2.UpdateTestResult(TestResult.PASS); else test_2.UpdateTestResult(TestResult.NO_DATA);
+                            if (test_1_ret >= 300) test_2.UpdateTestResult(TestResult.PASS); else test_2.UpdateTestResult(TestResult.OTHER_FAILURE);
                             test_2.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(test_1_ret) +", Limit : >=300s");
                         }
                         else
