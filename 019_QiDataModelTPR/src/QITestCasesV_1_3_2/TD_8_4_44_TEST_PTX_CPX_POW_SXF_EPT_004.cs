@@ -168,22 +168,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIPhaseControl _phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerSavingClassification, powerphase.index, 0, MsgType.QUERY);
                         if (_phase != null)
                         {
-                            // Find returns null when the phase has no CFG packet, and the next
-                            // line then throws; the whole validation ends in the catch.
+                            // Find returns null when the phase has no CFG packet; no detach
+                            // message is then searched for and the detach check is not passed.
                             var cfg_pkt_found = _phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Configuration);
                                                                                                             // as the ept Timer have expired to 0 at last, so entered into power class phase to negotiate
                                                                                                             // TX checks the configuration request packet with as045,as050 or as055, as it doesn't find, devoie doesn't shut down as well.
-                            var prev_detach_msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.DET, MsgCategory.Defaults, 0, cfg_pkt_found.iMsgInd);
+                            var prev_detach_msg = cfg_pkt_found == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.DET, MsgCategory.Defaults, 0, cfg_pkt_found.iMsgInd);
                             // Only a found detach message gets its timing mapped; the start is the
                             // CFG time and the end is the detach time.
                             if (prev_detach_msg != null)
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(measure_detachTime, prev_detach_msg.GlobalPktIndex, cfg_pkt_found.dStartTime, prev_detach_msg.dStartTime);
-                            // If no detach message was found the delay is null, the comparison
-                            // below is false, and the check passes.
-                            var cfg_detach_delay = cfg_pkt_found.dStartTime - prev_detach_msg?.dStartTime;
+                            // If no detach message was found the delay is null, and the check
+                            // below reports the detach as not seen.
+                            var cfg_detach_delay = cfg_pkt_found?.dStartTime - prev_detach_msg?.dStartTime;
                             // Limit is one minute: for example, CFG at 75.0 s and detach at 10.0 s
                             // gives 65.0 s, which is reported as Invalid.
-                            if (cfg_detach_delay > 60)
+                            if (cfg_detach_delay == null || cfg_detach_delay > 60)
                             {
                                 measure_detachTime.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 measure_detachTime.UpdateTestResult(TestResult.Invalid);
