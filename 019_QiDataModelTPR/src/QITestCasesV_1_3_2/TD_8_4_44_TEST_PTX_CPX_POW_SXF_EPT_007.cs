@@ -125,8 +125,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var endpowertestphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PO_LNP, 0, 0, MsgType.EOP);
                 if (endpowertestphase != null)
                 {
-                    // Last() throws when no EOP message is in the phase; the catch below then only
-                    // logs it, so no sub-test is added.
+                    // Last() throws when no EOP message is in the phase; the catch below then logs
+                    // it and fails the result, and no sub-test is added.
                     var endpowerpkttime = endpowertestphase.qIMsgs.FindAll(x => x.msgType == MsgType.EOP).Last();
                     if (endpowerpkttime != null)
                     {
@@ -265,9 +265,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                // Any exception only gets logged; the sub-tests added so far stay and the method
-                // still returns false.
+                // Any exception is logged and fails the overall result, even after passed
+                // sub-tests; the sub-tests added so far stay and the method still returns false.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc("Could not validate the captured messages, verify setup and re-run");
             }
             return result;
         }
