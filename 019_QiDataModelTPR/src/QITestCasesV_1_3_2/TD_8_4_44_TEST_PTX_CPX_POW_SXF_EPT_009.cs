@@ -209,9 +209,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                     MsgCategory.CTRL, 0, PT_Off_qiMsg.iMsgInd);
                             var test_4_total_T = PT_Off_qiMsg.dStartTime;
                             var test_3_total_T = TXOndqiMsg?.dStartTime;
-                            // A null CFG message makes the nullable difference null, so the > 60
-                            // test is false and the shutdown check passes.
-                            if (test_4_total_T - test_3_total_T > 60)
+                            // A null CFG message leaves no start time to measure from, so the
+                            // shutdown check does not pass.
+                            if (test_3_total_T == null || test_4_total_T - test_3_total_T > 60)
                             {
                                 test_3.UpdateTestDesc($"BSUT failed to detach within 1min after the start of CFG packet");
                                 test_3.UpdateTestResult(TestResult.Error);
@@ -536,9 +536,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                     MsgCategory.CTRL, 0, PT_Off_qiMsg.iMsgInd);
                             var test_4_total_T = PT_Off_qiMsg.dStartTime;
                             var test_3_total_T = TXOndqiMsg?.dStartTime;
-                            // A null CFG message makes the nullable difference null, so the > 60
-                            // test is false and the shutdown check passes.
-                            if (test_4_total_T - test_3_total_T > 60)
+                            // A null CFG message leaves no start time to measure from, so the
+                            // shutdown check does not pass.
+                            if (test_3_total_T == null || test_4_total_T - test_3_total_T > 60)
                             {
                                 test_3.UpdateTestDesc($"BSUT failed to detach within 1min after the start of CFG packet");
                                 test_3.UpdateTestResult(TestResult.Error);
