@@ -115,20 +115,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (shutphase != null)
                         {
                             // Find returns null when no message of this type is in the shutdown
-                            // phase; the next line then dereferences it and the exception goes to
-                            // the catch.
+                            // phase; no self-test command is then searched for.
                             var modulationdetectmessages = shutphase.qIMsgs.Find(x => (int)x.msgType == 0x0FE2);
-                            var prevmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.TXSelfTestCmd, MsgCategory.Command, 0, modulationdetectmessages.iMsgInd);
-                            double cfgStarttime = modulationdetectmessages.dStartTime;
+                            var prevmsg = modulationdetectmessages == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.TXSelfTestCmd, MsgCategory.Command, 0, modulationdetectmessages.iMsgInd);
+                            double cfgStarttime = modulationdetectmessages?.dStartTime ?? 0;
                             // When no earlier self-test command exists, this stays null and the
-                            // shutdown span is taken as 0, which passes.
+                            // shutdown check fails, as there is no start to measure from.
                             double? assrtenStarttime = prevmsg?.dStartTime;
 
                             //"--->Verify Tx detaches from the coil within 60sec "
-                            if ((cfgStarttime - assrtenStarttime ?? 0) > 60)
+                            if (assrtenStarttime == null || cfgStarttime - assrtenStarttime > 60)
                             {
                                 Verify_shutdown.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                Verify_shutdown.UpdateTestResult(TestResult.UT);
+                                Verify_shutdown.UpdateTestResult(TestResult.FAIL);
                             }
                             else
                             {
