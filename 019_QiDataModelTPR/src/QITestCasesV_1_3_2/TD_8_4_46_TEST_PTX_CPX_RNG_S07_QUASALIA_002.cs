@@ -183,6 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     PTXphase.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
                                     PTXphase.UpdateTestResult(TestResult.Aborted);
                                 }
+                                qITest.AddTest(PTXphase);
                                 break;
                             }
                         } 
@@ -227,8 +228,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Sr_respense, SRqfskmsg.GlobalPktIndex, SRqfskmsg.dStartTime, SRqfskmsg.dStartTime);
                                                 qITest.AddTest(Sr_respense);
                                                 // Sr_respense is added to the results here on the
-                                                // ACK path only; on the other paths it is updated
-                                                // below but never added.
+                                                // ACK path; on the other paths it is updated and
+                                                // added below.
                                                 break;
                                             }
                                         }
@@ -255,6 +256,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             Sr_respense.UpdateTestResult(TestResult.FAIL);
                             Sr_respense.UpdateTestDesc("TPR unable to log atleast one ACK Response for SRQ/fsk packet");
+                            qITest.AddTest(Sr_respense);
                         }
                         Sequence.UpdateTestResult(TestResult.PASS);
                         Sequence.UpdateTestDesc("Tester sent sequence of messages i.e, NEGO SRQ/Fsk RP/0 for " + Sequences_List.Count + " times.");
@@ -342,9 +344,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                         itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("Difference of the average cycle lengths is :" + mean.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
-                    // The three checks run one after another on the same result, so each later
-                    // check replaces the earlier one; the last (the f_mod deviation) decides the
-                    // final result.
+                    // The three checks run one after another on the same result; a FAIL from
+                    // any of them stays, as a later PASS does not replace a FAIL.
                     if (standarddevsum <= 8)
                         itest.UpdateTestResult(TestResult.PASS);
                     else
