@@ -153,8 +153,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     temp1 = new List<QIMsg>();
                                 }
                             }
-                            // Below five usable groups, Step2 and Step4 are added with no result
-                            // set, and Step3 keeps its earlier Pass.
+                            // Below five usable groups, Step2, Step3 and Step4 are marked
+                            // Could_Not_Test.
                             if (msgPT1.Count > 4)
                             {
                                 if (msgPT1[0].Count > 1)
@@ -221,6 +221,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     testResult4.UpdateTestResult(TestResult.PASS);
                                     testResult4.UpdateTestDesc(string.Format("Tester seen upto {0} NAK responses", colo5));
                                 }
+                            }
+                            else
+                            {
+                                testResult2.UpdateTestResult(TestResult.Could_Not_Test);
+                                testResult2.UpdateTestDesc("Could not capture 5 End Negotiation sequences, verify setup and re-run");
+                                testResult3.TestResult = TestResult.Could_Not_Test;
+                                testResult3.UpdateTestDesc("Could not capture 5 End Negotiation sequences, verify setup and re-run");
+                                testResult4.UpdateTestResult(TestResult.Could_Not_Test);
+                                testResult4.UpdateTestDesc("Could not capture 5 End Negotiation sequences, verify setup and re-run");
                             }
                             qITest.AddTest(testResult2, true);
                             qITest.AddTest(testResult4, true);
