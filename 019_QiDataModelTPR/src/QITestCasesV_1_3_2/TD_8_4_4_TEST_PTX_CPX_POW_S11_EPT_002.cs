@@ -162,12 +162,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
 
                                     // verify power loss
-                                    QIMsg PWRmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.BASEPWRMODE, MsgCategory.CONFIGURATION, 0, AppsPwrMsg.iMsgInd);
+                                    QIMsg PWRmsg = AppsPwrMsg != null ? ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.BASEPWRMODE, MsgCategory.CONFIGURATION, 0, AppsPwrMsg.iMsgInd) : null;
                                     // Time since the previous base power-mode configuration
                                     // message; when none is found the value is null and the 60 s
                                     // limit is not applied. For example, 12 - 2 gives 10 s, which
                                     // passes.
-                                    double? ppswtime = AppsPwrMsg.dStartTime - PWRmsg?.dStartTime; double TimeinSec = 60;
+                                    double? ppswtime = AppsPwrMsg?.dStartTime - PWRmsg?.dStartTime; double TimeinSec = 60;
                                     if (ppswtime > TimeinSec && ppswtime != null)
                                     {
                                         TerminationTest0.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
