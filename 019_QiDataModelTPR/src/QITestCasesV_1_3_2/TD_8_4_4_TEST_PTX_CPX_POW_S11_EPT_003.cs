@@ -161,12 +161,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
 
                                     // verify power loss
-                                    QIMsg PWRmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.BASEPWRMODE, MsgCategory.CONFIGURATION, 0, AppsPwrMsg.iMsgInd);
+                                    QIMsg PWRmsg = AppsPwrMsg == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.BASEPWRMODE, MsgCategory.CONFIGURATION, 0, AppsPwrMsg.iMsgInd);
                                     // Gap between the power message and the preceding base
                                     // power-mode configuration message; null when no such message
                                     // is found, which skips the one-minute check. For example, 75
                                     // - 10 gives 65 s, which is over 60 and fails.
-                                    double? ppswtime = AppsPwrMsg.dStartTime - PWRmsg?.dStartTime; double TimeinSec = 60;
+                                    double? ppswtime = AppsPwrMsg?.dStartTime - PWRmsg?.dStartTime; double TimeinSec = 60;
                                     if (ppswtime > TimeinSec && ppswtime != null)
                                     {
                                         TerminationTest0.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
