@@ -179,6 +179,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     this.ObjComm.objhelper.GetT_terminate(testSubstep2, ChargeCompleteQIMsg, Illegal_pkt, this.m_ObjComm.m_MeasurementObj);
                                 }
+                                if (ChargeCompleteQIMsg != null)
+                                {
                                 var PrevQImessage = this.ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, msgID.QI_1_2_PROP_PMCPMOVEPHS, MsgCategory.FW_PEER_MSGS, 0, ChargeCompleteQIMsg.iMsgInd);
                                 double success_pkt = ChargeCompleteQIMsg.dStartTime;
                                 double? PrevQImessage_ = PrevQImessage?.dStartTime;
@@ -194,6 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 									testSubstep2.UpdateTestResult(TestResult.Review);
                                     if(PrevQImessage!=null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(testSubstep2, ChargeCompleteQIMsg.GlobalPktIndex, ChargeCompleteQIMsg.dStartTime, PrevQImessage.dStartTime);
+                                }
                                 }
                                 qITest.AddTest(testSubstep2, true);
                             }
