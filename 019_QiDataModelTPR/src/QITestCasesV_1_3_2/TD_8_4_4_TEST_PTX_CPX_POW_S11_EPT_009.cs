@@ -205,8 +205,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     this.ObjComm.objhelper.GetT_terminate(testSubstep2, ChargeCompleteQIMsg, Illegal_pkt, this.m_ObjComm.m_MeasurementObj);
                                 }
-                                var PrevQImessage = this.ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, msgID.QI_1_2_PROP_PMCPMOVEPHS, MsgCategory.FW_PEER_MSGS, 0, ChargeCompleteQIMsg.iMsgInd);
-                                double success_pkt = ChargeCompleteQIMsg.dStartTime;
+                                var PrevQImessage = ChargeCompleteQIMsg == null ? null : this.ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, msgID.QI_1_2_PROP_PMCPMOVEPHS, MsgCategory.FW_PEER_MSGS, 0, ChargeCompleteQIMsg.iMsgInd);
+                                double? success_pkt = ChargeCompleteQIMsg?.dStartTime;
                                 double? PrevQImessage_ = PrevQImessage?.dStartTime;
                                 // If no earlier PMCPMOVEPHS message is found, the difference is
                                 // null and the comparison below is false, so the 60 s check is
