@@ -173,11 +173,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     ObjComm.objhelper.GetT_terminate(reqITest2, resume_Ldc_100percent, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
-                                // A null resume_Ldc_100percent throws here, and the exception is
-                                // only logged.
-                                QIMsg prevping = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false,
+                                // A null resume_Ldc_100percent skips the ping lookup and the
+                                // over-60 check.
+                                QIMsg prevping = resume_Ldc_100percent == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false,
                                                     MsgType.Digital_Ping, MsgCategory.Ping, 0, resume_Ldc_100percent.iMsgInd);
-                                double highStart = resume_Ldc_100percent.dStartTime;
+                                double? highStart = resume_Ldc_100percent?.dStartTime;
                                 double? lowStart = prevping?.dStartTime;
                                 // Null if there is no earlier ping, in which case the over-60
                                 // check is false. For example 75 minus 10 is 65, which fails.
