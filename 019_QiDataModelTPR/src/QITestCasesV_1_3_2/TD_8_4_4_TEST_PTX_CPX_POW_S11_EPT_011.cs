@@ -188,12 +188,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     ObjComm.objhelper.GetT_terminate(reqITest2, resume_Ldc_100percent, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
-                                // resume_Ldc_100percent is dereferenced here with no null check; a
-                                // null raises an exception that the catch only logs, and reqITest2
-                                // is then never added.
-                                QIMsg prevping = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false,
+                                // When resume_Ldc_100percent is null the previous ping and its
+                                // start time stay null, so reqITest2 is still added below.
+                                QIMsg prevping = resume_Ldc_100percent == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false,
                                                     MsgType.Digital_Ping, MsgCategory.Ping, 0, resume_Ldc_100percent.iMsgInd);
-                                double highStart = resume_Ldc_100percent.dStartTime;
+                                double? highStart = resume_Ldc_100percent?.dStartTime;
                                 double? lowStart = prevping?.dStartTime;
                                 // Null when no earlier digital ping exists, and a null comparison
                                 // is false, so no failure is raised. For example 75 minus 10 gives
