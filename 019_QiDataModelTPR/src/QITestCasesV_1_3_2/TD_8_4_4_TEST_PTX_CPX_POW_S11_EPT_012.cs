@@ -155,10 +155,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     ObjComm.objhelper.GetT_terminate(qITestSecondary, cfg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
-                                // Assumes cfg was found; without a configuration packet this line
-                                // throws.
-                                QIMsg pkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.START_WPC_PROT, MsgCategory.IDTE, 0, cfg.iMsgInd);
-                                double? T_Terminate = cfg.dStartTime - pkt?.dStartTime;
+                                // Without a configuration packet no earlier protocol start is
+                                // looked up.
+                                QIMsg pkt = cfg == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.START_WPC_PROT, MsgCategory.IDTE, 0, cfg.iMsgInd);
+                                double? T_Terminate = cfg?.dStartTime - pkt?.dStartTime;
                                 // A null difference, when no earlier protocol start is found,
                                 // compares false and adds no fail.
                                 if (T_Terminate > 60)
