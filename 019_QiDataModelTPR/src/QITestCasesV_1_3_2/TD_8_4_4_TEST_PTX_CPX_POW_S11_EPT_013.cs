@@ -110,7 +110,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
          /// <summary>
          /// Builds three subtests: packet code, repeat timing and T-terminate. Any exception is
-         /// only logged, leaving the subtests added so far. Returns false on every path.
+         /// logged and marks the overall result failed, keeping the subtests added so far.
+         /// Returns false on every path.
          /// </summary>
          public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
         {
@@ -178,13 +179,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     ObjComm.objhelper.GetT_terminate(qITestSecondary, cfg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 // If no configuration packet followed, cfg is null here and the
-                                // dereference throws, which ends in the catch with only the
-                                // earlier subtests recorded.
-                                QIMsg pkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.START_WPC_PROT, MsgCategory.IDTE, 0, cfg.iMsgInd);
+                                // previous-message lookup is skipped.
+                                QIMsg pkt = cfg != null ? ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.START_WPC_PROT, MsgCategory.IDTE, 0, cfg.iMsgInd) : null;
                                 // When pkt is null the difference is null and the comparison below
                                 // is false, so no fail is added. Example: 75 minus 10 is 65, which
                                 // is over 60 and fails.
-                                double? T_Terminate = cfg.dStartTime - pkt?.dStartTime;
+                                double? T_Terminate = cfg?.dStartTime - pkt?.dStartTime;
                                 if (T_Terminate > 60)
                                 {
                                     qITestSecondary.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
@@ -226,6 +226,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception excp)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.LOGGER_EXCPT, testCase.TestId + " --> ValidateTest()" + excp);
+                qITest.UpdateTestResult(TestResult.FAIL);
             }
             return retval;
         }
