@@ -123,9 +123,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (Illegal_pkt != null)
                                 {
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
-                                    // Both bounds are exclusive and assume milliseconds. For
-                                    // example, with CE at 500 the packet must start after 502 and
-                                    // before 508.
+                                    // Both bounds are exclusive and in seconds. For example,
+                                    // with CE at 5.0 the packet must start after 7.0 and before
+                                    // 13.0.
                                     if (Illegal_pkt.dStartTime < CE_pkt.dStartTime + 8 && Illegal_pkt.dStartTime > CE_pkt.dStartTime + 2)
                                         qITest2.UpdateTestResult(TestResult.PASS);
                                     else
@@ -154,12 +154,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         }
                                     }
                                     // The last collected SS packet becomes the reference for
-                                    // T-terminate. When none was collected the lookups below
-                                    // throw, and the exception is only logged.
+                                    // T-terminate. When none was collected the first SS packet
+                                    // found stays the reference.
                                     if (qIMsgSS.Count > 0)
                                         Illegal_pkt = qIMsgSS.Last();
-                                    else
-                                        Illegal_pkt = null;
 
                                     qITest2.UpdateTestDesc("Tester sent " + qIMsgSS.Count.ToString() + " consecutive SS packets.");
                                     // Unlike the PCH case, the timing-window and
@@ -188,8 +186,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // and then the 60 s limit is never triggered.
                                         double? t_termin = EPT_Msg.dStartTime - Prev_CFG_Msg?.dStartTime;
                                         double dTimeLimit = 60;
-                                        // The 60 here is in seconds, while the window above uses
-                                        // milliseconds.
+                                        // The 60 here is in seconds, the unit of the packet times
+                                        // and of the window above.
                                         if (t_termin > dTimeLimit)
                                         {
                                             qITest3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
