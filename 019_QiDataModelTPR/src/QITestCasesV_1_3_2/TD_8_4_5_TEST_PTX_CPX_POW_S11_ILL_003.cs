@@ -168,12 +168,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             qIMsgs.Add(msg);
                                     }
                                 }
-                                // If none are found, eleprop1 becomes null. Decoding then throws,
-                                // and the catch drops the T-terminate subtest.
-                                if (qIMsgs.Count > 0)
-                                    eleprop1 = qIMsgs.Last();
-                                else
-                                    eleprop1 = null;
+                                // If none are found, the request from the PTx phase is kept.
+                                eleprop1 = qIMsgs.Count > 0 ? qIMsgs.Last() : eleprop1;
                                 qITest_GRQ.UpdateTestDesc("Tester sent " + qIMsgs.Count + " consecutive GRQ packets.");
                                 ObjComm.objhelper.ValidateConsecutivePacketTiming(qITest_GRQ, qIMsgs, 5000, 3000);
 
@@ -181,8 +177,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // decoded field, and the value is compared with 0x31.
                                 var elemintial = ObjComm.objhelper.GetQIdecodedElement(eleprop1.iMsgElements, MsgDecodedEnum.SRQgpPacket);
 
-                                // This verdict replaces the timing verdict set from the 2 to 8
-                                // window.
+                                // A payload match keeps a timing failure set from the 2 to 8
+                                // window, as a FAIL is not replaced by a later PASS.
                                 if (elemintial.ParamValue == 0x31)
                                 {
                                     qITest_GRQ.UpdateTestResult(TestResult.PASS);
