@@ -175,10 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                 }
 
-                                if (cnt.Count > 0)
-                                    Illegal_pkt = cnt.Last();
-                                else
-                                    Illegal_pkt = null;
+                                Illegal_pkt = cnt.Count > 0 ? cnt.Last() : Illegal_pkt;
 
                                 TR_WPID.UpdateTestDesc("Tester sent " + cnt.Count.ToString() + " consecutive WPID/lo packets.");
                                 // Checks the spacing of the counted packets, with 5000 and 3000 as
