@@ -203,10 +203,6 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // the first.
                                     Illegal_pkt = pingPackets.Last();
                                 }
-                                else
-                                {
-                                    Illegal_pkt = null;
-                                }
                                 idtestResult.UpdateTestDesc("Tester sent " + pingPackets.Count.ToString() + " consecutive ID packets."
                                 , -1);
                                 // Checks the spacing between consecutive ID packets against 5000
