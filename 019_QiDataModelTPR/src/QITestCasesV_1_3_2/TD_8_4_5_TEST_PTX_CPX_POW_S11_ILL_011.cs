@@ -167,12 +167,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 // From here on IlldPacket is the last illegal packet in the run,
                                 // and T-terminate is measured from it. When the run is empty it
-                                // becomes null, the Find calls below throw, and the exception is
-                                // only logged, so tResultCE_2 and tResultT1Term are never added.
+                                // stays the first illegal packet found in the phase.
                                 if (filteredpkts.Count > 0)
                                     IlldPacket = filteredpkts.Last();
                                 else
-                                    IlldPacket = null;
+                                    IlldPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(IlldPhase, MsgType.Illegal_Packet, 1);
 
                                 tResultCE_2.UpdateTestDesc("Tester sent " + filteredpkts.Count + " consecutive NEGO packets.");
                                 // Checks spacing within the run against 5000 and 3000, numbers
