@@ -283,7 +283,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             qITest.AddTest(TSTrep_rx_05);
 
                             double msgTypeTimeDiffInSec = 0d;
-                            var objpingtimes = ObjComm.objhelper.GetValidNextPing(qIvalidationhelper.qIMsgs, EPT.dStopTime);
+                            var objpingtimes = EPT != null ? ObjComm.objhelper.GetValidNextPing(qIvalidationhelper.qIMsgs, EPT.dStopTime) : null;
                             if (objpingtimes != null)
                             {
                                 var objPreviousping = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Ping && x.dStartTime > EPT.dStartTime);
