@@ -174,8 +174,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        // A missing Challenge_Auth signature is treated as PASS.
-                        sub3_result.UpdateTestResult(TestResult.PASS);
+                        // A missing Challenge_Auth signature fails, as a failed one does.
+                        sub3_result.UpdateTestResult(TestResult.FAIL);
                         sub3_result.UpdateTestDesc("Challenge_Auth signature was not found");
                         testobj.AddTest(sub3_result);
                     }
