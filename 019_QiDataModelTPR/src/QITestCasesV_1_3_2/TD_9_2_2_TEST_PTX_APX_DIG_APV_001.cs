@@ -235,10 +235,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // 2. Verify the value of Authentication Protocol version field = 1
                         QIMsgElement desiredElementInDecodedMsg = m_ObjComm.objhelper.GetQIdecodedElement(DIGEST.msgElements, MsgDecodedEnum.Auth_protocol);
-                        // The decoded element is used without a null check, so a DIGEST that lacks
-                        // Auth_protocol throws here; the exception is caught and logged by
-                        // ValidateTest.
-                        if (desiredElementInDecodedMsg.ParamValue == 1)
+                        // A DIGEST that lacks Auth_protocol is graded by the else branch below as
+                        // not carrying version 1.
+                        if (desiredElementInDecodedMsg != null && desiredElementInDecodedMsg.ParamValue == 1)
                         {
                             // The Pass condition is an exact ParamValue of 1; any other value,
                             // higher or lower, fails.
