@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             // Delegates entirely. Neither testObj nor the helper list held here is passed, so
             // calling this before ExecuteTestcase leaves the wrapped case without this wrapper's
             // test details.
-            reflectionTestObj.ValidateTest();
+            status = reflectionTestObj.ValidateTest();
             return status;
         }
 
