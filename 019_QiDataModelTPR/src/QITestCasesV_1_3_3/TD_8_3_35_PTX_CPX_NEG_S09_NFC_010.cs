@@ -47,7 +47,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 if (testCase.TestResultObject.m_IsSelected)
                 {
                     ObjComm.StartTestCase_V_1_3(1, CoilType.MST, SectionID.EXT_OBJ_PROT, true, true);
-                    ObjComm.Pol_UserInteractions(TestAction.POL_PING, CoilType.WCM, true);
+                    ObjComm.Pol_UserInteractions(TestAction.POL_PING, CoilType.MST, true);
                     // Pause 500 ms after the ping so the tester settles before the operator is
                     // asked to place the coil and tags.
                     ObjComm.WaitFor(500);
