@@ -208,11 +208,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                                     ObjComm.objhelper.GetT_terminate(qITestResult2, TermMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
 
-                                AppFrameWork.QIMsg SetStateDetachedMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, AppFrameWork.MsgType.SetStateDetached, AppFrameWork.MsgCategory.ACK, 0, TermMsg.iMsgInd);
+                                AppFrameWork.QIMsg SetStateDetachedMsg = TermMsg == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, AppFrameWork.MsgType.SetStateDetached, AppFrameWork.MsgCategory.ACK, 0, TermMsg.iMsgInd);
                                 // This stays null when no detach acknowledgement is found, and
                                 // then the comparison below is false, so no failure is recorded
                                 // here.
-                                double? dblDetachTime = TermMsg.dStartTime - SetStateDetachedMsg?.dStartTime;
+                                double? dblDetachTime = TermMsg?.dStartTime - SetStateDetachedMsg?.dStartTime;
                                 // Times are compared against 60, which the failure text treats as
                                 // one minute; for example 75 minus 10 gives 65 and fails.
                                 if (dblDetachTime > 60)
