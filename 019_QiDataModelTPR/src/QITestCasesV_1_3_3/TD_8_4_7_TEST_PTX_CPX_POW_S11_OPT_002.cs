@@ -117,9 +117,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     {
                         QIPhaseControl qIPhase_Ping = this.ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTx_Digital_Ping, qIPhaseControl_Power.index);
                         // CHS packets are counted from the first message of the digital ping phase
-                        // before power up to the RP/0 time, both ends included. This window spans
+                        // before power (or from the start of the capture if there is none) up to
+                        // the RP/0 time, both ends included. This window spans
                         // the ping, configuration and calibration traffic.
-                        List<QIMsg> updatedQIMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime >= qIPhase_Ping.qIMsgs.First().dStartTime && x.dStartTime <= qIMsg_RP.dStartTime);
+                        List<QIMsg> updatedQIMsgs = qIvalidationhelper.qIMsgs.FindAll(x => (qIPhase_Ping == null || x.dStartTime >= qIPhase_Ping.qIMsgs.First().dStartTime) && x.dStartTime <= qIMsg_RP.dStartTime);
 
                         qITest1.UpdateTestDesc("Tester sent RP/0 packet at " + qIMsg_RP.dStartTime.ToString("0.##"), -1);
                         qITest.AddTest(qITest1, true);
