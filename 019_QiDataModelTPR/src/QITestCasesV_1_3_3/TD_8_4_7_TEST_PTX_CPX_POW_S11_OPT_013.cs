@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
                 // The start and end actions are 500 ms apart; the capture is then read by
                 // waitforvalidMsgs below.
-                ObjComm.Pol_UserInteractions(TestAction.STARTTEST, CoilType.A11, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.STARTTEST, CoilType.A5, true, true, false);
                 ObjComm.WaitFor(500);
                 ObjComm.Pol_UserInteractions(TestAction.ENDTEST, CoilType.A5, true, true, false);
 
