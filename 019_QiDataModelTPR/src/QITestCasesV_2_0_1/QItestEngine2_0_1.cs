@@ -389,6 +389,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             // The skip flag is reset before every case so a skip raised by the
                             // previous case cannot carry over.
+                            try
+                            {
                             CommonHelper.IsSkip_testCase = false;
                             iTestCase _iTestObj = (iTestCase)Activator.CreateInstance(t);
                 
@@ -529,6 +531,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 testObj.TestResultObject.UpdateTestDesc("Test case is not supported for :" + QIHelper._dutProfile.ToString() + " Power Profile", -1);
                             }
                             ObjCommunication.DebugLogging(testObj.DisplayName, false, DateTime.Now.ToLongTimeString(), testObj);
+                            }
+                            catch (Exception ex)
+                            {
+                                btnClickHelper.GetCoilOptimumPosition = false;
+                                AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "QItestEngine2_0_1 -> ExecuteQiTestcases()" + ex);
+                                testObj.TestResultObject.UpdateTestResult(TestResult.Error);
+                                ObjCommunication.DebugLogging(testObj.DisplayName, false, DateTime.Now.ToLongTimeString(), testObj);
+                            }
                         }
                     }
                 }
