@@ -212,10 +212,10 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                         if (QirespFSK != null)
                                         {
-                                            // A NAK reply to the SRQ/fsk request is the passing
+                                            // An ACK reply to the SRQ/fsk request is the passing
                                             // outcome. Any other reply type fails the packet check
                                             // and skips all frequency measurements.
-                                            if (QirespFSK.msgType == MsgType.NAK)//Nak Received
+                                            if (QirespFSK.msgType == MsgType.ACK)//Ack Received
                                             {
                                                 FskresponseResult = true;
                                                 SRQFskPacketValidation.UpdateTestResult(TestResult.PASS);
