@@ -521,9 +521,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    // Any result other than NotApplicable or Pass, such as a run that was never
-                    // executed, is marked NotTested.
-                    testObj.TestResultObject.TestResult = TestResult.NotTested;
+                    // An NA result (set by ExecuteTestcase for a power profile the case does
+                    // not apply to) is kept, and the method returns false without checking.
+                    testObj.TestResultObject.TestResult = TestResult.NA;
                     return false;
                 }
                 return result;
