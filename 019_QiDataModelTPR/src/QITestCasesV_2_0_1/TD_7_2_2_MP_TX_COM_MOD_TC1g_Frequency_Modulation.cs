@@ -305,14 +305,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 QIMsg msgSrqrpr = ObjComm.objhelper.GetExpectedQIMessage(objQIPhaseControl.qIMsgs, MsgType.COMPLIANCE_DATA_TEKSCOPE, MsgDecodedEnum.COMPLIANCE_TEST, Convert.ToInt32(ComplianceSubtestEnum.Rpr));
                                 if (msgSrqrpr != null)
                                 {
-                                    // Checks the fields of the rpr request against fixed expected
+                                    // Checks the fields of the fsk request against fixed expected
                                     // values and writes the outcome into fskresult before the
                                     // response is looked at.
-                                    ObjComm.objhelper.VerifySpecificRequest_V2_0(fskresult, msgSrqrpr, 3, -1, 3, 0, 0);
+                                    ObjComm.objhelper.VerifySpecificRequest_V2_0(fskresult, msgSrqfsk, 3, -1, 3, 0, 0);
 
 
                                     // Find response of Srq/fsk data packet from Calibration phase
-                                    QIMsg msgfskResponse = ObjComm.objhelper.GetQImessageResponse(objQIPhaseControl.qIMsgs, msgSrqrpr, MsgDecodedEnum.COMPLIANCE_DATA_RESPONSE);
+                                    QIMsg msgfskResponse = ObjComm.objhelper.GetQImessageResponse(objQIPhaseControl.qIMsgs, msgSrqfsk, MsgDecodedEnum.COMPLIANCE_DATA_RESPONSE);
                                     if (msgfskResponse != null)
                                     {
                                         // Only an RP_ACK response counts as support for the
