@@ -50,7 +50,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             // The test details must be handed over before the run, because the wrapped case reads
             // its own testCase and not this wrapper's.
             reflectionTestObj.testCase = testObj;
-            reflectionTestObj.ExecuteTestcase();
+            Result = reflectionTestObj.ExecuteTestcase();
             // Replaces the empty list made in the constructor with the one the wrapped case
             // exposes after its run.
             _qivalidation = reflectionTestObj.qIvalidationhelpers;
@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         public bool ValidateTest()
         {
             bool Result = false;
-            reflectionTestObj.ValidateTest();
+            Result = reflectionTestObj.ValidateTest();
             return Result;
         }
     }
