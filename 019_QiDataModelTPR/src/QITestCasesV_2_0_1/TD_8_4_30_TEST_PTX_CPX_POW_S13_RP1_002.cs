@@ -298,10 +298,11 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
          }
          catch (Exception ex)
          {
-            // An exception is only logged; the sub-results already added stay as they are and the
-            // method still returns false.
+            // An exception is logged and marks the overall result as failed; the sub-results
+            // already added stay as they are and the method still returns false.
             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ExceptionType
             , testCase.TestId.ToString() + "--> ValidateTest()" + ex.ToString());
+            qITest.UpdateTestResult(TestResult.FAIL);
          }
 
          return _IsSuccessTest;
