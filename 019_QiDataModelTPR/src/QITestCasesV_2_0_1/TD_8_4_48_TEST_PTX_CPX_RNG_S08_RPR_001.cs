@@ -39,7 +39,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
             #region Test Case
             reflectionTestObj.testCase = this.testObj;
-            reflectionTestObj.ExecuteTestcase();
+            _ret = reflectionTestObj.ExecuteTestcase();
             this._qivalidation = reflectionTestObj.qIvalidationhelpers;
             #endregion
 
@@ -58,7 +58,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         {
             bool _ret = false;
 
-            reflectionTestObj.ValidateTest();
+            _ret = reflectionTestObj.ValidateTest();
 
 
             return _ret;
