@@ -45,7 +45,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             // The test details are copied to the delegate at call time, so testCase must be set
             // before this runs.
             reflectionTestObj.testCase = testObj;
-            reflectionTestObj.ExecuteTestcase();
+            boolRes = reflectionTestObj.ExecuteTestcase();
             // This replaces the list built in the constructor with the delegate's list, so callers
             // must read qIvalidationhelpers only after execution.
             _qivalidation = reflectionTestObj.qIvalidationhelpers;
@@ -55,7 +55,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         public bool ValidateTest()
         {
             var boolRes = false;
-            reflectionTestObj.ValidateTest();
+            boolRes = reflectionTestObj.ValidateTest();
             return boolRes;
         }
     }
