@@ -209,9 +209,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     m_DigestResult.UpdateTestDesc($"Slot Returned Mask in DIGESTS message is not updated as 1");
                                 }
                             }
-                            // This check runs after the returned mask check and overwrites its
-                            // result and description, so the populated mask alone decides the
-                            // final verdict.
+                            // This check runs after the returned mask check. A FAIL set there
+                            // stays, because UpdateTestResult keeps FAIL, and each check adds its
+                            // own line to the description.
                             if (slotPopulatedMask != null)
                             {
                                 //checking bit 0 value is 1
