@@ -160,9 +160,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         var AuthenticationMsgType_off = GET_CERT_RESP != null ? ObjComm.objhelper.GetQIdecodedElement(GET_CERT_RESP.msgElements, MsgDecodedEnum.Certificate_Octets) : null;
                         if (AuthenticationMsgType_off != null)
                         {
-                            // Reads PayloadBytes[0] and [1]; with fewer than two bytes the indexer
-                            // throws, and the catch logs it without adding this sub-result.
-                            if ((AuthenticationMsgType_off.PayloadBytes[0] == 0x30 && AuthenticationMsgType_off.PayloadBytes[1] == 0x82) || (AuthenticationMsgType_off.PayloadBytes[0] == 0x31 && AuthenticationMsgType_off.PayloadBytes[1] == 0x82))
+                            // Reads PayloadBytes[0] and [1]; with fewer than two bytes the response
+                            // is reported as a failure.
+                            if (AuthenticationMsgType_off.PayloadBytes.Count() >= 2 && ((AuthenticationMsgType_off.PayloadBytes[0] == 0x30 && AuthenticationMsgType_off.PayloadBytes[1] == 0x82) || (AuthenticationMsgType_off.PayloadBytes[0] == 0x31 && AuthenticationMsgType_off.PayloadBytes[1] == 0x82)))
                             {
                                 TestResultObject1.UpdateTestResult(TestResult.PASS);
                                 TestResultObject1.UpdateTestDesc("Certificate response contains requested part of product unit certificate");
@@ -200,7 +200,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
 
             }
-            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + ex); }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + ex);
+                TestResultObject1.UpdateTestResult(TestResult.BSUT_ERROR);
+                TestResultObject1.UpdateTestDesc("Could not validate GET CERTIFICATE messages, verify setup and rerun");
+                qITest.AddTest(TestResultObject1);
+            }
             return returnval;
         }
 
