@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             qITestRes.UpdateTestDesc("PTx initiated Error response for GET_DIGESTS");
                             qITest.AddTest(qITestRes);
 
-                            // Marked PASS in advance, then overwritten by each check below.
+                            // Marked PASS in advance, then set to FAIL by any failing check below.
                             qITestErroe.UpdateTestResult(TestResult.PASS);
                             // Payload[0] is the header byte. This throws if the payload is empty,
                             // and the exception is caught below.
@@ -169,13 +169,11 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 qITestErroe.TestResult = TestResult.FAIL;
                                 qITestErroe.UpdateTestDesc("Authentication Message header not set to 0x17");
                             }
-                            // The checks run in sequence and each one overwrites TestResult and
-                            // the description. The last check, error data, decides the final
-                            // result. For example, a wrong header followed by correct code and
-                            // data still ends as PASS with the text "Error data set to 0x01".
+                            // The checks run in sequence and each adds its line to the
+                            // description. A passing check leaves TestResult as it is, so any
+                            // failing check decides the final result.
                             if(firstAuthreceived.msgElements.GetMsgElement( MsgDecodedEnum.Error_Code).DecodedVal == 0x02)
                             {
-                                qITestErroe.TestResult = TestResult.PASS;
                                 qITestErroe.UpdateTestDesc("Error code set to 0x02");
                             }
                             else
@@ -185,7 +183,6 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             if (firstAuthreceived.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 0x01)
                             {
-                                qITestErroe.TestResult = TestResult.PASS;
                                 qITestErroe.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
