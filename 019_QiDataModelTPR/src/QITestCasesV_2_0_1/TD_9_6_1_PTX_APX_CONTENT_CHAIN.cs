@@ -210,8 +210,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // at the root hash.
                         ptx_certRawdata.Dequeue();
                         ptx_certRawdata.Dequeue();
-                        // Returns an empty list if fewer than 32 bytes remain, so compareRootHash
-                        // then indexes past the end; the catch logs that exception.
+                        // Returns an empty list if fewer than 32 bytes remain, which
+                        // compareRootHash reports as FAIL.
                         List<byte> ptx_CertChainRootHash = DequeCertainBytes(ptx_certRawdata, 32);
                         SHA256 sha256 = SHA256.Create();
                         compareRootHash(subtest_9_6_2_2, ptx_CertChainRootHash, rootCertHash_Cts.ToList());
@@ -257,6 +257,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
         private void compareRootHash(QITestResult qitest, List<byte> ChainRootHash, List<byte> RootCA)
         {
+            if (ChainRootHash.Count < RootCA.Count)
+            {
+                qitest.UpdateTestResult(TestResult.FAIL);
+                qitest.UpdateTestDesc("Root Certificate Hash in the chain is shorter than expected");
+                return;
+            }
             // Stops at the first differing byte. Pass is set once per matching byte, so a full
             // match ends on Pass.
             for (int i = 0; i < RootCA.Count; i++)
