@@ -188,10 +188,11 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         ObjComm.objhelper.validateAuthenticationCertificateFields(subtest_9_6_2_1, ptx_ManuCA, ptx_ProdCA);
                         //Get_Certificate assersion msg info
-                        certificateChain = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type._128 && x.dStartTime > certificateChain.dStartTime);
+                        AssersionMsg nextChain = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type._128 && x.dStartTime > certificateChain.dStartTime);
+                        if (nextChain != null) certificateChain = nextChain;
 
                         // A failed assertion overrides any result from the field validation above.
-                        if (certificateChain.AuthStat == Auth_Status.Fail)
+                        if (nextChain?.AuthStat == Auth_Status.Fail)
                         {
                             subtest_9_6_2_1.UpdateTestResult(TestResult.FAIL);
                             subtest_9_6_2_1.UpdateTestDesc("Failed to validate manufacturer certificate against WPC production root CA certificate");
