@@ -216,11 +216,10 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                             if(QIdata != null)
                             {
-                                // These two raw bytes are decoded as UTF-8, while leafPTMC comes
-                                // from four bytes, so the two strings match only when their
-                                // decoded forms are equal.
+                                // These two raw bytes are written as four hexadecimal characters,
+                                // the same form as the four-character leafPTMC.
                                 byte[] PTMC = { QIdata.PktByteList[2], QIdata.PktByteList[3] };
-                                pTMCintestcase = System.Text.Encoding.UTF8.GetString(PTMC);
+                                pTMCintestcase = PTMC[0].ToString("X2") + PTMC[1].ToString("X2");
                             }
                             else if (QIHelper.IsGetCapsValUpdated)
                             {
