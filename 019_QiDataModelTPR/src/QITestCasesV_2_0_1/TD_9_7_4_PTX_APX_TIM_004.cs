@@ -241,8 +241,16 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                             // The first authentication identification message after ADC_End marks
                             // the start of the response.
-                            QIMsg u16_BlockType = iValidMsgs.Find(x => x.dStartTime > AdcEnd.dStartTime && 
+                            QIMsg u16_BlockType = iValidMsgs.Find(x => AdcEnd != null && x.dStartTime > AdcEnd.dStartTime && 
                                     x.msgType == AppFrameWork.MsgType.AuthidentificationMsg);
+
+                            if (AdcEnd == null || u16_BlockType == null)
+                            {
+                                qITestcase2.UpdateTestResult(TestResult.INCOMPLETE);
+                                qITestcase2.UpdateTestDesc("ADC_End or the DIGESTS response was not found");
+                                qITest.AddTest(qITestcase2);
+                                return bExitFlag;
+                            }
 
 
                             // The value is in seconds. For example, an ADC_End stop at 5.000 and a
