@@ -219,11 +219,18 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         // The message type matched here is MPP_ADC_END in MPP mode and the
                         // authentication packet type otherwise, and its second element must decode
-                        // to 3. If no message matches, AdcEnd is null, and the exception that
-                        // follows is only logged.
+                        // to 3. If no message matches, AdcEnd is null, and the timing sub-test is
+                        // reported as unable-to-test.
                         AppFrameWork.QIMsg AdcEnd = msgs.Find(x => x.msgType == Msgtype && x.iMsgElements[1].DecodedVal == 3);
 
-                        AppFrameWork.QIMsg auth_req = msgs.Find(x => x.dStartTime > AdcEnd.dStartTime && x.msgType ==  MsgType.AUTH_REQ);  // Auth_req msg
+                        AppFrameWork.QIMsg auth_req = AdcEnd == null ? null : msgs.Find(x => x.dStartTime > AdcEnd.dStartTime && x.msgType ==  MsgType.AUTH_REQ);  // Auth_req msg
+                        if (AdcEnd == null || auth_req == null)
+                        {
+                            ChallengeAuthReady.UpdateTestResult(TestResult.unabletotest);
+                            ChallengeAuthReady.UpdateTestDesc("Could not find the messages needed to measure t_ChallengeAuthReady");
+                            qITest.AddTest(ChallengeAuthReady);
+                            return isAbort;
+                        }
 
 
                         // This is the gap from the end of AdcEnd to the start of AUTH_REQ, in the
