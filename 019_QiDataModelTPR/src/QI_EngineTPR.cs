@@ -992,11 +992,11 @@ namespace QiDataModelTPR
                 {
                     foreach (var test in CommonHelper.AllMoiTestList[moiEnum])
                     {
+                        isNotaddedToResultsKeeper = true;
                         for (var i = 0; i < CommonHelper.resultsKeeper.Count; i++)
                         {
-                            // The flag is set on every iteration and cleared only on a match. With
-                            // an empty resultsKeeper it stays false, so nothing is added and the
-                            // first run adds no entries here.
+                            // The flag is set before the scan and cleared only on a match. With
+                            // an empty resultsKeeper it stays true, so the test is added below.
                             isNotaddedToResultsKeeper = true;
                             if (CommonHelper.resultsKeeper[i].updatedTestCaseDetails.TestCaseEnum == test.TestCaseEnum)
                             {
@@ -1130,10 +1130,12 @@ namespace QiDataModelTPR
                         CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP_V2_2) || CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP_V2_2_1) ||
                         CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP_V2_3_0) || CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP_V2_3_1))
                     {
-                        // This checks the list for the current QIAppmode, not the key that
-                        // matched. If QIAppmode is not one of the listed keys, the indexer throws
-                        // and the catch skips execution.
-                        isvalidate = CheckOCPTestcases(CommonHelper.AllMoiTestList[LordeLix.QIHelper.QIAppmode]);
+                        // This checks the tests of every MPP key present in the list.
+                        isvalidate = CheckOCPTestcases(CommonHelper.AllMoiTestList
+                            .Where(kv => kv.Key == QIAppMode.MPP || kv.Key == QIAppMode.MPP_V2_1 ||
+                                         kv.Key == QIAppMode.MPP_V2_2 || kv.Key == QIAppMode.MPP_V2_2_1 ||
+                                         kv.Key == QIAppMode.MPP_V2_3_0 || kv.Key == QIAppMode.MPP_V2_3_1)
+                            .SelectMany(kv => kv.Value).ToList());
                     }
 
                     var isapppowerförmode = LordeLix.QIHelper.IsAPPPowerProfile();
