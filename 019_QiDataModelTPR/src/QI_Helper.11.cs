@@ -538,7 +538,7 @@ namespace QiDataModelTPR
                             }
                         }
                         else
-                            i--;
+                            continue;
                     }
                 }
             }
@@ -577,7 +577,7 @@ namespace QiDataModelTPR
                     }
                 }
                 else
-                    i--;
+                    continue;
             }
             return result;
 
