@@ -234,12 +234,13 @@ namespace QiDataModelTPR
             int pref_Frequency = -1, int Freq_Mask = -1, int Vrect = -1, int Alpha0_Rx = -1, int Alpha1_Rx = -1, int AlphaKth_Rx = -1, int MsgRsvd = -1)
         {
             int aRet = -1;
+            bool fieldFailed = false;
             // A null message leaves testobj untouched.
             if (qIMsg != null)
             {
                 // Each field is checked only when its expected value is zero or more; -1 means
-                // "skip". Every checked field writes its own description, and the result reflects
-                // the last field checked, so a later pass overwrites an earlier failure's result.
+                // "skip". Every checked field writes its own description, and once any checked
+                // field fails the result stays failed even if a later field passes.
                 if (XIDSelector >= 0)
                 {
                     var decElement = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.XID_Selector);
@@ -254,6 +255,7 @@ namespace QiDataModelTPR
                         // the observed value blank in the description.
                         testobj.UpdateTestResult(TestResult.TestCaseFailed);
                         testobj.UpdateTestDesc("Tester initiated invalid XID Selector field in Extended Identification message, Tester set XID Selector field is " + decElement?.ParamValue + ", expected : " + XIDSelector, -1);
+                        fieldFailed = true;
                     }
                 }
                 if (Restricted >= 0)
@@ -268,6 +270,7 @@ namespace QiDataModelTPR
                     {
                         testobj.UpdateTestResult(TestResult.TestCaseFailed);
                         testobj.UpdateTestDesc("Tester initiated invalid Restricted field in Extended Identification message, Tester set Restricted field is " + decElement?.ParamValue + ", expected : " + Restricted, -1);
+                        fieldFailed = true;
                     }
                 }
                 if (Chime >= 0)
@@ -282,6 +285,7 @@ namespace QiDataModelTPR
                     {
                         testobj.UpdateTestResult(TestResult.TestCaseFailed);
                         testobj.UpdateTestDesc("Tester initiated invalid Chime field in Extended Identification message, Tester set Chime field is " + decElement?.ParamValue + ", expected : " + Chime, -1);
+                        fieldFailed = true;
                     }
                 }
                 if (Reserved_Byte1_b4 >= 0)
@@ -296,6 +300,7 @@ namespace QiDataModelTPR
                     {
                         testobj.UpdateTestResult(TestResult.TestCaseFailed);
                         testobj.UpdateTestDesc("Tester initiated invalid Reserved field in Extended Identification message, Tester set Reserved field is " + decElement?.ParamValue + ", expected : " + Reserved_Byte1_b4, -1);
+                        fieldFailed = true;
                     }
                 }
                 if (FamilyCollection >= 0)
@@ -310,6 +315,7 @@ namespace QiDataModelTPR
                     {
                         testobj.UpdateTestResult(TestResult.TestCaseFailed);
                         testobj.UpdateTestDesc("Tester initiated invalid Family Collection field in Extended Identification message, Tester set Family Collection field is " + decElement?.ParamValue + ", expected : " + FamilyCollection, -1);
+                        fieldFailed = true;
                     }
                 }
                 if (pref_Frequency >= 0)
@@ -324,6 +330,7 @@ namespace QiDataModelTPR
                     {
                         testobj.UpdateTestResult(TestResult.TestCaseFailed);
                         testobj.UpdateTestDesc("Tester initiated invalid Preferred Frequency field in Extended Identification message, Tester set Preferred Frequency field is " + decElement?.ParamValue + ", expected : " + pref_Frequency, -1);
+                        fieldFailed = true;
                     }
                 }
                 if (Freq_Mask >= 0)
@@ -338,6 +345,7 @@ namespace QiDataModelTPR
                     {
                         testobj.UpdateTestResult(TestResult.TestCaseFailed);
                         testobj.UpdateTestDesc("Tester initiated invalid Frequency Mask  field in Extended Identification message, Tester set Frequency Mask field is " + decElement?.ParamValue + ", expected : " + Freq_Mask, -1);
+                        fieldFailed = true;
                     }
                 }
                 if (Vrect >= 0)
@@ -352,6 +360,7 @@ namespace QiDataModelTPR
                     {
                         testobj.UpdateTestResult(TestResult.TestCaseFailed);
                         testobj.UpdateTestDesc("Tester initiated invalid VRECT field in Extended Identification message, Tester set VRECT field is " + decElement?.ParamValue + ", expected : " + Vrect, -1);
+                        fieldFailed = true;
                     }
                 }
                 if (Alpha0_Rx >= 0)
@@ -366,6 +375,7 @@ namespace QiDataModelTPR
                     {
                         testobj.UpdateTestResult(TestResult.TestCaseFailed);
                         testobj.UpdateTestDesc("Tester initiated invalid Alpha0 Rx field in Extended Identification message, Tester set Alpha0 Rx field is " + decElement?.ParamValue + ", expected : " + Alpha0_Rx, -1);
+                        fieldFailed = true;
                     }
                 }
                 if (Alpha1_Rx >= 0)
@@ -380,6 +390,7 @@ namespace QiDataModelTPR
                     {
                         testobj.UpdateTestResult(TestResult.TestCaseFailed);
                         testobj.UpdateTestDesc("Tester initiated invalid Alpha1 Rx field in Extended Identification message, Tester set Alpha1 Rx field is " + decElement?.ParamValue + ", expected : " + Alpha1_Rx, -1);
+                        fieldFailed = true;
                     }
                 }
                 if (AlphaKth_Rx >= 0)
@@ -394,8 +405,13 @@ namespace QiDataModelTPR
                     {
                         testobj.UpdateTestResult(TestResult.TestCaseFailed);
                         testobj.UpdateTestDesc("Tester initiated invalid Alpha-Kth Rx field in Extended Identification message, Tester set Alpha-Kth Rx field is " + decElement?.ParamValue + ", expected : " + AlphaKth_Rx, -1);
+                        fieldFailed = true;
                     }
                 }
+            }
+            if (fieldFailed)
+            {
+                testobj.UpdateTestResult(TestResult.TestCaseFailed);
             }
             return aRet;
         }
