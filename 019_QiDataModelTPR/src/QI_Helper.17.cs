@@ -41,8 +41,7 @@ namespace QiDataModelTPR
         public static List<QIPhaseControl> GetQIsubTestPhases(QIvalidationhelper qIPhase = null)
         {
             // With no argument, this reads the latest captured messages. It can still be null
-            // after that, and the calls from the clear-fault tap onward use qIPhase without a null
-            // check.
+            // after that, in which case the list is returned before the clear-fault tap.
             if (qIPhase == null)
                 qIPhase = FWAppObj.FWHost.PacketDataManager.GetLatestqimsgs();
 
@@ -59,6 +58,9 @@ namespace QiDataModelTPR
                 if (qIPhase.CompSubtestEnum == ComplianceSubtestEnum.GlobalStatus)
                     subphases.AddRange(GetGSSubTestPhases(qIPhase));
             }
+
+            if (qIPhase == null)
+                return subphases;
 
             // The phases from here on are added for every subtest, so the list order is subtest
             // phases, then clear fault, then the fixed message groups.
@@ -150,10 +152,10 @@ namespace QiDataModelTPR
         {
             FWAppObj.FWHost.LogME("Get Last Valid Message of the  MessageType " +
                 msgType + " With DecodedEnum " + decodeEn, MsgLevel.detail_level, "GetLastValidMessage", 0);
-            // This throws if there are no latest messages. It filters by type first, then returns
+            // This returns null if there are no latest messages. It filters by type first, then returns
             // the first match on the decoded enum, not the last one.
-            List<iMsg> iMsgs = FWAppObj.FWHost.PacketDataManager.GetLatestqimsgs().qIMsgs.FindAll(x => x.msgType == msgType).ToList<iMsg>();
-            if (iMsgs.Count > 0)
+            List<iMsg> iMsgs = FWAppObj.FWHost.PacketDataManager.GetLatestqimsgs()?.qIMsgs.FindAll(x => x.msgType == msgType).ToList<iMsg>();
+            if (iMsgs != null && iMsgs.Count > 0)
             {
                 return iMsgs.Find(x => x.msgDecoded == decodeEn);
             }
