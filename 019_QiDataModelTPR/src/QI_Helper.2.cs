@@ -312,7 +312,7 @@ namespace QiDataModelTPR
                 }
 
                 double dcrossstoptime = FWAppObj.FWHost.RTDataManager.GetTimeForTicks((long)lcrossstoptime);
-                dcrossstoptime = dcrossstoptime + stopmsg.dStopTime;
+                dcrossstoptime = (stopmsg.dStopTime + 0.1) - dcrossstoptime;
 
                 // Math.Abs keeps the result non-negative even when the two crossing times come out
                 // in reverse order.
