@@ -378,8 +378,9 @@ namespace QiDataModelTPR
                 {
                     for (int i = 0, j = 0; i < qIMsgslist.Count; i++)
                     {
-                        // The scan stops once fewer than Qimsgtype.Count positions remain from i
-                        // onward. When it stops, any partial run collected so far is returned.
+                        // The scan stops when exactly Qimsgtype.Count positions remain from i
+                        // onward, before they are checked, so a run that starts there is never
+                        // found. When it stops, any partial run collected so far is returned.
                         if (i == (qIMsgslist.Count - (Qimsgtype.Count)))
                         {
                             return retList;
@@ -499,10 +500,9 @@ namespace QiDataModelTPR
                     List<MsgType> missingmsgs = new();
                     tempList = GetQImsgSequencefromList(qIMsgslist, expectedmsgs, out missingmsgs, i);//Finding the required element in the list
                     i++;
-                    // Empty results are skipped, so lists holds only found occurrences. Partial
-                    // tail matches are added too, and every kept list needs at least two elements
-                    // for the [1] access.
-                    if (tempList.Count > 0) lists.Add(tempList);
+                    // Only full occurrences are kept; a shorter tail match at the end of the
+                    // list is skipped, so every kept list has the [1] element read below.
+                    if (tempList.Count == expectedmsgs.Count) lists.Add(tempList);
 
                 } while (i <= 2);
                 if (lists.Count > 2)
@@ -550,19 +550,19 @@ namespace QiDataModelTPR
                 } while (i <= 2);
                 if (lists.Count > 2)
                 {
-                    // Indexing by expectedmsgs.Count − 1 assumes each occurrence is full length. A
-                    // shorter tail match throws here, and the exception is logged.
-                    double list1penu = lists[0][expectedmsgs.Count - 1].dStartTime - lists[0][0].dStartTime;
-                    double list2penu = lists[1][expectedmsgs.Count - 1].dStartTime - lists[1][0].dStartTime;
-                    double list3penu = lists[2][expectedmsgs.Count - 1].dStartTime - lists[2][0].dStartTime;
+                    // Each occurrence is indexed by its own last element, so a shorter tail match
+                    // is measured over the messages it holds.
+                    double list1penu = lists[0][lists[0].Count - 1].dStartTime - lists[0][0].dStartTime;
+                    double list2penu = lists[1][lists[1].Count - 1].dStartTime - lists[1][0].dStartTime;
+                    double list3penu = lists[2][lists[2].Count - 1].dStartTime - lists[2][0].dStartTime;
                     retList = (list1penu > list2penu) ? (list1penu > list3penu ? lists[0] : lists[2]) : (list2penu > list3penu ? lists[1] : lists[2]);
                 }
                 else
                 {
                     if (lists.Count > 1)
                     {
-                        double list1penu = lists[0][expectedmsgs.Count - 1].dStartTime - lists[0][0].dStartTime;
-                        double list2penu = lists[1][expectedmsgs.Count - 1].dStartTime - lists[1][0].dStartTime;
+                        double list1penu = lists[0][lists[0].Count - 1].dStartTime - lists[0][0].dStartTime;
+                        double list2penu = lists[1][lists[1].Count - 1].dStartTime - lists[1][0].dStartTime;
                         retList = (list1penu > list2penu ? lists[0] : lists[1]);
                     }
                     else if (lists.Count > 0) retList = lists[0];
@@ -590,7 +590,7 @@ namespace QiDataModelTPR
                     List<MsgType> missingmsgs = new();
                     tempList = GetQImsgSequencefromList(qIMsgslist, expectedmsgs, out missingmsgs, i);//Finding the required element in the list
                     i++;
-                    if (tempList.Count > 0) lists.Add(tempList);
+                    if (tempList.Count == expectedmsgs.Count) lists.Add(tempList);
 
                 } while (i <= 2);
                 if (lists.Count > 2)
@@ -790,9 +790,16 @@ namespace QiDataModelTPR
                 else
                 {
                     // Setting -1 lets the loop's j++ restart matching at 0. The mismatched phase
-                    // is not retried as the start of a new run.
+                    // is retried as the start of a new run.
                     j = -1;
                     tempPhaselist.Clear();
+                    if (qIPhases_All[i].phaseType == expectedPhases[0])
+                    {
+                        tempPhaselist.Add(qIPhases_All[i]);
+                        j = 0;
+                        if (tempPhaselist.Count == expectedPhases.Count)
+                            return tempPhaselist;
+                    }
                 }
             }
             return tempPhaselist;
