@@ -587,14 +587,13 @@ namespace QiDataModelTPR
             int ikind = 0;
             if (iPTCstartindex >= 0)
             {
-                // The first Power Transfer index must be strictly greater than the number of
-                // expected phases, so a sequence that starts at index 0 is reported as an improper
-                // sequence.
-                if (0 < (iPTCstartindex - PhaseTypes.Count) && ((iPTCstartindex - PhaseTypes.Count) < qIphases.Count))
+                // The first Power Transfer index must leave room for all the expected phases
+                // before it, so a sequence that starts at index 0 is accepted.
+                if (0 <= (iPTCstartindex + 1 - PhaseTypes.Count) && ((iPTCstartindex - PhaseTypes.Count) < qIphases.Count))
                 {
                     // The walk runs backwards from the Power Transfer phase and compares each
-                    // phase with the expected list read from its end; index 0 is never visited.
-                    for (int i = iPTCstartindex; i > 0; i--)
+                    // phase with the expected list read from its end; index 0 is included.
+                    for (int i = iPTCstartindex; i >= 0; i--)
                     {
                         ikind++;
                         if (qIphases[i].PhaseType != PhaseTypes[PhaseTypes.Count - ikind])
