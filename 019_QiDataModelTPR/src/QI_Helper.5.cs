@@ -130,8 +130,8 @@ namespace QiDataModelTPR
 
         /// <summary>
         /// Keeps asking GetExpectedQIphase for the next candidate until one holds a packet that
-        /// meets the crossover-voltage check. If none does, the last candidate tried is returned,
-        /// not null.
+        /// meets the crossover-voltage check. If none does, the last candidate tried or null is
+        /// returned.
         /// </summary>
         public QIPhaseControl GetExpectedQIphasewithCrossOverVoltage(List<QIPhaseControl> qIPhases, Phase_Type expectedPhase, int iIndex , int expectednumberofPackets, MsgType ExpectedmsginPhase, double dtimeinterval = 0, double dexpectedvolt = -1, MeasurementChannels reqChannel = MeasurementChannels.HP_VOUT)
         {
@@ -156,9 +156,9 @@ namespace QiDataModelTPR
                     {
                         if (expectedQIPhase != null)
                         {
-                            // The next search starts at the failed candidate's index; the loop
-                            // counter only caps the number of attempts.
-                            iStartIndex = expectedQIPhase.index;
+                            // The next search starts just after the failed candidate's index; the
+                            // loop counter only caps the number of attempts.
+                            iStartIndex = expectedQIPhase.index + 1;
                         }
 
                     }
