@@ -142,6 +142,7 @@ namespace QiDataModelTPR
                 // a reply means a device failure, and a reply is judged by its type.
                 if (qIMsg != null)
                 {
+                    qIMsgresp = GetQImessageResponse(qIPhase.qIMsgs, qIMsg, MsgDecodedEnum.RequestPower);
                     if (qIMsgresp != null)
                     {
                         // Packet index and timing come from the reply when there is one, and from
@@ -385,7 +386,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated Change count field, Tester set field :" + CRC_Element.ParamValue + " Expected:" + count_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated Change count field, Tester set field :" + CRC_Element?.ParamValue + " Expected:" + count_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
                     }
@@ -407,7 +408,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + Count_Element.ParamValue + " Expected:" + Reserved_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + Count_Element?.ParamValue + " Expected:" + Reserved_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
 
@@ -422,7 +423,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated Requested Load Power field, Tester set field :" + PvbexLevel_Element.ParamValue + " Expected:" + PlimitVbofex_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated Requested Load Power field, Tester set field :" + PvbexLevel_Element?.ParamValue + " Expected:" + PlimitVbofex_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
                     }
@@ -443,7 +444,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated Received Power field, Tester set field :" + PLoad_Element.ParamValue + " Expected:" + reservedField_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated Received Power field, Tester set field :" + PLoad_Element?.ParamValue + " Expected:" + reservedField_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
                     }
@@ -469,7 +470,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + Reserved_Element.ParamValue + " Expected:" + Reserved_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + Reserved_Element?.ParamValue + " Expected:" + Reserved_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
                         if (N_No_of_cycles >= 0)
@@ -483,7 +484,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated Ncycles field, Tester set field :" + N_Element.ParamValue + " Expected:" + N_No_of_cycles.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated Ncycles field, Tester set field :" + N_Element?.ParamValue + " Expected:" + N_No_of_cycles.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
                         if (polarity >= 0)
@@ -497,7 +498,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated polarity field, Tester set field :" + Polarity_Element.ParamValue + " Expected:" + polarity.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated polarity field, Tester set field :" + Polarity_Element?.ParamValue + " Expected:" + polarity.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
 
@@ -512,7 +513,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated depth field, Tester set field :" + LimitPeriod_Element.ParamValue + " Expected:" + limitPeriod.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated depth field, Tester set field :" + LimitPeriod_Element?.ParamValue + " Expected:" + limitPeriod.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
                     }
@@ -534,7 +535,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + Reserved_Element.ParamValue + " Expected:" + Reserved_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + Reserved_Element?.ParamValue + " Expected:" + Reserved_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
                         if (NewReference_ >= 0)
@@ -548,7 +549,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated New Reference Power field, Tester set field :" + Reserved_Element.ParamValue + " Expected:" + NewReference_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated New Reference Power field, Tester set field :" + Reserved_Element?.ParamValue + " Expected:" + NewReference_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
                     }
@@ -571,7 +572,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + Reserved_Element.ParamValue + " Expected:" + N_NewReference_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + Reserved_Element?.ParamValue + " Expected:" + N_NewReference_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
 
@@ -586,7 +587,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated Re-Ping field, Tester set field :" + RePingBit_Element.ParamValue + " Expected:" + RePing_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated Re-Ping field, Tester set field :" + RePingBit_Element?.ParamValue + " Expected:" + RePing_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
                     }
@@ -607,7 +608,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + Reserved_Element.ParamValue + " Expected:" + void_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + Reserved_Element?.ParamValue + " Expected:" + void_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
                     }
@@ -628,7 +629,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated Power_Control_Hold_Off_Time field, Tester set field :" + TSRQstillValid_Element.ParamValue + " Expected :" + Power_Control_Hold_Off_Time_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated Power_Control_Hold_Off_Time field, Tester set field :" + TSRQstillValid_Element?.ParamValue + " Expected :" + Power_Control_Hold_Off_Time_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
                     }
@@ -649,7 +650,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + Reserved256_Element.ParamValue + " Expected:" + Reserved_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + Reserved256_Element?.ParamValue + " Expected:" + Reserved_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
                     }
@@ -671,7 +672,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 testobj.UpdateTestResult(TestResult.FAIL);
-                                testobj.UpdateTestDesc("Tester initiated Proprietary field, Tester set field :" + Proprietary_Element.ParamValue + " Expected:" + Proprietary_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
+                                testobj.UpdateTestDesc("Tester initiated Proprietary field, Tester set field :" + Proprietary_Element?.ParamValue + " Expected:" + Proprietary_.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING),-1);
                             }
                         }
                     }
