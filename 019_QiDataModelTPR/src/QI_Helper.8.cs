@@ -627,13 +627,13 @@ namespace QiDataModelTPR
                 {
                     QIMsgElement Guarenteedpow = GetQIdecodedElement(signalStrengthSRQQIMsg.iMsgElements, MsgDecodedEnum.SRQ_GuaranteedPower);
                     // The ?. operators let a missing element count as a mismatch. The description
-                    // below still dereferences both elements, so each one must be present.
+                    // below leaves the value of a missing element empty.
                     if (Guarenteedpow?.DecodedVal != PowerTransrequirementhigh?.DecodedVal)
                         testResult.UpdateTestResult(TestResult.Info);
                     else
                         testResult.UpdateTestResult(TestResult.PASS);
 
-                    testResult.UpdateTestDesc($"{(Isnegpowcheck ? "Guaranteed Power value = " + Guarenteedpow.DecodedVal.ToString("0.#") + " and Negotiable Power value = " + PowerTransrequirementhigh.DecodedVal.ToString("0.#") : "Guaranteed Power value = " + Guarenteedpow.DecodedVal.ToString("0.#") + " and Potential Power value = " + PowerTransrequirementhigh.DecodedVal.ToString("0.#"))}");
+                    testResult.UpdateTestDesc($"{(Isnegpowcheck ? "Guaranteed Power value = " + Guarenteedpow?.DecodedVal.ToString("0.#") + " and Negotiable Power value = " + PowerTransrequirementhigh?.DecodedVal.ToString("0.#") : "Guaranteed Power value = " + Guarenteedpow?.DecodedVal.ToString("0.#") + " and Potential Power value = " + PowerTransrequirementhigh?.DecodedVal.ToString("0.#"))}");
 
                     CommonHelper.Map_TestResult_Index_Timing(testResult, signalStrengthSRQQIMsg.GlobalPktIndex, signalStrengthSRQQIMsg.dStartTime, signalStrengthSRQQIMsg.dStopTime);
                 }
