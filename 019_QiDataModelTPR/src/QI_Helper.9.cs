@@ -43,7 +43,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid Ext field in Identification message, Tester set Extension field is " + ele.ParamValue.ToString() + ", expected : " + Extfield.ToString(), -1);
+                        testobj.UpdateTestDesc("Tester initiated invalid Ext field in Identification message, Tester set Extension field is " + ele?.ParamValue.ToString() + ", expected : " + Extfield.ToString(), -1);
                     }
                 }
                 if (MajorVersionField >=0)
@@ -58,7 +58,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid Major Version field in Identification message, Tester set Major version field is " + ele.ParamValue.ToString() + ", expected : " + MajorVersionField.ToString(), -1);
+                        testobj.UpdateTestDesc("Tester initiated invalid Major Version field in Identification message, Tester set Major version field is " + ele?.ParamValue.ToString() + ", expected : " + MajorVersionField.ToString(), -1);
                     }
                 }
                 if (MinorVersionField >=0)
@@ -73,7 +73,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid Minor Version field in Identification message, Tester set Minor version field is " + ele.ParamValue.ToString() + ", expected : " + MinorVersionField.ToString(), -1);
+                        testobj.UpdateTestDesc("Tester initiated invalid Minor Version field in Identification message, Tester set Minor version field is " + ele?.ParamValue.ToString() + ", expected : " + MinorVersionField.ToString(), -1);
                     }
                 }
 
@@ -101,7 +101,7 @@ namespace QiDataModelTPR
                         testobj.UpdateTestResult(TestResult.FAIL);
                         // PadLeft pads with spaces, not zeros. A decoded 0x1A is recorded as "0x
                         // 1A", and an expected 0x1234 stays "0x1234".
-                        testobj.UpdateTestDesc("Tester initiated invalid PRMC field in Identification message, Tester set PRMC field is 0x" + ele.ParamValue.ToString("X").ToUpper().PadLeft(4) + ", expected : 0x" + uiPRMCcode.ToString("X").ToUpper().PadLeft(4), -1);
+                        testobj.UpdateTestDesc("Tester initiated invalid PRMC field in Identification message, Tester set PRMC field is 0x" + ele?.ParamValue.ToString("X").ToUpper().PadLeft(4) + ", expected : 0x" + uiPRMCcode.ToString("X").ToUpper().PadLeft(4), -1);
                     }
                 }
             }
@@ -167,7 +167,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid Power Control Hold Off Packet, Tester set field :" + ele.ParamValue.ToString() +
+                        testobj.UpdateTestDesc("Tester initiated invalid Power Control Hold Off Packet, Tester set field :" + ele?.ParamValue.ToString() +
                             " Expected:" + PowerControlHoldOffTimefield.ToString(), -1);
                     }
 
@@ -217,7 +217,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid Count field in Configuration message, tester set :" + ele.ParamValue.ToString() +
+                        testobj.UpdateTestDesc("Tester initiated invalid Count field in Configuration message, tester set :" + ele?.ParamValue.ToString() +
                              " Expected :" + CountField.ToString(), -1);
                     }
                 }
@@ -234,7 +234,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid Prop Field in configuration message, tester Set :" + ele.ParamValue.ToString() +
+                        testobj.UpdateTestDesc("Tester initiated invalid Prop Field in configuration message, tester Set :" + ele?.ParamValue.ToString() +
                              " Expected :" + PropField.ToString(), -1);
                     }
                 }
@@ -251,7 +251,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid Neg Field in configuration message, tester Set :" + ele.ParamValue.ToString() +
+                        testobj.UpdateTestDesc("Tester initiated invalid Neg Field in configuration message, tester Set :" + ele?.ParamValue.ToString() +
                              " Expected :" + NegField.ToString(), -1);
                     }
                 }
@@ -268,7 +268,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid Polarity Field in configuration message, tester Set :" + ele.ParamValue.ToString() +
+                        testobj.UpdateTestDesc("Tester initiated invalid Polarity Field in configuration message, tester Set :" + ele?.ParamValue.ToString() +
                              " Expected :" + PolField.ToString(), -1);
                     }
                 }
@@ -285,7 +285,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid Depth Field in configuration message, tester Set :" + ele.ParamValue.ToString() +
+                        testobj.UpdateTestDesc("Tester initiated invalid Depth Field in configuration message, tester Set :" + ele?.ParamValue.ToString() +
                              " Expected :" + DepthField.ToString(), -1);
                     }
                 }
@@ -305,7 +305,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid Reserved Field in configuration message, tester Set :" + ele.ParamValue.ToString() +
+                        testobj.UpdateTestDesc("Tester initiated invalid Reserved Field in configuration message, tester Set :" + ele?.ParamValue.ToString() +
                              " Expected :" + Reservedbits.ToString(), -1);
                     }
                 }
@@ -323,7 +323,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid Zero field in Configuration message, tester set :" + ele.ParamValue.ToString() +
+                        testobj.UpdateTestDesc("Tester initiated invalid Zero field in Configuration message, tester set :" + ele?.ParamValue.ToString() +
                         " Expected :" + ZERObit.ToString(), -1);
                     }
                 }
@@ -343,7 +343,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid AI field in Configuration message, tester set :" + ele.ParamValue.ToString() +
+                        testobj.UpdateTestDesc("Tester initiated invalid AI field in Configuration message, tester set :" + ele?.ParamValue.ToString() +
                         " Expected :" + AI.ToString(), -1);
                     }
                 }
@@ -424,7 +424,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid End_Power_Transfer_Code field, Tester set field :" + ele.ParamValue.ToString() +
+                        testobj.UpdateTestDesc("Tester initiated invalid End_Power_Transfer_Code field, Tester set field :" + ele?.ParamValue.ToString() +
                             " Expected:" + EndPowerTransferCode.ToString(), -1);
                     }
                 }
@@ -470,7 +470,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid Charge Status Value field, Tester set field : 0x" + ele.ParamValue.ToString("X") +
+                        testobj.UpdateTestDesc("Tester initiated invalid Charge Status Value field, Tester set field : 0x" + ele?.ParamValue.ToString("X") +
                             " Expected: 0x" + ChargeStatusValue.ToString("X"), -1);
                     }
                 }
@@ -519,7 +519,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid Reserved field, Tester set field :" + ele.ParamValue.ToString() +
+                        testobj.UpdateTestDesc("Tester initiated invalid Reserved field, Tester set field :" + ele?.ParamValue.ToString() +
                             " Expected:" + Reserved.ToString(), -1);
                     }
                 }
@@ -566,7 +566,7 @@ namespace QiDataModelTPR
                         else
                         {
                             testobj.UpdateTestResult(TestResult.FAIL);
-                            testobj.UpdateTestDesc("Tester initiated invalid Type field, Tester set field :" + ele.ParamValue.ToString() +
+                            testobj.UpdateTestDesc("Tester initiated invalid Type field, Tester set field :" + ele?.ParamValue.ToString() +
                                 " Expected:" + Type.ToString(), -1);
                         }
                     }
@@ -607,7 +607,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid FOD_Value field, Tester set field :" + ele.ParamValue.ToString() +
+                        testobj.UpdateTestDesc("Tester initiated invalid FOD_Value field, Tester set field :" + ele?.ParamValue.ToString() +
                             " Expected:" + FOD_Value.ToString(), -1);
                     }
                 }
@@ -724,7 +724,7 @@ namespace QiDataModelTPR
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc("Tester initiated invalid request field, Tester set field :" + ele.ParamValue.ToString() +
+                        testobj.UpdateTestDesc("Tester initiated invalid request field, Tester set field :" + ele?.ParamValue.ToString() +
                             " Expected:" + request.ToString(), -1);
                     }
                 }
