@@ -225,6 +225,8 @@ namespace QiDataModelTPR
             int ind = 0;
             if (istartind != 0)
                 istartind = msgList.FindIndex(x => x.iMsgInd == istartind);
+            if (istartind < 0)
+                return returnMsg;
             for (int i = istartind; i < msgList.Count; i++)
             {
                 if (msgCategory == null || msgList[i].msgCategory == msgCategory)
@@ -798,6 +800,8 @@ namespace QiDataModelTPR
             int ind = 0;
 
             int endpt = msgList.FindIndex(x => x.iMsgInd == istartind); // this current message
+            if (endpt < 0)
+                return returnMsg;
 
 
             for (int i = endpt; i < msgList.Count; i++)
