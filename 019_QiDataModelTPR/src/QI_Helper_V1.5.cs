@@ -155,6 +155,7 @@ namespace QiDataModelTPR
                                     if (ICount > count)
                                     {
                                         count++;
+                                        Iexpectedpkt = null;
                                     }
                                     else
                                     {
@@ -171,6 +172,7 @@ namespace QiDataModelTPR
                                     if (ICount > count)
                                     {
                                         count++;
+                                        Iexpectedpkt = null;
                                     }
                                     else
                                     {
@@ -187,6 +189,7 @@ namespace QiDataModelTPR
                             if (ICount > count)
                             {
                                 count++;
+                                Iexpectedpkt = null;
                             }
                             else
                             {
