@@ -400,12 +400,11 @@ namespace QiDataModelTPR
                         // message at or after the START assertion's global packet index. FindIndex
                         // gives -1 when no message qualifies.
                         QImsgCount = m_StrmSrv.QiMsgList.FindIndex(x => x.GlobalPktIndex >= qimsgTemp.GlobalPktIndex);
-                        // The slice is used only when a start was found past index 0 and more
-                        // messages follow the start than come before it. Otherwise the whole list
-                        // is returned. With 100 messages and a start at 30, messages 30 to 99 are
-                        // returned. With a start at 60, only 40 messages follow, which is not more
-                        // than 60, so all 100 are returned.
-                        if ((QImsgCount > 0) && ((endIndex - QImsgCount) > QImsgCount))
+                        // The slice is used only when a start was found past index 0 and within
+                        // the list. Otherwise the whole list is returned. With 100 messages and a
+                        // start at 30, messages 30 to 99 are returned. With a start at 60,
+                        // messages 60 to 99 are returned.
+                        if ((QImsgCount > 0) && (QImsgCount < endIndex))
                             tmpMsgList = m_StrmSrv.QiMsgList.GetRange(QImsgCount, endIndex - QImsgCount);
                         else
                             tmpMsgList = m_StrmSrv.QiMsgList;
