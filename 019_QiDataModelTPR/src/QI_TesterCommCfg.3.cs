@@ -104,9 +104,9 @@ namespace QiDataModelTPR
             return Qimsgs;
         }
         /// <summary>
-        /// Returns the assertion messages from index onward. When index is 0, negative, or not
-        /// below Count, it returns the live FWAserMsgList itself rather than a copy. Note that
-        /// index == Count also gives the whole list here, unlike GetupdatedQImsgs.
+        /// Returns the assertion messages from index onward. When index is 0, negative, or
+        /// past Count, it returns the live FWAserMsgList itself rather than a copy. Note that
+        /// index == Count gives an empty list here, as in GetupdatedQImsgs.
         /// </summary>
         public List<AssersionMsg> GetupdatedAssertionmsgs(int index)
         {
@@ -116,7 +116,7 @@ namespace QiDataModelTPR
             try
             {
                 int count = m_StrmSrv.FWAserMsgList.Count;
-                if (index > 0 && m_StrmSrv.FWAserMsgList.Count > index)
+                if (index > 0 && m_StrmSrv.FWAserMsgList.Count >= index)
                     updatedmsgs = m_StrmSrv.FWAserMsgList.GetRange(index, count - index);
                 else
                     updatedmsgs = m_StrmSrv.FWAserMsgList;
@@ -394,8 +394,8 @@ namespace QiDataModelTPR
                         if (StatusmsgData != null)
                             validateStatusMsgs(StatusmsgData.StatWindowElements);
 
-                        // Unlike WaitFor, FwMsgs is fetched only once here. After that, the same
-                        // list is checked on every pass.
+                        // As in WaitFor, after the first pass FwMsgs is fetched fresh on every
+                        // pass.
                         if (FwMsgs == null)
                         {
                             if (iprevind > 0)
@@ -403,6 +403,8 @@ namespace QiDataModelTPR
                             else
                                 FwMsgs = m_StrmSrv.FWAserMsgList;
                         }
+                        else
+                            FwMsgs = GetupdatedAssertionmsgs(iprevind);
 
                         List<AssersionMsg> AllMsgs = FwMsgs.FindAll(x => x.testStatus == TestStatus.Test_End);
                         if (AllMsgs.Count == CompCount)
@@ -491,6 +493,8 @@ namespace QiDataModelTPR
                             else
                                 FwMsgs = m_StrmSrv.FWAserMsgList;
                         }
+                        else
+                            FwMsgs = GetupdatedAssertionmsgs(iprevind);
 
                         List<AssersionMsg> AllMsgs = FwMsgs.FindAll(x => x.testStatus == TestStatus.Test_End);
                         if (AllMsgs.Count == CompCount)
@@ -573,6 +577,8 @@ namespace QiDataModelTPR
                             else
                                 FwMsgs = m_StrmSrv.FWAserMsgList;
                         }
+                        else
+                            FwMsgs = GetupdatedAssertionmsgs(iprevind);
 
                         List<AssersionMsg> AllMsgs = FwMsgs.FindAll(x => x.testStatus == TestStatus.Test_End);
                         if (AllMsgs.Count == CompCount)
