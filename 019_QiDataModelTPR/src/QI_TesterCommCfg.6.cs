@@ -224,7 +224,7 @@ namespace QiDataModelTPR
                 plotObj.StartTime = CommonHelper.GetCurrentDateTimeInRFC3339Format();
 
                 List<double> tempTimestamp = new List<double>();
-                long totalChunkTicks = RTDataStore.Sum(x => x.TimeStamp);
+                long totalChunkTicks = RTDataStore.Count > 1 ? (RTDataStore[RTDataStore.Count - 1].TimeStamp - RTDataStore[0].TimeStamp) / (RTDataStore.Count - 1) : RTDataStore.Sum(x => x.TimeStamp);
                 string sstarttime = AppFrameWork.StaticHelpers.FormatTime(FWAppObj.FWHost.RTDataManager.GetTimeForTicks(totalChunkTicks), AppFrameWork.Units.MILLI);
                 sstarttime = Regex.Replace(sstarttime, @"[^0-9.]", "");
                 plotObj.SampleInterval = Convert.ToDouble(sstarttime);
