@@ -230,7 +230,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                 if (Prop2801 != null)
                                 {
                                     //control error packets between PP_TX and PP_ID.
-                                    List<QIMsg> lstCntrlFlteddur_PPTX_PPID = qiPhase.qIMsgs.FindAll(x => (x.dStartTime >= Prop280C.dStartTime && x.dStartTime <= Prop2801.dStartTime && x.msgType == MsgType.CtrlError));
+                                    List<QIMsg> lstCntrlFlteddur_PPTX_PPID = Prop280C == null ? new List<QIMsg>() : qiPhase.qIMsgs.FindAll(x => (x.dStartTime >= Prop280C.dStartTime && x.dStartTime <= Prop2801.dStartTime && x.msgType == MsgType.CtrlError));
                                     if (lstCntrlFlteddur_PPTX_PPID.Count >= 10)
                                     {
                                         Test_TD_10_6_8.UpdateTestResult(TestResult.PASS);
