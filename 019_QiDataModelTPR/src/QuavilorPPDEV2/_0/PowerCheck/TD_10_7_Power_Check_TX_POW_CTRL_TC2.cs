@@ -302,7 +302,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                 {
                                     // The window runs from Request_PP_TX to Request_PP_ID, so it
                                     // depends on both proprietary requests having been located.
-                                    List<QIMsg> lstCtrlMsgErrPktsID = objQIphasectrl.qIMsgs.FindAll(x => x.dStartTime >= objProprietaryPacket.dStartTime && x.dStartTime <= objProprietaryPacket1.dStartTime && x.msgType == MsgType.QI_CONTROL_ERROR);
+                                    List<QIMsg> lstCtrlMsgErrPktsID = objProprietaryPacket == null ? new List<QIMsg>() : objQIphasectrl.qIMsgs.FindAll(x => x.dStartTime >= objProprietaryPacket.dStartTime && x.dStartTime <= objProprietaryPacket1.dStartTime && x.msgType == MsgType.QI_CONTROL_ERROR);
 
                                     //Check for 10 control error packets
                                     if (lstCtrlMsgErrPktsID.Count >= 10)
