@@ -261,6 +261,8 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             // The RT data manager is reset before the service starts, so the maximum temperature
             // read after the run covers only this run.
             ObjComm.Start_Service(testCase.TestId + icount.ToString(), lMeasdurementChannels, true, 495);
+            try
+            {
             if (FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable && FWAppObj.FWHost.RTDataManager.TemperatureDataEnabled)
             {
                 bstatus = true;
@@ -356,10 +358,14 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 detachCurrent = dmaxcurrent_mA;
                 bstatus = false;
             }
-            // Stop_Service uses the same TestId plus icount name as Start_Service, so icount must
-            // not change between the two calls.
-            CommonHelper.IsTestcasesavin = false;
-            ObjComm.Stop_Service(testCase.TestId + icount.ToString());
+            }
+            finally
+            {
+                // Stop_Service uses the same TestId plus icount name as Start_Service, so icount must
+                // not change between the two calls.
+                CommonHelper.IsTestcasesavin = false;
+                ObjComm.Stop_Service(testCase.TestId + icount.ToString());
+            }
             return bstatus;
         }
         /// <summary>
