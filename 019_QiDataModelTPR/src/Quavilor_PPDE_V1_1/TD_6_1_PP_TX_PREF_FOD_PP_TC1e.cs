@@ -166,7 +166,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
             {
                 // Set before the operator prompts. Once the capture starts, the run counts as
-                // completed whatever the message search below finds.
+                // completed unless the message search below finds no start marker.
                 bres = true;
                 m_ObjComm.ShowMessage_Place_and_remove("Remove the Coil from base Station and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, true);
                 // The order matters: clear the previous state, select the coil, then set the load
@@ -203,12 +203,12 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 }
                 else //coil is removed before stoping the test Run abnormal case
                 {
-                    // With no stop marker the detach current falls back to the full target load,
-                    // so RunFOD reports a pass unless the backward search below finds a 0x0FEC
-                    // message.
-                    detachCurrent = dmaxcurrent_mA;
+                    // With a start marker but no stop marker the detach current falls back to the
+                    // full target load, so RunFOD reports a pass unless the backward search below
+                    // finds a 0x0FEC message.
                     if (mm != null)
                     {
+                        detachCurrent = dmaxcurrent_mA;
                         TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - mm.dStartTime;
                         bool bvalue = false;
                         // Walks backwards so the newest assertion message with type code 0x0FEC
@@ -235,6 +235,8 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             dmaxcurrent_mA = -1;
                         }
                     }
+                    else
+                        bres = false;
                 }
             }
 
