@@ -281,6 +281,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         qITestStep_2.UpdateTestDesc("Power transmitter capability data packet is not received.");
                         qITestStep_2.UpdateTestResult(TestResult.Fail_NC);
                     }
+                    qITest.AddTest(qITestStep_2, true);
                     //TD_6_3.3
                     QITestResult qITestStep_3 = new QITestResult("TD_6_3 : Record Surface temperature", 3);
                     // Rise limit is strictly under 12°C; a difference of exactly 12 fails.
