@@ -47,11 +47,12 @@ namespace QiDataModelTPR {
             }
             templist = Glitcheliminations(templist, is128);
 
-            if (templist.Count > 0) {
+            // The first 16 averages are dropped, so the decoder gets 16 fewer values than the
+            // cleaned list; with 16 or fewer cleaned values none would be left, and nothing is
+            // decoded.
+            if (templist.Count > 16) {
                 QISignalLane templane = new QISignalLane();
                 var moving_average = templane.GetMovingAverages(templist, 16);
-                // The first 16 averages are dropped, so the decoder gets 16 fewer values than the
-                // cleaned list.
                 moving_average.RemoveRange(0, 16);
                 EyeDataCheck lane = new EyeDataCheck();
                 lane.DecodeEyeData(moving_average, LaneToProcess, Path);
