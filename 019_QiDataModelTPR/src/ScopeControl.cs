@@ -35,7 +35,7 @@ namespace QiDataModelTPR
         public string ScopeWaveformloc = "C:\\grl\\grlqiC3\\";
         public string DefaultPCLoc = FWAppObj.FWHost.AppDataFolder + "SignalFiles\\";
         BRIVATRAVisaIO m_VisaObject = null;
-        int TIME_OUT = 10;
+        int TIME_OUT = 5000;
         public List<TestEquipmentInfo> m_ListOfEquipments = null;
 
         /// <summary>
@@ -137,6 +137,7 @@ namespace QiDataModelTPR
             // always returns false.
             m_VisaObject.VI = 0;
             m_VisaObject.Sesssion = 0;
+            IsScopeConnected = false;
             return bStatus;
         }
 
@@ -710,13 +711,13 @@ namespace QiDataModelTPR
         /// <returns></returns>
         public bool SaveAllChannel(string absLocation)
         {
-            // Saves channels 1 to 4 to the same path, so each save replaces the previous file.
+            // Saves channels 1 to 4, each to absLocation followed by its channel number.
             // Always returns true.
             bool bStatus = true;
             for (int i = 1; i <= 4; i++)
             {
                 string strChnl = "";
-                this.SaveChannel(i.ToString(), absLocation);
+                this.SaveChannel(i.ToString(), absLocation + i.ToString());
             }
             return bStatus;
         }
@@ -866,7 +867,7 @@ namespace QiDataModelTPR
             m_VisaObject.SetTerminationEnabled(false);
 
             // The short timeout ends the read soon after the last byte. Afterwards the timeout
-            // becomes TIME_OUT (10), not the 5000 set in Connect.
+            // returns to TIME_OUT, the 5000 set in Connect.
             m_VisaObject.SetTimeOut(100);
 
             List<byte> pngBytes = m_VisaObject.ReadEndOfLine();
