@@ -119,16 +119,16 @@ namespace QiDataModelTPR.SyreZo
                 // captured helper messages; only the ID message is read from the helper.
                 List<AuthMsg> authMsgList = ObjComm.m_StrmSrv.AuthMsgList;
 
-                var certificateMsgs = authMsgList.FindAll(x => (x.AuthMsgType == AuthenticationMsgType.AUTH_CHALLENGE));
+                var certificateMsgs = authMsgList.FindAll(x => (x.AuthMsgType == AuthenticationMsgType.CERTIFICATE));
                 foreach (AuthMsg certificateMsg in certificateMsgs)
                 {
                     certificateIndex++;
-                    // A fresh set of three results is created per challenge so each leaf gets its
+                    // A fresh set of three results is created per certificate message so each leaf gets its
                     // own numbered entries.
                     QITestResult PTMC_Verification = new QITestResult(string.Format("Verify PTMC of Leaf {0}", certificateIndex), 1);
                     QITestResult QiID_Verification = new QITestResult(string.Format("Verify Qi-ID of Leaf {0}", certificateIndex), 2);
                     QITestResult Certificate_Verification = new QITestResult(string.Format("Verify Certificate {0}", certificateIndex), certificateIndex);
-                    // Only the first two challenges are checked; the third creates its results and
+                    // Only the first two certificate messages are checked; the third creates its results and
                     // then leaves the loop before adding them.
                     if (certificateIndex > 2)
                     {
@@ -166,11 +166,10 @@ namespace QiDataModelTPR.SyreZo
                         var idMsg = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.Identification, MsgDecodedEnum.Manufacturer_Code, -1);
                         if (idMsg != null)
                         {
-                            // Bytes 2 and 3 of the ID packet are read as the code, so the PTx side
-                            // of the comparison is only two characters while the leaf side is four
-                            // bytes.
+                            // Bytes 2 and 3 of the ID packet hold the code; they are written as
+                            // four hex digits to match the four-character leaf side.
                             byte[] ptmcBytes = new byte[] { idMsg.PktByteList[2], idMsg.PktByteList[3] };
-                            ptxPTMC = Encoding.UTF8.GetString(ptmcBytes);
+                            ptxPTMC = string.Concat(ptmcBytes.Select(b => b.ToString("X2")));
                         }
                         else if (QIHelper.IsGetCapsValUpdated)
                         {
