@@ -215,6 +215,8 @@ namespace QiDataModelTPR.SyreZo
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DebugError, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + ex.ToString());
+                qITest.UpdateTestResult(TestResult.TEST_EXCEPTION);
+                qITest.UpdateTestDesc("Certificate validation could not be completed: " + ex.Message);
             }
 
             return result;
