@@ -90,8 +90,8 @@ namespace QiDataModelTPR.SyreZo
         }
 
         /// <summary>
-        /// Always returns false. A missing start or ready message causes a null dereference that is
-        /// caught and logged, and only the sub tests added before that point remain.
+        /// Always returns false. A missing start or ready message marks both timing sub tests as
+        /// exceptions.
         /// </summary>
         public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
         {
@@ -135,7 +135,17 @@ namespace QiDataModelTPR.SyreZo
                         var digestsStart = matchingsMsgs.Find(x => x.msgType == MsgType.CA_DIGESTS_REQ && x.iMsgElements[0].DecodedVal == 0);
 
                         // Verify t_DigestReady Time
-                        var digestReady = matchingsMsgs.Find(x => x.dStartTime > digestsStart.dStartTime && (int)x.msgType == 43775);
+                        var digestReady = digestsStart == null ? null : matchingsMsgs.Find(x => x.dStartTime > digestsStart.dStartTime && (int)x.msgType == 43775);
+                        if (digestsStart == null || digestReady == null)
+                        {
+                            qiSubTest150.UpdateTestResult(TestResult.TEST_EXCEPTION);
+                            qiSubTest150.UpdateTestDesc("DIGESTS start or ready message not found in the capture");
+                            qITest.AddTest(qiSubTest150, true);
+                            qiSubTest151.UpdateTestResult(TestResult.TEST_EXCEPTION);
+                            qiSubTest151.UpdateTestDesc("DIGESTS start or ready message not found in the capture");
+                            qITest.AddTest(qiSubTest151, true);
+                            return result;
+                        }
                         var t_DigestReady = digestReady.dStartTime - digestsStart.dStartTime;
 
                         // Times are compared in the capture's own units, which are formatted as
