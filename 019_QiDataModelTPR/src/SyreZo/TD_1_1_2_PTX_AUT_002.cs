@@ -142,11 +142,12 @@ namespace QiDataModelTPR.SyreZo
                         ObjComm.objhelper.validateAuthenticationCertificateFields(CertificateTest, manufacturerCert_tpr, productUnitCert_tpr,null);
                         // Each pass looks for the first GEN_AUTH_STATUS that starts after the
                         // previous match, which pairs the n-th certificate with the n-th status.
-                        // If no later status exists, Find returns null and the next line throws;
-                        // the catch below then logs the exception and the remaining certificates
-                        // are not graded.
-                        GenAuthStatus = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.FWAUTH_GEN_AUTH_STATUS && x.dStartTime > GenAuthStatus.dStartTime);
-                        if(GenAuthStatus.AuthStat == Auth_Status.FAILURE)
+                        // If no later status exists, the certificate is graded on its fields alone
+                        // and the previous match is kept.
+                        var nextGenAuthStatus = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.FWAUTH_GEN_AUTH_STATUS && x.dStartTime > GenAuthStatus.dStartTime);
+                        if (nextGenAuthStatus != null)
+                            GenAuthStatus = nextGenAuthStatus;
+                        if(nextGenAuthStatus != null && GenAuthStatus.AuthStat == Auth_Status.FAILURE)
                         {
                             CertificateTest.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                             CertificateTest.UpdateTestDesc(string.Format("Failed to validate manufacturer certificate against WPC production root CA certificate"));
