@@ -123,11 +123,20 @@ namespace QiDataModelTPR.SyreZo
                         // Limits the search to captures between the CHALLENGE start and the reply
                         // stop, so messages from other exchanges are excluded.
                         MatchedCapturesSet = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime >= CHALLENGE.dStartTime && x.dStopTime <= CHALLENGE_AUTH.dStopTime);
-                        // If no ADC indication with value 0 lies in that window, AdcEnd is null,
-                        // the next line throws, and the exception is only logged, leaving steps B
-                        // and C unrecorded.
+                        // If no ADC indication with value 0 lies in that window, or no AUTH_FC
+                        // follows it, steps B and C are recorded as inconclusive.
                         var AdcEnd = MatchedCapturesSet.Find(x => x.msgType == MsgType.ADC_INDICATION && x.iMsgElements[0].DecodedVal == 0);
-                        var auth_FC = MatchedCapturesSet.Find(x => x.dStartTime > AdcEnd.dStartTime && x.msgType == MsgType.AUTH_FC);
+                        var auth_FC = AdcEnd == null ? null : MatchedCapturesSet.Find(x => x.dStartTime > AdcEnd.dStartTime && x.msgType == MsgType.AUTH_FC);
+                        if (AdcEnd == null || auth_FC == null)
+                        {
+                            stepResultB.UpdateTestResult(TestResult.INCONCLUSIVE);
+                            stepResultB.UpdateTestDesc("End of ADC indication or AUTH_FC message not found after CHALLENGE");
+                            qITest.AddTest(stepResultB, true);
+                            stepResultC.UpdateTestResult(TestResult.INCONCLUSIVE);
+                            stepResultC.UpdateTestDesc("End of ADC indication or AUTH_FC message not found after CHALLENGE");
+                            qITest.AddTest(stepResultC, true);
+                            return r;
+                        }
                         // Times are in seconds; for example, AUTH_FC at 12.4 and ADC end at 10.0
                         // give 2.4, which passes the limit of under 3.
                         var response_time = auth_FC.dStartTime - AdcEnd.dStartTime;
