@@ -106,15 +106,15 @@ namespace QiDataModelTPR.SyreZo
                         stepResultA.UpdateTestDesc("GET CERTIFICATE message with offset set to 0x600 was found at " + StaticHelpers.FormatTime(AUT_GC.dStartTime, Units.SECONDS));
                         qITest.AddTest(stepResultA, true);
 
-                        // If no reply is paired, GP_RESP is null and the next line throws; the
-                        // exception is only logged, so step B is never added.
+                        // If no reply is paired, GP_RESP is null and step B is reported as
+                        // inconclusive.
                         var GP_RESP = m_ObjComm.objhelper.GetAuthMsgResponse(_QiAuthMsg, AUT_GC);
-                        var QICE = m_ObjComm.objhelper.GetQIdecodedElement(GP_RESP.msgElements, MsgDecodedEnum.Authentication_PRODUCT_CERT);
+                        var QICE = GP_RESP != null ? m_ObjComm.objhelper.GetQIdecodedElement(GP_RESP.msgElements, MsgDecodedEnum.Authentication_PRODUCT_CERT) : null;
                         if (QICE != null)
                         {
                             // Accepts 0x30 or 0x31 followed by 0x82, a DER header with a two-byte
                             // length; the payload needs at least two bytes.
-                            if ((QICE.PayloadBytes[0] == 0x30 && QICE.PayloadBytes[1] == 0x82) || (QICE.PayloadBytes[0] == 0x31 && QICE.PayloadBytes[1] == 0x82))
+                            if (QICE.PayloadBytes != null && QICE.PayloadBytes.Count >= 2 && ((QICE.PayloadBytes[0] == 0x30 && QICE.PayloadBytes[1] == 0x82) || (QICE.PayloadBytes[0] == 0x31 && QICE.PayloadBytes[1] == 0x82)))
                             {
                                 stepResultB.UpdateTestResult(TestResult.PASS);
                                 stepResultB.UpdateTestDesc("Certificate response contains requested part of product unit certificate");
