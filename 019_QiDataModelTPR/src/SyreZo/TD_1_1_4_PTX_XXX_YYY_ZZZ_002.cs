@@ -182,7 +182,7 @@ namespace QiDataModelTPR.SyreZo
                         {
                             // Requires the payload to start with 0x30 0x82 or 0x31 0x82. There is
                             // no length check, so a payload shorter than two bytes throws and is
-                            // swallowed by the empty catch below, leaving no sub-results recorded.
+                            // recorded as a failed sub-result by the catch below.
                             if ((response.PayloadBytes[0] == 0x30 && response.PayloadBytes[1] == 0x82) || ((response.PayloadBytes[0] == 0x31) && ((response.PayloadBytes[1] == 0x82))))
                             {
                                 QiAuthMsgTDCTest.UpdateTestResult(TestResult.PASS);
@@ -205,8 +205,8 @@ namespace QiDataModelTPR.SyreZo
                         QiAuthMsgTDCTest.UpdateTestResult(TestResult.NotAvailable);
                         QiAuthMsgTDCTest.UpdateTestDesc("GET CERTIFICATE offset not set to 0x600 , verify setup and rerun");
                     }
-                    // Both sub-results are added only on this branch; when no request is found,
-                    // only the challenge result is recorded.
+                    // Both sub-results are added on this branch or by the catch below; when no
+                    // request is found, only the challenge result is recorded.
                     qITest.AddTest(challengeTest);
                     qITest.AddTest(QiAuthMsgTDCTest);
 
@@ -222,7 +222,10 @@ namespace QiDataModelTPR.SyreZo
             }
             catch (Exception)
             {
-
+                QiAuthMsgTDCTest.UpdateTestResult(TestResult.FAIL);
+                QiAuthMsgTDCTest.UpdateTestDesc("Certificate response could not be validated, verify setup and rerun");
+                qITest.AddTest(challengeTest);
+                qITest.AddTest(QiAuthMsgTDCTest);
             }
             return val;
         }
