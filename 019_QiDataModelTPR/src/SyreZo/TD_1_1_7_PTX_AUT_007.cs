@@ -173,9 +173,10 @@ namespace QiDataModelTPR.SyreZo
                         leafTest.UpdateTestResult(TestResult.NA_ForCOMP);
                         leafTest.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", certCount));
                     }
-                    // A FAIL from the helper is reported as PASS with this fixed description.
-                    // Every other result, including NA_ForCOMP, is kept as is.
-                    if (leafTest.TestResult == TestResult.FAIL)
+                    // The helper only ever sets FAIL, so a result it left unset means no field
+                    // failed and is reported as PASS with this fixed description. Every other
+                    // result, including FAIL and NA_ForCOMP, is kept as is.
+                    if (leafTest.TestResult == TestResult.Invalid)
                     {
                         leafTest.UpdateTestResult(TestResult.PASS);
                         leafTest.UpdateTestDesc("Leaf certificate contains SubjectDN with x.500 common name attribute and RSID extension is a DER encoded OCTET STRING");
