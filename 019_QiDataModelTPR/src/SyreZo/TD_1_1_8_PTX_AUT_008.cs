@@ -163,7 +163,7 @@ namespace QiDataModelTPR.SyreZo
                         ObjComm.objhelper.validateAuthenticationCertificateFields(certTest, pr_zerocount, pr_onecount, certfieldTofind);
 
                         // If the field is absent, Find returns null and the next line throws. The
-                        // catch below then ends the loop, and the uniqueness result is not added.
+                        // catch below then ends the loop and adds the uniqueness result as Fail1.
                         CertificateFieldElement ecPublicKey = pr_onecount.certificateFields.Find(x=>x.FieldName == MsgDecodedEnum.ECPublicKeyValue);
                         // Certificate 1 fills key1 and certificate 2 fills key2; the break above
                         // prevents a third write.
@@ -216,8 +216,11 @@ namespace QiDataModelTPR.SyreZo
             }
             catch (Exception ex)
             {
-                // Logged only. Partial results stay in qITest.
+                // Logged, and the uniqueness result is added as Fail1. Partial results stay in qITest.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ERROR, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + ex);
+                leaf1.UpdateTestResult(TestResult.Fail1);
+                leaf1.UpdateTestDesc("Tester unable to read PublicKeyInfo of Leafs");
+                qITest.AddTest(leaf1, true);
             }
             return retval;
         }
