@@ -138,9 +138,9 @@ namespace QiDataModelTPR.SyreZo
                     // is discarded.
                     certCount++;
                     QITestResult certTest = new QITestResult(string.Format("Verify Certificate {0}", certCount), certCount);
-                    // This default instance is replaced by the Find result below. It matters only
-                    // when authReq is null, in which case line 661 is not reached with a decoded
-                    // value.
+                    // This default instance is replaced by the Find result below when an RSID is
+                    // found. It matters only when authReq is null or no RSID is found, in which
+                    // case line 661 is not reached with a decoded value.
                     CertificateFieldElement certfieldTest = new CertificateFieldElement();
                     if (certCount > 2)
                     {
@@ -162,9 +162,8 @@ namespace QiDataModelTPR.SyreZo
                         List<MsgDecodedEnum> certfieldTofind = new List<MsgDecodedEnum>() { MsgDecodedEnum.RSID };
                         ObjComm.objhelper.validateAuthenticationCertificateFields(certTest, pr_zerocount, pr_onecount, certfieldTofind);
 
-                        // A missing RSID makes Find return null. Reading DecodedData then throws,
-                        // and the catch ends validation before the comparison result is added.
-                        certfieldTest = pr_onecount.certificateFields.Find(x=>x.FieldName == MsgDecodedEnum.RSID);
+                        // A missing RSID makes Find return null, so the default instance is kept.
+                        certfieldTest = pr_onecount.certificateFields.Find(x=>x.FieldName == MsgDecodedEnum.RSID) ?? certfieldTest;
                         if (certCount > 1)
                             serviceleafRSID2 = certfieldTest.DecodedData;
                         else
