@@ -133,18 +133,19 @@ namespace QiDataModelTPR
                                     //loop to get PLA Packets 
                                     foreach (QIMsg Pla in PLA_Packets)
                                     {
-                                        //get input power before sending PLA Packet
-                                        intPower += FWAppObj.FWHost.RTDataManager.GetAverageValue(2, (Pla.dStartTime - 0.003), 0.01);
                                         floatendPower = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_Phase.qIMsgs, Pla, MsgDecodedEnum.MaxOutputPower);//EREV
                                                                                                                                                           //get input power after PLA Packet sent
                                         if (floatendPower != null)
                                         {
 
-                                            // After-power is only added for packets whose response
-                                            // is an EREV. Any other response adds to intPower but
-                                            // not endPower, which makes the difference larger.
+                                            // Before- and after-power are only added for packets whose
+                                            // response is an EREV, so both sums cover the same packets.
                                             if (floatendPower.msgType == MsgType.EREV)
+                                            {
+                                                //get input power before sending PLA Packet
+                                                intPower += FWAppObj.FWHost.RTDataManager.GetAverageValue(2, (Pla.dStartTime - 0.003), 0.01);
                                                 endPower += FWAppObj.FWHost.RTDataManager.GetAverageValue(2, (Pla.dStopTime + 0.005), 0.01);
+                                            }
                                         }
                                     }
                                     // Example: sums of 150000 and 60000 mW give (150000 - 60000) /
