@@ -315,15 +315,16 @@ namespace QiDataModelTPR
                     // The follow-up wait runs only when the stream ended on a firmware status
                     // message and there has been no failure, no shutdown and no over-temperature
                     // stop. Otherwise the collected data is evaluated as it is.
-                    if(ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.eFWStatusMsg && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Failed) == null
+                    if(ObjComm.m_StrmSrv.QiMsgList.Any() && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.eFWStatusMsg && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Failed) == null
                         && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.PTShutDown) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                     {
                         // This takes the last phase-4 block of the captured messages. Its span
                         // tells how long the transfer has already run, so the second wait only
                         // covers the remainder of the 10-minute window.
-                        List<QIMsg> qiMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Phase4).Last().qIMsgs;
+                        var phase4Blocks = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Phase4);
+                        List<QIMsg> qiMsgs = phase4Blocks.Count > 0 ? phase4Blocks.Last().qIMsgs : new List<QIMsg>();
 
-                        double timePase4 = qiMsgs.Last().dStopTime-qiMsgs.First().dStartTime;
+                        double timePase4 = qiMsgs.Count > 0 ? qiMsgs.Last().dStopTime-qiMsgs.First().dStartTime : ObjComm.QITimingParameters._10_MinutesDelay;
                         int waitTimeRemain = 0;
                         // If phase 4 already lasted the full window, the remaining wait stays 0
                         // and only the extra 10 is waited.
