@@ -338,7 +338,7 @@ namespace QiDataModelTPR
                 // Only a skip disables it afterwards.
                 m_ObjComm.objTester.ObjTesterAPI.CEFixedSlowIncreamenetEnable(true);
                 m_ObjComm.StartTestCase_V_1_3(TestCaseNames._6_2_18, AppFrameWork.CoilType.Coil_143, SectionID._6);
-                m_ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.Attach_coil, AppFrameWork.CoilType.Coil_P740, true, true);
+                m_ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.Attach_coil, AppFrameWork.CoilType.Coil_143, true, true);
                 m_ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.Verify_RTdataReceival, AppFrameWork.CoilType.Coil_143, true, true);
                 // A true return reruns the whole setup recursively. Helpers build up as the calls
                 // return, but ValidateTest reads only index 0.
