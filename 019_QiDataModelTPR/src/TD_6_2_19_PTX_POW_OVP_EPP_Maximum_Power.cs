@@ -78,6 +78,7 @@ namespace QiDataModelTPR
             public bool ExecuteTestcase()
             {
                 bool bRetVal = false;
+                qIvalidationhelpers.Clear();
                 // Unselected test cases are left untouched, with no result recorded.
                 if (testCase.TestResultObject.m_IsSelected)
                 {
