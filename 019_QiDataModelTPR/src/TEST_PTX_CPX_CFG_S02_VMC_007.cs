@@ -125,10 +125,10 @@ namespace QiDataModelTPR
 							}
 							else
 							{
-								// This result is never added to qITest, so it does not appear in
-								// the report.
+								// This result is added to qITest, so it appears in the report.
 								MajorMinorVersion.UpdateTestResult(TestResult.Unable_to_Complete);
 								MajorMinorVersion.UpdateTestDesc("Tester failed to send ID packet, Verify the setup and rerun", -1);
+								qITest.AddTest(MajorMinorVersion, true);
 							}
 						}
 						else
