@@ -150,8 +150,10 @@ namespace QiDataModelTPR
                                             QITest_Q7_2_2.UpdateTestDesc("No response is generated for WPID/hi packet");
                                         }
                                         // Subtest 4 is shared by both packets, so the WPID/lo
-                                        // outcome overwrites the WPID/hi result; only the WPID/hi
-                                        // response has its index and timing mapped.
+                                        // outcome is recorded only when the WPID/hi result is valid;
+                                        // only the WPID/hi response has its index and timing mapped.
+                                        if (QITest_Q7_2_2.TestResult == TestResult.VALID)
+                                        {
                                         QIMsg WPIDloResponse = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, WPID_lo, MsgDecodedEnum.CHRGS_BITS);
                                         if (WPIDloResponse != null)
                                         {
@@ -166,6 +168,7 @@ namespace QiDataModelTPR
                                         {
                                             QITest_Q7_2_2.UpdateTestResult(TestResult.IN_VALID);
                                             QITest_Q7_2_2.UpdateTestDesc("No response is generated for WPID/lo packet");
+                                        }
                                         }
                                         qITest.AddTest(QITest_Q7_2_2);
                                     }
