@@ -26,8 +26,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
             ObjCommunication = QI_TesterCommCfg.GetTesterCommCfgObject(false);
         }
         /// <summary>
-        /// Always returns false, because sts is never set. Any exception, including a thread abort
-        /// from the stop button, is logged and ends the whole run instead of only the current test.
+        /// Always returns false, because sts is never set. An exception in one test is logged, that
+        /// test is reset and the run goes on with the next; a thread abort from the stop button
+        /// ends the whole run.
         /// </summary>
         public bool ExecuteQiTestcases()
         {
@@ -47,6 +48,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                 for (int i = 0; i < CommonHelper.sortedTestcasesWrtPosition.Count; i++)
                 {
                     tc = CommonHelper.sortedTestcasesWrtPosition[i];
+                    try
+                    {
                     if (tc.IsSelected)
                     {
                      
@@ -134,6 +137,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                             }
                         }
                     }
+                    }
+                    catch (Exception ex)
+                    {
+                        if (ex is System.Threading.ThreadAbortException)
+                            throw;
+                        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, "MPP_TestExecutionEngine -> ExecuteQiTestcases()" + ex);
+                        ResetToDefaultAfterTC_Ends(tc);
+                        if (CommonHelper.ForceStoptestCase)
+                            break;
+                    }
                 }
             }
             catch (Exception ex)
@@ -213,6 +226,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
             catch(Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, MethodBase.GetCurrentMethod().Name + ex);
+                UpdateTestResults(abstractTCObj);
             }
         }
 
