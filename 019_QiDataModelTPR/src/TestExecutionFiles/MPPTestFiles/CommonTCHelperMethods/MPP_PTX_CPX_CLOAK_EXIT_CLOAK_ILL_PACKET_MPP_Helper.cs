@@ -243,14 +243,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
         }
 
         /// <summary>
-        /// Must run after ValidateSubTest has set IllegalPkt. The filter dereferences it without a
-        /// null check, so a null value throws here.
+        /// Must run after ValidateSubTest has set IllegalPkt. If it is null, this records Invalid
+        /// instead of measuring.
         /// </summary>
         public void ValidateVrect()
         {
             QITestResult vrect = new QITestResult(_testCase.TestDetailsfromSpecVersion._testID + " : Verify VRECT", 8);
             // The 19 and the 0.011 passed below are handed to VrectMeasurementDuringRestart as-is.
             double tterminate = 19;
+            if (IllegalPkt == null)
+            {
+                vrect.UpdateTestResult(TestResult.Invalid);
+                vrect.UpdateTestDesc("Illegal data packet not found, unable to measure VRECT");
+                _testobj.AddTest(vrect, true);
+                return;
+            }
             var msgClk_Exit = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.ASSER_BEFORERST && x.dStartTime > IllegalPkt.dStopTime && x.voltRegulationVal_mV <= coilVoltagedrop);
             if (pingAftIllegal != null)
                 SignalStrength = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.SIG_STR && x.dStartTime > pingAftIllegal.dStopTime);
