@@ -148,8 +148,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             double tterminate = 19;
             if (pingAftIllegal != null)
                 SignalStrength = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.SIG_STR && x.dStartTime > pingAftIllegal.dStopTime);
-            // IllegalPkt is dereferenced without a null check, so this throws if ValidateSubTest
-            // found no illegal packet.
+            // If ValidateSubTest found no illegal packet, VRECT is recorded as Invalid, not measured.
+            if (IllegalPkt == null)
+            {
+                vrect.UpdateTestResult(TestResult.Invalid);
+                vrect.UpdateTestDesc("Illegal data packet not found, unable to measure VRECT");
+                _testobj.AddTest(vrect, true);
+                return;
+            }
             var msgClk_Exit = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.ASSER_BEFORERST && x.dStartTime > IllegalPkt.dStopTime && x.voltRegulationVal_mV <= coilVoltagedrop);
             ObjComm.obj_MPPhelper.VrectMeasurementDuringRestart(msgClk_Exit, SignalStrength, vrect, tterminate, 0.011);
             _testobj.AddTest(vrect, true);
