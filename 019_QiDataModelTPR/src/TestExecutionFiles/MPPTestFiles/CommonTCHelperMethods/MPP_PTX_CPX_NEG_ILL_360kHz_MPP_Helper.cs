@@ -316,8 +316,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             QITestResult QITestresultVrectDuringRestart = new QITestResult(_testCase.TestDetailsfromSpecVersion._testID + " : Verify VRECT", 7);
 
             double VRECT = 19;
-            // IllegalPkt is dereferenced without a check, so an exception is thrown if
-            // ValidateSubTest never found the illegal packet.
+            // If ValidateSubTest never found the illegal packet, the result is reported as NotDone.
+            if (IllegalPkt == null)
+            {
+                QITestresultVrectDuringRestart.UpdateTestResult(TestResult.NotDone);
+                QITestresultVrectDuringRestart.UpdateTestDesc("Illegal data packet not found, unable to measure VRECT");
+                _testobj.AddTest(QITestresultVrectDuringRestart);
+                return;
+            }
             AssersionMsg coilvoltdrop = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Voltmatch_Started && x.dStartTime > IllegalPkt.dStopTime && x.voltRegulationVal_mV <= coilVoltagedrop);
             // Only a SignalStrength packet after the restart ping counts. Without that ping, any
             // value from an earlier call is reused.
