@@ -182,8 +182,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             QITestResult vRect = new QITestResult(_testCase.TestDetailsfromSpecVersion._testID + " : Verify VRECT", 8);
             // 11 + 8 = 19, the combined ping and ID duration passed as the test period.
             double TestPeriod = 11 + 8;  //ping and ID
-            // IllegalPkt is not null-checked here. If ValidateSubTest did not find a packet, this
-            // lambda throws.
+            // If ValidateSubTest did not find a packet, the result is recorded as not tested.
+            if (IllegalPkt == null)
+            {
+                vRect.UpdateTestResult(TestResult.NotTested);
+                vRect.UpdateTestDesc("Illegal data packet not found, unable to measure VRECT", -1);
+                _testobj.AddTest(vRect, true);
+                return;
+            }
             AssersionMsg changeVoltCtrl = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.PTx_Assertion_Voltage && x.dStartTime > IllegalPkt.dStopTime && x.voltRegulationVal_mV <= coilVoltagedrop);
             if (pingAftIllegal != null)
                 SignalStrength = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > pingAftIllegal.dStopTime);
