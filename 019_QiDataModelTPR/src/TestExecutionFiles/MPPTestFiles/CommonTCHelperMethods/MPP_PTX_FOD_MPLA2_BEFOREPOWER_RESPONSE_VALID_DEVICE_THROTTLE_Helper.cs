@@ -129,10 +129,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 AssersionMsg XCE_Ideal = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.PRECTPPR_OFFSET);
                 if (XCE_Ideal != null)
                 {
-                    // PLA_1 packets answered with NAK, counted from the offset's message index
+                    // PLA_2 packets answered with NAK, counted from the offset's message index
                     // onward.
                     PLA_2_Response = ObjComm.obj_MPPhelper.TakeAllExpectedPacketsForExpectedResponse(qIPhase_PT_360.qIMsgs,
-                                   MsgType.PLA_1, MsgType.NAK, XCE_Ideal.iMsgInd);
+                                   MsgType.Power_Loss_Accounting_2, MsgType.NAK, XCE_Ideal.iMsgInd);
                 }
                 // Runs even when no offset was found, in which case it gets the empty list created
                 // above.
