@@ -162,10 +162,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
                 // Get an SGC response
                 QIMsg? resPacket = ObjComm.obj_MPPhelper.GetQImessageResponse(allQimsgs, checkmsg, MsgDecodedEnum.NONE);
-                // The check is true only when the 25 ms average is more than 2 V below the 1 ms
-                // sample. At the first such packet with a missing or wrong reply, the test fails
+                // The check is true only when the 1 ms sample is more than 2 V below the 25 ms
+                // average. At the first such packet with a missing or wrong reply, the test fails
                 // and the loop stops.
-                if (avgVrect_ini < Vrect_min - VrectDropLimit)
+                if (Vrect_min < avgVrect_ini - VrectDropLimit)
                 {
                     isSGCrespcheck = true;
                     // Check response for validation
