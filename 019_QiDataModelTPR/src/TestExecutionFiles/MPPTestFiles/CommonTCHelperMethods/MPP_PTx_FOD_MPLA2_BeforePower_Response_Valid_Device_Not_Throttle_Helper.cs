@@ -42,10 +42,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                         var _expectedOffset = -72;
                         ObjComm.obj_MPPhelper.verifyShutDownAfterOffset(powerSignalRemoved, QIPktData.FWassersionMsgs, QIPktData.qIMsgs, _expectedOffset, qiMsgCfgbytePacket.dStartTime);
                         (testPass1, testPass2, testPass3) = verifyPTXRespondsForPLA2Packet(ptxSendsResponsePLA_2, QIPktData.qIMsgs, qiMsgCfgbytePacket.iMsgInd, QIPktData.FWassersionMsgs, _expectedOffset);                    
-                        // The throttling check runs only with more than one ACK. With exactly one
-                        // ACK, the throttle result is still added, as configured and never
-                        // evaluated.
-                        if (testPass1>1)
+                        // The throttling check runs whenever at least one ACK was seen, so the
+                        // throttle result is evaluated before it is added.
+                        if (testPass1>0)
                             verifyPowerThrottlingWhenACKResponse(VerifyPtxThrottlingWhenSendingAckForPLA_2, QIPktData.qIMsgs, MsgType.Power_Loss_Accounting_2, MsgType.NAK, qiMsgCfgbytePacket.iMsgInd, 0, true, QIPktData.FWassersionMsgs, _expectedOffset);
                         // The throttle result is reported only when at least one ACK was seen.
                         _testobj.AddTest((testPass1 > 0) ? new List<QITestResult> { powerSignalRemoved, ptxSendsResponsePLA_2, VerifyPtxThrottlingWhenSendingAckForPLA_2 } : new List<QITestResult> { powerSignalRemoved, ptxSendsResponsePLA_2 }, true);
