@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Waits for up to a minute on the proprietary-packet status from AddStatusMsgs.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TD_9_3_2, CoilType.POL_4PPR));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TD_8_3_9, CoilType.POL_4PPR));
 
             }
 
