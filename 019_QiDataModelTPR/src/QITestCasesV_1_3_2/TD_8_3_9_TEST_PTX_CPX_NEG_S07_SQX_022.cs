@@ -121,9 +121,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     var SRQ_data = ObjComm.objhelper.GetQIdecodedElement(elem.iMsgElements, MsgDecodedEnum.CPX_RC_REQUEST);
                     if (SRQ_data != null && SRQ_data.DecodedVal == 253)
                     {
-                        // The lookup does not depend on elem, so the first packet with request 253
-                        // is taken as soon as a configuration packet is found anywhere before it.
-                        var prev_qimessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AT_CX_BYTE_COLLECTION, MsgCategory.TX_MSG);
+                        // Uses only the capture before elem, so the check applies to this
+                        // candidate.
+                        var prev_qimessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs.GetRange(0, qIvalidationhelper.qIMsgs.IndexOf(elem)), false, MsgType.AT_CX_BYTE_COLLECTION, MsgCategory.TX_MSG);
                         if (prev_qimessage != null && prev_qimessage.msgType == MsgType.AT_CX_BYTE_COLLECTION)
                         {
                             qIMsg = elem;
