@@ -98,15 +98,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             QIMsg matchingmsg = ObjComm.objhelper.GetQImessageResponse(PowerTransfer.qIMsgs, rp4, MsgDecodedEnum.REtype);
                             if (matchingmsg == null)
                             {
-                                // Each packet overwrites the result, so the verdict and text come
-                                // from the 15th packet only.
+                                // Each packet without a reply records Pass; the loop stops at the
+                                // first packet that gets a reply, whose NA replaces that Pass.
                                 qITestTReceived.UpdateTestResult(TestResult.PASS);
                                 qITestTReceived.UpdateTestDesc("No response is observed for RP/4 packet at "+StaticHelpers.FormatTime(rp4.dStartTime, Units.MILLI));
                             }
                             else
                             {
-                                qITestTReceived.UpdateTestResult(TestResult.NA);
+                                qITestTReceived.TestResult = TestResult.NA;
                                 qITestTReceived.UpdateTestDesc("Response obtained for RP/4 packet at " + StaticHelpers.FormatTime(rp4.dStartTime, Units.MILLI) + " is "+ matchingmsg.msgType);
+                                break;
                             }
                         }
                         qITest.AddTest(qITestTReceived);
