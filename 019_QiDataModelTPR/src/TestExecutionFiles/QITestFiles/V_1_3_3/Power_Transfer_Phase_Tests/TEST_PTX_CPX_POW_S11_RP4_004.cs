@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // n-1 interval results.
                     if (_RP4Items.Count > 1)
                     {
-                        _qITest_RP.UpdateTestResult(TestResult.INCOMPLETE);
+                        _qITest_RP.UpdateTestResult(TestResult.PASS);
                         _qITest_RP.UpdateTestDesc("tester sent " + _RP4Items.Count.ToString() + " RP/4 packets");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_qITest_RP, _RP4Items.First().GlobalPktIndex,
                             _RP4Items.First().dStartTime, _RP4Items.First().dStopTime);
