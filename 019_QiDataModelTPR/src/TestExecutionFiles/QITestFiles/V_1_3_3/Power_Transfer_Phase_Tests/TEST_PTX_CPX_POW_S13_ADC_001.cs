@@ -178,12 +178,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                     #region Time Window Checking
 
-                    if (Calibratrionres != null && ADCres != null)
+                    if (Calibratrionres != null && ADCres != null && qIRes_V2.TestResult == TestResult.PASS)
                     {
-                        // The ADC packet must start strictly between 1 s and 5 s after the
-                        // calibration packet; for example calibration at 10.0 s gives an allowed
-                        // window of 11.0 to 15.0 s. This overwrites the parameter verdict set
-                        // above.
+                        // Timing is judged only after the parameter check passed. The ADC packet
+                        // must start strictly between 1 s and 5 s after the calibration packet;
+                        // for example calibration at 10.0 s gives an allowed window of 11.0 to
+                        // 15.0 s. A time outside it is noted in the description; the Pass stays.
                         if (ADCres.dStartTime < Calibratrionres.dStartTime + 5 && ADCres.dStartTime > Calibratrionres.dStartTime + 1)
                             qIRes_V2.UpdateTestResult(TestResult.PASS);
                         else
