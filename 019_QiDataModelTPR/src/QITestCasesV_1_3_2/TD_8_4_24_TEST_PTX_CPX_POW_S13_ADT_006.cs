@@ -232,18 +232,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (qIadt.Count >= 5)
                         {
                             /*Get captured responses after ADT/3o packet sent from Gat PPR 1.3.1*/
+                            QITestResult qITestResultTiming = qITestResult;
 
                             for (int j = 0; j < 5; j++)
                             {
                                 // j == 4 is skipped because qIadt[5] may not exist; four gaps are
                                 // checked among the first five packets.
                                 if (j != 4)
-                                    m_ObjComm.objhelper.validateTimingbetweenMsgs(qITestResult, qIadt[j], qIadt[j + 1], 3, false, 2);
+                                    m_ObjComm.objhelper.validateTimingbetweenMsgs(qITestResultTiming, qIadt[j], qIadt[j + 1], 3, false, 2);
 
-                                // Spacing failures from the call above land in the sub-result that
-                                // is current at that point: TD_x_3 on the first pass, and after
-                                // that the response sub-result of the previous packet.
-                                ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult, qIadt[j].GlobalPktIndex, qIadt[j].dStartTime, qIadt[j].dStopTime);
+                                // Spacing and index mapping attach to the timing sub-result on
+                                // every pass.
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResultTiming, qIadt[j].GlobalPktIndex, qIadt[j].dStartTime, qIadt[j].dStopTime);
 
                                 /* --------------------------------QITestResult3---------------------------------------*/
                                 /*Verify Response of ADT/3o data packet */
