@@ -72,9 +72,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // soon as power transfer begins.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(true, default(ModeFieldValues), lstSendPkts);
                 ObjComm.StartTestCase_V_1_3(24,csttype, SectionID.sPOWTRANS, true);
-                // Start uses Coil_1 while stop uses Coil_3; both user prompts must complete before
+                // Start and stop both use the test's coil; both user prompts must complete before
                 // the capture wait below.
-                ObjComm.Pol_UserInteractions(TestAction.StartTest, CoilType.Coil_1, true);
+                ObjComm.Pol_UserInteractions(TestAction.StartTest, csttype, true);
                 ObjComm.Pol_UserInteractions(TestAction.StopTest, csttype, true);
                 // Waits up to two minutes for the status messages from AddStatusMsgs; whatever was
                 // captured by then is what gets validated.
