@@ -144,15 +144,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // 8, 7, 6, 5, 4 and reads indexes 7 down to 3.
                         for (int i = RPidentificationCount.Count; i > RPidentificationCount.Count-5; i--)
                         {
-                            // Each reply overwrites testobjfinal's result and description, so the
-                            // oldest of the five packets checked decides the final state.
+                            // The loop stops at the first packet that does not pass, so its
+                            // Warning or FAIL replaces any Pass of a newer packet and is kept.
                             var ref_alert = m_ObjComm.objhelper.GetQImessageResponse(valRPfragPhase.qIMsgs,RPidentificationCount[i - 1], MsgDecodedEnum.Time_Stamp);
                             if (ref_alert != null)
                             {
                                 // RefPingRes or RefPingReq_AE counts as a pass; any other reply
                                 // only gives a warning.
                                 if (ref_alert.msgType == MsgType.RefPingRes || ref_alert.msgType == MsgType.RefPingReq_AE) testobjfinal.UpdateTestResult(TestResult.PASS);
-                                else testobjfinal.UpdateTestResult(TestResult.Warning);
+                                else testobjfinal.TestResult = TestResult.Warning;
                                 testobjfinal.UpdateTestDesc("Response observed for RP/7 packet at " + StaticHelpers.FormatTime(ref_alert.dStartTime) + " is " + ref_alert.msgType);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(testobjfinal, ref_alert.GlobalPktIndex, ref_alert.dStartTime, ref_alert.dStopTime);
                             }
@@ -161,6 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 testobjfinal.UpdateTestResult(TestResult.FAIL);
                                 testobjfinal.UpdateTestDesc("BSUT failed to send response for RP/7 packet at " + StaticHelpers.FormatTime(RPidentificationCount[i - 1].dStartTime));
                             }
+                            if (testobjfinal.TestResult != TestResult.PASS) break;
                         }
                     }
                     else
