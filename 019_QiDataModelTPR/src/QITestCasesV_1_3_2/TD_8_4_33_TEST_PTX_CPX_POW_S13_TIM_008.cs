@@ -84,7 +84,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The tester is started on the A12 coil, and the next two calls stop and restart
                 // power transfer so the packets are captured inside a new Power Transfer phase.
                 ObjComm.StartTestCase_V_1_3(3, _ctType, SectionID.Sect8_4_2_1_1_Power_Transfer_Control, true, true, _msgType, false);
-                ObjComm.Pol_UserInteractions(TestAction.StopPowerTransfer, CoilType.PTx_A2);
+                ObjComm.Pol_UserInteractions(TestAction.StopPowerTransfer, _ctType);
                 ObjComm.Pol_UserInteractions(TestAction.StartPowerTransfer, _ctType);
                 // Waits up to the two-minute delay, until the status messages from AddStatusMsgs
                 // have been seen or the time runs out.
