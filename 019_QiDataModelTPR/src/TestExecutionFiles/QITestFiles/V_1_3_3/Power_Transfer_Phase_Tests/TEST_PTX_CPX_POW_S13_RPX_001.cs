@@ -107,11 +107,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                // qITest3 is one shared entry, so within the five checks the last
-                                // one processed, the oldest, decides the recorded result.
-                                qITest3.UpdateTestResult(TestResult.NotTested);
+                                // The walk stops at the first packet that does not pass, so this
+                                // result replaces any Pass of a newer packet and is kept.
+                                qITest3.TestResult = TestResult.NotTested;
                                 qITest3.UpdateTestDesc($"BSUT failed to send response for RP/3 packet at {StaticHelpers.FormatTime(similarMsgs[j - 1].dStartTime, Units.SECONDS)}", -1);
                             }
+                            if (qITest3.TestResult != TestResult.PASS) break;
                         }
                     }
                     else
