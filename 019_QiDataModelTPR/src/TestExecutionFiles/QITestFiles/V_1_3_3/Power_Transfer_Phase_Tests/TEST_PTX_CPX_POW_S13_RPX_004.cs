@@ -126,8 +126,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (rp7_response != null)
                             {
                                 // An ACK of either kind counts as a pass and any other response is
-                                // a critical failure. The same result object is updated on every
-                                // pass through the loop.
+                                // a critical failure. The walk stops at the first packet that does
+                                // not pass, so its result is kept.
                                 if (rp7_response != null && (rp7_response.msgType == MsgType.NEGOTIOATION_PHASE_ACK || rp7_response.msgType == MsgType.Config_Phase_Acknowledgement))
                                     qiResultj.UpdateTestResult(TestResult.Passed_PA);
                                 else
@@ -141,6 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 qiResultj.UpdateTestDesc("BSUT failed to send response for RP/7 packet at " + StaticHelpers.FormatTime(Lstpackets[j - 1].dStartTime, Units.abYYToLast));
 
                             }
+                            if (qiResultj.TestResult != TestResult.Passed_PA) break;
                         }
                     }
                     else
