@@ -174,8 +174,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // instead of throwing.
                             if (lineo?.Count == Expectedmsgsseq.Count)
                             {
-                                // The RP verdict set here can be overwritten by the missingMsgs
-                                // check that follows. Only the last UpdateTestResult call stands.
+                                // An RP error verdict here is kept by the missingMsgs check
+                                // right after, which only sets Passed when no error is recorded.
                                 if (lineo[0].msgType == MsgType._24_bit_Received_Power)
                                 {
                                     var dec = ObjComm.objhelper.GetQIdecodedElement(lineo[0].iMsgElements, MsgDecodedEnum.RP_TesterSends);
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     Ipkttest.UpdateTestResult(TestResult.ErrorFindings);
                                     Ipkttest.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/3e");
                                 }
-                                else
+                                else if (Ipkttest.TestResult != TestResult.ErrorFindings)
                                 {
                                     Ipkttest.UpdateTestResult(TestResult.PASS);
                                     Ipkttest.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/3e at { StaticHelpers.FormatTime(lineo.First().dStartTime, Units.SI_Unit)}");
