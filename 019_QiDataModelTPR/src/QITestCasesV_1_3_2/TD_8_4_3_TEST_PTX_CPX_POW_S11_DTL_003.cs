@@ -187,12 +187,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 if (sequencelist[ConstantsProvider.INT_ZERO].msgType == MsgType._191_12)
                                 {
-                                    // A null decode would throw here; the catch below only logs
-                                    // it, and the remaining groups are skipped.
+                                    // A missing decode fails this sub-result, and the remaining
+                                    // groups are still checked.
                                     QIMsgElement decode = ObjComm.objhelper.GetQIdecodedElement(sequencelist[ConstantsProvider.INT_ZERO].iMsgElements, MsgDecodedEnum.LONGPRESS_UEVENT_INSERTION_61_1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(_resadcalert, sequencelist[ConstantsProvider.INT_ZERO].GlobalPktIndex, sequencelist[ConstantsProvider.INT_ZERO].dStartTime, sequencelist[ConstantsProvider.INT_ZERO].dStopTime);
 
-                                    if (decode.ParamValue == ConstantsProvider.INT_ZERO)
+                                    if (decode != null && decode.ParamValue == ConstantsProvider.INT_ZERO)
                                     {
                                         _resadcalert.UpdateTestResult(TestResult.PASS);
                                         _resadcalert.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(sequencelist.First().dStartTime));
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         _resadcalert.UpdateTestResult(TestResult.FAIL);
-                                        _resadcalert.UpdateTestDesc("Tester sent RP/" + decode.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(sequencelist.First().dStartTime));
+                                        _resadcalert.UpdateTestDesc("Tester sent RP/" + decode?.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(sequencelist.First().dStartTime));
                                     }
                                 }
                                 if (sequencelist[ConstantsProvider.INT_TWO].msgType == MsgType.ADC_Authentication_ALERT)
