@@ -156,12 +156,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // next line throws into the catch.
                             var posedgetimestamp = detachphase.qIMsgs.Find(x => (int)x.msgType == 0xFE2);//PosEdgeTimestamp
                             var cfgpktpreceding = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Digital, 0, posedgetimestamp.iMsgInd);
-                            // With no preceding CFG the difference is null; a null is never
-                            // greater than the limit, so the check passes.
+                            // With no preceding CFG there is no start to measure from, so the
+                            // check does not pass.
                             var timestampdiff = posedgetimestamp.dStartTime - cfgpktpreceding?.dStartTime;
                             // Limit in seconds, the same unit as dStartTime in this comparison.
                             double limit = 60; // 1 min
-                            if (timestampdiff > limit)
+                            if (timestampdiff == null || timestampdiff > limit)
                             {
                                 //test fail
                                 Shutdowntimemeasure.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
