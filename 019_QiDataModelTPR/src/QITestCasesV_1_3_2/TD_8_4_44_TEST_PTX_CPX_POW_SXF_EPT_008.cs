@@ -123,8 +123,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var endpowertestphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PO_LNP, 0, 0, MsgType.EOP);
                 if (endpowertestphase != null)
                 {
-                    // Last() throws when the phase has no EOP message; the catch only logs it, so
-                    // no sub-test is added.
+                    // Last() throws when the phase has no EOP message; the catch logs it and fails
+                    // the result, and no sub-test is added.
                     var endpowerpkttime = endpowertestphase.qIMsgs.FindAll(x => x.msgType == MsgType.EOP).Last();
                     if (endpowerpkttime != null)
                     {
@@ -151,11 +151,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // line throws into the catch.
                             var posedgetimestamp = detachphase.qIMsgs.Find(x => (int)x.msgType == 0xFE2);//PosEdgeTimestamp
                             var cfgpktpreceding = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Digital, 0, posedgetimestamp.iMsgInd);
-                            // With no CFG found the difference is null; the comparison below is
-                            // then false and the check passes.
+                            // With no CFG found there is no start to measure from, so the check
+                            // does not pass.
                             var timestampdiff = posedgetimestamp.dStartTime - cfgpktpreceding?.dStartTime;
                             double limit = 60; // 60 sec or 1 min
-                            if (timestampdiff > limit)
+                            if (timestampdiff == null || timestampdiff > limit)
                             {
                                 //test fail
                                 Shutdowntimemeasure.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
@@ -261,8 +261,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                // Only logged; the sub-tests added before the failure stay in qITest.
+                // Logged, and fails the overall result; the sub-tests added before the failure
+                // stay in qITest.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc("Could not validate the captured messages, verify setup and re-run");
             }
             return result;
         }
