@@ -155,18 +155,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIPhaseControl _phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerSavingClassification, powerphase.index, 0, MsgType.QUERY);
                         if (_phase != null)
                         {
-                            // A missing CFG packet makes the next line throw, and validation ends
-                            // in the catch.
+                            // A missing CFG packet means no detach message is searched for, and
+                            // the detach check is not passed.
                             var cfg_pkt_found = _phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Configuration);
                                                                                                             // as the ept Timer have expired to 0 at last, so entered into power class phase to negotiate
                                                                                                             // TX checks the configuration request packet with as045,as050 or as055, as it doesn't find, devoie doesn't shut down as well.
-                            var prev_detach_msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.DET, MsgCategory.Defaults, 0, cfg_pkt_found.iMsgInd);
+                            var prev_detach_msg = cfg_pkt_found == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.DET, MsgCategory.Defaults, 0, cfg_pkt_found.iMsgInd);
 
-                            // With no detach message found the delay is null, the comparison below
-                            // is false, and the check passes.
-                            var cfg_detach_delay = cfg_pkt_found.dStartTime - prev_detach_msg?.dStartTime;
+                            // With no detach message found the delay is null, and the check below
+                            // reports the detach as not seen.
+                            var cfg_detach_delay = cfg_pkt_found?.dStartTime - prev_detach_msg?.dStartTime;
 
-                            if (cfg_detach_delay > 60)
+                            if (cfg_detach_delay == null || cfg_detach_delay > 60)
                             {
                                 measure_detachTime.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 measure_detachTime.UpdateTestResult(TestResult.Invalid);
