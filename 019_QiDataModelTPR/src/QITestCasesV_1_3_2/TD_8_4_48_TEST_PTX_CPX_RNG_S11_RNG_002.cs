@@ -178,9 +178,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     temp1 = new List<QIMsg>();
                                 }
                             }
-                            // If fewer than five groups have an End Negotiation message, Step2 and
-                            // Step4 are still added with no result set. Step3 keeps the Pass it
-                            // was given above.
+                            // If fewer than five groups have an End Negotiation message, Step2,
+                            // Step3 and Step4 are marked Could_Not_Test.
                             if (msgPT1.Count>4)
                             {
                                 // Index 1 is the message captured after End Negotiation in the
@@ -251,6 +250,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     testResult4.UpdateTestResult(TestResult.PASS);
                                     testResult4.UpdateTestDesc(string.Format("Tester seen upto {0} NAK responses", colo5));
                                 }
+                            }
+                            else
+                            {
+                                testResult2.UpdateTestResult(TestResult.Could_Not_Test);
+                                testResult2.UpdateTestDesc("Could not capture 5 End Negotiation sequences, verify setup and re-run");
+                                testResult3.TestResult = TestResult.Could_Not_Test;
+                                testResult3.UpdateTestDesc("Could not capture 5 End Negotiation sequences, verify setup and re-run");
+                                testResult4.UpdateTestResult(TestResult.Could_Not_Test);
+                                testResult4.UpdateTestDesc("Could not capture 5 End Negotiation sequences, verify setup and re-run");
                             }
                             qITest.AddTest(testResult2, true);
                             qITest.AddTest(testResult4, true);
