@@ -240,9 +240,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         }
 
         /// <summary>
-        /// Expects slot 0, both offsets 0, Length98 0 and Length70 64. Each check overwrites the
-        /// result and description, so the Length70 check alone decides the final state. A missing
-        /// element compares as not equal and gives InCompleteOperation.
+        /// Expects slot 0, both offsets 0, Length98 0 and Length70 64. Each check adds its
+        /// description; a failed check gives InCompleteOperation, which a later passing check does
+        /// not undo. A missing element compares as not equal and gives InCompleteOperation.
         /// </summary>
         public void validateGetCertElements(AuthMsg msgGetCert, QITestResult testRes)
         {
@@ -265,7 +265,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (Oset70Bool?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Offset70 field was updated as 0 in Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.PASS);
+                if (testRes.TestResult != TestResult.InCompleteOperation)
+                    testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -275,7 +276,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (Oset98Bool?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Offset98 field was updated as 0 in Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.PASS);
+                if (testRes.TestResult != TestResult.InCompleteOperation)
+                    testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -285,7 +287,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (Length98?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Length98 field was updated as 0", -1);
-                testRes.UpdateTestResult(TestResult.PASS);
+                if (testRes.TestResult != TestResult.InCompleteOperation)
+                    testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -295,7 +298,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (Length70?.ParamValue == 64)
             {
                 testRes.UpdateTestDesc("Length70 field was updated as 64", -1);
-                testRes.UpdateTestResult(TestResult.PASS);
+                if (testRes.TestResult != TestResult.InCompleteOperation)
+                    testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
