@@ -119,6 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     powerTransferTest.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.", -1);
                                     powerTransferTest.UpdateTestResult(TestResult.INCOMPLETE);
                                 }
+                                qITest.AddTest(powerTransferTest, true);
                                 break;
                             }
                         }
