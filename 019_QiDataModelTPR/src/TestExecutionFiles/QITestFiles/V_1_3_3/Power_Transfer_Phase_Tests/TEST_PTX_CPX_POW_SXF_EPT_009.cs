@@ -117,10 +117,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // line throws into the catch.
                             var quFodStart = quT2.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
                             var qPrevCFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PowerTransmitterSignal, MsgCategory.POWER, 0, quFodStart.iMsgInd);
-                            // With qPrevCFG null the lifted subtraction yields null and the
-                            // comparison is false, so the shutdown check passes. Times are in
-                            // seconds, so 60 is one minute.
-                            if ((quFodStart.dStartTime - qPrevCFG?.dStartTime) > 60)
+                            // With qPrevCFG null there is no start to measure from, so the
+                            // shutdown check does not pass. Times are in seconds, so 60 is one
+                            // minute.
+                            if (qPrevCFG == null || (quFodStart.dStartTime - qPrevCFG?.dStartTime) > 60)
                             {
                                 quL.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 quL.UpdateTestResult(TestResult.IC);
