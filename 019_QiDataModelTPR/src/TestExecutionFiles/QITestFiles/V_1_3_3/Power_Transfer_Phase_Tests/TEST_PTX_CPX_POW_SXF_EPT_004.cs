@@ -114,9 +114,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             if (CCLastmsg != null)
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult3, CCLastmsg.GlobalPktIndex, CFGmsg.dStartTime, CCLastmsg.dStartTime);
-                            // If CCLastmsg is null the lifted subtraction yields null, the
-                            // comparison is false, and the check reports PASS.
-                            if (((CFGmsg.dStartTime - CCLastmsg?.dStartTime) > 60))
+                            // If CCLastmsg is null there is no start to measure from, and the
+                            // check does not pass.
+                            if (CCLastmsg == null || ((CFGmsg.dStartTime - CCLastmsg?.dStartTime) > 60))
                             {
                                 qITestResult3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 qITestResult3.UpdateTestResult(TestResult.Error);
