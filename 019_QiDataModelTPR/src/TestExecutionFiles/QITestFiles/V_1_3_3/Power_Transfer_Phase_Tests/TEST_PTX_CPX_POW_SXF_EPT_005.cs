@@ -98,10 +98,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             QIMsg CFGmsg = calibrationPhase.qIMsgs.Find(x => x.msgType == MsgType.CFG_1_6);
                             QIMsg CCLastmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CC, MsgCategory.Control_Error, 0, CFGmsg.iMsgInd);
 
-                            // A null CCLastmsg makes the lifted comparison false, so PASS is
+                            // A null CCLastmsg leaves no start to measure from, so PASS is not
                             // reported. Unlike EPT_004, both timing points mapped below are the
                             // control error start.
-                            if ((CFGmsg.dStartTime - CCLastmsg?.dStartTime) > 60)
+                            if (CCLastmsg == null || (CFGmsg.dStartTime - CCLastmsg?.dStartTime) > 60)
                             {
                                 qITestResult3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 qITestResult3.UpdateTestResult(TestResult.Error);
