@@ -139,13 +139,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             QIMsg Null_Power_Trigger = Phase_NullPower.qIMsgs.Find(x => x.msgType == MsgType.ApplicationTriggerMsg);
                             QIMsg Null_Power_Start = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.NullPowerPhaseStart, MsgCategory.AppMsg, 0, Null_Power_Trigger.iMsgInd);
 
-                            // If no NullPowerPhaseStart is found the difference is null, the > 60
-                            // check is false, and the shutdown subtest passes with no timing
-                            // mapped.
+                            // If no NullPowerPhaseStart is found the difference is null, and the
+                            // shutdown subtest does not pass; no timing is mapped.
                             double? TimeMeasurement = Null_Power_Trigger.dStartTime - Null_Power_Start?.dStartTime;
                             // Times are in seconds, so 60 is the one-minute limit; for example, a
                             // 75 s gap gives Error.
-                            if (TimeMeasurement > 60)
+                            if (TimeMeasurement == null || TimeMeasurement > 60)
                             {
                                 qITestResult_T3_Sub_3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 qITestResult_T3_Sub_3.UpdateTestResult(TestResult.Error);
