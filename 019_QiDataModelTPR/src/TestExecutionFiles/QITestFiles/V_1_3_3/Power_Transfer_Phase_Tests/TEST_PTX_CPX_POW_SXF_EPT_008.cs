@@ -138,10 +138,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             QIMsg Null_Power_Start = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.NullPowerPhaseStart, MsgCategory.AppMsg, 0, Null_Power_Trigger.iMsgInd);
 
                             // A missing start message makes the difference null, and the shutdown
-                            // subtest then passes.
+                            // subtest then does not pass.
                             double? TimeMeasurement = Null_Power_Trigger.dStartTime - Null_Power_Start?.dStartTime;
                             // The limit is 60 s, which is one minute.
-                            if (TimeMeasurement > 60)
+                            if (TimeMeasurement == null || TimeMeasurement > 60)
                             {
                                 qITestResult_T3_Sub_3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 qITestResult_T3_Sub_3.UpdateTestResult(TestResult.Error);
