@@ -122,14 +122,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             var cfg_pkt = EPT_st.qIMsgs.Find(x => (int)x.msgType == (int)ModuleHelperTPR.Status_pkt.cfg_1_b);
                             // cfg_pkt comes from Find and can be null, which makes the
                             // cfg_pkt.iMsgInd access throw into the catch. A null prev_st_pkt
-                            // makes Det_Ts null, and a null never compares greater than Tdet, so
-                            // the shutdown check then passes.
+                            // makes Det_Ts null, and the shutdown check then does not pass.
                             var prev_st_pkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.message_type_81, MsgCategory.EPT, 0, cfg_pkt.iMsgInd);
                             double? Det_Ts = ((double)cfg_pkt.dStartTime - prev_st_pkt?.dStartTime);
                             // The limit is in seconds. 60 s is the one-minute shutdown window
                             // given in the result texts.
                             double Tdet = 60;
-                            if (Det_Ts > Tdet)
+                            if (Det_Ts == null || Det_Ts > Tdet)
                             {
                                 QIsubResult3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 QIsubResult3.UpdateTestResult(TestResult.FAIL);
