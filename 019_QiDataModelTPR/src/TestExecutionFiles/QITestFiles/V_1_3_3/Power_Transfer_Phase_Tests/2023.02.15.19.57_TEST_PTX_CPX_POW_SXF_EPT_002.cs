@@ -115,11 +115,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             ModuleHelperTPR.Map_TestResult_Index_Timing(T_Shudown, eptmessage.GlobalPktIndex, eptmessage.dStartTime, eptmessage.dStopTime);
 
                             // Seconds from the configuration packet to the tracking message. If
-                            // cfgmessage is null the difference becomes 0, which passes.
+                            // cfgmessage is null there is no start to measure from, which fails.
                             double Timediff = (qimessage.dStartTime - cfgmessage?.dStartTime) ?? 0;
 
                             // A limit of 60 s means a 59.5 s gap passes and 60.2 s fails.
-                            if (Timediff > 60)
+                            if (cfgmessage == null || Timediff > 60)
                             {
                                 T_Shudown.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 T_Shudown.UpdateTestResult(TestResult.FAIL);
