@@ -177,8 +177,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                  }
                                  // Finds the last outgoing PWE packet before the power-detected
                                  // message, as the start of the one-minute detach window.
-                                 var preQImsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PWE, MsgCategory.Outgoing, 0, renegotiation.iMsgInd);
-                                 double stopTime = renegotiation.dStartTime;
+                                 var preQImsg = renegotiation == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PWE, MsgCategory.Outgoing, 0, renegotiation.iMsgInd);
+                                 double? stopTime = renegotiation?.dStartTime;
                                  double? starttTime=preQImsg?.dStartTime;
                                  // Null when no earlier PWE is found; a lifted comparison with
                                  // null is false, so the check below is skipped.
