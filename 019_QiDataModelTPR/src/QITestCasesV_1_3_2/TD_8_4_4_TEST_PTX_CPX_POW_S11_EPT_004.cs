@@ -171,9 +171,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qisendillegalTermresponse != null)
                             {
                                
-                                // TPreq is not null-checked. If no 0x0FE2 message follows the last
-                                // EPT, the dereference below throws and the exception is only
-                                // logged.
+                                // If no 0x0FE2 message follows the last EPT, TPreq is null and the
+                                // one-minute check below is skipped.
                                 var TPreq = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == 0x0FE2 && x.dStartTime > Illegal_pkt.dStartTime);
 
                                 // A 0x1009 message after the last EPT switches the T-terminate
@@ -187,10 +186,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     ObjComm.objhelper.GetT_terminate(qITTest, TPreq, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
-                                QIMsg StartCfgTime = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.TX_TEXT, MsgCategory.CFG, 0, TPreq.iMsgInd);
+                                QIMsg StartCfgTime = TPreq == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.TX_TEXT, MsgCategory.CFG, 0, TPreq.iMsgInd);
                                 // Null when no earlier CFG text message exists. The comparison
                                 // below is then false, and no detach failure is reported.
-                                double? CalculatedT_DetachwithinTime = TPreq.dStartTime - StartCfgTime?.dStartTime;
+                                double? CalculatedT_DetachwithinTime = TPreq?.dStartTime - StartCfgTime?.dStartTime;
                                 // Limit of 60 seconds. For example, CFG at 2.0 s and TPreq at 61.5
                                 // s is 59.5 s, which passes.
                                 double DetachTimeLimit = 1 * 60.0;
