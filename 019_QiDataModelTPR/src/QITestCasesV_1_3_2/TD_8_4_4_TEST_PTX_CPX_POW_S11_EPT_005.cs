@@ -178,9 +178,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qisendillegalTermresponse != null)
                             {
 
-                                // TPreq is the first 0x0FE2 message after the last EPT. It is
-                                // dereferenced below without a null check, so if it is missing the
-                                // catch block ends validation.
+                                // TPreq is the first 0x0FE2 message after the last EPT. If it is
+                                // missing, the one-minute check below is skipped.
                                 var TPreq = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == 0x0FE2 && x.dStartTime > Illegal_pkt.dStartTime);
                               
                                 // When a 0x1009 message appears after the last EPT, T-terminate is
@@ -195,11 +194,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     ObjComm.objhelper.GetT_terminate(qITTest, TPreq, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
-                                QIMsg StartCfgTime = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.TX_TEXT, MsgCategory.CFG, 0, TPreq.iMsgInd);
+                                QIMsg StartCfgTime = TPreq == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.TX_TEXT, MsgCategory.CFG, 0, TPreq.iMsgInd);
                                 // This stays null when no earlier CFG text message is found, and a
                                 // null difference compared with the limit is false, so the detach
                                 // check is then skipped.
-                                double? CalculatedT_DetachwithinTime = TPreq.dStartTime - StartCfgTime?.dStartTime;
+                                double? CalculatedT_DetachwithinTime = TPreq?.dStartTime - StartCfgTime?.dStartTime;
                                 // 60 seconds. For example, a CFG message at 10.0 s followed by
                                 // TPreq at 75.0 s gives 65 s, which fails.
                                 double DetachTimeLimit = 1 * 60.0;
