@@ -200,8 +200,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     ObjComm.objhelper.GetT_terminate(testresult2, PTPkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 //find cfg pkt
-                                var cfgpkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, AppFrameWork.MsgCategory.TreatedMessage, 0, PTPkt.iMsgInd);
-                                var dstoptime = PTPkt.dStartTime;
+                                var cfgpkt = PTPkt == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, AppFrameWork.MsgCategory.TreatedMessage, 0, PTPkt.iMsgInd);
+                                var dstoptime = PTPkt?.dStartTime;
                                 var dstarttime1 = cfgpkt?.dStartTime;
                                 // dstarttime1 is a nullable double, so subtract is null when no
                                 // CFG packet was found. A null compared with the limit is false,
