@@ -207,8 +207,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 // Searches backward from the termination packet for the
                                 // configuration packet that comes before it.
-                                AppFrameWork.QIMsg PktPrevCFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.CfgPackt, 0, PktTterminate.iMsgInd);
-                                double dPktTterminate = PktTterminate.dStartTime;
+                                AppFrameWork.QIMsg PktPrevCFG = PktTterminate == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.CfgPackt, 0, PktTterminate.iMsgInd);
+                                double? dPktTterminate = PktTterminate?.dStartTime;
 
                                 // Null when no earlier configuration packet exists; tdiff is then
                                 // null as well.
