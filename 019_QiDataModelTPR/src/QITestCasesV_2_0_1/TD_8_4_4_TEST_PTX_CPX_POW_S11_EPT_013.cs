@@ -169,8 +169,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 {
                                     ObjComm.objhelper.GetT_terminate(sub2test, CommMsg, Illegal_pkt,ObjComm.m_MeasurementObj);
                                 }
-                                var lastmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.STA_SEP, MsgCategory.EXPECTED, 0, CommMsg.iMsgInd);
-                                var gap = (CommMsg.dStartTime - lastmsg?.dStartTime);
+                                var lastmsg = CommMsg == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.STA_SEP, MsgCategory.EXPECTED, 0, CommMsg.iMsgInd);
+                                var gap = (CommMsg?.dStartTime - lastmsg?.dStartTime);
                                 // The limit is 60 s. A gap of, for example, 61 between the last
                                 // STA_SEP and the current message fails sub-test 2.
                                 T2min = 60;
