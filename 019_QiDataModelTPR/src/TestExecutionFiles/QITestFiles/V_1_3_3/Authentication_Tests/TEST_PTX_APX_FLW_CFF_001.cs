@@ -196,8 +196,9 @@ using AuthenticationHelper = ElteNor.AuthenticationHelper;
                     }
                     else
                     {
-                        // A missing Challenge_Auth signature still counts as a pass.
-                        signatureResult.UpdateTestResult(TestResult.PASS);
+                        // A missing Challenge_Auth signature gives a warning, as a failed one
+                        // does.
+                        signatureResult.UpdateTestResult(TestResult.Warning);
                         signatureResult.UpdateTestDesc("Challenge_Auth signature was not found");
                         testobj.AddTest(signatureResult);
                     }
