@@ -87,7 +87,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 ObjComm.StartTestCase_V_1_3(0x35, CoilType.HPP_Coil, SectionID.Optional_18, false, false, lstpayload);
                 // Power on, wait, then power off; this fixed order drives the device under test
                 // through the cycle before messages are collected.
-                ObjComm.Pol_UserInteractions(TestAction.POWER_ON, CoilType.LPx_Coil, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.POWER_ON, CoilType.HPP_Coil, true, true);
                 ObjComm.WaitFor(500);
                 ObjComm.Pol_UserInteractions(TestAction.POWER_OFF, CoilType.HPP_Coil, true, true);
                 // Waits for the Beacon and PROP/6 steps listed in AddStatusMsgs before the
