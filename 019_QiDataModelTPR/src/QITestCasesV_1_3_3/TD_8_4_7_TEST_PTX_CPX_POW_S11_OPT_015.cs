@@ -152,9 +152,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         test00.UpdateTestDesc("Tester sent RP/0 packet at " + qG.dStartTime.ToString("0.##"), -1);
 
                         qITest.AddTest(test00, true);
-                        // PreConfiguration and Configuration are both searched backwards from the
+                        // Calibration and Configuration are both searched backwards from the
                         // power transfer phase index, so only phases before it count.
-                        QIPhaseControl prequalphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PreConfiguration,
+                        QIPhaseControl prequalphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase,
                         expphase_Power_Transfer.index);
 
                         if (null != prequalphase)
