@@ -231,7 +231,6 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // Verify the Error Code value
                             if (GetQMsg.msgElements.GetMsgElement(MsgDecodedEnum.Error_ErrorCode).DecodedVal == (double)ErrorCode.InvalidMsg)
                             {
-                                testErrorCode.TestResult = TestResult.PASS;
                                 testErrorCode.UpdateTestDesc("Error code set to 0x02");
                             }
                             else
@@ -243,7 +242,6 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // Verify the Error Data value
                             if (GetQMsg.msgElements.GetMsgElement(MsgDecodedEnum.Error_ErrorData).DecodedVal == 0x01)
                             {
-                                testErrorCode.TestResult = TestResult.PASS;
                                 testErrorCode.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
