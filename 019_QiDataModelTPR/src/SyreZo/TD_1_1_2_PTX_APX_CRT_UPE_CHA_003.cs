@@ -170,7 +170,6 @@ namespace QiDataModelTPR.SyreZo
                             //Error code set to 0x02 for Challenge hence Error data set to 0x01                    
                             if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 2)
                             {
-                                qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error code set to 0x02");
                             }
                             else
@@ -181,7 +180,6 @@ namespace QiDataModelTPR.SyreZo
 
                             if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 1)
                             {
-                                qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
@@ -360,7 +358,6 @@ namespace QiDataModelTPR.SyreZo
                             //Error code set to 0x02 for Challenge hence Error data set to 0x01                    
                             if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 2)
                             {
-                                qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error code set to 0x02");
                             }
                             else
@@ -371,7 +368,6 @@ namespace QiDataModelTPR.SyreZo
 
                             if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 1)
                             {
-                                qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
@@ -547,7 +543,6 @@ namespace QiDataModelTPR.SyreZo
                             //Error code set to 0x02 for Challenge hence Error data set to 0x01                    
                             if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 2)
                             {
-                                qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error code set to 0x02");
                             }
                             else
@@ -558,7 +553,6 @@ namespace QiDataModelTPR.SyreZo
 
                             if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 1)
                             {
-                                qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
