@@ -134,9 +134,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             qIGetDigest.UpdateTestDesc("PTx initiated Error response for GET_DIGESTS");
                             qITest.AddTest(qIGetDigest);
 
-                            // These three checks each overwrite TestResult and the description, so
-                            // the error data check decides the final result. For example, a wrong
-                            // header followed by correct code and data still ends as Pass.
+                            // These three checks each add their line to the description. Only the
+                            // header check sets a Pass, so any failing check decides the final
+                            // result.
                             qIError.UpdateTestResult(TestResult.PASS);
                             // This reads Payload[0] directly, so an empty payload throws and is
                             // caught below, and qIError is then never added.
@@ -153,7 +153,6 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
 
                             if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 0x02)
                             {
-                                qIError.TestResult = TestResult.PASS;
                                 qIError.UpdateTestDesc("Error code set to 0x02");
 
                             }
@@ -164,7 +163,6 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             }
                             if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 0x01)
                             {
-                                qIError.TestResult = TestResult.PASS;
                                 qIError.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
