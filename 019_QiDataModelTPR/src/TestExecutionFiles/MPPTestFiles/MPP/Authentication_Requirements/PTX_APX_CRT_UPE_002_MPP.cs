@@ -130,9 +130,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             qIGetCert.UpdateTestResult(TestResult.PASS);
                             qIGetCert.UpdateTestDesc("PTx initiated Error response for GET_CERTIFICATE");
                             qITest.AddTest(qIGetCert);
-                            // The header, code and data checks run in that order and each
-                            // overwrites the result and description, so the error data check alone
-                            // decides the final qIError result.
+                            // The header, code and data checks run in that order and each adds
+                            // its line to the description. Only the header check sets a Pass, so
+                            // any failing check decides the final qIError result.
                             qIError.UpdateTestResult(TestResult.PASS);
                             // An empty payload makes this index throw, and the catch below then
                             // drops qIError from the report.
@@ -149,7 +149,6 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
 
                             if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 0x02)
                             {
-                                qIError.TestResult = TestResult.PASS;
                                 qIError.UpdateTestDesc("Error code set to 0x02");
 
                             }
@@ -160,7 +159,6 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             }
                             if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 0x01)
                             {
-                                qIError.TestResult = TestResult.PASS;
                                 qIError.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
