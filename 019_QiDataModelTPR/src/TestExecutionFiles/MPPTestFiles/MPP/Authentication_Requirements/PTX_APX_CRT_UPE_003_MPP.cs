@@ -130,8 +130,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             itest1.UpdateTestDesc("PTx initiated Error response for CHALLENGE", -1);
                             qITest.AddTest(itest1);
 
-                            // Three checks follow and each overwrites TestResult, so only the
-                            // error data check decides the final result of itest2.
+                            // Three checks follow; only the header check sets a Pass, so any
+                            // failing check decides the final result of itest2.
                             itest2.UpdateTestResult(TestResult.PASS);
                             // Payload[0] is the authentication message header byte.
                             if (chall_Resp.Payload[0] == 0x17)
@@ -146,7 +146,6 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             }
                             if (chall_Resp.msgElements.GetMsgElement(MsgDecodedEnum.RSP_ERROR_CODE).DecodedVal == 2)
                             {
-                                itest2.TestResult = TestResult.PASS;
                                 itest2.UpdateTestDesc("Error code set to 0x02", -1);
                             }
                             else
@@ -156,7 +155,6 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             }
                             if (chall_Resp.msgElements.GetMsgElement(MsgDecodedEnum.RSP_ERROR_DATA).DecodedVal == 1)
                             {
-                                itest2.TestResult = TestResult.PASS;
                                 itest2.UpdateTestDesc("Error data set to 0x01", -1);
                             }
                             else
