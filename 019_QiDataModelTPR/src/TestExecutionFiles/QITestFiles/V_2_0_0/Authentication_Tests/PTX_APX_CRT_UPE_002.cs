@@ -133,9 +133,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             test1.UpdateTestDesc("PTx initiated Error response for GET_CERTIFICATE");
                             qITest.AddTest(test1, true);
 
-                            // Each of the three checks below overwrites TestResult and the
-                            // description, so only the error data check decides the final test2
-                            // outcome.
+                            // Each of the three checks below adds its line to the description.
+                            // Only the header check sets Compliant, so any failing check decides
+                            // the final test2 outcome.
                             test2.UpdateTestResult(TestResult.Compliant);
                             // Payload[0] is read as the authentication message header byte of the
                             // reply.
@@ -151,7 +151,6 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             }
                             if (error.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 0x02)
                             {
-                                test2.TestResult = TestResult.Compliant;
                                 test2.UpdateTestDesc("Error code set to 0x02");
                             }
                             else
@@ -161,7 +160,6 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             }
                             if (error.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 0x01)
                             {
-                                test2.TestResult = TestResult.Compliant;
                                 test2.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
