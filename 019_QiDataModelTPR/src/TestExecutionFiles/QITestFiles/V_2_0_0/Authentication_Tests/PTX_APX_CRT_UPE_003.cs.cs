@@ -157,7 +157,6 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             // ErrCode result and description, one after another.
                             if ((AuthResponse.msgElements.GetMsgElement(MsgDecodedEnum.Auth_ErrorCode).DecodedVal == 0x02))
                             {
-                                ErrCode.TestResult = TestResult.PASS;
                                 ErrCode.UpdateTestDesc("Error code set to 0x02");
                             }
                             else
@@ -167,7 +166,6 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             }
                             if ((AuthResponse.msgElements.GetMsgElement(MsgDecodedEnum.Auth_ErrorData).DecodedVal == 0x01))
                             {
-                                ErrCode.TestResult = TestResult.PASS;
                                 ErrCode.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
