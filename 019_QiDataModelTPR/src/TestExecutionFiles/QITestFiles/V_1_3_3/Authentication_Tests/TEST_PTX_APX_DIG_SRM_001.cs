@@ -143,9 +143,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                         var slotReturnedMask = ObjComm.objhelper.GetQIdecodedElement(getdigestmsg.msgElements, MsgDecodedEnum.SLOT_RETURNED_MASK);
                         var slotpopulatedmask = ObjComm.objhelper.GetQIdecodedElement(getdigestmsg.msgElements, MsgDecodedEnum.SLOT_POPULATED_MASK);
 
-                        // Both mask checks write the same sub result. When both elements are
-                        // present, the populated mask check runs last and its verdict and text
-                        // replace these.
+                        // Both mask checks write the same sub result, and each adds its line to
+                        // the description. A Does_Not_Meet verdict from the returned mask check
+                        // is kept when the populated mask check passes.
                         if (slotReturnedMask != null)
                         { 
                             // The returned mask must equal 1 exactly.
@@ -166,7 +166,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                             // while 0x0E & 0x01 = 0 fails.
                             if ((slotpopulatedmask.ParamValue & 0x01) == 1)
                             {
-                                SubTestResArray3.UpdateTestResult(TestResult.Test_BSUT_Meets_Spec_Criteria);
+                                if (SubTestResArray3.TestResult != TestResult.Test_BSUT_Does_Not_Meet_Spec_Criteria)
+                                    SubTestResArray3.UpdateTestResult(TestResult.Test_BSUT_Meets_Spec_Criteria);
                                 SubTestResArray3.UpdateTestDesc("Slot Populated Mask[Bit-4] in DIGESTS message is updated as 1");
                             }
                             else
