@@ -278,10 +278,11 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
          }
          catch (Exception ex)
          {
-            // Exceptions are logged only; results added before the throw remain, and false is
-            // returned.
+            // Exceptions are logged and mark the overall result as failed; results added before
+            // the throw remain, and false is returned.
             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ExceptionType
             , testCase.TestId.ToString() + "--> ValidateTest()" + ex.ToString());
+            qITest.UpdateTestResult(TestResult.FAIL);
          }
 
          return _IsSuccessTest;
