@@ -39,7 +39,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             bool status = false;
             // Hand the details over first; the inner case runs on whatever it holds.
             reflectionTestObj.testCase = testObj;
-            reflectionTestObj.ExecuteTestcase();
+            status = reflectionTestObj.ExecuteTestcase();
             // Shares the inner list by reference, so later entries there appear here.
             _qivalidation = reflectionTestObj.qIvalidationhelpers;
             return status;
@@ -48,7 +48,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         public bool ValidateTest()
         {
             bool status = false;
-            reflectionTestObj.ValidateTest();
+            status = reflectionTestObj.ValidateTest();
             return status;
         }
 
