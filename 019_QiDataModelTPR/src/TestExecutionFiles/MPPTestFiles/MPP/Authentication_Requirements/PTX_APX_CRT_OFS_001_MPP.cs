@@ -133,10 +133,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         if (Certificate_Data != null)
                         {
                             // The part must begin with 0x30 0x82 or 0x31 0x82. Fewer than two
-                            // payload bytes throws, which is logged by the catch block and leaves
-                            // this check unreported.
-                            if ((Certificate_Data.PayloadBytes[0] == 0x30 && Certificate_Data.PayloadBytes[1] == 0x82)
-                                || (Certificate_Data.PayloadBytes[0] == 0x31 && Certificate_Data.PayloadBytes[1] == 0x82))
+                            // payload bytes are reported as a failure.
+                            if (Certificate_Data.PayloadBytes.Count() >= 2 && ((Certificate_Data.PayloadBytes[0] == 0x30 && Certificate_Data.PayloadBytes[1] == 0x82)
+                                || (Certificate_Data.PayloadBytes[0] == 0x31 && Certificate_Data.PayloadBytes[1] == 0x82)))
                             {
                                 Prod_Unit_Cert_Part_PRX_Check.UpdateTestResult(TestResult.PASS);
                                 Prod_Unit_Cert_Part_PRX_Check.UpdateTestDesc("Certificate response contains requested part of product unit certificate");
@@ -175,6 +174,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Execution, this.testCase.TestCaseEnum.ToString() + " --> " + "ValidateTest()" + ex);
+                Prod_Unit_Cert_Part_PRX_Check.UpdateTestResult(TestResult.TestHalted);
+                Prod_Unit_Cert_Part_PRX_Check.UpdateTestDesc("Could not validate GET CERTIFICATE messages, verify setup and rerun");
+                qITest.AddTest(Prod_Unit_Cert_Part_PRX_Check, true);
             }
 
             return retVal;
