@@ -171,8 +171,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             else
                             {
                                 // The check looks only at the first two payload bytes, 0x30 or
-                                // 0x31 followed by 0x82.
-                                if ((certificate.PayloadBytes[0] == 0x30) && (certificate.PayloadBytes[1] == 0x82) || ((certificate.PayloadBytes[0] == 0x31) && (certificate.PayloadBytes[1] == 0x82)))
+                                // 0x31 followed by 0x82; a single byte is NotCompliant.
+                                if (certificate.PayloadBytes.Count >= 2 && ((certificate.PayloadBytes[0] == 0x30) && (certificate.PayloadBytes[1] == 0x82) || ((certificate.PayloadBytes[0] == 0x31) && (certificate.PayloadBytes[1] == 0x82))))
                                 {
                                     test1.UpdateTestResult(TestResult.Compliant);
                                     test1.UpdateTestDesc("Certificate response contains requested part of product unit certificate");
@@ -210,6 +210,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + ex?.ToString());
+                test1.UpdateTestResult(TestResult.MarkForReview);
+                test1.UpdateTestDesc("Could not validate GET CERTIFICATE messages, verify setup and rerun");
+                qITest.AddTest(test1, true);
             }
             return validatedSuccessfully;
         }
