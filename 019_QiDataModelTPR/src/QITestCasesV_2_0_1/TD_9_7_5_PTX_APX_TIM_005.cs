@@ -237,7 +237,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                             // Takes the first authentication identification message that starts
                             // after the ADC_End start.
-                            QIMsg u16_BlockType = iValidMsgs.Find(x => x.dStartTime > AdcEnd.dStartTime && x.msgType == AppFrameWork.MsgType.AuthidentificationMsg);
+                            QIMsg u16_BlockType = iValidMsgs.Find(x => AdcEnd != null && x.dStartTime > AdcEnd.dStartTime && x.msgType == AppFrameWork.MsgType.AuthidentificationMsg);
+
+                            if (AdcEnd == null || u16_BlockType == null)
+                            {
+                                qITestcase2.UpdateTestResult(TestResult.INCOMPLETE);
+                                qITestcase2.UpdateTestDesc("ADC_End or the CERTIFICATE response was not found");
+                                qITest.AddTest(qITestcase2);
+                                return bExitFlag;
+                            }
 
                             // Measures from the end of ADC_End to the start of the next block. For
                             // example, 12.700 - 10.200 gives 2.5 s, which passes the 3 s limit.
