@@ -589,10 +589,9 @@ namespace WelvoTra
                     else
                         tempTest.UpdateTestResult(TestResult.FAIL);
 
-                    // currQIMsgElem is dereferenced in the description even when it is null, so a
-                    // missing field throws after the fail result is recorded; the same applies to
-                    // the other field checks.
-                    tempTest.UpdateTestDesc("TPT received Extension field as " + currQIMsgElem.ParamValue + ", expected : " + Extfield);
+                    // A missing field leaves the received value blank in the description; the
+                    // same applies to the other field checks.
+                    tempTest.UpdateTestDesc("TPT received Extension field as " + currQIMsgElem?.ParamValue + ", expected : " + Extfield);
                 }
                 if (MinorVersionField >= 0)
                 {
@@ -603,7 +602,7 @@ namespace WelvoTra
                     else
                         tempTest.UpdateTestResult(TestResult.FAIL);
 
-                    tempTest.UpdateTestDesc("TPT received Minor version field as " + currQIMsgElem.ParamValue + ", expected : " + MinorVersionField);
+                    tempTest.UpdateTestDesc("TPT received Minor version field as " + currQIMsgElem?.ParamValue + ", expected : " + MinorVersionField);
 
 
                 }
@@ -615,7 +614,7 @@ namespace WelvoTra
                     else
                         tempTest.UpdateTestResult(TestResult.FAIL);
 
-                    tempTest.UpdateTestDesc("TPT received Major version field as " + currQIMsgElem.ParamValue + ", expected : " + MajorVersionField);
+                    tempTest.UpdateTestDesc("TPT received Major version field as " + currQIMsgElem?.ParamValue + ", expected : " + MajorVersionField);
 
 
                 }
@@ -639,10 +638,10 @@ namespace WelvoTra
                     {
                         temp = "PRMC in SDF ";
                     }
-                    if (currQIMsgElem.ParamValue > 255)
+                    if (currQIMsgElem?.ParamValue > 255)
                         tempTest.UpdateTestDesc("TPT received PRMC field as 0x" + Convert.ToUInt16(currQIMsgElem.ParamValue).ToString("X").ToUpper() + ", " + temp + " : 0x" + strVal);
                     else
-                        tempTest.UpdateTestDesc("TPT received PRMC field as 0x00" + currQIMsgElem.ParamValue.ToString("X").ToUpper() + ", " + temp + " : 0x00" + strVal);
+                        tempTest.UpdateTestDesc("TPT received PRMC field as 0x00" + currQIMsgElem?.ParamValue.ToString("X").ToUpper() + ", " + temp + " : 0x00" + strVal);
 
                     if (fromSdf)
                     {
