@@ -1821,11 +1821,11 @@ namespace WelvoTra
                         if (testObj.TestGroup == TestGroup.GroupingCoilLight || MPP_Helper.isMultipleCondition)
                             tmpGrpFolderName = testObj.groupingFolderName;
 
+                        isAddnewEntry_toKeeper = true;
                         for (int resIter = 0; resIter < CommonHelper.resultsKeeper.Count; resIter++)
                         {
-                            // This flag is set on every pass through the inner loop. It stays
-                            // false before the loop, so with an empty keeper no new entries are
-                            // added here.
+                            // The flag is set before the scan and cleared only on a match. With
+                            // an empty keeper it stays true, so the test is added below.
                             isAddnewEntry_toKeeper = true;
                             if (CommonHelper.resultsKeeper[resIter].updatedTestCaseDetails.TestCaseEnum == testObj.TestCaseEnum)
                             {
