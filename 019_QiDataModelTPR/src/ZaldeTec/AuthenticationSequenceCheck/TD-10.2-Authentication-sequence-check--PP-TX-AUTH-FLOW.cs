@@ -225,13 +225,13 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                 qIMsg = null;
                                 // The Request_PPID search does not depend on Request_PPTX having
                                 // been found. Its control error window below starts at opQIMsg,
-                                // the Request_PPTX message.
+                                // the Request_PPTX message, and is empty when that was not found.
                                 QIMsg opQImsg_PPID = ObjComm.objhelper.GetExpectedQIMessage(phase.qIMsgs, MsgType.QI_PROPRIETARY, MsgDecodedEnum.PP_SET, 0x01);
                                 if (opQImsg_PPID != null)
                                 {
                                     // This window runs from the start of Request_PPTX to the start
                                     // of Request_PPID.
-                                    List<QIMsg> control_error_pptxTillPPID = phase.qIMsgs.FindAll(x =>
+                                    List<QIMsg> control_error_pptxTillPPID = opQIMsg == null ? new List<QIMsg>() : phase.qIMsgs.FindAll(x =>
                                                     x.dStartTime >= opQIMsg.dStartTime && x.dStartTime <= opQImsg_PPID.dStartTime &&
                                                     x.msgType == MsgType.Control_Error);
                                     if (control_error_pptxTillPPID.Count >= 10)
