@@ -300,7 +300,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                 {
                                     #region Validate 10 Control error packets post Proprietary packet and pre Request_PPID packet
                                     //validate 10 consequent control error packets after Proprietary packet (0x28 0x0C) w.r.t Request_PPID (0x28 0x01)
-                                    var pcktsafterProprietaryx = Prop280C_Scopedmsgs.qIMsgs.FindAll(x => x.dStartTime >= Prop280C.dStartTime && x.dStartTime <= Prop28_Identification.dStartTime && x.msgType == MsgType.QICNTL);
+                                    var pcktsafterProprietaryx = Prop280C == null ? new List<QIMsg>() : Prop280C_Scopedmsgs.qIMsgs.FindAll(x => x.dStartTime >= Prop280C.dStartTime && x.dStartTime <= Prop28_Identification.dStartTime && x.msgType == MsgType.QICNTL);
                                     if (pcktsafterProprietaryx.Count >= 10)
                                     {
                                         ErrPPTX.UpdateTestResult(TestResult.PASS);
