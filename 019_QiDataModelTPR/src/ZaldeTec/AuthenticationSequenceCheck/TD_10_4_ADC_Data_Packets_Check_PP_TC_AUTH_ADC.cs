@@ -291,10 +291,9 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     #region 10 CEP
 
                                     // This window runs from the Request_PPTX start to the
-                                    // Request_PPID start. It reads expMsgPPTX, which is null when
-                                    // Request_PPTX was not found. Any exception raised here goes
-                                    // to the catch below.
-                                    var exp10Msgs = expPhase53.qIMsgs.FindAll(x => x.dStartTime >= expMsgPPTX.dStartTime && x.dStartTime <= expMsgPPID.dStartTime && x.msgType == MsgType.Control_Error);
+                                    // Request_PPID start. When Request_PPTX was not found the
+                                    // window is empty, so the ten packets count as not sent.
+                                    var exp10Msgs = expMsgPPTX == null ? new List<QIMsg>() : expPhase53.qIMsgs.FindAll(x => x.dStartTime >= expMsgPPTX.dStartTime && x.dStartTime <= expMsgPPID.dStartTime && x.msgType == MsgType.Control_Error);
                                     if (exp10Msgs.Count >= 10)
                                     {
                                         qTdResultExpMsg10MsgsCons1.UpdateTestResult(TestResult.PASS);
