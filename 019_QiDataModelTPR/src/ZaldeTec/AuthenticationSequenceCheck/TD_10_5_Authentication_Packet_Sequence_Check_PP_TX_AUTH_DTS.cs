@@ -218,9 +218,9 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                 if (Prop2801 != null)
                                 {
                                     // The window for the third control error count runs from the
-                                    // Request_PPTX start to the Request_PPID start, so this check
-                                    // depends on the earlier Request_PPTX search having matched.
-                                    var lst10_cnt3 = lstQi.qIMsgs.FindAll(x => x.dStartTime >= Prop280C.dStartTime && x.dStartTime <= Prop2801.dStartTime && x.msgType == MsgType.CCE);
+                                    // Request_PPTX start to the Request_PPID start; when Request_PPTX
+                                    // was not found the window is empty and the count falls short.
+                                    var lst10_cnt3 = Prop280C == null ? new List<QIMsg>() : lstQi.qIMsgs.FindAll(x => x.dStartTime >= Prop280C.dStartTime && x.dStartTime <= Prop2801.dStartTime && x.msgType == MsgType.CCE);
                                     if (lst10_cnt3.Count >= 10)
                                     {
                                         sTest09.UpdateTestResult(TestResult.PASS);
