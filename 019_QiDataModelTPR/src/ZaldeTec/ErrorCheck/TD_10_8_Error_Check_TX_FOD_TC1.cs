@@ -262,13 +262,14 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                 }
 
                                 // Request_PP_ID is searched whether or not Request_PP_TX was
-                                // found. Its window below starts at the Request_PP_TX time.
+                                // found. Its window below starts at the Request_PP_TX time and is
+                                // empty when that was not found.
                                 Prop2801 = ObjComm.objhelper.GetExpectedQIMessage(phase_Contrct.qIMsgs, MsgType.RECEIVED, MsgDecodedEnum.Received_Power_Value, 01);
                                 if (Prop2801 != null)
                                 {
                                     // Counts control error packets between the two proprietary
                                     // requests, both ends included.
-                                    var cntrlpkts_280C_2801 = phase_Contrct.qIMsgs.FindAll(x => (x.dStartTime >= Prop280C.dStartTime && x.dStartTime <= Prop2801.dStartTime && x.msgType == MsgType.Control_Error));
+                                    var cntrlpkts_280C_2801 = Prop280C == null ? new List<QIMsg>() : phase_Contrct.qIMsgs.FindAll(x => (x.dStartTime >= Prop280C.dStartTime && x.dStartTime <= Prop2801.dStartTime && x.msgType == MsgType.Control_Error));
 
                                     if (cntrlpkts_280C_2801.Count >= 10)
                                     {
