@@ -223,7 +223,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                 {
                                     // This window starts at Request_PP_TX and ends at
                                     // Request_PP_ID.
-                                    List<QIMsg> deviceErrors = ppPhase.qIMsgs.FindAll(x => x.dStartTime >= ppReqPropMsg280C.dStartTime && x.dStartTime <= ppReqPropMsg280D.dStartTime && x.msgType == MsgType.Control_Error);
+                                    List<QIMsg> deviceErrors = ppReqPropMsg280C == null ? new List<QIMsg>() : ppPhase.qIMsgs.FindAll(x => x.dStartTime >= ppReqPropMsg280C.dStartTime && x.dStartTime <= ppReqPropMsg280D.dStartTime && x.msgType == MsgType.Control_Error);
                                     if (deviceErrors.Count >= 10)
                                     {
                                         sent10CtrlErrorpp.UpdateTestResult(TestResult.PASS);
