@@ -239,6 +239,8 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             // only this run.
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
             ObjComm.Start_Service(testCase.TestId + icount, lstchannels, true);
+            try
+            {
             if (FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable && FWAppObj.FWHost.RTDataManager.TemperatureDataEnabled)
             {
                 result = true;
@@ -350,9 +352,13 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 detachCurrent = dmaxcurrent_mA;
                 result = false;
             }
-            QiDataResultsModel.CommonHelper.IsTestcasesavin = false;
-            // Uses the same name as Start_Service, so this run's capture is the one closed.
-            ObjComm.Stop_Service(testCase.TestId + icount, null, false);
+            }
+            finally
+            {
+                QiDataResultsModel.CommonHelper.IsTestcasesavin = false;
+                // Uses the same name as Start_Service, so this run's capture is the one closed.
+                ObjComm.Stop_Service(testCase.TestId + icount, null, false);
+            }
             return result;
 
         }
