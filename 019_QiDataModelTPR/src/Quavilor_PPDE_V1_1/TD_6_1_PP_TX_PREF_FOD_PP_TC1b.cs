@@ -256,6 +256,8 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 // The capture name joins the test id with the run number. ValidateTest later
                 // renames the last capture back to the plain test id.
                 ObjComm.Start_Service(testCase.TestId + icount, lstmeasurechannels, true, 495);
+                try
+                {
                 if (FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable && FWAppObj.FWHost.RTDataManager.TemperatureDataEnabled)
                 {
 
@@ -294,7 +296,8 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Shutdown) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                     {
                         // Last() throws if there is no power-signal phase. That exception is not
-                        // caught in this method and passes up to RunFOD's handler.
+                        // caught in this method; the capture is stopped below and it passes up to
+                        // RunFOD's handler.
                         var lastqiphases = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x=>x.PhaseType==Phase_Type.Power_Signal).Last().qIMsgs;
                         double lastphasetime = lastqiphases.Last().dStopTime - lastqiphases.First().dStartTime;
                         int rescount = 0;
@@ -364,8 +367,12 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     detachCurrent = dmaxcurrent_mA;
                     isSuccess = false;
                 }
-                QiDataResultsModel.CommonHelper.IsTestcasesavin = false;
-                ObjComm.Stop_Service(testCase.TestId + icount);
+                }
+                finally
+                {
+                    QiDataResultsModel.CommonHelper.IsTestcasesavin = false;
+                    ObjComm.Stop_Service(testCase.TestId + icount);
+                }
             }
             return isSuccess;
         }
