@@ -226,6 +226,8 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 MeasurementChannels.HWCurrentUsbCCoutput};
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
             ObjComm.Start_Service(testCase.TestId + icount.ToString(), mchannels,true, 495);
+            try
+            {
             // Both the stream request and live temperature data must be present. Without them
             // there is no foreign-object temperature to judge, so the hardware sequence is not run
             // at all.
@@ -324,10 +326,14 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                detachCurrent = dmaxcurrent_mA;
                 valid = false;
             }
-            // The service is always stopped under this run's capture name, on both the valid path
-            // and the invalid path.
-            CommonHelper.IsTestcasesavin = false;
-            ObjComm.Stop_Service(testCase.TestId + icount.ToString());
+            }
+            finally
+            {
+                // The service is always stopped under this run's capture name, on the valid path,
+                // the invalid path and when an exception leaves the run.
+                CommonHelper.IsTestcasesavin = false;
+                ObjComm.Stop_Service(testCase.TestId + icount.ToString());
+            }
             return valid;
                 
         }
