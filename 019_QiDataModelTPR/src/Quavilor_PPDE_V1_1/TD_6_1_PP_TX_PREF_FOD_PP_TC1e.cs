@@ -163,7 +163,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             // data from an earlier case do not leak into this run.
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
             ObjComm.Start_Service(testCase.TestId + icount.ToString(), lstcaptureparams, true, 495);
-
+            try
             {
                 // Set before the operator prompts. Once the capture starts, the run counts as
                 // completed unless the message search below finds no start marker.
@@ -239,11 +239,13 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         bres = false;
                 }
             }
-
-            // Stop_Service uses the same name as Start_Service, so the counter must not change
-            // between them.
-            CommonHelper.IsTestcasesavin = false;
-            ObjComm.Stop_Service(testCase.TestId + icount.ToString());
+            finally
+            {
+                // Stop_Service uses the same name as Start_Service, so the counter must not change
+                // between them.
+                CommonHelper.IsTestcasesavin = false;
+                ObjComm.Stop_Service(testCase.TestId + icount.ToString());
+            }
             return bres;
         }
 
