@@ -178,9 +178,9 @@ namespace QiDataModelTPR.SyreZo
                         certTest.UpdateTestResult(TestResult.NA_ForCOMP);
                         certTest.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", certCount));
                     }
-                    // A FAIL from the helper is reported as PASS with this description; other
-                    // results are kept.
-                    if (certTest.TestResult == TestResult.FAIL)
+                    // The helper only ever sets FAIL, so a result it left unset is reported as
+                    // PASS with this description; other results are kept.
+                    if (certTest.TestResult == TestResult.Invalid)
                     {
                         certTest.UpdateTestResult(TestResult.PASS);
                         certTest.UpdateTestDesc("Leaf certificate contains an unique and valid ECC public key value.");
