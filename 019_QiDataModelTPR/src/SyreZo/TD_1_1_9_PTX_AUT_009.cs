@@ -175,9 +175,9 @@ namespace QiDataModelTPR.SyreZo
                         certTest.UpdateTestResult(TestResult.NA_ForCOMP);
                         certTest.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", certCount));
                     }
-                    // A FAIL from the helper is turned into PASS with the decoded RSID in the
-                    // description; other results are kept.
-                    if (certTest.TestResult == TestResult.FAIL)
+                    // The helper only ever sets FAIL, so a result it left unset is reported as
+                    // PASS with the decoded RSID in the description; other results are kept.
+                    if (certTest.TestResult == TestResult.Invalid)
                     {
                         certTest.UpdateTestResult(TestResult.PASS);
                         certTest.UpdateTestDesc("RSID value is " + certfieldTest.DecodedData);
