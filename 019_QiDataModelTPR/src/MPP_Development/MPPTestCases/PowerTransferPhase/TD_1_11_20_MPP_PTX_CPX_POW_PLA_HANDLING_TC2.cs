@@ -136,15 +136,15 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             double dsum2 = 0;
                             QIMsg envelopreposnsePkt = null;
                             // dsum1 adds a 10 ms channel-2 average taken 3 ms after each PLA
-                            // start. dsum2 adds one taken 27 ms before its stop, but only when the
-                            // response is a SpecificCommandResponse, so a missing response leaves
-                            // its term out of dsum2.
+                            // start. dsum2 adds one taken 27 ms before its stop. Both are added
+                            // only when the response is a SpecificCommandResponse, so both sums
+                            // cover the same packets.
                             foreach (QIMsg plkPkt in plaQIMsgs)
                             {
-                                dsum1 = dsum1 + FWAppObj.FWHost.RTDataManager.GetAverageValue(2, plkPkt.dStartTime + .003, 0.010);
                                 envelopreposnsePkt = ObjComm.obj_MPPhelper.GetQImessageResponse(pthase.qIMsgs, plkPkt, MsgDecodedEnum.LGD);
                                 if (envelopreposnsePkt != null && envelopreposnsePkt.msgType == MsgType.SpecificCommandResponse)
                                 {
+                                    dsum1 = dsum1 + FWAppObj.FWHost.RTDataManager.GetAverageValue(2, plkPkt.dStartTime + .003, 0.010);
                                     dsum2 = dsum2 + FWAppObj.FWHost.RTDataManager.GetAverageValue(2, plkPkt.dStopTime - .027, 0.010);
                                 }
 
