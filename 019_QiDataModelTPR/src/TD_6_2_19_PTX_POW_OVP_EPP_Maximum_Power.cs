@@ -350,7 +350,7 @@ namespace QiDataModelTPR
                 // the BSUT toward maximum power. ExecuteTestcase only turns it off on a skip.
                 m_ObjComm.objTester.ObjTesterAPI.CEFixedSlowIncreamenetEnable(true);
                 m_ObjComm.StartTestCase_V_1_3(TestCaseNames._6_2_19, AppFrameWork.CoilType.Coil_A11_012, SectionID._6,true);
-                m_ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.Attach_coil, AppFrameWork.CoilType.Coil_P740, true, true);
+                m_ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.Attach_coil, AppFrameWork.CoilType.Coil_A11_012, true, true);
                 m_ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.Verify_RTdataReceival, AppFrameWork.CoilType.Coil_A11_012, true, true);
                 // A true return re-enters this method recursively, which increments icount and
                 // restarts capture. Each level then adds its own helper on the way back, but only
