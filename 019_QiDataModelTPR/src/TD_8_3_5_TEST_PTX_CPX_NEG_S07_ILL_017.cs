@@ -167,9 +167,8 @@ namespace QiDataModelTPR
                             QIPhaseControl defaultphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Inactive_Legacy_State_, AuxdatatransportPhase.index, 1);
                             if (defaultphase != null)
                             {
-                                // temp is the first fe response after the last ADT packet. It is
-                                // dereferenced later, so a capture without it throws and is only
-                                // logged.
+                                // temp is the first fe response after the last ADT packet. It may
+                                // be null when the capture has none.
                                 var temp = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.BSUT_Modulation_Band_Characteristics_Response_Message_fe && x.dStartTime > Illegal_pkt.dStartTime);
                                 var VtgMsgs = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.BSUTInfo && x.dStartTime > Illegal_pkt.dStartTime);
                                 // A BSUTInfo assertion message, when present, gives the
@@ -179,16 +178,21 @@ namespace QiDataModelTPR
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(qITest2, VtgMsgs, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
-                                else
+                                else if (temp != null)
                                 {
                                     ObjComm.objhelper.GetT_terminate(qITest2, temp, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
+                                else
+                                {
+                                    qITest2.UpdateTestDesc("No fe response found after the ADT packet, unable to measure T_terminate");
+                                    qITest2.UpdateTestResult(TestResult.NOT_EXECUTED);
+                                }
 
-                                var prevcfg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.QI_Config_Response_51, MsgCategory.CATEGORY_QIMSG, 0, temp.iMsgInd);
+                                var prevcfg = temp != null ? ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.QI_Config_Response_51, MsgCategory.CATEGORY_QIMSG, 0, temp.iMsgInd) : null;
                                 // If no earlier config response is found, TimeDiff is null, the
                                 // comparison with 60 is false, and the result from T_terminate
                                 // stands.
-                                double? TimeDiff = temp.dStartTime - prevcfg?.dStartTime;
+                                double? TimeDiff = temp?.dStartTime - prevcfg?.dStartTime;
                                 //reducing spec is 2Sec , but for testing purpose support 60
                                 if (TimeDiff > 60)
                                 {
