@@ -188,8 +188,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     //ADQ - 1157 - Verifying Received Response
                                     QIMsg  WPID_Hi_Resp_Pkt = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, WPID_HI_Pkt);
                                     // The same result object is used for both responses, so the
-                                    // WPID/lo outcome below overwrites the WPID/hi outcome. Timing
-                                    // is mapped only for the WPID/hi response.
+                                    // WPID/lo outcome below is recorded only when the WPID/hi
+                                    // outcome passed. Timing is mapped only for the WPID/hi response.
                                     if (WPID_Hi_Resp_Pkt != null)
                                     {
                                         // Either ACK or NAK counts as a pass. Only a missing
@@ -207,6 +207,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         _TestWPIDResp.UpdateTestResult(TestResult.Fail_Tester_Action);
                                         _TestWPIDResp.UpdateTestDesc("No response is generated for WPID/hi packet");
                                     }
+                                    if (_TestWPIDResp.TestResult == TestResult.PASS)
+                                    {
                                     QIMsg WPID_Lo_Resp_Pkt = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, WPID_LO_Pkt);
                                     if (WPID_Lo_Resp_Pkt != null)
                                     {
@@ -226,6 +228,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         _TestWPIDResp.UpdateTestResult(TestResult.Fail_Tester_Action);
                                         _TestWPIDResp.UpdateTestDesc("No response is generated for WPID/lo packet");
+                                    }
                                     }
                                     qITest.AddTest(_TestWPIDResp, true);
                                 }
