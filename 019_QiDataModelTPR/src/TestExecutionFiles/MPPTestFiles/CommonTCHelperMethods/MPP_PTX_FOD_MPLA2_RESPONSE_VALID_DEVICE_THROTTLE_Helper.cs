@@ -122,10 +122,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 AssersionMsg XCE_Ideal = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.PRECTPPR_OFFSET);
                 if (XCE_Ideal != null)
                 {
-                    // NAK-answered PLA_1 packets from the offset index onward form the set checked
+                    // NAK-answered PLA_2 packets from the offset index onward form the set checked
                     // for throttling.
                     PLA_2_Response = ObjComm.obj_MPPhelper.TakeAllExpectedPacketsForExpectedResponse(qIPhase_PT_360.qIMsgs,
-                                    MsgType.PLA_1, MsgType.NAK, XCE_Ideal.iMsgInd);
+                                    MsgType.Power_Loss_Accounting_2, MsgType.NAK, XCE_Ideal.iMsgInd);
                 }
                 // Called before the null check, so it can receive the initial empty list.
                 npla_2_throttle = ObjComm.obj_MPPhelper.PLA_2_Throttling(PLA_2_Response, out PLA_2_ThrotlePowerList);
