@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                         // reported with a single ACK too, in which case it keeps its initial
                         // state.
                         if (nPLA_1Response.nACKResp > 1)
-                            verifyPowerThrottlingWhenACKResponse(itest3, QIPktData.qIMsgs, MsgType.PLA_1, MsgType.NAK, power_StsBlzd_qimsg.iMsgInd,
+                            verifyPowerThrottlingWhenACKResponse(itest3, QIPktData.qIMsgs, MsgType.Power_Loss_Accounting_2, MsgType.NAK, power_StsBlzd_qimsg.iMsgInd,
                                 isAfterOFFset: true, assersion: QIPktData.FWassersionMsgs, expectedOffset: offsetValue);
                         _testobj.AddTest((nPLA_1Response.nACKResp > 0) ?
                                                              new List<QITestResult>() { itest1, itest2, itest3 }
@@ -97,11 +97,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             List<QIMsg> PLA_Two_Response;
             try
             {
-                // Collects PLA_1 packets answered by ACK, ATN or NAK after the stabilised-power
+                // Collects PLA_2 packets answered by ACK, ATN or NAK after the stabilised-power
                 // message index; the offset arguments let the helper check packets against the
                 // expected offset.
                 PLA_Two_Response = ObjComm.obj_MPPhelper.TakeAllExpectedresponseForExpectedPackets
-                                            (qimssgs, MsgType.PLA_1, new List<MsgType>() { MsgType.ACK, MsgType.ATN, MsgType.NAK }, StartIndex, 0, MsgDecodedEnum.Failed,true,assersionMsgs, expectedOffsetValue);
+                                            (qimssgs, MsgType.Power_Loss_Accounting_2, new List<MsgType>() { MsgType.ACK, MsgType.ATN, MsgType.NAK }, StartIndex, 0, MsgDecodedEnum.Failed,true,assersionMsgs, expectedOffsetValue);
                 if (PLA_Two_Response.Count > 0)
                 {
                     // The tuple fields do not match their names: NAKResp holds the ATN count and
