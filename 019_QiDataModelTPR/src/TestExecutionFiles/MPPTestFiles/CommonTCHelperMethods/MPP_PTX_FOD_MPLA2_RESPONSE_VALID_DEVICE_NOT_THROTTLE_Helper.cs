@@ -60,10 +60,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                                                 offsetValue, power_StsBlzd_qimsg.dStartTime);
                         nPLA_1Response = verifyPTXRespondsForPLA2Packet(itest2, QIPktData.qIMsgs, power_StsBlzd_qimsg.iMsgInd,
                             QIPktData.FWassersionMsgs, offsetValue);
-                        // The throttle check runs only with more than one ACK, but itest3 is
-                        // reported with a single ACK too, in which case it keeps its initial
-                        // state.
-                        if (nPLA_1Response.nACKResp > 1)
+                        // The throttle check runs whenever at least one ACK was seen, so itest3
+                        // is evaluated before it is reported.
+                        if (nPLA_1Response.nACKResp > 0)
                             verifyPowerThrottlingWhenACKResponse(itest3, QIPktData.qIMsgs, MsgType.Power_Loss_Accounting_2, MsgType.NAK, power_StsBlzd_qimsg.iMsgInd,
                                 isAfterOFFset: true, assersion: QIPktData.FWassersionMsgs, expectedOffset: offsetValue);
                         _testobj.AddTest((nPLA_1Response.nACKResp > 0) ?
