@@ -165,10 +165,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                         int ExpectedRelTimeInms = -72;
                         ObjComm.obj_MPPhelper.verifyShutDownAfterOffset(itest1, QiPktData.FWassersionMsgs, QiPktData.qIMsgs, ExpectedRelTimeInms, ReceivedxceidealorTimeoutmssg.dStartTime);
                         CountOfack_atnACk = verifyPTXRespondsForPLA2Packet(itest2, QiPktData.qIMsgs, ReceivedxceidealorTimeoutmssg.iMsgInd, QiPktData.FWassersionMsgs, ExpectedRelTimeInms);
-                        // The throttle check runs only when more than one ACK was seen, but itest3
-                        // is attached whenever at least one ACK was seen; with exactly one ACK,
-                        // itest3 is added without ever being evaluated.
-                        if (CountOfack_atnACk.ackcount > 1)
+                        // The throttle check runs whenever at least one ACK was seen, so itest3
+                        // is evaluated before it is attached.
+                        if (CountOfack_atnACk.ackcount > 0)
                         {
                             verifyPowerThrottlingWhenACKResponse(itest3, QiPktData.qIMsgs,MsgType.NegotiatedPowerLevelAlert_NeitherXNorY, MsgType.AcknowledgeInvalidChecksum, ReceivedxceidealorTimeoutmssg.iMsgInd,0,true, QiPktData.FWassersionMsgs, ExpectedRelTimeInms);
                         }
