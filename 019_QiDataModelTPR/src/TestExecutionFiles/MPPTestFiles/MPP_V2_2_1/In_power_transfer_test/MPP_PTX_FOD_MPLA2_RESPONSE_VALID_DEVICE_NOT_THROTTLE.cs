@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                         // TC ID 3355 PTX does not throttle to PLA_2 packets with ACK, after applying offset
                         // TC ID 3350 PTX does not throttle in 20ms after PRECT/PPR offset application to PLA_2 packets with ACK
                         // TC ID 3352 PTX does not throttle .20sec latter after PRECT/PPR offset application to PLA_2 packets with ACK
-                        if (pLA_2_Packets_Type.ACKs > 1) verifyPowerThrottlingWhenACKResponse(itest3, QiPktData.qIMsgs, MsgType.Power_Loss_Accounting_2, MsgType.NAK, PT_Stabilization_Treturn.XceIdealPkt.iMsgInd, 0, true, QiPktData.FWassersionMsgs, -72);
+                        if (pLA_2_Packets_Type.ACKs > 0) verifyPowerThrottlingWhenACKResponse(itest3, QiPktData.qIMsgs, MsgType.Power_Loss_Accounting_2, MsgType.NAK, PT_Stabilization_Treturn.XceIdealPkt.iMsgInd, 0, true, QiPktData.FWassersionMsgs, -72);
                         // result collation and result caputre :
                         testobj.AddTest(pLA_2_Packets_Type.ACKs <= 0 ? new List<QITestResult> { itest1, itest2 } : new List<QITestResult> { itest1, itest2, itest3 }, true);
                     }
