@@ -29,8 +29,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles
 
         /// <summary>
         /// Always returns false because Runstatus is never set; results are carried on each
-        /// TestCaseDetails instead. An exception here ends the whole run, and the remaining cases
-        /// are not executed.
+        /// TestCaseDetails instead. An exception in one case is logged and the run goes on with
+        /// the next case; a thread abort ends the whole run.
         /// </summary>
         public bool ExecuteQiTestcases()
 
@@ -43,6 +43,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles
                 for (int x = 0; x < CommonHelper.sortedTestcasesWrtCoil.Count; x++)
                 {
                     TestCaseDetails testObj = CommonHelper.sortedTestcasesWrtCoil[x];
+                    try
+                    {
                     if (testObj.IsSelected)
                     {
                         #region Tc_parameters
@@ -116,6 +118,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles
                             // Modal for Logs enable in post execution...
                             ObjCommunication.DebugLogging(testObj.DisplayName, false, DateTime.Now.ToLongTimeString(), testObj);
                         }
+                    }
+                    }
+                    catch (Exception e)
+                    {
+                        if (e is System.Threading.ThreadAbortException)
+                            throw;
+                        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, "QI_TestExecutionEngine->ExecuteQiTestcases()->" + e);
+                        ObjCommunication.DebugLogging(testObj.DisplayName, false, DateTime.Now.ToLongTimeString(), testObj);
                     }
                 }
             }
