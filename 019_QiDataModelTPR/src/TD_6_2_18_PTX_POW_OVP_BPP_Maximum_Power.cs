@@ -78,6 +78,7 @@ namespace QiDataModelTPR
             public bool ExecuteTestcase()
             {
                 bool bRetVal = false;
+                qIvalidationhelpers.Clear();
                 // Unlike the extended case there is no profile check, so this runs for every
                 // selected BSUT.
                 if (testCase.TestResultObject.m_IsSelected)
