@@ -121,8 +121,6 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
         /// <summary>
         /// Any exception is only logged. Subtests already added stay, and the rest are never added.
-        /// This includes a null eleprop1 when no matching packet came before the next power
-        /// transfer mode message.
         /// </summary>
         public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
         {
@@ -180,11 +178,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                 }
                                 // From here eleprop1 is the last request in the run, not the
-                                // first, and termination is measured from it.
-                                if (qIMsgs.Count > 0)
-                                    eleprop1 = qIMsgs.Last();
-                                else
-                                    eleprop1 = null;
+                                // first, and termination is measured from it. If none are found,
+                                // the request from the PTx phase is kept.
+                                eleprop1 = qIMsgs.Count > 0 ? qIMsgs.Last() : eleprop1;
                                 qITest_SRQgp.UpdateTestDesc("Tester sent " + qIMsgs.Count + " consecutive SRQ packets.");
                                 // The two numbers are passed to the helper as-is; the first is
                                 // 5000 and the second is 3000.
