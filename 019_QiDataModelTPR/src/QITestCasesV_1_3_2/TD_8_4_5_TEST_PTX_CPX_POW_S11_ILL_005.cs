@@ -140,13 +140,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             QIMsgs.Add(item);
                                     }
                                 }
-                                // The last FOD becomes the reference. An empty list makes it null,
-                                // and the dereference at GetQIdecodedElement then throws into the
-                                // catch.
-                                if (QIMsgs.Count > 0)
-                                    Illegal_pkt = QIMsgs.Last();
-                                else
-                                    Illegal_pkt = null;
+                                // The last FOD becomes the reference. With an empty list the
+                                // first FOD found stays the reference.
+                                Illegal_pkt = QIMsgs.Count > 0 ? QIMsgs.Last() : Illegal_pkt;
                                 fod_test.UpdateTestDesc("Tester sent " + QIMsgs.Count + " consecutive FOD/qf packets.");
                                 //verify packets gap
                                 ObjComm.objhelper.ValidateConsecutivePacketTiming(fod_test, QIMsgs, 5000, 3000);
