@@ -150,12 +150,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                 }
                                 // The last CFG in the run becomes the reference for termination
-                                // timing. If the list is empty the reference is null, and the Find
-                                // lambdas below throw into the catch.
-                                if (QIMsgs.Count > 0)
-                                    Illegal_pkt = QIMsgs.Last();
-                                else
-                                    Illegal_pkt = null;
+                                // timing. If the list is empty the first CFG found stays the
+                                // reference.
+                                Illegal_pkt = QIMsgs.Count > 0 ? QIMsgs.Last() : Illegal_pkt;
                                 cfg_test.UpdateTestDesc("Tester sent " + QIMsgs.Count + " consecutive CFG packets.");
                                 //verify packets gap
                                 ObjComm.objhelper.ValidateConsecutivePacketTiming(cfg_test, QIMsgs, 5000, 3000);
