@@ -164,6 +164,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     requiredtransferandmode.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
                                     requiredtransferandmode.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 }
+                                qITest.AddTest(requiredtransferandmode, true);
                                 break;
                             }
                         }
