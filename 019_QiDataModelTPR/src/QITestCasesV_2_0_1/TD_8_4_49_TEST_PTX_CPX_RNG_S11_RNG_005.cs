@@ -96,9 +96,10 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         List<AppFrameWork.QIMsg> qiMessages = null;
                         AppFrameWork.QIPhaseControl tftDetect = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Detection, tftPngRcv.index, 0, AppFrameWork.MsgType.Power_Transmitter_Data_Not_Available);
 
-                        // Messages are limited to the span from the Digital Ping before power
-                        // transfer up to the next Detection, if any; without a later Detection the
-                        // window runs to the end of the capture.
+                        // A window from the Digital Ping before power transfer up to the next
+                        // Detection (or the end of the capture) is built here, but the out call
+                        // below replaces it with the largest attach-to-shutdown group, which is
+                        // what the later checks use.
                         if (tftDetect != null)
                             qiMessages = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime >= ptPhase.qIMsgs.First().dStartTime && x.dStartTime <= tftDetect.qIMsgs.First().dStartTime);
                         else
