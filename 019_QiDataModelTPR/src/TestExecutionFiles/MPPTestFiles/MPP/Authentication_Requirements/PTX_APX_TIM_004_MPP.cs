@@ -137,10 +137,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         qIValidationHelper_MsgList = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime >= GetDigest.dStartTime && x.dStopTime <= Digest.dStopTime);
                         MsgType Msgtype = MsgType.AuthRespFSK_Coil1;
                         // AdcEnd is the first AuthRespFSK_Coil1 message whose second element
-                        // decodes to 3; if it is missing, the next lookup throws and the catch
-                        // below only logs the error.
+                        // decodes to 3; if it or the next matching message is missing,
+                        // t_DigestReady is reported as not executed.
                         QIMsg AdcEnd = qIValidationHelper_MsgList.Find(x => x.msgType == Msgtype && x.iMsgElements[1].DecodedVal == 3);
-                        QIMsg startMsg = qIValidationHelper_MsgList.Find(x => x.dStartTime > AdcEnd.dStartTime && x.msgType == (MsgType.PTxIdentificationExtendedPacket_1 | MsgType.PrUnitary_1));
+                        QIMsg startMsg = qIValidationHelper_MsgList.Find(x => AdcEnd != null && x.dStartTime > AdcEnd.dStartTime && x.msgType == (MsgType.PTxIdentificationExtendedPacket_1 | MsgType.PrUnitary_1));
+                        if (AdcEnd == null || startMsg == null)
+                        {
+                            qITest_1.UpdateTestResult(TestResult.NOT_EXECUTED);
+                            qITest_1.UpdateTestDesc("ADC_End or the DIGESTS response was not found");
+                            qITest.AddTest(qITest_1);
+                            return bRetVal;
+                        }
                         // The gap runs from the end of AdcEnd to the start of the next matching
                         // message, for example 10.0 to 12.5 gives 2.5.
                         double t_DigestReady = startMsg.dStartTime - AdcEnd.dStopTime;
