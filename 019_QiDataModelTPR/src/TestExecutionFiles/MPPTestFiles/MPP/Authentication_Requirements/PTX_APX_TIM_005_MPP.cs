@@ -127,9 +127,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         qIValidationHelper_MsgList = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime >= GetCertificate.dStartTime && x.dStopTime <= Certificate.dStopTime);
                         MsgType Msgtype = MsgType.AuthRespFSK_Coil1;
                         // If there is no AuthRespFSK_Coil1 whose second element is 3, AdcEnd is
-                        // null and the next line throws into the logging catch.
+                        // null and t_CertReady is reported as not executed.
                         QIMsg AdcEnd = qIValidationHelper_MsgList.Find(x => x.msgType == Msgtype && x.iMsgElements[1].DecodedVal == 3);
-                        QIMsg startMsg = qIValidationHelper_MsgList.Find(x => x.dStartTime > AdcEnd.dStartTime && x.msgType == (MsgType.PTxIdentificationExtendedPacket_1 | MsgType.PrUnitary_1));
+                        QIMsg startMsg = qIValidationHelper_MsgList.Find(x => AdcEnd != null && x.dStartTime > AdcEnd.dStartTime && x.msgType == (MsgType.PTxIdentificationExtendedPacket_1 | MsgType.PrUnitary_1));
+                        if (AdcEnd == null || startMsg == null)
+                        {
+                            qITest_1.UpdateTestResult(TestResult.NOT_EXECUTED);
+                            qITest_1.UpdateTestDesc("ADC_End or the CERTIFICATE response was not found");
+                            qITest.AddTest(qITest_1);
+                            return bRetVal;
+                        }
                         // The ready time is the next message start minus the AdcEnd stop, for
                         // example 20.0 to 22.0 gives 2.0.
                         double t_CertReady = startMsg.dStartTime - AdcEnd.dStopTime;
