@@ -130,9 +130,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         qIValidationHelper_MsgList = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime >= CHALLENGE.dStartTime && x.dStopTime <= CHALLENGE_AUTH.dStopTime);
                         MsgType Msgtype = MsgType.AuthRespFSK_Coil1;
                         // A missing AuthRespFSK_Coil1 with second element 3 leaves AdcEnd null, so
-                        // the following lookup throws and the catch just logs it.
+                        // t_ChallengeAuthReady is reported as not executed.
                         QIMsg AdcEnd = qIValidationHelper_MsgList.Find(x => x.msgType == Msgtype && x.iMsgElements[1].DecodedVal == 3);
-                        QIMsg startMsg = qIValidationHelper_MsgList.Find(x => x.dStartTime > AdcEnd.dStartTime && x.msgType == (MsgType.PTxIdentificationExtendedPacket_1 | MsgType.PrUnitary_1));
+                        QIMsg startMsg = qIValidationHelper_MsgList.Find(x => AdcEnd != null && x.dStartTime > AdcEnd.dStartTime && x.msgType == (MsgType.PTxIdentificationExtendedPacket_1 | MsgType.PrUnitary_1));
+                        if (AdcEnd == null || startMsg == null)
+                        {
+                            qITest_1.UpdateTestResult(TestResult.NOT_EXECUTED);
+                            qITest_1.UpdateTestDesc("ADC_End or the CHALLENGE_AUTH response was not found");
+                            qITest.AddTest(qITest_1);
+                            return bRetVal;
+                        }
                         // The ready time is the next start minus the AdcEnd stop, for example 5.0
                         // to 7.0 gives 2.0, which passes against the limit of 3.
                         double t_ChallengeAuthReady = startMsg.dStartTime - AdcEnd.dStopTime;
