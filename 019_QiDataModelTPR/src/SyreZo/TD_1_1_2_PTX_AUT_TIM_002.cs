@@ -119,12 +119,19 @@ namespace QiDataModelTPR.SyreZo
                         // GET_CERTIFICATE start to the CERTIFICATE stop.
                         _qIMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime >= GetCertificate.dStartTime && x.dStopTime <= Certificate.dStopTime);
                         // Selects the ADC status whose first element is 0, which is used as the
-                        // reference point for both timings. If there is none, AdcEnd is null, the
-                        // next line throws, and the catch only logs it.
+                        // reference point for both timings. If there is none, or no placement
+                        // event follows it, t_CertReady is reported as a tool error.
                         var AdcEnd = _qIMsgs.Find(x => x.msgType == MsgType.ADConfigStatus && x.iMsgElements[0].DecodedVal == 0x00);
                         // Message type 0xAAFF is compared as a raw integer, and only events after
                         // AdcEnd count.
-                        var ManufacturerPlacementEvent = _qIMsgs.Find(x => x.dStartTime > AdcEnd.dStartTime && (int)x.msgType == 0xAAFF);
+                        var ManufacturerPlacementEvent = _qIMsgs.Find(x => AdcEnd != null && x.dStartTime > AdcEnd.dStartTime && (int)x.msgType == 0xAAFF);
+                        if (AdcEnd == null || ManufacturerPlacementEvent == null)
+                        {
+                            T_CertReady.UpdateTestResult(TestResult.Tool_Error);
+                            T_CertReady.UpdateTestDesc("ADC_End or the manufacturer placement event was not found");
+                            qITest.AddTest(T_CertReady, true);
+                            return bRes;
+                        }
                         var readyTime = ManufacturerPlacementEvent.dStartTime - AdcEnd.dStartTime;
                         // The value must be strictly below 3 in the time units of dStartTime.
                         if (readyTime < 3)
