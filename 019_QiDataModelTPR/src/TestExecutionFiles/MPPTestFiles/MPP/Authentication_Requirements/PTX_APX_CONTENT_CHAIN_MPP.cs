@@ -194,8 +194,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         // Drops the two length bytes; the next 32 bytes are the root certificate
                         // hash.
                         wpcPtxCertificateChainbytes.Dequeue();
-                        // If fewer than 32 bytes remain, an empty list is returned and
-                        // compareRootHash throws on its first index.
+                        // If fewer than 32 bytes remain, an empty list is returned, which
+                        // compareRootHash reports as FAIL.
                         List<byte> rootHashOfChainZero = DequeCertainBytes(wpcPtxCertificateChainbytes, 32);
 
                         // This SHA256 instance is never used or disposed; the check compares the
@@ -286,11 +286,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             }
         }
         /// <summary>
-        /// Compares byte by byte over the length of RootCA, so a shorter ChainRootHash throws; the
+        /// Compares byte by byte over the length of RootCA; a shorter ChainRootHash or the
         /// first mismatch fails the test.
         /// </summary>
         private void compareRootHash(QITestResult qitest, List<byte> ChainRootHash, List<byte> RootCA)
         {
+            if (ChainRootHash.Count < RootCA.Count)
+            {
+                qitest.UpdateTestResult(TestResult.FAIL);
+                qitest.UpdateTestDesc("Root Certificate Hash in the chain is shorter than expected", -1);
+                return;
+            }
             //compare ChainRootHash and RootCA
             for (int i = 0; i < RootCA.Count; i++)
             {
