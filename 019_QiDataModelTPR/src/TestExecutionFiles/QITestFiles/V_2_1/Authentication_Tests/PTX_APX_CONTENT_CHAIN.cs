@@ -281,11 +281,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
         }
 
         /// <summary>
-        /// Compares over the length of RootCA and indexes ChainRootHash at each position, so a
-        /// short chain hash throws and is caught by the caller.
+        /// Compares over the length of RootCA and indexes ChainRootHash at each position; a
+        /// short chain hash is reported as FAIL.
         /// </summary>
         private void compareRootHash(QITestResult qitest, List<byte> ChainRootHash, List<byte> RootCA)
         {
+            if (ChainRootHash.Count < RootCA.Count)
+            {
+                qitest.UpdateTestResult(TestResult.FAIL);
+                qitest.UpdateTestDesc("Root Certificate Hash in the chain is shorter than expected");
+                return;
+            }
             for (int i = 0; i < RootCA.Count; i++)
             {
                 if (ChainRootHash[i] != RootCA[i])
