@@ -214,8 +214,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // Here we have Certificates..
                         var rootCertHash = DequeCertainBytes(tempQueue, 32);
                         SHA256 sha256Hash = SHA256.Create();
-                        // When fewer than 32 bytes remain, rootCertHash is empty and indexing
-                        // throws. The exception ends validation of all certificates.
+                        // When fewer than 32 bytes remain, rootCertHash is empty, which
+                        // compareRootHash reports as a mismatch.
                         compareRootHash(vResult1, rootCertHash, this.rootCertHash_Cts.ToList());
 
                         var mfrCaCert = new ManufacturerCACert();
@@ -251,11 +251,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             return vRes;
         }
         /// <summary>
-        /// Any mismatch marks the result Not_Selected and stops the comparison. The equality
-        /// description is added only when every byte matched.
+        /// Any mismatch, or a chain hash shorter than RootCA, marks the result Not_Selected and
+        /// stops the comparison. The equality description is added only when every byte matched.
         /// </summary>
         private void compareRootHash(QITestResult qitest, List<byte> ChainRootHash, List<byte> RootCA)
         {
+            if (ChainRootHash.Count < RootCA.Count)
+            {
+                qitest.UpdateTestResult(TestResult.NotSelected);
+                qitest.UpdateTestDesc("Root Certificate Hash in the chain is shorter than expected");
+                return;
+            }
             for (int i = 0; i < RootCA.Count; i++)
             {
                 if (ChainRootHash[i] != RootCA[i])
