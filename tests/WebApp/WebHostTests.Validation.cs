@@ -79,6 +79,49 @@ namespace Tests.WebApp
         }
 
         /// <summary>
+        /// A packet a run can lack leaves the sub-results after it reported, not lost with an
+        /// exception: the shutdown time with no shutdown packet, T_terminate with no fe
+        /// response, T-terminate when power was removed once before the general request.
+        /// </summary>
+        [Fact]
+        public void SubResultsAfterAnAbsentPacketAreStillReported()
+        {
+            TestCaseDetails shutdown = null, adt = null, request = null;
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                // EPT/an (reason 0x0A), then a shutdown phase that holds no shutdown packet.
+                shutdown = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_44_TEST_PTX_CPX_POW_SXF_EPT_014", new List<iMsg>
+                {
+                    InPhase(Packet(MsgType.End_Power_Transfer, 1.000, 1.010, MsgDecodedEnum.EPT_Reason, 0x0A), Phase_Type.Power_transfer_Phase),
+                    InPhase(Packet(MsgType.DPING, 1.100, 1.170), Phase_Type.Shutdown),
+                });
+
+                // Two ADT/6e packets, then the inactive state; no fe response follows.
+                adt = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_3_5_TEST_PTX_CPX_NEG_S07_ILL_018", new List<iMsg>
+                {
+                    InPhase(Packet(MsgType.Auxiliary_Data_Transport_6e, 1.000, 1.010), Phase_Type.Discussion_Boxx),
+                    InPhase(Packet(MsgType.Auxiliary_Data_Transport_6e, 1.070, 1.080), Phase_Type.Discussion_Boxx),
+                    InPhase(Packet(MsgType.DPING, 1.200, 1.210), Phase_Type.Inactive_Legacy_State_),
+                });
+
+                // Twenty control errors, power removed at 2 s, then the GRQ 0x31 and power removed
+                // 10 ms after it.
+                List<iMsg> packets = Enumerable.Range(0, 20).Select(i => (iMsg)InPhase(Packet(MsgType.Control_Error, 1.0 + 0.05 * i, 1.01 + 0.05 * i), Phase_Type.Monitoring)).ToList();
+                packets.Add(InPhase(Packet(MsgType.PowerTransferMode, 2.000, 2.010), Phase_Type.CommunicationsandControlAnalog));
+                packets.Add(InPhase(Packet(MsgType.General_Request, 4.000, 4.010, MsgDecodedEnum.SRQgpPacket, 0x31), Phase_Type.PTx_Phase));
+                packets.Add(InPhase(Packet(MsgType.PowerTransferMode, 4.020, 4.030), Phase_Type.CommunicationsandControlAnalog));
+                request = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_5_TEST_PTX_CPX_POW_S11_ILL_003", packets);
+            });
+
+            QITestResult shutdownTime = shutdown.TestResultObject.TestList.Find(t => t.TestName == "TD_8_4_44 : Measure Shutdown time");
+            Assert.Equal(TestResult.FAIL, shutdownTime?.TestResult);
+            Assert.Equal("BSUT failed to detach within 1min after the start of CFG packet", shutdownTime.TestDesc);
+            Assert.Equal(TestResult.NOT_EXECUTED, adt.TestResultObject.TestList.Find(t => t.TestName == "TD_8_3_5 : Measure T_terminate")?.TestResult);
+            Assert.Equal(TestResult.PASS, adt.TestResultObject.TestList.Find(t => t.TestName == "TD_8_3_5 : Verify SRQ/GP packet")?.TestResult);
+            Assert.Equal(TestResult.PASS, request.TestResultObject.TestList.Find(t => t.TestName == "TD_8_4_5 : Verify T-terminate")?.TestResult);
+        }
+
+        /// <summary>
         /// The calibration phase's RP/2 packet: its timing runs from the RP/1 packet before the
         /// first RP/2, and only an ACK answers it.
         /// </summary>
@@ -195,6 +238,83 @@ namespace Tests.WebApp
             Assert.Equal(TestResult.PASS, after.TestResult);
             Assert.Equal(1.200, after.dStartCapTime, 3);
             Assert.Equal(1.500, after.dStopCapTime, 3);
+        }
+
+        /// <summary>
+        /// A tester that sends what the test asks for passes: three RP/4 packets 24 s apart, and
+        /// three reserved packets in the calibration phase before the RP/0 packet.
+        /// </summary>
+        [Fact]
+        public void ExpectedRp4AndReservedPacketsPass()
+        {
+            TestCaseDetails rp4 = null, reserved = null;
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                // RP/4 packets starting 24.006 s apart.
+                rp4 = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_13_TEST_PTX_CPX_POW_S11_RP4_004", new[] { 5.000, 29.006, 53.012 }
+                    .Select(start => (iMsg)InPhase(Packet(MsgType.MSG_RP_4_64561, start, start + 0.010, MsgDecodedEnum.RP_ID_24, 4), Phase_Type.Power)).ToList());
+
+                // The identification packet (minor version 2), the reserved packets, the RP/0.
+                Phase_Type cal = Phase_Type.Calibration_Phase;
+                reserved = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_3.TD_8_4_7_TEST_PTX_CPX_POW_S11_OPT_016", new List<iMsg>
+                {
+                    InPhase(Packet(MsgType.Identification, 0.500, 0.520, MsgDecodedEnum.QIdecodedEnum_MINOR, 2), Phase_Type.Identification_And_Configuration_Phase),
+                    InPhase(Packet(MsgType.RESERVED_228, 1.000, 1.010), cal),
+                    InPhase(Packet(MsgType.RESERVED_228, 1.100, 1.110), cal),
+                    InPhase(Packet(MsgType.RESERVED_228, 1.200, 1.210), cal),
+                    InPhase(Packet(MsgType.CCD_GP, 2.000, 2.010), Phase_Type.Power_transfer_Phase),
+                });
+            });
+
+            // The power transfer phase, the two intervals, the RP/4 packets.
+            Assert.Equal("PASS PASS PASS PASS", string.Join(" ", rp4.TestResultObject.TestList.Select(t => t.TestResult)));
+            Assert.Equal("tester sent 3 RP/4 packets", rp4.TestResultObject.TestList.Last().TestDesc);
+            QITestResult reservedPackets = reserved.TestResultObject.TestList.Find(t => t.TestName == "TD_8_4_7 : Verify Reserved Packet");
+            Assert.Equal(TestResult.PASS, reservedPackets.TestResult);
+            Assert.Equal("Tester sent 3 Reserved packets", reservedPackets.TestDesc);
+        }
+
+        /// <summary>
+        /// A bad answer to one packet is not masked by good answers to the others: a NAK to the
+        /// newest RP/3 packet, no answer to the WPID/hi packet.
+        /// </summary>
+        [Fact]
+        public void ABadAnswerIsNotMaskedByGoodAnswersToOtherPackets()
+        {
+            TestCaseDetails rp3 = null, wpid = null;
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                // Five RP/0, RP/3 pairs, each RP/3 answered: the newest with a NAK, the others
+                // with a RefPingRes.
+                Phase_Type neg = Phase_Type.PAYMENT_CAPABILNEG;
+                List<iMsg> packets = new List<iMsg>();
+                for (int i = 0; i < 5; i++)
+                {
+                    packets.Add(InPhase(Packet(MsgType.Control_Error, 0.95 + 0.1 * i, 0.96 + 0.1 * i, MsgDecodedEnum.MessageValue_, 0), neg));
+                    packets.Add(InPhase(Packet(MsgType.Control_Error, 1.00 + 0.1 * i, 1.01 + 0.1 * i, MsgDecodedEnum.MessageValue_, 3), neg));
+                    packets.Add(InPhase(Packet(i == 4 ? MsgType.NAK : MsgType.RefPingRes, 1.02 + 0.1 * i, 1.03 + 0.1 * i), neg, MsgCategory.Response));
+                }
+                rp3 = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_31_TEST_PTX_CPX_POW_S13_RPX_001", packets);
+
+                // The CFG; WPID/hi unanswered, WPID/lo acknowledged; then power transfer.
+                Phase_Type np = Phase_Type.NP, power = Phase_Type.Power_transfer_Phase;
+                wpid = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_3_14_TEST_PTX_CPX_NEG_S07_WID_003", new List<iMsg>
+                {
+                    InPhase(Packet(MsgType.Configuration, 1.000, 1.010), Phase_Type.Identification_And_Configuration_Phase),
+                    InPhase(Packet(MsgType.WPID_HI, 1.100, 1.110), np),
+                    InPhase(Packet(MsgType.WPID_LO, 1.200, 1.210), np),
+                    InPhase(Packet(MsgType.ACK, 1.220, 1.225), np, MsgCategory.Response),
+                    InPhase(Packet(MsgType.Control_Error, 1.300, 1.310), power),
+                    InPhase(Packet(MsgType.Control_Error, 1.400, 1.410), power),
+                });
+            });
+
+            QITestResult responses = rp3.TestResultObject.TestList.Last();
+            Assert.Equal("TD_8_4_31 : Verify Response of RP/3 packets", responses.TestName);
+            Assert.Equal(TestResult.Warning, responses.TestResult);
+            QITestResult wpidResponses = wpid.TestResultObject.TestList.Last();
+            Assert.Equal(TestResult.Fail_Tester_Action, wpidResponses.TestResult);
+            Assert.Equal("No response is generated for WPID/hi packet", wpidResponses.TestDesc);
         }
 
         /// <summary>The packet in the given phase, of the given category.</summary>
