@@ -175,10 +175,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                 // letter case and leading zeros do not matter.
                                 expectedPtmc = manufacturerCode.ParamValue.ToString("X").PadLeft(4, '0');
                                 int ptxPtmcValue = Convert.ToInt32(expectedPtmc, 16);
-                                // Throws FormatException if the four issuer bytes are not hex. The
-                                // exception leaves the loop and skips the remaining certificates.
-                                int leafPtmcValue = Convert.ToInt32(leafPtmc, 16);
-                                if (ptxPtmcValue == leafPtmcValue)
+                                // If the four issuer bytes are not hex, the PTMC is marked
+                                // Inconclusive and the remaining certificates are still checked.
+                                int leafPtmcValue;
+                                if (!int.TryParse(leafPtmc, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out leafPtmcValue))
+                                {
+                                    ptmcResult.UpdateTestResult(TestResult.INCONCLUSIVE);
+                                    ptmcResult.UpdateTestDesc("PTMC value from Leaf Issuer field is improper", -1);
+                                }
+                                else if (ptxPtmcValue == leafPtmcValue)
                                 {
                                     ptmcResult.UpdateTestResult(TestResult.PASS);
                                     ptmcResult.UpdateTestDescWithoutDecimalRounding("PTMC value from Leaf Issuer field (0x" + leafPtmc + ") matches with PTx's PTMC (0x" + expectedPtmc + ")", -1);
@@ -195,8 +200,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                 // code was captured.
                                 string sdfPtmc = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.PTMC, null);
                                 // Needs more than two characters, so a bare "0x" is rejected. A
-                                // null value passes the first test and then throws on Length.
-                                if (sdfPtmc != "" && sdfPtmc.Length > 2)
+                                // null value is rejected as well.
+                                if (!string.IsNullOrEmpty(sdfPtmc) && sdfPtmc.Length > 2)
                                 {
                                     // Only a leading "0x" is expected here; Remove always drops
                                     // the first two characters.
@@ -204,8 +209,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                         sdfPtmc = sdfPtmc.Remove(0, 2);
                                     expectedPtmc = sdfPtmc;
                                     int sdfPtmcValue = Convert.ToInt32(expectedPtmc, 16);
-                                    int leafPtmcValue = Convert.ToInt32(leafPtmc, 16);
-                                    if (sdfPtmcValue == leafPtmcValue)
+                                    int leafPtmcValue;
+                                    if (!int.TryParse(leafPtmc, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out leafPtmcValue))
+                                    {
+                                        ptmcResult.UpdateTestResult(TestResult.INCONCLUSIVE);
+                                        ptmcResult.UpdateTestDesc("PTMC value from Leaf Issuer field is improper", -1);
+                                    }
+                                    else if (sdfPtmcValue == leafPtmcValue)
                                     {
                                         ptmcResult.UpdateTestResult(TestResult.PASS);
                                         ptmcResult.UpdateTestDescWithoutDecimalRounding("PTMC value from Leaf Issuer field (0x" + leafPtmc + ") matches with SDF PTMC (0x" + expectedPtmc + ")", -1);
@@ -232,9 +242,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         CertificateFieldElement subjectField = productCert.certificateFields.Find(x => x.FieldName == MsgDecodedEnum.SubjectName);
                         List<byte> subjectBytes = new List<byte>();
                         string leafSubject = "";
-                        // There is no null check here. A missing SubjectName throws and ends
-                        // validation of all the remaining certificates.
-                        subjectBytes.AddRange(subjectField.Value);
+                        // A missing SubjectName leaves the subject empty, so the Qi-ID check is
+                        // marked Inconclusive.
+                        if (subjectField != null && subjectField.Value != null)
+                            subjectBytes.AddRange(subjectField.Value);
                         leafSubject = Encoding.UTF8.GetString(subjectBytes.ToArray());
                         string leafQiId = "";
                         try
