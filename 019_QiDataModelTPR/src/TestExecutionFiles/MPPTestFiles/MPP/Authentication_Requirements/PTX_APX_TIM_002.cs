@@ -66,9 +66,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     CoilType phase = CoilType.SeriesStar;
                     ObjComm.startTestCase_MPP(icount, phase, MPP_TestCase_Phase.Ping_Detected, true, true);
 
-                    // The transaction is initiated on the Primary coil before the message is sent
-                    // on the SeriesStar phase.
-                    ObjComm.Pol_UserInteractions(TestAction.initiate_data_transaction, CoilType.Primary, true, true);
+                    // The transaction is initiated on the SeriesStar phase before the message is sent
+                    // on the same phase.
+                    ObjComm.Pol_UserInteractions(TestAction.initiate_data_transaction, phase, true, true);
 
                     ObjComm.Pol_UserInteractions(TestAction.send_msg_2_PTx, phase, true, true);
 
