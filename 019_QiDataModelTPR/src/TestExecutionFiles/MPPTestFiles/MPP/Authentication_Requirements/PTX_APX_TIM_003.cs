@@ -65,9 +65,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     CoilType phase = CoilType.SeriesStar;
                     ObjComm.startTestCase_MPP(icount, phase, MPP_TestCase_Phase.Ping_Detected, true, true);
 
-                    // The Primary coil starts the transaction first, then the message goes out on
-                    // the SeriesStar phase.
-                    ObjComm.Pol_UserInteractions(TestAction.initiate_data_transaction, CoilType.Primary, true, true);
+                    // The transaction is started and the message goes out on the same
+                    // SeriesStar phase.
+                    ObjComm.Pol_UserInteractions(TestAction.initiate_data_transaction, phase, true, true);
 
                     ObjComm.Pol_UserInteractions(TestAction.send_msg_2_PTx, phase, true, true);
 
