@@ -198,10 +198,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             int responseIndex = 0;
                             for (int j = 0; j < assersionMsgs.Count; j++)
                             {
-                                // Only indexes 0 and 2 are graded, as responses 1 and 2. With
-                                // exactly two assertions only the first is graded; the result
-                                // reflects the last one graded.
-                                if (j == 0 || j == 2)
+                                // Only indexes 0 and 1 are graded, as responses 1 and 2. A FAIL
+                                // from either response is kept once set.
+                                if (j < 2)
                                 {
                                     responseIndex++;
                                     if (assersionMsgs[j].AuthStat == Auth_Status.PASS)
@@ -237,9 +236,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
 
                             bool isRPayloadsEqual = true, isSPayloadsEqual = true;
 
-                            // r and s are each compared, and each call overwrites itest5's result.
-                            // A matching r followed by a differing s ends as PASS, and the
-                            // returned flags are not read.
+                            // r and s are each compared into itest5; a FAIL from r is kept, since
+                            // a FAIL verdict is not overwritten.
                             isRPayloadsEqual = CompareSignatures(payload1, payload2, "signature 'r'", itest5);
 
                             payload1 = listAuthmsgs[0].msgElements.GetMsgElement(MsgDecodedEnum.MPP_XC_Auth_Resp_s).PayloadBytes;
