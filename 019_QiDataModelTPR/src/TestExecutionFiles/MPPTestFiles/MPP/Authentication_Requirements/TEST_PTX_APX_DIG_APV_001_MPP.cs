@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             var authProtocolVersion = ObjComm.objhelper.GetQIdecodedElement(DigestMsg.msgElements, MsgDecodedEnum.auth_ProtocolVersion);
                             // The DIGESTS reply passes only when its protocol version field equals
                             // exactly 1.
-                            if (authProtocolVersion.ParamValue == 1)
+                            if (authProtocolVersion != null && authProtocolVersion.ParamValue == 1)
                             {
                                 validateAuthProtocolVer.UpdateTestResult(TestResult.PASS);
                                 validateAuthProtocolVer.UpdateTestDesc("Authentication Protocol version is updated as 1 in DIGESTS response.");
@@ -161,9 +161,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                 validateAuthProtocolVer.UpdateTestDesc("Authentication Protocol version is not updated as 1 in DIGESTS response.");
                             }
                             // Timing spans from the first to the last raw message of the DIGESTS
-                            // reply; First and Last throw on an empty list, which the catch below
-                            // absorbs.
-                            Map_TestResult_Timing(validateAuthProtocolVer, DigestMsg.QiMsgs.First().dStartTime, DigestMsg.QiMsgs.Last().dStopTime);
+                            // reply; it is skipped when there are no raw messages.
+                            if (DigestMsg.QiMsgs != null && DigestMsg.QiMsgs.Any())
+                                Map_TestResult_Timing(validateAuthProtocolVer, DigestMsg.QiMsgs.First().dStartTime, DigestMsg.QiMsgs.Last().dStopTime);
                             testobj.AddTest(validateAuthProtocolVer);
                         }
                         else
