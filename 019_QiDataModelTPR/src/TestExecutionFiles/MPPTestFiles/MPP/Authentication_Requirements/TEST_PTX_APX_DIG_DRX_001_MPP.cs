@@ -101,6 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             try
             {
                 Phase_Type powerTransterPhase = Phase_Type.CONTRACT_POWER;
+                bool slotMaskMismatch = false;
                 QIPhaseControl qIphaseControls2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, powerTransterPhase, 0);
                 if (qIphaseControls2 != null)
                 {
@@ -114,11 +115,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         {
                             //Verify ,every bit in slotMask val is one
                             QIMsgElement qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(authDigestreq.msgElements, MsgDecodedEnum.Slot_Mask);
-                            // A missing or different mask marks GetDigests insufficient and adds
-                            // it here; GetDigests is added again after the checks below.
+                            // A missing or different mask marks GetDigests insufficient, replacing
+                            // the PASS of the request check, and adds it here; the DIGESTS check
+                            // below then does not change it and GetDigests is not added again.
                             if (qIMsgElement ==null || qIMsgElement.ParamValue != 15)
                             {
-                                GetDigests.UpdateTestResult(TestResult.R_INSUFFICIENT_DATA);
+                                slotMaskMismatch = true;
+                                GetDigests.TestResult = TestResult.R_INSUFFICIENT_DATA;
                                 GetDigests.UpdateTestDesc("Slot Mask in GET_DIGESTS is not set to 0xF");
                                 testobj.AddTest(GetDigests);
                             }
@@ -126,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         }
 
                         //Sr3-07: Response should be Digest Response
-                        AuthMsg DigestResponce = ObjComm.objhelper.ValidateAuthExpectedMsgs(GetDigests, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.qiDigestsResponse, 0, false);
+                        AuthMsg DigestResponce = ObjComm.objhelper.ValidateAuthExpectedMsgs(slotMaskMismatch ? temp : GetDigests, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.qiDigestsResponse, 0, false);
                         if (DigestResponce != null)
                         {
                             int bytepayload = DigestResponce.Payload.Count;
@@ -183,7 +186,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     // Records the slot mask from this capture's DIGESTS response; SRM_003 requires
                     // this record before it runs.
                     ObjComm.objhelper.UpdateSlotMaskFromDigest(ObjComm.m_StrmSrv.AuthMsgList);
-                    testobj.AddTest(GetDigests);
+                    if (!slotMaskMismatch)
+                        testobj.AddTest(GetDigests);
                 }
                 else
                 {
