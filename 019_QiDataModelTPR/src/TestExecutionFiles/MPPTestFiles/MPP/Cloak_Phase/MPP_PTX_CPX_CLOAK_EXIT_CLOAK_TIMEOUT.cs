@@ -108,11 +108,22 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                 {
                                     // Despite the names, the first FSK ping in that phase and the
                                     // first power-packet-with-communication message of the
-                                    // power-off phase are used; if either is absent the null
-                                    // access is caught and only logged.
+                                    // power-off phase are used; if either is absent the
+                                    // timeout result is marked Invalid.
                                     QIMsg lastPingPacket = pingPhase.qIMsgs.Find(x => x.msgType == MsgType.FSKPingPacket);
 
                                     QIMsg lastPrOff = nextPhase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.PPWithComPacket);
+
+                                    if (lastPingPacket == null || lastPrOff == null)
+                                    {
+                                        qiRes_tCloakTimeout.UpdateTestResult(TestResult.Invalid);
+
+                                        qiRes_tCloakTimeout.UpdateTestDesc("Ping or power packet was not found for T-cloak measurement, verify & rerun");
+
+                                        testobj.AddTest(qiRes_tCloakTimeout);
+
+                                        return retVal;
+                                    }
 
                                     // Measured in seconds from ping start to power-off stop, so it
                                     // covers tCloakTimeout plus Tterminate.
