@@ -129,9 +129,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testresVmax, SignalStrength_1.GlobalPktIndex, vstartTime, vstartTime + vduration, "Measured Vrect_ping1 is " + vmax1.ToString("##.###") + "V, Limit [4V ~ 8.5V].");
                                 testobj.AddTest(testresVmax);
 
-                                // The value is logged with the Milli prefix even though the
-                                // description reports it in volts.
-                                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vping1, vstartTime.ToString(), vmax1, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
+                                // The value is logged in millivolts with the Milli prefix, while
+                                // the description reports it in volts.
+                                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vping1, vstartTime.ToString(), vmax1 * 1000, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
 
                                 double vmaxx = -1;
                                 // The first assessment message after Fop above 150kHz marks the
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                                         double vdurationX = 0.002;
                                         vmaxx = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue(2, vstartTimeX + 0.0001, vdurationX);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testresVping, SS_2.GlobalPktIndex, vstartTimeX, vstartTimeX + vdurationX, "Measured Vrect_pingX is " + vmaxx.ToString("##.###") + "V, Limit [4V ~ 13V].");
-                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vping, vstartTimeX.ToString(), vmaxx, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
+                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vping, vstartTimeX.ToString(), vmaxx * 1000, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
                                     }
                                     else
                                     {
