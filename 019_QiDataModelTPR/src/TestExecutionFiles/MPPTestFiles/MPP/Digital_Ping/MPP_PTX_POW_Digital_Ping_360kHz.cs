@@ -117,9 +117,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testresVoltage, msgSS.GlobalPktIndex, startTime, startTime + vduration, "Measured Vrect_ping360 voltage: " + vmax2.ToString("##.###") + "V, limit [7V ~ 13V].");
                             testobj.AddTest(testresVoltage);
 
-                            // The value is logged with the Milli prefix even though the
-                            // description reports volts.
-                            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vping360, startTime.ToString(), vmax2, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
+                            // The value is converted to millivolts to match the Milli prefix
+                            // while the description reports volts.
+                            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vping360, startTime.ToString(), vmax2 * 1000, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
                         }
                         else
                         {
