@@ -114,11 +114,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                     ObjComm.Pol_UserInteractions(TestAction.FOD, Selected_Coiltype, false, true, true);
                                                     // Marks the FOD action's packet index as the start
                                                     // point for the wait, but only when a Result status
-                                                    // already exists; otherwise it starts from 0. Find
-                                                    // on the FOD action throws if no FOD message exists
-                                                    // while a Result does.
+                                                    // already exists; otherwise it starts from 0. If no
+                                                    // FOD message exists while a Result does, it also
+                                                    // starts from 0.
                                                     ObjComm.iFWmsupdateCount = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Result) != null ?
-                                                        ObjComm.m_StrmSrv.FWAserMsgList.Find(y => y.testAction == TestAction.FOD).GlobalPktIndex : 0;
+                                                        (ObjComm.m_StrmSrv.FWAserMsgList.Find(y => y.testAction == TestAction.FOD)?.GlobalPktIndex ?? 0) : 0;
                                                     // 85 is the °C temperature limit also checked in
                                                     // ValidateSubTest. The timeout is 30 min + 30 s of
                                                     // heating.
@@ -142,8 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 else
                                 {
                                     // Readings of 0 or below, such as the -1 defaults or no data
-                                    // yet, skip the prompt, so the loop polls again with no wait
-                                    // and no way to cancel.
+                                    // yet, show a retry prompt that also allows cancelling.
                                     if (Ambiant_Temp > 0 && Coil_Temp > 0)
                                     {
                                         WebUIMessageReply result_condition = FWAppObj.FWHost.ShowMessage("Recorded Ambient temperature is " + Ambiant_Temp + "°C & FO temperature is " + Coil_Temp + "°C Limit :(20-25°C)\n" + "Please bring the Ambient/FO temperatures should fall within 20~25 deg and Click OK" + "\nClick cancel to abort execution", "", "", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
@@ -153,6 +152,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                             // data service is still stopped afterwards.
                                             testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                                             testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/RFO temperatures are not in the limits (20-25°C).");
+                                            Is_testInconclusive_exec = true;
+                                            break;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        WebUIMessageReply result_nodata = FWAppObj.FWHost.ShowMessage("Unable to read valid Ambient/FO temperatures, verify setup and Click OK to retry" + "\nClick cancel to abort execution", "", "", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
+                                        if (result_nodata.ResponseButton == ResponseButton.Cancel)
+                                        {
+                                            testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
+                                            testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/RFO temperatures are not available.");
                                             Is_testInconclusive_exec = true;
                                             break;
                                         }
