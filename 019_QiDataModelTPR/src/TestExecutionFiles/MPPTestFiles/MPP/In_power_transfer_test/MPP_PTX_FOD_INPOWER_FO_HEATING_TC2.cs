@@ -110,8 +110,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 ObjComm.WaitFor(1000);
                             }
                             // Repeats until the operator confirms in-range temperatures or
-                            // cancels. If readings stay at or below 0 and are out of range, it
-                            // spins with no prompt.
+                            // cancels. If readings stay at or below 0 and are out of range, the
+                            // operator is asked to retry or cancel.
                             while (!Is_timeout && !Is_Force_quit)
                             {
                                 ambTemperature = FWAppObj.FWHost.PacketDataManager._AMbTemp;
@@ -174,6 +174,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         {
                                             testCase.TestResultObject.TestResult = TestResult.IS;
                                             testCase.TestResultObject.UpdateTestDesc($"User stopped the testcase,Since Ambient/RFO temperatures are not in the limits (20-25°C).");
+                                            Is_testInconclusive_exec = true;
+                                            break;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        var drNoData = FWAppObj.FWHost.ShowMessage("Ambient/FO temperature data not received, verify Thermomux setup and Click OK to retry\nClick cancel to abort execution", "", "", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk);
+                                        if (drNoData.ResponseButton == ResponseButton.Cancel)
+                                        {
+                                            testCase.TestResultObject.TestResult = TestResult.IS;
+                                            testCase.TestResultObject.UpdateTestDesc("Unable to get Ambient/RFO temperature data, Verify setup and re-run again.");
                                             Is_testInconclusive_exec = true;
                                             break;
                                         }
