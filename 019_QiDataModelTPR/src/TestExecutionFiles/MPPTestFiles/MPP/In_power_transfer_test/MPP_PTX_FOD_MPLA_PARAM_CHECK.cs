@@ -488,12 +488,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                             }
                                         }
                                     }
-                                    // This is the fallback when the loop recorded nothing. It
+                                    // This is the fallback when the loop recorded nothing. The NAK
+                                    // row is added here too, failed when no PLA reply was found. It
                                     // searches up to the last message of the FC_PTEs phase that
                                     // follows this power phase, and it adds the offset row only if
                                     // an assertion is found there.
                                     if (PPR_offset_A == -1)
                                     {
+                                        if (verifynak.TestResult != TestResult.Info)
+                                        {
+                                            verifynak.TestResult = TestResult.FAIL;
+                                            verifynak.UpdateTestDesc("NAK response is not observed for PLA packets");
+                                        }
+                                        ConditionA.AddTest(verifynak);
                                         var endPhase = ObjComm.objhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.FC_PTEs, phaseControl.index, 0);
                                         if (endPhase != null)
                                         {
