@@ -145,10 +145,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                             AssersionMsg msg_UserPlacedPtxconfirmation = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > msgCoilPlace.iMsgInd && x.msgType == MsgType.UserPlacedPtxconfirmation);
 
                             //UserRemovedPtxconfirmation Coil Remove
-                            AssersionMsg msg_UserRemovedPtxconfirmation = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > msgCoilRemove_assertion.iMsgInd && x.msgType == MsgType.UserPlacedPtxconfirmation && x.iMsgInd < msgCoilPlace.iMsgInd);
+                            AssersionMsg msg_UserRemovedPtxconfirmation = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > msgCoilRemove_assertion.iMsgInd && x.msgType == MsgType.PTX_Confirm_Removal && x.iMsgInd < msgCoilPlace.iMsgInd);
 
-                            // The -1 values mark missing times. If the removal confirmation is
-                            // absent, placement at 20.0 s gives a difference of 21.0 s.
+                            // The -1 values mark missing times. A missing removal confirmation
+                            // is recorded as incomplete below, whatever the difference.
                             double dTimeDif = -1, dEndTime = -1, dStartTime = -1;
 
                             if (msg_UserPlacedPtxconfirmation != null) dStartTime = msg_UserPlacedPtxconfirmation.dStartTime;
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                             // The accepted gap is 5 to 15 seconds, which is the 5 to 10 second
                             // procedure plus 5 seconds of margin. For example, 4.2 s or 16.0 s is
                             // recorded as incomplete, not failed.
-                            if (((dTimeDif < 5) || (dTimeDif > 15)) && msg_UserPlacedPtxconfirmation != null) //Min=> 5s; Max=>10s; margin=>5s
+                            if (((dTimeDif < 5) || (dTimeDif > 15) || msg_UserRemovedPtxconfirmation == null) && msg_UserPlacedPtxconfirmation != null) //Min=> 5s; Max=>10s; margin=>5s
                             {
                                 ResVerifyRemoveNcoil_Time.UpdateTestResult(TestResult.INCOMPLETE);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResVerifyRemoveNcoil_Time, (msg_UserPlacedPtxconfirmation ?? msgCoilPlace).GlobalPktIndex, dEndTime, dStartTime, $"Remove and place coil measured timing is not between 5 to 10 seconds");
