@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                 if (qIMsg_CFGX_ACK_MPP != null)
                                 {
                                     // Three response types are accepted here. Contrast this with
-                                    // the re-identification check below, which accepts only ACK.
+                                    // the re-identification check below, which accepts only ACK_MPP.
                                     ResVerifyNeg_SSPTResponse.UpdateTestResult(qIMsg_CFGX_ACK_MPP.msgType == MsgType.ACK_MPP || qIMsg_CFGX_ACK_MPP.msgType == MsgType.ACK || qIMsg_CFGX_ACK_MPP.msgType == MsgType.MPP ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResVerifyNeg_SSPTResponse, qIMsg_CFGX_ACK_MPP, $"{qIMsg_CFGX_ACK_MPP.msgType} response for configuration packet at {StaticHelpers.FormatTime(qIMsg_CFGX_ACK_MPP.dStartTime)}, Expected response: {MsgType.ACK_MPP} or MPP or ACK or ACK.");
                                     testobj.AddTest(ResVerifyNeg_SSPTResponse, true);
@@ -249,9 +249,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                                                                     if (qIMsg_CFGX_ACK_MPP_Reident != null)
                                                                     {
-                                                                        // After re-identification only a plain ACK passes.
-                                                                        // ACK_MPP is recorded as a failure here.
-                                                                        ResVerifyNeg_SSPTRe_Identification_Response.UpdateTestResult(qIMsg_CFGX_ACK_MPP_Reident.msgType == MsgType.ACK ? TestResult.PASS : TestResult.FAIL);
+                                                                        // After re-identification only ACK_MPP passes.
+                                                                        // Any other response is recorded as a failure here.
+                                                                        ResVerifyNeg_SSPTRe_Identification_Response.UpdateTestResult(qIMsg_CFGX_ACK_MPP_Reident.msgType == MsgType.ACK_MPP ? TestResult.PASS : TestResult.FAIL);
                                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResVerifyNeg_SSPTRe_Identification_Response, qIMsg_CFGX_ACK_MPP_Reident, $"{qIMsg_CFGX_ACK_MPP_Reident.msgType} response for configuration packet at {StaticHelpers.FormatTime(qIMsg_CFGX_ACK_MPP_Reident.dStartTime)}, Expected response:MPP ACK");
                                                                         testobj.AddTest(ResVerifyNeg_SSPTRe_Identification_Response, true);
                                                                     }
