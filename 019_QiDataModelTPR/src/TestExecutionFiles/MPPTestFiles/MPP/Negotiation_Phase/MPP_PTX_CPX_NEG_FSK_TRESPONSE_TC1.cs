@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                 // SRQ/en is looked up only after the freq sel ACK, but it is
                                 // searched across the whole negotiation phase, not after the freq
                                 // sel packet.
-                                QIMsg qIMsg_SRQ_EN = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(phase_360kHz_NEG.qIMsgs, MsgType.qISpecificRequest_0020, MsgDecodedEnum.qIPowerTransferContract, 0);
+                                QIMsg qIMsg_SRQ_EN = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(phase_360kHz_NEG.qIMsgs, MsgType.qISpecificRequest_0020, MsgDecodedEnum.qISpecificRequest, 0);
                                 if (qIMsg_SRQ_EN != null)
                                 {
                                     QIMsg qIMsg_Response_SRQ_EN = ObjComm.obj_MPPhelper.GetQImessageResponse(phase_360kHz_NEG.qIMsgs, qIMsg_SRQ_EN, MsgDecodedEnum.qIResponseCode);
