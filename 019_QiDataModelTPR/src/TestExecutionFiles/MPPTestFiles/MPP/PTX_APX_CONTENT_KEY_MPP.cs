@@ -226,17 +226,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP
                                                                                               ,cerFields);
 
 
-                            // Find returns null when the field was not decoded. The DecodedData
-                            // access below would then throw, and the catch would log it,
-                            // abandoning the remaining results.
+                            // Find returns null when the field was not decoded; the key is then
+                            // left empty.
                             leafFieldElement = certchainobj.certificateFields.Find(x => x.FieldName == MsgDecodedEnum.Product_leafCert_SubjectPublicKeyInfo);
 
                             // The first certificate fills the first key and the second fills the
                             // second, based on the running count.
                             if (certificateCount > 1)
-                                secondLeafPublicKey =  leafFieldElement.DecodedData;
+                                secondLeafPublicKey =  leafFieldElement?.DecodedData ?? "";
                             else
-                                firstLeafPublicKey = leafFieldElement.DecodedData;
+                                firstLeafPublicKey = leafFieldElement?.DecodedData ?? "";
 
                         }
                         else
