@@ -123,9 +123,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                     // last captured message.
                     collectedVRects.Add(Validate_Vrect(qiData, test3Obj, pingPktMsgs[2].iMsgInd, qiData.qIMsgs[qiData.qIMsgs.Count-1].iMsgInd, 3, vRectTimestampsMap, 2));
                     testobj.AddTest(test3Obj, true);
-                    // Validate_Vrect returns -1 for a failed position, so a failed position can
-                    // still win only if all three failed.
+                    // Validate_Vrect returns -1 for a failed position. If all three failed, no
+                    // position is published and the test is left incomplete.
                     double highestVRect = collectedVRects.Max();
+                    if (highestVRect <= 0)
+                    {
+                        testobj.UpdateTestResult(TestResult.INCOMPLETE);
+                        testobj.UpdateTestDesc("Unable to measure Vrect at any position. Verify setup and rerun.", -1);
+                        return res;
+                    }
                     int kIndex = 0;
                     // The first index holding the maximum wins, so on a tie the earliest position
                     // is chosen; e.g. {4.1, 4.3, 4.3} gives index 1.
