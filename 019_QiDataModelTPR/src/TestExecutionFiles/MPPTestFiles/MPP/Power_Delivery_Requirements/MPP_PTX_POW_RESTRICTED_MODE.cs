@@ -375,7 +375,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                             // stop, the text reads " 2mins", otherwise it is
                                             // empty. For example, packets from 300.0 s to 421.5 s
                                             // span 121.5 s and give " 2mins".
-                                            string sDurene = lstRP8_after800ma.Last().dStopTime - lstRP8_after800ma.First().dStartTime >= 120? " 2mins":"";
+                                            string sDurene = lstRP8_after800ma.Count() > 0 && lstRP8_after800ma.Last().dStopTime - lstRP8_after800ma.First().dStartTime >= 120? " 2mins":"";
                                             QIMsg msgMax = null;
                                             QIMsg msgmin = null;
                                             double dMin = 0;
@@ -445,7 +445,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                             QIPhaseControl ptd_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Remove_Power_Signal_002,
                                                                                     PT_Phase_1.index, 0, MsgType.EPT_LitePing);
                                             AssersionMsg powerRemove = QiPktData.FWassersionMsgs.Find(x => (x.testStatus == TestStatus.RemoveOnPTx));
-                                            if (ptd_Phase != null)
+                                            // The removal is timed from the first RP8 packet, so
+                                            // without one it cannot be timed.
+                                            if (lstRP8_after800ma.Count() == 0)
+                                            {
+                                                res_Resluttime.UpdateTestResult(TestResult.Error);
+                                                res_Resluttime.UpdateTestDesc("RP8 packet was not found after the load ramp, unable to time the power removal.");
+                                            }
+                                            else if (ptd_Phase != null)
                                             {
                                                 QIMsg Hping_msg = ptd_Phase.qIMsgs.Find(l => l.msgType == MsgType.EPT_LitePing);
                                                 // Removal within 120 seconds of the first RP8 packet
@@ -543,9 +550,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
             }
             catch (Exception e)
             {
-                // Any exception only gets logged. Results already added to testobj stay, and later
-                // checks are skipped.
+                // Any exception is logged and the overall result is set to Error. Results already
+                // added to testobj stay, and later checks are skipped.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ErrorLevel, testCase.TestId + " --> ValidateTest()" + e);
+                testobj.UpdateTestResult(TestResult.Error);
+                testobj.UpdateTestDesc("Validation could not be completed, verify setup and rerun.", -1);
             }
             return isAbort;
         }
