@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
             {
                 CoilType coil = CoilType.OV4;
                 ObjComm.startTestCase_MPP(15, coil, MPP_TestCase_Phase.QiPower, true, true, null, 0,0, false,true);
-                ObjComm.Pol_UserInteractions(TestAction.SendSSPandPol, CoilType.OV3, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.SendSSPandPol, coil, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.ApplyLoad, coil, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
