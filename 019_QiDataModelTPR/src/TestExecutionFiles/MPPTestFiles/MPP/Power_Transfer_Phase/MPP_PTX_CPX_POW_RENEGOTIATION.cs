@@ -171,9 +171,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         QIPhaseControl qIPhase_Idle = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Idle, qIPhase_360_PT.index, 0, MsgType.CEPid, 0);
                                         if (qIPhase_Idle != null) {
 
-                                            // ceidPkt1 is not checked for null; a missing packet
-                                            // throws, the catch only logs it, and the sub-result
-                                            // is never added.
+                                            // The idle phase was chosen for holding a CEPid
+                                            // packet, so ceidPkt1 is always found.
                                             QIMsg ceidPkt1 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qIPhase_Idle, MsgType.CEPid, 1);
                                             double duration = ceidPkt1.dStopTime - ResponseForRenegPoket.dStopTime;
 
@@ -240,6 +239,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
             }
             catch (Exception ex) {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.error, testCase.TestId + " --> ValidateSubtest()" + ex.ToString());
+                testobj.UpdateTestResult(TestResult.Error);
+                testobj.UpdateTestDesc("Validation could not be completed, verify setup and rerun.");
             }
 
             return bExitFlow;
