@@ -309,7 +309,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                             // The phase that follows renegotiation is located by
                                             // its ECAP message. Every capability check below is
                                             // taken from that phase only.
-                                            QIPhaseControl SubsequentPT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Test, renegotPhase.index, 0, MsgType.ECAP_REN, 0);
+                                            QIPhaseControl SubsequentPT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.TEST, renegotPhase.index, 0, MsgType.ECAP_REN, 0);
                                             if (SubsequentPT_Phase != null)
                                             {
                                                 QIMsg ecap_ren = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(SubsequentPT_Phase, MsgType.XID_ECAP_REN, 1);
