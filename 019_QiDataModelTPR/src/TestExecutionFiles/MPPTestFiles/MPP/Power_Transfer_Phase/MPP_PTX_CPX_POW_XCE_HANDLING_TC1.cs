@@ -346,9 +346,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                     // Min and max tResponse are recorded in milliseconds and
                                     // tagged with the stabilisation time.
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_tResponse_PIIHND_TC1_min, VerifyStability.dStartTime.ToString(), tresponsediff.Min() * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.milli));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_tResponse_PIIHND_TC1_min, (VerifyStability != null ? VerifyStability.dStartTime : Xce_vload_target.dStartTime).ToString(), tresponsediff.Min() * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.milli));
 
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_tResponse_PIIHND_TC1_min, VerifyStability.dStartTime.ToString(), tresponsediff.Max() * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.milli));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_tResponse_PIIHND_TC1_min, (VerifyStability != null ? VerifyStability.dStartTime : Xce_vload_target.dStartTime).ToString(), tresponsediff.Max() * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.milli));
 
                                 }
 
@@ -739,9 +739,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                         VerifytResponse.UpdateTestDesc($"Measured min Tresponse is {StaticHelpers.FormatTime(tresponsediff.Min())}, max Tresponse is {StaticHelpers.FormatTime(tresponsediff.Max())}, limit [3ms ~ 10ms].");
 
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_tResponse_PIIHND_TC1_min, VerifyStability.dStartTime.ToString(), tresponsediff.Min() * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.milli));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_tResponse_PIIHND_TC1_min, (VerifyStability != null ? VerifyStability.dStartTime : Xce_vload_target.dStartTime).ToString(), tresponsediff.Min() * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.milli));
 
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_tResponse_PIIHND_TC1_min, VerifyStability.dStartTime.ToString(), tresponsediff.Max() * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.milli));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_tResponse_PIIHND_TC1_min, (VerifyStability != null ? VerifyStability.dStartTime : Xce_vload_target.dStartTime).ToString(), tresponsediff.Max() * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.milli));
 
                                 }
 
