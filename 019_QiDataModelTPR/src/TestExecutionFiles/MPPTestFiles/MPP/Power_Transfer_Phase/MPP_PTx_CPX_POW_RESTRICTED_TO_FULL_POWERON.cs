@@ -366,6 +366,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest5, controlError.First().GlobalPktIndex, controlError.First().dStartTime, controlError.Last().dStartTime,
                                             $"Measured min Tresponse is {StaticHelpers.FormatTime(responseCEStopValues.Min(), Units.Milli_sec)}, max Tresponse is {StaticHelpers.FormatTime(responseCEStopValues.Max(), Units.Milli_sec)}, limit [3ms ~ 10ms].");
                                     }
+                                    testobj.AddTest(subTest5);
 
                                     // Renegotiation is the first OP_STATE_0 phase after the power
                                     // transfer phase containing a PNEG. PNEG must be ACKed, and
