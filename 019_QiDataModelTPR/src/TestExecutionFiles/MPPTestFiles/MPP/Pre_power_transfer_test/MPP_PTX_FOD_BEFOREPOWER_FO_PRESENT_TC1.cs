@@ -83,10 +83,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                         break;
                                     ObjComm.WaitFor(1000);
                                 }
-                                // The loop repeats until the operator confirms within limits or
-                                // cancels. An OK reply on the out-of-range prompt re-reads the
-                                // temperatures.
-                                while (!isUserClosed && !is_Opendialog)
+                                // The loop repeats until the operator confirms within limits,
+                                // cancels or stops the test. An OK reply on the out-of-range
+                                // prompt re-reads the temperatures.
+                                while (!isUserClosed && !is_Opendialog && !CommonHelper.ForceStoptestCase)
                                 {
                                     _h_FO_Temp = FWAppObj.FWHost.PacketDataManager._AMbTemp;
                                     AbmTemp = FWAppObj.FWHost.PacketDataManager._Coiltemp;
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                                         // index. Find returns null if no Removal assertion
                                                         // exists.
                                                         ObjComm.iFWmsupdateCount = (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_Started) != null) ?
-                                                                 ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.Removal).GlobalPktIndex : 0;
+                                                                 (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.Removal)?.GlobalPktIndex ?? 0) : 0;
                                                         // The run lasts thirty and a half minutes, with 10
                                                         // passed as a numeric argument. _h_FO_Temp is passed
                                                         // as the starting reading.
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                     {
                                         // The out-of-range prompt appears only when both readings
                                         // are positive; non-positive readings leave the initial -1
-                                        // values, and the loop polls again.
+                                        // values, and the loop polls again after a one-second wait.
                                         if (_h_FO_Temp > 0 && AbmTemp > 0)
                                         {
                                             //Update PopUp message to the user on Regarding Abmient and RFO temperatures are not on the limits
@@ -168,6 +168,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
 
                                             }
                                         }
+                                        else
+                                            ObjComm.WaitFor(1000);
                                     }
 
                                 }
