@@ -101,8 +101,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                             }
                             // Both flags are set together once the operator confirms, so one pass
                             // through the test ends the loop. Otherwise it keeps polling until the
-                            // operator cancels.
-                            while (!IsTempOutOfLimit && !Isuserstopped)
+                            // operator cancels or stops the test.
+                            while (!IsTempOutOfLimit && !Isuserstopped && !CommonHelper.ForceStoptestCase)
                             {
                                 AmbTemp = FWAppObj.FWHost.PacketDataManager._AMbTemp;
                                 Coiltemp = FWAppObj.FWHost.PacketDataManager._Coiltemp;
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                                     // of the Start_Test message becomes the starting
                                                     // count. Otherwise the count is 0. Find returns null
                                                     // when Start_Test is absent.
-                                                    ObjComm.iFWmsupdateCount = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TestError) != null ? ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.Start_Test).GlobalPktIndex : 0;
+                                                    ObjComm.iFWmsupdateCount = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TestError) != null ? (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.Start_Test)?.GlobalPktIndex ?? 0) : 0;
                                                     // The time allowed is 30 minutes plus 30 seconds,
                                                     // taken from the timing parameters. The ambient
                                                     // reading confirmed above is passed as the
@@ -185,8 +185,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                 else
                                 {
                                     // A reading of 0 or below, including the -1 start value, is
-                                    // treated as no data yet. The loop then polls again silently
-                                    // without prompting.
+                                    // treated as no data yet. The loop then waits and polls again
+                                    // silently without prompting.
                                     if (AmbTemp > 0 && Coiltemp > 0)
                                     {
                                         WebUIMessageReply msgboxResult2 = FWAppObj.FWHost.ShowMessage($"Recorded Ambient temperature is {AmbTemp}°C & FO temperature is {Coiltemp}°C Limit :(20-25°C)\n" +
@@ -202,6 +202,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                             Is_testInconclusive_exec = true;
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        ObjComm.WaitFor(1000, null, true, 0, null, false);
                                     }
                                 }
                             }
