@@ -328,10 +328,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                             {
                                                 if (_recentOffsetAssersionMsgs.Count > 0)
                                                 {
-                                                    // Reads the first offset in the list built during
+                                                    // Reads the most recent offset in the list built during
                                                     // the PLA scan. The matching reply time is returned
                                                     // but not used for the verdict.
-                                                    ObjComm.obj_MPPhelper.getOffsetValue(_recentOffsetAssersionMsgs[0], out SentPLA_ReceivedPoweroffset, out PLAreplyTime);
+                                                    ObjComm.obj_MPPhelper.getOffsetValue(_recentOffsetAssersionMsgs.Last(), out SentPLA_ReceivedPoweroffset, out PLAreplyTime);
                                                     if (SentPLA_ReceivedPoweroffset == _MppModulationsetKOffset)
                                                     {
                                                         test5.UpdateTestResult(TestResult.Pass1);
