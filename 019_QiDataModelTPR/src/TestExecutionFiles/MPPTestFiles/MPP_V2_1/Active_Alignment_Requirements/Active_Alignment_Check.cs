@@ -236,6 +236,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex?.ToString());
+                // A PASS from the steps before the exception must not stand.
+                if (testobj.TestResult != TestResult.FAIL)
+                    testobj.TestResult = TestResult.Invalid;
+                testobj.UpdateTestDesc("Validation could not be completed. Verify setup and rerun");
             }
             return bRetval;
         }
