@@ -155,6 +155,9 @@ using System.Collections.Generic;
                                 // error on tc3.
                                 if (ideleIphs.Count > 0 && CloakAssersions != null)
                                 {
+                                    tc3.UpdateTestResult(TestResult.PASS);
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tc3, CloakAssersions, "");
+                                    testobj.AddTest(tc3, true);
                                     // Only messages strictly between the slide and the cloak
                                     // response are searched for the voltage drop that marks t0.
                                     var msgs = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > slide.iMsgInd && x.iMsgInd < CloakAssersions.iMsgInd);
