@@ -417,7 +417,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                             // where power was cut for exceeding the level.
                                             AssersionMsg lastOberservation = QiPktData.FWassersionMsgs.Find(x => x.testStatus == TestStatus.eLogError);
 
-                                            if (Power_Signals != null)
+                                            if (rpMessages.Count == 0)
+                                            {
+                                                TestResult_RemoveSignal.UpdateTestResult(TestResult.eLogError);
+                                                TestResult_RemoveSignal.UpdateTestDesc("RP8 packet was not found after the load ramp, verify setup and rerun");
+                                            }
+                                            else if (Power_Signals != null)
                                             {
                                                 QIMsg reping = Power_Signals.qIMsgs.Find(x => (MsgType)x.msgType == MsgType.eMsgStop);
                                                 // Removal within 120 time units of the first RP8
