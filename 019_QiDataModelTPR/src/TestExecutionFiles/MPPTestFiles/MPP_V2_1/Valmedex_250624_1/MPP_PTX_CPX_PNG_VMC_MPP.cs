@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Valmedex_25062
 
                                     qIMsg360RecievedPT = ObjComm.obj_MPPhelper.GetQImessageResponse(pt_phase.qIMsgs, qIMsgproPri, MsgDecodedEnum.MPPReceivedPL);
 
-                                } while (qIMsg360RecievedPT == null && !isProprietaryFound);
+                                } while (qIMsg360RecievedPT == null && (!isProprietaryFound || pt_phase.qIMsgs.Any(x => x.iMsgInd > imsgIndex && x.msgType == MsgType.Proprietary)));
 
                                 // A null proprietary message cannot occur here because the Find
                                 // above already found one.
