@@ -185,10 +185,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Cloak_Phase
                         {
                             int index_deatch = detachPhase.index;
                             // The ping must lie strictly between the detach phase and the second
-                            // cloak phase. FindLast picks the latest such ping, the one just
-                            // before the second cloak. Without a second cloak phase, no ping is
+                            // cloak phase. Find picks the earliest such ping, the first one
+                            // after the detach. Without a second cloak phase, no ping is
                             // searched for.
-                            Aftercloak_pingPhase = QiPktData.QIPhaseControl.FindLast(x => (x.index > index_deatch && x.PhaseType == Phase_Type.Qi_Ping_Phase && x.qIMsgs.Any(y => y.msgType == MsgType.Digital_Ping) && x.index < _2ndcloakPhase.index));
+                            Aftercloak_pingPhase = QiPktData.QIPhaseControl.Find(x => (x.index > index_deatch && x.PhaseType == Phase_Type.Qi_Ping_Phase && x.qIMsgs.Any(y => y.msgType == MsgType.Digital_Ping) && x.index < _2ndcloakPhase.index));
                             if (Aftercloak_pingPhase != null)
                                 ping_detect = Aftercloak_pingPhase.qIMsgs.Find(x => x.msgType == MsgType.Digital_Ping);
                         }
