@@ -200,11 +200,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                         lastReceivedresponse = allpla2packets[i];
                     }
 
-                    // The empty-window branch marks NAK as failed but only updates the throttle
-                    // description. The throttle result value is left unchanged.
+                    // The empty-window branch marks NAK and throttle as failed and updates the
+                    // throttle description.
                     if (allpla2packets.Count == 0)
                     {
                         qITestNAK.UpdateTestResult(TestResult.FAIL);
+                        qITestThrottle.UpdateTestResult(TestResult.FAIL);
                         qITestThrottle.UpdateTestDesc("PLA_2 not received after applying the offset", -1);
                     }
                     else if (isexpectedresponserecieved && !isnakvalidated)
