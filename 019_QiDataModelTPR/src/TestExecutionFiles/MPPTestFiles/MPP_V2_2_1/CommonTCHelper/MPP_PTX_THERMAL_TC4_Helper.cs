@@ -123,11 +123,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                         else
                         {
                             // A packet of any other type is kept only when it comes straight after
-                            // a data packet, as its reply. Last() throws on an empty exchange, and
-                            // the catch below then ends the whole scan.
-                            if (ObjThermalMessages.ThermalMessages.Last().msgType == MsgType.SADT || ObjThermalMessages.ThermalMessages.Last().msgType == MsgType.SADTq ||
+                            // a data packet, as its reply. On an empty exchange the packet is
+                            // skipped.
+                            if (ObjThermalMessages.ThermalMessages.Count > 0 && (ObjThermalMessages.ThermalMessages.Last().msgType == MsgType.SADT || ObjThermalMessages.ThermalMessages.Last().msgType == MsgType.SADTq ||
                                 ObjThermalMessages.ThermalMessages.Last().msgType == MsgType.SCoolAS || ObjThermalMessages.ThermalMessages.Last().msgType == MsgType.SCoolAq ||
-                                ObjThermalMessages.ThermalMessages.Last().msgType == MsgType.HSDT || ObjThermalMessages.ThermalMessages.Last().msgType == MsgType.HSDTq)
+                                ObjThermalMessages.ThermalMessages.Last().msgType == MsgType.HSDT || ObjThermalMessages.ThermalMessages.Last().msgType == MsgType.HSDTq))
                             {
                                 ObjThermalMessages.ThermalMessages.Add(msg);
                             }
