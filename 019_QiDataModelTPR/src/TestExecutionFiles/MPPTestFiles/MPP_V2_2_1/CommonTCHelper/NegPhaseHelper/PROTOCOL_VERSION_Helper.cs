@@ -139,9 +139,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                     if (ActiveMode == 0)
                         result = ("CPM", ModeXCAP.iMsgElements.GetMsgElement(MsgDecodedEnum.CADECAP_MOD0_OPTION).DecodedVal);
                     else if (ActiveMode == 1)
-                        result = ("NPM", ModeXCAP.iMsgElements.GetMsgElement(MsgDecodedEnum.CADECAP_MOD2_OPTION).DecodedVal);
+                        result = ("NPM", ModeXCAP.iMsgElements.GetMsgElement(MsgDecodedEnum.CADECAP_MOD1_OPTION).DecodedVal);
                     else if (ActiveMode == 2)
-                        result = ("LPM", ModeXCAP.iMsgElements.GetMsgElement(MsgDecodedEnum.CADECAP_MOD1_OPTION).DecodedVal);
+                        result = ("LPM", ModeXCAP.iMsgElements.GetMsgElement(MsgDecodedEnum.CADECAP_MOD2_OPTION).DecodedVal);
                     else if (ActiveMode == 3)
                         result = ("HPM", ModeXCAP.iMsgElements.GetMsgElement(MsgDecodedEnum.CADECAP_MOD3_OPTION).DecodedVal);
                 }
