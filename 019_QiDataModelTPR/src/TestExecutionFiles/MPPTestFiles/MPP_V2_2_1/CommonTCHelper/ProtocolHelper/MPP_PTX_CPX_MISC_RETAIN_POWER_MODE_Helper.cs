@@ -233,6 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
 
         private static void VerifyIDPktAndAttach(QIvalidationhelper QiPktData, QITestResult itest2, QIPhaseControl IDPhase, QI_TesterCommCfg ObjComm, bool isXIDCheckReq)
         {
+            bool idCheckFailed = false;
             if (isXIDCheckReq)
             {
                 // In XID mode a first element of 0xFE is rejected. A missing XID is reported as a
@@ -241,6 +242,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 {
                     itest2.UpdateTestResult(TestResult.Error);
                     itest2.UpdateTestDesc("TPR did not sent XID packet");
+                    idCheckFailed = true;
                 }
                 else
                 {
@@ -249,6 +251,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                     {
                         itest2.UpdateTestResult(TestResult.Error);
                         itest2.UpdateTestDesc("TPR sent XID packet with first byte 0xFE");
+                        idCheckFailed = true;
                     }
                 }
             }
@@ -259,6 +262,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 {
                     itest2.UpdateTestResult(TestResult.Error);
                     itest2.UpdateTestDesc("TPR did not sent ID packet");
+                    idCheckFailed = true;
                 }
                 else
                 {
@@ -271,12 +275,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                     {
                         itest2.UpdateTestResult(TestResult.Error);
                         itest2.UpdateTestDesc(string.Format("TPR sent ID packet with Major version: {0}, Minor version: {1}", majorver, minorVer));
+                        idCheckFailed = true;
                     }
                 }
             }
 
-            // The search is for a further ping after the ID phase. The final PASS then overwrites
-            // the earlier TEST_ERROR results from the ID checks.
+            // The search is for a further ping after the ID phase. The final PASS is given only
+            // when the ID checks raised no TEST_ERROR.
             QIPhaseControl PingPhase = QiPktData.QIPhaseControl.Find(c => c.index >= IDPhase.index && c.PhaseType == Phase_Type.PHASE_1);
             if (PingPhase == null)
             {
@@ -284,6 +289,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 itest2.UpdateTestDesc("PTx DUT is expected to do digital ping.");
                 return;
             }
+
+            if (idCheckFailed)
+                return;
 
             itest2.UpdateTestResult(TestResult.PASS);
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, PingPhase.qIMsgs.FirstOrDefault(), "The PTx DUT is expected to remove power signal and reping with default power mode.");
