@@ -244,9 +244,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 }
                 else
                 {
-                    // Renegotiation is the next ControlError phase after 360kHz negotiation. The
+                    // Renegotiation is the next ControlError phase after the FreeAir phase. The
                     // capabilities request must be found in its messages.
-                    RenPhases = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ControlError, Neg360.index);
+                    RenPhases = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ControlError, FreeAirPhase.index);
                     if (RenPhases == null)
                     {
                         itest2.UpdateTestDesc($@"TPR unable to enter Negotiation phase");
