@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
 
         /// <summary>
         /// Runs two checks. The first covers traffic before the last coil removal, the second
-        /// traffic after it. Each check compares the largest XCEV of five XCE packets against a
+        /// traffic after it. Each check compares the largest |XCEV| of five XCE packets against a
         /// limit.
         /// </summary>
         public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper QiPktData)
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
         }
 
         /// <summary>
-        /// Passes when the XCEV value is at or below the limit. The last parameter receives the
+        /// Passes when the magnitude of the XCEV value is at or below the limit. The last parameter receives the
         /// local or the global limit, depending on the caller.
         /// </summary>
         private void validateXCELimit(QIMsg XCEVstable, string condition, QITestResult itest, double XCEVstable_Global, double StartTime, double EndTime)
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             // The cast truncates the decoded value before the comparison.
             int XCEVnotStable = (int)XCEVstable?.iMsgElements.GetMsgElement(MsgDecodedEnum.XCEV).DecodedVal;
 
-            bool isDetachRequired = XCEVnotStable <= XCEVstable_Global;
+            bool isDetachRequired = Math.Abs(XCEVnotStable) <= XCEVstable_Global;
 
             if(isDetachRequired)
             {
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             assersions_2 = QiPktData.FWassersionMsgs.FindAll(x => x.dStartTime > LastremoveCoil.dStartTime);
         }
         /// <summary>
-        /// Returns the XCE packet with the largest XCEV among the last five before the ideal point,
+        /// Returns the XCE packet with the largest |XCEV| among the last five before the ideal point,
         /// or null. Both times stay -1 unless five packets were found.
         /// </summary>
         QIMsg validate_TR_1(List<QIPhaseControl> phases, List<AssersionMsg> assersions, QITestResult itest, out double startPacket, out double EndPacket)
@@ -295,7 +295,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                     {
                         var xceV = (int)atLeastFiveXCE[j].iMsgElements.GetMsgElement(MsgDecodedEnum.XCEV).DecodedVal;
                         // The strict comparison keeps the earliest packet among equal maxima.
-                        if (xceV > (int)XCEVstable.iMsgElements.GetMsgElement(MsgDecodedEnum.XCEV).DecodedVal)
+                        if (Math.Abs(xceV) > Math.Abs((int)XCEVstable.iMsgElements.GetMsgElement(MsgDecodedEnum.XCEV).DecodedVal))
                             XCEVstable = atLeastFiveXCE[j];
                     }
                     // Both times are start times, so the window ends at the start of the fifth
