@@ -119,6 +119,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
 
                     testobj.AddTest(new List<QITestResult>() { subTest_1, subTest_2, subTest_3 });
 
+                    if (avgVrectForAllPingResponses.Any(v => v <= 0))
+                    {
+                        // Set directly: a PASS folded in from another window would keep PASS.
+                        testobj.TestResult = TestResult.MethodError;
+                        testobj.UpdateTestDesc("Unable to measure Vrect at every position. Verify setup and rerun.");
+                        return bTestPass;
+                    }
+
                     // A window that errored returns -1, so it can never be chosen as the maximum
                     // while another window has a reading.
                     double VrectMax = avgVrectForAllPingResponses.Max();
