@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             try
             {
                 ValidateTR1(subTest_1, QiPktData, out GetReqInvMsg, ExpectedVin, out InvResponse, out MeasuredVin, out XCEIdeal);
-                // TR2 runs even when TR1 gave a MethodError, so it can divide by this -1 value.
+                // TR2 runs even when TR1 gave a MethodError; it reports a MethodError when Vin is -1.
                 ValidateTR2(QiPktData, subTest_2, InvResponse, MeasuredVin, GetReqInvMsg, ExpectedGain, XCEIdeal);
             }
             catch (Exception exp)
@@ -202,6 +202,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             {
                 itest2.UpdateTestResult(TestResult.MethodError);
                 itest2.UpdateTestDesc("TPR unable to verify Gain measurement due to power Control not stabilized");
+                return;
+            }
+
+            if (MeasuredVin < 0)
+            {
+                itest2.UpdateTestResult(TestResult.MethodError);
+                itest2.UpdateTestDesc("TPR unable to verify Gain measurement due to Inverter Voltage not measured");
                 return;
             }
 
