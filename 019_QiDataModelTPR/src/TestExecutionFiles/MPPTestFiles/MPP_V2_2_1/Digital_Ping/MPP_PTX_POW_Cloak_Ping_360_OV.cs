@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
         {
 
             // Fewer than 10 groups marks the test Blocked but does not return. Measuring goes on,
-            // and a later Fail or Pass result can replace the Blocked one.
+            // and a later Fail result can replace the Blocked one.
             if (SequenceMsgs.Count < 10)
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.Blocked, $"TPR did not received 10 cloak pings");
@@ -181,9 +181,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_Peak, messageOdd.dStartTime.ToString(), yValue, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
             }
 
-            // The Pass report needs at least one measured ping. It names the pings with the lowest
-            // and highest peak together with their time windows.
-            if (!exceedLimit && cloakpingVrect_Peak.Count>0)
+            // The Pass report needs ten cloak ping groups and at least one measured ping. It names
+            // the pings with the lowest and highest peak together with their time windows.
+            if (!exceedLimit && SequenceMsgs.Count >= 10 && cloakpingVrect_Peak.Count>0)
             {
                 voltageMeasurmentInVrectPeak minVrect = cloakpingVrect_Peak.Aggregate((l, r) => l.Vrectpeak < r.Vrectpeak ? l : r);
                 string minvVal = minVrect.Vrectpeak.FormatVolt(Units.MILLI, 3);
