@@ -407,8 +407,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 return;
             }
 
-            // Zip pairs each ping with the next one, so n pings give n-1 intervals, and a
-            // frequency cycle after the last ping is never range-checked here. The lambda's return
+            // Zip pairs each ping with the next one, so n pings give n-1 intervals; cycles after
+            // the last ping, or all cycles when there is no ping, are checked below. The lambda's return
             // value is thrown away; ToList only forces it to run so that out-of-range cycles are
             // collected.
             pings.Zip(pings.Skip(1), (ping1, ping2) => {
@@ -421,6 +421,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 fopcyclesNotInRange.AddRange(fopcyclesBwPings);
                 return 0;
             }).ToList();
+            fopcyclesNotInRange.AddRange(fopcycles.Where(assersionMsg => (pings.Count == 0 || assersionMsg.dStartTime >= pings.Last().dStartTime)
+                 && (Math.Round(assersionMsg.F_operatingFreq_kHz, 1) < 127.5 || Math.Round(assersionMsg.F_operatingFreq_kHz, 1) > 128.5)));
 
       
 
