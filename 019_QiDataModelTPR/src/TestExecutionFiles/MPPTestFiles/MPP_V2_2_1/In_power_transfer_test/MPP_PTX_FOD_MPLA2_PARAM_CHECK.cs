@@ -260,6 +260,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 // Conditions A and B both write to testresult_2, so a problem in A overwrites any
                 // description B set on the same object.
                 offset_A = GetRP_Offset_WithResp_Nak(qiPackets[0], testresult_2, MPLA2_conditions.Condition_A, out msgCond_A);
+                if (offset_A == -1)
+                    GetRP_Offset_WithResp_Nak(qiPackets[0], testresult_3, MPLA2_conditions.Condition_A, out msgCond_A);
                 offset_B = GetRP_Offset_WithResp_Nak(qiPackets[1], testresult_2, MPLA2_conditions.Condition_B, out msgCond_B);
                 offset_C = GetRP_Offset_WithResp_Nak(qiPackets[2], testresult_3, MPLA2_conditions.Condition_C, out msgCond_C);
 
