@@ -140,8 +140,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
             }
             finally
             {
-                // If negotiation succeeded, only step 1 is reported. Otherwise all seven steps are
-                // reported, including any that never ran because of an exception.
+                // The helper returns true only when the PTx NAKs SRQ/en; then only step 1 is
+                // reported. Otherwise all seven steps are reported, including any that never ran
+                // because of an exception.
                 if (negPhaseCompletedSuccesfullybool)
                 {
                     testobj.AddTest(new List<QITestResult> { negPhaseCompletedSuccefully }, true);
@@ -182,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
                     // The SSQ reply to SRQ/verSel is checked with the 167 argument. The SSQ reply
                     // to SRQ/en, on the next line, uses 0.
                     Prot_helper.verifyExpectedResponseForExpectedPacket(expectedQIMsg, TestObj_1, MsgType.SSQ, MsgDecodedEnum.Receive, 167, new List<MsgType> { MsgType.SRQ_verSel, MsgType.SRQ_prc_dac }, "SRQ/verSel");
-                    Prot_helper.verifyExpectedResponseForExpectedPacket(expectedQIMsg, TestObj_2, MsgType.SSQ, MsgDecodedEnum.Receive, 0, new List<MsgType> { MsgType.SRQ_verSel }, "SRQ/en");
+                    Prot_helper.verifyExpectedResponseForExpectedPacket(expectedQIMsg, TestObj_2, MsgType.SSQ, MsgDecodedEnum.Receive, 0, new List<MsgType> { MsgType.SRQ_en }, "SRQ/en");
                 }
                 catch (Exception ex)
                 {
