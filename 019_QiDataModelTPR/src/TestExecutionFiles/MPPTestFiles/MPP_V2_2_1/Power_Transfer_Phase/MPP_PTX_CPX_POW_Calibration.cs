@@ -195,10 +195,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transf
                 // reported and the calibration checks are skipped.
                 ncpm = verify_CPM_Support(QiPktData, itest1, out negoPhase);
 
-                if (!ncpm)
+                if (!ncpm && negoPhase != null)
                 {
-                    // If the negotiation phase is missing, negoPhase is null and this dereference
-                    // throws; the catch only logs it.
+                    // This runs only when the negotiation phase was found, so negoPhase is set
+                    // here.
                     QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.POW, negoPhase.index, 0, MsgType.MSG_ID_CAL_ENTER_REQ, 0);
                     if (MPP_PT_Phase == null)
                     {
@@ -241,9 +241,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transf
             }
             finally
             {
-                // ncpm is true only when MODECAP reports CPM support as ONE; in that case itest1
-                // alone is reported.
-                if (ncpm)
+                // ncpm is true only when MODECAP reports CPM support as ONE; in that case, or when
+                // the negotiation phase is missing, itest1 alone is reported.
+                if (ncpm || negoPhase == null)
                     testobj.AddTest(itest1, true);
                 else
                     testobj.AddTest(new List<QITestResult> { itest2, itest3, itest4, itest5 }, true);
