@@ -121,10 +121,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transf
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.PASS, "PTx does not respond to Get Request: [PTx Extended Capabilities]", GetPtxExtended_cap);
                     return;
                 }
-                // ECAP_p0 is reported as P1 and ECAP_p1 as P2. P1 uses a LessThan comparison
-                // against 15, while the text says <= 15W.
+                // ECAP_p0 is reported as P1 and ECAP_p1 as P2. P1 uses a LESSERTHANOREQUAL comparison
+                // against 15, matching the text <= 15W.
                 ObjComm.obj_MPPhelper.verifyPacketExpectedFieldWithUpdateItest(itest, Rsp_PtxExtended_cap, MsgDecodedEnum.ECAP_p0,
-                               15, ComparisonType.LessThan, true, "ECAP[P1]", " P1 <= 15W");
+                               15, ComparisonType.LESSERTHANOREQUAL, true, "ECAP[P1]", " P1 <= 15W");
                 ObjComm.obj_MPPhelper.verifyPacketExpectedFieldWithUpdateItest(itest, Rsp_PtxExtended_cap, MsgDecodedEnum.ECAP_p1,
                       15, ComparisonType.Equal, true, "ECAP[P2]", " P2 = 15W");
 
