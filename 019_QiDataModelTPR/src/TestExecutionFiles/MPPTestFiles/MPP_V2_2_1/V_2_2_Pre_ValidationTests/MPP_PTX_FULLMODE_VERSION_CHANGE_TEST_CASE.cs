@@ -80,9 +80,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
             }
             else
             {
-                // Without a validation helper, nothing was captured, and the result is marginal
-                // rather than fail.
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.tr_MarginalPass);
+                // Without a validation helper, nothing was captured, and the result is fail.
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun." , -1);
             }
             return ret;
