@@ -79,9 +79,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
             }
             else
             {
-                // Without a validation helper, the case is reported as marginal with a rerun hint
-                // rather than failed.
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.tr_MarginalPass);
+                // Without a validation helper, the case is reported as failed with a rerun hint.
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.", -1);
             }
             return ret;
