@@ -267,12 +267,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase
         private void ValidateSDSRAck(QITestResult itest1, List<QIMsg> authMsginGETCERTIFICATE)
         {
 
-            // Starts as true, so a list without any SDSR still gets the summary Pass mapping
-            // below.
+            // Starts as true; it is cleared when the list holds no SDSR at all or a bad one.
             bool _sdsrackstatus = true;
             // Only SDSR packets are checked; other packet types in the list never affect the
             // verdict.
             List<QIMsg> sdsrmsgs = authMsginGETCERTIFICATE.FindAll(x => x.msgType == AppFrameWork.QiMsgEnumID.SDSR);
+            if (sdsrmsgs.Count == 0)
+            {
+                _sdsrackstatus = false;
+                itest1.UpdateTestResult(TestResult.FAIL);
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, authMsginGETCERTIFICATE.FirstOrDefault(),
+                    "PTx DUT did not send any SDSR/ACK to the request messages after Cloak exit.");
+            }
 
             foreach (QIMsg qi in sdsrmsgs)
             {
@@ -298,8 +304,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase
 
             if (_sdsrackstatus)
             {
-                // FirstOrDefault on an empty input list returns null and the dStartTime access
-                // throws; packet index 0 is used when there is no SDSR.
+                // Runs only when at least one SDSR was found and every one acknowledged.
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, sdsrmsgs?.FirstOrDefault()?.GlobalPktIndex ?? 0, authMsginGETCERTIFICATE.FirstOrDefault().dStartTime, authMsginGETCERTIFICATE.LastOrDefault().dStopTime,
                     "PTx DUT responded with SDSR/ACK to all request messages in GET_CERTIFICATE.");
             }
