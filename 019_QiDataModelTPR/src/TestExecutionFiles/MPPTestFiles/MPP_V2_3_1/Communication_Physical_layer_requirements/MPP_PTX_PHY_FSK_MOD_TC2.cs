@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Communicatio
             {
                 CoilType CoilUnderTest = CoilType.CoilPrimaryA8 | CoilType.CoilSecondaryA11;
                 ObjComm.startTestCase_MPP(6, CoilUnderTest, MPP_TestCase_Phase.MPP_PT3, true, true, null, 0, 0, false, false, -1);
-                ObjComm.Pol_UserInteractions(TestAction.PlaceDUTonStand_test50, CoilType.CoilPrimaryA4a, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.PlaceDUTonStand_test50, CoilUnderTest, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.DUTstartedCharging, CoilUnderTest, true, true, false);
                 // Blocks until valid messages arrive or the wait gives up; the message snapshot on
                 // the next line is taken only after this returns.
