@@ -79,6 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Development
                 {
                     SP0TR1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     SP0TR1.UpdateTestDesc("Power Transfer Phase not found. Verify setup and rerun.");
+                    testobj.AddTest(SP0TR1);
                 }
                 else
                 {
