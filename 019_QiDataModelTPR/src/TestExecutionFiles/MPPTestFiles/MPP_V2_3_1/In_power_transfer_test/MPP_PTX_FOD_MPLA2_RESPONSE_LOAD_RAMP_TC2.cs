@@ -36,9 +36,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.In_power_tra
 
                 FWAppObj.FWHost.ShowMessage(" With its surface empty, power on the PTxDUT.");
                 WebUIMessageReply resp = FWAppObj.FWHost.ShowMessage("Click Ok then, Mate the PTxDUT and the TPR.", "", "", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                // Capture only starts when the reply is BUTTON2. Any other reply skips data
+                // Capture only starts when the reply is OK. Any other reply skips data
                 // collection, and ValidateTest then fails the case as not captured.
-                if (resp.ResponseButton == ResponseButton.BUTTON2)
+                if (resp.ResponseButton == ResponseButton.OK)
                 {
                     ObjComm.startTestCase_MPP_25W(15, coilType, MPP_TestCase_Phase_25W.Power_Transfer, true, true, null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
 
