@@ -205,11 +205,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
                                                     }
                                                     else
                                                     {
-                                                        // If the detach phase is missing, only T_terminate
-                                                        // is reported and the SRQ/en result is not added.
+                                                        // If the detach phase is missing, T_terminate is
+                                                        // reported first and the SRQ/en result after it.
                                                         _test_T_terminate.UpdateTestDesc("Detach phase was not found. Verify setup and rerun.", -1);
                                                         _test_T_terminate.UpdateTestResult(TestResult.CouldNotCapture);
                                                         testobj.AddTest(_test_T_terminate, true);
+                                                        testobj.AddTest(_test__SRQ_en_Response, true);
                                                     }
                                                 }
                                                 else
