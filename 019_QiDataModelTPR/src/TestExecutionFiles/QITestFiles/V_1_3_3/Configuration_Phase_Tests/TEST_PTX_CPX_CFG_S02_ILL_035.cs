@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
     /// <summary>
     /// Same flow as ILL_035, but the illegal packet is Prop/6 and it is searched for in the
-    /// CommandPhase record.
+    /// InitializationPhase record.
     /// </summary>
     class TEST_PTX_CPX_CFG_S02_ILL_036 : TCExecutionAbstract
     {
@@ -250,9 +250,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 qITest1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Proprietary 6 packet", 1);
                 qITest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate");
 
-                // This class looks in CommandPhase, while the other three classes in this file
-                // look in InitializationPhase.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.CommandPhase);
+                // This class looks in InitializationPhase, like the other three classes in this
+                // file.
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.InitializationPhase);
 
                 if (qIPhaseControl != null)
                 {
