@@ -121,9 +121,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             // Without an assertion, the detaching registration in the next invalid
                             // phase after this phase-3 gives the end time instead.
                             QIPhaseControl Detach = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Unknown_Invalid_Phase8, Communications_phase3.index, 1);
-                            if (Detach != null)
+                            QIMsg Detachigntration = Detach != null ? ObjComm.objhelper.GetExpectedPacketfromPhase(Detach, MsgType.DETACHING_REGISTRATION, 1) : null;
+                            if (Detachigntration != null)
                             {
-                                QIMsg Detachigntration = ObjComm.objhelper.GetExpectedPacketfromPhase(Detach, MsgType.DETACHING_REGISTRATION, 1);
                                 TDetach = Detachigntration.dStartTime - ID.dStopTime;
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.IDENT_PKT_T_START, Detachigntration?.dStartTime.ToString(), TDetach * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
 
