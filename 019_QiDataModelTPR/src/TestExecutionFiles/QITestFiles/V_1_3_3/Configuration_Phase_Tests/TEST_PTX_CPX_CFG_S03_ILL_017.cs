@@ -94,8 +94,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult qtr3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 3);
                 double Timediff = 0;
                 List<QIMsg> listofIllegalSeq = new List<QIMsg>();
-                // The sequence is matched on PacketType_Authentication_Request, but line 486
-                // searches the chosen run for Authentication_Request_auth_0.
+                // The sequence is matched on PacketType_Authentication_Request, and the chosen run
+                // is searched for the same type.
                 List<MsgType> IllegalSequence = new List<MsgType>() { MsgType.PacketType_Requested_Power, MsgType.Qi_Capabilities, MsgType.PacketType_Authentication_Request };
                 List<List<QIMsg>> SelectedlistofSeq = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, IllegalSequence);
                 QIMsg qInegot = null;
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         }
                     }
                     // The request must start after the capabilities message in the same run.
-                    QIMsg Illegal_pkt = listofIllegalSeq.Find(x => x.msgType == MsgType.Authentication_Request_auth_0 && x.dStartTime > qInegot.dStartTime);
+                    QIMsg Illegal_pkt = listofIllegalSeq.Find(x => x.msgType == MsgType.PacketType_Authentication_Request && x.dStartTime > qInegot.dStartTime);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qtr, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
