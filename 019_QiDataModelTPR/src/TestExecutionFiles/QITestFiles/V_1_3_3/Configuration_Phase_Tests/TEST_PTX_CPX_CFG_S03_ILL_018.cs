@@ -93,9 +93,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     foreach (var qiMS in GetmsgsUptoIdentification)
                     {
-                        // ID_pkt ends up as the Outofrange_voltage message of the first sequence
+                        // ID_pkt ends up as the Identification message of the first sequence
                         // that contains one. If no sequence has one, it stays null.
-                        ID_pkt = qiMS.Find(x => x.msgType == MsgType.Outofrange_voltage);
+                        ID_pkt = qiMS.Find(x => x.msgType == MsgType.Identification);
                         if (ID_pkt != null)
                         {
                             RelatedPackets.AddRange(qiMS);
