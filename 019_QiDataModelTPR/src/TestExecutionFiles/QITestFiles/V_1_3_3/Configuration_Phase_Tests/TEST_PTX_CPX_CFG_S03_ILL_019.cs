@@ -89,9 +89,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     foreach (var qiMS in GetmsgsUptoIdentification)
                     {
-                        // Takes the first sequence holding an Outofrange_voltage message. That
+                        // Takes the first sequence holding an Identification message. That
                         // message is then the reference for the later checks.
-                        ID_pkt = qiMS.Find(x => x.msgType == MsgType.Outofrange_voltage);
+                        ID_pkt = qiMS.Find(x => x.msgType == MsgType.Identification);
                         if (ID_pkt != null)
                         {
                             RelatedPackets.AddRange(qiMS);
