@@ -90,9 +90,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     foreach (var qiMS in GetmsgsUptoIdentification)
                     {
-                        // The first sequence containing Outofrange_voltage supplies both the
+                        // The first sequence containing Identification supplies both the
                         // reference packet and the related packets.
-                        ID_pkt = qiMS.Find(x => x.msgType == MsgType.Outofrange_voltage);
+                        ID_pkt = qiMS.Find(x => x.msgType == MsgType.Identification);
                         if (ID_pkt != null)
                         {
                             RelatedPackets.AddRange(qiMS);
