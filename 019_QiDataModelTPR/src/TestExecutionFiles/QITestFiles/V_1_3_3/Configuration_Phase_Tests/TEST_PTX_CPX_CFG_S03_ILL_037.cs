@@ -105,15 +105,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     // The injected packet is the identification packet that starts after the first
                     // one.
                     QIMsg Illegal_pkt = IllegalPackets.Find(_ => _.msgType == MsgType.Identification && _.dStartTime > identification_msg.dStartTime);
+                    QIMsg PrevQImsg = Illegal_pkt != null ? ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, Illegal_pkt) : null;
 
-                    if (Illegal_pkt != null)
                     {
                         // The packet just before the injected one has to be an identification
-                        // packet; if it is not, no sub-test result is added at all.
-                        QIMsg PrevQImsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, Illegal_pkt);
-                        if (PrevQImsg!=null && PrevQImsg.msgType == MsgType.Identification)
+                        // packet; if it is not, the termination fallback below is used.
                         {
-                            if(Illegal_pkt != null)
+                            if(Illegal_pkt != null && PrevQImsg!=null && PrevQImsg.msgType == MsgType.Identification)
                             {
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(TestPktTermination, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                                 TestPktTermination.UpdateTestResult(TestResult.PASS);
