@@ -172,9 +172,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             // With no collapse event the BSUT should have left power transfer
                             // entirely, so the next power-transmit phase after this configuration
                             // phase is searched for instead.
-                            if (Nextcompletephase != null)
+                            var bsutresponse = Nextcompletephase != null ? ObjComm.objhelper.GetExpectedPacketfromPhase(Nextcompletephase, MsgType.ERROR_NoPrintingCPX, 1) : null;
+                            if (bsutresponse != null)
                             {
-                                var bsutresponse = ObjComm.objhelper.GetExpectedPacketfromPhase(Nextcompletephase, MsgType.ERROR_NoPrintingCPX, 1);
                                 // Here T_terminate is measured to the first error packet in that
                                 // next phase.
                                 ttermvalue = bsutresponse.dStartTime - Illegal_pkt.dStopTime;
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             }
                             else
                             {
-                                // Neither a collapse nor a following phase was found, so
+                                // Neither a collapse nor an error packet in a following phase was found, so
                                 // termination within 28 ms is not shown and the subtest fails.
                                 Ttermtest.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
                                 Ttermtest.UpdateTestResult(TestResult.FAIL);
@@ -271,6 +271,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DebugMessage, testCase.TestId + " --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.Error);
+                qITest.UpdateTestDesc("Could not validate captured messages, verify setup and re-run");
             }
             return returnValue;
         }
