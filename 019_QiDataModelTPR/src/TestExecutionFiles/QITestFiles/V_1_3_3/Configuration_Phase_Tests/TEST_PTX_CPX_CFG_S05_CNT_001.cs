@@ -155,10 +155,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
 
                                 QIMsg QT05PKT = ObjComm.objhelper.GetExpectedPacketfromPhase(BSUT_Recognition_phase, MsgType.Ctrl_05);
-                                // QT05PKT is dereferenced here without a null check. A null result
-                                // throws, and the catch below only logs it.
-                                termintetime = QT05PKT.dStartTime - CFG.dStopTime;
-                                if ((termintetime) <= 0.028)
+                                // When no Ctrl_05 packet is found, T_terminate is measured from
+                                // coil voltage in the branch below.
+                                termintetime = QT05PKT != null ? QT05PKT.dStartTime - CFG.dStopTime : 0;
+                                if (QT05PKT != null && (termintetime) <= 0.028)
                                 {
                                     Tterminate.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime((termintetime), Units.mS) + " Limit is <=28 mS");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Tterminate, QT05PKT.GlobalPktIndex, QT05PKT.dStartTime, CFG.dStopTime);
