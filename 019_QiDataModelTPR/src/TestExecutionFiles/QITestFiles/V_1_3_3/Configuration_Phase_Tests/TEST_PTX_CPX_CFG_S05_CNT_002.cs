@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         {
                             // With no assertion, termination is taken from the first SN packet in
                             // a detach phase after the connection-check phase.
-                            var NG_DET_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Detach, Phase_PingResponse.index, 1);
+                            var NG_DET_Phase = Phase_PingResponse == null ? null : ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Detach, Phase_PingResponse.index, 1);
                             if (NG_DET_Phase != null)
                             {
                                 // Only SN is searched although the name covers NG too.
