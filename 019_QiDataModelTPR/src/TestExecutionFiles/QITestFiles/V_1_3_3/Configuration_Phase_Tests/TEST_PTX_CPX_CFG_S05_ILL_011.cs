@@ -124,7 +124,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
                                 else
                                 {
-                                    RPIllegalpackethelper.UpdateTestResult(TestResult.NE);
+                                    // Set directly, as UpdateTestResult would keep the PASS from VerifyRPP.
+                                    if (RPIllegalpackethelper.TestResult != TestResult.FAIL)
+                                        RPIllegalpackethelper.TestResult = TestResult.NE;
                                     RPIllegalpackethelper.UpdateTestDesc("Tester sent RP data packet with payload as 0x" + SentExpVal?.ParamValue.ToString("X"));
                                 }
                                 // Selects the packet adjacent to the configuration packet. The
@@ -132,8 +134,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 QIMsg immediateCFGpkt = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, CFGpkt, true, MsgDecodedEnum.sectionstatus);
                                 if (immediateCFGpkt?.msgType == Illegal_pkt.msgType)
                                 {
-                                    RPIllegalpackethelper.UpdateTestResult(TestResult.PASS);
-                                    RPIllegalpackethelper.UpdateTestDesc("RP packet is sent next immediate to CFG packet");
+                                    if (RPIllegalpackethelper.TestResult != TestResult.NE)
+                                    {
+                                        RPIllegalpackethelper.UpdateTestResult(TestResult.PASS);
+                                        RPIllegalpackethelper.UpdateTestDesc("RP packet is sent next immediate to CFG packet");
+                                    }
 
                                     qITest.AddTest(RPIllegalpackethelper);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(RPIllegalpackethelper, immediateCFGpkt.GlobalPktIndex, immediateCFGpkt.dStartTime, immediateCFGpkt.dStopTime);
