@@ -101,9 +101,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 //Verify the FOD packet 
                                 QIMsgElement decodedEls_FOD = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.SupportData);
                                 // The null-conditional check makes a missing element fall to the
-                                // else branch, where ParamValue is dereferenced and the exception
-                                // is only logged. 57 decimal is 0x39, the value quoted in the
-                                // message.
+                                // else branch, where it is reported as not available. 57 decimal
+                                // is 0x39, the value quoted in the message.
                                 if (decodedEls_FOD?.ParamValue == 57)
                                 {
                                     objqitest.UpdateTestResult(TestResult.PASS);
@@ -112,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 else
                                 {
                                     objqitest.UpdateTestResult(TestResult.NotTested);
-                                    objqitest.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + decodedEls_FOD.ParamValue.ToString("X") + ", expected is 0x39", -1);
+                                    objqitest.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + (decodedEls_FOD != null ? decodedEls_FOD.ParamValue.ToString("X") : "N/A") + ", expected is 0x39", -1);
                                 }
 
                                 // The returned message is dereferenced without a null check.
