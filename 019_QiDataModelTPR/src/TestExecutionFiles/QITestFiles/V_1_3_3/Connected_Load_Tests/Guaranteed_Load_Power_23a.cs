@@ -326,6 +326,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     }
                     testobj.AddTest(verifyControlerrorpacketsat35OHMs_V);
                 }
+                else
+                {
+                    SetTPRto16ohmsLoad.UpdateTestResult(TestResult.ER);
+                    SetTPRto16ohmsLoad.UpdateTestDesc("Could not capture load step messages, Verify the setup and rerun", -1);
+                    testobj.AddTest(SetTPRto16ohmsLoad);
+                }
 
             }
             else
