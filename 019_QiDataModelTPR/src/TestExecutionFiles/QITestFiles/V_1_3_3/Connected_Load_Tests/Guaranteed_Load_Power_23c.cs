@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             {
 
                 ObjComm.StartTestCase_V_1_3(9, CoilType.Hi_Power, SectionID.Section_C, false, true);
-                ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.Lo_Power);
+                ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.Hi_Power);
 
                 ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.Hi_Power);
                 // Waits for the status sequence built by AddStatusMsgs_C: communication, then
