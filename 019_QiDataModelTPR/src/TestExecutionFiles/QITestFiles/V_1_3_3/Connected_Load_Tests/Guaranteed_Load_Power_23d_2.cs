@@ -52,7 +52,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     // instruct users to put and remove BSUT,
                     //dont check FOD here
-                    ObjComm.Pol_UserInteractions(TestAction.PLACE, CoilType.RX, true, true, false);
+                    ObjComm.Pol_UserInteractions(TestAction.PLACE, BSUTCoil, true, true, false);
                     ObjComm.Pol_UserInteractions(TestAction.REMOVE, BSUTCoil, true, true, false);
 
 
