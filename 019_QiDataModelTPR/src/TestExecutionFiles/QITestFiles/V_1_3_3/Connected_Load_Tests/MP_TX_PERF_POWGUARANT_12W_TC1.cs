@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
         /// Builds up to 21 sub-results. Sub-tests 2 to 10 check each load switch, 12 to 19 check
         /// control error packets between each pair of adjacent loads, 21 checks them between the
         /// calibration load and 240 ohms, 20 checks the settled sequence at 12 ohms, and 11 checks
-        /// the output voltage there. A missing load is reported as a test error, not a fail,
+        /// the rectified voltage Vr there. A missing load is reported as a test error, not a fail,
         /// because it points at the setup.
         /// </summary>
         public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper QiPktData)
@@ -513,16 +513,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                         var qiLastCEMsg = CE12ohmsSeq.Last();
                                         if (qiLastCEMsg != null)
                                         {
-                                            // Samples Vout, not Vr, over 10 ms starting 40 ms
+                                            // Samples Vr over 10 ms starting 40 ms
                                             // before the last packet of the settled run, so the
                                             // reading falls inside the regulated window and not on
                                             // the packet itself.
-                                            measuredVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qiLastCEMsg.dStartTime - 0.04, 0.01);
+                                            measuredVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qiLastCEMsg.dStartTime - 0.04, 0.01);
                                             // Limits are 12 V plus or minus 5 percent, that is
                                             // 11.4 to 12.6 V; a reading outside them is graded as
-                                            // a test error, not a fail.
+                                            // a fail.
                                             if (measuredVr < 11.4 || measuredVr > 12.6)
-                                                test11_Vr.UpdateTestResult(TestResult.TE);
+                                                test11_Vr.UpdateTestResult(TestResult.FAIL);
                                             else
                                                 test11_Vr.UpdateTestResult(TestResult.PASS);
                                             test11_Vr.UpdateTestDesc($"Measured voltage is {StaticHelpers.FormatVolt(measuredVr, Units.VOLTS)} ,at {StaticHelpers.FormatTime(qiLastCEMsg.dStartTime - 0.04, Units.SECONDS)} Limits[11.4v ~ 12.6v]");
