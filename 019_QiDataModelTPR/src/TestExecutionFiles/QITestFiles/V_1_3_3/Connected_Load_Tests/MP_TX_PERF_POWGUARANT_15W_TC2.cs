@@ -669,7 +669,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             dnMeasVal = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, fnlCEmsg.dStartTime - CettimeDelay, CetimeWindow);
                                             if (dnMeasVal < 11.4 || dnMeasVal > 12.6)
                                             {
-                                                Measure_rectified_voltage_Vr.UpdateTestResult(TestResult.FailedToExecute);
+                                                Measure_rectified_voltage_Vr.UpdateTestResult(TestResult.FAIL);
                                             }
                                             else
                                             {
