@@ -129,8 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 QIPhaseControl IdentConfigQiphase = this.ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Power_Transfer_Control_Phase, PingQiphase.index, 0);
                 List<MsgType> Identconfig = new List<MsgType>() { MsgType.Identification, MsgType.Power_Control_Hold_off, MsgType.Configuration };
                 // The three packet checks run and are recorded only when this phase validates with
-                // a 15 ms Tstart. Tstartverify is added in either case, but the Identification
-                // result is never added to testobj.
+                // a 15 ms Tstart. Tstartverify is added in either case.
                 if (this.ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(Tstartverify, IdentConfigQiphase, Identconfig, 15))
                 {
 
@@ -142,6 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     // 50 is the hold-off value passed to the check. 1 in the call above is passed
                     // to the configuration check.
                     this.ObjComm.objhelper.VerifyPowerControlHoldOffPacket(PowerControlverify, powercontrolQimsg, 50);
+                    testobj.AddTest(Identificationverify);
                     testobj.AddTest(PowerControlverify);
                     testobj.AddTest(Configurationverify);
                 }
