@@ -141,6 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             ObjComm.objhelper.VerifyIdentificationPacket(IdPKT, IdPkt, 0, -1, -1, 0);
                             ObjComm.objhelper.VerifyConfigurationPacket(ConfigPKT, ConfigPkt, 1, -1, -1, -1, -1,-1,-1,-1);
                             ObjComm.objhelper.VerifyPowerControlHoldOffPacket(PwrctrlhldPKT, PwrCtrlHmsg, 50);
+                            testobj.AddTest(IdPKT);
                             testobj.AddTest(PwrctrlhldPKT);
                             testobj.AddTest(ConfigPKT);
                         }
