@@ -129,6 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         ObjComm.objhelper.VerifyConfigurationPacket(vc, cfg_packet, 1);
                         // Hold-off is checked against 50 here and against 100 in Power_Control_21.
                         ObjComm.objhelper.VerifyPowerControlHoldOffPacket(vpch, phc_packet, 50);
+                        testobj.AddTest(vi, true);
                         testobj.AddTest(vpch, true);
                         testobj.AddTest(vc, true);
                     }
