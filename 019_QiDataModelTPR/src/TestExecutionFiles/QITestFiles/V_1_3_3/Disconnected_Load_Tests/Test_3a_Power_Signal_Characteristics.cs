@@ -391,11 +391,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                 }
                 else
                 {
-                    // This Not_Completed result is not added to qITestResult, so after the reset
-                    // the test may carry no frequency result at all.
+                    // This Not_Completed result is added to qITestResult, so after the reset the
+                    // test still carries a frequency result.
                     operatingFrequency.UpdateTestResult(TestResult.NotCompleted);
                     operatingFrequency.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
-
+                    qITestResult.AddTest(operatingFrequency);
                 }
             }
             catch (Exception e)
