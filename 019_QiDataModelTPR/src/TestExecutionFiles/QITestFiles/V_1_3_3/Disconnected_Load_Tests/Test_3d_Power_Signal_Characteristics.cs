@@ -480,8 +480,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                             // limits.
                             _3dopertingfreq = (1000000) / temp1.GetoperatingFreq(powressettings);
                             // Dictionary.Add throws if two sequences share the same second
-                            // message. The empty catch below then swallows that exception, and
-                            // every later sequence and both result rows are skipped.
+                            // message. The catch below then logs that exception and reports an
+                            // Undefined frequency row, and every later sequence is skipped.
                             _3doperatingsfreqlist.Add(qimsglist[1], _3dopertingfreq);
                         }
                     }
@@ -553,6 +553,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
             }
             catch (Exception ex)
             {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ERROR, testCase.TestId.ToString() + coilType.ToString() + " _ " + ex);
+                _3dTransmitter.UpdateTestResult(TestResult.Undefined);
+                _3dTransmitter.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
+                qITestResult.AddTest(_3dTransmitter, true);
             }
         }
 
