@@ -129,9 +129,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                             if (PrevQIPhase != null)
                             {
                                 var expected81PC = ObjComm.objhelper.GetExpectedPacketfromPhase(PrevQIPhase, MsgType.Config, 1);
-                                var res81PACKET = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelpers[0].qIMsgs, expected81PC, MsgDecodedEnum._0x08F0);
+                                var res81PACKET = expected81PC != null ? ObjComm.objhelper.GetQImessageResponse(qIvalidationhelpers[0].qIMsgs, expected81PC, MsgDecodedEnum._0x08F0) : null;
 
-                                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Log, string.Format(" STart time Considered for DMA3 data is {0}", expected81PC.dStopTime));
+                                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Log, string.Format(" STart time Considered for DMA3 data is {0}", expected81PC != null ? expected81PC.dStopTime.ToString() : null));
                                 QISignalLane FSK_LaneData = new QISignalLane();
 
                                 double dDeltaTime = 0, dFopSD = 0, dFmodSD = 0;
@@ -162,6 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                                     {
                                         testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                                         testCase.TestResultObject.UpdateTestDesc(string.Format("Tester unable to find ACK response."));
+                                        return bRetVal;
                                     }
                                 }
                                 else
