@@ -44,7 +44,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 CommonHelper.IsSkip_testCase = false;
                 CoilType CoilID = CoilType.CT12;
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false);
-                runTest(testCase.TestResultObject, CoilID, 60);
+                isAbortTest = runTest(testCase.TestResultObject, CoilID, 60);
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.PHMTest, CoilID));
             }
             // This stops the capture of the last run, because icount already holds its number
@@ -163,9 +163,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             {
                                 FWAppObj.FWHost.ShowMessage("Let X represent the position that is 1 mm further from the centre of the TPR#7 coil than the position at which the Power Transmitter stopped the power transfer");
                                 FWAppObj.FWHost.ShowMessage("Remove the TPR and RFO from the Power Transmitter Product, Reset to default position and fault conditions and click okay");
-                                // Any abort flag the recursive call returns is ignored; the
+                                // The abort flag of the recursive call is passed on; the
                                 // results of that call are written to the same qITestResult.
-                                runTest(qITestResult, coiltype, MaxTemp);
+                                isAbortTest = runTest(qITestResult, coiltype, MaxTemp);
                             }
                             else
                             {
