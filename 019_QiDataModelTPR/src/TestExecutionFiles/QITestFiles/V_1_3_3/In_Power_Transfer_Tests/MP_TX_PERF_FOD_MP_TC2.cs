@@ -268,9 +268,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             else
                                     testResult.UpdateTestResult(TestResult.FAIL);
 
-                            // This description is added on every path of this branch, including
-                            // the PASS and FAIL grading above.
-                            testResult.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase", -1);
+                            // This description is added only when power transfer was not reached.
+                            if (!(check.Count > 0 | Negotiation))
+                                testResult.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase", -1);
 
                           
 
