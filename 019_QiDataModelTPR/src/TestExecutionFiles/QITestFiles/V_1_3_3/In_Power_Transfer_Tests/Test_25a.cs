@@ -100,6 +100,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                 qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded", -1);
                                 return false;
                             }
+                            else if (detachCurrent == -1)
+                            {
+                                qITestResult.UpdateTestResult(TestResult.INCONCLUSIVE);
+                                qITestResult.UpdateTestDesc("unable to run complete Test case.", -1);
+                                return false;
+                            }
                             else if (ObjComm.GetupdatedQImsgs().Count <= 0)
                             {
                                 qITestResult.TestDesc = "";
@@ -135,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                             // peak keyed by its run count.
                                             var dmaxtemp = itempvalues.Values.Max();
 
-                                            if (dmaxtemp <= maxtemp)
+                                            if (dmaxtemp >= maxtemp)
                                             {
                                                 qITestResult.UpdateTestResult(TestResult.FAIL);
                                                 // The run shown is the first key whose peak equals
@@ -175,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                     var dmaxtemp = itempvalues.Values.Max();
                                     // This branch compares against a fixed 60 rather than maxtemp;
                                     // both hold 60 only because ExecuteTestcase passes 60.
-                                    if (dmaxtemp <= 60)
+                                    if (dmaxtemp >= 60)
                                     {
                                         qITestResult.UpdateTestResult(TestResult.FAIL);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
