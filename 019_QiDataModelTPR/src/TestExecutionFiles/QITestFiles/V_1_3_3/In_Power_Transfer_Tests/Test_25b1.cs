@@ -295,7 +295,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     detachCurrent = (double)dmaxcurrent_mA;
                     if (stariMsg != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - stariMsg.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - stariMsg.dStartTime;
                         bool IsConstantMode = false;
                         for (int ii = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; ii > 0; ii--)
                         {
