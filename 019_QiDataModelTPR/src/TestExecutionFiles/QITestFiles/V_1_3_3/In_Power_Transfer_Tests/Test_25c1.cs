@@ -153,13 +153,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                     // RunFODtestCase returned true, which always adds an entry
                                     // first.
                                     double dmaxtemp = itempvalues.Values.Max();
-                                    // A peak at or below the limit is recorded as Blocker and a
+                                    // A peak at or below the limit is recorded as PASS and a
                                     // peak above it as False. The message still prints the limit
-                                    // as "<", so the boundary value itself lands in the Blocker
+                                    // as "<", so the boundary value itself lands in the PASS
                                     // branch.
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Blocker);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         // When two runs share the highest peak, FirstOrDefault
                                         // reports the first one it finds. The same text is built
                                         // in both grading branches, so a change to one should be
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             double dmaxtemp = itempvalues.Values.Max();
                             if (dmaxtemp <= maxtemp)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Blocker);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") +
                                     " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() +
                                     ", Spec Limit is [ <" + maxtemp.ToString() +
