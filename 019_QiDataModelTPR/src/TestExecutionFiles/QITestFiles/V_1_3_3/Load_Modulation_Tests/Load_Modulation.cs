@@ -89,8 +89,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_
         {
             bool bReturn = false;
            
-            // Index 0 is read before any count check, so an empty list throws here, outside the
-            // guard inside ValidateSubTest.
+            // With no stored helper (unselected or skipped run) the result set during execution
+            // is kept.
+            if (qIvalidationhelpers.Count == 0)
+            {
+                return bReturn;
+            }
             bReturn = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
 
             // The overall result is copied from the first sub-test, which is the first PASS row,
