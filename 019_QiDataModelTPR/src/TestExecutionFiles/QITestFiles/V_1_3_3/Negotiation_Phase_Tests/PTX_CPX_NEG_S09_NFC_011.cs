@@ -99,9 +99,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult subtest6 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TDE in XCAP", 5);
                 QITestResult subtest7 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TDS in XCAP", 6);
 
-                // Every qiMsg packet in the capture is counted as an EPT/ptxnfc packet, without
-                // filtering on its identifier.
-                List<QIMsg> lstEPTpackets = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.qiMsg);
+                // Only qiMsg packets whose first element equals 14 are counted as EPT/ptxnfc
+                // packets.
+                List<QIMsg> lstEPTpackets = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.qiMsg && x.iMsgElements[0]?.ParamValue == 14);
 
                 // With no such packets at all, subtest1 keeps its initial result and falls to the
                 // Skip branch below with the "failed to send" text.
