@@ -141,13 +141,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 //based on vmin or pmin
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(ValIndivTest2, first_coilvoltage, Illegal_pkt, testCase.m_MeasurementObj);
                             }
-                            else
+                            else if (first_pt != null)
                             {
                                 //based on ptu_tx
                                 ObjComm.objhelper.GetT_terminate(ValIndivTest2, first_pt, Illegal_pkt, testCase.m_MeasurementObj);
                             }
-                            QIMsg prev_ping = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Digital_Ping, MsgCategory.Tx, 0, first_pt.iMsgInd);
-                            double ping_1stTime = first_pt.dStartTime;
+                            else
+                            {
+                                ValIndivTest2.UpdateTestDesc("Could not find orthogonal pulse after CHS packet, unable to measure T_terminate");
+                                ValIndivTest2.UpdateTestResult(TestResult.Comp_Test_Not_Executed);
+                            }
+                            QIMsg prev_ping = first_pt == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Digital_Ping, MsgCategory.Tx, 0, first_pt.iMsgInd);
+                            double? ping_1stTime = first_pt?.dStartTime;
                             // This is null when there is no earlier Tx digital ping, and a null
                             // comparison with 60 is false. For example, 75 s minus 10 s gives 65,
                             // which is over 60 and marks the run as not executed.
