@@ -138,8 +138,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             QIPhaseControl ValidateCfg = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, ValidateNegSRQ.index, 1, 0);
                             if (ValidateCfg != null)
                             {
-                                // first_pt has no null check but is dereferenced for the ping
-                                // lookup whether or not coil voltage is found.
+                                // first_pt may be null; the ping lookup is skipped in that case,
+                                // whether or not coil voltage is found.
                                 QIMsg first_pt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Transmit_Orthogonal_Pulse && x.dStartTime > Illegal_pkt.dStartTime);
                                 AssersionMsg first_coilvoltage = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.CoilVoltageMeasurement && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (first_coilvoltage != null)
@@ -147,13 +147,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     //based on vmin or pmin
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(ValIndivTest2, first_coilvoltage, Illegal_pkt, testCase.m_MeasurementObj);
                                 }
-                                else
+                                else if (first_pt != null)
                                 {
                                     //based on ptu_tx
                                     ObjComm.objhelper.GetT_terminate(ValIndivTest2, first_pt, Illegal_pkt, testCase.m_MeasurementObj);
                                 }
-                                QIMsg prev_ping = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Digital_Ping, MsgCategory.Tx, 0, first_pt.iMsgInd);
-                                double ping_1stTime = first_pt.dStartTime;
+                                else
+                                {
+                                    ValIndivTest2.UpdateTestDesc("Could not find orthogonal pulse after PCH packet, unable to measure T_terminate");
+                                    ValIndivTest2.UpdateTestResult(TestResult.Comp_Test_Not_Executed);
+                                }
+                                QIMsg prev_ping = first_pt == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Digital_Ping, MsgCategory.Tx, 0, first_pt.iMsgInd);
+                                double? ping_1stTime = first_pt?.dStartTime;
 
                                 // This is null when no earlier ping exists, and then the
                                 // comparison with 60 is false. If the gap is over 60 s, the run is
