@@ -114,13 +114,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             AssersionMsg LocateY1 = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.WAIT && x.dStartTime > Illegal_pkt.dStartTime);
                             if (LocateY1 != null)
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(qIValidationTterminate, LocateY1, Illegal_pkt, testCase.m_MeasurementObj);
-                            else
+                            else if (Cfgpkt != null)
                                 ObjComm.objhelper.GetT_terminate(qIValidationTterminate, Cfgpkt, Illegal_pkt, testCase.m_MeasurementObj);
+                            else
+                            {
+                                qIValidationTterminate.UpdateTestDesc("Could not find CFG packet after ADT/1o packet, verify setup and re-run");
+                                qIValidationTterminate.UpdateTestResult(TestResult.Tst_IError);
+                            }
 
-                            QIMsg cfg_pkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, msgType: McMsgType.PACKET_TYP_PTX_CPX, subEnum: MsgDecodedEnum.TYPE_OF_POWER_CONTROL_CHANGE, fromindex: Cfgpkt.iMsgInd);
+                            QIMsg cfg_pkt = Cfgpkt == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, msgType: McMsgType.PACKET_TYP_PTX_CPX, subEnum: MsgDecodedEnum.TYPE_OF_POWER_CONTROL_CHANGE, fromindex: Cfgpkt.iMsgInd);
                             // A null earlier power-control-change packet makes the lifted
                             // comparison false, so the one-minute check is skipped.
-                            if ((Cfgpkt.dStartTime - cfg_pkt?.dStartTime) > 60)
+                            if (Cfgpkt != null && (Cfgpkt.dStartTime - cfg_pkt?.dStartTime) > 60)
                             {
                                 qIValidationTterminate.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 qIValidationTterminate.UpdateTestResult(TestResult.Tst_IError);
