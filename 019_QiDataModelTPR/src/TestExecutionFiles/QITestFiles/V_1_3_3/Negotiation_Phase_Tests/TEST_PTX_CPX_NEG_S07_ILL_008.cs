@@ -148,16 +148,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(measuret_terminate, assersionMsg, Illegal_pkt, testCase.m_MeasurementObj);
                             }
-                            else
+                            else if (CFG != null)
                             {
                                 //This Function is to calculate the T_terminate using QI Timing parameters and update the Result
                                 ObjComm.objhelper.GetT_terminate(measuret_terminate, CFG, Illegal_pkt, testCase.m_MeasurementObj);
                             }
-                            // CFG is dereferenced here without a null check, so a capture with no
-                            // later hold packet throws and ends validation in the catch.
-                            QIMsg PowerHasAttachedMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PowerHasAttached, MsgCategory.AllMsgs, 0, CFG.iMsgInd);
+                            else
+                            {
+                                measuret_terminate.UpdateTestDesc("Could not find hold packet after ADC packet, unable to measure T_terminate");
+                                measuret_terminate.UpdateTestResult(TestResult.FailedManual);
+                            }
+                            // With no later hold packet there is no CFG, so no attach message is
+                            // looked up and the detach check below is skipped.
+                            QIMsg PowerHasAttachedMsg = CFG != null ? ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PowerHasAttached, MsgCategory.AllMsgs, 0, CFG.iMsgInd) : null;
 
-                            double lastValue = CFG.dStartTime;
+                            double? lastValue = CFG?.dStartTime;
 
                             double? firstValue = PowerHasAttachedMsg?.dStartTime;
 
