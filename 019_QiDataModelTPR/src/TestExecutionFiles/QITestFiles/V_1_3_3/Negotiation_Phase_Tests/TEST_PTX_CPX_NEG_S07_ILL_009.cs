@@ -129,21 +129,25 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(measuret_terminate, assersionMsg, Illegal_pkt, testCase.m_MeasurementObj);
                             }
-                            else
+                            else if (CFG != null)
                             {
                                 //This Function is to calculate the T_terminate using QI Timing parameters and update the Result
                                 ObjComm.objhelper.GetT_terminate(measuret_terminate, CFG, Illegal_pkt, testCase.m_MeasurementObj);
                             }
-                            // A missing CFG throws here and ends validation through the catch,
-                            // leaving later subtests out of the report.
-                            QIMsg PowerHasAttachedMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PowerHasAttached, MsgCategory.AllMsgs, 0, CFG.iMsgInd);
+                            else
+                            {
+                                measuret_terminate.UpdateTestDesc("Could not find hold packet after ADT packet, unable to measure T_terminate");
+                                measuret_terminate.UpdateTestResult(TestResult.FailedManual);
+                            }
+                            // Without a CFG packet there is no attach message to look up.
+                            QIMsg PowerHasAttachedMsg = CFG != null ? ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PowerHasAttached, MsgCategory.AllMsgs, 0, CFG.iMsgInd) : null;
 
-                            double lastValue = CFG.dStartTime;
+                            double? lastValue = CFG?.dStartTime;
 
                             double? firstValue = PowerHasAttachedMsg?.dStartTime;
 
-                            // Null when no attach message precedes CFG, in which case no
-                            // one-minute failure is recorded.
+                            // Null when there is no CFG or no attach message precedes it, in
+                            // which case no one-minute failure is recorded.
                             double? diffValue = lastValue - firstValue;
 
 
