@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (next_QIphase != null)
                         {
                             // If no NEG follows the last ADT, qOTP is null and the 1-minute check
-                            // below throws into the catch.
+                            // below is skipped.
                             QIMsg qOTP = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Renegotiate && x.dStartTime > Illegal_pkt.dStartTime);
                             var QCFG_timings = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.QCFG_Start && x.dStartTime > Illegal_pkt.dStartTime);
                             // A QCFG_Start assertion from the firmware lets T_terminate be
@@ -118,19 +118,24 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(tp3Off, QCFG_timings, Illegal_pkt, testCase.m_MeasurementObj);
                             }
-                            else
+                            else if (qOTP != null)
                             {
                                 ObjComm.objhelper.GetT_terminate( tp3Off, qOTP, Illegal_pkt, testCase.m_MeasurementObj);
                             }
+                            else
+                            {
+                                tp3Off.UpdateTestDesc("Could not find NEG packet after ADT/4e packet, unable to measure T_terminate", -1);
+                                tp3Off.UpdateTestResult(TestResult.DATANOTCAPTURED);
+                            }
 
                             // Verify the 1min response rule to satisfy 1.3.3 Req
-                            var initKO = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.KO, MsgCategory.alltypeMsgCheck, 0, qOTP.iMsgInd);
+                            var initKO = qOTP == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.KO, MsgCategory.alltypeMsgCheck, 0, qOTP.iMsgInd);
                             // If there is no KO before qOTP, the lifted subtraction is null and
                             // the comparison is false, so the check is skipped.
-                            if ((qOTP.dStartTime - initKO?.dStartTime) > 60.0)
+                            if ((qOTP?.dStartTime - initKO?.dStartTime) > 60.0)
                             {
                                 tp3Off.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet", -1);
-                                tp3Off.UpdateTestResult(TestResult.DATANOTCAPTURED);
+                                tp3Off.UpdateTestResult(TestResult.FAIL);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(tp3Off, qOTP.GlobalPktIndex, qOTP.dStartTime, initKO.dStartTime);
                             }
 
