@@ -148,14 +148,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(Sec8_8_5_2_2_T1_Sub1_Test4, A_6DMsg, Illegal_pkt, testCase.m_MeasurementObj);
                             }
-                            else
+                            else if (FopSwitchMSg != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(Sec8_8_5_2_2_T1_Sub1_Test4, FopSwitchMSg, Illegal_pkt, testCase.m_MeasurementObj);
                             }
+                            else
+                            {
+                                Sec8_8_5_2_2_T1_Sub1_Test4.UpdateTestDesc("Could not find frequency switch after ADT/4o packet, unable to measure T_terminate", -1);
+                                Sec8_8_5_2_2_T1_Sub1_Test4.UpdateTestResult(TestResult.NoCapture);
+                            }
                             // If no earlier CFG packet is found, the difference becomes null and
                             // the 60 limit check is false, so no failure is recorded.
-                            QIMsg dStartTimFopSwitchInitial = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Ntag_CFG, MsgCategory.FUNCTIONAL, 0, FopSwitchMSg.iMsgInd);
-                            double? dFSNtagTimediff = FopSwitchMSg.dStartTime - (dStartTimFopSwitchInitial?.dStartTime);
+                            QIMsg dStartTimFopSwitchInitial = FopSwitchMSg == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Ntag_CFG, MsgCategory.FUNCTIONAL, 0, FopSwitchMSg.iMsgInd);
+                            double? dFSNtagTimediff = FopSwitchMSg?.dStartTime - (dStartTimFopSwitchInitial?.dStartTime);
                             // For example, a switch at 75 with the CFG packet at 10 gives 65,
                             // which exceeds the one-minute limit of 60 and fails subtest 2.
                             if (dFSNtagTimediff > 60)
