@@ -147,14 +147,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(Sec8_8_5_2_2_T1_Sub1_Test4, A_6DMsg, Illegal_pkt, testCase.m_MeasurementObj);
                                 }
-                                else
+                                else if (FopSwitchMSg != null)
                                 {
                                     ObjComm.objhelper.GetT_terminate(Sec8_8_5_2_2_T1_Sub1_Test4, FopSwitchMSg, Illegal_pkt, testCase.m_MeasurementObj);
                                 }
+                                else
+                                {
+                                    Sec8_8_5_2_2_T1_Sub1_Test4.UpdateTestDesc("Could not find frequency switch after CFG packet, unable to measure T_terminate", -1);
+                                    Sec8_8_5_2_2_T1_Sub1_Test4.UpdateTestResult(TestResult.NoCapture);
+                                }
                                 // Looks backward from the frequency switch for the CFG packet it
                                 // came from; when none is found the limit check below stays false.
-                                QIMsg dStartTimFopSwitchInitial = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Ntag_CFG, MsgCategory.FUNCTIONAL, 0, FopSwitchMSg.iMsgInd);
-                                double? dFSNtagTimediff = FopSwitchMSg.dStartTime - (dStartTimFopSwitchInitial?.dStartTime);
+                                QIMsg dStartTimFopSwitchInitial = FopSwitchMSg == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Ntag_CFG, MsgCategory.FUNCTIONAL, 0, FopSwitchMSg.iMsgInd);
+                                double? dFSNtagTimediff = FopSwitchMSg?.dStartTime - (dStartTimFopSwitchInitial?.dStartTime);
                                 // Example: CFG at 5 and switch at 70 gives 65, over the 60 limit,
                                 // so subtest 2 fails.
                                 if (dFSNtagTimediff > 60)
@@ -172,9 +177,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 qITest.AddTest(Sec8_8_5_2_2_T1_Sub1_Test4, true);
                             }
 
-                            // All captured SRQ packets are scanned, not only those in the
-                            // negotiation phase.
-                            List<QIMsg> SRQpakcetList = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIvalidationhelper.qIMsgs, MsgType.Ntag_SRQ);
+                            // Only SRQ packets in the negotiation phase are scanned.
+                            List<QIMsg> SRQpakcetList = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(objNegoPhase.qIMsgs, MsgType.Ntag_SRQ);
                             QIMsg SRQIllegalPacket = null;
                             foreach (QIMsg EV_SRQ in SRQpakcetList)
                             {
