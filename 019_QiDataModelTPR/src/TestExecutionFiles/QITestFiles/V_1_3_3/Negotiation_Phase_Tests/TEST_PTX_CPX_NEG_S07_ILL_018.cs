@@ -134,9 +134,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                         if (objPTphase != null)
                         {
-                            // If no CFG packet follows the illegal packet, cfgmsg is null. The
-                            // dereference of cfgmsg.iMsgInd below then throws, and the catch block
-                            // only logs it, so Tterminate and SRQ are never added.
+                            // If no CFG packet follows the illegal packet, cfgmsg is null and the
+                            // ping tag lookup and the detach gap check below are skipped.
                             QIMsg cfgmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.CFG_PACKET_Chirp && x.dStartTime > testGenIllPacket.dStartTime);
                             AssersionMsg coilvg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.None_1009 && x.dStartTime > testGenIllPacket.dStartTime);
                             // A coil-voltage assertion after the packet is preferred as the
@@ -146,18 +145,23 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, coilvg, testGenIllPacket, testCase.m_MeasurementObj);
                             }
-                            else
+                            else if (cfgmsg != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(Tterminate, cfgmsg, testGenIllPacket, testCase.m_MeasurementObj);
                             }
+                            else
+                            {
+                                Tterminate.UpdateTestDesc("Could not find CFG packet after ADT/6e packet, verify setup and re-run");
+                                Tterminate.UpdateTestResult(TestResult.FAIL);
+                            }
 
-                            QIMsg taglast = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Tag_0x51, MsgCategory.QiPing, 0, cfgmsg.iMsgInd);
+                            QIMsg taglast = cfgmsg == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Tag_0x51, MsgCategory.QiPing, 0, cfgmsg.iMsgInd);
 
                             // The lifted operator returns null when taglast is null, so the
                             // comparison is false and this check is skipped. A gap of more than 60
                             // seconds between the last ping tag and the CFG packet overrides the
                             // T_terminate result with FAIL.
-                            if (cfgmsg.dStartTime - taglast?.dStartTime > 60)
+                            if (cfgmsg != null && cfgmsg.dStartTime - taglast?.dStartTime > 60)
                             {
                                 Tterminate.UpdateTestDesc($"BSUT failed to detach within 1min after the start of CFG packet");
                                 Tterminate.UpdateTestResult(TestResult.FAIL);
