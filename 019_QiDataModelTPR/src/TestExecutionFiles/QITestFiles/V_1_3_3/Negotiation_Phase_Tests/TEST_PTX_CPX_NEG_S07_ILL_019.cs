@@ -126,9 +126,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                         if (objPTphase != null)
                         {
-                            // If no CFG packet follows, cfgmsg is null and the dereference below
-                            // throws. The catch block only logs this, so the later subtests are
-                            // never added.
+                            // If no CFG packet follows, cfgmsg is null and the CFG gap check
+                            // below is skipped.
                             QIMsg cfgmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.CFG_PACKET_Chirp && x.dStartTime > testGenIllPacket.dStartTime);
                             AssersionMsg coilvg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.None_1009 && x.dStartTime > testGenIllPacket.dStartTime);
                             // A coil-voltage assertion is preferred as the end marker. The CFG
@@ -137,16 +136,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, coilvg, testGenIllPacket, testCase.m_MeasurementObj);
                             }
-                            else
+                            else if (cfgmsg != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(Tterminate, cfgmsg, testGenIllPacket, testCase.m_MeasurementObj);
                             }
+                            else
+                            {
+                                Tterminate.UpdateTestDesc("Could not find CFG packet after ADT/6o packet, verify setup and re-run");
+                                Tterminate.UpdateTestResult(TestResult.FAIL);
+                            }
 
-                            QIMsg taglast = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Tag_0x51, MsgCategory.QiPing, 0, cfgmsg.iMsgInd);
+                            QIMsg taglast = cfgmsg == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Tag_0x51, MsgCategory.QiPing, 0, cfgmsg.iMsgInd);
 
                             // When taglast is null, the lifted comparison is false and the check
                             // is skipped. A gap of more than 60 seconds sets T_terminate to FAIL.
-                            if (cfgmsg.dStartTime - taglast?.dStartTime > 60)
+                            if (cfgmsg?.dStartTime - taglast?.dStartTime > 60)
                             {
                                 Tterminate.UpdateTestDesc($"BSUT failed to detach within 1min after the start of CFG packet");
                                 Tterminate.UpdateTestResult(TestResult.FAIL);
