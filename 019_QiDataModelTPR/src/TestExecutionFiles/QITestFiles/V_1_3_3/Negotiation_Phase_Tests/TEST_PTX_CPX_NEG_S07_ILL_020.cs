@@ -158,9 +158,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             if (qIPhase_config_to_null != null)
                             {
                                 // Only events after the last illegal packet count. If there is
-                                // none, firstmsginphase is null and the dereferences below throw.
-                                // The throw is caught and logged, and the remaining sub-checks are
-                                // not added.
+                                // none, firstmsginphase is null and the detach-time check below
+                                // is skipped.
                                 var firstmsginphase = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.MSG_TYPE_LPP_HANDOVER_END && x.dStartTime > Illegal_pkt.dStartTime);
                                 var firstassmsginphase = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.MSG_ASSERSION_COIL2VOLTAGE_DECREASE && x.dStartTime > Illegal_pkt.dStartTime);
                                 // A coil-voltage drop assertion takes precedence as the
@@ -176,12 +175,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     ObjComm.objhelper.GetT_terminate(_qMeasureT_terminatefromlastpkt, firstmsginphase, Illegal_pkt, testCase.m_MeasurementObj);
                                 }
 
-                                var ndlmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.MSG_CATEGORY_ASSERTION,
+                                var ndlmsg = firstmsginphase == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.MSG_CATEGORY_ASSERTION,
                                    MsgCategory.MSG_CATEGORY_SYSTEM, 0, firstmsginphase.iMsgInd);
 
                                 // T_Det is a nullable double. If ndlmsg is null, the comparison
                                 // below is false and the NOT_DONE branch is skipped.
-                                var T_Det = firstmsginphase.dStartTime - ndlmsg?.dStartTime;
+                                var T_Det = firstmsginphase?.dStartTime - ndlmsg?.dStartTime;
                                 var T_det_fail = 60;
                                 // A detach later than 60 marks the measurement NOT_DONE, because
                                 // the timing cannot be trusted, rather than FAIL.
