@@ -120,8 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (qIPhase_config_to_null != null)
                         {
                             // If no handover-end message follows the last ADT packet, this is null
-                            // and the dereferences below throw. The throw is caught and logged,
-                            // and sub-checks 2 and 3 are then not added.
+                            // and only the coil voltage assertion can be used for T_terminate.
                             var firstmsginphase = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.MSG_TYPE_LPP_HANDOVER_END && x.dStartTime > Illegal_pkt.dStartTime);
                             var firstassmsginphase = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.MSG_ASSERSION_COIL2VOLTAGE_DECREASE && x.dStartTime > Illegal_pkt.dStartTime);
                             if (firstassmsginphase != null)
@@ -129,20 +128,25 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(_qMeasureT_terminatefromlastpkt, firstassmsginphase, Illegal_pkt, testCase.m_MeasurementObj);
 
                             }
-                            else
+                            else if (firstmsginphase != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(_qMeasureT_terminatefromlastpkt, firstmsginphase, Illegal_pkt, testCase.m_MeasurementObj);
                             }
+                            else
+                            {
+                                _qMeasureT_terminatefromlastpkt.UpdateTestDesc("Could not find termination message after the last ADT packet", -1);
+                                _qMeasureT_terminatefromlastpkt.UpdateTestResult(TestResult.NotDone);
+                            }
 
                             // The search goes backwards from the termination message for the
-                            // nearest system-category message. The delay measured to it decides
+                            // nearest configuration packet. The delay measured to it decides
                             // whether detach was timely.
-                            var ndlmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.MSG_CATEGORY_ASSERTION,
+                            var ndlmsg = firstmsginphase == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration,
                                MsgCategory.MSG_CATEGORY_SYSTEM, 0, firstmsginphase.iMsgInd);
 
                             // If ndlmsg is null, T_Det is null and the 60 threshold below is never
                             // triggered.
-                            var T_Det = firstmsginphase.dStartTime - ndlmsg?.dStartTime;
+                            var T_Det = firstmsginphase?.dStartTime - ndlmsg?.dStartTime;
                             var T_det_fail = 60;
                             if (T_Det > T_det_fail)
                             {
