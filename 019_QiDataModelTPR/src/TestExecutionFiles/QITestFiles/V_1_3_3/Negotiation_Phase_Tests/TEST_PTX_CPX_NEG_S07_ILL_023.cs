@@ -126,14 +126,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(_testResult2, ASSmsg, Illegalpkt, testCase.m_MeasurementObj);
                                 }
-                                else
+                                else if (motionmsg != null)
                                 {
                                     ObjComm.objhelper.GetT_terminate(_testResult2,motionmsg, Illegalpkt, testCase.m_MeasurementObj);
                                 }
-                                var CfgMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CommandConfiguration, MsgCategory.Primary, 0, motionmsg.iMsgInd);
+                                else
+                                {
+                                    _testResult2.UpdateTestDesc("Could not find Motion message after XID packet, unable to measure T_terminate");
+                                    _testResult2.UpdateTestResult(TestResult.ComplianceTestResultIndeterminate);
+                                }
+                                var CfgMsg = motionmsg == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CommandConfiguration, MsgCategory.Primary, 0, motionmsg.iMsgInd);
                                 // If no configuration packet is found the difference is null, the
                                 // comparison is false and the Indeterminate branch is skipped.
-                                var T_terminate_diff = motionmsg.dStartTime - CfgMsg?.dStartTime;
+                                var T_terminate_diff = motionmsg?.dStartTime - CfgMsg?.dStartTime;
                                 // More than 60 s from the configuration packet to Motion means no
                                 // detach within a minute, so the result is Indeterminate.
                                 if (T_terminate_diff > 60)
