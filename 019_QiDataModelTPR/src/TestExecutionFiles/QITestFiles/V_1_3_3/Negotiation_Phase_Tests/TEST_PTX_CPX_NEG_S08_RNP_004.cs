@@ -89,8 +89,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 foreach (var qIreserved in lstQIreserved)
                 {
                     QIMsg Qinegsend = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Start_DC_Load_Mod_Pkt, MsgCategory.REQ_MSG, 0, qIreserved.iMsgInd);
-                    // The returned message is used without a null check.
-                    if(Qinegsend.msgType == MsgType.Start_DC_Load_Mod_Pkt)
+                    // A packet with no such request before it is skipped.
+                    if(Qinegsend?.msgType == MsgType.Start_DC_Load_Mod_Pkt)
                     {
                         QIMsgElement DC_Load_Mod_Pkt = ObjComm.objhelper.GetQIdecodedElement(Qinegsend.iMsgElements, MsgDecodedEnum.doubleDc_Load_Mod_Wait_T);
                         // A missing wait element yields null, and the comparison is then false.
@@ -149,8 +149,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             catch (Exception ex)
             {
-                // Errors are only logged; the return value stays false.
+                // Errors are logged and fail the result; the return value stays false.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc("Validation could not be completed, verify the setup and rerun");
             }
             return status;
         }
