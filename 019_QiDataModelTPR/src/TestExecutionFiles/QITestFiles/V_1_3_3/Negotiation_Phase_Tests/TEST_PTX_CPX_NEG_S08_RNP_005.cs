@@ -179,8 +179,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             catch (Exception ex)
             {
-                // Exceptions are logged only; subtests already added stay in the result.
+                // Exceptions are logged and fail the result; subtests already added stay in the result.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc("Validation could not be completed, verify the setup and rerun");
             }
             return status;
         }
