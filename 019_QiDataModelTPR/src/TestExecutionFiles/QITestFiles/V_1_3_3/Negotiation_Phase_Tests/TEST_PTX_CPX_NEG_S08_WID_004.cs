@@ -114,8 +114,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     {
                         QIMsg SRQIDT = ObjComm.objhelper.GetImmediateQImsg(Negphase.qIMsgs, ExpectedSRQIDT, true, MsgDecodedEnum.Power_TX_ID);
                         // Null-conditional: if no next message is found, this test is false and
-                        // the else branch runs. That branch then reads SRQIDT.msgType, which
-                        // throws on null; the catch below logs it and sentWPIDHI is not added.
+                        // the else branch runs. That branch then records that no packet followed,
+                        // and sentWPIDHI is still added as FAIL.
                         if (SRQIDT?.msgType == MsgType.Negotiation_WPID_hi_lo_Req_Ack)
                         {
                             ExpectedWPIDHIMsg = SRQIDT;
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             sentWPIDHI.UpdateTestResult(TestResult.FAIL);
                             sentWPIDHI.UpdateTestDesc("WPID/lo is not sent next immediate to SRQ/rpr packet");
-                            sentWPIDHI.UpdateTestDesc("Tester sent " + SRQIDT.msgType.ToString() + " as next immediate to SRQ/rpr packet");
+                            sentWPIDHI.UpdateTestDesc("Tester sent " + (SRQIDT?.msgType.ToString() ?? "no packet") + " as next immediate to SRQ/rpr packet");
                         }
                         qITest.AddTest(sentWPIDHI);
                         // Only non-null when the packet followed the ID request directly.
