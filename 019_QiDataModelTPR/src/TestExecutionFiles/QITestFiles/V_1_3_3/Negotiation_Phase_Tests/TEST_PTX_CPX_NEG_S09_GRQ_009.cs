@@ -141,8 +141,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         var generalAlertResponse = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, generalRequestConfigMsg, MsgDecodedEnum.ALERT_RESPONSE);
                         if (generalAlertResponse != null)
                         {
-                            // ACK passes, any other reply fails, and a missing reply aborts.
-                            if (generalAlertResponse.msgType == MsgType.ACK)
+                            // ACK fails, any other reply passes, and a missing reply aborts.
+                            if (generalAlertResponse.msgType != MsgType.ACK)
                                 responseBasedTest.UpdateTestResult(TestResult.PASS);
                             else
                                 responseBasedTest.UpdateTestResult(TestResult.FAIL);
