@@ -77,8 +77,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             return _retVal;
         }
         /// <summary>
-        /// Adds up to four nested results at levels 2 to 5. Any exception is only logged, so the
-        /// results added before it stay in place and the method still returns false.
+        /// Adds up to four nested results at levels 2 to 5. Any exception is logged and a failed
+        /// level 5 result is added; the results added before it stay in place and the method still
+        /// returns false.
         /// </summary>
         public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
         {
@@ -130,8 +131,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             if (qImsg.msgType == MsgType.PowerTxIDPacket)
                             {
                                  // This assumes the decoder always yields a MajorVersion element.
-                                 // If it is null, the exception is caught and the result for this
-                                 // subtest is never added.
+                                 // If it is null, the exception is caught and a failed result is
+                                 // added for this subtest.
                                  QIMsgElement iMsgElement = ObjComm.objhelper.GetQIdecodedElement(qImsg.iMsgElements, MsgDecodedEnum.Major_Version);
                                  // The result is overwritten by each check that follows, so a
                                  // major-version fail is lost if the later minor-version or
@@ -217,6 +218,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             catch (Exception e)
             {
                 
+                QiDataResultsModel.QITestResult qEErrorResult = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of GRQ/id packet", 5);
+                qEErrorResult.UpdateTestResult(TestResult.FAIL);
+                qEErrorResult.UpdateTestDesc("Could not validate the response of GRQ/id packet, Verify the setup and self declaration form and rerun", -1);
+                qITest.AddTest(qEErrorResult);
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Host, this.testCase.TestId + " --> " + "ValidateTest()" + e);
             }
             return _retVal;
