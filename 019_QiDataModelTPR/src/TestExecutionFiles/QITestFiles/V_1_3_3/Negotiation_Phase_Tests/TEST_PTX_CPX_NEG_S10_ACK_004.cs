@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // 003 variant.
                 ObjComm.StartTestCase_V_1_3(37, CoilType.ListeningCoil, AppFrameWork.SectionID.E_1_3_14_POL_PTx_Pulse, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
 
-                ObjComm.Pol_UserInteractions(TestAction.TRANSMITTER_STARTED, CoilType.TransmittingCoil-1, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.TRANSMITTER_STARTED, CoilType.TransmittingCoil, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.TESTER_STARTED, CoilType.ListeningCoil, true, true);
                 // The status from AddStatusMsgs controls the wait, with 10 and 180 passed as
                 // bounds, before the messages are collected.
