@@ -164,9 +164,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 {
                                     var VerifyReserved = ObjComm.objhelper.GetQIdecodedElement(sequenceOfPackets[0].iMsgElements, MsgDecodedEnum.ReservedBit);
 
-                                    // This timing is set again in the else branch below, and the
-                                    // ulist check can also replace the pass or fail just decided
-                                    // on RP/0.
+                                    // This timing is set again in the else branch below, which
+                                    // runs only when RP/0 did not leave the result unable to complete.
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(wPT_RP_0_CE_ADC, sequenceOfPackets[0].GlobalPktIndex, sequenceOfPackets[0].dStartTime, sequenceOfPackets[0].dStopTime);
 
                                     // RP/0 means the reserved field decodes to zero; any other
@@ -191,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.TEST_CANT_COMPLETE);
                                     wPT_RP_0_CE_ADC.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADC");
                                 }
-                                else
+                                else if (wPT_RP_0_CE_ADC.TestResult != TestResult.TEST_CANT_COMPLETE)
                                 {
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(wPT_RP_0_CE_ADC, sequenceOfPackets.First().GlobalPktIndex, sequenceOfPackets.First().dStartTime, sequenceOfPackets.First().dStopTime);
                                     wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.PASS);
