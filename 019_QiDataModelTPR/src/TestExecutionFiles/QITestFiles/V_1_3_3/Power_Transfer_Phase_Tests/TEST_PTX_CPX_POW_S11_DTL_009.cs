@@ -121,8 +121,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 {
                                     QIMsgElement qIMsg_RP = ObjComm.objhelper.GetQIdecodedElement(qIMsgs[0].iMsgElements, MsgDecodedEnum.RPP_MSG);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Test3_sequence, qIMsgs[0].GlobalPktIndex, qIMsgs[0].dStartTime, qIMsgs[0].dStopTime);
-                                    // The RP/0 grade set here is overwritten by the receivedmsgs
-                                    // check below, because both write the same result.
+                                    // The RP grade set here is overwritten by the receivedmsgs
+                                    // check below only when the run is broken or RP was 0.
                                     if (qIMsg_RP.ParamValue == 0)
                                     {
                                         Test3_sequence.UpdateTestResult(TestResult.QCOMP_TPASS1);
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     Test3_sequence.UpdateTestResult(TestResult.QC_TSTATUS_UI);
                                     Test3_sequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/1e");
                                 }
-                                else
+                                else if (Test3_sequence.TestResult != TestResult.QC_TSTATUS_UI)
                                 {
                                     Test3_sequence.UpdateTestResult(TestResult.QCOMP_TPASS1);
                                     Test3_sequence.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/1e at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime));
