@@ -102,12 +102,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // occurrence.
                             if (qIMsgs?.Count == expMsgs_toBeInserted.Count)
                             {
+                                bool rpFailed = false;
                                 if (qIMsgs[0].msgType == MsgType.PT_RP)
                                 {
                                     QIMsgElement qIMsg_RP = ObjComm.objhelper.GetQIdecodedElement(qIMsgs[0].iMsgElements, MsgDecodedEnum.RPP_MSG);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Test3_sequence, qIMsgs[0].GlobalPktIndex, qIMsgs[0].dStartTime, qIMsgs[0].dStopTime);
-                                    // This RP grade is replaced by the receivedmsgs check right
-                                    // after it, since both update Test3_sequence.
+                                    // A failing RP grade is kept; the receivedmsgs check after it
+                                    // only replaces a passing grade or reports a bad order.
                                     if (qIMsg_RP.ParamValue == 0)
                                     {
                                         Test3_sequence.UpdateTestResult(TestResult.QCOMP_TPASS1);
@@ -117,6 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     {
                                         Test3_sequence.UpdateTestResult(TestResult.QC_TSTATUS_UI);
                                         Test3_sequence.UpdateTestDesc("Tester sent RP/" + qIMsg_RP.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime));
+                                        rpFailed = true;
                                     }
                                 }
                                 // A receivedmsgs count above one is treated as the sequence not
@@ -126,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     Test3_sequence.UpdateTestResult(TestResult.QC_TSTATUS_UI);
                                     Test3_sequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/1o");
                                 }
-                                else
+                                else if (!rpFailed)
                                 {
                                     Test3_sequence.UpdateTestResult(TestResult.QCOMP_TPASS1);
                                     Test3_sequence.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/1o at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime));
