@@ -115,9 +115,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             qITestAdtConfigResponse = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of " + StaticHelpers.nthDescription(i + 1) + " ADT/6e Packet", 4);
                             if (qIMsgsList?.Count == listMsgtypes.Count)
                             {
-                                // RP/0 is graded first. The check on missedmsgtype below then
-                                // overwrites that result and its description, so a non-zero RP
-                                // value does not survive when no more than one type is missed.
+                                // RP/0 is graded first. The check on missedmsgtype below may then
+                                // mark the sequence Invalid, and a non-zero RP value keeps its
+                                // Invalid result when no more than one type is missed.
                                 if (qIMsgsList[0].msgType == MsgType.iDigital_RP_Packet)
                                 {
                                     QIMsgElement qiMsgElement = ObjComm.objhelper.GetQIdecodedElement(qIMsgsList[0].iMsgElements, MsgDecodedEnum.DigitalRPvalCode);
@@ -135,14 +135,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         qITestInsertedPacketSequence1.UpdateTestDesc("Tester sent RP/" + qiMsgElement.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(qIMsgsList.First().dStartTime));
                                     }
                                 }
-                                // Up to one missed type still counts as a pass, and two or more
-                                // make the sequence Invalid.
+                                // Up to one missed type still counts as a pass unless the reset
+                                // value was not 0, and two or more make the sequence Invalid.
                                 if (missedmsgtype.Count > 1)
                                 {
                                     qITestInsertedPacketSequence1.UpdateTestResult(TestResult.Invalid);
                                     qITestInsertedPacketSequence1.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/6e");
                                 }
-                                else
+                                else if (qITestInsertedPacketSequence1.TestResult != TestResult.Invalid)
                                 {
                                     qITestInsertedPacketSequence1.UpdateTestResult(TestResult.PASS);
                                     qITestInsertedPacketSequence1.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/6e at " + StaticHelpers.FormatTime(qIMsgsList.First().dStartTime));
