@@ -109,8 +109,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             qITestAdtConfigResponse = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of " + StaticHelpers.nthDescription(i + 1) + " ADT/6o Packet", 4);
                             if (qIMsgsList?.Count == listMsgtypes.Count)
                             {
-                                // The RP value is graded here, but the missed-type check below
-                                // overwrites this result and its description whenever it runs.
+                                // The RP value is graded here. The missed-type check below does
+                                // not replace an Invalid RP grade with Passed.
+                                bool rpValueOk = true;
                                 if (qIMsgsList[0].msgType == MsgType.iDigital_RP_Packet)
                                 {
                                     QIMsgElement qiMsgElement = ObjComm.objhelper.GetQIdecodedElement(qIMsgsList[0].iMsgElements, MsgDecodedEnum.DigitalRPvalCode);
@@ -122,6 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                     else
                                     {
+                                        rpValueOk = false;
                                         qITestInsertedPacketSequence1.UpdateTestResult(TestResult.Invalid);
                                         qITestInsertedPacketSequence1.UpdateTestDesc("Tester sent RP/" + qiMsgElement.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(qIMsgsList.First().dStartTime));
                                     }
@@ -133,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     qITestInsertedPacketSequence1.UpdateTestResult(TestResult.Invalid);
                                     qITestInsertedPacketSequence1.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/6o");
                                 }
-                                else
+                                else if (rpValueOk)
                                 {
                                     qITestInsertedPacketSequence1.UpdateTestResult(TestResult.PASS);
                                     qITestInsertedPacketSequence1.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/6o at " + StaticHelpers.FormatTime(qIMsgsList.First().dStartTime));
