@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         // If there is no AuthRespFSK_Coil1 whose second element is 3, AdcEnd is
                         // null and t_CertReady is reported as not executed.
                         QIMsg AdcEnd = qIValidationHelper_MsgList.Find(x => x.msgType == Msgtype && x.iMsgElements[1].DecodedVal == 3);
-                        QIMsg startMsg = qIValidationHelper_MsgList.Find(x => AdcEnd != null && x.dStartTime > AdcEnd.dStartTime && x.msgType == (MsgType.PTxIdentificationExtendedPacket_1 | MsgType.PrUnitary_1));
+                        QIMsg startMsg = qIValidationHelper_MsgList.Find(x => AdcEnd != null && x.dStartTime > AdcEnd.dStartTime && (x.msgType == MsgType.PTxIdentificationExtendedPacket_1 || x.msgType == MsgType.PrUnitary_1));
                         if (AdcEnd == null || startMsg == null)
                         {
                             qITest_1.UpdateTestResult(TestResult.NOT_EXECUTED);
