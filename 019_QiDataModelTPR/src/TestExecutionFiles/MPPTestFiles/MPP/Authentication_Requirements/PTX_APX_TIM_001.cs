@@ -70,10 +70,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     CoilType phase = CoilType.SeriesStar;
                     ObjComm.startTestCase_MPP(icount, phase, MPP_TestCase_Phase.Ping_Detected, true, true);
 
-                    // The data transaction is started on the Primary coil, while the message is
-                    // sent on the SeriesStar phase. The order is fixed: the transaction starts
-                    // before the message is sent.
-                    ObjComm.Pol_UserInteractions(TestAction.initiate_data_transaction, CoilType.Primary, true, true);
+                    // The data transaction is started and the message is sent on the same
+                    // SeriesStar phase. The order is fixed: the transaction starts before the
+                    // message is sent.
+                    ObjComm.Pol_UserInteractions(TestAction.initiate_data_transaction, phase, true, true);
 
                     ObjComm.Pol_UserInteractions(TestAction.send_msg_2_PTx, phase, true, true);
 
