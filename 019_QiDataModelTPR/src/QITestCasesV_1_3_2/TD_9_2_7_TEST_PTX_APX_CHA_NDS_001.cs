@@ -187,10 +187,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         for (int i = 0; i < iChallangeAuthMsgs.Count; i++)
                         {
-                            // Only entries 0 and 2 are judged, reported as responses 1 and 2; with
-                            // exactly two entries only the first is checked. Each check overwrites
-                            // the previous one, so the last judged entry sets the result.
-                            if (i == 0 || i == 2)
+                            // Only entries 0 and 1 are judged, reported as responses 1 and 2. A
+                            // FAIL from either entry is kept.
+                            if (i < 2)
                             {
                                 index = index + 1;
                                 if (iChallangeAuthMsgs[i].AuthStat == Auth_Status.OKPASS)
