@@ -264,11 +264,10 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             int cnt = 0;
                             for (int i = 0; i < signmsg.Count; i++)
                             {
-                                // Only entries 0 and 2 are judged, labelled 1 and 2 by cnt. For
-                                // example, with 4 entries, indexes 1 and 3 are ignored. With 2
-                                // entries only index 0 is judged. The last judged entry sets the
-                                // final Pass or Fail.
-                                if (i == 0 || i == 2)
+                                // Only entries 0 and 1 are judged, labelled 1 and 2 by cnt. For
+                                // example, with 4 entries, indexes 2 and 3 are ignored. A Fail
+                                // from either judged entry is kept.
+                                if (i < 2)
                                 {
                                     cnt += 1;
                                     if (signmsg[i].AuthStat == Auth_Status.AUTH_SUCCESS)
