@@ -174,10 +174,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                     {
                         for (int j = 0, k = 0; k < FWAssersionMsgs.Count; k++)
                         {
-                            // Only assertions at positions 0 and 2 are checked, and j counts them
-                            // as response 1 and 2. With four assertions, positions 1 and 3 are
-                            // skipped.
-                            if (k == 0 || k == 2)
+                            // Only assertions at positions 0 and 1 are checked, and j counts them
+                            // as response 1 and 2. Later assertions are skipped.
+                            if (k < 2)
                             {
                                 j++;
                                 // A later Pass overwrites an earlier Fail on the same result, so
