@@ -222,13 +222,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             for (int i = 0; i < QIAuthChallengeResponsesDetected.Count; i++)
                             {
                                 
-                                // Only entries 0 and 2 are judged, so with three or more detected
-                                // responses the second is skipped; with exactly two, only the
-                                // first is judged. The later verdict overwrites the earlier one.
-                                if (i == 0 || i == 2)
+                                // Only entries 0 and 1 are judged, as responses 1 and 2. A FAIL
+                                // from either is kept.
+                                if (i < 2)
                                 {
                                     // Numbering in the message counts judged responses: entry 0 is
-                                    // reported as 1 and entry 2 as 2.
+                                    // reported as 1 and entry 1 as 2.
                                     totalCharCount++;
                                     if (QIAuthChallengeResponsesDetected[i].AuthStat == Auth_Status.Authentiation_Passed)
                                     {
