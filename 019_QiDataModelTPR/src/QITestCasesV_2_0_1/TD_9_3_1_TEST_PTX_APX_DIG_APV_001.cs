@@ -257,9 +257,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 Test_Flow2.UpdateTestDesc("Authentication Protocol version is not updated as 1 in DIGESTS response.");
                             }
                             // The timing spans from the first packet of the DIGESTS response to
-                            // its last; this expects QiMsgs to be non-empty, because First and
-                            // Last throw on an empty list.
-                            ModuleHelperTPR.Map_TestResult_Timing(Test_Flow2, aMSg.QiMsgs.First().dStartTime, aMSg.QiMsgs.Last().dStopTime);
+                            // its last; it is skipped when there are no packets.
+                            if (aMSg.QiMsgs != null && aMSg.QiMsgs.Any())
+                                ModuleHelperTPR.Map_TestResult_Timing(Test_Flow2, aMSg.QiMsgs.First().dStartTime, aMSg.QiMsgs.Last().dStopTime);
                             testobj.AddTest(Test_Flow2);
                         }
                         else
