@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                     {
                         var ProtocolVersion= ObjComm.objhelper.GetQIdecodedElement(getdigestmsg.msgElements, MsgDecodedEnum.Protocol_Version);
                         // Only a version of exactly 1 passes.
-                        if (ProtocolVersion.ParamValue == 1)
+                        if (ProtocolVersion != null && ProtocolVersion.ParamValue == 1)
                         {
                             SubTestResArray2.UpdateTestResult(TestResult.Test_BSUT_Meets_Spec_Criteria);
                             SubTestResArray2.UpdateTestDesc("Authentication Protocol version is updated as 1 in DIGESTS response.");
