@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             var _authPro = ObjComm.objhelper.GetQIdecodedElement(fwmsg_AuthDigestsResp.msgElements, MsgDecodedEnum.AUTH_PROTOCOL_VERSION);
                             // The protocol version must equal exactly 1; any other value fails
                             // this sub-step.
-                            if (_authPro.ParamValue == 1)
+                            if (_authPro != null && _authPro.ParamValue == 1)
                             {
                                 qITestResult9333.UpdateTestResult(TestResult.PASS);
                                 qITestResult9333.UpdateTestDesc("Authentication Protocol version is updated as 1 in DIGESTS response.");
@@ -165,8 +165,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             }
                             
                             // Timing covers the DIGESTS response from its first packet start to
-                            // its last packet stop.
-                            ModuleHelperTPR.Map_TestResult_Timing(qITestResult9333, fwmsg_AuthDigestsResp.QiMsgs.First().dStartTime, fwmsg_AuthDigestsResp.QiMsgs.Last().dStopTime);
+                            // its last packet stop; it is skipped when there are no packets.
+                            if (fwmsg_AuthDigestsResp.QiMsgs != null && fwmsg_AuthDigestsResp.QiMsgs.Any())
+                                ModuleHelperTPR.Map_TestResult_Timing(qITestResult9333, fwmsg_AuthDigestsResp.QiMsgs.First().dStartTime, fwmsg_AuthDigestsResp.QiMsgs.Last().dStopTime);
 
                             testobj.AddTest(qITestResult9333, true);
                         }
