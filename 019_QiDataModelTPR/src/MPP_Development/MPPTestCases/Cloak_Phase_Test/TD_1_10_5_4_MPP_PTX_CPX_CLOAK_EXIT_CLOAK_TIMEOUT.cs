@@ -143,6 +143,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                 {
                                     var powersignalStart = pingPhase.qIMsgs.Find(x => x.msgType == Gen_MsgType.PWR_CONTROL_MSG);
                                     var powersignalStop = detachPhase.qIMsgs.Find(x => x.msgType == Gen_MsgType.LOAD_CONTROL);
+                                    if (powersignalStart == null || powersignalStop == null)
+                                    {
+                                        tCloakTimeout_test.UpdateTestResult(TestResult.Error);
+                                        tCloakTimeout_test.UpdateTestDesc("Ping or power packet was not found for T-cloak measurement, verify & rerun", -1);
+                                        testobj.AddTest(tCloakTimeout_test, true);
+                                        return isreportable;
+                                    }
                                     // This runs from the start of the power-control packet in the
                                     // ping to the stop of the first load-control packet in the
                                     // next power-transfer phase. For example, 0.250 s of timeout
