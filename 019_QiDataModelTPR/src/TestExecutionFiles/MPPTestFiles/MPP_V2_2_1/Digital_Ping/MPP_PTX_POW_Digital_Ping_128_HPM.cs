@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, signalStrength.GlobalPktIndex, RtDataStartTime, RtDataStartTime + measurement_time, string.Format("Measured Vrect_ping128_HPM is {0}V, Limit [{1}V ~ {2}V].", avgVrect.ToString("##.###"),limit.LowerLimit,limit.UpperLimit));
 
-                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_ping128_HPM, RtDataStartTime.ToString(), avgVrect, Measurement_Unit.Volt, Measurement_Unit_Prefix.MILLI));
+                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_ping128_HPM, RtDataStartTime.ToString(), avgVrect * 1000, Measurement_Unit.Volt, Measurement_Unit_Prefix.MILLI));
             }
           
         }
