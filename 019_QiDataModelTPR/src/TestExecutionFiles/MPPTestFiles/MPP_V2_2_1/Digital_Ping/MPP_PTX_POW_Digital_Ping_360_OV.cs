@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 else
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.FAIL, "Vrect_peak: " + Measured_Pk + limit + MeasurementDescription, pingPacket, pingPacket.dStartTime, shutDown.dStartTime);
                 // The measurement is stamped with the ping packet's start time.
-                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_Peak, pingPacket.dStartTime.ToString(), maxVrectpk, Measurement_Unit.Volt, Measurement_Unit_Prefix.MILLI));
+                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_Peak, pingPacket.dStartTime.ToString(), maxVrectpk * 1000, Measurement_Unit.Volt, Measurement_Unit_Prefix.MILLI));
             }
             else
             {
