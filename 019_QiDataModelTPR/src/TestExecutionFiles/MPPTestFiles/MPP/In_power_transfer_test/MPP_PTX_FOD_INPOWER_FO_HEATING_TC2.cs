@@ -146,9 +146,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                     ObjComm.Pol_UserInteractions(TestAction.EXEC, txCoilType, false);
                                                     // Stores the packet index of the EXEC message only
                                                     // when a START_TEST message exists; otherwise it is
-                                                    // 0. The EXEC lookup assumes such a message exists
-                                                    // once START_TEST is found.
-                                                    ObjComm.iFWmsupdateCount = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.START_TEST) != null ? ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.EXEC).GlobalPktIndex : 0;
+                                                    // 0. Without an EXEC message it is 0 as well.
+                                                    ObjComm.iFWmsupdateCount = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.START_TEST) != null ? (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.EXEC)?.GlobalPktIndex ?? 0) : 0;
                                                     // Waits up to 30 minutes plus 30 seconds for the
                                                     // heating run, with the limit passed in for the
                                                     // temperature check.
