@@ -82,9 +82,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                             }
                         }
                         // The loop keeps going until the operator confirms in-range temperatures,
-                        // or until Cancel ends it as inconclusive. If the readings stay out of
-                        // range, or either reading is zero or below, no dialog appears and the
-                        // loop keeps spinning.
+                        // or until Cancel ends it as inconclusive. If either reading is zero or
+                        // below, a retry prompt that also allows cancelling is shown.
                         while (_PollExit == false && _TestExit == false)
                         {
                             AmbTemp = FWAppObj.FWHost.PacketDataManager._AMbTemp;
@@ -119,9 +118,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                     ObjComm.Pol_UserInteractions(TestAction.TA_ADVANCE_PHASE, objct, false);
                                                     // The start index for later message updates is the
                                                     // global packet index of the advance-phase message,
-                                                    // but only once a RUNNING message exists; otherwise
-                                                    // counting starts from zero.
-                                                    ObjComm.iFWmsupdateCount = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_Running) != null ? ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.TA_ADVANCE_PHASE).GlobalPktIndex : 0;
+                                                    // but only once a RUNNING message exists; otherwise,
+                                                    // or without an advance-phase message, counting
+                                                    // starts from zero.
+                                                    ObjComm.iFWmsupdateCount = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_Running) != null ? (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.TA_ADVANCE_PHASE)?.GlobalPktIndex ?? 0) : 0;
 
                                                     // Waits with an 85 °C limit for up to 30 minutes
                                                     // plus 30 seconds of heating. The index taken above
@@ -159,6 +159,18 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                     {
                                         testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                                         testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/RFO temperatures are not in the limits (20-25°C).", -1);
+                                        Is_testInconclusive_exec = true;
+                                        break;
+                                    }
+                                }
+                                else
+                                {
+                                    WebUIMessageReply dlgres = FWAppObj.FWHost.ShowMessage("Unable to read valid Ambient/FO temperatures, verify setup and Click OK to retry\nClick cancel to abort execution",
+                                    "", "", MessageBoxButtons.OKCancel, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
+                                    if (dlgres.ResponseButton == ResponseButton.Cancel)
+                                    {
+                                        testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
+                                        testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/RFO temperatures are not available.", -1);
                                         Is_testInconclusive_exec = true;
                                         break;
                                     }
