@@ -180,9 +180,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                             }
                             else
                             {
-                                // The retry prompt appears only when both readings are positive;
-                                // otherwise the loop re-reads at once with no delay, so it keeps
-                                // spinning until readings arrive.
+                                // The out-of-range prompt appears when both readings are positive;
+                                // otherwise a retry prompt that also allows cancelling is shown.
                                 if (Ambient_temp > 0 && FO_temp > 0)
                                 {
 
@@ -196,6 +195,18 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                         Is_testInconclusive_exec = true;
                                         // Leaves the temperature loop without starting the test,
                                         // so no validation data is recorded.
+                                        break;
+                                    }
+                                }
+                                else
+                                {
+                                    WebUIMessageReply ambientTempcheckResult = FWAppObj.FWHost.ShowMessage("Unable to read valid Ambient/FO temperatures, verify setup and Click OK to retry\nClick cancel to abort execution",
+                                    "", "", System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Asterisk, System.Windows.Forms.MessageBoxDefaultButton.Button1);
+                                    if (ambientTempcheckResult.ResponseButton == ResponseButton.Cancel)
+                                    {
+                                        testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
+                                        testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/RFO temperatures are not available.");
+                                        Is_testInconclusive_exec = true;
                                         break;
                                     }
                                 }
