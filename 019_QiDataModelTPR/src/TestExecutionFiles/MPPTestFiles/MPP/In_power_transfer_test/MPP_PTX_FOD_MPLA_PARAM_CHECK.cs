@@ -810,6 +810,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                     // to this helper's own phases and assertions.
                                     if (PPR_offset_B == -1)
                                     {
+                                        if (verifynak.TestResult != TestResult.Info)
+                                        {
+                                            verifynak.TestResult = TestResult.FAIL;
+                                            verifynak.UpdateTestDesc("NAK response is not observed for PLA packets");
+                                        }
+                                        ConditionB.AddTest(verifynak);
                                         var endPhase = ObjComm.objhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.FC_PTEs, phaseControl.index, 0);
                                         if (endPhase != null)
                                         {
@@ -1097,6 +1103,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                     // at index 2.
                                     if (PPR_offset_C == -1)
                                     {
+                                        if (verifynak.TestResult != TestResult.Info)
+                                        {
+                                            verifynak.TestResult = TestResult.FAIL;
+                                            verifynak.UpdateTestDesc("NAK response is not observed for PLA packets");
+                                        }
+                                        ConditionC.AddTest(verifynak);
                                         var endPhase = ObjComm.objhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.FC_PTEs, phaseControl.index, 0);
                                         if (endPhase != null)
                                         {
