@@ -483,6 +483,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                     //Find offset from final phase
                                     if (PPR_offset_A == -1)
                                     {
+                                        if (NAK_Response_PLA.TestResult != TestResult.ValidationPass)
+                                        {
+                                            NAK_Response_PLA.TestResult = TestResult.ValidationFail;
+                                            NAK_Response_PLA.UpdateTestDesc("NAK response is not observed for PLA packets");
+                                        }
+                                        ParentTest.AddTest(NAK_Response_PLA);
                                         var expectedQIphase = ObjComm.objhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Stabilized_Hold, ptPhase.index);
                                         if (expectedQIphase != null)
                                         {
@@ -797,6 +803,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                     // found, PPR_offset_B stays -1.
                                     if (PPR_offset_B == -1)
                                     {
+                                        if (NAK_Response_PLA.TestResult != TestResult.ValidationPass)
+                                        {
+                                            NAK_Response_PLA.TestResult = TestResult.ValidationFail;
+                                            NAK_Response_PLA.UpdateTestDesc("NAK response is not observed for PLA packets");
+                                        }
+                                        ParentTest.AddTest(NAK_Response_PLA);
                                         var expectedQIphase = ObjComm.objhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Stabilized_Hold, ptPhase.index);
                                         if (expectedQIphase != null)
                                         {
@@ -1097,6 +1109,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                     //Find offset from final phase
                                     if (PPR_offset_C == -1)
                                     {
+                                        if (NAK_Response_PLA.TestResult != TestResult.ValidationPass)
+                                        {
+                                            NAK_Response_PLA.TestResult = TestResult.ValidationFail;
+                                            NAK_Response_PLA.UpdateTestDesc("NAK response is not observed for PLA packets");
+                                        }
+                                        ParentTest.AddTest(NAK_Response_PLA);
                                         var expectedQIphase = ObjComm.objhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Stabilized_Hold, ptPhase.index);
                                         if (expectedQIphase != null)
                                         {
