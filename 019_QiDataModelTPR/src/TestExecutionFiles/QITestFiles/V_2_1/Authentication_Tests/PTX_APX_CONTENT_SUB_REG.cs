@@ -282,7 +282,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                                     // prefix is cut off only when "0x" appears somewhere in the
                                     // text. The comparison below reads the rest as hex.
                                     var ptmcValue = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.PTMCValue);
-                                    if (ptmcValue != "" && ptmcValue.Length > 2)
+                                    if (!string.IsNullOrEmpty(ptmcValue) && ptmcValue.Length > 2)
                                     {
                                         if (ptmcValue.Contains("0x"))
                                             ptmcValue = ptmcValue.Remove(0, 2);
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                                 else
                                 {
                                     var ptmcValue = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.PTMCValue);
-                                    if (ptmcValue != "" && ptmcValue.Length > 2)
+                                    if (!string.IsNullOrEmpty(ptmcValue) && ptmcValue.Length > 2)
                                     {
                                         if (ptmcValue.Contains("0x"))
                                             ptmcValue = ptmcValue.Remove(0, 2);
@@ -338,12 +338,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                             if (!string.IsNullOrEmpty(PTMCPTX))
                             {
                                 // Both sides are compared as hex numbers, so leading zeros and
-                                // letter case do not matter: "00AB" equals "ab". Text that is not
-                                // hex throws FormatException, and the outer catch swallows it.
+                                // letter case do not matter: "00AB" equals "ab". Leaf text that is
+                                // not hex gives UNDEFINED.
                                 int PTMCLeafI32 = Convert.ToInt32(PTMCPTX, 16);
-                                int PTMCLeafI32_1 = Convert.ToInt32(PTMCfromLeaf, 16);
 
-                                if (PTMCLeafI32 == PTMCLeafI32_1)
+                                if (!int.TryParse(PTMCfromLeaf, NumberStyles.HexNumber, CultureInfo.InvariantCulture.NumberFormat, out int PTMCLeafI32_1))
+                                {
+                                    testA.UpdateTestResult(TestResult.Undefined);
+                                    testA.UpdateTestDesc($"PTMC value from Leaf Issuer field is improper", TestResultID.CUSTOM_1000);
+                                }
+                                else if (PTMCLeafI32 == PTMCLeafI32_1)
                                 {
                                     testA.UpdateTestResult(TestResult.PASS);
                                     testA.UpdateTestDescWithoutDecimalRounding($"PTMC value from Leaf Issuer field (0x{PTMCfromLeaf}) matches with PTx's PTMC (0x{PTMCPTX})", TestResultID.CUSTOM_1000);
@@ -365,13 +369,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         #endregion
 
                         #region Validating QI-ID
-                        // QIID.Value is read without a null check, so a subject lacking a common
-                        // name throws here. The outer catch then only logs, and this leaf's
-                        // results are not added.
+                        // A subject lacking a common name leaves the Qi-ID empty, which is then
+                        // reported as not in a valid format.
                         CertificateFieldElement QIID = certificateSN.certificateFields.Find(x => x.FieldName == MsgDecodedEnum.SUBJECT_COMMON_NAME);
                         List<byte> QIIDbytearray = new List<byte>();
                         string QIIDL = "";
-                        QIIDbytearray.AddRange(QIID.Value);
+                        if (QIID != null)
+                            QIIDbytearray.AddRange(QIID.Value);
 
                         QIIDL = System.Text.Encoding.UTF8.GetString(QIIDbytearray.ToArray());
 
@@ -382,8 +386,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                             char[] charsToTrim = { '0' };
                             // Only the first six characters of the common name are kept, then
                             // leading zeros are stripped. For example "0012AB-xyz" gives "12AB".
-                            // An all-zero prefix leaves an empty string, which Convert.ToInt32
-                            // rejects.
+                            // An all-zero prefix leaves an empty string, which is reported as not
+                            // in a valid format.
                             if (QIIDL.Length > 6)
                             {
                                 QIIDmain = QIIDL.Remove(6, QIIDL.Length - 6);
@@ -405,8 +409,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         // leaf value.
                         if (int.TryParse(qiID, NumberStyles.HexNumber, CultureInfo.InvariantCulture.NumberFormat, out int result))
                         {
-                            int QIIDasDec = Convert.ToInt32(QIIDmain, 16);
-                            if (QIIDasDec == result)
+                            if (!int.TryParse(QIIDmain, NumberStyles.HexNumber, CultureInfo.InvariantCulture.NumberFormat, out int QIIDasDec))
+                            {
+                                testB.UpdateTestResult(TestResult.Undefined);
+                                testB.UpdateTestDescWithoutDecimalRounding("The Leaf SubjectDN value is not in a valid format.", TestResultID.CUSTOM_1000);
+                            }
+                            else if (QIIDasDec == result)
                             {
 
                                 testB.UpdateTestResult(TestResult.PASS);
