@@ -217,7 +217,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                     // The configured code must be longer than two characters, so a
                                     // bare "0x" is rejected; the prefix is only stripped when it
                                     // is present.
-                                    if (manufacturerCode != "" && manufacturerCode.Length > 2)
+                                    if (!string.IsNullOrEmpty(manufacturerCode) && manufacturerCode.Length > 2)
                                     {
                                         if (manufacturerCode.Contains("0x")) manufacturerCode = manufacturerCode.Remove(0, 2);
                                         reqPTMC = manufacturerCode;
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                 else
                                 {
                                     string manufacturerCode = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.MANUFACTURERCODE_SDF);
-                                    if (manufacturerCode != "" && manufacturerCode.Length > 2)
+                                    if (!string.IsNullOrEmpty(manufacturerCode) && manufacturerCode.Length > 2)
                                     {
                                         if (manufacturerCode.Contains("0x")) manufacturerCode = manufacturerCode.Remove(0, 2);
                                         reqPTMC = manufacturerCode;
@@ -262,11 +262,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             if (!string.IsNullOrEmpty(reqPTMC))
                             {
                                 // The values are compared as numbers, so case and leading zeros do
-                                // not matter: "00AB" equals "ab". Non-hex text throws, and that
-                                // ends the whole loop through the outer catch.
+                                // not matter: "00AB" equals "ab". Leaf text that is not hex leaves
+                                // this sub-result Blocked.
                                 int reqPTMC_num = Convert.ToInt32(reqPTMC, 16);
-                                int certPTMC_num = Convert.ToInt32(certPTMC, 16);
-                                if (reqPTMC_num == certPTMC_num)
+                                if (!int.TryParse(certPTMC, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var certPTMC_num))
+                                {
+                                    manufacturerCode_forLatestCertificate_num.UpdateTestResult(TestResult.Blocked);
+                                    manufacturerCode_forLatestCertificate_num.UpdateTestDesc("PTMC value from Leaf Issuer field is improper");
+                                }
+                                else if (reqPTMC_num == certPTMC_num)
                                 {
                                     manufacturerCode_forLatestCertificate_num.UpdateTestResult(TestResult.PASS);
                                     manufacturerCode_forLatestCertificate_num.UpdateTestDescWithoutDecimalRounding("PTMC value from Leaf Issuer field (0x" + certPTMC + ") matches with PTx's PTMC (0x" + reqPTMC + ")");
@@ -286,12 +290,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         #endregion PTMC validation
 
                         #region QI-ID Validation
-                        // If the subject field is missing, reading its Value throws, and the outer
-                        // catch ends checking for all remaining certificates.
+                        // If the subject field is missing, the Qi-ID is empty and is reported as
+                        // not in a valid format.
                         CertificateFieldElement leafCert_Qiid = rawcrtificate2.certificateFields.Find(x => x.FieldName == MsgDecodedEnum.LeafCertificateSubject);
                         List<byte> Certificate_qiid = new List<byte>();
                         string certSubjectDN = "";
-                        Certificate_qiid.AddRange(leafCert_Qiid.Value);
+                        if (leafCert_Qiid != null)
+                            Certificate_qiid.AddRange(leafCert_Qiid.Value);
                         certSubjectDN = System.Text.Encoding.UTF8.GetString(Certificate_qiid.ToArray());
                         var appendedQIID = "";
                         try
@@ -319,11 +324,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // Blocked instead of Fail.
                         if (int.TryParse(qiID, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var qid))
                         {
-                            // A subject prefix that is not hex throws here and stops the loop
-                            // through the outer catch; an all-zero prefix trims to an empty
-                            // string, which converts to 0.
-                            int cert_qiid = Convert.ToInt32(appendedQIID, 16);
-                            if (cert_qiid == qid)
+                            // A subject prefix that is not hex, or an empty one, leaves this
+                            // sub-result Blocked.
+                            if (!int.TryParse(appendedQIID, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var cert_qiid))
+                            {
+                                iD_forLatestCertificate_num.UpdateTestResult(TestResult.Blocked);
+                                iD_forLatestCertificate_num.UpdateTestDescWithoutDecimalRounding("The Leaf SubjectDN value is not in a valid format.");
+                            }
+                            else if (cert_qiid == qid)
                             {
                                 iD_forLatestCertificate_num.UpdateTestResult(TestResult.PASS);
                                 iD_forLatestCertificate_num.UpdateTestDescWithoutDecimalRounding("Qi-ID value from Leaf SubjectDN field (" + appendedQIID + ") matches with Qi-ID in SDF (" + qiID + ")");
