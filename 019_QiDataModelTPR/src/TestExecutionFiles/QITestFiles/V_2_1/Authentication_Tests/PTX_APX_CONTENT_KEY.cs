@@ -155,15 +155,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         List<MsgDecodedEnum> listMsgDecodedEnums = new List<MsgDecodedEnum> { MsgDecodedEnum.AuthenticationSubjectPublicKeyInfo };
                         ObjComm.objhelper.validateAuthenticationCertificateFields(TestRes, objMyManufacturerCert, objMyProductCert, listMsgDecodedEnums);
                         // Find returns null when the product certificate has no
-                        // SubjectPublicKeyInfo field, and reading DecodedData then throws into the
-                        // catch below, so the key comparison and its sub-result are skipped.
+                        // SubjectPublicKeyInfo field; the key is then left empty.
                         temp = objMyProductCert.certificateFields.Find(x => x.FieldName == MsgDecodedEnum.AuthenticationSubjectPublicKeyInfo);
                         // The first certificate's key is stored in PubShareKey2 and the second
                         // certificate's key in PubShareKey1.
                         if (inc > 1)
-                            PubShareKey1 = temp.DecodedData;
+                            PubShareKey1 = temp?.DecodedData ?? "";
                         else
-                            PubShareKey2 = temp.DecodedData;
+                            PubShareKey2 = temp?.DecodedData ?? "";
                     }
                     else
                     {
