@@ -181,9 +181,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // The first certificate's value goes into CompressionType and the second's
                         // into SubPubKeyInfo; only the comparison at the end uses them.
                         if (i > 1)
-                            SubPubKeyInfo = CertificateFields.DecodedData;
+                            SubPubKeyInfo = CertificateFields?.DecodedData ?? "";
                         else
-                            CompressionType = CertificateFields.DecodedData;
+                            CompressionType = CertificateFields?.DecodedData ?? "";
                     }
                     else 
                     {
