@@ -136,6 +136,14 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                     dRefList.Add(Validate_Vrect(qiData, _qiTest_Vrect_ref_2, MppPkts[2].iMsgInd, qiData.qIMsgs[qiData.qIMsgs.Count - 1].iMsgInd));
                     testobj.AddTest(_qiTest_Vrect_ref_2, true);
                     double maxval = dRefList.Max();
+                    // Validate_Vrect returns -1 for a failed segment; if all three failed, no
+                    // position is published.
+                    if (maxval <= 0)
+                    {
+                        testobj.UpdateTestResult(TestResult.Warning);
+                        testobj.UpdateTestDesc("Unable to measure Vrect at any position. Verify setup and rerun.");
+                        return BRet;
+                    }
                     int maxValindx = 0;
                     // On a tie the lowest index wins, because the loop breaks at the first match.
                     // Example: readings 10.2, 11.5, 11.5 give index 1.
