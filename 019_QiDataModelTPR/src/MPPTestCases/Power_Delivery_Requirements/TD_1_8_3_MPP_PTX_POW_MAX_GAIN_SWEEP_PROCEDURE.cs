@@ -133,10 +133,9 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                             MaxGainPosition = i;                            
                         }
                     }
-                    // MaxGainPosition starts at 0 and only takes the values 0 to 2 here, so this
-                    // check never sees -1; a window that failed with -1 simply loses the
-                    // comparison.
-                    if (MaxGainPosition > -1)
+                    // A window that failed with -1 loses the comparison; if all three failed,
+                    // no position is published.
+                    if (Vrect_ref[MaxGainPosition] > 0)
                         QIHelper.MaximumGainPosition = MaxGainPosition;
                     else
                     {
