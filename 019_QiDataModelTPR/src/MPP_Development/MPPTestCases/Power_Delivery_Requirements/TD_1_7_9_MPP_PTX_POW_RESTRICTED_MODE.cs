@@ -442,17 +442,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                             // other sign that power stopped.
                                             QIPhaseControl QIPhase_remove = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Navigation_removed, PT_Phase_1.index, 0, MsgType.Duratn, 0);
                                             AssersionMsg log_PItorque = QiPktData.FWassersionMsgs.Find(x => x.testStatus == TestStatus.PItorque);
-                                            if (QIPhase_remove != null)
+                                            // The removal is timed from the first RP8 packet, so
+                                            // without one it cannot be timed.
+                                            if (msg_RP8_List.Count == 0)
+                                            {
+                                                t10.UpdateTestResult(TestResult.DNF);
+                                                t10.UpdateTestDesc("RP8 packet was not found after the load ramp, unable to time the power removal.");
+                                            }
+                                            else if (QIPhase_remove != null)
                                             {
                                                 ///Step 18: Power signal removed within 120secs,
 
                                                 QIMsg msgPingDuration = QIPhase_remove.qIMsgs.Find(x => x.msgType == MsgType.Duratn);// ping duration message
                                                 // Measured from the first RP8 packet after the final
                                                 // load step. Removal at 120 or earlier fails t10,
-                                                // and an exact 120 counts as within the window. This
-                                                // branch and the PItorque branch below both read
-                                                // msg_RP8_List.First(), so they assume at least one
-                                                // RP8 packet was collected.
+                                                // and an exact 120 counts as within the window.
                                                 if ((msgPingDuration.dStartTime - msg_RP8_List.First().dStartTime) <= 120d)   //120secs (2mins)
                                                 {
                                                     t10.UpdateTestResult(TestResult.FAIL);
@@ -487,8 +491,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                             {
                                                 // Neither a removal phase nor a PItorque assertion
                                                 // was seen, so t10 passes. The mapping covers 120
-                                                // from the first RP8 packet, which is also assumed
-                                                // to exist here.
+                                                // from the first RP8 packet.
                                                 t10.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t10, msg_RP8_List.First().GlobalPktIndex, msg_RP8_List.First().dStartTime, msg_RP8_List.First().dStartTime + 120d, "Power signal was not removed for " + Susp_stat_str + " after the load ramp.");
                                             }
