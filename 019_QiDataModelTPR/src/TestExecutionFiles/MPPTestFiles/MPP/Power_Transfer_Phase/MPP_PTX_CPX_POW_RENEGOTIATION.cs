@@ -39,10 +39,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType coil = CoilType.OV4;
-                // The tester runs on the OV4 coil while the SSP and Pol step below uses OV3; each
-                // step passes its coil explicitly, so changing one does not change the other.
                 ObjComm.startTestCase_MPP(14, coil, MPP_TestCase_Phase.QiPower, true, true, null, 0, 0, false, true);
-                ObjComm.Pol_UserInteractions(TestAction.SendSSPandPol, CoilType.OV3, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.SendSSPandPol, coil, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.ApplyLoad, coil, true, true, false);
                 // Blocks until valid messages arrive or the wait limits expire; the messages
                 // gathered up to then are what Getupdatedmsgs returns for validation.
