@@ -73,11 +73,10 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                                 break;
                             }
                         }
-                        // Loops until the operator confirms in-range temperatures or cancels. No
-                        // delay is taken between passes and the temperatures are re-read each
-                        // time, so out-of-range readings with a non-positive value, or with the
-                        // check off, spin without prompting.
-                        while (!istempselected && !istestabortedorcompleted)
+                        // Loops until the operator confirms in-range temperatures, cancels or
+                        // stops the test. The temperatures are re-read each pass; a non-positive
+                        // reading waits one second and polls again without prompting.
+                        while (!istempselected && !istestabortedorcompleted && !CommonHelper.ForceStoptestCase)
                         {
                             currentTemp = FWAppObj.FWHost.PacketDataManager._AMbTemp;
                             rfoCurrentTemp = FWAppObj.FWHost.PacketDataManager._Coiltemp;
@@ -174,6 +173,8 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                                         break;
                                     }
                                 }
+                                else
+                                    ObjComm.WaitFor(1000);
                             }
                         }
                     }
