@@ -127,12 +127,10 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                                                     ObjComm.Pol_UserInteractions(TestAction.Remove_Dongle, CoilType.TX, false, true);
                                                     // The capture start index is the packet index of the
                                                     // Remove_Dongle message, but only when a
-                                                    // StartCapture message exists; otherwise it is 0. If
-                                                    // StartCapture is present but no Remove_Dongle
-                                                    // message is, Find returns null and this line
-                                                    // throws.
+                                                    // StartCapture message and a Remove_Dongle message
+                                                    // exist; otherwise it is 0.
                                                     ObjComm.iFWmsupdateCount = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.StartCapture) != null
-                                                                                ? ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.Remove_Dongle).GlobalPktIndex : 0;
+                                                                                ? (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.Remove_Dongle)?.GlobalPktIndex ?? 0) : 0;
 
                                                     // Passes the 70 °C limit, the ambient reading
                                                     // confirmed by the operator, and a run time of 30
