@@ -171,10 +171,9 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                                                     ObjComm.Pol_UserInteractions(TestAction.NONE, CoilType.None, false, true, true);
                                                     // Takes the packet index of the first
                                                     // TestAction.NONE message, but only if a StartPing
-                                                    // is present, and 0 otherwise. It assumes a None
-                                                    // message exists whenever a StartPing does.
+                                                    // and a None message are present, and 0 otherwise.
                                                     ObjComm.iFWmsupdateCount = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.StartPing) != null ?
-                                                                ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.NONE).GlobalPktIndex : 0;
+                                                                (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.NONE)?.GlobalPktIndex ?? 0) : 0;
 
 
 
