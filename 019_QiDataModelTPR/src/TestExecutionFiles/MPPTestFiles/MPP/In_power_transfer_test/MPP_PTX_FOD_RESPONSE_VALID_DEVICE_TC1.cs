@@ -263,7 +263,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                 // assertion seen before the current PLA packet, so
                                                 // after the loop it holds the offsets from the last
                                                 // iteration that ran this branch; the offset check
-                                                // further down reads MppFod[0] from that list.
+                                                // further down reads the most recent one.
                                                 MppFod = QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < msgPLAPackets[i].dStartTime && x.msgType == MsgType.MPP_FOD);
                                                 if (MppFod.Count == 0)
                                                 {
@@ -365,7 +365,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                             if (MppFod.Count > 0)
                                             {
                                                 double ptxValue, ptxProcessingTime;
-                                                ObjComm.obj_MPPhelper.getOffsetValue(MppFod[0], out ptxValue, out ptxProcessingTime);
+                                                ObjComm.obj_MPPhelper.getOffsetValue(MppFod.Last(), out ptxValue, out ptxProcessingTime);
                                                 if (ptxValue == expectedOffset)
                                                     tVerifyPrect_received.UpdateTestResult(TestResult.PASS);
                                                 else
