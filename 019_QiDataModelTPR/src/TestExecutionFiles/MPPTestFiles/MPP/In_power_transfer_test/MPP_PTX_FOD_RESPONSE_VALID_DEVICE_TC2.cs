@@ -278,9 +278,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                             {
                                                 // MppFod keeps the offset assertions before the
                                                 // latest PLA packet checked. The block at the end
-                                                // reads MppFod[0] and MppFod.Last() from that list,
-                                                // so the loop order decides which offset is
-                                                // reported.
+                                                // reads the most recent one, MppFod.Last().
                                                 MppFod = QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < msgPLAPackets[j].dStartTime && x.msgType == MsgType.TaskBoardIA);
                                                 if (MppFod.Count == 0)
                                                 {
@@ -386,7 +384,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         {
                                             if (MppFod.Count > 0)
                                             {
-                                                ObjComm.obj_MPPhelper.getOffsetValue(MppFod[0], out double offset, out double timing);
+                                                ObjComm.obj_MPPhelper.getOffsetValue(MppFod.Last(), out double offset, out double timing);
 
                                                 if (offset == expectedOffsetValue)
                                                     testcase6.UpdateTestResult(TestResult.PASS);
