@@ -353,15 +353,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
 
 
 
-                                        // The offset is judged from the first offset assertion in
-                                        // MppFod, and the mapping points at the first PLA captured
-                                        // after the last of them.
+                                        // The offset is judged from the most recent offset
+                                        // assertion in MppFod, and the mapping points at the first
+                                        // PLA captured after it.
                                         if (TpR7.TestResult != TestResult.NotAvailable )
                                         {
                                             if (MppFod.Count > 0)
                                             {
                                                
-                                                ObjComm.obj_MPPhelper.getOffsetValue(MppFod[0], out var actOffset, out var actOffsetInwatt);
+                                                ObjComm.obj_MPPhelper.getOffsetValue(MppFod.Last(), out var actOffset, out var actOffsetInwatt);
                                                 TpR7.UpdateTestResult(actOffset == expectedOffsetValue ? TestResult.PASS : TestResult.NotAvailable);
                                                 var assertinmsg = QIPktData.qIMsgs.Find( x=> x.iMsgInd> MppFod.Last().iMsgInd && x.msgType == MsgType.MSGTYPE_PLA);
                                                 if (assertinmsg != null)
