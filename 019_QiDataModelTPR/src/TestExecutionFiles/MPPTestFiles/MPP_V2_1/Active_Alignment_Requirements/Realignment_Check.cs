@@ -252,6 +252,10 @@ using System.Collections.Generic;
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex?.ToString());
+                // A PASS from the steps before the exception must not stand.
+                if (testobj.TestResult != TestResult.FAIL)
+                    testobj.TestResult = TestResult.Error;
+                testobj.UpdateTestDesc("Validation could not be completed. Verify setup and rerun");
             }
             return retValue;
         }
