@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                 CoilType testCoil = CoilType.QIA12;
                 // The first argument is the test case number, which must match this class (4).
                 ObjComm.startTestCase_MPP(4, testCoil, (MPP_TestCase_Phase)MPP_TestCase_Phase.MPP_PING_CFGPKT_NEGOTIATION);
-                ObjComm.Pol_UserInteractions(TestAction.PS_ON, CoilType.QIA11);
+                ObjComm.Pol_UserInteractions(TestAction.PS_ON, testCoil);
                 ObjComm.Pol_UserInteractions(TestAction.PRx_Placement, testCoil);
                 List<StatusMessageElement> messageElements = new List<StatusMessageElement>();
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(messageElements, (int)eMessageType.Information));
