@@ -44,9 +44,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                 // The first argument is the test case number, which must match this class (1). The
                 // coil passed here is the same one used for placement and validation.
                 ObjComm.startTestCase_MPP(1, testCoil, (MPP_TestCase_Phase)MPP_TestCase_Phase.MPP_PING_CFGPKT_NEGOTIATION);
-                // The power supply is switched on with QIA11 while the receiver is placed with
-                // QIA12. The coil types differ on purpose here and in the other test cases.
-                ObjComm.Pol_UserInteractions(TestAction.PS_ON, CoilType.QIA11);
+                ObjComm.Pol_UserInteractions(TestAction.PS_ON, testCoil);
                 ObjComm.Pol_UserInteractions(TestAction.PRx_Placement, testCoil);
                 List<StatusMessageElement> messageElements = new List<StatusMessageElement>();
                 // Waits for valid messages using the arguments 10 and 180 against the current
