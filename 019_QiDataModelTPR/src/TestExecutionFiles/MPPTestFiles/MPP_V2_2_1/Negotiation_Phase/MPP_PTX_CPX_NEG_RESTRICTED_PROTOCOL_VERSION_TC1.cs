@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
 
                 //Get Nego phase for 360 KHz
                 QIPhaseControl Re_360NegoPhase = ObjComm.obj_MPPhelper.getPhaseWithExpectedMssg(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.FW2, MsgDecodedEnum._25W_SRQ_VERSION_SELECTION, 167);
-                // test1Result stays false if this check fails or throws, and that decides how much
+                // test1Result is true only when the PTx NAKs SRQ/en, and that decides how much
                 // gets reported.
                 test1Result = Prot_helper.verify360NegCompletedSuccessfully(Re_360NegoPhase, t1_360Nego);
 
@@ -178,8 +178,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
             }
             finally
             {
-                //if test1 result is false then only the negotiation result is reported
-                if (test1Result == false)
+                //if the PTx NAKed SRQ/en then only the negotiation result is reported
+                if (test1Result == true)
                     testobj.AddTest(new List<QITestResult> { t1_360Nego }, true);
                 else
                     testobj.AddTest(new List<QITestResult> { t1_360Nego, t2_SRQ_En, t3_TPR_Ramp_to_PRect1, t4_Prt1_In_limit, t5_Prt2_In_limit, t6_SRQ_PLA_Id_ACK, t7_SRQ_PLA_Id_Nak }, true);
