@@ -35,9 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                     // Runs sequence 7 with the power transfer contract check enabled.
                     ObjComm.startTestCase_MPP_25W(7, coil, (int)MPP_TestCase_Phase_25W.PhaseAfterPowerPacket, _powerTransferContractCheck: true);
 
-                    // The reduce-power step names the 25 W coil, while mating uses the 100 W coil
-                    // chosen above.
-                    ObjComm.Pol_UserInteractions(TestAction.ReducePowerAndIdle, CoilType._NXQ_25WTestCoil);
+                    ObjComm.Pol_UserInteractions(TestAction.ReducePowerAndIdle, coil);
                     ObjComm.Pol_UserInteractions(TestAction.MatePosSet1, coil);
 
                     ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage());
