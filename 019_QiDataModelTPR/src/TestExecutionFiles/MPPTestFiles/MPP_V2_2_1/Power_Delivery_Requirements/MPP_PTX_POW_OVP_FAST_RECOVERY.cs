@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                     int testID = EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum);
                     ObjComm.startTestCase_MPP_25W(5, coil, (int)MPP_TestCase_Phase_25W.PowerMeasurement,itestId:testID);
 
-                    ObjComm.Pol_UserInteractions(TestAction.ReducePowerAndIdle, CoilType._NXQ_25WTestCoil);
+                    ObjComm.Pol_UserInteractions(TestAction.ReducePowerAndIdle, coil);
                     // The user must confirm this prompt before the tester mates the DUT at r = 0
                     // mm, z = 0 mm.
                     var result = FWAppObj.FWHost.ShowMessage("Click OK, then mate the PTx DUT and the TPR at position r = 0 mm, z = 0 mm.","","" ,MessageBoxButtons.OK, MessageBoxIcon.Information);
