@@ -37,9 +37,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Thermal_requ
                     MPP_TestCase_Phase_25W.PTX_THERMAL, true, true,
                      null, 3);
 
-                // The operator first fits the T1 7mm coil, then places the T3 Z1 34mm receiver in
+                // The operator installs the T3 Z1 34mm receiver under test, then places it in
                 // position.
-                ObjComm.Pol_UserInteractions(TestAction.InstallRx, CoilType.WPC_T1_7mm, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.InstallRx, RxcoilType, true, true);
 
                 ObjComm.Pol_UserInteractions(TestAction.PlaceInPosition, RxcoilType, true, true);
 
