@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Thermal_requ
                     MPP_TestCase_Phase_25W.PTX_THERMAL, true, true,
                      null, 0);
 
-                ObjComm.Pol_UserInteractions(TestAction.InstallRx, CoilType.WPC_T1_7mm, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.InstallRx, RxcoilType, true, true);
 
                 ObjComm.Pol_UserInteractions(TestAction.PlaceInPosition, RxcoilType, true, true);
 
