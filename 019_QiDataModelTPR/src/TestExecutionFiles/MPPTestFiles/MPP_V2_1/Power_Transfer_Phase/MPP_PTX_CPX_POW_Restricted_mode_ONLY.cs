@@ -81,8 +81,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
             else
             {
                 // Without a validation helper, the capture never ran for this case, so the result
-                // is marginal rather than fail.
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.tr_MarginalPass);
+                // is fail.
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return ret;
