@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Communicatio
                 CoilType CoilUnderTest = CoilType.CoilPrimaryI1 | CoilType.CoilSecondaryI2;
 
                 ObjComm.startTestCase_MPP(7, CoilUnderTest, MPP_TestCase_Phase.MPP_PT3, true, true, null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum), 0, false, false, -1);
-                ObjComm.Pol_UserInteractions(TestAction.PlaceDUTonStand_test50, CoilType.CoilPrimaryA4a, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.PlaceDUTonStand_test50, CoilUnderTest, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.DUTstartedCharging, CoilUnderTest, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Subtest_0, CoilUnderTest));
