@@ -69,7 +69,7 @@ using AuthenticationHelper = ElteNor.AuthenticationHelper;
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableChallangeFirst(true);
 
                     ObjComm.StartTestCase_V_1_3(1, CoilType.ePD100_TPR, SectionID.ID_D_1);
-                    ObjComm.Pol_UserInteractions(TestAction.eStart, CoilType.ePrimaryTestCoil, true, true, false);
+                    ObjComm.Pol_UserInteractions(TestAction.eStart, CoilType.ePD100_TPR, true, true, false);
                     ObjComm.Pol_UserInteractions(TestAction.eStop, CoilType.ePD100_TPR, true, true);
                     // Waits for valid messages, with the five-minute delay as the timing
                     // parameter, while the status element prompts the operator to adjust the coil
