@@ -59,7 +59,7 @@ using AuthenticationHelper = ElteNor.AuthenticationHelper;
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.ePD100_TPR, false, true);
 
                     ObjComm.StartTestCase_V_1_3(1, CoilType.ePD100_TPR, SectionID.ID_D_1);
-                    ObjComm.Pol_UserInteractions(TestAction.eStart, CoilType.ePrimaryTestCoil, true, true , false);
+                    ObjComm.Pol_UserInteractions(TestAction.eStart, CoilType.ePD100_TPR, true, true , false);
                     ObjComm.Pol_UserInteractions(TestAction.eStop, CoilType.ePD100_TPR, true, true);
                     // Waits for valid messages, with the five-minute delay as the timing
                     // parameter, prompting the operator about the coil until the ping signal is
