@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // Execute Test Case
 
-                ObjComm.StartTestCase_V_1_3(2, CoilType.Type_114, SectionID.APPENDIX_J, false, true, configBytes);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.Type_141_38_12_50mm, SectionID.APPENDIX_J, false, true, configBytes);
                 ObjComm.Pol_UserInteractions(TestAction.Start, CoilType.Type_141_38_12_50mm, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceOnPowerUnit, CoilType.Type_141_38_12_50mm, true, true, false);
 
