@@ -137,9 +137,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         }
                         else
                         {
-                            // When no coil voltage event is found, the first ATTACH message after
+                            // When no coil voltage event is found, the first DETACH message after
                             // the packet is used as the end point of the measurement instead.
-                            QIMsg UVlqiMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.ATTACH && x.dStartTime > (Illegal_pkt.dStartTime));
+                            QIMsg UVlqiMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.DETACH && x.dStartTime > (Illegal_pkt.dStartTime));
                             if (UVlqiMsg != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(v3, UVlqiMsg, Illegal_pkt, testCase.m_MeasurementObj);
