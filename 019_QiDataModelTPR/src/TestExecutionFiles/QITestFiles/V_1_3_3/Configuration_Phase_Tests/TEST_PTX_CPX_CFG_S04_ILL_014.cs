@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         v1.UpdateTestResult(TestResult.PASS);
                         v1.UpdateTestDesc("Tester sent ADT/2e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                         qITest.AddTest(v1, true);
-                        // The coil voltage event after the packet is used first, and the ATTACH
+                        // The coil voltage event after the packet is used first, and the DETACH
                         // message only when none is found.
                         AssersionMsg fwAssersion = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.VOUT_OUT_OF_COIL && x.dStartTime > Illegal_pkt.dStartTime);
                         if (fwAssersion != null)
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         }
                         else
                         {
-                            QIMsg UVlqiMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.ATTACH && x.dStartTime > (Illegal_pkt.dStartTime));
+                            QIMsg UVlqiMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.DETACH && x.dStartTime > (Illegal_pkt.dStartTime));
                             if (UVlqiMsg != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(v3, UVlqiMsg, Illegal_pkt, testCase.m_MeasurementObj);
