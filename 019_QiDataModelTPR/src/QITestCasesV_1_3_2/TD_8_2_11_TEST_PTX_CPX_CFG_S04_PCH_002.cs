@@ -191,12 +191,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // With no Power_off assertion, the first ping phase after the
                             // negotiation phase marks where power ended.
                             QIPhaseControl expqi_PingPhase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, expqi_NegoPhase.index, 1);
-                            if (expqi_PingPhase1 != null)
+                            QIMsg expqi_PingpktFirst = expqi_PingPhase1 != null ? ObjComm.objhelper.GetExpectedPacketfromPhase(expqi_PingPhase1, MsgType.Ping_CE) : null;
+                            if (expqi_PingpktFirst != null)
                             {
-                                QIMsg expqi_PingpktFirst = ObjComm.objhelper.GetExpectedPacketfromPhase(expqi_PingPhase1, MsgType.Ping_CE);
-                                // The ping phase must hold a Ping_CE packet. A null result here
-                                // throws into the catch below, and the timing child is never
-                                // added.
                                 parameters_measured = expqi_PingpktFirst.dStartTime - expqi_Transpkt_Illegal_Pkt.dStopTime;
                                 // Same 28 ms limit as the Power_off path, now measured up to the
                                 // start of the ping.
@@ -248,8 +245,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                // With neither a Power_off assertion nor a later ping phase, the
-                                // charger never stopped power, so the case fails.
+                                // With neither a Power_off assertion nor a Ping_CE packet in a
+                                // later ping phase, the charger never stopped power, so the case fails.
                                 childtestResult_Timing.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
                                 childtestResult_Timing.UpdateTestResult(TestResult.FAIL);                                    
                                 qITest.AddTest(childtestResult_Timing, true);
