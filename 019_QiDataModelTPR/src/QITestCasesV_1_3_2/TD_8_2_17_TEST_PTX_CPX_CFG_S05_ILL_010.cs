@@ -116,7 +116,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    primResult.UpdateTestResult(TestResult.INCONCLUSIVE);
+                                    // Set directly, as UpdateTestResult would keep the PASS from VerifyRPP.
+                                    if (primResult.TestResult != TestResult.FAIL)
+                                        primResult.TestResult = TestResult.INCONCLUSIVE;
                                     primResult.UpdateTestDesc("Tester sent RP data packet with payload as 0x" + pload_element?.ParamValue.ToString("X"));
                                 }
 
@@ -124,8 +126,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsg immedateRP = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, ExpectedCFG, true, MsgDecodedEnum.P_PTU_RESPONSE_COMMON_OpCode);
                                 if (immedateRP?.msgType == Illegal_pkt.msgType)
                                 {
-                                    primResult.UpdateTestResult(TestResult.PASS);
-                                    primResult.UpdateTestDesc("RP packet is sent next immediate to CFG packet");
+                                    if (primResult.TestResult == TestResult.PASS)
+                                    {
+                                        primResult.UpdateTestResult(TestResult.PASS);
+                                        primResult.UpdateTestDesc("RP packet is sent next immediate to CFG packet");
+                                    }
                                     qITest.AddTest(primResult);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(primResult, immedateRP.GlobalPktIndex, immedateRP.dStartTime, immedateRP.dStopTime);
                                 }
