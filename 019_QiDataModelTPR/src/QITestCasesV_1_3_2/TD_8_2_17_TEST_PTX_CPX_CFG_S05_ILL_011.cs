@@ -143,7 +143,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    testfa.UpdateTestResult(TestResult.NOT_COMPLETE);
+                                    // Set directly, as UpdateTestResult would keep the PASS from VerifyRPP.
+                                    if (testfa.TestResult != TestResult.FAIL)
+                                        testfa.TestResult = TestResult.NOT_COMPLETE;
                                     // The null-conditional keeps the message from failing when the
                                     // element is absent. The description then ends in a bare "0x".
                                     testfa.UpdateTestDesc("Tester sent RP data packet with payload as 0x" + ele_rp4?.ParamValue.ToString("X"));
