@@ -142,7 +142,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
                                 else
                                 {
-                                    RPIllegalpackethelper.UpdateTestResult(TestResult.NE);
+                                    // Set directly, as UpdateTestResult would keep the PASS from VerifyRPP.
+                                    if (RPIllegalpackethelper.TestResult != TestResult.FAIL)
+                                        RPIllegalpackethelper.TestResult = TestResult.NE;
                                     // The null-conditional keeps the description from throwing
                                     // when Register_Address was not decoded.
                                     RPIllegalpackethelper.UpdateTestDesc("Tester sent RP data packet with payload as 0x" + SentExpVal?.ParamValue.ToString("X"));
@@ -153,8 +155,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 QIMsg immediateCFGpkt = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, CFGpkt, true,MsgDecodedEnum.sectionstatus);
                                 if (immediateCFGpkt?.msgType == Illegal_pkt.msgType)
                                 {
-                                    RPIllegalpackethelper.UpdateTestResult(TestResult.PASS);
-                                    RPIllegalpackethelper.UpdateTestDesc("RP packet is sent next immediate to CFG packet");
+                                    if (SentExpVal != null && SentExpVal.ParamValue == 14866)
+                                    {
+                                        RPIllegalpackethelper.UpdateTestResult(TestResult.PASS);
+                                        RPIllegalpackethelper.UpdateTestDesc("RP packet is sent next immediate to CFG packet");
+                                    }
 
                                     qITest.AddTest(RPIllegalpackethelper);
                                     // Timing is mapped to the adjacent packet, so the report
