@@ -144,7 +144,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    primResult.UpdateTestResult(TestResult.INCONCLUSIVE);
+                                    // Set directly, as UpdateTestResult would keep the PASS from VerifyRPP.
+                                    if (primResult.TestResult != TestResult.FAIL)
+                                        primResult.TestResult = TestResult.INCONCLUSIVE;
                                     primResult.UpdateTestDesc("Tester sent RP data packet with payload as 0x" + pload_element?.ParamValue.ToString("X"));
                                 }
 
@@ -154,8 +156,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // message type, so it falls to the Inconclusive branch.
                                 if (immedateRP?.msgType == Illegal_pkt.msgType)
                                 {
-                                    primResult.UpdateTestResult(TestResult.PASS);
-                                    primResult.UpdateTestDesc("RP packet is sent next immediate to CFG packet");
+                                    if (primResult.TestResult == TestResult.PASS)
+                                    {
+                                        primResult.UpdateTestResult(TestResult.PASS);
+                                        primResult.UpdateTestDesc("RP packet is sent next immediate to CFG packet");
+                                    }
                                     qITest.AddTest(primResult);
                                     // Maps the result to the packet index and time span only when
                                     // the packet order was confirmed.
