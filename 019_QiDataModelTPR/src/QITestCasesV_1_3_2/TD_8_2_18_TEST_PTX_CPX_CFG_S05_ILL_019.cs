@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // The comparison uses DecodedVal while the messages print
                                 // ParamValue in hex, so the printed value may not be the one that
                                 // was compared.
-                                if (support_data.DecodedVal == 0x39)
+                                if (support_data?.DecodedVal == 0x39)
                                 {
                                     qITestResult.UpdateTestResult(TestResult.PASS);
                                     qITestResult.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + support_data.ParamValue.ToString("X"), -1);
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     qITestResult.UpdateTestResult(TestResult.Error);
-                                    qITestResult.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + support_data.ParamValue.ToString("X") + ", expected is 0x39", -1);
+                                    qITestResult.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + (support_data != null ? support_data.ParamValue.ToString("X") : "N/A") + ", expected is 0x39", -1);
                                 }
 
                                 // The sequence check keeps a support-data error; a missing
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 if (NextMsg.msgType == Illegal_pkt.msgType)
                                 {
-                                    if (support_data.DecodedVal == 0x39)
+                                    if (support_data?.DecodedVal == 0x39)
                                     {
                                         qITestResult.UpdateTestResult(TestResult.PASS);
                                         qITestResult.UpdateTestDesc("FOD packet is sent next after to CFG packet", -1);
