@@ -88,12 +88,12 @@ namespace QiDataModelTPR
             // second check is skipped. Each call writes at most one failure description.
             if (!EReqFound)
             {
-                testObj.UpdateTestResult(TestResult.TestCaseFailed);
+                testObj.UpdateTestResult(TestResult.FAIL);
                 testObj.UpdateTestDesc(string.Format("BSUT removed power signal before applying {0} ohms load", Endload), -1);
             }
             else if (EReqFound && !controlerrpoints && appropietphasepackets.Count < 1)
             {
-                testObj.UpdateTestResult(TestResult.TestCaseFailed);
+                testObj.UpdateTestResult(TestResult.FAIL);
                 testObj.UpdateTestDesc(string.Format("Tester unable to send Sequence of Control Error packets with -1, 0, +1 after applying {0}ohms load", Endload), -1);
             }
             return appropietphasepackets;
