@@ -614,16 +614,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         if (CEmess != null)
                                         {
                                             // Averages 0.01 s of data starting 0.04 s before that
-                                            // packet, and this reads the LOGDATA_IRECT channel.
+                                            // packet, and this reads the rectified voltage channel.
                                             // The 11.4 to 12.6 window is 12 V ± 5%, for example 12
                                             // × 0.95 = 11.4.
-                                            dvrecq = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, CEmess.dStartTime - 0.04, 0.01);
+                                            dvrecq = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, CEmess.dStartTime - 0.04, 0.01);
 
-                                            // Out-of-range values are marked ERROR and not FAIL.
+                                            // Out-of-range values are marked FAIL.
                                             // The recorded time is the packet start, while the
                                             // description and mapping use the start minus 0.04 s.
                                             if (dvrecq < 11.4 || dvrecq > 12.6)
-                                                RectivierVoltage.UpdateTestResult(TestResult.Error);
+                                                RectivierVoltage.UpdateTestResult(TestResult.FAIL);
                                             else
                                                 RectivierVoltage.UpdateTestResult(TestResult.PASS);
                                             RectivierVoltage.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(dvrecq) + " ,at " + StaticHelpers.FormatTime(CEmess.dStartTime - 0.04) + " Limits[11.4v ~ 12.6v]");
