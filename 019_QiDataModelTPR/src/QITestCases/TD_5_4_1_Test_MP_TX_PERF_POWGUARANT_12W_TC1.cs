@@ -636,9 +636,9 @@ namespace QiDataModelTPR.QITestCases
 
                                                 // The bounds are inclusive, so exactly 11.4 or 12.6
                                                 // passes. An out-of-range value is recorded as
-                                                // Error, not Fail.
+                                                // Fail.
                                                 if (rippleVal < 11.4 || rippleVal > 12.6)
-                                                    s11.UpdateTestResult(TestResult.Error);
+                                                    s11.UpdateTestResult(TestResult.FAIL);
                                                 else s11.UpdateTestResult(TestResult.PASS);
 
                                                 s11.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(rippleVal, Units.MILLI) + " ,at " + StaticHelpers.FormatTime(timeofmeasurement, Units.MILLI) + " Limits" + "[" + "11.4" + "v" + " ~ " + "12.6" + "v" + "]", CollectionEnum.neg1);
