@@ -548,7 +548,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             // The limits are 12 V ± 5%: 12 × 0.95 = 11.4 V and 12
                                             // × 1.05 = 12.6 V. A value on either bound passes.
                                             if(Vrect< 11.4 || Vrect > 12.6)
-                                                tresult_7_1.UpdateTestResult(TestResult.Error);
+                                                tresult_7_1.UpdateTestResult(TestResult.FAIL);
                                             else
                                                 tresult_7_1.UpdateTestResult(TestResult.PASS);
                                             tresult_7_1.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(Vrect) + " ,at " + StaticHelpers.FormatTime((tMsg.dStartTime - 0.04)) + " Limits[11.4v ~ 12.6v]");
