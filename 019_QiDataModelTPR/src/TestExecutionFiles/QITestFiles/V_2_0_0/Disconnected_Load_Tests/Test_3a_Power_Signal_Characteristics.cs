@@ -371,9 +371,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                 }
                 else
                 {
-                    // With no sequence measured, this result is set but not added to qITestResult.
+                    // With no sequence measured, this result is set and added to qITestResult.
                     qIFrequencyResult.UpdateTestResult(TestResult.NotTested);
                     qIFrequencyResult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
+                    qITestResult.AddTest(qIFrequencyResult);
                 }
             }
             catch (Exception ex)
