@@ -475,8 +475,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                             dFop = 1e6 / measOperatingFreqObj.GetoperatingFreq(cycletimeperiod);
 
                             // Each sequence is keyed by its second message. Dictionary.Add throws
-                            // on a duplicate key, and the empty catch below then drops all results
-                            // not yet added.
+                            // on a duplicate key, and the catch below then logs it and adds the
+                            // frequency entry as not measured.
                             dcolOperFreq.Add(imsgSequences[1], dFop);
 
                         }
@@ -568,9 +568,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
 
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ApplyLog, testCase.TestId.ToString() + coilType.ToString() + " _ " + e?.ToString());
+                testresultElement_0.UpdateTestResult(TestResult.Error_No_Data_Captured);
+                testresultElement_0.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
+                qITestResult.AddTest(testresultElement_0);
             }
         }
 
