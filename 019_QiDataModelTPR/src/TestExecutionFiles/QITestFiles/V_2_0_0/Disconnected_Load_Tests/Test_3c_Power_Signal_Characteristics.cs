@@ -430,8 +430,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
 
         /// <summary>
         /// Fallback that derives frequency from streamed coil voltage between each digital ping and
-        /// the following power class selection. Exceptions are swallowed silently, so partial
-        /// results may remain in qITestResult.
+        /// the following power class selection. An exception is logged and adds the F(op)
+        /// entry as not measured, after any partial results already in qITestResult.
         /// </summary>
         private void ValidateUsingDMAData(QITestResult qITestResult, QIvalidationhelper QIpacketcollector, CoilType coilType, double dRefVolt = -1, double doperFreq = -1)
         {
@@ -493,7 +493,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                             frequency = 1000000 / signallane.GetoperatingFreq(alldata);
 
                             // Dictionary.Add throws on a repeated key, which would end the
-                            // fallback through the empty catch.
+                            // fallback through the catch below.
                             frequencyinfo.Add(list[1], frequency);
                         }
                     }
@@ -577,8 +577,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
 
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.NORMAL, this.testCase.TestId.ToString() + coilType.ToString() + " _ " + e?.ToString());
+                testresultfor_F_op.UpdateTestResult(TestResult.TESTER_UNABLE);
+                testresultfor_F_op.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
+                qITestResult.AddTest(testresultfor_F_op, true);
             }
         }
 
