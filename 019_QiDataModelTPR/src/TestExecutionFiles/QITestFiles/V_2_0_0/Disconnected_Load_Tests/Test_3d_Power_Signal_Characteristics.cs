@@ -465,7 +465,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
 
                             // Keyed by the second message of each sequence, so a repeated message
                             // in two sequences throws on Add and the catch below ends the whole
-                            // fallback without recording F(op).
+                            // fallback, logging it and recording F(op) as not measured.
                             TimeFrequencies.Add(msgpair[1], dFrequency);
                         }
                     }
@@ -538,8 +538,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     qITestResult.AddTest(F_op);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId.ToString() + coilType.ToString() + " _ " + ex);
+                F_op.UpdateTestResult(TestResult.TestErrorOccured);
+                F_op.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
+                qITestResult.AddTest(F_op);
             }
         }
         #endregion
