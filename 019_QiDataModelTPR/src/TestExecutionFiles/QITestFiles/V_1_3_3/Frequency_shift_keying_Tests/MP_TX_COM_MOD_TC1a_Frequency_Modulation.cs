@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                             if (QiObjN != null)
                             {
                                 QIMsg reqexpMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(QiObjN, MsgType.Configuration);
-                                QIMsg reqrecMsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelpers[0].qIMsgs, reqexpMsg, MsgDecodedEnum.CFG_PTx_Open_Loop_Mode);
+                                QIMsg reqrecMsg = reqexpMsg != null ? ObjComm.objhelper.GetQImessageResponse(qIvalidationhelpers[0].qIMsgs, reqexpMsg, MsgDecodedEnum.CFG_PTx_Open_Loop_Mode) : null;
                                 // reqexpMsg can be null here, so the log uses ?. to avoid an
                                 // exception.
                                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, $" STart time Considered for DMA3 data is {reqexpMsg?.dStopTime}");
@@ -206,11 +206,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                                     }
                                     else
                                     {
-                                        // If there is no response, the cycle values stay at 0 and
-                                        // are still evaluated below. T1 then becomes 0 and fails
-                                        // its range.
+                                        // If there is no response, the test ends here with the
+                                        // error, and T1–T3 are not added.
                                         testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                                         testCase.TestResultObject.UpdateTestDesc("Tester unable to find ACK response.");
+                                        return exeresult;
                                     }
                                 }
                                 else
