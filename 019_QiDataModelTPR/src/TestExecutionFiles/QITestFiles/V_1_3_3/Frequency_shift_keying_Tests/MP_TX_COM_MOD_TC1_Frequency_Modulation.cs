@@ -176,10 +176,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                                         }
                                         else
                                         {
-                                            // A missing ACK leaves all three measurements at 0,
-                                            // and grading still continues below.
+                                            // A missing ACK ends the test here; the three
+                                            // subtest rows are not graded.
                                             testCase.TestResultObject.UpdateTestResult(TestResult.MANUALLY_TEST_FAIL);
                                             testCase.TestResultObject.UpdateTestDesc("Tester unable to find ACK response.", Constants.TestResult_Type.TC_Description);
+                                            return _bTCPostProcess;
                                         }
                                     }
                                     else
@@ -197,8 +198,6 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                                     // 40 becomes -40, which lies within -63.25 to -30.25 and
                                     // passes.
                                     _percent = -_percent;
-                                    // A zero result from the missing-ACK path fails this range,
-                                    // while both deviation checks at 0 pass.
                                     if (_percent >= -63.25 && _percent <= -30.25)
                                         s1_TestResult.UpdateTestResult(TestResult.PASS);
                                     else
