@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCases
 
                                         if (dmaxtemp <= maxtemp)
                                         {
-                                            qITestResult.UpdateTestResult(TestResult.Testresult_FOD_Not_Detected);
+                                            qITestResult.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.QITestCases
 
                                 if (dmaxtemp <= 60)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Testresult_FOD_Not_Detected);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
