@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCases
                                     double dmaxtemp = itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.NotSpecified);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         // FirstOrDefault reports the first run, in insertion
                                         // order, that reached the highest value, so a tie names
                                         // the earlier run.
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCases
                             double dmaxtemp = itempvalues.Values.Max();
                             if (dmaxtemp <= 60)
                             {
-                                qITestResult.UpdateTestResult(TestResult.NotSpecified);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key + ", Spec Limit is [ <" + maxtemp + " °C]");
                             }
                             else
