@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCases
                                     // description prints the limit as "<".
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.NA);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         // The run number shown is the first key whose value equals
                                         // the peak. If two runs share the same peak, the
                                         // lower-numbered run is reported.
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCases
                             double dmaxtemp = itempvalues.Values.Max();
                             if (dmaxtemp <= maxtemp)
                             {
-                                qITestResult.UpdateTestResult(TestResult.NA);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                             }
                             else
