@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // instance, not only the last run.
                                     double dmaxtemp = itempvalues.Values.Max();
                                     if(dmaxtemp<=maxtemp)
-                                        qITestResult.UpdateTestResult(TestResult.NA);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                     else
                                         qITestResult.UpdateTestResult(TestResult.FAIL);
                                     // The run number is found by matching the peak value back to
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             double dmaxtemp = itempvalues.Values.Max();
                             if (dmaxtemp <= maxtemp)
-                                qITestResult.UpdateTestResult(TestResult.NA);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                             else
                                 qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc($"FO reached Max temperature of :{dmaxtemp.ToString("##.###")} °C in run"+ itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <"+maxtemp+" °C]");
