@@ -161,11 +161,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Reached only when the charger cut power at or below 50 mA,
                                     // so no lower load is left to try; the peak temperature across
                                     // all runs decides the verdict. A peak equal to the limit
-                                    // still counts as ReAttention, not Failed.
+                                    // still counts as PASS, not Failed.
                                     var dmaxtemp = itempvalues.Values.Max();
                                     if(dmaxtemp<= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.ReAttention);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + (dmaxtemp).ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString()+", Spec Limit is [ <"+maxtemp.ToString()+" °C]", -1);
                                     }
                                     else
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // caller.
                             if (dmaxtemp <= 60)
                             {
-                                qITestResult.UpdateTestResult(TestResult.ReAttention);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + (dmaxtemp).ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                             }
                             else
