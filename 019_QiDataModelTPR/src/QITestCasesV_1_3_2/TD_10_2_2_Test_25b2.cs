@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     double dmaxtemp = itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.Aborted);
+                                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                         // The run number is found by matching the maximum value
                                         // back to its key. If two runs read exactly the same
                                         // temperature, the lowest-keyed match reported by
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // only agree while callers pass 60.
                             if (dmaxtemp <= 60)
                             {
-                                qITestResult.UpdateTestResult(AppFrameWork.TestResult.Aborted);
+                                qITestResult.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                             }
                             else
