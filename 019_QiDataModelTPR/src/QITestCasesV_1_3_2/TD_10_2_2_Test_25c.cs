@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     double maxtempvalue = itempvalues.Values.Max();
                                     if (maxtempvalue <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.NotTested);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         // If two runs share the same peak, FirstOrDefault reports
                                         // the earliest matching run number.
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + maxtempvalue.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == maxtempvalue).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // agree only while the caller passes 60.
                             if (maxtempvalue <= 60)
                             {
-                                qITestResult.UpdateTestResult(TestResult.NotTested);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + maxtempvalue.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == maxtempvalue).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             else
