@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     double dmaxtemp = this.itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.INCONCLUSIVE);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         // The run number is found by searching for the peak value,
                                         // so when two runs share the same maximum the first stored
                                         // run is reported.
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // only matches the message's spec limit while callers pass 60.
                             if (dmaxtemp <= 60)
                             {
-                                qITestResult.UpdateTestResult(TestResult.INCONCLUSIVE);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + this.itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", FormLabel.Result);
                             }
                             else
