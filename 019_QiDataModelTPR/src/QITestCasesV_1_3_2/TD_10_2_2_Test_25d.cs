@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     double dmaxtemp=  itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Error);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         // When two runs share the same peak, the run number shown
                                         // is the first match that FirstOrDefault finds.
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :"+ dmaxtemp.ToString("##.###")+" °C in run"+ itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <"+maxtemp.ToString()+" °C]");   
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             double dmaxtemp = itempvalues.Values.Max();
                             if (dmaxtemp <= 80)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Error);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             else
