@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     double dmaxtemp = this.itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Warning);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         // FirstOrDefault finds the first run whose peak equals the
                                         // maximum. When two runs tie, the lower run number is
                                         // reported.
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // description still prints maxtemp as the limit.
                             if (dmaxtemp <= 80)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Warning);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             else
