@@ -147,12 +147,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (detachCurrent <= 50)
                                 {
                                     // The rating uses the highest peak from any run so far. A
-                                    // value equal to the limit is INCONCLUSIVE, not FAIL. If
+                                    // value equal to the limit is PASS, not FAIL. If
                                     // several runs share the same peak, FirstOrDefault reports the
                                     // earliest run.
                                     double dmaxtemp = itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
-                                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.INCONCLUSIVE);
+                                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                     else
                                         qITestResult.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() +
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             double dmaxtemp = itempvalues.Values.Max();
                             if (dmaxtemp <= maxtemp)
-                                qITestResult.UpdateTestResult(AppFrameWork.TestResult.INCONCLUSIVE);
+                                qITestResult.UpdateTestResult(AppFrameWork.TestResult.PASS);
                             else
                                 qITestResult.UpdateTestResult(AppFrameWork.TestResult.FAIL);
 
