@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                         double dmaxtemp = itempvalues.Values.Max();
                                         if (dmaxtemp <= maxtemp)
                                         {
-                                            qITestResult.UpdateTestResult(TestResult.Info);
+                                            qITestResult.UpdateTestResult(TestResult.PASS);
                                             // If several runs share the peak value, the earliest
                                             // run with that value is reported.
                                             qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                 double dmaxtemp = itempvalues.Values.Max();
                                 if (dmaxtemp <= maxtemp)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Info);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                 }
                                 else
