@@ -116,11 +116,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                 // empty here.
                                 double dmaxtemp = itempvalues.Values.Max();
                                 // A peak equal to the limit still counts as within the limit, even
-                                // though the text reports the limit as strictly below maxtemp. A
-                                // pass here is recorded as NotExecuted, not as a pass.
+                                // though the text reports the limit as strictly below maxtemp.
                                 if (dmaxtemp <= maxtemp)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                     // If two runs share the same peak, the run number reported is
                                     // the first one enumerated with that value.
                                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
@@ -158,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         double dmaxtemp = itempvalues.Values.Max();
                         if (dmaxtemp <= maxtemp)
                         {
-                            qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
+                            qITestResult.UpdateTestResult(TestResult.PASS);
                             qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                         }
                         else
