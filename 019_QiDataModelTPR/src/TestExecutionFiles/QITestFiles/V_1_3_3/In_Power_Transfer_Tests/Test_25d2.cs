@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                     var dmaxtemp = itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Untested);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         // The run number in the text is the dictionary key of the
                                         // first entry whose value equals the peak. That key is the
                                         // icount of that run.
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             var dmaxtemp = itempvalues.Values.Max();
                             if (dmaxtemp <= maxtemp)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Untested);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                             }
                             else
