@@ -337,7 +337,8 @@ namespace QiDataModelTPR.QITestCases
                     detachCurrent = dmaxcurrent_mA;
                     if (assrtmsg1 != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - assrtmsg1.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - assrtmsg1.dStartTime;
                         bool bremovecoil = false;
                         for (int iassrindx = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; iassrindx > 0; iassrindx--)
                         {
