@@ -355,7 +355,8 @@ namespace QiDataModelTPR.QITestCases
                     {
                         // Power ran until the last captured message, so the duration runs from the
                         // pass assertion to the end of the capture.
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - FWAssertthrottleend.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - FWAssertthrottleend.dStartTime;
 
                         bool txcontrolEPT = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
