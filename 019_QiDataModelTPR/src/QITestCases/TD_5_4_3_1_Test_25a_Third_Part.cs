@@ -280,7 +280,8 @@ namespace QiDataModelTPR.QITestCases
                     detachCurrent = dmaxcurrent_mA;
                     if (pingEntry != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - pingEntry.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - pingEntry.dStartTime;
                         bool constanstpower = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
