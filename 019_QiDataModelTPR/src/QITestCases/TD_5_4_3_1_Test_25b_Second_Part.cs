@@ -346,7 +346,8 @@ namespace QiDataModelTPR.QITestCases
           detachCurrent = dmaxcurrent_mA;
           if (passmsg != null)
           {
-            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - passmsg.dStartTime;
+            if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - passmsg.dStartTime;
             bool bDebugMode = false;
             for (int i2 = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i2 > 0; i2--)
             {
