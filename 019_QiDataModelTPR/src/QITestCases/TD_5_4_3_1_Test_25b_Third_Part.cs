@@ -309,7 +309,8 @@ namespace QiDataModelTPR.QITestCases
                     detachCurrent = dmaxcurrent_mA;
                     if (lowerCurrentFail != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - lowerCurrentFail.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - lowerCurrentFail.dStartTime;
                         bool detachEload_Mode = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
