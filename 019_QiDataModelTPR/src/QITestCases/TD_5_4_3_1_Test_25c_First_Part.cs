@@ -324,7 +324,8 @@ namespace QiDataModelTPR.QITestCases
                     detachCurrent = dmaxcurrent_mA;
                     if (Phase_Anly_Start != null)
                     {
-                        TestDuration = (ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime) - (Phase_Anly_Start.dStartTime);
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = (ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime) - (Phase_Anly_Start.dStartTime);
                         bool flag = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
