@@ -304,7 +304,8 @@ namespace QiDataModelTPR.QITestCases
                     detachCurrent = dmaxcurrent_mA;
                     if (passedmsg != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - passedmsg.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - passedmsg.dStartTime;
                         bool breachedMaxLimit = false; ;
 
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
