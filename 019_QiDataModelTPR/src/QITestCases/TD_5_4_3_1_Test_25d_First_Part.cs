@@ -326,7 +326,8 @@ namespace QiDataModelTPR.QITestCases
                     detachCurrent = dmaxcurrent_mA;
                     if (PowerSignal != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - PowerSignal.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - PowerSignal.dStartTime;
 
                         bool isentercCV = false;
                         for (int iCnt = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; iCnt > 0; iCnt--)
