@@ -313,7 +313,8 @@ namespace QiDataModelTPR.QITestCases
                     detachCurrent = dmaxcurrent_mA;
                     if (connectionlost != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - connectionlost.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - connectionlost.dStartTime;
                         bool isEloadProgram = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
