@@ -360,7 +360,8 @@ namespace QiDataModelTPR.QITestCases
                     detachCurrent = dmaxcurrent_mA;
                     if (passmsg != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - passmsg.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - passmsg.dStartTime;
 
                         bool eloadmodechange = false;
                         for (int j = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; j > 0; j--)
