@@ -366,7 +366,8 @@ namespace QiDataModelTPR.QITestCases
                 {
                     // Without a stop assertion, the duration is measured up to the last captured
                     // message.
-                    TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - msgCompleted.dStartTime;
+                    if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - msgCompleted.dStartTime;
                     bool New_FODstatus = false;
                     for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                     {
