@@ -405,7 +405,8 @@ namespace QiDataModelTPR.QITestCases
 
                     if (startupAssL != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - startupAssL.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - startupAssL.dStartTime;
                         bool useget_Eload = false;
                         for (int ctr = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; ctr > 0; ctr--)
                         {
