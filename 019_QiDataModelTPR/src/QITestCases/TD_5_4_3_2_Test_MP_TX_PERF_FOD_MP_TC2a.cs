@@ -396,7 +396,8 @@ namespace QiDataModelTPR.QITestCases
                     detachCurrent = dmaxcurrent_mA;
                     if (SetDigitalPingMsg != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - SetDigitalPingMsg.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - SetDigitalPingMsg.dStartTime;
                         bool breakoff = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
