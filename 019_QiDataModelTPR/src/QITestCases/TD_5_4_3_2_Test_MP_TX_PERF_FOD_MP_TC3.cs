@@ -409,7 +409,8 @@ namespace QiDataModelTPR.QITestCases
                     if (tddetmsgobj != null)
                     {
                         // Without a FAIL, the duration is measured to the last captured message.
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - tddetmsgobj.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - tddetmsgobj.dStartTime;
                         bool reached_maxtemp = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
