@@ -373,7 +373,8 @@ namespace QiDataModelTPR.QITestCases
                     detachCurrent = dmaxcurrent_mA;
                     if (assesionMsg_Stop != null)
                     {
-                        TestDuration = m_ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - assesionMsg_Stop.dStartTime;
+                        if (m_ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = m_ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - assesionMsg_Stop.dStartTime;
 
                         bool bIsMfr = false;
                         // Finds the last load step sent; the scan stops at index 1, so the first
