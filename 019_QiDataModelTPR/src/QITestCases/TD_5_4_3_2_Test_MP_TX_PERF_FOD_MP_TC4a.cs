@@ -355,7 +355,8 @@ namespace QiDataModelTPR.QITestCases
                     detachCurrent = dmaxcurrent_mA;
                     if (sucM != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - sucM.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - sucM.dStartTime;
                         bool externalmode = false;
                         for (int fi = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; fi > 0; fi--)
                         {
