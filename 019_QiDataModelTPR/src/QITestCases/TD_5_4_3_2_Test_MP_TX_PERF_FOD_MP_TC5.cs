@@ -343,7 +343,8 @@ namespace QiDataModelTPR.QITestCases
 
                     if(fodApiEndTime != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - fodApiEndTime.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - fodApiEndTime.dStartTime;
                         bool IsExtendedLoad = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
