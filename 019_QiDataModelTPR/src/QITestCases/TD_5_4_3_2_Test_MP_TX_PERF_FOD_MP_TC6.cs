@@ -398,7 +398,8 @@ namespace QiDataModelTPR.QITestCases
                     detachCurrent = dmaxcurrent_mA;
                     if (capturedParent != null)
                     {
-                        TestDuration = m_ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - capturedParent.dStartTime;
+                        if (m_ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = m_ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - capturedParent.dStartTime;
                         
                         bool isOffEload = false;
                         for (var imsg = m_ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; imsg > 0; imsg--)
