@@ -393,7 +393,8 @@ namespace QiDataModelTPR.QITestCases
 
                     if (eWarmUpTestStartMsg != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - eWarmUpTestStartMsg.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - eWarmUpTestStartMsg.dStartTime;
                         bool IsTesterStopped = false;
 
                         // The most recent power signal decides the outcome. Manual eload mode
