@@ -271,7 +271,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     detachCurrent = dmaxcurrent_mA;
                     if (FODdetachMsg != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - FODdetachMsg.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - FODdetachMsg.dStartTime;
                         bool toadd = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
