@@ -338,7 +338,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
           if (SerciceReqMsg != null)
           {
-            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - SerciceReqMsg.dStartTime;
+            if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - SerciceReqMsg.dStartTime;
 
 
 
