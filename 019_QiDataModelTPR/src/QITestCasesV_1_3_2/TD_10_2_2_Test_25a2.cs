@@ -278,7 +278,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Without an end assertion, the duration runs to the last captured Qi
                         // message.
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - beginPowerTransfer.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - beginPowerTransfer.dStartTime;
                         bool flag = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
