@@ -313,7 +313,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     detachCurrent = dmaxcurrent_mA;
                     if (QEmsg != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - QEmsg.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - QEmsg.dStartTime;
                         bool EndofFod = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
