@@ -315,7 +315,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     detachCurrent = dmaxcurrent_mA;
                     if (FOdpingStart != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - FOdpingStart.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - FOdpingStart.dStartTime;
                         bool itrend = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
