@@ -349,7 +349,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     detachCurrent = dmaxcurrent_mA;
                     if (spowerstartMsg != null)
                     {
-                        TestDuration = (ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime) - (spowerstartMsg.dStartTime);
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = (ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime) - (spowerstartMsg.dStartTime);
 
                         bool breduceCurrent = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
