@@ -283,7 +283,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     detachCurrent = dmaxcurrent_mA;
                     if (assersionMsgend != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - assersionMsgend.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - assersionMsgend.dStartTime;
                         bool IsOptimumdone = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
