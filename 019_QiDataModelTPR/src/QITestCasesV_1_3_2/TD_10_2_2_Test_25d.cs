@@ -343,7 +343,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Here the duration runs from the run-completed assertion to the last Qi
                         // message.
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - assersionMsgRunStopped.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - assersionMsgRunStopped.dStartTime;
                         bool add = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
