@@ -300,7 +300,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     detachCurrent = dmaxcurrent_mA;
                     if (startmsg != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - startmsg.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - startmsg.dStartTime;
                         bool ibadLoad = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
