@@ -317,7 +317,8 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     if (assersionMsg1 != null)
                     {
                         // No detection event, so the duration runs to the last captured packet.
-                        TestDuration = (ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - assersionMsg1.dStartTime);
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = (ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - assersionMsg1.dStartTime);
                         bool IsFODReachMaxCurrent = false;
                         // Scans backward for the most recent step-current message. Index 0 is not
                         // examined.
