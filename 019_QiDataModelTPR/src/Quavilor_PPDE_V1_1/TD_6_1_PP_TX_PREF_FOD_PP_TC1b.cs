@@ -331,7 +331,8 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         detachCurrent = dmaxcurrent_mA;
                         if (stopPrg != null)
                         {
-                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - stopPrg.dStartTime;
+                            if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                                TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - stopPrg.dStartTime;
                             bool fixedload = false;
                             // Scans backward for the newest Vin/Vout/current monitor message. The
                             // loop stops at index 1, so entry 0 is never examined.
