@@ -293,7 +293,8 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     detachCurrent = dmaxcurrent_mA;
                      if (asermsgS != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - asermsgS.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - asermsgS.dStartTime;
                         bool isForceStopEload = false;
                         // Scans backward for the most recent load message (type 0xFEC), stopping
                         // before index 0. A load switched off there means the tester stopped the
