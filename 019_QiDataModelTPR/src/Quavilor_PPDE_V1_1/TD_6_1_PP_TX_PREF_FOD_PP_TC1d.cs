@@ -326,7 +326,8 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     detachCurrent = dmaxcurrent_mA;
                     if (qimsg != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - qimsg.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - qimsg.dStartTime;
                         bool iscccv = false;
                         // The loop stops at i > 0, so index 0 is never examined.
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
