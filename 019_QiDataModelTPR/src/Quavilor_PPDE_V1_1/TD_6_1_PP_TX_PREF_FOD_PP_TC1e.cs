@@ -209,7 +209,8 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     if (mm != null)
                     {
                         detachCurrent = dmaxcurrent_mA;
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - mm.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - mm.dStartTime;
                         bool bvalue = false;
                         // Walks backwards so the newest assertion message with type code 0x0FEC
                         // wins; its load value replaces the target current as the detach current.
