@@ -373,7 +373,8 @@ namespace QiDataModelTPR
                         {
                             // With a pass and no shutdown, the duration runs from the start of the
                             // pass message to the end of the last captured message.
-                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - AsMsgPass.dStartTime;
+                            if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                                TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - AsMsgPass.dStartTime;
                             int index = ObjComm.m_StrmSrv.FWAserMsgList.Count-1;
                             bool elokIsloadcurrent = false;
                             while (index > 0)
