@@ -349,7 +349,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 
                     if (asserMsgT1 != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - asserMsgT1.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - asserMsgT1.dStartTime;
                         bool detachmodefound = false;
                         for (int k = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; k > 0; k--)
                         {
