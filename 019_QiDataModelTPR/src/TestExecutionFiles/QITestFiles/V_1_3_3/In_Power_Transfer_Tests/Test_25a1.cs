@@ -283,7 +283,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     detachCurrent = dmaxcurrent_mA;
                     if (asserMsg1 != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - asserMsg1.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - asserMsg1.dStartTime;
                         bool bcheckifEloadisZero = false;
                         for (int icnt = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; icnt > 0; icnt--)
                         {
