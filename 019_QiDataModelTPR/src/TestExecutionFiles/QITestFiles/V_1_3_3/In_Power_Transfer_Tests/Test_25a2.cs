@@ -298,7 +298,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     detachCurrent = dmaxcurrent_mA;
                     if (Selml != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - Selml.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - Selml.dStartTime;
                         bool flag = false;
                         for (int index = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; index > 0; index--)
                         {
