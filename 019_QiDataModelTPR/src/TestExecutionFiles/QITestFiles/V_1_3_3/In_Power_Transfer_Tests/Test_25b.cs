@@ -308,7 +308,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     {
                         // With no abort, duration runs from the ASER_TPR start to the last
                         // captured message.
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - aser_END.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - aser_END.dStartTime;
                         bool SpecialSkip = false;
 
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
