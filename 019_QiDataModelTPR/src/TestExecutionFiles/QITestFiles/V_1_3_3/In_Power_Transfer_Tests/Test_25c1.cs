@@ -382,7 +382,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     {
                         // With no removal assert, the duration runs from the low-current assert to
                         // the last captured Qi message.
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - current_lowmsg.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - current_lowmsg.dStartTime;
 
                         bool isout_of_data_range = false;
                         for (int ij = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; ij > 0; ij--)
