@@ -356,7 +356,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 
                     if (eMSG != null)
                     {
-                        TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - eMSG.dStartTime;
+                        if (ObjComm.m_StrmSrv.AllQImsgs.Any())
+                            TestDuration = ObjComm.m_StrmSrv.AllQImsgs.Last().dStopTime - eMSG.dStartTime;
 
 
                         bool isvali = false;
