@@ -142,9 +142,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 QITestResult ts6 = new QITestResult("TD_8_3_36 : Verify TDE in XCAP", 5);
                 QITestResult ts7 = new QITestResult("TD_8_3_36 : Verify TDS in XCAP", 6);
 
-                // Counts every PTXNFC packet in the capture. Unlike finalEPTPhase, this count does
-                // not filter on the first element value.
-                List<QIMsg> EPTs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.MSG_PTXNFC);
+                // Counts the PTXNFC packets in the capture whose first element is 14, as
+                // finalEPTPhase does.
+                List<QIMsg> EPTs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.MSG_PTXNFC && x.iMsgElements[0] != null && x.iMsgElements[0].ParamValue == 14);
 
                 #endregion
 
