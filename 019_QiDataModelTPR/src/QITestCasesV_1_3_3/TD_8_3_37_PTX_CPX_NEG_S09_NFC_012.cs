@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 QITestResult ts6 = new QITestResult("TD_8_3_37 : Verify TDE in XCAP", 5);
                 QITestResult ts7 = new QITestResult("TD_8_3_37 : Verify TDS in XCAP", 6);
 
-                List<QIMsg> EPTs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.MSG_PTXNFC);
+                List<QIMsg> EPTs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.MSG_PTXNFC && x.iMsgElements[0] != null && x.iMsgElements[0].ParamValue == 14);
 
                 #endregion
 
