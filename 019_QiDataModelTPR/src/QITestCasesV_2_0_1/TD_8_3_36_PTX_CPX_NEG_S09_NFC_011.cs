@@ -135,9 +135,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
 
 
-                // All EPT packets are counted here whatever their first element is; finalEPTPhase
-                // filters on 0x0E, but this check does not.
-                List<QIMsg> EPTPktcollection = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
+                // Only EPT packets whose first element is 0x0E are counted, as in finalEPTPhase.
+                List<QIMsg> EPTPktcollection = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer && x.iMsgElements[0] != null && x.iMsgElements[0].ParamValue == 0x0E);
 
                 // When no EPT packet is captured, qIEPTTest1 is not added here; the else branch
                 // below adds it as Error.
