@@ -117,8 +117,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 QITestResult qTDETest = new QITestResult("TD_8_3_37 : Verify TDE in XCAP", SubTestId.SStest6);
                 QITestResult qTDSTest = new QITestResult("TD_8_3_37 : Verify TDS in XCAP", SubTestId.SStest7);
 
-                // Every EPT in the capture is counted, whatever its first element holds.
-                List<QIMsg> qIMsgslis = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
+                // Only EPTs in the capture whose first element is 14 are counted.
+                List<QIMsg> qIMsgslis = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer && x.iMsgElements[0] != null && x.iMsgElements[0].ParamValue == 14);
                 // With no EPT at all, nothing is added here; the else branch below then records
                 // NORESPONSE because the sub-result never became PASS.
                 if (qIMsgslis.Count > 0)
