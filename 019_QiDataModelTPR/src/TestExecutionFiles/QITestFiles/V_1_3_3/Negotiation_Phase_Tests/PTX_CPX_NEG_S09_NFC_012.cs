@@ -82,8 +82,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult subtest6 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TDE in XCAP", 5);
                 QITestResult subtest7 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TDS in XCAP", 6);
 
-                // All qiMsg packets count toward the sequence regardless of identifier.
-                List<QIMsg> lstEPTpackets = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.qiMsg);
+                // Only qiMsg packets whose first element equals 14 count toward the sequence.
+                List<QIMsg> lstEPTpackets = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.qiMsg && x.iMsgElements[0]?.ParamValue == 14);
 
                 if (lstEPTpackets.Count > 0)
                 {
