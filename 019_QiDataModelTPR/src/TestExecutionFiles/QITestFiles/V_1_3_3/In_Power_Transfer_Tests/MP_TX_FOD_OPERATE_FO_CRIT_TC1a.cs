@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false, false);
                 // The limit of 60 is compared strictly in runTest, so a peak of exactly 60 °C
                 // fails.
-                runTest(testCase.TestResultObject, coiltype, 60);
+                bRetValue = runTest(testCase.TestResultObject, coiltype, 60);
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.Negotiation, CoilType.TPRTx_MP3_withDesenseMicah_DynamicChip_coil_C3));
             }
             // icount is incremented on every runTest call, including each retry, so this stops the
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                 FWAppObj.FWHost.ShowMessage("Remove the TPR and RFO from the Power Transmitter Product, Reset to default position and fault conditions and click okay", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                                 // The operator resets the setup before this nested run, which
                                 // starts its own capture under the next icount.
-                                runTest(qITestResult, coiltype, MaxTemp);
+                                bRetValue = runTest(qITestResult, coiltype, MaxTemp);
                             }
                             else
                             {
