@@ -106,10 +106,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<QIMsg> ReservedPkts = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == reserved.First());
                 foreach (QIMsg ReservedPkt in ReservedPkts)
                 {
-                    // The previous message is dereferenced directly; a failure here is logged by
-                    // the catch and no sub-test is added.
+                    // A packet with no such RPP before it is skipped.
                     QIMsg prevPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Charge_Status, MsgCategory.REPORT, 0, ReservedPkt.iMsgInd);
-                    if (prevPkt.msgType == MsgType.Charge_Status)
+                    if (prevPkt?.msgType == MsgType.Charge_Status)
                     {
                         QIMsgElement SID = ObjComm.objhelper.GetQIdecodedElement(prevPkt.iMsgElements, MsgDecodedEnum.SID_Type);
                         if (SID?.DecodedVal == 2)
