@@ -75,10 +75,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 List<QIMsg> possiblemsgs = qIvalidationhelper.qIMsgs.FindAll(id => id.msgType == reserved.First());
                 foreach (QIMsg msg in possiblemsgs)
                 {
-                    // The loop uses the returned message without a null check. A candidate with no
-                    // earlier message would throw, and the catch below would then log it.
+                    // A candidate with no earlier such message is skipped.
                     QIMsg prevMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.QiRep, MsgCategory.Any, 0, msg.iMsgInd);
-                    if (prevMsg.msgType == MsgType.QiRep)
+                    if (prevMsg?.msgType == MsgType.QiRep)
                     {
                         QIMsgElement replecode = ObjComm.objhelper.GetQIdecodedElement(prevMsg.iMsgElements, MsgDecodedEnum.CommandByte);
                         if (replecode != null && replecode.DecodedVal == 2)
