@@ -98,9 +98,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 foreach (var qIreserved in lstQIreserved)
                 {
                     QIMsg Qinegsend = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Start_DC_Load_Mod_Pkt, MsgCategory.REQ_MSG, 0, qIreserved.iMsgInd);
-                    // GetPrevQImessage is dereferenced without a null check, so it is expected to
-                    // return a message even when no matching request precedes the packet.
-                    if(Qinegsend.msgType == MsgType.Start_DC_Load_Mod_Pkt)
+                    // A packet with no such request before it is skipped.
+                    if(Qinegsend?.msgType == MsgType.Start_DC_Load_Mod_Pkt)
                     {
                         QIMsgElement DC_Load_Mod_Pkt = ObjComm.objhelper.GetQIdecodedElement(Qinegsend.iMsgElements, MsgDecodedEnum.doubleDc_Load_Mod_Wait_T);
                         // Null-conditional access means a request without this decoded element
