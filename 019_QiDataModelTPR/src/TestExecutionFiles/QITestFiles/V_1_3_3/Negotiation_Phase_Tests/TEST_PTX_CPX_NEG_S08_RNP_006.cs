@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // Only the proprietary packet that follows a data packet with packet length 2
                     // is accepted, which the result texts call an SRQ/rpr packet.
                     QIMsg prevmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, AppFrameWork.MsgType.DataPacket_1_0, AppFrameWork.MsgCategory.DataMessages_NON_IFW, 0, item.iMsgInd);
-                    if (prevmsg.msgType == AppFrameWork.MsgType.DataPacket_1_0)
+                    if (prevmsg?.msgType == AppFrameWork.MsgType.DataPacket_1_0)
                     {
                         QIMsgElement element = ObjComm.objhelper.GetQIdecodedElement(prevmsg.iMsgElements, AppFrameWork.MsgDecodedEnum.Length);
                         if (element?.DecodedVal == 2)
