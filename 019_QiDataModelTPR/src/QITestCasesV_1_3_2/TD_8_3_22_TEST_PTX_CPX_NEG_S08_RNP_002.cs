@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Power Report with Type_DP equal to 2 is taken; the null-conditional makes a
                     // missing element count as no match.
                     var srq_rpr = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.ReceivedPowerReport, MsgCategory.PowerControl, 0, item.iMsgInd);
-                    if(srq_rpr.msgType == MsgType.ReceivedPowerReport)
+                    if(srq_rpr?.msgType == MsgType.ReceivedPowerReport)
                     {   
                         var ele = ObjComm.objhelper.GetQIdecodedElement(srq_rpr.iMsgElements, MsgDecodedEnum.Type_DP);
                         if(ele?.DecodedVal == 2 )
