@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 foreach (QIMsg pkt1 in ReservedPkts)
                 {
                     QIMsg prevPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Charge_Status, MsgCategory.REPORT, 0, pkt1.iMsgInd);
-                    if (prevPkt.msgType == MsgType.Charge_Status)
+                    if (prevPkt?.msgType == MsgType.Charge_Status)
                     {
                         QIMsgElement SID = ObjComm.objhelper.GetQIdecodedElement(prevPkt.iMsgElements, MsgDecodedEnum.SID_Type);
                         // A SID type of 2 in the preceding RPP is what marks the candidate; a
