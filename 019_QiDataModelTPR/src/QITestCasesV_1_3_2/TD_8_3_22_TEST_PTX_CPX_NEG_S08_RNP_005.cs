@@ -133,9 +133,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Takes the first proprietary packet whose preceding SRQ data packet has
                     // request field 2.
                     QIMsg msg_srq = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,false, MsgType.Specific_Request, MsgCategory.Data, 0, msg.iMsgInd);
-                    // The code does not check for null here, so it assumes GetPrevQImessage always
-                    // returns an object.
-                    if (msg_srq.msgType == MsgType.Specific_Request)
+                    // A packet with no such SRQ before it is skipped.
+                    if (msg_srq?.msgType == MsgType.Specific_Request)
                     {
                         QIMsgElement element = ObjComm.objhelper.GetQIdecodedElement(msg_srq.iMsgElements, MsgDecodedEnum.Requestfield);
                         if (element != null && element.DecodedVal == 2)
