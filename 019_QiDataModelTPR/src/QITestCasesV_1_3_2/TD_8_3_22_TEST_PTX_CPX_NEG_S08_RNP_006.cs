@@ -134,11 +134,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<QIMsg> SrqPkts = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == (MsgType)RandomProp.First());
                 foreach (QIMsg SrqPkt in SrqPkts)
                 {
-                    // Looks back from each candidate for the nearest RPP report; the result is
-                    // dereferenced without a null check, and any exception falls to the catch and
-                    // leaves both sub-tests unrecorded.
+                    // Looks back from each candidate for the nearest RPP report; a candidate
+                    // with none is skipped.
                     QIMsg prevPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Charge_Status, MsgCategory.REPORT, 0, SrqPkt.iMsgInd);
-                    if (prevPkt.msgType == MsgType.Charge_Status)
+                    if (prevPkt?.msgType == MsgType.Charge_Status)
                     {
                         QIMsgElement SID = ObjComm.objhelper.GetQIdecodedElement(prevPkt.iMsgElements, MsgDecodedEnum.SID_Type);
                         // Only a candidate whose preceding RPP has SID type 2 counts; the first
