@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     ObjComm.objhelper.GetT_terminate(_qMeasureT_terminatefromlastpkt, firstmsginphase, Illegal_pkt, testCase.m_MeasurementObj);
                                 }
 
-                                var ndlmsg = firstmsginphase == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.MSG_CATEGORY_ASSERTION,
+                                var ndlmsg = firstmsginphase == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration,
                                    MsgCategory.MSG_CATEGORY_SYSTEM, 0, firstmsginphase.iMsgInd);
 
                                 // T_Det is a nullable double. If ndlmsg is null, the comparison
