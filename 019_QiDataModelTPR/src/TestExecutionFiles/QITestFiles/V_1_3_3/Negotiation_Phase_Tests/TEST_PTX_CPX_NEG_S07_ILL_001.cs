@@ -146,15 +146,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             {
                                 (ObjComm.objhelper).GetT_terminatefromCoilVtg(Qi_T_Terminate, CoilV_Detach, Illegal_pkt, testCase.m_MeasurementObj);
                             }
-                            else
+                            else if (CFG_Packet != null)
                             {
                                 (ObjComm.objhelper).GetT_terminate(Qi_T_Terminate, CFG_Packet, Illegal_pkt, testCase.m_MeasurementObj);
                             }
+                            else
+                            {
+                                Qi_T_Terminate.UpdateTestDesc("Could not find Detach packet after SS packet, unable to measure T_terminate", -1);
+                                Qi_T_Terminate.UpdateTestResult(TestResult.INCONCLUSIVE);
+                            }
 
-                            QIMsg SS_PACKET_INITIAL = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Fixed, 0, CFG_Packet.iMsgInd);
-                            // The lifted subtraction gives null when no earlier CFG packet is
-                            // found, and a null delta never passes the check below.
-                            double? delta_Detach = CFG_Packet.dStartTime - SS_PACKET_INITIAL?.dStartTime;
+                            QIMsg SS_PACKET_INITIAL = CFG_Packet == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Fixed, 0, CFG_Packet.iMsgInd);
+                            // The lifted subtraction gives null when there is no Detach packet or
+                            // no earlier CFG packet, and a null delta never passes the check below.
+                            double? delta_Detach = CFG_Packet?.dStartTime - SS_PACKET_INITIAL?.dStartTime;
                             // A gap above 60 between the two packets marks the result
                             // Inconclusive, overriding the T_terminate outcome.
                             if (delta_Detach > 60)
