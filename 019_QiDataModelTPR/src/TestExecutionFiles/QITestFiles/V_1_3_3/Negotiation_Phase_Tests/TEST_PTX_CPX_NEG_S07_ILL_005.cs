@@ -111,14 +111,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(T_Terminate, Voltagerequest, Illegal_pkt, testCase.m_MeasurementObj);
 
                             }
-                            else
+                            else if (Powertransfer != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(T_Terminate, Powertransfer, Illegal_pkt, testCase.m_MeasurementObj);
 
                             }
+                            else
+                            {
+                                T_Terminate.UpdateTestDesc("Could not find power transfer packet after the illegal packet, unable to measure T_terminate");
+                                T_Terminate.UpdateTestResult(TestResult.Error);
+                            }
                             //BSUT failed to detach within 1min after the start of CFG packet
-                            QIMsg lastCFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Unknown_ChargeObs, 0, Powertransfer.iMsgInd);
-                            double? timeintervalDT = Powertransfer.dStartTime - lastCFG?.dStartTime;
+                            QIMsg lastCFG = Powertransfer == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Unknown_ChargeObs, 0, Powertransfer.iMsgInd);
+                            double? timeintervalDT = Powertransfer?.dStartTime - lastCFG?.dStartTime;
                             // More than 60 between the last CFG and power transfer changes
                             // T_terminate to ERROR.
                             if (timeintervalDT > 60)
