@@ -135,16 +135,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // coil voltage. Otherwise it is measured to the first 4066 message.
                             if (con != null)
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(testCase_2, con, Illegal_pkt, this.testCase.m_MeasurementObj);
-                            else
+                            else if (lastenconegPckt != null)
                                 ObjComm.objhelper.GetT_terminate(testCase_2, lastenconegPckt, Illegal_pkt, this.testCase.m_MeasurementObj);
+                            else
+                            {
+                                testCase_2.UpdateTestDesc("Could not find 4066 message after ADT/2o packet, unable to measure T_terminate");
+                                testCase_2.UpdateTestResult(TestResult._NonCnclsv);
+                            }
 
-                            // If lastenconegPckt is null here, this dereference throws, and the
-                            // exception handler leaves T_terminate unreported.
-                            QIMsg cfg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.ANALOG, 0, lastenconegPckt.iMsgInd);
+                            // If lastenconegPckt is null here, no CFG is looked up.
+                            QIMsg cfg = lastenconegPckt == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.ANALOG, 0, lastenconegPckt.iMsgInd);
 
                             // The lifted comparison is false when cfg is null, so a missing CFG
                             // skips this inconclusive override.
-                            if (lastenconegPckt.dStartTime - cfg?.dStartTime > 60)
+                            if (lastenconegPckt?.dStartTime - cfg?.dStartTime > 60)
                             {
                                 testCase_2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 testCase_2.UpdateTestResult(TestResult._NonCnclsv);
