@@ -128,15 +128,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // 4066 message.
                                 if (con != null)
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(testCase_2, con, Illegal_pkt, this.testCase.m_MeasurementObj);
-                                else
+                                else if (lastenconegPckt != null)
                                     ObjComm.objhelper.GetT_terminate(testCase_2, lastenconegPckt, Illegal_pkt, this.testCase.m_MeasurementObj);
+                                else
+                                {
+                                    testCase_2.UpdateTestDesc("Could not find 4066 message after ADT/3e packet, unable to measure T_terminate");
+                                    testCase_2.UpdateTestResult(TestResult._NonCnclsv);
+                                }
 
-                                QIMsg cfg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.ANALOG, 0, lastenconegPckt.iMsgInd);
+                                QIMsg cfg = lastenconegPckt == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.ANALOG, 0, lastenconegPckt.iMsgInd);
 
                                 // The lifted comparison is false when cfg is null, so the override
                                 // applies only when a CFG exists and was more than 60 before the
                                 // 4066 message.
-                                if (lastenconegPckt.dStartTime - cfg?.dStartTime > 60)
+                                if (lastenconegPckt?.dStartTime - cfg?.dStartTime > 60)
                                 {
                                     testCase_2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                     testCase_2.UpdateTestResult(TestResult._NonCnclsv);
