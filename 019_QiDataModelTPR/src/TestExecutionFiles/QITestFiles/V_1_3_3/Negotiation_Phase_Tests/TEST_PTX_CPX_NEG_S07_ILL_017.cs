@@ -119,14 +119,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             AssersionMsg coilvtgAssertion = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.RemovePower && x.dStartTime > Illegal_pkt.dStartTime);
                             if (coilvtgAssertion != null)
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(T_Detection, coilvtgAssertion, Illegal_pkt, testCase.m_MeasurementObj);
-                            else
+                            else if (PLAtterDete != null)
                                 ObjComm.objhelper.GetT_terminate(T_Detection, PLAtterDete, Illegal_pkt, testCase.m_MeasurementObj);
+                            else
+                            {
+                                T_Detection.UpdateTestDesc("Could not find Handoff message after ADT/5o packet, unable to measure T_terminate");
+                                T_Detection.UpdateTestResult(TestResult.NOT_PERFORMED);
+                            }
 
-                            QIMsg cfgmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.ReceivedMsgs, 0, PLAtterDete.iMsgInd);
+                            QIMsg cfgmsg = PLAtterDete == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.ReceivedMsgs, 0, PLAtterDete.iMsgInd);
                             // If no CFG packet is found, the null-lifted subtraction makes the
                             // comparison false, so the branch is skipped. A gap above 60 gives
                             // not-performed.
-                            if ((PLAtterDete.dStartTime - cfgmsg?.dStartTime) > 60)
+                            if ((PLAtterDete?.dStartTime - cfgmsg?.dStartTime) > 60)
                             {
                                 T_Detection.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 T_Detection.UpdateTestResult(TestResult.NOT_PERFORMED);
