@@ -122,15 +122,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(_testResult2, ASSmsg, Illegal_7opkt, testCase.m_MeasurementObj);
                             }
-                            else
+                            else if (motionmsg != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(_testResult2,motionmsg, Illegal_7opkt, testCase.m_MeasurementObj);
                             }
-                            var CfgMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CommandConfiguration, MsgCategory.Primary, 0, motionmsg.iMsgInd);
+                            else
+                            {
+                                _testResult2.UpdateTestDesc("Could not find Motion message after ADT/7o packet, unable to measure T_terminate");
+                                _testResult2.UpdateTestResult(TestResult.ComplianceTestResultIndeterminate);
+                            }
+                            var CfgMsg = motionmsg == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CommandConfiguration, MsgCategory.Primary, 0, motionmsg.iMsgInd);
                             // Nullable subtraction: if no configuration packet is found the
                             // difference is null, and null > 60 is false, so the Indeterminate
                             // branch is skipped.
-                            var T_terminate_diff = motionmsg.dStartTime - CfgMsg?.dStartTime;
+                            var T_terminate_diff = motionmsg?.dStartTime - CfgMsg?.dStartTime;
                             // A gap over 60 s between the configuration packet and Motion means
                             // the device did not detach within a minute, so the timing cannot be
                             // judged.
