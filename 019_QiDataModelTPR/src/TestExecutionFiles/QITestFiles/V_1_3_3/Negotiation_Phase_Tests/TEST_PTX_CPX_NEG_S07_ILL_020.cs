@@ -170,9 +170,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(_qMeasureT_terminatefromlastpkt, firstassmsginphase, Illegal_pkt, testCase.m_MeasurementObj);
 
                                 }
-                                else
+                                else if (firstmsginphase != null)
                                 {
                                     ObjComm.objhelper.GetT_terminate(_qMeasureT_terminatefromlastpkt, firstmsginphase, Illegal_pkt, testCase.m_MeasurementObj);
+                                }
+                                else
+                                {
+                                    _qMeasureT_terminatefromlastpkt.UpdateTestDesc("Could not find termination message after the last ID packet", -1);
+                                    _qMeasureT_terminatefromlastpkt.UpdateTestResult(TestResult.NotDone);
                                 }
 
                                 var ndlmsg = firstmsginphase == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration,
