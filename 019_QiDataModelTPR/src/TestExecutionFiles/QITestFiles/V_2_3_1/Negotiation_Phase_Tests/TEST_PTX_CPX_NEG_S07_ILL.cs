@@ -296,13 +296,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                 }
 
                 //check for 1min delay between cfg and shutdown
-                var nextsignalstrength = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,false, MsgType.Configuration, MsgCategory.PRX, GetInfoType.NONE, Shutdownafterillegal.iMsgInd);
+                var nextsignalstrength = Shutdownafterillegal == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,false, MsgType.Configuration, MsgCategory.PRX, GetInfoType.NONE, Shutdownafterillegal.iMsgInd);
                 // This is the time from the configuration packet before the shutdown to the
                 // shutdown. For example, a configuration packet at 12 s and a shutdown at 80 s
                 // give 68, which is over 60, so the power-removal result becomes inconclusive. If
-                // no configuration packet is found, the difference is null and the comparison is
-                // false.
-                var Illegalpkt_timedelay = Shutdownafterillegal.dStartTime - nextsignalstrength?.dStartTime;
+                // no shutdown or no configuration packet is found, the difference is null and the
+                // comparison is false.
+                var Illegalpkt_timedelay = Shutdownafterillegal?.dStartTime - nextsignalstrength?.dStartTime;
                 if (Illegalpkt_timedelay > 60)
                 {
                     itest2.UpdateTestDesc("PTx failed to detach within 1min after the start of CFG packet");
