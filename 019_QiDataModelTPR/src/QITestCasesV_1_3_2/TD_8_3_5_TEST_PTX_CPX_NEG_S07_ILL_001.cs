@@ -204,14 +204,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(QI_test2, FW_assersiom, qiexpIllegalpackets, ObjComm.m_MeasurementObj);
                             }
-                            else
+                            else if (qiexp != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(QI_test2, qiexp, qiexpIllegalpackets, ObjComm.m_MeasurementObj);
                             }
-                            QIMsg qiprevconfigpkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Detection_Configuration, 0, qiexp.iMsgInd);
+                            else
+                            {
+                                QI_test2.UpdateTestDesc("Could not find detach message after SS packet, unable to measure T_terminate");
+                                QI_test2.UpdateTestResult(TestResult.comp_risk);
+                            }
+                            QIMsg qiprevconfigpkt = qiexp == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Detection_Configuration, 0, qiexp.iMsgInd);
                             // Null if there is no earlier detection configuration packet, and in
                             // that case the 60 s check is skipped.
-                            T_terminate = qiexp.dStartTime - qiprevconfigpkt?.dStartTime;
+                            T_terminate = qiexp?.dStartTime - qiprevconfigpkt?.dStartTime;
                             if (T_terminate > 60)
                             {
                                 QI_test2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
