@@ -208,15 +208,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(QI_test2, FW_assersiom, qiexpIllegalpackets, ObjComm.m_MeasurementObj);
                             }
-                            else
+                            else if (qiexp != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(QI_test2, qiexp, qiexpIllegalpackets, ObjComm.m_MeasurementObj);
                             }
-                            QIMsg qiprevconfigpkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Detection_Configuration, 0, qiexp.iMsgInd);
+                            else
+                            {
+                                QI_test2.UpdateTestDesc("Could not find detach message after CHS packet, unable to measure T_terminate");
+                                QI_test2.UpdateTestResult(TestResult.comp_risk);
+                            }
+                            QIMsg qiprevconfigpkt = qiexp == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Detection_Configuration, 0, qiexp.iMsgInd);
                             // Time from the previous detection configuration packet to this one.
                             // If that packet is missing, the nullable result is null and the 60 s
                             // check below does not fire.
-                            T_terminate = qiexp.dStartTime - qiprevconfigpkt?.dStartTime;
+                            T_terminate = qiexp?.dStartTime - qiprevconfigpkt?.dStartTime;
                             // A gap of more than 60 s, for example 75 s, marks T_terminate as a
                             // compliance risk.
                             if (T_terminate > 60)
