@@ -196,16 +196,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(TD_8_3_5_2_2, assertend, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
-                                else
+                                else if (startcmd != null)
                                 {
-                                    // startcmd may be null if no CFG packet follows, and any
-                                    // exception this causes is caught and only logged below.
                                     ObjComm.objhelper.GetT_terminate(TD_8_3_5_2_2, startcmd, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
-                                var EPTmessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.VID_Pkt, MsgCategory.ID_Category, 0, startcmd.iMsgInd);
+                                else
+                                {
+                                    TD_8_3_5_2_2.UpdateTestDesc("Could not find CFG packet after XID packet, unable to measure T_terminate");
+                                    TD_8_3_5_2_2.UpdateTestResult(TestResult.ValidationFail);
+                                }
+                                var EPTmessage = startcmd == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.VID_Pkt, MsgCategory.ID_Category, 0, startcmd.iMsgInd);
                                 // If no earlier VID packet exists the lifted comparison is false
                                 // and the one-minute check is skipped.
-                                if ((startcmd.dStartTime - EPTmessage?.dStartTime) > 60)
+                                if ((startcmd?.dStartTime - EPTmessage?.dStartTime) > 60)
                                 {
                                     TD_8_3_5_2_2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                     TD_8_3_5_2_2.UpdateTestResult(TestResult.ValidationFail);
