@@ -283,18 +283,23 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     m_ObjComm.objhelper.GetT_terminatefromCoilVtg(testresult2, coilVoltageMsg, Illegal_pkt, m_ObjComm.m_MeasurementObj);
                                 }
-                                else
+                                else if (removalPacket != null)
                                 {
                                     m_ObjComm.objhelper.GetT_terminate(testresult2, removalPacket, Illegal_pkt, m_ObjComm.m_MeasurementObj);
+                                }
+                                else
+                                {
+                                    testresult2.UpdateTestDesc("Could not find power removal packet after ID packet, unable to measure T_terminate");
+                                    testresult2.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 }
 
                                 // The one-minute check is measured from the last CFG packet before
                                 // the removal, not from the last ID packet.
-                                QIMsg prevCfgPacket = m_ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Tester_Msg, 0, removalPacket.iMsgInd);
+                                QIMsg prevCfgPacket = removalPacket == null ? null : m_ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Tester_Msg, 0, removalPacket.iMsgInd);
                                 // The lifted subtraction yields null when no earlier CFG packet
                                 // exists, so the comparison is false and the result is left
                                 // unchanged.
-                                if (removalPacket.dStartTime - prevCfgPacket?.dStartTime > 60)
+                                if (removalPacket?.dStartTime - prevCfgPacket?.dStartTime > 60)
                                 {
                                     testresult2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                     testresult2.UpdateTestResult(TestResult.INCONCLUSIVE);
