@@ -180,17 +180,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(QiTest_Tterminate, FWMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
-                            else
+                            else if (Temp != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(QiTest_Tterminate, Temp, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
+                            else
+                            {
+                                QiTest_Tterminate.UpdateTestDesc("Could not find BSUT_ID packet after ADT/7e packet, unable to measure T_terminate");
+                                QiTest_Tterminate.UpdateTestResult(TestResult.NA);
+                            }
 
-                            // Temp is dereferenced here and below, so a missing BSUT_ID after the
-                            // packet throws and ends validation in the catch block.
-                            QIMsg ref_q = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PWR_CTRL_81, MsgCategory.REQUEST, Temp.iMsgInd);
+                            // With no BSUT_ID after the packet, Temp is null and this check is
+                            // skipped.
+                            QIMsg ref_q = Temp == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PWR_CTRL_81, MsgCategory.REQUEST, Temp.iMsgInd);
                             // If ref_q is null the difference is null, and the comparison below is
                             // then false, so the NA override is skipped.
-                            double? dTimeDiff = Temp.dStartTime - (ref_q?.dStartTime);
+                            double? dTimeDiff = Temp?.dStartTime - (ref_q?.dStartTime);
                             // A gap over 60 between the preceding power control request and
                             // re-detection overrides the measured T_terminate with NA.
                             if (dTimeDiff > 60)
