@@ -164,15 +164,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(QiTest_Tterminate, FWMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
-                            else
+                            else if (Temp != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(QiTest_Tterminate, Temp, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
+                            else
+                            {
+                                QiTest_Tterminate.UpdateTestDesc("Could not find BSUT_ID packet after ADT/7o packet, unable to measure T_terminate");
+                                QiTest_Tterminate.UpdateTestResult(TestResult.NA);
+                            }
 
-                            QIMsg ref_q = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PWR_CTRL_81, MsgCategory.REQUEST, Temp.iMsgInd);
+                            QIMsg ref_q = Temp == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PWR_CTRL_81, MsgCategory.REQUEST, Temp.iMsgInd);
                             // A null ref_q makes this null, and the over-60 override is then
                             // skipped.
-                            double? dTimeDiff = Temp.dStartTime - (ref_q?.dStartTime);
+                            double? dTimeDiff = Temp?.dStartTime - (ref_q?.dStartTime);
                             // A gap over 60 after the power control request turns the T_terminate
                             // result into NA.
                             if (dTimeDiff > 60)
