@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                                                                         qIPhase_Power_Transfer.index);
                         // Series of QIMsg s received from the Ping Phase (or from the start of the
                         // capture if there is none) up to the RP/0 packet
-                        List<QIMsg> qIMsgs_Ping = qIvalidationhelper.qIMsgs.FindAll(x => (qIPhase_Ping == null || x.dStartTick >= qIPhase_Ping.qIMsgs.First().dStartTime) && x.dStartTime <= qIMsg_RP.dStartTime);
+                        List<QIMsg> qIMsgs_Ping = qIvalidationhelper.qIMsgs.FindAll(x => (qIPhase_Ping == null || x.dStartTime >= qIPhase_Ping.qIMsgs.First().dStartTime) && x.dStartTime <= qIMsg_RP.dStartTime);
                         // The time is formatted with at most two decimals, for example 12.3456 is
                         // shown as 12.35.
                         qitest_ExpECho_ChS_3_RP_0.UpdateTestDesc("Tester sent RP/0 packet at " + qIMsg_RP.dStartTime.ToString("0.##"));
