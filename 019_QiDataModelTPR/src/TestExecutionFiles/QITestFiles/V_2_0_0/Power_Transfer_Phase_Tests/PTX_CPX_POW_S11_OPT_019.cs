@@ -97,9 +97,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         // Finds the ping phase before power transfer, so CHS packets are counted
                         // from the ping up to RP/0.
                         QIPhaseControl qIPhase_Ping = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, qiPhase_PT.index);
-                        // Filters on dStartTick for the start bound and on dStartTime for the end
-                        // bound.
-                        var qiPhasePkts = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTick >= qIPhase_Ping.qIMsgs.First().dStartTime && x.dStartTime <= qIMsg_RP.dStartTime);
+                        // Both bounds are start times.
+                        var qiPhasePkts = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime >= qIPhase_Ping.qIMsgs.First().dStartTime && x.dStartTime <= qIMsg_RP.dStartTime);
 
                         qiResult_RP_0.UpdateTestDesc("Tester sent RP/0 packet at " + qIMsg_RP.dStartTime.ToString("0.##"), -1);
                         qITest.AddTest(qiResult_RP_0);
