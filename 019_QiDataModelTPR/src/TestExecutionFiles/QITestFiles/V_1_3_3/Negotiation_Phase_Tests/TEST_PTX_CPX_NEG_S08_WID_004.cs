@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // The command is started before the user prompts. The coil swap and the
                     // centring then happen while the tester waits for the transmitter's messages.
                     ObjComm.StartTestCase_V_1_3((int)QI_Protocol_Default_Commands.P_1_3p4p5_Generic_Test.P_1_3p4p5_Start_Waiting_FSK_Wait_and_Accept_SRQ, CoilType.SPPCOIL, SectionID.PTX_CPX_NEG8_WPID_Tests, false, true, sequence);
-                    ObjComm.Pol_UserInteractions(TestAction.WaitForNewCoil, CoilType.L42MM);
+                    ObjComm.Pol_UserInteractions(TestAction.WaitForNewCoil, CoilType.SPPCOIL);
                     ObjComm.Pol_UserInteractions(TestAction.WaitForCoilCentered, CoilType.SPPCOIL);
                     // This waits for valid messages using the status list from AddStatusMsgs. The
                     // capture is taken only after this wait returns.
