@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // The command starts before the coil prompts, so capture covers the swap and
                 // centring.
                 ObjComm.StartTestCase_V_1_3((int)QI_Protocol_Default_Commands.P_1_3p4p5_Generic_Test.P_1_3p4p5_Start_Gen_Waiting_PwrTx_ID, CoilType.SPPCOIL, SectionID.PTX_CPX_NEG8_WPID_Tests, false, true, sequence);
-                ObjComm.Pol_UserInteractions(TestAction.WaitForNewCoil, CoilType.L42MM);
+                ObjComm.Pol_UserInteractions(TestAction.WaitForNewCoil, CoilType.SPPCOIL);
                 ObjComm.Pol_UserInteractions(TestAction.WaitForCoilCentered, CoilType.SPPCOIL);
                 // Messages are read only after this wait on the AddStatusMsgs list returns.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
