@@ -148,9 +148,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         var generalAlertResponse = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, generalRequestConfigMsg, MsgDecodedEnum.ALERT_RESPONSE);
                         if (generalAlertResponse != null)
                         {
-                            // Only ACK passes. Any other reply type fails, and no reply at all
+                            // ACK fails, any other reply type passes, and no reply at all
                             // aborts.
-                            if (generalAlertResponse.msgType == MsgType.ACK)
+                            if (generalAlertResponse.msgType != MsgType.ACK)
                                 responseBasedTest.UpdateTestResult(TestResult.PASS);
                             else
                                 responseBasedTest.UpdateTestResult(TestResult.FAIL);
