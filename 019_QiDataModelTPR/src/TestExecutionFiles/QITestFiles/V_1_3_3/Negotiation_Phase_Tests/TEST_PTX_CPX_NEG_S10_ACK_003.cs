@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // passes 37 and differs only in the expected parameters checked during validation.
                 ObjComm.StartTestCase_V_1_3(36, CoilType.ListeningCoil, AppFrameWork.SectionID.E_1_3_14_POL_PTx_Pulse, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
 
-                ObjComm.Pol_UserInteractions(TestAction.TRANSMITTER_STARTED, CoilType.TransmittingCoil- 1, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.TRANSMITTER_STARTED, CoilType.TransmittingCoil, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.TESTER_STARTED, CoilType.ListeningCoil, true, true);
                 // Waits for the status message built by AddStatusMsgs, with 10 and 180 passed as
                 // the wait bounds, before the captured messages are collected.
