@@ -160,9 +160,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             catch (Exception ex)
             {
-                // An exception is logged only; subtests added before the throw remain and the
-                // method still returns false.
+                // An exception is logged and fails the result; subtests added before the throw
+                // remain and the method still returns false.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc("Validation could not be completed, verify the setup and rerun");
             }
             return status;
         }
