@@ -173,9 +173,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             catch (Exception ex)
             {
-                // Any exception ends validation with the subtests added so far and is only logged,
-                // so the case result may stay incomplete.
+                // Any exception ends validation with the subtests added so far, is logged and
+                // fails the result.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> " + nameof(ValidateTest) + "()" + ex);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc("Validation could not be completed, verify the setup and rerun");
             }
             return retVal;
         }
