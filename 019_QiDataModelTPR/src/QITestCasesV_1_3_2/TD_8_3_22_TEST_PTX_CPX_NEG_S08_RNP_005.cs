@@ -194,6 +194,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc("Validation could not be completed, verify the setup and rerun");
             }
             return isvalidated;
         }
