@@ -146,8 +146,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                 if (SdfPTMCVal != "")
                                 {
                                     // Hex parse after removing "0x": for example "0x1A" gives 26.
-                                    // Text that is not hex throws, and the exception is only
-                                    // logged by the catch below.
+                                    // Text that is not hex throws, and the catch below adds a
+                                    // failed response result.
                                     Int32 decimalNum = Convert.ToInt32(SdfPTMCVal.Replace("0x", ""), 16);
                                     if (decimalNum == PTMC.ParamValue)
                                     {
@@ -206,6 +206,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                QITestResult OBSGRQ_idError = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of GRQ/id packet", 5);
+                OBSGRQ_idError.UpdateTestResult(TestResult.FAIL);
+                OBSGRQ_idError.UpdateTestDesc("Could not validate the response of GRQ/id packet, Verify the setup and self declaration form and rerun");
+                qITest.AddTest(OBSGRQ_idError, true);
             }
             return PTX_AddAnalysis;
         }
