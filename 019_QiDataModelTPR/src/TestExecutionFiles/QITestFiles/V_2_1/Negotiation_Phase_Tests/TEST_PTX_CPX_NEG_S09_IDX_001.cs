@@ -64,8 +64,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
             return result;
         }
         /// <summary>
-        /// Adds numbered subtests to qITest; any exception is only logged, so the subtests added
-        /// before the throw stay in the report and the rest are missing.
+        /// Adds numbered subtests to qITest; any exception is logged and a failed response result
+        /// is added, and the subtests added before the throw stay in the report.
         /// </summary>
         public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
         {
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                                 {
                                     // The "0x" prefix is removed and the rest parsed as base 16,
                                     // so "0x1A2B" becomes 6699. Text that is not hex throws here
-                                    // and goes to the catch.
+                                    // and goes to the catch, which adds a failed response result.
                                     int ptmcValue = Convert.ToInt32((ptmchex.Replace("0x", "")), 16);
                                     if (ptmcValue == qIMsgElement.ParamValue)
                                     {
@@ -200,6 +200,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, testCase.TestId + " --> ValidateTest()" + ex.ToString());
+                QITestResult PTidDataError = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of GRQ/id packet", 5);
+                PTidDataError.UpdateTestResult(TestResult.FAIL);
+                PTidDataError.UpdateTestDesc("Could not validate the response of GRQ/id packet, Verify the setup and self declaration form and rerun");
+                qITest.AddTest(PTidDataError);
 
             }
 
