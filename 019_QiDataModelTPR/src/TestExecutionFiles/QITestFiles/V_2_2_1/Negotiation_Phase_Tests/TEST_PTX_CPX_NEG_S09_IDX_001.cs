@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
                                 element = ObjComm.objhelper.GetQIdecodedElement(packetresponse.iMsgElements, MsgDecodedEnum.ID_PTMC);
                                 // A missing form entry is read as null and so passes the
                                 // empty-string test, and the hex parse below then throws into the
-                                // catch, leaving Test5 out of the report.
+                                // catch, which reports Test5 as failed.
                                 var esdfValue = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.PTx_Manufacturer_Code, null);
                                 if (esdfValue != "")
                                 {
@@ -208,9 +208,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
             }
             catch (Exception exc)
             {
-                // Exceptions are only logged, so a throw part-way leaves just the sub-results
-                // added before it.
+                // Exceptions are logged and add a failed response result after the sub-results
+                // added before the throw.
                 FWAppObj.FWHost.WriteToDebugLogger((DebugModeType)(0), $"{testCase.TestId} --> ValidateTest()" + exc);
+                var Test5Error = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Response of GRQ/id packet", 5);
+                Test5Error.UpdateTestResult(TestResult.FAIL);
+                Test5Error.UpdateTestDesc("Could not validate the response of GRQ/id packet, Verify the setup and self declaration form and rerun");
+                qITest.AddTest(Test5Error);
             }
             return status;
         }
