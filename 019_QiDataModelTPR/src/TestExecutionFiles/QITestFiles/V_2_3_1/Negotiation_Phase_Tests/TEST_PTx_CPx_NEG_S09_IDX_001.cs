@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                                 // The manufacturer code expected from the self-declaration form is
                                 // stored as a hex string, e.g. "0x1A" becomes 26 after stripping
                                 // "0x"; a value that is not valid hex throws and is caught by the
-                                // outer handler, leaving the sub-test unadded.
+                                // outer handler, which adds the sub-test as failed.
                                 string RxPTMCValue = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.PTMC);
 
                                 // An empty form field means nothing to compare against, so the
@@ -201,9 +201,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
             }
             catch (Exception ex)
             {
-                // Exceptions are only logged; any sub-test not yet added to qITest is silently
-                // left out of the report.
+                // Exceptions are logged and add a failed response result; sub-tests added
+                // before the throw stay in the report.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.TRACE, testCase.TestId + " --> ValidateTest()" + ex);
+                QITestResult L4_4_TestError = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of GRQ/id packet", 5);
+                L4_4_TestError.UpdateTestResult(TestResult.FAIL);
+                L4_4_TestError.UpdateTestDesc("Could not validate the response of GRQ/id packet, Verify the setup and self declaration form and rerun", -1);
+                qITest.AddTest(L4_4_TestError, true);
             }
             return Result;
         }
