@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // prefix. The prefix is stripped and the rest is parsed in base
                                 // 16, so "0x1A" becomes 26 and is compared with the decoded PTMC
                                 // field. A string that is not valid hex throws, and the catch
-                                // below logs it.
+                                // below logs it and adds a failed response result.
                                 int PTMC = Convert.ToInt32(LordeLix.QIHelper.objgetCap.manufacturerCode.Replace("0x", ""), 16);
                                 if (PTMC == qiElement.ParamValue)
                                 {
@@ -198,7 +198,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
 
             }
-            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.HOST_MODE, testCase.TestId + " --> ValidateTest()" + ex); }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.HOST_MODE, testCase.TestId + " --> ValidateTest()" + ex);
+                QITestResult qITest_4Error = new QITestResult("TD_8_3_31 : Verify Response of GRQ/id packet", 5);
+                qITest_4Error.UpdateTestResult(TestResult.FAIL);
+                qITest_4Error.UpdateTestDesc("Could not validate the response of GRQ/id packet, Verify the setup and self declaration form and rerun", -1);
+                qITest.AddTest(qITest_4Error);
+            }
             return retValue;
         }
         /// <summary>
