@@ -171,13 +171,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
 
                                 // More than one ulist entry overrides the RP/0 verdict set just
-                                // above.
+                                // above; a pass does not replace an RP value other than 0.
                                 if (ulist.Count > 1)
                                 {
                                     wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.TEST_CANT_COMPLETE);
                                     wPT_RP_0_CE_ADC.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADC");
                                 }
-                                else
+                                else if (wPT_RP_0_CE_ADC.TestResult != TestResult.TEST_CANT_COMPLETE)
                                 {
                                     wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.PASS);
                                     wPT_RP_0_CE_ADC.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC at " + StaticHelpers.FormatTime(sequenceOfPackets.First().dStartTime, Units.mS));
