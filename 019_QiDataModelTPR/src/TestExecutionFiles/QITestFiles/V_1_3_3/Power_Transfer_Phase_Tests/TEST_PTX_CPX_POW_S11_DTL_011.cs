@@ -122,11 +122,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     { qITest_Sequence.UpdateTestResult(TestResult.NA); qITest_Sequence.UpdateTestDesc($"Tester sent RP/{dio.DecodedVal} in the sequence, at {src.First().dStartTime.FormatTime(Units.SECONDS)}"); }
                             }
 
-                            // This check runs after the RP check and overwrites its result, so the
-                            // final sequence result depends on subResult alone.
+                            // This check runs after the RP check; a pass does not replace the
+                            // not-applicable result of an RP value other than 0.
                             if (subResult.Count > 1)
                                 { qITest_Sequence.UpdateTestResult(TestResult.NA); qITest_Sequence.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2e"); }
-                            else
+                            else if (qITest_Sequence.TestResult != TestResult.NA)
                             {
                                 qITest_Sequence.UpdateTestResult(TestResult.PASS);
                                 qITest_Sequence.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/2e at {src.First().dStartTime.FormatTime(Units.SECONDS)}");
