@@ -115,11 +115,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     { qITest_Sequence.UpdateTestResult(TestResult.NA); qITest_Sequence.UpdateTestDesc($"Tester sent RP/{dio.DecodedVal} in the sequence, at {src.First().dStartTime.FormatTime(Units.SECONDS)}"); }
                             }
 
-                            // Runs after the RP check and overwrites its result, so subResult
-                            // decides the final sequence outcome.
+                            // Runs after the RP check; a pass does not replace the
+                            // not-applicable result of an RP value other than 0.
                             if (subResult.Count > 1)
                                 { qITest_Sequence.UpdateTestResult(TestResult.NA); qITest_Sequence.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2o"); }
-                            else
+                            else if (qITest_Sequence.TestResult != TestResult.NA)
                             {
                                 qITest_Sequence.UpdateTestResult(TestResult.PASS);
                                 qITest_Sequence.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/2o at {src.First().dStartTime.FormatTime(Units.SECONDS)}");
