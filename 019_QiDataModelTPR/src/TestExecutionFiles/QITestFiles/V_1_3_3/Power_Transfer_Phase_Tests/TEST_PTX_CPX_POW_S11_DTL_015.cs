@@ -141,8 +141,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
 
                                         // An RP/0 header with a non-zero complete-receipt value is
-                                        // reported as Incomplete. The result can then be
-                                        // overwritten by the extra-message check below.
+                                        // reported as Incomplete, and the extra-message check
+                                        // below keeps that.
                                         if (qiElement.ParamValue == 0)
                                         {
                                             qITest3.UpdateTestResult(TestResult.TR_PASS);
@@ -158,14 +158,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
 
                                     // A single extra message inside the sequence is tolerated; two
-                                    // or more mark the sequence as not sent. This result replaces
-                                    // the one set from the RP/0 check.
+                                    // or more mark the sequence as not sent. A pass here does not
+                                    // replace an Incomplete from the RP/0 check.
                                     if (lstextramsgs.Count > 1)
                                     {
                                         qITest3.UpdateTestResult(TestResult.TR_INCOMPLETE);
                                         qITest3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4e");
                                     }
-                                    else
+                                    else if (qITest3.TestResult != TestResult.TR_INCOMPLETE)
                                     {
                                         {
                                             qITest3.UpdateTestResult(TestResult.TR_PASS);
