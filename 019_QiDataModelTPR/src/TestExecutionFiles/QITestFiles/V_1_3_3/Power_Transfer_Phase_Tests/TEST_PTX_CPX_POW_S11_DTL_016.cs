@@ -141,14 +141,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
 
                                     // Up to one extra message between the expected ones is
-                                    // accepted. This outcome overrides the RP/0 receipt check
-                                    // above.
+                                    // accepted. A pass here does not replace an Incomplete from
+                                    // the RP/0 receipt check above.
                                     if (lstextramsgs.Count > 1)
                                     {
                                         qITest3.UpdateTestResult(TestResult.TR_INCOMPLETE);
                                         qITest3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4o");
                                     }
-                                    else
+                                    else if (qITest3.TestResult != TestResult.TR_INCOMPLETE)
                                     {
                                         
                                         qITest3.UpdateTestResult(TestResult.TR_PASS);
