@@ -169,16 +169,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                     
                                 }
-                                // Runs after the RP check and overwrites its result. More than one
-                                // missing packet type gives INVALID, otherwise PASS, even when the
-                                // RP grade was INVALID.
+                                // Runs after the RP check. More than one missing packet type gives
+                                // INVALID, otherwise PASS unless the RP grade was INVALID.
                                 if (checkMissingPkts.Count > 1)
                                 {
                                     qITestSub3.UpdateTestResult(TestResult.Invalid);
                                     qITestSub3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/5o", -1);
                                 }
 
-                                else
+                                else if (qITestSub3.TestResult != TestResult.Invalid)
                                 {
                                     qITestSub3.UpdateTestResult(TestResult.PASS);
                                     qITestSub3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/5o at " +                                                                       
