@@ -109,8 +109,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (series[0].msgType == MsgType.MSG_DECODED_DHCP_S_VIOCONFIG)
                                 {
                                     var element = ObjComm.objhelper.GetQIdecodedElement(series[0].iMsgElements, (MsgDecodedEnum)(int)MsgDecodedEnum.MsgDecodedDhcpState);
-                                    // A non-zero RP value gives Incomplete, but the outSeq0 check
-                                    // below always overwrites this result.
+                                    // A non-zero RP value gives Incomplete, which the outSeq0
+                                    // check below keeps.
                                     if (element.ParamValue == (int)RP_values.ZERO_RP)
                                     {
                                         QITestSequence.UpdateTestResult(TestResult.PASS);
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     QITestSequence.UpdateTestResult(TestResult.INCOMPLETE);
                                     QITestSequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                 }
-                                else
+                                else if (QITestSequence.TestResult != TestResult.INCOMPLETE)
                                 {
                                     QITestSequence.UpdateTestResult(TestResult.PASS);
                                     QITestSequence.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(series.First().dStartTime, Units.MILLI));
