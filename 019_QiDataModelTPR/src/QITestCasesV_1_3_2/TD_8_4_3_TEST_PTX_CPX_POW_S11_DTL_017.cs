@@ -170,16 +170,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                 }
 
-                                // Any non-zero command code outcome is overwritten here, because
-                                // this check always sets the result and the description again.
-                                // More than one entry in pktSeqObserved counts as a broken
-                                // sequence.
+                                // A pass here does not replace the inconclusive result of a
+                                // non-zero command code. More than one entry in pktSeqObserved
+                                // counts as a broken sequence.
                                 if (pktSeqObserved.Count > 1)
                                 {
                                     subQiTest_InsertedPktSeq.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     subQiTest_InsertedPktSeq.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/5e");
                                 }
-                                else
+                                else if (subQiTest_InsertedPktSeq.TestResult != TestResult.INCONCLUSIVE)
                                 {
                                     subQiTest_InsertedPktSeq.UpdateTestResult(TestResult.PASS);
                                     subQiTest_InsertedPktSeq.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/5e at " + StaticHelpers.FormatTime(observed.First().dStartTime, Units.MILLI));
