@@ -160,14 +160,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                 }
 
-                                // Always resets the result and the description, so it supersedes
-                                // the RP command code check above.
+                                // A pass here does not replace the inconclusive result of the RP
+                                // command code check above.
                                 if (pktSeqObserved.Count > 1)
                                 {
                                     subQiTest_InsertedPktSeq.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     subQiTest_InsertedPktSeq.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/5o");
                                 }
-                                else
+                                else if (subQiTest_InsertedPktSeq.TestResult != TestResult.INCONCLUSIVE)
                                 {
                                     subQiTest_InsertedPktSeq.UpdateTestResult(TestResult.PASS);
                                     subQiTest_InsertedPktSeq.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/5o at " + StaticHelpers.FormatTime(observed.First().dStartTime, Units.MILLI));
