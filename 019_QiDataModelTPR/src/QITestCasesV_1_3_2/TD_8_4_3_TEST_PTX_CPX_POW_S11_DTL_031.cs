@@ -208,15 +208,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                 }
 
-                                // This check runs after the RP check and overwrites its result.
-                                // More than one missing type gives not completed; none or one
-                                // missing gives passed.
+                                // This check runs after the RP check. More than one missing type
+                                // gives not completed; none or one missing gives passed unless
+                                // the RP value was not 0.
                                 if (missingmsgs.Count > 1)
                                 {
                                     qITestResult2.UpdateTestResult(TestResult.TestCase_Not_Completed);
                                     qITestResult2.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                 }
-                                else
+                                else if (qITestResult2.TestResult != TestResult.TestCase_Not_Completed)
                                 {
                                     qITestResult2.UpdateTestResult(TestResult.PASS);
                                     qITestResult2.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + seqmessages.First().dStartTime.FormatTime(Units.MILLI));
