@@ -111,8 +111,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 {
                     QIMsg Qinegsend = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Start_DC_Load_Mod_Pkt, MsgCategory.REQ_MSG, 0, qiprop.iMsgInd);
                     // Only a packet directly after a load-modulation request with wait value 2 is
-                    // treated as the injected one.
-                    if(Qinegsend.msgType == MsgType.Start_DC_Load_Mod_Pkt)
+                    // treated as the injected one; a packet with no such request before it is skipped.
+                    if(Qinegsend?.msgType == MsgType.Start_DC_Load_Mod_Pkt)
                     {
                         QIMsgElement DC_Load_Mod_Pkt = ObjComm.objhelper.GetQIdecodedElement(Qinegsend.iMsgElements, MsgDecodedEnum.doubleDc_Load_Mod_Wait_T);
                         if (DC_Load_Mod_Pkt?.DecodedVal == 2)
