@@ -421,6 +421,22 @@ namespace Tests.WebApp
         }
 
         /// <summary>
+        /// Validates the packets through a newer-framework test (TCExecutionAbstract), the test set
+        /// up as QI_TestExecutionEngine sets it up and its capture holding the given packets.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static TestCaseDetails ValidateNewerTest(string className, List<iMsg> packets, string ctsVersion = "V_1_3_3")
+        {
+            var testcase = (global::QiDataModelTPR.TestExecutionFiles.TCExecutionAbstract)Activator.CreateInstance(typeof(QI_TesterCommCfg).Assembly.GetType(className));
+            TestCaseDetails test = CatalogueTest(testcase.GetType().Name, ctsVersion, (QIAppMode)Enum.Parse(typeof(QIAppMode), ctsVersion));
+            testcase.ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            testcase.testCase = test;
+            testcase.qIvalidationhelpers.Add(new QIvalidationhelper(packets, default(ComplianceSubtestEnum), CoilType.Primary_Cell_PTx));
+            testcase.ValidateTest();
+            return test;
+        }
+
+        /// <summary>
         /// A firmware debug-assertion record of the DMA0 stream: selector 00 00 00 01, an 8-byte
         /// time stamp, the low word and the high word (payload type 1 = test status in bits 7-4),
         /// then the word count, the end-of-packet byte and the twelve 0xFF code word.

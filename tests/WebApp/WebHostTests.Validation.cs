@@ -317,6 +317,93 @@ namespace Tests.WebApp
             Assert.Equal("No response is generated for WPID/hi packet", wpidResponses.TestDesc);
         }
 
+        /// <summary>
+        /// A base that removes power in time after an illegal packet passes: T_terminate runs from
+        /// the packet to the detach, not to an attach after it.
+        /// </summary>
+        [Fact]
+        public void PowerRemovedInTimeAfterAnIllegalPacketPasses()
+        {
+            TestCaseDetails adt = null;
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                // ADT/2o in the negotiation phase, the detach 20 ms after its end; no coil-voltage
+                // assertion.
+                adt = ValidateNewerTest("QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests.TEST_PTX_CPX_CFG_S04_ILL_015", new List<iMsg>
+                {
+                    InPhase(Packet(MsgType.Auxiliary_Data_Transport_2_Odd, 1.000, 1.010), Phase_Type.Negotiation_phase),
+                    InPhase(Packet(MsgType.DETACH, 1.030, 1.040), Phase_Type.Inactive_Legacy_State_),
+                });
+            });
+
+            QITestResult tTerminate = adt.TestResultObject.TestList.Last();
+            Assert.EndsWith(" : Measure T_terminate", tTerminate.TestName);
+            Assert.Equal(TestResult.PASS, tTerminate.TestResult);
+            Assert.StartsWith("Measured t_terminate is 20 ", tTerminate.TestDesc);
+            Assert.Equal(TestResult.PASS, adt.TestResultObject.TestResult);
+        }
+
+        /// <summary>
+        /// With no hold packet after the last illegal packet, the sub-results after it are still
+        /// reported, not lost with an exception: T_terminate (not measurable) and the SRQ/GP check.
+        /// </summary>
+        [Fact]
+        public void SubResultsAfterTheLastIllegalPacketAreReported()
+        {
+            TestCaseDetails adc = null;
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                // Two ADC packets in the negotiation phase, then a power transfer phase that holds
+                // a control error and no hold packet.
+                adc = ValidateNewerTest("QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S07_ILL_008", new List<iMsg>
+                {
+                    InPhase(Packet(MsgType.MsgAuxiliaryControl, 1.000, 1.010), Phase_Type.PTx_to_PRx_Negotiation),
+                    InPhase(Packet(MsgType.MsgAuxiliaryControl, 1.050, 1.060), Phase_Type.PTx_to_PRx_Negotiation),
+                    InPhase(Packet(MsgType.Control_Error, 1.200, 1.210), Phase_Type.PTx_Power_Transfer),
+                });
+            });
+
+            QITestResult tTerminate = adc.TestResultObject.TestList.Find(t => t.TestName.EndsWith(" : Measure T_terminate"));
+            Assert.Equal(TestResult.FailedManual, tTerminate?.TestResult);
+            Assert.Equal("Could not find hold packet after ADC packet, unable to measure T_terminate", tTerminate.TestDesc);
+            Assert.Equal(TestResult.PASS, adc.TestResultObject.TestList.Find(t => t.TestName.EndsWith(" : Verify SRQ/GP packet"))?.TestResult);
+        }
+
+        /// <summary>
+        /// A bad answer that used to end validation early, or not be looked at, is not passed: a
+        /// NAK to the GRQ/id packet, an invalid signature in the second Challenge Auth response.
+        /// </summary>
+        [Fact]
+        public void ABadAnswerIsNotMaskedAsAPass()
+        {
+            TestCaseDetails id = null, signature = null;
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                // GRQ/id in the identification phase, answered by a NAK.
+                Phase_Type idn = Phase_Type.QPP_Identification;
+                id = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_3_31_TEST_PTX_CPX_NEG_S09_IDX_001", new List<iMsg>
+                {
+                    InPhase(Packet(MsgType.MSG_DATA, 1.000, 1.010, MsgDecodedEnum._GRQ_cap, 48), idn),
+                    InPhase(Packet(MsgType.NAK, 1.020, 1.025), idn, MsgCategory.Response),
+                });
+
+                // The power transfer phase, then two Challenge Auth responses, the second signature
+                // invalid.
+                List<iMsg> packets = new List<iMsg> { InPhase(Packet(MsgType.Control_Error, 1.000, 1.010), Phase_Type.Power_transfer_Phase) };
+                packets.AddRange(new[] { Auth_Status.OKPASS, Auth_Status.Fail }.Select((status, i) => (iMsg)new AssersionMsg
+                    { msgCategory = MsgCategory.FW_Assertion, AuthPktType = Auth_Pkt_Type.ChallengeRes, AuthStat = status, dStartTime = 2.0 + i, dStopTime = 2.1 + i }));
+                signature = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_9_2_7_TEST_PTX_APX_CHA_NDS_001", packets);
+            });
+
+            QITestResult response = id.TestResultObject.TestList.Last();
+            Assert.Equal("TD_8_3_31 : Verify Response of GRQ/id packet", response.TestName);
+            Assert.Equal(TestResult.FAIL, response.TestResult);
+            Assert.Equal(TestResult.FAIL, id.TestResultObject.TestResult);
+            QITestResult signatures = signature.TestResultObject.TestList.Find(t => t.TestName == "TD 9_2_7 : Validate Signature in Challenge Auth Responses");
+            Assert.Equal(TestResult.FAIL, signatures?.TestResult);
+            Assert.Contains("Challenge Auth response 2 is not valid", signatures.TestDesc);
+        }
+
         /// <summary>The packet in the given phase, of the given category.</summary>
         private static QIMsg InPhase(QIMsg packet, Phase_Type phase, MsgCategory category = MsgCategory.RPP)
         {
