@@ -147,8 +147,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // Looks back from the index of the CFG/String message for the
                                 // previous packet of any type. Its start time is the reference
                                 // point the one-minute gap is measured from.
-                                QIMsg Finaltterminate = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AllPckts, MsgCategory.Pckt, 0, MsgChkPresence.iMsgInd);
-                                double TterminateTime = MsgChkPresence.dStartTime;
+                                QIMsg Finaltterminate = MsgChkPresence == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AllPckts, MsgCategory.Pckt, 0, MsgChkPresence.iMsgInd);
+                                double? TterminateTime = MsgChkPresence?.dStartTime;
                                 double? InpowerlossTime = Finaltterminate?.dStartTime;
                                 // Nullable arithmetic: with no earlier packet found,
                                 // InpowerlossTime is null, MaxRespTime is null, and the comparison
@@ -327,8 +327,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterm, FwAssertionMsg, Illegal_pkt, testCase.m_MeasurementObj);
                                 else
                                     ObjComm.objhelper.GetT_terminate(Tterm, MsgChkPresence, Illegal_pkt, testCase.m_MeasurementObj);
-                                QIMsg Finaltterminate = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AllPckts, MsgCategory.Pckt, 0, MsgChkPresence.iMsgInd);
-                                double TterminateTime = MsgChkPresence.dStartTime;
+                                QIMsg Finaltterminate = MsgChkPresence == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AllPckts, MsgCategory.Pckt, 0, MsgChkPresence.iMsgInd);
+                                double? TterminateTime = MsgChkPresence?.dStartTime;
                                 double? InpowerlossTime = Finaltterminate?.dStartTime;
                                 // A null InpowerlossTime makes this null and skips the limit
                                 // check. Example: 70.5 s minus 5.5 s is 65 s, which fails.
@@ -497,8 +497,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                     ObjComm.objhelper.GetT_terminate(Tterm, MsgChkPresence, Illegal_pkt, testCase.m_MeasurementObj);
 
-                                QIMsg Finaltterminate = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AllPckts, MsgCategory.Pckt, 0, MsgChkPresence.iMsgInd);
-                                double TterminateTime = MsgChkPresence.dStartTime;
+                                QIMsg Finaltterminate = MsgChkPresence == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AllPckts, MsgCategory.Pckt, 0, MsgChkPresence.iMsgInd);
+                                double? TterminateTime = MsgChkPresence?.dStartTime;
                                 double? InpowerlossTime = Finaltterminate?.dStartTime;
                                 // A null InpowerlossTime makes this null and skips the limit
                                 // check. Example: 80 s minus 15 s is 65 s, which is over the 60 s
