@@ -139,8 +139,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 // Searches backward from the CFG message for the most recent
                                 // digital-ping switch, which marks the detach.
-                                QIMsg Detach = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,false, MsgType.Switch_to_Digital_Ping, MsgCategory.QIStateEvent, 0, Legacy_CFG_FWImgInst.iMsgInd);
-                                double CFG_time = Legacy_CFG_FWImgInst.dStartTime;
+                                QIMsg Detach = Legacy_CFG_FWImgInst == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,false, MsgType.Switch_to_Digital_Ping, MsgCategory.QIStateEvent, 0, Legacy_CFG_FWImgInst.iMsgInd);
+                                double? CFG_time = Legacy_CFG_FWImgInst?.dStartTime;
                                 double? Detach_time = Detach?.dStartTime;
                                 // If Detach is null, the difference is null and the comparison
                                 // below is false, so no detach failure is recorded. Example: CFG
