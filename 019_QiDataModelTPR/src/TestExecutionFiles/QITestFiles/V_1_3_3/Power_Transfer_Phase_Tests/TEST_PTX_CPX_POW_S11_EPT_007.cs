@@ -127,8 +127,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 // The detach point is the latest Switch_to_Digital_Ping before the
                                 // CFG message.
-                                QIMsg Detach = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,false, MsgType.Switch_to_Digital_Ping, MsgCategory.QIStateEvent, 0, Legacy_CFG_FWImgInst.iMsgInd);
-                                double CFG_time = Legacy_CFG_FWImgInst.dStartTime;
+                                QIMsg Detach = Legacy_CFG_FWImgInst == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,false, MsgType.Switch_to_Digital_Ping, MsgCategory.QIStateEvent, 0, Legacy_CFG_FWImgInst.iMsgInd);
+                                double? CFG_time = Legacy_CFG_FWImgInst?.dStartTime;
                                 double? Detach_time = Detach?.dStartTime ;
                                 // A null Detach gives a null difference, and the comparison below
                                 // is false. Example: CFG at 70 and detach at 5 give 65, which
