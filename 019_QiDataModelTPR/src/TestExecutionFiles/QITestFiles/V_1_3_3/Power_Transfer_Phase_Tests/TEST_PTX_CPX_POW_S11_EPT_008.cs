@@ -127,8 +127,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 // Detach is the nearest prior digital-ping switch before the CFG
                                 // message.
-                                QIMsg Detach = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,false, MsgType.Switch_to_Digital_Ping, MsgCategory.QIStateEvent, 0, Legacy_CFG_FWImgInst.iMsgInd);
-                                double CFG_time = Legacy_CFG_FWImgInst.dStartTime;
+                                QIMsg Detach = Legacy_CFG_FWImgInst != null ? ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,false, MsgType.Switch_to_Digital_Ping, MsgCategory.QIStateEvent, 0, Legacy_CFG_FWImgInst.iMsgInd) : null;
+                                double? CFG_time = Legacy_CFG_FWImgInst?.dStartTime;
                                 double? Detach_time = Detach?.dStartTime;
                                 // With Detach null, the lifted comparison is false and nothing
                                 // fails. Example: CFG at 80 and detach at 15 give 65, which is
