@@ -157,12 +157,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     ObjComm.objhelper.GetT_terminate(test2, TerminatinPkt, Illegal_pkt, testCase.m_MeasurementObj); 
                                 
                                 }
-                                QIMsg prevDetachMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, (MsgType)DecodedMsgType.EndSession, MsgCategory.PropReqMsg, 0, TerminatinPkt.iMsgInd);
+                                QIMsg prevDetachMsg = TerminatinPkt == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, (MsgType)DecodedMsgType.EndSession, MsgCategory.PropReqMsg, 0, TerminatinPkt.iMsgInd);
                                 // If no earlier end-session message exists, the null start time
                                 // makes the difference null, so the value is 0 and the one-minute
                                 // check passes. Example: power control at 75.0 and end session at
                                 // 10.0 gives 65, which is over 60, so the result is Invalid.
-                                double dTermination = (TerminatinPkt.dStartTime - prevDetachMsg?.dStartTime) ?? 0;
+                                double dTermination = (TerminatinPkt?.dStartTime - prevDetachMsg?.dStartTime) ?? 0;
                                 if (dTermination > 60)
                                 {
                                     test2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
