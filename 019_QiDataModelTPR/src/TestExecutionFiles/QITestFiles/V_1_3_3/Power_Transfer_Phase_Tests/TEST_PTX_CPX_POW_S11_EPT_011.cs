@@ -148,11 +148,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 {
                                     ObjComm.objhelper.GetT_terminate(test2, TerminatinPkt, Illegal_pkt, testCase.m_MeasurementObj);
                                 }
-                                QIMsg prevDetachMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, (MsgType)DecodedMsgType.EndSession, MsgCategory.PropReqMsg, 0, TerminatinPkt.iMsgInd);
+                                QIMsg prevDetachMsg = TerminatinPkt == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, (MsgType)DecodedMsgType.EndSession, MsgCategory.PropReqMsg, 0, TerminatinPkt.iMsgInd);
                                 // With no prior end-session message the difference is null and
                                 // becomes 0, which passes. For example, 70.5 minus 5.0 equals
                                 // 65.5, which is over 60 and marked Invalid.
-                                double dTermination = (TerminatinPkt.dStartTime - prevDetachMsg?.dStartTime) ?? 0;
+                                double dTermination = (TerminatinPkt?.dStartTime - prevDetachMsg?.dStartTime) ?? 0;
                                 if (dTermination > 60)
                                 {
                                     test2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
