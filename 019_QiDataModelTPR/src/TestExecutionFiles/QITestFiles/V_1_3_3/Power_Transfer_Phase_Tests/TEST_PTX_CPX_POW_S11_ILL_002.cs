@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (Illegal_pkt.dStartTime < (actualCE.dStartTime + 8) && Illegal_pkt.dStartTime > (actualCE.dStartTime + 2))
                                     Verify_PCH_Pkt.UpdateTestResult(TestResult.PassFinal);
                                 else
-                                    Verify_PCH_Pkt.UpdateTestResult(TestResult.FailFinal);
+                                    Verify_PCH_Pkt.UpdateTestResult(TestResult.FAIL);
 
                                 Verify_PCH_Pkt.UpdateTestDesc("Power Control Hold off packet is observed at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI) + " Limits[ " + (actualCE.dStartTime + 2).FormatTime(Units.MILLI) + "~" + (actualCE.dStartTime + 8).FormatTime(Units.MILLI) + " ]");
 
@@ -144,19 +144,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                 }
                                 // From here on, the last collected packet is the reference for the
-                                // value check and for T-terminate. With nothing collected it
-                                // becomes null, and the next dereference throws into the catch.
+                                // value check and for T-terminate. With nothing collected the
+                                // packet found in the negotiation phase stays the reference.
                                 if (consecMsgs.Count > 0)
                                     Illegal_pkt = consecMsgs.Last();
                                 else
-                                    Illegal_pkt = null;
+                                    Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase_2, MsgType.Power_Control_Hold_off, 1);
 
                                 Verify_PCH_Pkt.UpdateTestDesc("Tester sent " + consecMsgs.Count + " consecutive PCH packets.");
 
                                 ObjComm.objhelper.ValidateConsecutivePacketTiming(Verify_PCH_Pkt, consecMsgs); //5 secs
 
-                                // Only the last packet's value is checked. This verdict overwrites
-                                // the window verdict set above.
+                                // Only the last packet's value is checked. A failure set above
+                                // is kept; a matching value does not turn it into a pass.
                                 QIMsgElement decodedele_err = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Power_Control_Hold_Off_DataPacket);
                                 if (decodedele_err.ParamValue == 0x0A)
                                 {
