@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (Illegal_pkt.dStartTime < (actualCE.dStartTime + 8) && Illegal_pkt.dStartTime > (actualCE.dStartTime + 2))
                                     Verify_DR_pkt.UpdateTestResult(TestResult.PassFinal);
                                 else
-                                    Verify_DR_pkt.UpdateTestResult(TestResult.FailFinal);
+                                    Verify_DR_pkt.UpdateTestResult(TestResult.FAIL);
 
                                 Verify_DR_pkt.UpdateTestDesc("General Request packet is observed at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI) + " Limits[ " + (actualCE.dStartTime + 2).FormatTime(Units.MILLI) + "~" + (actualCE.dStartTime + 8).FormatTime(Units.MILLI) + " ]");
 
@@ -133,18 +133,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                 }
                                 // The last collected request becomes the reference for the value
-                                // check and for T-terminate. When none is found it is null, and
-                                // the decode below throws into the catch.
+                                // check and for T-terminate. When none is found the request found
+                                // in the renegotiation phase stays the reference.
                                 if (consecMsgs.Count > 0)
                                     Illegal_pkt = consecMsgs.Last();
                                 else
-                                    Illegal_pkt = null;
+                                    Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase_2, MsgType.SinglePkt_General_Request, 1);
 
                                 Verify_DR_pkt.UpdateTestDesc("Tester sent " + consecMsgs.Count + " consecutive GRQ packets.");
                                 ObjComm.objhelper.ValidateConsecutivePacketTiming(Verify_DR_pkt, consecMsgs); //5 secs
 
-                                // The value is read from the last request's decoded element. The
-                                // result overwrites the window verdict set above.
+                                // The value is read from the last request's decoded element. A
+                                // correct value keeps any failing verdict set above.
                                 QIMsgElement decodedele_err = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.End_of_Charge);
                                 if (decodedele_err.ParamValue == 0x31)
                                 {
