@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(IllegalPacket, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime); //timing details to report
                                 //8s limit from EOP 
                                 if (Illegal_pkt.dStartTime < pt.dStartTime + 8 && Illegal_pkt.dStartTime > pt.dStartTime + 2) IllegalPacket.UpdateTestResult(TestResult.COMPLIANCE);//2s to 8s after the Ping Phase
-                                else IllegalPacket.UpdateTestResult(TestResult.NONCOMPLIANCE);
+                                else IllegalPacket.UpdateTestResult(TestResult.FAIL);
                                 IllegalPacket.UpdateTestDesc("Tester sent Specific Request packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(pt.dStartTime + 2) + "~" + StaticHelpers.FormatTime(pt.dStartTime + 8) + " ]");
 
                                 // Collects the Specific Request packets sent after the EOP up to
@@ -142,13 +142,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if (ipkt.dStartTime > pt.dStartTime && ipkt.msgType == MsgType.Configuration_packet1) break;
                                     else if (ipkt.dStartTime > pt.dStartTime && ipkt.msgType == Illegal_pkt.msgType) Irrepkt.Add(ipkt);
                                 }
-                                // If nothing was collected, Illegal_pkt becomes null. The element
-                                // lookup just below then throws, and the catch block logs the
-                                // exception.
+                                // If nothing was collected, the Specific Request packet found in
+                                // the Interrogation phase stays the reference.
                                 if (Irrepkt.Count > 0)
                                     Illegal_pkt = Irrepkt.Last(); //last pkt reported to Interrogation phase
                                 else
-                                    Illegal_pkt = null;
+                                    Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iphase1, MsgType.Specific_Request_packet_first_data_byte, 1);
 
                                 IllegalPacket.UpdateTestDesc("Tester sent " + Irrepkt.Count + " consecutive SRQ packets.");
                                 // Passes the collected packets with 5000 and 3000 as the limits
@@ -156,8 +155,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 ObjComm.objhelper.ValidateConsecutivePacketTiming(IllegalPacket, Irrepkt, 5000, 3000);
                                 #region validate packet parameters
                                 var pktdata = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Specific_Request_Packet_Data);
-                                // The data byte must equal the 0x01 in the looped payload. This
-                                // overwrites the timing result set above.
+                                // The data byte must equal the 0x01 in the looped payload. A
+                                // matching byte keeps a noncompliant timing result set above.
                                 if (pktdata.ParamValue == 0x01)
                                 {
                                     IllegalPacket.UpdateTestResult(TestResult.COMPLIANCE);
