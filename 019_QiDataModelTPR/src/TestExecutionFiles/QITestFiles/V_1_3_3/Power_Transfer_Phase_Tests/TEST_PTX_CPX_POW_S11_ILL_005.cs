@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(IllegalPacket, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime); //timing details to report
                                 //8s limit from EOP 
                                 if (Illegal_pkt.dStartTime < pt.dStartTime + 8 && Illegal_pkt.dStartTime > pt.dStartTime + 2) IllegalPacket.UpdateTestResult(TestResult.COMPLIANCE);//2s to 8s after the Ping Phase
-                                else IllegalPacket.UpdateTestResult(TestResult.NONCOMPLIANCE);
+                                else IllegalPacket.UpdateTestResult(TestResult.FAIL);
                                 IllegalPacket.UpdateTestDesc("Tester sent FOD packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(pt.dStartTime + 2) + "~" + StaticHelpers.FormatTime(pt.dStartTime + 8) + " ]");
 
                                 // Gathers the FOD packets sent after the EOP until the first
@@ -127,12 +127,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if (ipkt.dStartTime > pt.dStartTime && ipkt.msgType == MsgType.Configuration_packet1) break;
                                     else if (ipkt.dStartTime > pt.dStartTime && ipkt.msgType == Illegal_pkt.msgType) Irrepkt.Add(ipkt);
                                 }
-                                // An empty collection sets Illegal_pkt to null. The element lookup
-                                // below then throws, and the catch block logs the exception.
+                                // With an empty collection the FOD packet found in the
+                                // Interrogation phase stays the reference.
                                 if (Irrepkt.Count > 0)
                                     Illegal_pkt = Irrepkt.Last(); //last pkt reported to Interrogation phase
                                 else
-                                    Illegal_pkt = null;
+                                    Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iphase1, MsgType.Foreign_Object_Detection, 1);
 
                                 IllegalPacket.UpdateTestDesc("Tester sent " + Irrepkt.Count + " consecutive FOD/qf packets.");
                                 // Checks the spacing of the collected packets with 5000 and 3000
@@ -141,8 +141,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 #region validate packet parameters
                                 var pktdata = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.First_Byte_of_FOD_Status_Packet);
                                 // A null element fails this check here, and the report below
-                                // prints an empty value for it. The result overwrites the timing
-                                // verdict.
+                                // prints an empty value for it. A passing check keeps an earlier
+                                // timing non-compliance.
                                 if (pktdata != null && pktdata.ParamValue == 0x39)
                                 {
                                     IllegalPacket.UpdateTestResult(TestResult.COMPLIANCE);
