@@ -127,13 +127,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             l_TESTERpkts.Add(item);
                                     }
 
-                                // From here on, Illegal_pkt means the last repeat in the run, not
-                                // the first one found in the phase. The T-terminate checks below
-                                // measure from that packet.
+                                // From here on, Illegal_pkt means the last repeat in the run, or
+                                // the one found in the phase when no repeat was collected. The
+                                // T-terminate checks below measure from that packet.
                                 if (l_TESTERpkts.Count > 0)
                                     Illegal_pkt = l_TESTERpkts.Last();
                                 else
-                                    Illegal_pkt = null;
+                                    Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(l_TPT_pkt, MsgType.Extended_Identification, 1);
 
                                 qITest_XID.UpdateTestDesc($"Tester sent {l_TESTERpkts.Count.ToString()} consecutive XID packets.");
                                 // The packet list goes to the helper in capture order, because the
