@@ -39,10 +39,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 Packets.Add(epp_p1);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.NONE, Packets);
-                // Negotiation runs on the HERO coil, while detection in the next step is prompted
-                // on the AUX coil.
+                // Negotiation runs on the HERO coil, and detection in the next step is prompted
+                // on the same coil.
                 ObjComm.StartTestCase_V_1_3((int)ComplianceSubtestEnum.SUBTEST_1f, CoilType.COIL_HERO, SectionID.SECTION_11, definedNeg: true , listOfbytes: decignatednegotiationslist);
-                ObjComm.Pol_UserInteractions(TestAction.DETECT, CoilType.COIL_AUX);
+                ObjComm.Pol_UserInteractions(TestAction.DETECT, CoilType.COIL_HERO);
                 ObjComm.Pol_UserInteractions(TestAction.REMOVE, CoilType.COIL_HERO);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Messages are passed unmodified here, unlike OPT_018, which maps them through
