@@ -261,10 +261,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         if (Last_RP8.dStopTime < m_dGetCrossOverTime)
                                         {
                                             Tspace_term_tdetect = (m_dGetCrossOverTime - Last_RP8.dStopTime);
-                                            // This compares the absolute crossover time, not the
-                                            // difference held in Tspace_term_tdetect, against
-                                            // 0.028.
-                                            if (m_dGetCrossOverTime > 0.028)
+                                            // This compares the difference held in
+                                            // Tspace_term_tdetect, not the absolute crossover
+                                            // time, against 0.028.
+                                            if (Tspace_term_tdetect > 0.028)
                                             {
                                                 QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.SECONDS) + " Limit is <=28 mS");
                                                 QITest_Term_Time.UpdateTestResult(TestResult.FAIL);
@@ -336,7 +336,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             if (Last_RP8.dStopTime < m_dGetCrossOverTime)
                                             {
                                                 Tspace_term_tdetect = (m_dGetCrossOverTime - Last_RP8.dStopTime);
-                                                if (m_dGetCrossOverTime > 0.028)
+                                                if (Tspace_term_tdetect > 0.028)
                                                 {
                                                     QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.SECONDS) + " Limit is <=28 mS");
                                                     QITest_Term_Time.UpdateTestResult(TestResult.FAIL);
