@@ -86,12 +86,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     QIMsg reliablePacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ReceivedPowerPacket, 1);
                     // Both lookups take the first occurrence of each packet type within the phase.
                     QIMsg eptPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.End_Power_Transfer, 1);
-                    if (eptPacket != null)
+                    if (eptPacket != null && reliablePacket == null)
+                    {
+                        qITestEPT.UpdateTestResult(TestResult.NOT_EXECUTED);
+                        qITestEPT.UpdateTestDesc("Unable to verify EPT packet timing since there is no received power packet.");
+                        qITest.AddTest(qITestEPT, true);
+                    }
+                    else if (eptPacket != null)
                     {
                         // The EPT must start strictly between 2 and 8 seconds after the received
                         // power packet starts, e.g. RP at 10.0 s gives a window of 12.0 to 18.0 s.
-                        // reliablePacket is not null-checked here; a null lands in the catch
-                        // block.
+                        // reliablePacket is checked for null before this branch.
                         if (eptPacket.dStartTime < (reliablePacket.dStartTime + 8)
                             && eptPacket.dStartTime > (reliablePacket.dStartTime + 2))
                             qITestEPT.UpdateTestResult(TestResult.PASS);
