@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestRes01, powerTransferqiMsgs[i].GlobalPktIndex, powerTransferqiMsgs[i].dStartTime - 0.010, powerTransferqiMsgs[i].dStartTime - 0.010 + 0.001);
                                     // The pre-CE voltage is recorded at its own sampling time,
                                     // before the pass/fail comparison.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vrectpriorto, (powerTransferqiMsgs[i].dStartTime - 0.010).ToString(), VrecAvgValuePrev, Measurement_Unit.U_, Measurement_Unit_Prefix.Milli));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vrectpriorto, (powerTransferqiMsgs[i].dStartTime - 0.010).ToString(), (VrecAvgValuePrev * 1000), Measurement_Unit.U_, Measurement_Unit_Prefix.Milli));
 
                                     // Both values are rounded to 1 mV before subtraction. For
                                     // example, 4.9996 and 4.8994 give 5.000 − 4.899 = 0.101 V,
