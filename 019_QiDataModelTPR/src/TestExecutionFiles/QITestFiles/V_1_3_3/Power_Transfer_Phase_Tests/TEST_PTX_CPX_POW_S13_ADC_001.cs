@@ -161,9 +161,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIRes_V2, ADCres.GlobalPktIndex, ADCres.dStartTime, ADCres.dStopTime);
 
                         // If the Param_Value element is missing, para is null here and the
-                        // exception is caught and logged below, leaving the remaining results
-                        // unadded.
-                        qIRes_V2.UpdateTestDesc("Tester set ADC/auth parameter to 0x" + para.ParamValue.ToString("X") + " expected is 0x0F.");
+                        // parameter value is shown empty.
+                        qIRes_V2.UpdateTestDesc("Tester set ADC/auth parameter to 0x" + para?.ParamValue.ToString("X") + " expected is 0x0F.");
                     }
                     else
                     {
