@@ -82,6 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     qITest.AddTest(PTX_ENTRY_101);
 
                     List<QIMsg> RP0List = new List<QIMsg>();
+                    bool modeFail = false;
 
                     List<QIMsg> rplist = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(expectedphase.qIMsgs, MsgType._24_bit_Received_Power);
                     foreach (var rp in rplist)
@@ -94,10 +95,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         {
                             RP0List.Add(rp);
                         }
-                        // A mode 1 or 2 packet sets Fail here, but the count check below
-                        // overwrites the result afterwards.
+                        // A mode 1 or 2 packet sets Fail here, and the count check below
+                        // keeps that result.
                         if (rpvalue.DecodedVal == 0x01 || rpvalue.DecodedVal == 0x02)
                         {
+                            modeFail = true;
                             PTX_CAL_001.UpdateTestResult(TestResult.Explicit_Fail);
                         }
                         // Rewritten on every iteration, so only the description of the last RP
@@ -107,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
 
                     // Strictly more than five is required, so exactly five RP/0 packets fails.
-                    if (RP0List.Count > 5)
+                    if (RP0List.Count > 5 && !modeFail)
                     {
                         PTX_CAL_001.UpdateTestResult(TestResult.Explicit_Pass);
                         
@@ -127,8 +129,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                     QIMsg potentialend = null;
 
-                    // listnum-1 trails the loop by one step, so each packet is compared with its
-                    // predecessor, and on the first pass with itself.
+                    // listnum-2 trails the loop by one step, so each packet is compared with its
+                    // predecessor; the first packet has none and is not timed.
                     int listnum = 1;
                     foreach (var rplst in RP0List)
                     {
@@ -136,7 +138,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         PTX_CAL_001_RPpackets = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify responses of RP/0 packets", 3);
                         // Expects about 1 s between RP/0 packets with a 0.1 s tolerance, for
                         // example 0.9 s to 1.1 s.
-                        ObjComm.objhelper.validateTimingbetweenMsgs(PTX_CAL_001_RPpackets, RP0List[listnum - 1], rplst, 1d, true, 0.1, false);
+                        if (listnum > 1)
+                            ObjComm.objhelper.validateTimingbetweenMsgs(PTX_CAL_001_RPpackets, RP0List[listnum - 2], rplst, 1d, true, 0.1, false);
                         listnum++;
                         if (potentialend != null)
                         { 
