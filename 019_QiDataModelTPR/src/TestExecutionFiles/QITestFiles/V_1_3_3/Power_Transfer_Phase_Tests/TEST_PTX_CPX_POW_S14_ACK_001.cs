@@ -109,11 +109,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         if (Nth_Power_Trasfer_Packet != null && NEGO_Packet != null)
                         {
-                            // The NEGO packet must start before the Nth power transfer packet's
-                            // start plus 5, in dStartTime units. Example: an Nth packet at 1000
-                            // gives a limit of 1005, and a NEGO at 1004 passes. The description
-                            // prints the window as +1 to +5.
-                            if (NEGO_Packet.dStartTime < (Nth_Power_Trasfer_Packet.dStartTime + 5))
+                            // The NEGO packet must start at or after the Nth power transfer packet's
+                            // start plus 1 and before its start plus 5, in dStartTime units. Example:
+                            // an Nth packet at 1000 gives a limit of 1005, and a NEGO at 1004 passes.
+                            // The description prints the window as +1 to +5.
+                            if (NEGO_Packet.dStartTime >= (Nth_Power_Trasfer_Packet.dStartTime + 1) && NEGO_Packet.dStartTime < (Nth_Power_Trasfer_Packet.dStartTime + 5))
                                 qITest_2.UpdateTestResult(TestResult.PASS);
                             else
                                 qITest_2.UpdateTestResult(TestResult.FAIL);
