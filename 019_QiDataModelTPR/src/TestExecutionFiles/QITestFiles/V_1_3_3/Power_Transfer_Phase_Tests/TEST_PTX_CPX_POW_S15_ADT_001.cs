@@ -98,15 +98,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // A throwaway result is used for the lookup so that only the element checks
                     // below write into Test1.
                     authMsgGetCert = ObjComm.objhelper.ValidateAuthExpectedMsgs(resgetCert, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE, i);
+                    // The certificate chain is looked up with the same index as its request, which
+                    // assumes requests and chains pair one to one. It is looked up before the
+                    // element checks, so its PASS cannot hide a field mismatch.
+                    AuthMsg authMsgCertchain = ObjComm.objhelper.ValidateAuthExpectedMsgs(Test1, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE_CHAIN, i);
                     if (authMsgGetCert != null)
                     {
                         //validating GetCert Elements                      
                         validateGetCertElements(authMsgGetCert, Test1);
                     }
                     CertfoundFlag = true;
-                    // The certificate chain is looked up with the same index as its request, which
-                    // assumes requests and chains pair one to one.
-                    AuthMsg authMsgCertchain = ObjComm.objhelper.ValidateAuthExpectedMsgs(Test1, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE_CHAIN, i);
                     i++;
                     // The null-conditional bound makes a missing chain give zero iterations.
                     for (int k = 0; k < authMsgCertchain?.QiMsgs.Count; k++)
@@ -152,8 +153,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         for (int m = 0; m < PtxAdtMsgList.Count; m++)
                         {
-                            // Each pass overwrites the result, so the last logged packet decides
-                            // pass or fail, while every packet adds its own description line.
+                            // Any packet of a wrong type fails the test, while every packet adds
+                            // its own description line.
                             if (PtxAdtMsgList[m].msgType == (MsgType.ADT_Even_1) ||
                                 PtxAdtMsgList[m].msgType == (MsgType.ADT_Even_2) ||
                                 PtxAdtMsgList[m].msgType == (MsgType.ADT_Even_3) ||
@@ -217,9 +218,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
         /// <summary>
         /// Checks the GET_CERTIFICATE fields: slot number, both offsets and Length98 must be 0 and
-        /// Length70 must be 16. Each check overwrites the result, so the Length70 check alone sets
-        /// the final result while all five add a description line. A missing element counts as a
-        /// mismatch.
+        /// Length70 must be 16. Any mismatch sets the result to not evaluated, even over a PASS,
+        /// unless it is already FAIL, and later matches keep it; all five add a description line.
+        /// A missing element counts as a mismatch.
         /// </summary>
         public void validateGetCertElements(AuthMsg msgGetCert, QITestResult testRes)
         {
@@ -239,51 +240,56 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             else
             {
                 testRes.UpdateTestDesc("Slot number was not updated as 0 Get_Certificate");
-                testRes.UpdateTestResult(TestResult.TEST_PROCEDURE_NOT_EVALUATED);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.TEST_PROCEDURE_NOT_EVALUATED;
             }
 
             if (Offset70?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Offset70 field was updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.TEST_PROCEDURE_NOT_EVALUATED);
             }
             else
             {
                 testRes.UpdateTestDesc("Offset70 was not updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.TEST_PROCEDURE_NOT_EVALUATED);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.TEST_PROCEDURE_NOT_EVALUATED;
             }
 
             if (Offset98?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Offset98 field was updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.TEST_PROCEDURE_NOT_EVALUATED);
             }
             else
             {
                 testRes.UpdateTestDesc("Offset98 was not updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.TEST_PROCEDURE_NOT_EVALUATED);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.TEST_PROCEDURE_NOT_EVALUATED;
             }
 
             if (Length98?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Length98 field was updated as 0");
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.TEST_PROCEDURE_NOT_EVALUATED);
             }
             else
             {
                 testRes.UpdateTestDesc("Length98 was not updated as 0");
-                testRes.UpdateTestResult(TestResult.TEST_PROCEDURE_NOT_EVALUATED);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.TEST_PROCEDURE_NOT_EVALUATED;
             }
 
             if (Length70?.ParamValue == 16)
             {
                 testRes.UpdateTestDesc("Length70 field was updated as 16");
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.TEST_PROCEDURE_NOT_EVALUATED);
             }
             else
             {
                 testRes.UpdateTestDesc("Length70 was not updated as 16");
-                testRes.UpdateTestResult(TestResult.TEST_PROCEDURE_NOT_EVALUATED);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.TEST_PROCEDURE_NOT_EVALUATED;
             }
         }
 
