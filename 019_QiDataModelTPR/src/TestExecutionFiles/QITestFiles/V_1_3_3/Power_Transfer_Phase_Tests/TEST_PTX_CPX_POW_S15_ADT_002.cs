@@ -86,12 +86,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // Despite its name this holds the GET_CERTIFICATE request, and authMsgGetCert
                     // below holds the certificate chain.
                     authMsgCertchain = ObjComm.objhelper.ValidateAuthExpectedMsgs(resgetCert, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE, i);
+                    // The chain is looked up before the element checks, so its PASS cannot hide a
+                    // field mismatch.
+                    AuthMsg authMsgGetCert = ObjComm.objhelper.ValidateAuthExpectedMsgs(Test1, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE_CHAIN, i);
                     if (authMsgCertchain != null)
                     {
                         //validating GetCert Elements                      
                         validateGetCertElements(authMsgCertchain, Test1);
                     }
-                    AuthMsg authMsgGetCert = ObjComm.objhelper.ValidateAuthExpectedMsgs(Test1, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE_CHAIN, i);
                     if (Test1.TestResult == TestResult.FAIL
                                 || Test1.TestResult == TestResult.TEST_PROCEDURE_NOT_EVALUATED)
                         testobj.AddTest(Test1, true);
@@ -138,10 +140,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         {
                                             for (int k = 0; k < tempADTmsg.PktByteList.Count; k++)
                                             {
-                                                // Each byte overwrites the result, so an early
-                                                // mismatch can be turned back to pass by later
-                                                // matching bytes; the mismatch description stays
-                                                // recorded.
+                                                // A mismatch keeps the result failed, and later
+                                                // matching bytes do not turn it back to pass; the
+                                                // mismatch description stays recorded.
                                                 if (tempADTmsg.PktByteList[k] == AltADTmsg.PktByteList[k])
                                                 {
                                                     Test2.UpdateTestResult(TestResult.PASS);
@@ -223,6 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             QIMsgElement Offset98 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.GET_CERTIFICATE_Send_Offset98);
             QIMsgElement Length70 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.GET_CERTIFICATE_Send_Length70);
             QIMsgElement Length98 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.GET_CERTIFICATE_Send_Length98);
+            bool elementMissing = false;
 
             if (slotNum?.ParamValue == 0)
             {
@@ -232,51 +234,64 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             else
             {
                 testRes.UpdateTestDesc("Slot number was not updated as 0 Get_Certificate");
-                testRes.UpdateTestResult(TestResult.TEST_PROCEDURE_NOT_EVALUATED);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.TEST_PROCEDURE_NOT_EVALUATED;
+                elementMissing = true;
             }
 
             if (Offset70?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Offset70 field was updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.PASS);
+                if (!elementMissing)
+                    testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
                 testRes.UpdateTestDesc("Offset70 was not updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.TEST_PROCEDURE_NOT_EVALUATED);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.TEST_PROCEDURE_NOT_EVALUATED;
+                elementMissing = true;
             }
 
             if (Offset98?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Offset98 field was updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.PASS);
+                if (!elementMissing)
+                    testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
                 testRes.UpdateTestDesc("Offset98 was not updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.TEST_PROCEDURE_NOT_EVALUATED);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.TEST_PROCEDURE_NOT_EVALUATED;
+                elementMissing = true;
             }
 
             if (Length98?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Length98 field was updated as 0");
-                testRes.UpdateTestResult(TestResult.PASS);
+                if (!elementMissing)
+                    testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
                 testRes.UpdateTestDesc("Length98 was not updated as 0");
-                testRes.UpdateTestResult(TestResult.TEST_PROCEDURE_NOT_EVALUATED);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.TEST_PROCEDURE_NOT_EVALUATED;
+                elementMissing = true;
             }
 
             if (Length70?.ParamValue == 16)
             {
                 testRes.UpdateTestDesc("Length70 field was updated as 16");
-                testRes.UpdateTestResult(TestResult.PASS);
+                if (!elementMissing)
+                    testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
                 testRes.UpdateTestDesc("Length70 was not updated as 16");
-                testRes.UpdateTestResult(TestResult.TEST_PROCEDURE_NOT_EVALUATED);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.TEST_PROCEDURE_NOT_EVALUATED;
             }
         }
 
