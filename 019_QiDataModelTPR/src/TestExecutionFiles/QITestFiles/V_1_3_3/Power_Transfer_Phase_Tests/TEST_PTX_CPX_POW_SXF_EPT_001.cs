@@ -110,9 +110,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                                                                     PPEQIphase.index,
                                                                                     0,
                                                                                     MsgType.Unknown);
-                        if (shutdownphase != null)
+                        QIMsg DetachQIMsg = shutdownphase?.qIMsgs.Find(x => (int)x.msgType == 0xFE2);
+                        if (DetachQIMsg != null)
                         {
-                            QIMsg DetachQIMsg = shutdownphase.qIMsgs.Find(x => (int)x.msgType == 0xFE2);
                             // Finds the last Advertisement received before the detach message.
                             var PingQIMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Advertisement, MsgCategory.Received, 0, DetachQIMsg.iMsgInd);
 
