@@ -72,7 +72,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
         /// <summary>
         /// Adds up to three sub-results: the EPT check, the shutdown time and T_nextping. Any
-        /// exception is only logged, and the sub-results added before it remain.
+        /// exception is logged and noted in the description; the result becomes IC unless it is
+        /// already PASS or FAIL, and the sub-results added before it remain.
         /// </summary>
         public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
         {
@@ -189,9 +190,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         quT.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet");
                                     }
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(quT, quF.GlobalPktIndex, quF.dStopTime, quF.dStopTime);
-                                    // ldTnextPing is still 0 on this path, so the recorded
-                                    // measurement is 0 whatever duration was computed.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.ePT_TEST_T_NextPingTime, quF?.dStopTime.ToString(), ldTnextPing * 1000, Measurement_Unit.TIME, Measurement_Unit_Prefix.MicroUnits));
+                                    // On this path the recorded measurement is the duration
+                                    // computed above.
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.ePT_TEST_T_NextPingTime, quF?.dStopTime.ToString(), qdNextPingDuration * 1000, Measurement_Unit.TIME, Measurement_Unit_Prefix.MicroUnits));
                                 }
                                 else
                                 {
@@ -225,6 +226,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.BACKGROUND, $"{testCase.TestId} --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.IC);
+                qITest.UpdateTestDesc("Could not complete validation, verify setup and re-run");
             }
             return _iStatus;
         }
