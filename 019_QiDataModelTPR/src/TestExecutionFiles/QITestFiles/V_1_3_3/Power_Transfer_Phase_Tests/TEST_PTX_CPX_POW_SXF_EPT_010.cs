@@ -174,9 +174,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // Unlike the other measurement, this maps to the EPT start
                                     // time, not its stop time.
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(quT, quF.GlobalPktIndex, quF.dStartTime, quF.dStartTime);
-                                    // ldTnextPing is still 0 on this path, so the recorded value
-                                    // is 0.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.ePT_TEST_T_NextPingTime, quF?.dStopTime.ToString(), ldTnextPing * 1000, Measurement_Unit.TIME, Measurement_Unit_Prefix.MicroUnits));
+                                    // On this path the recorded value is the computed
+                                    // qdNextPingDuration.
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.ePT_TEST_T_NextPingTime, quF?.dStopTime.ToString(), qdNextPingDuration * 1000, Measurement_Unit.TIME, Measurement_Unit_Prefix.MicroUnits));
                                 }
                                 else
                                 {
