@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             QIMsg messagesatpingphase = EPTPhase.qIMsgs.Find(x => x.msgType == MsgType.PTX_POWER_CFG_SIG_STRENGTH_PACKET);
                             // messagesatpingphase must exist, or this throws. If no
                             // charge-complete EPT precedes it, the detach time is null and check 3
-                            // passes.
+                            // is NOT_TESTED.
                             QIMsg powerstopmessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.QiEPT_CHARGE_COMPLETE, MsgCategory.TPT_TYPE, 0, messagesatpingphase.iMsgInd);
                             double messagestarttimecfg = messagesatpingphase.dStartTime;
                             double? messagestarttimeept = powerstopmessage?.dStartTime;
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             double? detatchtime = messagestarttimecfg - messagestarttimeept;
                             // Despite the name, the limit is 60 s.
                             double twoMinutes = 60;
-                            if (detatchtime > twoMinutes)
+                            if (detatchtime == null || detatchtime > twoMinutes)
                             {
                                 qITestResult3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet", -1);
                                 qITestResult3.UpdateTestResult(TestResult.NotTested);
