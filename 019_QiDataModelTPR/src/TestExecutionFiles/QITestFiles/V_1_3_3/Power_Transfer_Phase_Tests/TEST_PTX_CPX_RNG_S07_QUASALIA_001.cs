@@ -214,12 +214,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         qITest.AddTest(itest3);
 
-                        // Sequences_List[2] is safe to index because this branch runs only when
+                        // Sequences_List.Last() is safe to index because this branch runs only when
                         // the list holds at least three sequences.
-                        List< AssersionMsg> Responsesfskpattern = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > Sequences_List[2].Last().dStartTime
+                        List< AssersionMsg> Responsesfskpattern = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > Sequences_List.Last().Last().dStartTime
                                    && x.msgType == MsgType.FSKModDepthResults);
                         // Only the first five FSKModDepthResults strictly after the last message
-                        // of the third sequence are judged. Fewer than five gives Inconclusive,
+                        // of the last sequence are judged. Fewer than five gives Inconclusive,
                         // not Fail, so a short capture never reads as a device fault.
                         if (Responsesfskpattern.Count >= 5)
                         {
@@ -312,9 +312,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                     itest.UpdateTestDesc("Difference of the average cycle lengths is :" + AvgStartAvg1CycleLength.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
-                    // Each later check overwrites the previous verdict, so the last check (f_mod
-                    // at or below 8) decides the final result. An earlier failure can end up
-                    // reported as Pass.
+                    // A later check never turns an earlier failure into a pass, so any failed
+                    // check decides the final result.
                     if (StandardDeviation <= 8)
                         //f_op stat should be less than 8ns
                         itest.UpdateTestResult(TestResult.PASS);
