@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (Cfg.dStartTime < CtlError.dStartTime + 8 && Cfg.dStartTime > CtlError.dStartTime + 2)
                                     qITestConfig.UpdateTestResult(TestResult.TP_PASS);
                                 else
-                                    qITestConfig.UpdateTestResult(TestResult.TP_FAIL);
+                                    qITestConfig.UpdateTestResult(TestResult.FAIL);
                                 qITestConfig.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(Cfg.dStartTime, Units.MILLI) + " Limits[ " + StaticHelpers.FormatTime(CtlError.dStartTime + 2, Units.MILLI) + "~" + StaticHelpers.FormatTime(CtlError.dStartTime + 8, Units.MILLI) + " ]");
 
                                 // Collects every configuration packet after the control error, up
@@ -134,11 +134,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         ConceqIMsgs.Add(msg);
                                 }
                                 // Later checks time termination from the last packet in the run,
-                                // not the first. When the run is empty Cfg becomes null.
+                                // not the first. When the run is empty Cfg stays the packet found
+                                // in the configuration phase.
                                 if (ConceqIMsgs.Count > 0)
                                     Cfg = ConceqIMsgs.Last();
                                 else
-                                    Cfg = null;
+                                    Cfg = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedPCC, MsgType.Configuration);
                                 qITestConfig.UpdateTestDesc("Tester sent " + ConceqIMsgs.Count + " consecutive CFG packets.");
                                 // Checks the spacing between consecutive packets, with 5000 and
                                 // 3000 passed as limits.
