@@ -126,13 +126,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 int calqFod = (int)ObjComm.objhelper.nearestNumberToDouble((double)dcalQfVal + ((double)dcalQfVal * (double)10) / 100);
                                 typeofpkt = "FOD/QF";
                                 QIMsgElement Nearestqval = ObjComm.objhelper.GetQIdecodedElement(FodMsg.iMsgElements, MsgDecodedEnum.MSG_PROP_END_POWER_TX_DATA);
-                                // A missing data element lets the lifted comparisons pass, and the
-                                // description line then throws into the catch.
-                                if (Nearestqval?.ParamValue < calqFod - 1 || Nearestqval?.ParamValue > calqFod + 1)
+                                // A missing data element leaves the check not tested.
+                                if (Nearestqval == null || Nearestqval.ParamValue < calqFod - 1 || Nearestqval.ParamValue > calqFod + 1)
                                     recvQF_RF_packets.UpdateTestResult(TestResult.NotTested);
                                 else
                                     recvQF_RF_packets.UpdateTestResult(TestResult.PASS);
-                                recvQF_RF_packets.UpdateTestDesc("Tester set FOD/QF value to " + Nearestqval.ParamValue.ToString("#0.##"));//Display the set value
+                                recvQF_RF_packets.UpdateTestDesc("Tester set FOD/QF value to " + Nearestqval?.ParamValue.ToString("#0.##"));//Display the set value
                             }
                             else if (fodType?.DecodedVal == 1)
                             {
@@ -141,12 +140,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 int calRes = ObjComm.objhelper.nearestNumberToDouble(dcalResFreq - (dcalResFreq * 2) / 100);
                                 typeofpkt = "FOD/RF";
                                 QIMsgElement Nearestrval = ObjComm.objhelper.GetQIdecodedElement(FodMsg.iMsgElements, MsgDecodedEnum.MSG_PROP_END_POWER_TX_DATA);
-                                if (Nearestrval?.ParamValue < calRes - 1 || Nearestrval?.ParamValue > calRes + 1)
+                                if (Nearestrval == null || Nearestrval.ParamValue < calRes - 1 || Nearestrval.ParamValue > calRes + 1)
                                     recvQF_RF_packets.UpdateTestResult(TestResult.NotTested);
                                 else
                                     recvQF_RF_packets.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(recvQF_RF_packets, FodMsg.GlobalPktIndex, FodMsg.dStartTime, FodMsg.dStartTime);
-                                recvQF_RF_packets.UpdateTestDesc("Tester set FOD/RF value to " + Nearestrval.ParamValue.ToString("#0.##"));
+                                recvQF_RF_packets.UpdateTestDesc("Tester set FOD/RF value to " + Nearestrval?.ParamValue.ToString("#0.##"));
                             }
                             // A missing reply gives not tested, and a reply of any other type
                             // fails.
