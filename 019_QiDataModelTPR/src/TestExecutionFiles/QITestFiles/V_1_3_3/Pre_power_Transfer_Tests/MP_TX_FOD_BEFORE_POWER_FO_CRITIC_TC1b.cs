@@ -143,8 +143,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             {
                 
 
-                var packets = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.SPP);
-                var duration = packets.Last().dStopTime - packets.First().dStartTime;
+                var packets = ObjComm.m_StrmSrv.QiMsgList.Skip(iQImsgCount).Where(x => x.msgType == MsgType.SPP).ToList();
+                var duration = packets.Count > 0 ? packets.Last().dStopTime - packets.First().dStartTime : 0;
                 var pendingTime = 0;
                 // Only the unused part of the window is added, e.g. 420 s elapsed out of 600 s
                 // gives pendingTime 180. If the window has already passed, pendingTime stays 0 and
