@@ -121,11 +121,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                 if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.FOD_Status)
                     if (!ModuleHelperTPR.fodReachedMaxTemp && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Fail) == null)
                     {
-                        List<QIMsg> FOStatusPackets = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.FOD_Status);
-                        // This is the time already spent in FOD status exchanges, from the first
-                        // packet's start to the last packet's stop. The follow-up wait below only
-                        // covers what remains of the ten-minute window.
-                        double ifodTime = FOStatusPackets.Last().dStopTime - FOStatusPackets.First().dStartTime;
+                        List<QIMsg> FOStatusPackets = ObjComm.m_StrmSrv.QiMsgList.Skip(iQimsgCount).Where(x => x.msgType == MsgType.FOD_Status).ToList();
+                        // This is the time already spent in FOD status exchanges in this run, from
+                        // the first such packet's start to the last packet's stop. The follow-up wait
+                        // below only covers what remains of the ten-minute window.
+                        double ifodTime = FOStatusPackets.Count > 0 ? FOStatusPackets.Last().dStopTime - FOStatusPackets.First().dStartTime : 0;
                         int timeleft = 0;
                         // If the elapsed time already exceeds the window, timeleft stays 0 and the
                         // second wait runs for only its 10-second margin.
