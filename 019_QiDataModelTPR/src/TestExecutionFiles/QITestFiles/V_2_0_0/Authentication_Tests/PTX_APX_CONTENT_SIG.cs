@@ -154,12 +154,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         ObjComm.objhelper.validateAuthenticationCertificateFields(qITest4, manufacturerCACert, productCACert);
                         // This picks the first chain assertion newer than the previous one, so
                         // certificates pair with assertions in time order. Find returns null when
-                        // none is newer, and the next line then throws; the outer catch only logs
-                        // it.
-                        certificateChain = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.CERT_CHAIN && x.dStartTime > certificateChain.dStartTime);
+                        // none is newer; the certificate is then judged by its fields alone.
+                        AssersionMsg nextChain = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.CERT_CHAIN && x.dStartTime > certificateChain.dStartTime);
+                        certificateChain = nextChain ?? certificateChain;
                         // An invalid-certificate status from the tester overrides whatever the
                         // field validation set.
-                        if (certificateChain.AuthStat == Auth_Status.STATUS_INVALID_CERT)
+                        if (nextChain != null && nextChain.AuthStat == Auth_Status.STATUS_INVALID_CERT)
                         {
                             qITest4.UpdateTestResult(TestResult.FAIL);
                             qITest4.UpdateTestDesc("Failed to validate manufacturer certificate against WPC production root CA certificate");
