@@ -181,8 +181,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                             subTestResult2.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(_RecitVolt, AppFrameWork.Units.VOLTS, 3) + " Measured at " + StaticHelpers.FormatTime(m_assermsg.dStartTime));
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult2, m_assermsg.GlobalPktIndex, m_assermsg.dStartTime, m_assermsg.dStopTime);
-                        // The value is read in volts but recorded with the MILLI prefix.
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Rectified_Voltage_Vr, m_assermsg != null ? m_assermsg.dStartTime.ToString() : null, _RecitVolt, Measurement_Unit.VOLTAGE, Measurement_Unit_Prefix.MILLI));
+                        // The value is read in volts and recorded in millivolts with the MILLI prefix.
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Rectified_Voltage_Vr, m_assermsg != null ? m_assermsg.dStartTime.ToString() : null, _RecitVolt * 1000, Measurement_Unit.VOLTAGE, Measurement_Unit_Prefix.MILLI));
                         qITest.AddTest(subTestResult2, true);
 
                         QIMsg _qiMsg = this.ObjComm.objhelper.GetExpectedPacketfromPhase(qiPhaseControl_PingPhase, MsgType.SSPing, 1);
