@@ -376,10 +376,40 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     Qilane.ReadSignal(outloaction, 0x2D);
                                                     Qilane.UpdateEdgeCrossings(Qilane.m_Signal.HighValue, Qilane.m_Signal.LowValue, 0, Qilane.m_Signal.DataChunkBuffer.Length);
 
-                                                    // In this branch the three values are computed but
-                                                    // no sub-result or measurement is recorded from
-                                                    // them.
+                                                    // In this branch the three values are computed from
+                                                    // the waveform and judged with the same limits.
                                                     Qilane.GetFrequencyModulationDepth(-15, out difference, out fopDeviation, out fallwidth, ModuleHelperTPR.scopeModeOfRun, null);
+                                                    difference = -difference;
+                                                    // Difference of the average cycle lengths
+                                                    if (difference >= -63.25 && difference <= -30.25)
+                                                        modulationDepthTestResult.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        modulationDepthTestResult.UpdateTestResult(TestResult.FAIL);
+                                                    modulationDepthTestResult.UpdateTestDesc("Difference of the average cycle lengths is :" + difference.ToString("#0.0#") +
+                                                                "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(
+                                                        MeasurementType_C3_TPR.ModulationDepth, powerpacketmsg.dStopTime.ToString(), difference, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
+                                                    //standard deviation of f_op
+                                                    if (fopDeviation <= 8)
+                                                        fopdevTestResult.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        fopdevTestResult.UpdateTestResult(TestResult.FAIL);
+                                                    fopdevTestResult.UpdateTestDesc("standard deviation of f_op is :" + fopDeviation.ToString("#0.0#") +
+                                                                "ns Limit :[<=8ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(
+                                                       MeasurementType_C3_TPR.Deviation_fop, powerpacketmsg.dStopTime.ToString(), fopDeviation, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
+                                                    //standard deviation of f_mod
+                                                    if (fallwidth <= 8)
+                                                        fallwidthTestResult.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        fallwidthTestResult.UpdateTestResult(TestResult.FAIL);
+                                                    fallwidthTestResult.UpdateTestDesc("standard deviation of f_mod is :" + fallwidth.ToString("#0.0#") +
+                                                                "ns Limit :[<=8ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(
+                                                        MeasurementType_C3_TPR.Deviation_fop, powerpacketmsg.dStopTime.ToString(), fallwidth, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
+                                                    testCase.TestResultObject.AddTest(modulationDepthTestResult);
+                                                    testCase.TestResultObject.AddTest(fopdevTestResult);
+                                                    testCase.TestResultObject.AddTest(fallwidthTestResult);
 
                                                 }
 
