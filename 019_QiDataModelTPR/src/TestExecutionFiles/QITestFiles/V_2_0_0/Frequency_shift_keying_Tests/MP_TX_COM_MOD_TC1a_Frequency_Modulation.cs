@@ -306,6 +306,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     qiSignalLane.ReadSignal(outloaction, 45);
                                                     qiSignalLane.UpdateEdgeCrossings(qiSignalLane.m_Signal.HighValue, qiSignalLane.m_Signal.LowValue, 0, qiSignalLane.m_Signal.DataChunkBuffer.Length);
                                                     qiSignalLane.GetFrequencyModulationDepth(-15, out m_traverage, out dTrdeviation, out dFdeviation, ModuleHelperTPR.scopeModeOfRun);
+                                                    m_traverage = -m_traverage;
+                                                    txclockFrequencytestobj.UpdateTestResult(((m_traverage >= -63.25) && (m_traverage <= -30.25)) ? TestResult.PASS : TestResult.FAIL);
+                                                    txclockFrequencytestobj.UpdateTestDesc("Difference of the average cycle lengths is :" + m_traverage.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
+                                                    this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Ttransmitmodulationcycle, RP_1_PKT.dStopTime.ToString(), (double)m_traverage, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
+                                                    deviationoftxclktestobj.UpdateTestResult((dTrdeviation <= 8) ? TestResult.PASS : TestResult.FAIL);
+                                                    deviationoftxclktestobj.UpdateTestDesc("standard deviation of f_op is :" + dTrdeviation.ToString("#0.0#") + "ns Limit :[<=8ns]");
+                                                    this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, RP_1_PKT.dStopTime.ToString(), (double)dTrdeviation, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
+                                                    deviationofsonictestobj.UpdateTestResult((dFdeviation <= 8) ? TestResult.PASS : TestResult.FAIL);
+                                                    deviationofsonictestobj.UpdateTestDesc("standard deviation of f_mod is :" + dFdeviation.ToString("#0.0#") + "ns Limit :[<=8ns]");
+                                                    this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, RP_1_PKT.dStopTime.ToString(), (double)dFdeviation, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
+                                                    testCase.TestResultObject.AddTest(txclockFrequencytestobj, true);
+                                                    testCase.TestResultObject.AddTest(deviationoftxclktestobj, true);
+                                                    testCase.TestResultObject.AddTest(deviationofsonictestobj, true);
                                                 }
                                             }
                                             else
