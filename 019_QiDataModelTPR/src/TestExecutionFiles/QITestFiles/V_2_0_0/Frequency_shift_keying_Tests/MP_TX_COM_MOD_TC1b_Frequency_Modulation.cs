@@ -437,6 +437,45 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                             // Null eye data makes the lane use the signal it has
                                                             // just read.
                                                             qISignalLaneRPP.GetFrequencyModulationDepth(-15, out meandiffofavgcycles, out frequencyOP, out meanRMSn27, ModuleHelperTPR.scopeModeOfRun, null);
+                                                            // The same limits and records as in AUTO mode apply to
+                                                            // the values read from the waveform.
+                                                            meandiffofavgcycles = -(meandiffofavgcycles);
+                                                            if (meandiffofavgcycles >= -63.25 && meandiffofavgcycles <= -30.25)
+                                                            {
+                                                                tcResult.UpdateTestResult(TestResult.PASS);
+                                                            }
+                                                            else
+                                                            {
+                                                                tcResult.UpdateTestResult(TestResult.FAIL);
+                                                            }
+                                                            tcResult.UpdateTestDesc(String.Concat("Difference of the average cycle lengths is :", meandiffofavgcycles.ToString("#0.0#"), "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]"));
+                                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Frequency_Modulation_Depth, QImsgRP1.dStopTime.ToString(), meandiffofavgcycles, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
+
+                                                            if (frequencyOP <= 8)
+                                                            {
+                                                                tcsubResult.UpdateTestResult(TestResult.PASS);
+                                                            }
+                                                            else
+                                                            {
+                                                                tcsubResult.UpdateTestResult(TestResult.FAIL);
+                                                            }
+                                                            tcsubResult.UpdateTestDesc(String.Concat("standard deviation of f_op is :", frequencyOP.ToString("#0.0#"), "ns Limit :[<=8ns]"));
+                                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Std_Dev_of_ft_tu_Fop, QImsgRP1.dStopTime.ToString(), frequencyOP, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
+
+                                                            if (meanRMSn27 <= 8)
+                                                            {
+                                                                tcsubResult1.UpdateTestResult(TestResult.PASS);
+                                                            }
+                                                            else
+                                                            {
+                                                                tcsubResult1.UpdateTestResult(TestResult.FAIL);
+                                                            }
+                                                            tcsubResult1.UpdateTestDesc(String.Concat("standard deviation of f_mod is :", meanRMSn27.ToString("#0.0#"), "ns Limit :[<=8ns]"));
+                                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Std_Dev_of_ft_tu_Fop, QImsgRP1.dStopTime.ToString(), meanRMSn27, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
+
+                                                            testCase.TestResultObject.AddTest(tcResult);
+                                                            testCase.TestResultObject.AddTest(tcsubResult);
+                                                            testCase.TestResultObject.AddTest(tcsubResult1);
 
 
                                                         }
