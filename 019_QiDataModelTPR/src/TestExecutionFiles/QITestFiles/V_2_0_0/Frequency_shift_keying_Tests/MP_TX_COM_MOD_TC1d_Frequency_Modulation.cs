@@ -297,6 +297,25 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     objsignal.ReadSignal(outloaction, (int)WaveForms.APBI.Frequencymodulation);
                                                     objsignal.UpdateEdgeCrossings(objsignal.m_Signal.HighValue, objsignal.m_Signal.LowValue, 0, objsignal.m_Signal.DataChunkBuffer.Length);
                                                     objsignal.GetFrequencyModulationDepth(-15, out dDifferenceOfCycleLengths, out d_fop, out d_fmod, ModuleHelperTPR.scopeModeOfRun, null, null);
+                                                    dDifferenceOfCycleLengths = -(dDifferenceOfCycleLengths);
+                                                    if (dDifferenceOfCycleLengths >= -63.25 && dDifferenceOfCycleLengths <= -30.25) Pt1Obj.UpdateTestResult(TestResult.CompliancePass);
+                                                    else Pt1Obj.UpdateTestResult(TestResult.ComplianceFail);
+                                                    Pt1Obj.UpdateTestDesc("Difference of the average cycle lengths is :" + dDifferenceOfCycleLengths.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]", -1);
+                                                    this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FSK_Difference_Of_Cycle_Length, RPPkt1WithResponse != null ? RPPkt1WithResponse.dStopTime.ToString() : null, dDifferenceOfCycleLengths, Measurement_Unit.Second, Measurement_Unit_Prefix.nanoseconds));
+
+                                                    if (d_fop <= 8) Pt2Obj.UpdateTestResult(TestResult.CompliancePass);
+                                                    else Pt2Obj.UpdateTestResult(TestResult.ComplianceFail);
+                                                    Pt2Obj.UpdateTestDesc("standard deviation of f_op is :" + d_fop.ToString("#0.0#") + "ns Limit :[<=8ns]", -1);
+                                                    this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FSK_Standard_Deviation, RPPkt1WithResponse != null ? RPPkt1WithResponse.dStopTime.ToString() : null, d_fop, Measurement_Unit.Second, Measurement_Unit_Prefix.nanoseconds));
+
+                                                    if (d_fmod <= 8) Pt3Obj.UpdateTestResult(TestResult.CompliancePass);
+                                                    else Pt3Obj.UpdateTestResult(TestResult.ComplianceFail);
+                                                    Pt3Obj.UpdateTestDesc("standard deviation of f_mod is :" + d_fmod.ToString("#0.0#") + "ns Limit :[<=8ns]", -1);
+                                                    this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FSK_Standard_Deviation, RPPkt1WithResponse != null ? RPPkt1WithResponse.dStopTime.ToString() : null, d_fmod, Measurement_Unit.Second, Measurement_Unit_Prefix.nanoseconds));
+
+                                                    testCase.TestResultObject.AddTest(Pt1Obj, true);
+                                                    testCase.TestResultObject.AddTest(Pt2Obj, true);
+                                                    testCase.TestResultObject.AddTest(Pt3Obj, true);
 
                                                 }
                                             }
