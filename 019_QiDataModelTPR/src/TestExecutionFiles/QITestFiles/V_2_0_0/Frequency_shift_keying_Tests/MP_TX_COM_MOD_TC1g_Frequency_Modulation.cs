@@ -344,11 +344,44 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 }
                                                 else
                                                 {
-                                                    // The waveform path computes the three values but
-                                                    // adds no sub-results here.
+                                                    // The waveform path computes the three values and
+                                                    // checks them against the same limits.
                                                     qISignalLane.ReadSignal(outloaction, 45);
                                                     qISignalLane.UpdateEdgeCrossings(qISignalLane.m_Signal.HighValue, qISignalLane.m_Signal.LowValue, 0, qISignalLane.m_Signal.DataChunkBuffer.Length);
                                                     qISignalLane.GetFrequencyModulationDepth(-15, out difference_f_cycle, out avgOfstdDevfrequency, out avgOfstdDev2frequency, ModuleHelperTPR.scopeModeOfRun);
+
+                                                    difference_f_cycle = -difference_f_cycle;
+
+                                                    if (difference_f_cycle >= -63.25 && difference_f_cycle <= -30.25)
+                                                        differencefcycle.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        differencefcycle.UpdateTestResult(TestResult.FAIL);
+
+                                                    differencefcycle.UpdateTestDesc("Difference of the average cycle lengths is :" + difference_f_cycle.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
+
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Difference_f_cycle, (receivedPower != null ? receivedPower.dStopTime.ToString() : null), difference_f_cycle, Measurement_Unit.dBm));
+
+                                                    if (avgOfstdDevfrequency <= 8)
+                                                        avgofstdDevfrequency.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        avgofstdDevfrequency.UpdateTestResult(TestResult.FAIL);
+
+                                                    avgofstdDevfrequency.UpdateTestDesc("standard deviation of f_op is :" + avgOfstdDevfrequency.ToString("#0.0#") + "ns Limit :[<=8ns]");
+
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Avg_of_stdev_f_op, (receivedPower != null ? receivedPower.dStopTime.ToString() : null), avgOfstdDevfrequency, Measurement_Unit.dBm));
+
+                                                    if (avgOfstdDev2frequency <= 8)
+                                                        avgofstdDev2frequency.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        avgofstdDev2frequency.UpdateTestResult(TestResult.FAIL);
+
+                                                    avgofstdDev2frequency.UpdateTestDesc("standard deviation of f_mod is :" + avgOfstdDev2frequency.ToString("#0.0#") + "ns Limit :[<=8ns]");
+
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Avg_of_stdev_f_op, (receivedPower != null ? receivedPower.dStopTime.ToString() : null), avgOfstdDev2frequency, Measurement_Unit.dBm));
+
+                                                    testCase.TestResultObject.AddTest(differencefcycle);
+                                                    testCase.TestResultObject.AddTest(avgofstdDevfrequency);
+                                                    testCase.TestResultObject.AddTest(avgofstdDev2frequency);
                                                 }
                                             }
                                             else
