@@ -287,13 +287,36 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     else
                                                     {
                                                         // In the non-stream modes the frequency modulation
-                                                        // values are computed here, but no pass or fail
-                                                        // result is added for them in this branch; only the
-                                                        // stream branch above records the three measurement
-                                                        // results.
+                                                        // values are computed here from the capture file,
+                                                        // checked against the same limits and recorded as in
+                                                        // the stream branch above.
                                                         Emicontrol.ReadSignal(outloaction, 45);
                                                         Emicontrol.UpdateEdgeCrossings(Emicontrol.m_Signal.HighValue, Emicontrol.m_Signal.LowValue, 0, Emicontrol.m_Signal.DataChunkBuffer.Length);
                                                         Emicontrol.GetFrequencyModulationDepth(125, out OverallDifference_Avgcyclelength, out f1var, out f2var, ModuleHelperTPR.scopeModeOfRun, null, null);
+
+                                                        if (OverallDifference_Avgcyclelength >= 249 && OverallDifference_Avgcyclelength <= 282)
+                                                            reqCyclelen_Diff.UpdateTestResult(TestResult.PASS);
+                                                        else
+                                                            reqCyclelen_Diff.UpdateTestResult(TestResult.FAIL);
+                                                        reqCyclelen_Diff.UpdateTestDesc("Difference of the average cycle lengths is :" + OverallDifference_Avgcyclelength.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
+                                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Time, (RP1Packet != null) ? RP1Packet.dStopTime.ToString() : null, OverallDifference_Avgcyclelength, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
+
+                                                        if (f1var <= 20)
+                                                            statdev_op.UpdateTestResult(TestResult.PASS);
+                                                        else
+                                                            statdev_op.UpdateTestResult(TestResult.FAIL);
+                                                        statdev_op.UpdateTestDesc("standard deviation of f_op is :" + f1var.ToString("#0.0#") + "ns Limit :[<=20ns]");
+                                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FreqyOp, (RP1Packet != null) ? RP1Packet.dStopTime.ToString() : null, f1var, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
+
+                                                        if (f2var <= 20)
+                                                            statdev_ctrl.UpdateTestResult(TestResult.PASS);
+                                                        else
+                                                            statdev_ctrl.UpdateTestResult(TestResult.FAIL);
+                                                        statdev_ctrl.UpdateTestDesc("standard deviation of f_mod is :" + f2var.ToString("#0.0#") + "ns Limit :[<=20ns]");
+                                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FreqyOp, (RP1Packet != null) ? RP1Packet.dStopTime.ToString() : null, f2var, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
+                                                        testCase.TestResultObject.AddTest(reqCyclelen_Diff, true);
+                                                        testCase.TestResultObject.AddTest(statdev_op, true);
+                                                        testCase.TestResultObject.AddTest(statdev_ctrl, true);
                                                     }
                                                 }
                                                 else
