@@ -341,6 +341,29 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     qISignalLane.ReadSignal(outloaction, 45);
                                                     qISignalLane.UpdateEdgeCrossings(qISignalLane.m_Signal.HighValue, qISignalLane.m_Signal.LowValue, 0, qISignalLane.m_Signal.DataChunkBuffer.Length);
                                                     qISignalLane.GetFrequencyModulationDepth(125, out avg, out stdOp, out stdmod, ModuleHelperTPR.scopeModeOfRun,null,null);
+                                                    if (avg >= 249 && avg <= 282)
+                                                        _difference_of_the_average_cycle_lengths_3a.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        _difference_of_the_average_cycle_lengths_3a.UpdateTestResult(TestResult.FAIL);
+
+                                                    _difference_of_the_average_cycle_lengths_3a.UpdateTestDesc("Difference of the average cycle lengths is :" + avg.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Phase_jitter_80, qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, avg, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
+                                                    if (stdOp <= 20)
+                                                        _ms_1_3a_2_4_std_f_op.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        _ms_1_3a_2_4_std_f_op.UpdateTestResult(TestResult.FAIL);
+                                                    _ms_1_3a_2_4_std_f_op.UpdateTestDesc("standard deviation of f_op is :" + stdOp.ToString("#0.0#") + "ns Limit :[<=20ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.SD_of_f_mod_81, qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, stdOp, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
+                                                    if (stdmod <= 20)
+                                                        _ms_1_3a_2_4_std_f_mod.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        _ms_1_3a_2_4_std_f_mod.UpdateTestResult(TestResult.FAIL);
+                                                    _ms_1_3a_2_4_std_f_mod.UpdateTestDesc("standard deviation of f_mod is :" + stdmod.ToString("#0.0#") + "ns Limit :[<=20ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.SD_of_f_mod_81, qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, stdmod, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
+
+                                                    testCase.TestResultObject.AddTest(_difference_of_the_average_cycle_lengths_3a);
+                                                    testCase.TestResultObject.AddTest(_ms_1_3a_2_4_std_f_op);
+                                                    testCase.TestResultObject.AddTest(_ms_1_3a_2_4_std_f_mod);
                                                 }
                                                
                                                 
