@@ -308,11 +308,26 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 {
                                                     Lane1.ReadSignal(outloaction, 45);
                                                     Lane1.UpdateEdgeCrossings(Lane1.m_Signal.HighValue, Lane1.m_Signal.LowValue, 0, Lane1.m_Signal.DataChunkBuffer.Length);
-                                                    // In scope mode the values are computed, but no
-                                                    // sub-result is updated or added and no measurement
-                                                    // is recorded, so this path adds nothing beyond the
-                                                    // SRQ/fsk result.
+                                                    // In scope mode the values are computed from the saved
+                                                    // waveform and judged against the same limits as above.
                                                     Lane1.GetFrequencyModulationDepth(125, out dataDiff, out m_StdDev_fop, out m_StdDev_fmod, ModuleHelperTPR.scopeModeOfRun);
+                                                    if (dataDiff >= 249 && dataDiff <= 282) { Res_DiffBTWInputOutput.UpdateTestResult(TestResult.PASS); }
+                                                    else { Res_DiffBTWInputOutput.UpdateTestResult(TestResult.FAIL); }
+                                                    Res_DiffBTWInputOutput.UpdateTestDesc("Difference of the average cycle lengths is :" + dataDiff.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]", -1);
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FrequencyDeviation, (responseToMsg == null ? null : responseToMsg.dStopTime.ToString()), dataDiff, Measurement_Unit.Hz_Hertz, Measurement_Unit_Prefix.None));
+
+                                                    if (m_StdDev_fop <= 20) { Res_fop_standardDeviation.UpdateTestResult(TestResult.PASS); }
+                                                    else { Res_fop_standardDeviation.UpdateTestResult(TestResult.FAIL); }
+                                                    Res_fop_standardDeviation.UpdateTestDesc("standard deviation of f_op is :" + m_StdDev_fop.ToString("#0.0#") + "ns Limit :[<=20ns]", -1);
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.standard_deviation, (responseToMsg == null ? null : responseToMsg.dStopTime.ToString()), m_StdDev_fop, Measurement_Unit.Hz_Hertz, Measurement_Unit_Prefix.None));
+
+                                                    if (m_StdDev_fmod <= 20) { Res_fmod_standardDeviation.UpdateTestResult(TestResult.PASS); }
+                                                    else { Res_fmod_standardDeviation.UpdateTestResult(TestResult.FAIL); }
+                                                    Res_fmod_standardDeviation.UpdateTestDesc("standard deviation of f_mod is :" + m_StdDev_fmod.ToString("#0.0#") + "ns Limit :[<=20ns]", -1);
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.standard_deviation, (responseToMsg == null ? null : responseToMsg.dStopTime.ToString()), m_StdDev_fmod, Measurement_Unit.Hz_Hertz, Measurement_Unit_Prefix.None));
+                                                    testCase.TestResultObject.AddTest(Res_DiffBTWInputOutput, true);
+                                                    testCase.TestResultObject.AddTest(Res_fop_standardDeviation, true);
+                                                    testCase.TestResultObject.AddTest(Res_fmod_standardDeviation, true);
                                                 }
                                             }
                                             else // no RP/1 data packet found
