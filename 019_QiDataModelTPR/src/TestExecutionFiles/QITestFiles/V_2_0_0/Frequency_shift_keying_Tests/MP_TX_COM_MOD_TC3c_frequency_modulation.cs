@@ -226,10 +226,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 double freq_dev = 0;
                                                 double fop_deviation = 0;
                                                 double fmod_deviation = 0;
-                                                // Only Production computes, judges and records the
-                                                // three measurements; the waveform path below
-                                                // calculates them but adds no results or
-                                                // measurements.
+                                                // Production reads the DMA data; the waveform path
+                                                // below reads the saved file. Both judge and record
+                                                // the three measurements.
                                                 if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.Production)
                                                 {
                                                     if (qi_RP1 != null)
@@ -326,6 +325,25 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     QISignalHelper.ReadSignal(outloaction, 45);
                                                     QISignalHelper.UpdateEdgeCrossings(QISignalHelper.m_Signal.HighValue, QISignalHelper.m_Signal.LowValue, 0, QISignalHelper.m_Signal.DataChunkBuffer.Length);
                                                     QISignalHelper.GetFrequencyModulationDepth(125, out freq_dev, out fop_deviation, out fmod_deviation, ModuleHelperTPR.scopeModeOfRun);
+
+                                                    if (freq_dev >= 249 && freq_dev <= 282) qtr_1000Ch2_s.UpdateTestResult(TestResult.PASS);
+                                                    else qtr_1000Ch2_s.UpdateTestResult(TestResult.FAIL);
+                                                    qtr_1000Ch2_s.UpdateTestDesc("Difference of the average cycle lengths is :" + freq_dev.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TC3a_avg_cycle_Diff, qi_repsone != null ? qi_repsone.dStopTime.ToString() : null, freq_dev, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
+
+                                                    if (fop_deviation <= 20) qtr_1000Ch2_t.UpdateTestResult(TestResult.PASS);
+                                                    else qtr_1000Ch2_t.UpdateTestResult(TestResult.FAIL);
+                                                    qtr_1000Ch2_t.UpdateTestDesc("standard deviation of f_op is :" + fop_deviation.ToString("#0.0#") + "ns Limit :[<=20ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TC3a_Std_Dev_of_fop, qi_repsone != null ? qi_repsone.dStopTime.ToString() : null, fop_deviation, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
+
+                                                    if (fmod_deviation <= 20) qtr_1000Ch2_r.UpdateTestResult(TestResult.PASS);
+                                                    else qtr_1000Ch2_r.UpdateTestResult(TestResult.FAIL);
+                                                    qtr_1000Ch2_r.UpdateTestDesc("standard deviation of f_mod is :" + fmod_deviation.ToString("#0.0#") + "ns Limit :[<=20ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TC3a_Std_Dev_of_fop, qi_repsone != null ? qi_repsone.dStopTime.ToString() : null, fmod_deviation, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
+
+                                                    testCase.TestResultObject.AddTest(qtr_1000Ch2_s, true);
+                                                    testCase.TestResultObject.AddTest(qtr_1000Ch2_t, true);
+                                                    testCase.TestResultObject.AddTest(qtr_1000Ch2_r, true);
 
                                                 }
                                             }
