@@ -303,16 +303,29 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     }
                                                     else// scope BMA logic
                                                     {
-                                                        // In scope mode the measurement is computed but
-                                                        // never compared to limits or added as a sub-result,
-                                                        // so the three measurement sub-results are absent
-                                                        // from the report.
+                                                        // In scope mode the measurement is computed from the
+                                                        // saved waveform, checked against the same limits
+                                                        // and recorded as in DMA mode.
                                                         qiSignalLane.ReadSignal(this.outloaction, 45);
                                                         // Edge crossings are taken across the whole buffer,
                                                         // between the signal's own high and low levels.
                                                         qiSignalLane.UpdateEdgeCrossings(qiSignalLane.m_Signal.HighValue, qiSignalLane.m_Signal.LowValue, 0, qiSignalLane.m_Signal.DataChunkBuffer.Length);
 
                                                         qiSignalLane.GetFrequencyModulationDepth(125, out _periodTimeAvg, out _pktSTDDeviation, out _bitSTDDeviation, ModuleHelperTPR.scopeModeOfRun);
+
+                                                        subTestResult.UpdateTestResult((_periodTimeAvg >= 249 && _periodTimeAvg <= 282) ? TestResult.PASS : TestResult.FAIL);
+                                                        subTestResult.UpdateTestDesc("Difference of the average cycle lengths is :" + _periodTimeAvg.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
+                                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.DMA_Measurements, receivedPowerPkt != null ? receivedPowerPkt.dStopTime.ToString() : null, _periodTimeAvg, Measurement_Unit.TIME_MEASUREMENT, Measurement_Unit_Prefix.NANO));
+                                                        subTestResult1.UpdateTestResult(_pktSTDDeviation <= 20 ? TestResult.PASS : TestResult.FAIL);
+                                                        subTestResult1.UpdateTestDesc("standard deviation of f_op is :" + _pktSTDDeviation.ToString("#0.0#") + "ns Limit :[<=20ns]");
+                                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.BitTPacket_Measurements, receivedPowerPkt != null ? receivedPowerPkt.dStopTime.ToString() : null, _pktSTDDeviation, Measurement_Unit.TIME_MEASUREMENT, Measurement_Unit_Prefix.NANO));
+                                                        subTestResult2.UpdateTestResult(_bitSTDDeviation <= 20 ? TestResult.PASS : TestResult.FAIL);
+                                                        subTestResult2.UpdateTestDesc("standard deviation of f_mod is :" + _bitSTDDeviation.ToString("#0.0#") + "ns Limit :[<=20ns]");
+                                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.BitTPacket_Measurements, receivedPowerPkt != null ? receivedPowerPkt.dStopTime.ToString() : null, _bitSTDDeviation, Measurement_Unit.TIME_MEASUREMENT, Measurement_Unit_Prefix.NANO));
+
+                                                        this.testCase.TestResultObject.AddTest(subTestResult, true);
+                                                        this.testCase.TestResultObject.AddTest(subTestResult1, true);
+                                                        this.testCase.TestResultObject.AddTest(subTestResult2, true);
                                                     }
                                                 }
                                                 else
