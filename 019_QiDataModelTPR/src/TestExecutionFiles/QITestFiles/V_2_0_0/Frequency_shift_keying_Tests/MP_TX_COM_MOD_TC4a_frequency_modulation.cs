@@ -322,6 +322,35 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     /// Power transfer Test Case-4a : Frequency modulation: 14. Difference of the average cycle lengths
                                                     /// The difference T1-T2 of the average cycle lengths SHALL be in between 249 ns and 282 ns according to the FSK Parameters sent by the LPD in the SRQ/fsk packet. [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]
                                                     qiSignalLane.GetFrequencyModulationDepth(125, out averageCycle, out fop, out fmod, ModuleHelperTPR.scopeModeOfRun);
+                                                    if (averageCycle >= 249 && averageCycle <= 282)
+                                                        qITestResultDiffAvgLen.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        qITestResultDiffAvgLen.UpdateTestResult(TestResult.FAIL);
+                                                    qITestResultDiffAvgLen.UpdateTestDesc("Difference of the average cycle lengths is :" + averageCycle.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
+                                                    //Measurement object update 
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TwoCarrierInterval, qIRp1 != null ? qIRp1.dStopTime.ToString() : null, averageCycle, Measurement_Unit.nanoseconds, Measurement_Unit_Prefix.Undefined));
+
+                                                    /// Power transfer Test Case-4a : Frequency modulation: 15. standard deviation of f_op
+                                                    if (fop <= 20)
+                                                        qITestResultFopSTD.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        qITestResultFopSTD.UpdateTestResult(TestResult.FAIL);
+                                                    qITestResultFopSTD.UpdateTestDesc("standard deviation of f_op is :" + fop.ToString("#0.0#") + "ns Limit :[<=20ns]");
+                                                    //Measurement object update 
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.StandardDeviationOfFOP, qIRp1 != null ? qIRp1.dStopTime.ToString() : null, fop, Measurement_Unit.nanoseconds, Measurement_Unit_Prefix.Undefined));
+
+                                                    /// Power transfer Test Case-4a : Frequency modulation: 16. standard deviation of f_mod
+                                                    if (fmod <= 20)
+                                                        qITestResultFmodSTd.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        qITestResultFmodSTd.UpdateTestResult(TestResult.FAIL);
+                                                    qITestResultFmodSTd.UpdateTestDesc("standard deviation of f_mod is :" + fmod.ToString("#0.0#") + "ns Limit :[<=20ns]");
+                                                    //Measurement object update 
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.StandardDeviationOfFOP, qIRp1 != null ? qIRp1.dStopTime.ToString() : null, fmod, Measurement_Unit.nanoseconds, Measurement_Unit_Prefix.Undefined));
+
+                                                    testCase.TestResultObject.AddTest(qITestResultDiffAvgLen);
+                                                    testCase.TestResultObject.AddTest(qITestResultFopSTD);
+                                                    testCase.TestResultObject.AddTest(qITestResultFmodSTd);
                                                     ///</Power transfer Phase update>
                                                 }
                                             }
