@@ -315,14 +315,39 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 else
                                                 {
                                                     // In the scope branch the waveform is read and the
-                                                    // three values are computed, but no verdict,
-                                                    // description or measurement is recorded for them,
-                                                    // and the three result objects are never added to
-                                                    // the test case.
+                                                    // three values are judged, described, measured and
+                                                    // added to the test case as in the data-stream branch.
                                                     QISignalLane.ReadSignal(outloaction);
                                                     QISignalLane.UpdateEdgeCrossings(QISignalLane.m_Signal.HighValue, QISignalLane.m_Signal.LowValue
                                                         , 0, QISignalLane.m_Signal.DataChunkBuffer.Length);
                                                     QISignalLane.GetFrequencyModulationDepth(125, out averageCyclelengthsdiff, out fopstndvtnvalue, out fmodstndvtnvalue, scopeModeOfRun);
+                                                    if (averageCyclelengthsdiff >= 249 && averageCyclelengthsdiff <= 282)
+                                                        differenceofthecycleLengths.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        differenceofthecycleLengths.UpdateTestResult(TestResult.FAIL);
+                                                    differenceofthecycleLengths.UpdateTestDesc("Difference of the average cycle lengths is :" + averageCyclelengthsdiff.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
+                                                    testCase.m_MeasurementObj.Add(UpdateMeasurementObj(MeasurementType_C3_TPR.FSK_CyclePeriodDeviation,
+                                                        outPowermsg.dStopTime.ToString(), averageCyclelengthsdiff, Measurement_Unit.Second, prefix: Measurement_Unit_Prefix.Nano));
+
+                                                    if (fopstndvtnvalue <= 20)
+                                                        fopstndvtn.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        fopstndvtn.UpdateTestResult(TestResult.FAIL);
+                                                    fopstndvtn.UpdateTestDesc("standard deviation of f_op is :" + fopstndvtnvalue.ToString("#0.0#") + "ns Limit :[<=20ns]");
+                                                    testCase.m_MeasurementObj.Add(UpdateMeasurementObj(MeasurementType_C3_TPR.fop_StnDeviation,
+                                                        outPowermsg.dStopTime.ToString(), fopstndvtnvalue, Measurement_Unit.Second, prefix: Measurement_Unit_Prefix.Nano));
+
+                                                    if (fmodstndvtnvalue <= 20)
+                                                        fmodstndvtn.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        fmodstndvtn.UpdateTestResult(TestResult.FAIL);
+                                                    fmodstndvtn.UpdateTestDesc("standard deviation of f_mod is :" + fmodstndvtnvalue.ToString("#0.0#") + "ns Limit :[<=20ns]");
+                                                    testCase.m_MeasurementObj.Add(UpdateMeasurementObj(MeasurementType_C3_TPR.fop_StnDeviation,
+                                                        outPowermsg.dStopTime.ToString(), fmodstndvtnvalue, Measurement_Unit.Second, prefix: Measurement_Unit_Prefix.Nano));
+
+                                                    testCase.TestResultObject.AddTest(differenceofthecycleLengths);
+                                                    testCase.TestResultObject.AddTest(fopstndvtn);
+                                                    testCase.TestResultObject.AddTest(fmodstndvtn);
                                                 }
                                             }
                                             else
