@@ -306,6 +306,27 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     Qiobj.ReadSignal(outloaction, 45);
                                                     Qiobj.UpdateEdgeCrossings(Qiobj.m_Signal.HighValue, Qiobj.m_Signal.LowValue, 0, Qiobj.m_Signal.DataChunkBuffer.Length);
                                                     Qiobj.GetFrequencyModulationDepth(125, out double DiffofTm1Tm2, out double sigMaxmod, out double sigMaxfopUnMod, ModuleHelperTPR.scopeModeOfRun);
+                                                    if (DiffofTm1Tm2 >= 249 && DiffofTm1Tm2 <= 282)
+                                                        test4canew.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        test4canew.UpdateTestResult(TestResult.FAIL);
+                                                    test4canew.UpdateTestDesc($"Difference of the average cycle lengths is :{DiffofTm1Tm2.ToString("#0.0#")}ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Difference_of_the_average_cycle_lengths, startpacket != null ? startpacket.dStopTime.ToString() : null, DiffofTm1Tm2, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
+                                                    if (sigMaxmod <= 20)
+                                                        test4fopnew.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        test4fopnew.UpdateTestResult(TestResult.FAIL);
+                                                    test4fopnew.UpdateTestDesc($"standard deviation of f_op is :{sigMaxmod.ToString("#0.0#")}ns Limit :[<=20ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Standard_deviation_of_fop, startpacket != null ? startpacket.dStopTime.ToString() : null, sigMaxmod, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
+                                                    if (sigMaxfopUnMod <= 20)
+                                                        test4fmodnew.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        test4fmodnew.UpdateTestResult(TestResult.FAIL);
+                                                    test4fmodnew.UpdateTestDesc($"standard deviation of f_mod is :{sigMaxfopUnMod.ToString("#0.0#")}ns Limit :[<=20ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Standard_deviation_of_fop, startpacket != null ? startpacket.dStopTime.ToString() : null, sigMaxfopUnMod, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
+                                                    testCase.TestResultObject.AddTest(test4canew, true);
+                                                    testCase.TestResultObject.AddTest(test4fopnew, true);
+                                                    testCase.TestResultObject.AddTest(test4fmodnew, true);
                                                 }
 
 
