@@ -29,7 +29,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
 
                 ObjComm.StartTestCase_V_1_3(53, CoilType.HeadRoom, SectionID.A11_S3_9, false, false, pBytes, false, -1, true);
-                ObjComm.Pol_UserInteractions(TestAction.TestStart, CoilType.BSUT);
+                ObjComm.Pol_UserInteractions(TestAction.TestStart, CoilType.HeadRoom);
 
                 // The test runs for 500 ms between start and stop before the captured messages are
                 // collected.
