@@ -162,12 +162,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             RPRespValid = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Verify Responses of RP/1 packets", 3);
                             if (qiresponse != null)
                             {
-                                // V1_0 reject-attach passes, V1_1 gets the default result, other
-                                // types keep the initial result.
+                                // V1_0 reject-attach passes; V1_1 reject-attach and other types
+                                // fail.
                                 if (qiresponse.msgType == MsgType.QIMsg3F4E_V1_0_RejectAttachRP || qiresponse.msgType == MsgType.QIMsg281F_V1_0_RejectAttachRP)
                                     RPRespValid.UpdateTestResult(TestResult.PASS);
                                 else if (qiresponse.msgType == MsgType.QIMsg3F51_V1_1_RejectAttachRP || qiresponse.msgType == MsgType.QIMsg287A_V1_1_RejectAttachRP)
                                     RPRespValid.UpdateTestResult(default(TestResult));
+                                else
+                                    RPRespValid.UpdateTestResult(TestResult.FAIL);
                                 RPRespValid.UpdateTestDesc("Response observed for RP/1 packet at " + AppFrameWork.StaticHelpers.FormatTime(rp1.dStartTime) + " is " + qiresponse.msgType);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(RPRespValid, qiresponse.GlobalPktIndex, qiresponse.dStartTime, qiresponse.dStopTime);
 
