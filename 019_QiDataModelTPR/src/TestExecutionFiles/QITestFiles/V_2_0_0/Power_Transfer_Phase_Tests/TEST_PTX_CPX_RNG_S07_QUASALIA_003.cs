@@ -100,6 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     ptxphase.UpdateTestDesc ("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.", -1);
                                     ptxphase.UpdateTestResult (TestResult.EXECUTION_FAILURE );
                                 }
+                                qITest.AddTest(ptxphase);
                                 break;
                             }
                         }
