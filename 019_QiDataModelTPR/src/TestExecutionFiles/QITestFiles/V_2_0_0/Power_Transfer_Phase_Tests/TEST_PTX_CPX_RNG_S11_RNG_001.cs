@@ -75,8 +75,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
         }
         /// <summary>
         /// Builds the subtest entries and returns false on every path. An exception from a missing
-        /// phase message or a null message field is logged and ends validation, so later subtests
-        /// are never added.
+        /// phase message or a null message field is logged, fails the test and ends validation, so
+        /// later subtests are never added.
         /// </summary>
         public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
         {
@@ -281,6 +281,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             catch (Exception e)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + e);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc("Could not validate the captured messages, verify setup and re-run");
 
             }
             return result;
