@@ -106,8 +106,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
         {
             bool ret = false;
 
-            // With no captured helper, a result that has already moved away from NotTested is
-            // marked NotAccessible.
+            // With no captured helper, a result that has already moved away from NotTested, other
+            // than NO_OP, is marked NotAccessible.
             if (qIvalidationhelpers.Count > 0)
             {
                 // The helper is passed in, but the certificates are read from the stream service's
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
 
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.NotTested)
+            else if (testCase.TestResultObject.TestResult != TestResult.NotTested && testCase.TestResultObject.TestResult != TestResult.NO_OP)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.NotAccessible);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
