@@ -272,8 +272,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
             catch (Exception e)
             {
                 // Any parse failure, such as dequeuing from an empty queue on a short payload, is
-                // only logged; results already added stay in place.
+                // logged and marks the test FAIL; results already added stay in place.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.LOG_ENABLED, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + e);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc("Certificate chain could not be parsed, the downloaded content is incomplete or malformed");
 
             }
 
@@ -310,8 +312,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
 
 
         /// <summary>
-        /// Reads one DER element: a SEQUENCE or SET tag, 0x82, and a two-byte length; the element
-        /// bytes are returned with their header bytes included.
+        /// Reads one DER element: a SEQUENCE or SET tag, 0x81 or 0x82, and a one- or two-byte
+        /// length; the element bytes are returned with their header bytes included.
         /// </summary>
         private List<byte> GetCertificateRawData(QITestResult qITest, Queue<byte> CertRawdata)
         {
@@ -351,6 +353,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
 
                         //Extract certificates based on certificate chain length
                         CaeritifcateData.AddRange(DequeCertainBytes(CertRawdata, CertRemdataLen));
+                    }
+                    else if (Len2 == 0x81)
+                    {
+                        bRetvalForLen = true;
+                        //One length byte
+                        var CertLength1 = CertRawdata.Dequeue();
+                        CaeritifcateData.Add(CertLength1);
+
+                        //Extract certificates based on certificate length
+                        CaeritifcateData.AddRange(DequeCertainBytes(CertRawdata, CertLength1));
                     }
                     if (bRetvalForLen == false)
                     {
