@@ -242,8 +242,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
 
 
                         // Find returns null when the subject lacks the serial number field.
-                        // DecodedData then throws, and the catch below only logs, so testB is
-                        // never added.
+                        // DecodedData then throws, and the catch below records testB as
+                        // Undefined.
                         messageContent = certificateSN.certificateFields.Find(x => x.FieldName == MsgDecodedEnum.OID_CERT_SERIAL_NUMBER);
 
                         // The first certificate fills rsidA and the second fills rsidB. Both stay
@@ -299,6 +299,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + ex);
+                testB.UpdateTestResult(TestResult.Undefined);
+                testB.UpdateTestDesc("Tester unable to read RSID of Leafs", TestResultID.CUSTOM_1000);
+                qITest.AddTest(testB, true);
             }
 
             return bRes;
