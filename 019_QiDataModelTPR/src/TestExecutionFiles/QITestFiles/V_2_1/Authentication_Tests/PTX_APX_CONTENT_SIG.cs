@@ -210,11 +210,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
 
                         // Each certificate takes the first challenge response later than the one
                         // before it, pairing responses to certificates in time order.
-                        assertionChallenge = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.ChallengeResp && x.dStartTime > assertionChallenge.dStartTime);
+                        var nextChallenge = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.ChallengeResp && x.dStartTime > assertionChallenge.dStartTime);
+                        if (nextChallenge != null) assertionChallenge = nextChallenge;
 
-                        // If no later response exists, Find returns null, this line throws, and
-                        // the catch only logs, leaving the remaining certificates unchecked.
-                        if (assertionChallenge.AuthStat == Auth_Status.Failed)
+                        // If no later response exists, the challenge status is not checked for
+                        // this certificate.
+                        if (nextChallenge != null && nextChallenge.AuthStat == Auth_Status.Failed)
                         {
                             AuthCert.UpdateTestResult(TestResult.FAIL);
                             AuthCert.UpdateTestDesc("Failed to validate manufacturer certificate against WPC production root CA certificate");
