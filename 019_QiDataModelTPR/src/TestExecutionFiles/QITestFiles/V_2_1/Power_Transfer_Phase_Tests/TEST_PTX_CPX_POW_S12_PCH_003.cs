@@ -145,8 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                 int ctr = 0;
                                 for (int i = 0; i < _basketqiMsgs.Count; i++)
                                 {
-                                    // Stops after five measurements, but ctr is never incremented,
-                                    // so every -60 packet in the basket is measured.
+                                    // Stops after five measurements of -60 packets.
                                     if (ctr == 5)
                                         break;
                                     var ier = ObjComm.objhelper.GetQIdecodedElement(_basketqiMsgs[i].iMsgElements, MsgDecodedEnum.CEValues);
@@ -155,6 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                     if (ier?.DecodedVal == -60)
                                     {
                                         loopint++;
+                                        ctr++;
                                         // Uro is averaged from 10 ms before the packet starts,
                                         // over a 0.1 ms window; Vro is taken 99.5 ms after the
                                         // packet ends.
