@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Authentication_T
                 // Spec version V2_2_1 and the authentication section decide which sequence the
                 // tester runs; the capture below depends on it.
                 ObjComm.StartTestCase_V_1_3(1, CoilType._6_78uHCoil, SectionID.AuthenticationTestsTPR, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion.V2_2_1);
-                ObjComm.Pol_UserInteractions(TestAction.StartReadingData, CoilType._11_83uHCoil, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.StartReadingData, CoilType._6_78uHCoil, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Intervention, CoilType._6_78uHCoil, true, true);
                 // The wait ends after a valid message set or after the five-minute limit,
                 // whichever comes first; the status messages tell the operator whether
