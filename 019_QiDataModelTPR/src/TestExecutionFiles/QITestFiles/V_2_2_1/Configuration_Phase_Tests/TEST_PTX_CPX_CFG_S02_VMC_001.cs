@@ -85,9 +85,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
             {
                 var Test2 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify RP data packet", 1);
                 var Test3 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify ID data packet", 2);
-                 // The EPP message type is passed here even when the wait above was for XPP.
+                 // The message type follows the same CFG20 rule as the wait above.
                  ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, Test2, Test3, 2, mancode
-                     , Phase_Type.QI_PHASE_CFG, MsgType.MSG_EPP);
+                     , Phase_Type.QI_PHASE_CFG, (AppController.projectConfiguration.TesterConfigurationModel.valmedex.TryGetValue(ValmedexNumber.CFG20_Load_Modulation_Prologue_or_Epilogue, out var val) && val.isActive) ? MsgType.MSG_EPP : MsgType.MSG_XPP);
             }
             catch (Exception exc)
             {
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 // Validation uses the mancode from the latest run, so it is only meaningful after
                 // ExecuteTestcase has run.
                 ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, Test2, Test3, 2, mancode
-                    , Phase_Type.QI_PHASE_CFG, MsgType.MSG_EPP);
+                    , Phase_Type.QI_PHASE_CFG, (AppController.projectConfiguration.TesterConfigurationModel.valmedex.TryGetValue(ValmedexNumber.CFG20_Load_Modulation_Prologue_or_Epilogue, out var val) && val.isActive) ? MsgType.MSG_EPP : MsgType.MSG_XPP);
             }
             catch (Exception exc)
             {
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 // The result is judged only from the sub-results the shared validator adds to
                 // qITest.
                 ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, Test2, Test3, 2, mancode
-                    , Phase_Type.QI_PHASE_CFG, MsgType.MSG_EPP);
+                    , Phase_Type.QI_PHASE_CFG, (AppController.projectConfiguration.TesterConfigurationModel.valmedex.TryGetValue(ValmedexNumber.CFG20_Load_Modulation_Prologue_or_Epilogue, out var val) && val.isActive) ? MsgType.MSG_EPP : MsgType.MSG_XPP);
             }
             catch (Exception exc)
             {
