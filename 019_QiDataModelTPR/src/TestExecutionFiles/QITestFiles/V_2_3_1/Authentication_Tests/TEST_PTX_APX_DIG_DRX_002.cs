@@ -64,12 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Authentication_T
 				if (qIvalidationhelpers.Count > 0)
 				{
 					QITestResult ndDRX002Result = testCase.TestResultObject;
-					// A result still in Testing is promoted straight to Testing_Passed and the
-					// packet checks are skipped.
-					if (ndDRX002Result.TestResult == TestResult.Testing)
-						ndDRX002Result.TestResult = TestResult.Testing_Passed;
-					else
-						ValidateSubTest(ndDRX002Result, qIvalidationhelpers[0]);
+					ValidateSubTest(ndDRX002Result, qIvalidationhelpers[0]);
 				}
 				else if (testCase.TestResultObject.TestResult != TestResult.NotTested)
 				{
