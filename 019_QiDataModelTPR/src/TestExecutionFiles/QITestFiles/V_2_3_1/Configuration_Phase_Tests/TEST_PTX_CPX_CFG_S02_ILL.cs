@@ -89,10 +89,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 QITestResult itest4 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.Vrect_Max_Illegal_Packet, true)}", 4);
 
                 AssersionMsg assert_ExeStart = qIvalidationhelper.FWassersionMsgs.Find(x => (x.msgType == MsgType.Assertion && x.testStatus == TestStatus.TEST_EXEC_STARTED));
+                if (assert_ExeStart == null)
+                {
+                    qITest.UpdateTestResult(TestResult.INCONCLUSIVE);
+                    qITest.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+                    return _testresult;
+                }
                 // When no stop assertion was captured, the window runs to the last captured
-                // message. assert_ExeStart is not null-checked, so a capture with no
-                // execution-start assertion throws on the next line. That throw lands in the catch
-                // below and leaves no sub-results added.
+                // message. A capture with no execution-start assertion is marked inconclusive
+                // above.
                 iMsg assert_testStop = qIvalidationhelper.FWassersionMsgs.Find(x => (x.msgType == MsgType.Assertion && x.testStatus == TestStatus.TEST_STOPPED)) ?? qIvalidationhelper.allmgs.Last();
                 // The configuration feedback packet that sits just before the execution-start
                 // assertion begins the window when it is present. This keeps the exchange that
