@@ -445,11 +445,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
         private List<byte> illegalMsgAndPacketConfigurationBasedOnEnum(int testCaseID)
         {
             // These fields are reset on each call because the instance keeps state between runs.
-            // expectedDecodedEnum and paramVal are not reset here, so cases that do not set them
-            // keep whatever an earlier call left.
+            // Cases that do not set expectedDecodedEnum or paramVal leave them null.
             reservedPacketName = string.Empty;
             List<byte> data = new List<byte>();
             DecodedVal = null;
+            expectedDecodedEnum = null;
+            paramVal = null;
             try
             {
                 switch (testCaseID)
