@@ -86,8 +86,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
         }
         /// <summary>
         /// Builds four sub-results: packet sent, t_terminate, restart after illegal, and VRECT.
-        /// Always returns false. Any exception is only logged, so sub-results added before it stay
-        /// in place.
+        /// Always returns false. Any exception is logged and marks the result Inconclusive unless
+        /// a PASS or FAIL is already set. Sub-results added before it stay in place.
         /// </summary>
         public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
         {
@@ -337,6 +337,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DebugMode, MethodBase.GetCurrentMethod().Name + ex.Message);
+                qITest.UpdateTestResult(TestResult.INCONCLUSIVE);
+                qITest.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
         }
