@@ -51,8 +51,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                 false, true, null, false,
                 -1, true, 0,SpecVer: SpecVer);
 
-                // Placement uses coil S1, while the test start and operating phase use S6.
-                ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.S1, true, true, false);
+                // Placement, the test start and the operating phase all use coil S6.
+                ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.S6, true, true, false);
 
                 ObjComm.Pol_UserInteractions(TestAction.OperatingPhase, CoilType.S6, true, true, false);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
