@@ -120,8 +120,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Ping_Phase_Tests
                 ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, illegalPktType, iData, decodedEnum, testCase.m_MeasurementObj);
 
                 // If no WaitPhase_Starting assertion is found, assert_ExeStart is null and
-                // dereferencing it below throws; the catch at the end of the method only logs
-                // this, and the method returns false.
+                // dereferencing it below throws; the catch at the end of the method logs this and
+                // marks the result failed, and the method returns false.
                 AssersionMsg assert_ExeStart = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.PmaProtocolExe_MsgStatus
                             && x.testStatus == TestStatus.WaitPhase_Starting);
                 iMsg assert_testStop = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.PmaProtocolExe_MsgStatus
@@ -315,9 +315,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Ping_Phase_Tests
             }
             catch (Exception ex)
             {
-                // Exceptions are only logged, so any failure part-way through leaves testSuccess
-                // false and keeps whatever sub-results were already added.
+                // Exceptions are logged and the result is marked failed, so any failure part-way
+                // through leaves testSuccess false and keeps whatever sub-results were already added.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ToFile, MethodBase.GetCurrentMethod().Name, ex);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc($"Unable to complete validation: {ex.Message}", -1);
             }
             return testSuccess;
         }
