@@ -134,6 +134,7 @@ namespace QiDataModelTPR.ZaldeTec
                         }
                     }
                 }
+                bRet = true;
             }
             catch (Exception ex)
             {
