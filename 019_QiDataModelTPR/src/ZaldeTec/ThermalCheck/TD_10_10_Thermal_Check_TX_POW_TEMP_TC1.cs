@@ -712,9 +712,12 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
             }
             catch (Exception ex)
             {
-                // Exceptions are only logged. Sub-results added before the throw stay in qITest,
-                // and the method still returns false.
+                // Exceptions are logged and the overall result is set to Error unless a PASS or
+                // FAIL is already set. Sub-results added before the throw stay in qITest, and the
+                // method still returns false.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.Error);
+                qITest.UpdateTestDesc("Validation could not be completed, verify setup and re-run", -1);
             }
 
             return validationstatus;
