@@ -43,7 +43,7 @@ namespace WelvoTra
                             StaticHelpers.VerifyMPPCertification(DutProfile.MppSpec, MOIType))
                         {
                             // 1. Create MOI Node
-                            foreach (var item in inList)
+                            foreach (var item in inList.Take(1))
                             {
                                 var moiNode = new TestResultsModel();
                                 moiNode.DisplayString = EnumHelper.GetEnumDescription(MOIType); // Using MOI Name for UI Test display
