@@ -52,9 +52,9 @@ namespace WelvoTra
                 // keeps the field's original tag, while its length and content come from the new
                 // encoding.
                 List<byte> packetData_ = new List<byte>() { fieldElement.TagHeader[0] };
-                // The length goes in a single byte, and the cast keeps only the low eight bits, so
-                // a 300-byte encoding would be recorded as 44. For a 20-byte encoding the packet
-                // is the tag byte, then 0x14, then the 20 content bytes.
+                // The length goes in a single short-form byte, which fits encodings under 128
+                // bytes; the signature and public key, which can be longer, take the long form.
+                // For a 20-byte encoding the packet is the tag byte, then 0x14, then the content.
                 packetData_.Add((byte)encodedBytes.Length);
                 packetData_.AddRange(encodedBytes);
                 // The span recorded for this field, starting at OffSet and running for
@@ -78,7 +78,7 @@ namespace WelvoTra
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.Signature.Value);
                 List<byte> packetData_ = new List<byte>() { fieldElement.TagHeader[0] };
-                packetData_.Add((byte)encodedBytes.Length);
+                packetData_.AddRange(EncodeManufacturerFieldLength(encodedBytes.Length));
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
@@ -141,7 +141,7 @@ namespace WelvoTra
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.SubjectPublicKeyInfoSubjectPublicKey.Value);
                 List<byte> packetData_ = new List<byte>() { fieldElement.TagHeader[0] };
-                packetData_.Add((byte)encodedBytes.Length);
+                packetData_.AddRange(EncodeManufacturerFieldLength(encodedBytes.Length));
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
@@ -212,6 +212,20 @@ namespace WelvoTra
             // The result is read from the root RawData of the tree after all edits and returned as
             // a new list.
             return tree.RawData.ToList();
+        }
+
+        private static byte[] EncodeManufacturerFieldLength(int length)
+        {
+            if (length < 0x80)
+                return new byte[] { (byte)length };
+            List<byte> lenBytes = new List<byte>();
+            while (length > 0)
+            {
+                lenBytes.Insert(0, (byte)(length & 0xFF));
+                length >>= 8;
+            }
+            lenBytes.Insert(0, (byte)(0x80 | lenBytes.Count));
+            return lenBytes.ToArray();
         }
     }
 }
