@@ -169,7 +169,7 @@ namespace WelvoTra
                             double FiberStop = eyeSignalData.BitList[i].StopBitIndex;
                             double mid = eyeSignalData.BitList[i].bitInfo.BitMidIndex;
                             // A one-bit is centred on its mid index with the fixed window width.
-                            // Other bits keep their start and shift by half the shortfall to that
+                            // Other bits are widened by half the shortfall on each side to that
                             // width.
                             if (eyeSignalData.BitList[i].BitValue == 1)
                             {
@@ -184,7 +184,7 @@ namespace WelvoTra
                                 double bitWindow = FiberStop - FiberStart;
                                 double tmp = (double)((dMinBitsToplot - bitWindow) / 2.0);
 
-                                FiberStart += tmp;
+                                FiberStart -= tmp;
                                 FiberStop += tmp;
                             }
 
