@@ -152,10 +152,9 @@ namespace WelvoTra
                     for (int n = (int)l.StartBitIndex; n < stopIndex; n++)
                     {
                         // The window opens SampleingWindowStart after the bit start; its end adds
-                        // 100 to that, so the two limits only agree in unit if times are in the
-                        // same scale as that 100.
+                        // 100 microseconds to that, in seconds like the start.
                         if (n * signal.m_Signal.SampleRate >= (l.StartBitTime_s + SampleingWindowStart) &&
-                            n * signal.m_Signal.SampleRate <= (l.StartBitTime_s + (SampleingWindowStart + 100)))
+                            n * signal.m_Signal.SampleRate <= (l.StartBitTime_s + (SampleingWindowStart + 100 * 1e-6)))
                         {
                             if (l.BitValue == 1)
                             {
