@@ -965,6 +965,8 @@ namespace WelvoTra
             catch (Exception ex)
             {
                 AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, StaticHelpers.GetCurrentClassMethodName(ex));
+                if (eyeplotSignalData?.HorizontalEyeMeas == null)
+                    eyeplotSignalData = null;
             }
             return eyeplotSignalData;
         }
