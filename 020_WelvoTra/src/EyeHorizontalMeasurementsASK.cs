@@ -128,13 +128,13 @@ namespace WelvoTra
                         HorizontalRight = ScopeSignalFreq * ut3;
                         if (Smid.Count > 0)
                         {
-                            // Half-bit figures are in UI units, while the sigma term subtracted
-                            // below is still in seconds.
+                            // Half-bit figures are in UI units, and the sigma term subtracted
+                            // below is converted to UI units as well.
                             HalfBitPeriod = (ut2 - ut1) / UI;
                             double x2 = (ut3 - ut2) / UI;
                             //EN28169 ROP
                             HorizontalMid = ScopeSignalFreq * ut2;
-                            HalfEyeWidth = Math.Min(HalfBitPeriod, x2) - (3 * (Sigmat1 + Sigmat2));
+                            HalfEyeWidth = Math.Min(HalfBitPeriod, x2) - (3 * ((Sigmat1 + Sigmat2) / UI));
                         }
                         // If ut3 equals ut1 the division yields infinity rather than throwing.
                         Fclk = 1 / (ut3 - ut1);
@@ -187,7 +187,7 @@ namespace WelvoTra
                             HalfBitPeriod = (ut2 - ut1) / (MPP_Development.CurveMethodYth.BitIntervalAverage_Samples / 2);
                             double x2 = (ut3 - ut2) / (MPP_Development.CurveMethodYth.BitIntervalAverage_Samples / 2);
                             //EN28169 ROP
-                            HorizontalMid = ScopeSignalFreq * ut2;
+                            HorizontalMid = ScopeSignalFreq * (ut2 / MPP_Development.CurveMethodYth.BitIntervalAverage_Samples);
                             // Sigmas are normalised by the same half-interval so that they share
                             // units with the half-bit figures.
                             HalfEyeWidth = Math.Min(HalfBitPeriod , x2) - (3 * ((Sigmat1 + Sigmat2)/ (MPP_Development.CurveMethodYth.BitIntervalAverage_Samples / 2)));
@@ -198,10 +198,13 @@ namespace WelvoTra
                     }
 
                 }
-                // Abs is applied even when these fields were never set, turning the -1 default
-                // into 1.
-                HalfBitPeriod = Math.Abs(HalfBitPeriod);
-                HalfEyeWidth = Math.Abs(HalfEyeWidth);
+                // Abs is applied only when the edges were present, so unset fields keep their -1
+                // default.
+                if (S2.Count > 0 && S_mid.Count() > 0)
+                {
+                    HalfBitPeriod = Math.Abs(HalfBitPeriod);
+                    HalfEyeWidth = Math.Abs(HalfEyeWidth);
+                }
 
             }//try
             catch (Exception ex)
