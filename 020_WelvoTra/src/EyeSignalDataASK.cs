@@ -237,7 +237,10 @@ namespace WelvoTra
                     // Glitch edges are dropped without toggling bitState, so the pairing of the
                     // surrounding edges carries on.
                     if (this.QISignal.m_EdgeArray[i].IsGlitchFound) continue;
-                    double CurrentBitInterval = (this.QISignal.m_EdgeArray[i + 1].EdgeValue - this.QISignal.m_EdgeArray[i].EdgeValue) * this.QISignal.m_Signal.SampleRate * Math.Pow(10, 6.0); ;
+                    int next = i + 1;
+                    while (next < this.QISignal.m_EdgeArray.Count - 1 && this.QISignal.m_EdgeArray[next].IsGlitchFound) next++;
+                    if (next >= this.QISignal.m_EdgeArray.Count - 1) break;
+                    double CurrentBitInterval = (this.QISignal.m_EdgeArray[next].EdgeValue - this.QISignal.m_EdgeArray[i].EdgeValue) * this.QISignal.m_Signal.SampleRate * Math.Pow(10, 6.0); ;
                     if (CurrentBitInterval < (this.SampleASKFreq + 110) || bitState)
                     {
                         bitState = !bitState;
@@ -245,7 +248,7 @@ namespace WelvoTra
                         {
                             // A 1 bit runs from its first edge to the edge after the middle one;
                             // the middle edge becomes BitMidIndex.
-                            newBit = new QIBitList(1, currentEdgeValue, this.QISignal.m_EdgeArray[i + 1].EdgeValue, this.QISignal.m_Signal.SampleRate, this.QISignal.m_Signal.Signal_St_time);
+                            newBit = new QIBitList(1, currentEdgeValue, this.QISignal.m_EdgeArray[next].EdgeValue, this.QISignal.m_Signal.SampleRate, this.QISignal.m_Signal.Signal_St_time);
                             newBit.bitInfo.BitMidIndex = this.QISignal.m_EdgeArray[i].EdgeValue;
                             newBit.bitInfo.edgeType = this.QISignal.m_EdgeArray[i].Type;
                             // Reads the previous edge, which a skipped glitch edge may have been.
@@ -263,7 +266,7 @@ namespace WelvoTra
                         // First sample in the sequence will be neglected, as we do not know if it is 1 or 0
                         if (i != 0)
                         {
-                            newBit = new QIBitList(0, this.QISignal.m_EdgeArray[i].EdgeValue, this.QISignal.m_EdgeArray[i + 1].EdgeValue, this.QISignal.m_Signal.SampleRate, this.QISignal.m_Signal.Signal_St_time);
+                            newBit = new QIBitList(0, this.QISignal.m_EdgeArray[i].EdgeValue, this.QISignal.m_EdgeArray[next].EdgeValue, this.QISignal.m_Signal.SampleRate, this.QISignal.m_Signal.Signal_St_time);
                             newBit.edgeType = this.QISignal.m_EdgeArray[i].Type;
                         }
                     }
@@ -276,10 +279,9 @@ namespace WelvoTra
                     }
                 }
 
-                if (FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.IsMicroprobesSetup, false))
+                if (FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.IsMicroprobesSetup, false) && bitIntervals.Count > 0)
                 {
-                    // Average throws on an empty bit list, and on line 249 when no 1 bits were
-                    // found; both are caught by no handler here.
+                    // Averages are only taken when there are bits (and 1 bits) to average.
                     double AvgBitInterval = bitIntervals.Average();
                     CurveMethodYth.BitIntervalAverage_Samples = AvgBitInterval;
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, $"Average bit interval: {AvgBitInterval}");
@@ -296,7 +298,8 @@ namespace WelvoTra
                         double addSample = (AvgBitInterval - diff) / 2;
                         cbit.EyeStartBitIndex = cbit.StartBitIndex - addSample;
                     }
-                    CurveMethodYth.HalfBitIntervalAverage_Samples = bitIntervals_One.Average();
+                    if (bitIntervals_One.Count > 0)
+                        CurveMethodYth.HalfBitIntervalAverage_Samples = bitIntervals_One.Average();
                 }
 
                 // check if bitState is set to 1 and the last bit is not processed; If so, process it
