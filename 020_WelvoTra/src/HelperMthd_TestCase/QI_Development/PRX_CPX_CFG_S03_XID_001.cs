@@ -78,7 +78,7 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
                             ModuleHelperTPT.Map_TestResult_Index_Timing(testPkt, retMsgs[1].GlobalPktIndex, retMsgs[1].dStartTime, retMsgs[1].dStopTime);
                             // Checks the ID packet that the sequence search returned, which need
                             // not be the one matched in the loop above.
-                            if (retMsgs[0].iMsgElements.GetMsgElement(MsgDecodedEnum.Set17Ext_2388).DecodedVal != 1)
+                            if (retMsgs[0].iMsgElements.GetMsgElement(MsgDecodedEnum.Set17Ext_2388)?.DecodedVal != 1)
                             {
                                 testPktByte.UpdateTestDesc("Ext bit not set to 1");
                                 testPktByte.UpdateTestResult(TestResult.Error);
