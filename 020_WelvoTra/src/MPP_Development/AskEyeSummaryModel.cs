@@ -2,6 +2,7 @@ using AppFrameWork;
 using static WelvoTra.EyeDataCheck;
 using ElteNor;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace WelvoTra.MPP_Development
@@ -103,7 +104,7 @@ namespace WelvoTra.MPP_Development
                     {
                         // Write fixed values [custom fields]
                         values.SerialNumber.ToString(),
-                        values.timestamp.ToString(),//Timestamp
+                        values.timestamp.ToString(CultureInfo.InvariantCulture),//Timestamp
                         values.MessageShortName//Packet short name
                     };
 
@@ -129,27 +130,26 @@ namespace WelvoTra.MPP_Development
                         }
 
                         var result = values.MagnitudeResults[label];
-                        // Four decimals under the current culture; a culture that uses a comma as
-                        // the decimal separator would split the value across two CSV cells.
-                        allFields.Add(result.Value?.ToString("F4") ?? "");
+                        // Four decimals under the invariant culture, so the decimal separator is
+                        // always a point and never splits the value across two CSV cells.
+                        allFields.Add(result.Value?.ToString("F4", CultureInfo.InvariantCulture) ?? "");
 
                         string limitStr = FormatLimit(result.Min, result.Max, result.Unit);
-                        // Skipping the cell when no limits exist keeps Yth and InitialYth at one
-                        // column each, matching their single header cell; any other measurement
-                        // without limits would shift the rest of the row left.
-                        if (!string.IsNullOrEmpty(limitStr))
+                        // Skipping the cell for Yth and InitialYth keeps them at one column each,
+                        // matching their single header cell; every other measurement always gets a
+                        // limit cell, empty when no limits exist.
+                        if (label != EyeMeasurementLabel.Yth && label != EyeMeasurementLabel.InitialYth)
                             allFields.Add(limitStr);
                     }
                     foreach (var label in values.PhaseResults.Keys)
                     {
                         var result = values.PhaseResults[label];
-                        allFields.Add(result.Value?.ToString("F4") ?? "");
+                        allFields.Add(result.Value?.ToString("F4", CultureInfo.InvariantCulture) ?? "");
 
                         string limitStr = FormatLimit(result.Min, result.Max, result.Unit);
-                        // A missing limit adds no cell at all, so every later column in this row
-                        // shifts one place left of its header; Yth and InitialYth rely on this,
-                        // since their header has one cell each.
-                        if (!string.IsNullOrEmpty(limitStr))
+                        // Yth and InitialYth get no limit cell, since their header has one cell
+                        // each; every other measurement always gets one, empty when no limits exist.
+                        if (label != EyeMeasurementLabel.Yth && label != EyeMeasurementLabel.InitialYth)
                             allFields.Add(limitStr);
                     }
 
@@ -166,17 +166,17 @@ namespace WelvoTra.MPP_Development
             if (Min.HasValue && Max.HasValue)
             {
                 // Both exist: [Min ~ Max]
-                limitStr = $"[ {Min} ~ {Max} ]";
+                limitStr = $"[ {Min.Value.ToString(CultureInfo.InvariantCulture)} ~ {Max.Value.ToString(CultureInfo.InvariantCulture)} ]";
             }
             else if (Min.HasValue)
             {
                 // Only lower limit: >= Min
-                limitStr = $"[ >= {Min} ]";
+                limitStr = $"[ >= {Min.Value.ToString(CultureInfo.InvariantCulture)} ]";
             }
             else if (Max.HasValue)
             {
                 // Only upper limit: <= Max
-                limitStr = $"[ <= {Max} ]";
+                limitStr = $"[ <= {Max.Value.ToString(CultureInfo.InvariantCulture)} ]";
             }
 
             // Only reached when neither bound is set; a unit is never written without a limit.
