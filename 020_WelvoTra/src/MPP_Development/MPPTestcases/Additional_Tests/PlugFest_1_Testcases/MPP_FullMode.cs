@@ -132,10 +132,10 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 			{
 				// A new static dictionary is created on each validation, so report fields from an
 				// earlier run never remain. Any key added twice would throw ArgumentException, and
-				// the empty catch would drop it, ending validation silently.
+				// the catch would record it as an error result, ending validation.
 				QIHelper.MppReportDataFields = new Dictionary<MPP_ReportDataFields, string>();
 				// Sets the starting result to TS_ARTIFACT; it stays that way unless a missing
-				// packet or phase replaces it with TR_UNKNOWN_ERR.
+				// packet or phase, or an exception, replaces it with TR_UNKNOWN_ERR.
 				testobj.UpdateTestResult(TestResult.TS_ARTIFACT);
 				// Report values are stored as "value,result" text, for example "Y,Pass" or
 				// "12.000,Fail", so the leading comma in these suffixes is the field separator.
@@ -863,9 +863,11 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 			}
 			catch (Exception)
 			{
+				testobj.UpdateTestResult(TestResult.TR_UNKNOWN_ERR);
+				testobj.UpdateTestDesc("Validation could not be completed, Verify setup and Rerun.", -1);
 			}
-			// Reached after an exception too; because the catch is empty, a partial report may
-			// remain with the result still TS_ARTIFACT.
+			// Reached after an exception too; a partial report may remain, with the result set
+			// to TR_UNKNOWN_ERR by the catch.
 			return bRes;
 		}
 	}
