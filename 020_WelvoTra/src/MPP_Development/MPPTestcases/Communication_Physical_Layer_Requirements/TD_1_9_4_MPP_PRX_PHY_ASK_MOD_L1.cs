@@ -120,12 +120,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
                 bool isUserFeedback = false;
                 UpdateTestLimits(out EyeResultsLimits PhaseEyeResults, out EyeResultsLimits MagEyeResults);
                 (Npass, NpassMag, NpassPh, isUserFeedback) = ObjComm.obj_MPPhelper.UpdateEyeMeasureForQIPkts(eyeResl, reqPktsLst, Npass, MagEyeResults, PhaseEyeResults, true);
-                // A user stop sets the result to incomplete, but the Npass check below still
-                // overwrites it with pass or fail; only the description keeps the stop note.
+                // A user stop sets the result to incomplete and skips the Npass check below, so
+                // the stop note and status are kept.
                 if (isUserFeedback)
                 {
                     subtestResults.UpdateTestDesc("[INC]:User stopped or skipped the test case", -1);
                     subtestResults.UpdateTestResult(TestResult.INCOMPLETE);
+                    return Retval;
                 }
                 // Two packets are measured at most (extended ID and configuration), so both must
                 // meet the limits.
@@ -134,7 +135,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
                 else
                     subtestResults.UpdateTestResult(TestResult.FAIL);
 
-                // Replaces the user-stop description set above, if any.
+                // Summary of the eye measurement counts.
                 subtestResults.UpdateTestDesc($"Npass_mag: {NpassMag} \n Npass_phase: {NpassPh} \n Npass = {Npass}, limit[>=2]", -1);
             }
             catch (Exception ex)
