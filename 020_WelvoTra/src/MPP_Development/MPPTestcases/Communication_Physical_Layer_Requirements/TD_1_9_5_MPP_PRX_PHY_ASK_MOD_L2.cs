@@ -134,10 +134,11 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
                 {
                     NpassTest.UpdateTestDesc("[INC]:User stopped or skipped the test case");
                     NpassTest.UpdateTestResult(TestResult.INCOMPLETE);
+                    return iret;
                 }
 
-                // The pass limit is fixed at two. This check runs after the user-stop branch, so
-                // its PASS or FAIL replaces the INCOMPLETE set there.
+                // The pass limit is fixed at two. This check runs only when the user did not stop
+                // or skip the test case.
                 if (Npass >= 2)
                     NpassTest.UpdateTestResult(TestResult.PASS);
                 else
