@@ -126,6 +126,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
                     if (!isValid) { return retValue; }
                     // wait for xce to stabilize 
                     stInd = ObjComm.obj_MPPhelper.ValXCEStableOrTimeout(QiPktData, itest2, stInd, chirpEnd);
+                    testobj.AddTest(itest2, false);
                     List<QIMsg> reqPktslist = new List<QIMsg>();
                     stInd = AddReqPktsToList(QiPktData, stInd, chirpEnd, reqPktslist);
                     // loop throught the Ctrl Error Packets
@@ -246,7 +247,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
             finally
             {
                 //update the test here
-                ObjComm.obj_MPPhelper.UpdateMainTestRes(adtinalTest, new List<QITestResult> { itest2, itest3 });
+                ObjComm.obj_MPPhelper.UpdateMainTestRes(adtinalTest, new List<QITestResult> { itest3, itest4, itest5 });
             }
         }
 
