@@ -152,7 +152,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                             if (Prx_Response != null && (MsgType)Prx_Response.msgType == MsgType.CloakReasonMppSpecifc && Prx_Response.msgCategory == MsgCategory.FromPRx)
                             {
-                                VerifyReasonTptxcloak(itest1, itest5, Tx_cloak_start_message, Prx_Response);
+                                VerifyReasonTptxcloak(itest2, itest5, Tx_cloak_start_message, Prx_Response);
                             }
                             else
                             {
