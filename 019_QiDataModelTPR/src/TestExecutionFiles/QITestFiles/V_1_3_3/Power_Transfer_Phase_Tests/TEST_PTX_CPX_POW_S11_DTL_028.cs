@@ -27,9 +27,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 iAddParam = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.OID_Defined_Noncat_PTx_Proprietary_Packet);
                 var iCoilType = CoilType.Coil6;
                 ObjComm.StartTestCase_V_1_3(3, iCoilType, SectionID.Phase_Configurations_Power_Transfer_Phase, true, true, iAddParam);
-                // The coil prompted for insertion differs from the one used for the power load and
-                // the validation helper.
-                ObjComm.Pol_UserInteractions(TestAction.InsertCoil, CoilType.Coil1);
+                // The coil prompted for insertion is the one used for the power load and the
+                // validation helper.
+                ObjComm.Pol_UserInteractions(TestAction.InsertCoil, iCoilType);
                 ObjComm.Pol_UserInteractions(TestAction.SetPowerLoad, iCoilType);
 
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
