@@ -134,11 +134,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     ObjComm.objhelper.GetT_terminate(t_terminate, send_data_pkt, Illegal_pkt, testCase.m_MeasurementObj);
                                 }
 
-                                var T_terminateMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PWTX, MsgCategory.SingleV2, 0, send_data_pkt.iMsgInd);
+                                var T_terminateMsg = send_data_pkt == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PWTX, MsgCategory.SingleV2, 0, send_data_pkt.iMsgInd);
 
                                 // A missing previous PWTX message gives NaN, which skips the
                                 // 60-second check.
-                                Act_Time = send_data_pkt.dStartTime - T_terminateMsg?.dStartTime ?? double.NaN;
+                                Act_Time = send_data_pkt?.dStartTime - T_terminateMsg?.dStartTime ?? double.NaN;
 
                                 double Max = 60;
                                 // The limit is 60 seconds, matching the one-minute text in the
