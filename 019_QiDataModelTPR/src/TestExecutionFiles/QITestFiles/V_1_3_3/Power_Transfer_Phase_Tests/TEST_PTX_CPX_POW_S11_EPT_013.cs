@@ -145,8 +145,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     ObjComm.objhelper.GetT_terminate(qT_terminate, qiMsg_PchngProfile, Illegal_pkt, testCase.m_MeasurementObj);
                                 }
                                 //Validate the power signal self detach within 1min
-                                QIMsg qimsg_detach = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.LPP_DET, MsgCategory.None, 0, qiMsg_PchngProfile.iMsgInd);
-                                var val1 = qiMsg_PchngProfile.dStartTime;
+                                QIMsg qimsg_detach = qiMsg_PchngProfile == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.LPP_DET, MsgCategory.None, 0, qiMsg_PchngProfile.iMsgInd);
+                                var val1 = qiMsg_PchngProfile?.dStartTime;
                                 var val2 = qimsg_detach?.dStartTime;
                                 // A missing detach makes this null, and the null comparison then
                                 // skips the failure branch.
