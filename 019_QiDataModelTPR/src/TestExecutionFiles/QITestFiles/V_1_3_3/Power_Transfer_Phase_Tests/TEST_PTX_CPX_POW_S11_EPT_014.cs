@@ -171,8 +171,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                 // Looks back from the CFG packet to the nearest earlier RPP
                                 // packet.
-                                QIMsg PowerOnPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Charge_Status, MsgCategory.QiMessage, 0, invalidLength.iMsgInd);
-                                double AFCFGpktStTime = invalidLength.dStartTime;
+                                QIMsg PowerOnPkt = invalidLength == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Charge_Status, MsgCategory.QiMessage, 0, invalidLength.iMsgInd);
+                                double? AFCFGpktStTime = invalidLength?.dStartTime;
                                 double? dTimetoDetach = PowerOnPkt?.dStartTime;
                                 // If PowerOnPkt is null, the nullable subtraction yields null and
                                 // the comparison is false, so no detach failure is raised. With
