@@ -195,9 +195,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
 
                                 // Need to verify whether power transmission has ended within t-permitted i.e 1min from the sart of CFG packet
-                                QIMsg cfg_pack = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType._CFG_1_, MsgCategory._Reserved, 0, qIMsg_PCH_pkt.iMsgInd);
+                                QIMsg cfg_pack = qIMsg_PCH_pkt == null ? null : ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType._CFG_1_, MsgCategory._Reserved, 0, qIMsg_PCH_pkt.iMsgInd);
 
-                                var X = qIMsg_PCH_pkt.dStartTime;
+                                var X = qIMsg_PCH_pkt?.dStartTime;
 
                                 var Y = cfg_pack?.dStartTime;
 
