@@ -140,18 +140,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                 }
                                 // The last SS sent before the CFG becomes the reference point for
-                                // T-terminate.
+                                // T-terminate; with none collected, the SS found in the phase stays.
                                 if (FoundMatch.Count > 0)
                                     Illegal_pkt = FoundMatch.Last();
                                 else
-                                    Illegal_pkt = null;
+                                    Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(O_power_State, MsgType.Signal_Strength, 1);
                                 Got_SS_Pkt.UpdateTestDesc("Tester sent " + FoundMatch.Count + " consecutive SS packets.");
                                 ObjComm.objhelper.ValidateConsecutivePacketTiming(Got_SS_Pkt, FoundMatch, 5000, 3000);
                                 qITest.AddTest(Got_SS_Pkt, true);
 
 
-                                // Dereferences Illegal_pkt, which is null when FoundMatch is
-                                // empty.
                                 QIMsg IPT = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Configuration && x.dStartTime > Illegal_pkt.dStartTime);
 
 
