@@ -128,13 +128,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             l_TESTERpkts.Add(item);
                                     }
 
-                                // From here on, Illegal_pkt means the last repeat, not the first
-                                // one found. The T-terminate checks below measure from that
-                                // packet.
+                                // From here on, Illegal_pkt means the last repeat, or the one
+                                // found in the phase when no repeat was collected. The
+                                // T-terminate checks below measure from that packet.
                                 if (l_TESTERpkts.Count > 0)
                                     Illegal_pkt = l_TESTERpkts.Last();
                                 else
-                                    Illegal_pkt = null;
+                                    Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(l_TPT_pkt, MsgType.Renegotiate, 1);
 
                                 qITest_Negotiate.UpdateTestDesc($"Tester sent {l_TESTERpkts.Count.ToString()} consecutive NEGO packets.");
                                 ObjComm.objhelper.ValidateConsecutivePacketTiming(qITest_Negotiate, l_TESTERpkts, 5000, 3000);
