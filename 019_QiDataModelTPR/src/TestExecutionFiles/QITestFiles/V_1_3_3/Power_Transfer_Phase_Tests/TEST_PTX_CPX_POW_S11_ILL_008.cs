@@ -144,12 +144,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                 }
                                 // Later checks refer to the last repetition sent, not the first.
-                                // If the list is empty, Illegal_pkt becomes null and the
-                                // dereferences below throw into the catch.
+                                // If the list is empty, the packet found in the phase stays the
+                                // reference.
                                 if (WPID_pkt.Count > 0)
                                     Illegal_pkt = WPID_pkt.Last();
                                 else
-                                    Illegal_pkt = null;
+                                    Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Identification_phase, MsgType.ILL, 1);
 
                                 qiTest_WPID.UpdateTestDesc("Tester sent " + WPID_pkt.Count + " consecutive WPID/lo packets.");
                                 // Checks the spacing of the repetitions with the limits 5000 and
