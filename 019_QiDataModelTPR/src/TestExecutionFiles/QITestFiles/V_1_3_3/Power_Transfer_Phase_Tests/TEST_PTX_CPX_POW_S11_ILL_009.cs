@@ -134,13 +134,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                     }
                                 }
-                                // Termination timing uses the last ID repetition. An empty list
-                                // makes Illegal_pkt null, and the Find calls below would then
-                                // throw.
+                                // Termination timing uses the last ID repetition. With an empty
+                                // list the ID packet found in the phase stays the reference.
                                 if (ID_pkt.Count > 0)
                                     Illegal_pkt = ID_pkt.Last();
                                 else
-                                    Illegal_pkt = null;
+                                    Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Identification_phase, MsgType.Identification, 1);
 
                                 qiTest_ID.UpdateTestDesc("Tester sent " + ID_pkt.Count + " consecutive ID packets.");
                                 // Repetition spacing is checked with the limits 5000 and 3000
