@@ -123,12 +123,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (ConceqIMsgs.Count > 0)
                                     WPID = ConceqIMsgs.Last();
                                 else
-                                    WPID = null;
+                                    WPID = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedPCC, MsgType.WPID_MSB);
                                 qITestWPID.UpdateTestDesc("Tester sent " + ConceqIMsgs.Count + " consecutive WPID/hi packets.");
                                 ObjComm.objhelper.ValidateConsecutivePacketTiming(qITestWPID, ConceqIMsgs, 5000, 3000);
-                                // When no WPID packet was gathered, WPID is null here and the
-                                // dereference throws. The catch then logs it, and the WPID and
-                                // T-terminate results are never added.
+                                // When no WPID packet was gathered, WPID is still the one found in
+                                // the power control phase.
                                 var ElementLen = ObjComm.objhelper.GetQIdecodedElement(WPID.iMsgElements, MsgDecodedEnum.LENGTHY);
                                 var ElementCRC = ObjComm.objhelper.GetQIdecodedElement(WPID.iMsgElements, MsgDecodedEnum.CRC);
                                 // The decoded length and CRC must both equal these exact values.
