@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (WPID.dStartTime < CtlError.dStartTime + 8 && WPID.dStartTime > CtlError.dStartTime + 2)
                                     qITestWPID.UpdateTestResult(TestResult.TP_PASS);
                                 else
-                                    qITestWPID.UpdateTestResult(TestResult.TP_FAIL);
+                                    qITestWPID.UpdateTestResult(TestResult.FAIL);
                                 qITestWPID.UpdateTestDesc("Tester sent WPID packet at " + StaticHelpers.FormatTime(WPID.dStartTime, Units.MILLI) + " Limits[ " + StaticHelpers.FormatTime(CtlError.dStartTime + 2, Units.MILLI) + "~" + StaticHelpers.FormatTime(CtlError.dStartTime + 8, Units.MILLI) + " ]");
 
                                 List<QIMsg> ConceqIMsgs = new List<QIMsg>();
@@ -135,8 +135,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // difference with plain comparisons.
                                 if ((ElementLen.ParamValue == 2330273) & (ElementCRC.ParamValue == 21446))
                                 {
-                                    // This result overwrites the timing result set above, so the
-                                    // packet contents decide the final WPID outcome.
+                                    // A timing failure set above is kept; matching contents do not
+                                    // turn it into a pass.
                                     qITestWPID.UpdateTestResult(TestResult.TP_PASS);
                                     qITestWPID.UpdateTestDesc("Tester sent WPID data packet is 0x" + ElementLen.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(WPID.dStartTime, Units.MILLI));
                                     qITestWPID.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + ElementCRC.ParamValue.ToString("X"));
