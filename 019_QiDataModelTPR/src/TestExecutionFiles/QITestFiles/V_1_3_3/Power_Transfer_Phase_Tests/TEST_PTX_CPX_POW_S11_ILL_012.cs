@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // 100, a DSR start time must be above 102 and below 108 to pass.
                             if (Illegal_pkt.dStartTime < Control_Error.dStartTime + 8 && Illegal_pkt.dStartTime > Control_Error.dStartTime + 2)
                                 Illegal_test.UpdateTestResult(TestResult.P);
-                            else Illegal_test.UpdateTestResult(TestResult.F);
+                            else Illegal_test.UpdateTestResult(TestResult.FAIL);
                             Illegal_test.UpdateTestDesc("Tester sent DSR packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO) + " Limits[ " + StaticHelpers.FormatTime(Control_Error.dStartTime + 2, Units.MICRO) + "~" + StaticHelpers.FormatTime(Control_Error.dStartTime + 8, Units.MICRO) + " ]");
 
                             // The count comes from every DSR packet in the phase. The last one
