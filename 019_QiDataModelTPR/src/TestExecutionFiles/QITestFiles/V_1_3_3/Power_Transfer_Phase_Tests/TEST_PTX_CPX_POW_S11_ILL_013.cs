@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // 100, a valid ADT start time lies strictly between 102 and 108.
                             if (Illegal_pkt.dStartTime < Control_Error.dStartTime + 8 && Illegal_pkt.dStartTime > Control_Error.dStartTime + 2)
                                 Illegal_test.UpdateTestResult(TestResult.P);
-                            else Illegal_test.UpdateTestResult(TestResult.F);
+                            else Illegal_test.UpdateTestResult(TestResult.FAIL);
                             Illegal_test.UpdateTestDesc("Tester sent ADT/1e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO) + " Limits[ " + StaticHelpers.FormatTime(Control_Error.dStartTime + 2, Units.MICRO) + "~" + StaticHelpers.FormatTime(Control_Error.dStartTime + 8, Units.MICRO) + " ]");
 
                             // Illegal_pkt becomes the last ADT packet, so T-terminate is measured
