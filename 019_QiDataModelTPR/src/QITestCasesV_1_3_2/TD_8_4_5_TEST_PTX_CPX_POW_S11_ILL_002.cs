@@ -173,20 +173,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                     // From here on, the last collected PCH packet replaces the
                                     // first one as the reference for the value and termination
-                                    // checks.
+                                    // checks; with none collected the first one stays.
                                     if (qIMsgPCH.Count>0)
                                         Illegal_pkt = qIMsgPCH.Last();
                                     else
-                                        Illegal_pkt = null;
+                                        Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol2, MsgType.Power_Control_Hold_off, 1);
 
                                     qITest2.UpdateTestDesc("Tester sent " + qIMsgPCH.Count.ToString() + " consecutive PCH packets.");
                                     // The collected packets are checked for consecutive timing
                                     // using the limits 5000 and 3000.
                                     ObjComm.objhelper.ValidateConsecutivePacketTiming(qITest2, qIMsgPCH, 5000, 3000);
 
-                                    // When no PCH packet was collected, Illegal_pkt is null here;
-                                    // the exception this throws is caught and only logged, so
-                                    // qITest2 is never added.
                                     QIMsgElement PCHValue = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.iPCH_Value);
                                     if (PCHValue.ParamValue == 10)
                                     {
