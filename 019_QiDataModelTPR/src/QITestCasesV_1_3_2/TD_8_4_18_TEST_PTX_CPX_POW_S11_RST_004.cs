@@ -102,7 +102,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     //NPTC 8.4.18- Test Steps 3-5 : Verify EPT packet
                     QIMsg nptc_8_4_18_RP = ObjComm.objhelper.GetExpectedPacketfromPhase(nptc_8_4_18_PTInd, MsgType.Control_Error, 1);
                     QIMsg nptc_8_4_18_EPT = ObjComm.objhelper.GetExpectedPacketfromPhase(nptc_8_4_18_PTInd, MsgType.RST, 1);//rst
-                    if (nptc_8_4_18_EPT != null)
+                    if (nptc_8_4_18_EPT != null && nptc_8_4_18_RP == null)
+                    {
+                        nptc_8_4_18_2.UpdateTestResult(TestResult.Error);
+                        nptc_8_4_18_2.UpdateTestDesc("Unable to verify EPT packet timing since there is no control error packet.", -1);
+                        qITest.AddTest(nptc_8_4_18_2, true);
+                    }
+                    else if (nptc_8_4_18_EPT != null)
                     {
                         // Both limits are exclusive and apply to start times in seconds: with CE
                         // at 10.0 s, EPT must start after 12.0 s and before 18.0 s. Outside the
