@@ -206,7 +206,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                     // The time stamp recorded is the CE start minus 10 ms, not the
                                     // Uro sampling time used above.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vrectpriorto, (powerTransferqiMsgs[i].dStartTime - 0.010).ToString(), VrecAvgValuePrev, Measurement_Unit.U_, Measurement_Unit_Prefix.Milli));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vrectpriorto, (powerTransferqiMsgs[i].dStartTime - 0.010).ToString(), (VrecAvgValuePrev * 1000), Measurement_Unit.U_, Measurement_Unit_Prefix.Milli));
                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VoltageChangeAmount_Uro1_Vro1, (powerTransferqiMsgs[i].dStartTime + 0.0995).ToString(), (VoltDifference * 1000), Measurement_Unit.U_, Measurement_Unit_Prefix.Milli));
                                 }
                             }
