@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         QIMsgElement expectedValue = ObjComm.objhelper.GetQIdecodedElement(rp5packets.iMsgElements, MsgDecodedEnum.HI_DONE_POWER_TRANSFER);
                         // Only packets decoded as mode 5 are kept, so packets of any other mode
                         // are ignored when checking responses.
-                        if (expectedValue.DecodedVal == 5)
+                        if (expectedValue != null && expectedValue.DecodedVal == 5)
                             Lstpackets.Add(rp5packets);
                     }
                     // At least five mode 5 packets are needed; with fewer, the response check is
