@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         QIMsgElement expectedValue = ObjComm.objhelper.GetQIdecodedElement(rp7packets.iMsgElements, MsgDecodedEnum.HI_DONE_POWER_TRANSFER);
                         // Only packets decoded as mode 7 are kept, so packets of any other mode
                         // are ignored when checking responses.
-                        if (expectedValue.DecodedVal == 7)
+                        if (expectedValue != null && expectedValue.DecodedVal == 7)
                             Lstpackets.Add(rp7packets);
                     }
                     // At least five mode 7 packets are needed; with fewer, the response check is
