@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     _QIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.HI_RESOLUTION_RECEIVED_POWER_PACKET_RPP);
                     qiResult.UpdateTestResult(TestResult.Passed_PA);
                     qITest.AddTest(qiResult);
-                    // Records one sub-result for each step along the RP list, expecting a mode 0
+                    // Records one sub-result for the RP list, expecting a mode 0
                     // packet followed directly by a mode 5 packet.
                     ReplacementOfRPPacket(qiResulti, _QIPhase, 0, 5, qITest);
                     //1. RP5 packet validate
@@ -201,9 +201,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         testobj.UpdateTestResult(TestResult.Passed_PA);
                         testobj.UpdateTestDesc("Tester sent RP/" + Second_Mode + " at " + StaticHelpers.FormatTime(listofRPPacket[i + 1].dStartTime, Units.abYYToLast));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testobj, listofRPPacket[i].GlobalPktIndex, listofRPPacket[i + 1].dStartTime, listofRPPacket[i + 1].dStopTime);
-                        // Skips the second packet of a matched pair so it is not read again as the
-                        // first packet of the next pair.
-                        i++;
+                        // Stops at the first matched pair.
+                        break;
                     }
                     else
                     {
@@ -216,8 +215,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     testobj.UpdateTestResult(TestResult.Not_Tested_NT);
                     testobj.UpdateTestDesc("Tester failed to send RP/" + First_Mode + " packet, Verify the set up and rerun.");
                 }
-                maintestObj.AddTest(testobj);
             }
+            if (listofRPPacket.Count > 1)
+                maintestObj.AddTest(testobj);
             return status;
         }
          /// <summary>
