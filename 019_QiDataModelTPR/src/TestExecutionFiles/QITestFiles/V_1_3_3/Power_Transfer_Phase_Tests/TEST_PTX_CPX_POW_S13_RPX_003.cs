@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     _QIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.HI_RESOLUTION_RECEIVED_POWER_PACKET_RPP);
                     qiResult.UpdateTestResult(TestResult.Passed_PA);
                     qITest.AddTest(qiResult);
-                    // Records one sub-result for each step along the RP list, expecting a mode 0
+                    // Records one sub-result for the RP list, expecting a mode 0
                     // packet followed directly by a mode 6 packet.
                     ReplacementOfRPPacket(qiResulti, _QIPhase, 0, 6, qITest);
                     //1. RP6 packet validate
@@ -198,9 +198,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         testobj.UpdateTestDesc("Tester sent RP/" + Second_Mode + " at " + StaticHelpers.FormatTime(listofRPPacket[i + 1].dStartTime, Units.abYYToLast));
                         // Links the result to the mode 6 packet of the pair by its index and time.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testobj, listofRPPacket[i + 1].GlobalPktIndex, listofRPPacket[i + 1].dStartTime, listofRPPacket[i + 1].dStopTime);
-                        // Skips the second packet of a matched pair so it is not read again as the
-                        // first packet of the next pair.
-                        i++;
+                        // Stops at the first matched pair.
+                        break;
                     }
                     else
                     {
@@ -213,8 +212,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     testobj.UpdateTestResult(TestResult.Not_Tested_NT);
                     testobj.UpdateTestDesc("Tester failed to send RP/" + First_Mode + " packet, Verify the set up and rerun.");
                 }
-                mainObj.AddTest(testobj);
             }
+            if (listofRPPacket.Count > 1)
+                mainObj.AddTest(testobj);
             return status;
         }
         /// <summary>
