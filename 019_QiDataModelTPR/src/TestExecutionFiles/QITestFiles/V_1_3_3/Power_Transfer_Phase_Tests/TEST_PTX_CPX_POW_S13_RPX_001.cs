@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     foreach (QIMsg item in msgs)
                     {
                         QIMsgElement element = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.ReceivedPowerModes);
-                        if (element.DecodedVal == 3)
+                        if (element != null && element.DecodedVal == 3)
                             similarMsgs.Add(item);
                     }
                     //below we are verifying only last 5 RPP.
