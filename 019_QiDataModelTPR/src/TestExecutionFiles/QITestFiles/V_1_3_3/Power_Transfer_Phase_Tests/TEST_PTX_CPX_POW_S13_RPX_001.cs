@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.PropRP);
                     qITest1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest1, true);
-                    // Adds one Level_2 row per adjacent packet pair, checking an RP/0 followed by
+                    // Adds one Level_2 row, checking for an RP/0 followed by
                     // an RP/3.
                     ReplacementOfRPPacket(qITest2, qIPhase, 0, 3, qITest);
                     List<QIMsg> msgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs, MsgType.PropRP);
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
         /// <summary>
         /// Steps through adjacent PropRP pairs looking for First_Mode followed by Second_Mode,
-        /// adding a result row for every pair examined; the returned flag is always false.
+        /// adding one result row for the first match or the last pair; the flag is always false.
         /// </summary>
         public bool ReplacementOfRPPacket(QITestResult testobj, QIPhaseControl qIPhase, int First_Mode, int Second_Mode, QITestResult mainTestRes)
         {
@@ -162,8 +162,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // The index comes from the first packet while the times come from the
                         // second, so the row spans the mode change.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testobj, msgs[i].GlobalPktIndex, msgs[i + 1].dStartTime, msgs[i + 1].dStopTime);
-                        // Skips the matched second packet so it does not start a new pair.
-                        i++;
+                        // Stops at the first matched pair.
+                        break;
                     }
                     else
                     {
@@ -176,8 +176,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     testobj.UpdateTestResult(TestResult.NotTested);
                     testobj.UpdateTestDesc($"Tester failed to send RP/{First_Mode} packet, Verify the set up and rerun.", -1);
                 }
-                mainTestRes.AddTest(testobj, true);
             }
+            if (msgs.Count > 1)
+                mainTestRes.AddTest(testobj, true);
             return retVal;
         }
         public StatusMessage AddStatusMsgs()
