@@ -146,9 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     foreach (QIMsg qIMsg in msgs)
                     {
                         QIMsgElement DecodedMode = this.ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.ReceivedPowerPacketValueRP_5);
-                        // GetQIdecodedElement is used here with no null check, unlike in
-                        // ReplacementOfRPPacket.
-                        if (DecodedMode.DecodedVal == 6)
+                        if (DecodedMode != null && DecodedMode.DecodedVal == 6)
                             Filltermsgs.Add(qIMsg);
                     }
 
