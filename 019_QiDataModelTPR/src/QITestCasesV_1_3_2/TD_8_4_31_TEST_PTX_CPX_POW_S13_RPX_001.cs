@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     valRPfragPhase = m_ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PAYMENT_CAPABILNEG, MsgType.Control_Error);
                     powerTransferTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(powerTransferTest);                   
-                    // Adds one sub-result per RP/0 to RP/3 pair; the return value is ignored.
+                    // Adds one sub-result for the RP/0 to RP/3 pair; the return value is ignored.
                     ReplacementOfRPPacket(testobj,valRPfragPhase, 0, 3, qITest);
                    
                     List<QIMsg> RPidentification = m_ObjComm.objhelper.GetListOfSimilarPacketsinPhase(valRPfragPhase.qIMsgs, MsgType.Control_Error);
@@ -200,9 +200,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester sent RP/" + Second_Mode.ToString() + " at " + StaticHelpers.FormatTime(RPidentification[i+1].dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testobj, RPidentification[i + 1].GlobalPktIndex, RPidentification[i + 1].dStartTime, RPidentification[i + 1].dStopTime);
-                        // Skips the second packet of a matched pair so it is not checked as a new
-                        // pair start.
-                        i++;
+                        // Stops at the first matched pair.
+                        break;
                     }
                     else
                     {
@@ -213,13 +212,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    // Any packet that is not RP/First_Mode and does not follow a matched pair adds
-                    // a FAIL result.
+                    // Any packet that is not RP/First_Mode and does not follow a matched pair marks
+                    // the step FAIL.
                     testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("Tester failed to send RP/" + First_Mode.ToString() + " packet, Verify the set up and rerun.");
                 }
-                mainTestRes.AddTest(testobj);
             }
+            if (RPidentification.Count > 1)
+                mainTestRes.AddTest(testobj);
 
             return bValidated;
         }
