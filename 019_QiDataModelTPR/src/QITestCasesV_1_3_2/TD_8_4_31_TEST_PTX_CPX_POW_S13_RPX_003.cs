@@ -203,8 +203,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         #region replacementOfRP
         /// <summary>
         /// Checks each RP packet in order. Where one holds First_Mode and the next holds
-        /// Second_Mode, it records a pass and skips the pair. Any other packet adds a fail entry.
-        /// One sub-result is added per step, and the last packet is never used as a start.
+        /// Second_Mode, it records a pass and stops. Any other packet marks the step failed.
+        /// One sub-result is added, the match or else the last step; the last packet never starts a pair.
         /// </summary>
         public bool ReplacementOfRPPacket(QiDataResultsModel.QITestResult testobj, QIPhaseControl qIPhase, int First_Mode, int Second_Mode, QiDataResultsModel.QITestResult mainObj)
         {
@@ -230,9 +230,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester sent RP/" + Second_Mode + " at " + Rpmsgs[i + 1].dStartTime.FormatTime(Units.mSec));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testobj, Rpmsgs[i+1].GlobalPktIndex, Rpmsgs[i + 1].dStartTime, Rpmsgs[i + 1].dStopTime);
-                        // Skips the Second_Mode packet so it is not checked again as a start
-                        // packet.
-                        i++;
+                        // Stops at the first matched pair.
+                        break;
                     }
                     else
                     {
@@ -245,8 +244,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("Tester failed to send RP/" + First_Mode + " packet, Verify the set up and rerun.");
                 }
-                mainObj.AddTest(testobj, true);
             }
+            if (Rpmsgs.Count > 1)
+                mainObj.AddTest(testobj, true);
             return status;
         }
         #endregion
