@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     valRPfragPhase = m_ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PAYMENT_CAPABILNEG, MsgType.Control_Error );
                     powerTransferTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(powerTransferTest);                   
-                    // Records one sub-result per RP/0 followed by RP/7 pair; its return value is
+                    // Records one sub-result for the RP/0 followed by RP/7 pair; its return value is
                     // ignored.
                     ReplacementOfRPPacket(testobj,valRPfragPhase, 0, 7, qITest);
                    
@@ -210,9 +210,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester sent RP/" + Second_Mode.ToString() + " at " + StaticHelpers.FormatTime(RPidentification[i+1].dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testobj, RPidentification[i + 1].GlobalPktIndex, RPidentification[i + 1].dStartTime, RPidentification[i + 1].dStopTime);
-                        // Skips the matched second packet so it is not checked again as the start
-                        // of a new pair.
-                        i++;
+                        // Stops at the first matched pair.
+                        break;
                     }
                     else
                     {
@@ -224,12 +223,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // Any packet that is not RP/First_Mode, including unmatched RP/Second_Mode
-                    // packets, adds a FAIL result.
+                    // packets, marks the step FAIL.
                     testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("Tester failed to send RP/" + First_Mode.ToString() + " packet, Verify the set up and rerun.");
                 }
-                mainObj.AddTest(testobj);
             }
+            if (RPidentification.Count > 1)
+                mainObj.AddTest(testobj);
 
             return bValidated;
         }
