@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     qITestCase4.UpdateTestDesc($"Measured Tresponse is {StaticHelpers.FormatTime(measTR)} at {StaticHelpers.FormatTime(subsequentPkt.dStartTime)}");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestCase4, subsequentPkt.GlobalPktIndex, subsequentPkt.dStartTime, subsequentPkt.dStopTime);
                                     //Add to $Results
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MSRMNT_TIME_RP0_CE_ACK, measPkt?.dStartTime.ToString(), measTR * 1000, Measurement_Unit.Second));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MSRMNT_TIME_RP0_CE_ACK, measPkt?.dStartTime.ToString(), measTR * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                                 }
                                 else
                                 {
