@@ -133,15 +133,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         QIPhaseControl Phase_NullPower = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Null_Power_Phase, eptPacketPhase.index, 0, MsgType.Unknown);
                         if (Phase_NullPower != null)
                         {
-                            // Null_Power_Trigger is dereferenced without a check on the next line,
-                            // so a null-power phase with no trigger message ends in the catch
-                            // block and no further subtests are added.
+                            // A null-power phase with no trigger message leaves Null_Power_Start
+                            // null, so the shutdown time cannot be measured.
                             QIMsg Null_Power_Trigger = Phase_NullPower.qIMsgs.Find(x => x.msgType == MsgType.ApplicationTriggerMsg);
-                            QIMsg Null_Power_Start = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.NullPowerPhaseStart, MsgCategory.AppMsg, 0, Null_Power_Trigger.iMsgInd);
+                            QIMsg Null_Power_Start = Null_Power_Trigger != null ? ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.NullPowerPhaseStart, MsgCategory.AppMsg, 0, Null_Power_Trigger.iMsgInd) : null;
 
-                            // If no NullPowerPhaseStart is found the difference is null, and the
-                            // shutdown subtest does not pass; no timing is mapped.
-                            double? TimeMeasurement = Null_Power_Trigger.dStartTime - Null_Power_Start?.dStartTime;
+                            // If no trigger or NullPowerPhaseStart is found the difference is null,
+                            // and the shutdown subtest does not pass; no timing is mapped.
+                            double? TimeMeasurement = Null_Power_Trigger?.dStartTime - Null_Power_Start?.dStartTime;
                             // Times are in seconds, so 60 is the one-minute limit; for example, a
                             // 75 s gap gives Error.
                             if (TimeMeasurement == null || TimeMeasurement > 60)
