@@ -227,9 +227,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     qITestResult_T3_Sub_2.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet");
                                 }
 
-                                // This records TimeDifference, which is 0 here, not
-                                // T_nextpingstart.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nextping, EPTPacket?.dStopTime.ToString(), TimeDifference * 1000, Measurement_Unit.Second));
+                                // On this path the recorded value is T_nextpingstart.
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nextping, EPTPacket?.dStopTime.ToString(), T_nextpingstart * 1000, Measurement_Unit.Second));
 
                             }
                             else
