@@ -187,9 +187,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 ModuleHelperTPR.Map_TestResult_Timing(qITestResult2, EPTocMsg.dStopTime, EPTocMsg.dStartTime);
 
-                                // dTnextPing is still 0.0 on this path, so the recorded
-                                // measurement is 0 ms rather than t_nextping_temp.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.SystemReqPwr_EPT_Trecovery, EPTocMsg?.dStopTime.ToString(), dTnextPing * 1000.0));
+                                // On this path the recorded measurement is t_nextping_temp.
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.SystemReqPwr_EPT_Trecovery, EPTocMsg?.dStopTime.ToString(), t_nextping_temp * 1000.0));
 
                             }
                             else
