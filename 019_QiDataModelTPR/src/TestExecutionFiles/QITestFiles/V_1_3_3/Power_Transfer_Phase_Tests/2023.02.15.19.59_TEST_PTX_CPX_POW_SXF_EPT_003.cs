@@ -191,8 +191,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     T_nextpingMeasureMent.UpdateTestResult(TestResult.FAIL);
                                     T_nextpingMeasureMent.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet");
                                 }
-                                // MeasuredT_nextping is still 0 here, so the recorded value is 0.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nextping, eptmessage?.dStopTime.ToString(), MeasuredT_nextping * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.mili));
+                                // On this path the recorded value is counttimeDiff.
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nextping, eptmessage?.dStopTime.ToString(), counttimeDiff * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.mili));
                             }
                             else
                             {
