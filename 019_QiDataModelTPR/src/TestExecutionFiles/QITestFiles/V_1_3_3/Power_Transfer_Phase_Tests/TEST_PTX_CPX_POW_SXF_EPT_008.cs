@@ -133,13 +133,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         if (Phase_NullPower != null)
                         {
                             QIMsg Null_Power_Trigger = Phase_NullPower.qIMsgs.Find(x => x.msgType == MsgType.ApplicationTriggerMsg);
-                            // Null_Power_Trigger is used without a null check, so a missing
-                            // trigger message ends in the catch block.
-                            QIMsg Null_Power_Start = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.NullPowerPhaseStart, MsgCategory.AppMsg, 0, Null_Power_Trigger.iMsgInd);
+                            // A missing trigger message leaves Null_Power_Start null, so the
+                            // shutdown time cannot be measured.
+                            QIMsg Null_Power_Start = Null_Power_Trigger != null ? ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.NullPowerPhaseStart, MsgCategory.AppMsg, 0, Null_Power_Trigger.iMsgInd) : null;
 
-                            // A missing start message makes the difference null, and the shutdown
-                            // subtest then does not pass.
-                            double? TimeMeasurement = Null_Power_Trigger.dStartTime - Null_Power_Start?.dStartTime;
+                            // A missing trigger or start message makes the difference null, and
+                            // the shutdown subtest then does not pass.
+                            double? TimeMeasurement = Null_Power_Trigger?.dStartTime - Null_Power_Start?.dStartTime;
                             // The limit is 60 s, which is one minute.
                             if (TimeMeasurement == null || TimeMeasurement > 60)
                             {
