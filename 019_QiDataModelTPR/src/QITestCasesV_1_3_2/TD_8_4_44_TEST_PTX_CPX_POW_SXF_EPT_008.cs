@@ -145,11 +145,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The search starts at the end-power phase index, so only a detach after
                         // it counts.
                         var detachphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, endpowertestphase.index, 0, MsgType.All);
-                        if (detachphase != null)
+                        var posedgetimestamp = detachphase?.qIMsgs.Find(x => (int)x.msgType == 0xFE2);//PosEdgeTimestamp
+                        if (posedgetimestamp != null)
                         {
-                            // When this message is missing, posedgetimestamp is null and the next
-                            // line throws into the catch.
-                            var posedgetimestamp = detachphase.qIMsgs.Find(x => (int)x.msgType == 0xFE2);//PosEdgeTimestamp
                             var cfgpktpreceding = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Digital, 0, posedgetimestamp.iMsgInd);
                             // With no CFG found there is no start to measure from, so the check
                             // does not pass.
