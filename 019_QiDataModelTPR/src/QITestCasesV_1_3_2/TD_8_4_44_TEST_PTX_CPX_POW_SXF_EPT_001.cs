@@ -164,13 +164,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             //Measure time taken to detach from digitalping start
                             double endTimeStamp = otherPkt.dStartTime;
 
-                            // If no earlier ping is found the value is null, the comparison below
-                            // is false, and the shutdown check passes.
+                            // If no earlier ping is found the value is null, and the shutdown
+                            // check does not pass.
                             double? measuredWidth = endTimeStamp - prevPingPacket?.dStartTime;
                             // Limit in seconds: timestamps are in seconds, so 60 means one minute.
                             double limit = 60;
 
-                            if (measuredWidth > limit)
+                            if (measuredWidth == null || measuredWidth > limit)
                             {
                                 measureResult_3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 measureResult_3.UpdateTestResult(TestResult.FAIL);
