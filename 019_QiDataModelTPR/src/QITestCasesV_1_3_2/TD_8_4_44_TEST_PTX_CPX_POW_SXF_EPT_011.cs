@@ -138,12 +138,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg PrevPowCtrlMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.GENERAL_PC, MsgCategory.TESTER, 0, CFGmessage.iMsgInd);
                             double CFGdTimestamp = CFGmessage.dStartTime;
                             double? PrevPowCtrdTimestamp = PrevPowCtrlMsg?.dStartTime;
-                            // If no power control packet is found, diff is null and the comparison
-                            // below is false, so the shutdown check passes. Example: CFG at 75.0
-                            // s, previous PC at 10.0 s gives 65 s, which is over the 60 s limit.
+                            // If no power control packet is found, diff is null and the shutdown
+                            // check does not pass. Example: CFG at 75.0 s, previous PC at 10.0 s
+                            // gives 65 s, which is over the 60 s limit.
                             double? diff = CFGdTimestamp - PrevPowCtrdTimestamp;
                             double limit = 60;
-                            if (diff > limit && diff != null)
+                            if (diff == null || diff > limit)
                             {
                                 qiTestResult_shutdownTime.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 qiTestResult_shutdownTime.UpdateTestResult(TestResult.NotTested);
