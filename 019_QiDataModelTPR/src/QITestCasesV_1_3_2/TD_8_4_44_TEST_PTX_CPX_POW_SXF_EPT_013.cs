@@ -132,10 +132,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             double CFGdTimestamp = CFGmessage.dStartTime;
                             double? PrevPowCtrdTimestamp = PrevPowCtrlMsg?.dStartTime;
                             // A missing power control packet makes diff null, and the check then
-                            // passes. Example: 70 s minus 5 s gives 65 s, which is over the limit.
+                            // does not pass. Example: 70 s minus 5 s gives 65 s, which is over the
+                            // limit.
                             double? diff = CFGdTimestamp - PrevPowCtrdTimestamp;
                             double limit = 60;
-                            if (diff > limit && diff != null)
+                            if (diff == null || diff > limit)
                             {
                                 qiTestResult_shutdownTime.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 qiTestResult_shutdownTime.UpdateTestResult(TestResult.NotTested);
