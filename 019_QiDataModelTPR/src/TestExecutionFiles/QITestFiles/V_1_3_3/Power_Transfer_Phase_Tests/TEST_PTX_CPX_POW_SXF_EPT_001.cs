@@ -119,13 +119,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             double time_opPhaseEndTime = DetachQIMsg.dStartTime;
                             double? time_PingMsgTime = PingQIMsg?.dStartTime;
                             // Shutdown time runs from that Advertisement to the detach. If there
-                            // is no Advertisement, the value is null, the comparison with 60 is
-                            // false, and the case passes. Example: 12.0 s to 40.5 s gives 28.5 s,
-                            // which passes.
+                            // is no Advertisement, the value is null and the case does not pass.
+                            // Example: 12.0 s to 40.5 s gives 28.5 s, which passes.
                             double? t_PingMsgTotal_ShutdownTime = time_opPhaseEndTime - time_PingMsgTime;
                             double? t_limitMax_ShutdownTime = 60;
 
-                            if (t_PingMsgTotal_ShutdownTime > t_limitMax_ShutdownTime)
+                            if (t_PingMsgTotal_ShutdownTime == null || t_PingMsgTotal_ShutdownTime > t_limitMax_ShutdownTime)
                             {
                                 ShutdownTime.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet", -1);
                                 ShutdownTime.UpdateTestResult(TestResult.InCompleteOperation);
