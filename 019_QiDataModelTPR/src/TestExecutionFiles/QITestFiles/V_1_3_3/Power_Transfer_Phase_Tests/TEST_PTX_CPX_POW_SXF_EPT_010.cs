@@ -108,9 +108,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // catch.
                             var quFodStart = quT2.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
                             var qPrevCFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PowerTransmitterSignal, MsgCategory.POWER, 0, quFodStart.iMsgInd);
-                            // With qPrevCFG null the difference is null and the comparison false,
-                            // so the check passes; 60 s is one minute.
-                            if ((quFodStart.dStartTime - qPrevCFG?.dStartTime) > 60)
+                            // With qPrevCFG null there is no start to measure from, so the check
+                            // does not pass; 60 s is one minute.
+                            if (qPrevCFG == null || (quFodStart.dStartTime - qPrevCFG?.dStartTime) > 60)
                             {
                                 quL.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
                                 quL.UpdateTestResult(TestResult.IC);
