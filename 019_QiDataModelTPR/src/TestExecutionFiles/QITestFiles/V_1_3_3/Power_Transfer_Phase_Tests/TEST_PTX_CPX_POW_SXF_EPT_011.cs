@@ -128,14 +128,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             QIMsg powerstopmessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.QiEPT_CHARGE_COMPLETE, MsgCategory.TPT_TYPE, 0, messagesatpingphase.iMsgInd);
                             double messagestarttimecfg = messagesatpingphase.dStartTime;
                             double? messagestarttimeept = powerstopmessage?.dStartTime;
-                            // If powerstopmessage is null this becomes null, and null > 60 is
-                            // false, so check 3 passes by default. Example: CFG at 45.2 s and EPT
-                            // at 12.0 s give 33.2 s, which passes.
+                            // If powerstopmessage is null this becomes null, and check 3 is
+                            // NotTested. Example: CFG at 45.2 s and EPT at 12.0 s give 33.2 s,
+                            // which passes.
                             double? detatchtime = messagestarttimecfg - messagestarttimeept;
                             // The name says two minutes, but the limit is 60 s, which matches the
                             // messages.
                             double twoMinutes = 60;
-                            if (detatchtime > twoMinutes)
+                            if (detatchtime == null || detatchtime > twoMinutes)
                             {
                                 qITestResult3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet", -1);
                                 qITestResult3.UpdateTestResult(TestResult.NotTested);
