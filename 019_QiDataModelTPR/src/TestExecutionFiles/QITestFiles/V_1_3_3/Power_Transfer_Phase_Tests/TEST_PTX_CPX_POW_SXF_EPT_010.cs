@@ -64,8 +64,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         }
 
         /// <summary>
-        /// Adds up to three sub-results; an exception is only logged, and the sub-results added
-        /// before it remain.
+        /// Adds up to three sub-results; an exception is logged and noted in the description, the
+        /// result becomes IC unless it is already PASS or FAIL, and the sub-results added before
+        /// it remain.
         /// </summary>
         public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
         {
@@ -210,6 +211,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.BACKGROUND, $"{testCase.TestId} --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.IC);
+                qITest.UpdateTestDesc("Could not complete validation, verify setup and re-run");
             }
             return _iStatus;
         }
