@@ -166,10 +166,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // A throwaway result is used here so the second lookup of the same request
                     // does not write to get_cert_Result again.
                     getcertackmsg = ObjComm.objhelper.ValidateAuthExpectedMsgs(res, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERT, getcertwindex, true);
+                    // The response is looked up before the field checks, so its PASS cannot hide a
+                    // field mismatch.
+                    AuthMsg respmesg = ObjComm.objhelper.ValidateAuthExpectedMsgs(get_cert_Result, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE, getcertwindex, true);
                     if (getcertackmsg != null)
                         validateGetCertElements(getcertackmsg, get_cert_Result);
                     getcertstarted = true;
-                    AuthMsg respmesg = ObjComm.objhelper.ValidateAuthExpectedMsgs(get_cert_Result, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE, getcertwindex, true);
                     getcertwindex++;
                     // Keeps at most one ADT packet per certificate response, the first one that
                     // matches; respmesg can be null, and then the loop is skipped.
@@ -265,8 +267,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             QIMsgElement Offset98 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Offset98);
             QIMsgElement Length70 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Length70);
             QIMsgElement Length98 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Length98);
-            // Each check sets the result again, so the result left at the end comes from the
-            // Length70 check, while every check adds a line to the description.
+            // Any mismatch sets NotTested, even over a PASS, unless the result is FAIL, and later
+            // matches keep it, while every check adds a line to the description.
             if (SlotN != null && SlotN.ParamValue == 0)
             {
                 testRes.UpdateTestDesc(string.Format("Slot number was updated as 0 Get_Certificate"));
@@ -275,47 +277,52 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testRes.UpdateTestDesc(string.Format("Slot number was not updated as 0 Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.NotTested);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.NotTested;
             }
             if (Offset70 != null && Offset70.ParamValue == 0)
             {
                 testRes.UpdateTestDesc(string.Format("Offset70 field was updated as 0 in Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.NotTested);
             }
             else
             {
                 testRes.UpdateTestDesc(string.Format("Offset70 was not updated as 0 in Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.NotTested);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.NotTested;
             }
             if (Offset98 != null && Offset98.ParamValue == 0)
             {
                 testRes.UpdateTestDesc(string.Format("Offset98 field was updated as 0 in Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.NotTested);
             }
             else
             {
                 testRes.UpdateTestDesc(string.Format("Offset98 was not updated as 0 in Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.NotTested);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.NotTested;
             }
             if (Length98 != null && Length98.ParamValue == 0)
             {
                 testRes.UpdateTestDesc(string.Format("Length98 field was updated as 0"));
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.NotTested);
             }
             else
             {
                 testRes.UpdateTestDesc(string.Format("Length98 was not updated as 0"));
-                testRes.UpdateTestResult(TestResult.NotTested);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.NotTested;
             }
             if (Length70 != null && Length70.ParamValue == 16)
             {
                 testRes.UpdateTestDesc(string.Format("Length70 field was updated as 16"));
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.NotTested);
             }
             else
             {
                 testRes.UpdateTestDesc(string.Format("Length70 was not updated as 16"));
-                testRes.UpdateTestResult(TestResult.NotTested);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.NotTested;
             }
         }
         #endregion
