@@ -152,9 +152,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Throwaway result, so the second lookup of the same request does not write to
                     // get_cert_Result again.
                     getcertackmsg = ObjComm.objhelper.ValidateAuthExpectedMsgs(res, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERT, getcertwindex, true);
+                    // The response is looked up before the field checks, so its PASS cannot hide a
+                    // field mismatch.
+                    AuthMsg respmesg = ObjComm.objhelper.ValidateAuthExpectedMsgs(get_cert_Result, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE, getcertwindex, true);
                     if (getcertackmsg != null)
                         validateGetCertElements(getcertackmsg, get_cert_Result);
-                    AuthMsg respmesg = ObjComm.objhelper.ValidateAuthExpectedMsgs(get_cert_Result, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE, getcertwindex, true);
                     if (get_cert_Result.TestResult == TestResult.FAIL || get_cert_Result.TestResult == TestResult.NotTested)
                         testobj.AddTest(get_cert_Result, true);
                     // The title is built before the increment, so the second request is named
@@ -285,47 +287,52 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testRes.UpdateTestDesc(string.Format("Slot number was not updated as 0 Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.NotTested);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.NotTested;
             }
             if (Offset70 != null && Offset70.ParamValue == 0)
             {
                 testRes.UpdateTestDesc(string.Format("Offset70 field was updated as 0 in Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.NotTested);
             }
             else
             {
                 testRes.UpdateTestDesc(string.Format("Offset70 was not updated as 0 in Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.NotTested);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.NotTested;
             }
             if (Offset98 != null && Offset98.ParamValue == 0)
             {
                 testRes.UpdateTestDesc(string.Format("Offset98 field was updated as 0 in Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.NotTested);
             }
             else
             {
                 testRes.UpdateTestDesc(string.Format("Offset98 was not updated as 0 in Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.NotTested);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.NotTested;
             }
             if (Length98 != null && Length98.ParamValue == 0)
             {
                 testRes.UpdateTestDesc(string.Format("Length98 field was updated as 0"));
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.NotTested);
             }
             else
             {
                 testRes.UpdateTestDesc(string.Format("Length98 was not updated as 0"));
-                testRes.UpdateTestResult(TestResult.NotTested);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.NotTested;
             }
             if (Length70 != null && Length70.ParamValue == 16)
             {
                 testRes.UpdateTestDesc(string.Format("Length70 field was updated as 16"));
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.NotTested);
             }
             else
             {
                 testRes.UpdateTestDesc(string.Format("Length70 was not updated as 16"));
-                testRes.UpdateTestResult(TestResult.NotTested);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.NotTested;
             }
         }
 
