@@ -158,11 +158,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // reported result.
                     QITestResult testGetCert = new QITestResult("", 2);
                     msgGetRespFirstCertificate = ObjComm.objhelper.ValidateAuthExpectedMsgs(testGetCert, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE, cntChallenges);
+                    // The response is looked up before the field checks, so its PASS cannot hide a
+                    // field mismatch.
+                    AuthMsg msgResp;
+                    msgResp = ObjComm.objhelper.ValidateAuthExpectedMsgs(testGetCertificate0Only, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE_RESPONSE, cntChallenges);
                     if (msgGetRespFirstCertificate != null)
                         validateGetCertElements(msgGetRespFirstCertificate, testGetCertificate0Only);
                     isvalidgetcertificate = true;
-                    AuthMsg msgResp;
-                    msgResp = ObjComm.objhelper.ValidateAuthExpectedMsgs(testGetCertificate0Only, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE_RESPONSE, cntChallenges);
                     // A failed sub-check is not added; only Pass or incomplete results are
                     // recorded.
                     if (testGetCertificate0Only.TestResult == TestResult.INCOMPLETE || testGetCertificate0Only.TestResult == TestResult.PASS)
@@ -273,7 +275,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             return new StatusMessage(MsgsList, 3);
         }
         /// <summary>
-        /// Any mismatch marks the result incomplete, not failed. A missing element gives null,
+        /// Any mismatch marks the result incomplete, not failed, even over a PASS unless the
+        /// result is FAIL. A missing element gives null,
         /// which is never equal to the expected value, so it is treated as a mismatch.
         /// </summary>
         public void validateGetCertElements(AuthMsg msgGetCert, QITestResult testRes)
@@ -294,28 +297,33 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (msgSlot?.ParamValue != 0)
             {
                 testRes.UpdateTestDesc("Slot number was not updated as 0 Get_Certificate");
-                testRes.UpdateTestResult( TestResult.INCOMPLETE);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.INCOMPLETE;
             }
             if (msgOffset70?.ParamValue != 0)
             {
                 testRes.UpdateTestDesc("Offset70 was not updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult( TestResult.INCOMPLETE);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.INCOMPLETE;
             }
             if (msgOffset98?.ParamValue != 0)
             {
                 testRes.UpdateTestDesc("Offset98 was not updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.INCOMPLETE);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.INCOMPLETE;
             }
             if (msgLength98?.ParamValue != 0)
             {
                 testRes.UpdateTestDesc("Length98 was not updated as 0");
-                testRes.UpdateTestResult(TestResult.INCOMPLETE);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.INCOMPLETE;
             }
             // Length70 must be 16, the 0x10 given in the list above; all other fields must be 0.
             if (msgLength70?.ParamValue != 16)
             {
                 testRes.UpdateTestDesc("Length70 was not updated as 16");
-                testRes.UpdateTestResult(TestResult.INCOMPLETE);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.INCOMPLETE;
             }
 
         }
