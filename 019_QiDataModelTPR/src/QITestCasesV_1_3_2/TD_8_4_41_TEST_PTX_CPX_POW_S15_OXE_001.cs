@@ -180,12 +180,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // lookup records stays off authGetCert.
                     QITestResult authrsptest = new QITestResult("", 2);
                     authrsp = ObjComm.objhelper.ValidateAuthExpectedMsgs(authrsptest, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE, certCounter);
-                    if (authrsp != null)
-                        validateGetCertElements(authrsp, authGetCert);
-
                     // The certificate reply for the same index supplies the ADT packets checked
                     // below. It may be null, and the loop that follows then runs zero times.
+                    // It is looked up before the field checks, so its PASS cannot hide a mismatch.
                     AuthMsg getCertMsg = ObjComm.objhelper.ValidateAuthExpectedMsgs(authGetCert, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CertificateList, certCounter);
+                    if (authrsp != null)
+                        validateGetCertElements(authrsp, authGetCert);
                     // authGetCert is reported only when it failed or is incomplete; passing
                     // requests are not listed individually.
                     if (authGetCert.TestResult == TestResult.FAIL || authGetCert.TestResult == TestResult.INCOMPLETE)
@@ -309,8 +309,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             QIMsgElement length98 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.PartialGroup2__Length98);
 
 
-            // Each check overwrites the same result object, so the description and result left
-            // afterwards come from the length check at the end.
+            // Any mismatch sets INCOMPLETE, even over a PASS, unless the result is FAIL, and later
+            // matches keep it; every check adds a description line.
             if (slotNo?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Slot number in Get_Certificate was updated as 0 ");
@@ -319,42 +319,46 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testRes.UpdateTestDesc("Slot number was not updated as 0 Get_Certificate");
-                testRes.UpdateTestResult(TestResult.INCOMPLETE);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.INCOMPLETE;
             }
 
             if (offset70?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Offset70 field in Get_Certificate was updated as 0");
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.INCOMPLETE);
             }
             else
             {
                 testRes.UpdateTestDesc("Offset70 was not updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.INCOMPLETE);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.INCOMPLETE;
             }
 
             if (offset98?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Offset98 field in Get_Certificate was updated as 0");
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.INCOMPLETE);
 
             }
             else
             {
                 testRes.UpdateTestDesc("Offset98 was not updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.INCOMPLETE);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.INCOMPLETE;
             }
 
             if (length98?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Length98 field in Get_Certificate was updated as 0");
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.INCOMPLETE);
 
             }
             else
             {
                 testRes.UpdateTestDesc("Length98 was not updated as 0");
-                testRes.UpdateTestResult(TestResult.INCOMPLETE);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.INCOMPLETE;
             }
 
 
@@ -362,13 +366,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (length70?.ParamValue == 32)
             {
                 testRes.UpdateTestDesc("Length70 field in Get_Certificate was updated as 32");
-                testRes.UpdateTestResult(TestResult.PASS);
+                testRes.UpdateTestResult(testRes.TestResult == TestResult.PASS ? TestResult.PASS : TestResult.INCOMPLETE);
 
             }
             else
             {
                 testRes.UpdateTestDesc("Length70 was not updated as 32");
-                testRes.UpdateTestResult(TestResult.INCOMPLETE);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.INCOMPLETE;
             }
 
         }
