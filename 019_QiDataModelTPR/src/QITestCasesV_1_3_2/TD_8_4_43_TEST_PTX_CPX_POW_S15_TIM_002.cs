@@ -241,7 +241,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         /// <summary>
         /// Checks the decoded GET_CERTIFICATE fields. Slot number, both offsets and Length98 must
         /// be 0, and Length70 must be 0x40 (64). A field that cannot be found gives a null element,
-        /// which compares unequal and is reported as BLOCKED.
+        /// which compares unequal and is reported as BLOCKED. A mismatch gives BLOCKED even over a
+        /// PASS, unless the result is FAIL.
         /// </summary>
         public void validateGetCertElements(AuthMsg msgGetCert, QITestResult testRes)
         {
@@ -258,7 +259,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testRes.UpdateTestDesc($"Slot number was not updated as 0 Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.Blocked);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.Blocked;
             }
             if (offSet70msgElement?.ParamValue == 0x00)
             {
@@ -269,7 +271,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testRes.UpdateTestDesc($"Offset70 was not updated as 0 in Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.Blocked);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.Blocked;
             }
             if (offSet98msgElement?.ParamValue == 0x00)
             {
@@ -280,7 +283,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testRes.UpdateTestDesc($"Offset98 was not updated as 0 in Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.Blocked);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.Blocked;
             }
             if (length98msgElement?.ParamValue == 0x00)
             {
@@ -291,7 +295,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testRes.UpdateTestDesc($"Length98 was not updated as 0", -1);
-                testRes.UpdateTestResult(TestResult.Blocked);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.Blocked;
             }
             if (length70msgElement?.ParamValue == 0x40)
             {
@@ -302,7 +307,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testRes.UpdateTestDesc($"Length70 was not updated as 64", -1);
-                testRes.UpdateTestResult(TestResult.Blocked);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.Blocked;
             }
         }
     }
