@@ -241,8 +241,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
         /// <summary>
         /// Expects slot 0, both offsets 0, Length98 0 and Length70 64. Each check adds its
-        /// description; a failed check gives InCompleteOperation, which a later passing check does
-        /// not undo. A missing element compares as not equal and gives InCompleteOperation.
+        /// description; a failed check gives InCompleteOperation even over a PASS, unless the
+        /// result is FAIL, and a later passing check does not undo it. A missing element compares
+        /// as not equal and gives InCompleteOperation.
         /// </summary>
         public void validateGetCertElements(AuthMsg msgGetCert, QITestResult testRes)
         {
@@ -260,7 +261,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             else
             {
                 testRes.UpdateTestDesc("Slot number was not updated as 0 Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.InCompleteOperation);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.InCompleteOperation;
             }
             if (Oset70Bool?.ParamValue == 0)
             {
@@ -271,7 +273,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             else
             {
                 testRes.UpdateTestDesc("Offset70 was not updated as 0 in Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.InCompleteOperation);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.InCompleteOperation;
             }
             if (Oset98Bool?.ParamValue == 0)
             {
@@ -282,7 +285,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             else
             {
                 testRes.UpdateTestDesc("Offset98 was not updated as 0 in Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.InCompleteOperation);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.InCompleteOperation;
             }
             if (Length98?.ParamValue == 0)
             {
@@ -293,7 +297,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             else
             {
                 testRes.UpdateTestDesc("Length98 was not updated as 0", -1);
-                testRes.UpdateTestResult(TestResult.InCompleteOperation);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.InCompleteOperation;
             }
             if (Length70?.ParamValue == 64)
             {
@@ -304,7 +309,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             else
             {
                 testRes.UpdateTestDesc("Length70 was not updated as 64", -1);
-                testRes.UpdateTestResult(TestResult.InCompleteOperation);
+                if (testRes.TestResult != TestResult.FAIL)
+                    testRes.TestResult = TestResult.InCompleteOperation;
             }
         }
 
