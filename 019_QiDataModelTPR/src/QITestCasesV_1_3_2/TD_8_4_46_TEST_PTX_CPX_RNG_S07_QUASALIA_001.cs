@@ -196,8 +196,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                         }
                     }                
-                    // At least three sequences are needed. Index 2 is read below when finding the
-                    // last inserted sequence.
+                    // At least three sequences are needed. The last one is read below as the last
+                    // inserted sequence.
                     if (Sequences_List.Count > 2)
                     {
                         for(int i=0;i<Sequences_List.Count;i++)
@@ -253,8 +253,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(itest3, true);
 
                         // Takes FW_VERIFY_OP_MODE assertions that start after the last packet of
-                        // the third sequence.
-                        var assersions = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > Sequences_List[2].Last().dStartTime && x.msgType == MsgType.FW_VERIFY_OP_MODE);
+                        // the last sequence.
+                        var assersions = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > Sequences_List.Last().Last().dStartTime && x.msgType == MsgType.FW_VERIFY_OP_MODE);
                         if (assersions.Count >= 5)
                         {
                             // Checks only the first five assertions. The first value outside the
