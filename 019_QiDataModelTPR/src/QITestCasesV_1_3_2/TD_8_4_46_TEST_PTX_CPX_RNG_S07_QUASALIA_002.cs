@@ -261,10 +261,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         Sequence.UpdateTestResult(TestResult.PASS);
                         Sequence.UpdateTestDesc("Tester sent sequence of messages i.e, NEGO SRQ/Fsk RP/0 for " + Sequences_List.Count + " times.");
                         qITest.AddTest(Sequence);
-                        // Only firmware modulation responses logged after the end of the third
+                        // Only firmware modulation responses logged after the end of the last
                         // sequence are counted, so responses to the earlier sequences never enter
                         // the depth check.
-                        List<AssersionMsg> modulationresponses = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > Sequences_List[2].Last().dStartTime && x.msgType == MsgType.qi_fw_RP_MODULATION_RESPONSE);
+                        List<AssersionMsg> modulationresponses = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > Sequences_List.Last().Last().dStartTime && x.msgType == MsgType.qi_fw_RP_MODULATION_RESPONSE);
                         if (modulationresponses.Count >= 5)
                         {
                             for (int i = 0; i < 5; i++)
