@@ -19,7 +19,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         /// <summary>
         /// Compliance test for renegotiation during power transfer. Execution captures the message
         /// log; validation checks power transfer, packet fields, the ACK, the sequence count and
-        /// the modulation depth of the responses after the third sequence.
+        /// the modulation depth of the responses after the last sequence.
         /// </summary>
         public TestCaseDetails testCase { get{ return testObj;} set { testObj = value;} }
         public QI_TesterCommCfg ObjComm { get { return m_ObjComm; } set { m_ObjComm = value; } }
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(qISequencefreq);
 
                         //FU2-IREQ status The Tester shall confirm at least five of the first consecutive unfragmented response patterns following the last inserted data packet sequence.
-                        var assmsg = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > Sequences_List[2].Last().dStartTime && (int)x.msgType == (int)MsgType.IREQPacket);
+                        var assmsg = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > Sequences_List.Last().Last().dStartTime && (int)x.msgType == (int)MsgType.IREQPacket);
                         // Fewer than five qualifying responses give a warning rather than a
                         // failure.
                         if (assmsg.Count >= 5)
