@@ -195,10 +195,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         sequenceTest.UpdateTestDesc($"Tester sent sequence of messages i.e, NEGO SRQ/Fsk RP/0 for {Sequences_List.Count} times.", -1);
                         qITest.AddTest(sequenceTest, true);
 
-                        // Response patterns are only taken after the last packet of the third
-                        // captured sequence, so this needs Sequences_List to hold at least three
-                        // sequences, which the Count > 2 guard above ensures.
-                        List<AssersionMsg> responsePatterns = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > Sequences_List[2].Last().dStartTime && x.msgType == MsgType.ResponsePattern);
+                        // Response patterns are only taken after the last packet of the last
+                        // captured sequence; the Count > 2 guard above ensures Sequences_List
+                        // holds at least three sequences.
+                        List<AssersionMsg> responsePatterns = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > Sequences_List.Last().Last().dStartTime && x.msgType == MsgType.ResponsePattern);
 
                         if (responsePatterns.Count >= 5)
                         {
