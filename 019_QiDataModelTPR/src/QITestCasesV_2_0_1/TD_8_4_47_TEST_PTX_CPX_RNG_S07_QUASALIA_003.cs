@@ -262,9 +262,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         SequenceCheck.UpdateTestResult(TestResult.PASS);
                         SequenceCheck.UpdateTestDesc("Tester sent sequence of messages i.e, NEGO SRQ/Fsk RP/0 for " + Sequences_List.Count.ToString() + " times.");
 
-                        // Only response patterns logged after the third sequence ends (index 2)
-                        // are measured, even if more sequences were found.
-                        var ResponsePatterns = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > Sequences_List[2].Last().dStartTime && x.msgType == MsgType.MSG_FSK_RESPONSE_PATTERN);
+                        // Only response patterns logged after the last sequence ends are
+                        // measured.
+                        var ResponsePatterns = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > Sequences_List.Last().Last().dStartTime && x.msgType == MsgType.MSG_FSK_RESPONSE_PATTERN);
                         if (ResponsePatterns.Count >= 5)
                         {
                             for (int pat = 0; pat < 5; pat++)
