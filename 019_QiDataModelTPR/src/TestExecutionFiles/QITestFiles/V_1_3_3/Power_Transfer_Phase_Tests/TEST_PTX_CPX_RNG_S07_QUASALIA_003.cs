@@ -271,9 +271,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         ItestSeqOfpakts.UpdateTestDesc($"Tester sent sequence of messages i.e, NEGO SRQ/Fsk RP/0 for {Sequences_List.Count.ToString()} times.", -1);
                         qITest.AddTest(ItestSeqOfpakts);
 
-                        // Only FOD data-collected assertions after the third sequence's last
-                        // packet count; Sequences_List[2] is safe because Count is greater than 2.
-                        List<AssersionMsg> tempAssertionsMsgs = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > Sequences_List[2].Last().dStartTime
+                        // Only FOD data-collected assertions after the last sequence's last
+                        // packet count; Sequences_List is not empty because Count is greater than 2.
+                        List<AssersionMsg> tempAssertionsMsgs = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > Sequences_List.Last().Last().dStartTime
                                                                                                             && x.msgType == MsgType.FOD_DataCollected);
                         if (tempAssertionsMsgs.Count >= 5)
                         {
