@@ -144,8 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             
                         }
 
-                        // With fewer than five pairs, tests 2 and 4 are added below with no result
-                        // set.
+                        // With fewer than five pairs, tests 2, 3 and 4 are marked NA.
                         if (qIMsgs_NegoSequences.Count > 4)
                         {
                             if (qIMsgs_NegoSequences[0].Count > 1)
@@ -223,6 +222,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 qITest4.UpdateTestResult(TestResult.PassedAll);
                                 qITest4.UpdateTestDesc(String.Format("Tester seen upto {0} NAK responses",NAKCount));
                             }
+                        }
+                        else
+                        {
+                            qITest2.UpdateTestResult(TestResult.NA);
+                            qITest2.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
+                            qITest3.UpdateTestResult(TestResult.NA);
+                            qITest3.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
+                            qITest4.UpdateTestResult(TestResult.NA);
+                            qITest4.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
                         }
 
                         qITest.AddTest(qITest2);
