@@ -147,8 +147,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 lstqimgs = new List<QIMsg>();
                             }
                         }
-                        // Below five ranges, sub-results 2 and 4 are still added, but with no
-                        // result set on them.
+                        // Below five ranges, sub-results 2, 3 and 4 are marked Indeterminate; 3 is
+                        // set directly, as its PASS above was provisional.
                         if (lstqimgToRange.Count > 4)
                         {
                             if (lstqimgToRange[0].Count > 1)
@@ -190,6 +190,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             if (iNackCnt < 4) { Validate_Response_SRQ_en.UpdateTestResult(TestResult.FAIL); Validate_Response_SRQ_en.UpdateTestDesc("Tester seen less than 4 NAK responses"); }
                             else { Validate_Response_SRQ_en.UpdateTestResult(TestResult.PASS); Validate_Response_SRQ_en.UpdateTestDesc(string.Format("Tester seen upto {0} NAK responses", iNackCnt)); }
+                        }
+                        else
+                        {
+                            Validate_OddResponse_tstr_sends_Req.UpdateTestResult(TestResult.Indeterminate);
+                            Validate_OddResponse_tstr_sends_Req.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
+                            Validate_SequenceNego_SRQ_SRQEn.TestResult = TestResult.Indeterminate;
+                            Validate_SequenceNego_SRQ_SRQEn.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
+                            Validate_Response_SRQ_en.UpdateTestResult(TestResult.Indeterminate);
+                            Validate_Response_SRQ_en.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
                         }
                         qITest.AddTest(Validate_OddResponse_tstr_sends_Req); qITest.AddTest(Validate_Response_SRQ_en);
                     }
