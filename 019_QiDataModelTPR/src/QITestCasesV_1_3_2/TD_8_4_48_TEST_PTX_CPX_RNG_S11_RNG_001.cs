@@ -222,8 +222,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     qITest4.UpdateTestDesc(String.Format($"Tester seen upto {NakCount} NAK responses"));
                                 }
                             }
-                            // qITest2 and qITest4 are added even when fewer than 5 response pairs
-                            // were found, and in that case they keep their initial results.
+                            else
+                            {
+                                qITest2.UpdateTestResult(TestResult.Could_Not_Test);
+                                qITest2.UpdateTestDesc("Could not capture 5 End Negotiation sequences, verify setup and re-run");
+                                qITest3.TestResult = TestResult.Could_Not_Test;
+                                qITest3.UpdateTestDesc("Could not capture 5 End Negotiation sequences, verify setup and re-run");
+                                qITest4.UpdateTestResult(TestResult.Could_Not_Test);
+                                qITest4.UpdateTestDesc("Could not capture 5 End Negotiation sequences, verify setup and re-run");
+                            }
                             qITest.AddTest(qITest2, true);
                             qITest.AddTest(qITest4, true);
 
