@@ -166,8 +166,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 }
                             }
 
-                            // Fewer than five groups leaves the first-response and refusal checks
-                            // unset, though they are still added to the result below.
+                            // Fewer than five groups marks the first-response, sequence and refusal
+                            // checks NOT_PERFORMED; the sequence check's PASS was provisional.
                             if (inerneg.Count > 4)
                             {
                                 // The first group's second entry exists only when the message
@@ -240,6 +240,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     qITestResult4.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                     qITestResult4.UpdateTestDesc(String.Format("Tester seen upto {0} NAK responses", NAKcount));
                                 }
+                            }
+                            else
+                            {
+                                qITestResult1.UpdateTestResult(AppFrameWork.TestResult.NOT_PERFORMED);
+                                qITestResult1.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
+                                qITestResult2.TestResult = AppFrameWork.TestResult.NOT_PERFORMED;
+                                qITestResult2.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
+                                qITestResult4.UpdateTestResult(AppFrameWork.TestResult.NOT_PERFORMED);
+                                qITestResult4.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
                             }
 
                             qITest.AddTest(qITestResult1, true);
