@@ -206,8 +206,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     actqimsgs = new List<QIMsg>();
                                 }
                             }
-                            // When fewer than 5 End Negotiation sequences are found, eQIFSKSRQ and
-                            // eQINSQ are still added below with no result set.
+                            // When fewer than 5 End Negotiation sequences are found, eQIFSKSRQ,
+                            // eQINSQ and the provisionally passed sequence check are TEST_EXCEPTION.
                             if (activeNegotiateSequences.Count > 4)
                             {
                                 if (activeNegotiateSequences[0].Count > 1)
@@ -277,6 +277,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     eQINSQ.UpdateTestResult(TestResult.PASS);
                                     eQINSQ.UpdateTestDesc($"Tester seen upto {nackcount} NAK responses");
                                 }
+                            }
+                            else
+                            {
+                                eQIFSKSRQ.UpdateTestResult(TestResult.TEST_EXCEPTION);
+                                eQIFSKSRQ.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
+                                eQIDataPacketSequnce.TestResult = TestResult.TEST_EXCEPTION;
+                                eQIDataPacketSequnce.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
+                                eQINSQ.UpdateTestResult(TestResult.TEST_EXCEPTION);
+                                eQINSQ.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
                             }
                             qITest.AddTest(eQIFSKSRQ, true);
                             qITest.AddTest(eQINSQ, true);
