@@ -226,6 +226,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 _SRQenTest.UpdateTestDesc(string.Format("Tester seen upto {0} NAK responses", numNAK));
                             }
                         }
+                        else
+                        {
+                            _powerTransferTest.UpdateTestResult(TestResult.FAIL);
+                            _powerTransferTest.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
+                            _sequenceCheck.UpdateTestResult(TestResult.FAIL);
+                            _sequenceCheck.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
+                            _SRQenTest.UpdateTestResult(TestResult.FAIL);
+                            _SRQenTest.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
+                        }
 
                         qITest.AddTest(_powerTransferTest);
                         qITest.AddTest(_SRQenTest);
