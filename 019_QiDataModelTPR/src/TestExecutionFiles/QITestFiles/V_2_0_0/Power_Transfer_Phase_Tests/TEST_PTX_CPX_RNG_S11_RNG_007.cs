@@ -169,7 +169,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
 
                         // The pair count can be lower than the sequence count, and then
-                        // sub-results 2 and 4 are added without being set.
+                        // sub-results 2 and 4 and the provisionally passed sequence check are
+                        // Test_CouldNotBeExecuted.
                         if(ALL_SEQ_REQ.Count > 4)
                         {
                             if (ALL_SEQ_REQ[0].Count > 1)
@@ -235,6 +236,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 qITest_SEQ_OF_RESPONSE_SMARTRNG.UpdateTestDesc(string.Format("Tester seen upto {0} NAK responses", count_NAK), -1);
                             }
 
+                        }
+                        else
+                        {
+                            qITest_NEG_RESPONSE.UpdateTestResult(TestResult.Test_CouldNotBeExecuted);
+                            qITest_NEG_RESPONSE.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
+                            SEQ_OF_PACKET.TestResult = TestResult.Test_CouldNotBeExecuted;
+                            SEQ_OF_PACKET.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
+                            qITest_SEQ_OF_RESPONSE_SMARTRNG.UpdateTestResult(TestResult.Test_CouldNotBeExecuted);
+                            qITest_SEQ_OF_RESPONSE_SMARTRNG.UpdateTestDesc("Tester failed to send SRQ/en data packet for 5 times.");
                         }
                         qITest.AddTest(qITest_NEG_RESPONSE, true);
                         qITest.AddTest(qITest_SEQ_OF_RESPONSE_SMARTRNG, true);
