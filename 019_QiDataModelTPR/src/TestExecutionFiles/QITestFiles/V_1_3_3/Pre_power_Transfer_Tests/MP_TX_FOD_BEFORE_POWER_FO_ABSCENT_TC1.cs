@@ -133,14 +133,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 int calqFod = (int)ObjComm.objhelper.nearestNumberToDouble((double)dcalQfVal + ((double)dcalQfVal * (double)10) / 100);
                                 typeofpkt = "FOD/QF";
                                 QIMsgElement Nearestqval = ObjComm.objhelper.GetQIdecodedElement(FodMsg.iMsgElements, MsgDecodedEnum.MSG_PROP_END_POWER_TX_DATA);
-                                // A missing data element makes both lifted comparisons false and
-                                // so counts as a pass, but the description line below then throws,
-                                // and the catch only logs it.
-                                if (Nearestqval?.ParamValue < calqFod - 1 || Nearestqval?.ParamValue > calqFod + 1)
+                                // A missing data element leaves the check not tested.
+                                if (Nearestqval == null || Nearestqval.ParamValue < calqFod - 1 || Nearestqval.ParamValue > calqFod + 1)
                                     recvQF_RF_packets.UpdateTestResult(TestResult.NotTested);
                                 else
                                     recvQF_RF_packets.UpdateTestResult(TestResult.PASS);
-                                recvQF_RF_packets.UpdateTestDesc("Tester set FOD/QF value to " + Nearestqval.ParamValue.ToString("#0.##"));//Display the set value
+                                recvQF_RF_packets.UpdateTestDesc("Tester set FOD/QF value to " + Nearestqval?.ParamValue.ToString("#0.##"));//Display the set value
                             }
                             else if (fodType?.DecodedVal == 1)
                             {
@@ -149,12 +147,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 int calRes = ObjComm.objhelper.nearestNumberToDouble(dcalResFreq - (dcalResFreq * 2) / 100);
                                 typeofpkt = "FOD/RF";
                                 QIMsgElement Nearestrval = ObjComm.objhelper.GetQIdecodedElement(FodMsg.iMsgElements, MsgDecodedEnum.MSG_PROP_END_POWER_TX_DATA);
-                                if (Nearestrval?.ParamValue < calRes - 1 || Nearestrval?.ParamValue > calRes + 1)
+                                if (Nearestrval == null || Nearestrval.ParamValue < calRes - 1 || Nearestrval.ParamValue > calRes + 1)
                                     recvQF_RF_packets.UpdateTestResult(TestResult.NotTested);
                                 else
                                     recvQF_RF_packets.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(recvQF_RF_packets, FodMsg.GlobalPktIndex, FodMsg.dStartTime, FodMsg.dStartTime);
-                                recvQF_RF_packets.UpdateTestDesc("Tester set FOD/RF value to " + Nearestrval.ParamValue.ToString("#0.##"));//Display the set value
+                                recvQF_RF_packets.UpdateTestDesc("Tester set FOD/RF value to " + Nearestrval?.ParamValue.ToString("#0.##"));//Display the set value
                             }
                             // The response is searched across all captured messages, not only the
                             // negotiation phase, so a reply logged after the phase is still found.
