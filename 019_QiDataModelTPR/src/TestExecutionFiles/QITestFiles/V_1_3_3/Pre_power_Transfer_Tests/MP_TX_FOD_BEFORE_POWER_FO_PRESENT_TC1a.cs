@@ -157,12 +157,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             nearvalFOD_Q = ObjComm.objhelper.nearestNumberToDouble(value);
                             strname = "FOD/QF";
                             QIMsgElement dEle = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FOD_Q_Factor);
-                            if (dEle?.ParamValue < nearvalFOD_Q - 1 || dEle?.ParamValue > nearvalFOD_Q + 1)
+                            if (dEle == null || dEle.ParamValue < nearvalFOD_Q - 1 || dEle.ParamValue > nearvalFOD_Q + 1)
                                 qfod.UpdateTestResult(TestResult.FAIL);
                             else
                                 qfod.UpdateTestResult(TestResult.PASS);
 
-                            qfod.UpdateTestDesc("Tester set FOD/QF value to " + dEle.ParamValue.ToString("#0.##"));
+                            qfod.UpdateTestDesc("Tester set FOD/QF value to " + dEle?.ParamValue.ToString("#0.##"));
 
                         }
                         else if (decodedelement?.DecodedVal == 1)
@@ -172,11 +172,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             nearvalFOD_RF = ObjComm.objhelper.nearestNumberToDouble(value);
                             strname = "FOD/RF";
                             QIMsgElement dEle = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FOD_Q_Factor);
-                            if (dEle?.ParamValue < nearvalFOD_RF - 1 || dEle?.ParamValue > nearvalFOD_RF + 1)
+                            if (dEle == null || dEle.ParamValue < nearvalFOD_RF - 1 || dEle.ParamValue > nearvalFOD_RF + 1)
                                 qfod.UpdateTestResult(TestResult.FAIL);
                             else
                                 qfod.UpdateTestResult(TestResult.PASS);
-                            qfod.UpdateTestDesc("Tester set FOD/RF value to " + dEle.ParamValue.ToString("#0.##"));
+                            qfod.UpdateTestDesc("Tester set FOD/RF value to " + dEle?.ParamValue.ToString("#0.##"));
                         }
 
                         var FODpkt = ObjComm.objhelper.GetQImessageResponse(qiPC?.qIMsgs, qIMsg, MsgDecodedEnum.FOD_Response);
