@@ -117,14 +117,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 var qfvalue = ObjComm.objhelper.nearestNumberToDouble(coilQFValue - (coilQFValue * 10) / 100);
                                 fodtype = "FOD/QF";
                                 var qLalueVal = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FODQLvalue);
-                                // When the element is missing this comparison gives Pass, and the
-                                // description line that follows throws into the catch, which only
-                                // logs.
-                                if (qLalueVal?.ParamValue < (qfvalue - 1) || qLalueVal?.ParamValue > (qfvalue + 1))
+                                // If the element is missing, the result is Warning and the
+                                // description shows no value.
+                                if (qLalueVal == null || qLalueVal.ParamValue < (qfvalue - 1) || qLalueVal.ParamValue > (qfvalue + 1))
                                     subQiTestFODvalues.UpdateTestResult(TestResult.Warning);
                                 else
                                     subQiTestFODvalues.UpdateTestResult(TestResult.PASS);
-                                subQiTestFODvalues.UpdateTestDesc("Tester set FOD/QF value to "+ qLalueVal.ParamValue.ToString("#0.##"));
+                                subQiTestFODvalues.UpdateTestDesc("Tester set FOD/QF value to "+ qLalueVal?.ParamValue.ToString("#0.##"));
                             }
                             else if (fodQFRFtype != null && fodQFRFtype.DecodedVal == 1)
                             {
@@ -134,11 +133,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 var rfvalue = ObjComm.objhelper.nearestNumberToDouble(coilRFValue + (coilRFValue * 2) / 100);
                                 fodtype = "FOD/RF";
                                 var qLalueVal = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FODQLvalue);
-                                if (qLalueVal?.ParamValue < (rfvalue -1) || qLalueVal?.ParamValue > (rfvalue +1))
+                                if (qLalueVal == null || qLalueVal.ParamValue < (rfvalue -1) || qLalueVal.ParamValue > (rfvalue +1))
                                     subQiTestFODvalues.UpdateTestResult(TestResult.Warning);
                                 else
                                     subQiTestFODvalues.UpdateTestResult(TestResult.PASS);
-                                subQiTestFODvalues.UpdateTestDesc("Tester set FOD/RF value to " + qLalueVal.ParamValue.ToString("#0.##"));
+                                subQiTestFODvalues.UpdateTestDesc("Tester set FOD/RF value to " + qLalueVal?.ParamValue.ToString("#0.##"));
                             }
                         }
                         var qIResponseNAK = ObjComm.objhelper.GetQImessageResponse(PrePowerQIphase.qIMsgs, qIMsg, MsgDecodedEnum.Type);
