@@ -119,11 +119,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             // temperature, so an over-temperature stop is never retried.
             if(!ret && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.MsgID_CAPABILITY_PKT && !ModuleHelperTPR.fodReachedMaxTemp && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.MAX_TEMPRATURE) == null)
             {
-                var msgIDI = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.MsgID_CAPABILITY_PKT);
+                var msgIDI = ObjComm.m_StrmSrv.QiMsgList.Skip(iQImsgCount).Where(x => x.msgType == MsgType.MsgID_CAPABILITY_PKT).ToList();
 
                 // Measures time from the first capability packet's start to the last one's stop,
                 // so the second wait covers only what is left of the ten-minute window.
-                double TimetoComplete = msgIDI.Last().dStopTime - msgIDI.First().dStartTime; //less than 3min (normally)
+                double TimetoComplete = msgIDI.Count > 0 ? msgIDI.Last().dStopTime - msgIDI.First().dStartTime : 0; //less than 3min (normally)
                 int delay = 0;
                 if( TimetoComplete < ObjComm.QITimingParameters._10_MinutesDelay)
                 {
