@@ -122,11 +122,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             // failed FW assertion, gets a second wait sized to finish the full ten-minute window.
             if (!flag1 && (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.StopCharging_12) && !ModuleHelperTPR.fodReachedMaxTemp && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Fail) == null)
             {
-                var ch = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.StopCharging_12);
+                var ch = ObjComm.m_StrmSrv.QiMsgList.Skip(iQImsgCount).Where(x => x.msgType == MsgType.StopCharging_12).ToList();
                 // Elapsed time runs from the first StopCharging_12 start to the last one's stop.
                 // If it is already ten minutes or more, offsetVal stays 0 and the second wait is
                 // only 10.
-                double dd = ch.Last().dStopTime - ch.First().dStartTime;
+                double dd = ch.Count > 0 ? ch.Last().dStopTime - ch.First().dStartTime : 0;
                 int offsetVal = 0;
                 if (dd < ObjComm.QITimingParameters._10_MinutesDelay)
                     offsetVal = ObjComm.QITimingParameters._10_MinutesDelay - (int)dd;
