@@ -123,11 +123,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
              // part of the ten-minute window, so total load time is not doubled.
              if (!RetVal && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.PT_PHASE_TRANS && !ModuleHelperTPR.fodReachedMaxTemp && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TESTCASE_STARTED) == null)
              {
-                 List<QIMsg> phaseMsgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.PT_PHASE_TRANS);
-                 // This span runs from the start of the first phase-transition message to the stop
-                 // of the last one. If the list is empty, First() and Last() throw. The outer
-                 // condition guarantees at least one such message exists.
-                 double elapsedTime = phaseMsgs.Last().dStopTime - phaseMsgs.First().dStartTime;
+                 List<QIMsg> phaseMsgs = ObjComm.m_StrmSrv.QiMsgList.Skip(iQimsgCount).Where(x => x.msgType == MsgType.PT_PHASE_TRANS).ToList();
+                 // This span runs from the start of the first phase-transition message of this run
+                 // to the stop of the last one; with none in this run it is 0.
+                 double elapsedTime = phaseMsgs.Count > 0 ? phaseMsgs.Last().dStopTime - phaseMsgs.First().dStartTime : 0;
                  int remainingTime = 0;
                  // If the elapsed span already meets or exceeds the window, remainingTime stays 0.
                  // The retry then waits only its 10-unit margin.
