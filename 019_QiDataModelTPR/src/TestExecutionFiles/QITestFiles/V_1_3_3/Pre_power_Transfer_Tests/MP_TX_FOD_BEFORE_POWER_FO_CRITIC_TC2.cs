@@ -135,11 +135,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             // what is left of the ten-minute window.
             if (!b && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Charge_Status && !ModuleHelperTPR.fodReachedMaxTemp && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Failed) == null)
             {
-                var chgResponses = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Charge_Status);
+                var chgResponses = ObjComm.m_StrmSrv.QiMsgList.Skip(iQimsgCount).Where(x => x.msgType == MsgType.Charge_Status).ToList();
                 // Elapsed charging time runs from the first charge-status message start to the
                 // last one's stop; if it already reaches the window, time stays 0 and the retry
                 // waits only its 10-second margin.
-                var chrgTestTime = chgResponses.Last().dStopTime - chgResponses.First().dStartTime;
+                var chrgTestTime = chgResponses.Count > 0 ? chgResponses.Last().dStopTime - chgResponses.First().dStartTime : 0;
                 int time = 0;
                 if (chrgTestTime < ObjComm.QITimingParameters._10_MinutesDelay)
                     time = ObjComm.QITimingParameters._10_MinutesDelay - (int)chrgTestTime;
