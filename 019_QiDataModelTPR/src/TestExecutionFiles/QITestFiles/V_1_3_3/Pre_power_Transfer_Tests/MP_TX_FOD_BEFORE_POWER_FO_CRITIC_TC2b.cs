@@ -118,12 +118,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             if (!tempTestpass && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.PowerTransfer && !ModuleHelperTPR.fodReachedMaxTemp
                 && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Passed) == null)
             {
-                List<QIMsg> phaseList = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.PowerTransfer);
+                List<QIMsg> phaseList = ObjComm.m_StrmSrv.QiMsgList.Skip(iQimsgCount).Where(x => x.msgType == MsgType.PowerTransfer).ToList();
                 // This is the span from the first power-transfer message start to the last one's
                 // stop, in the units of _10_MinutesDelay. Only the part still missing from that
                 // window is waited again, and the delay stays zero once the span has already
                 // reached it.
-                double startTime = phaseList.Last().dStopTime - phaseList.First().dStartTime;
+                double startTime = phaseList.Count > 0 ? phaseList.Last().dStopTime - phaseList.First().dStartTime : 0;
                 int delay = 0;
                 if (startTime < ObjComm.QITimingParameters._10_MinutesDelay)
                     delay = ObjComm.QITimingParameters._10_MinutesDelay - (int)startTime;
