@@ -141,11 +141,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
 
                 if (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Failed)==null)
                 {
-                    var specificMsgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.RP_TYPE_3);
+                    var specificMsgs = ObjComm.m_StrmSrv.QiMsgList.Skip(iQimsgCount).Where(x => x.msgType == MsgType.RP_TYPE_3).ToList();
                     // Time measured from the first RP_TYPE_3 start to the last RP_TYPE_3 stop. The
                     // second wait only covers what remains of the 10-minute delay, and is zero if
                     // that time has already passed.
-                    var elapsedTime = specificMsgs.Last().dStopTime - specificMsgs.First().dStartTime;
+                    var elapsedTime = specificMsgs.Count > 0 ? specificMsgs.Last().dStopTime - specificMsgs.First().dStartTime : 0;
                     int waitTime = 0;
                     if (elapsedTime < ObjComm.QITimingParameters._10_MinutesDelay)
                         waitTime = (ObjComm.QITimingParameters._10_MinutesDelay - (int)elapsedTime);
