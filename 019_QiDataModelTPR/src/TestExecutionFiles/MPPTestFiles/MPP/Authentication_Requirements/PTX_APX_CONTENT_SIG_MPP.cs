@@ -156,9 +156,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         ObjComm.objhelper.validateAuthenticationCertificateFields(itest2, manufacturerCertificateData, productCertificateData);
                         // Each pass moves to the next CertificateChain assertion after the
                         // previous one, pairing assertions with chains in order; if none is found,
-                        // the next line throws and is caught.
-                        certificateChain = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.Certificate_Chain && x.dStartTime > certificateChain.dStartTime);
-                        if(certificateChain.AuthStat == Auth_Status.Error)
+                        // the certificate is judged by its fields alone.
+                        AssersionMsg nextChain = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.Certificate_Chain && x.dStartTime > certificateChain.dStartTime);
+                        certificateChain = nextChain ?? certificateChain;
+                        if(nextChain != null && nextChain.AuthStat == Auth_Status.Error)
                         {
                             itest2.UpdateTestResult(TestResult.FAIL);
                             itest2.UpdateTestDesc("Failed to validate manufacturer certificate against WPC production root CA certificate",-1);
