@@ -445,25 +445,23 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 var rang = ObjComm.objhelper.nearestNumberToDouble(minCurrentx - (minCurrentx * 10 / 100));
                                 QIMsgElement effiphase = ObjComm.objhelper.GetQIdecodedElement(qif.iMsgElements, MsgDecodedEnum.FOD_Threshold_Coefficient_a);
-                                // If the coefficient element is missing, both lifted comparisons
-                                // are false, so the result is Passed. The description line below
-                                // then dereferences that element anyway.
-                                if ((effiphase?.DecodedVal < rang - 1) || (effiphase?.DecodedVal > rang + 1))
+                                // If the coefficient element is missing, the result is Error.
+                                if (effiphase == null || (effiphase.DecodedVal < rang - 1) || (effiphase.DecodedVal > rang + 1))
                                     rejectTemp.UpdateTestResult(TestResult.Error);
                                 else
                                     rejectTemp.UpdateTestResult(TestResult.PASS);
-                                rejectTemp.UpdateTestDesc("Tester set FOD/QF value to " + effiphase.DecodedVal.ToString("#0.##"));
+                                rejectTemp.UpdateTestDesc("Tester set FOD/QF value to " + effiphase?.DecodedVal.ToString("#0.##"));
 
                             }
                             else if (specval?.DecodedVal == 1)
                             {
                                 var rang = ObjComm.objhelper.nearestNumberToDouble(minDencity + (minDencity * 2 / 100));
                                 QIMsgElement lowIOut = ObjComm.objhelper.GetQIdecodedElement(qif.iMsgElements, MsgDecodedEnum.FOD_Threshold_Coefficient_a);
-                                if ((lowIOut?.DecodedVal < rang - 1) || (lowIOut?.DecodedVal > rang + 1))
+                                if (lowIOut == null || (lowIOut.DecodedVal < rang - 1) || (lowIOut.DecodedVal > rang + 1))
                                     rejectTemp.UpdateTestResult(TestResult.Error);
                                 else
                                     rejectTemp.UpdateTestResult(TestResult.PASS);
-                                rejectTemp.UpdateTestDesc("Tester set FOD/RF value to " + lowIOut.DecodedVal.ToString("#0.##"));
+                                rejectTemp.UpdateTestDesc("Tester set FOD/RF value to " + lowIOut?.DecodedVal.ToString("#0.##"));
                             }
                         }
                     }
