@@ -488,7 +488,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // of it passes.
                                 minlimmit = ObjComm.objhelper.nearestNumberToDouble(getqfactor - getqfactor * 10 / 100);
                                 qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.Ping_Provisional_Q_Factor);
-                                if (qIMsgElement?.DecodedVal < minlimmit - 1 || qIMsgElement?.DecodedVal > minlimmit + 1)
+                                if (qIMsgElement == null || qIMsgElement.DecodedVal < minlimmit - 1 || qIMsgElement.DecodedVal > minlimmit + 1)
                                 {
                                     qITestResult.UpdateTestResult(TestResult.NA);
                                 }
@@ -496,7 +496,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     qITestResult.UpdateTestResult(TestResult.PASS);
                                 }
-                                qITestResult.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElement.DecodedVal.ToString("#0.##"));
+                                qITestResult.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElement?.DecodedVal.ToString("#0.##"));
                             }
                             else if ((qIMsgElement != default) && qIMsgElement.DecodedVal == 1)
                             {
@@ -505,7 +505,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // the element read into qIMsgElement on the next line.
                                 maxlimit = ObjComm.objhelper.nearestNumberToDouble(getrmFs + getrmFs * 2 / 100);
                                 qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.Ping_Provisional_Q_Factor);
-                                if (qIMsgElement?.DecodedVal < maxlimit - 1 || qIMsgElement?.DecodedVal > maxlimit + 1)
+                                if (qIMsgElement == null || qIMsgElement.DecodedVal < maxlimit - 1 || qIMsgElement.DecodedVal > maxlimit + 1)
                                 {
                                     qITestResult.UpdateTestResult(TestResult.NA);
                                 }
@@ -513,7 +513,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     qITestResult.UpdateTestResult(TestResult.PASS);
                                 }
-                                qITestResult.UpdateTestDesc("Tester set FOD/RF value to " + qIMsgElement.DecodedVal.ToString("#0.##"));
+                                qITestResult.UpdateTestDesc("Tester set FOD/RF value to " + qIMsgElement?.DecodedVal.ToString("#0.##"));
                             }
                         }
                     }
