@@ -474,11 +474,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // to 46 is accepted.
                                 int qFactorNearest = ObjComm.objhelper.nearestNumberToDouble(ExpQfactor - (ExpQfactor * 10 / 100));
                                 QIMsgElement receivedQFvalue = ObjComm.objhelper.GetQIdecodedElement(qimsg.iMsgElements, MsgDecodedEnum.FODstatus_FODqualityfactor);
-                                if (receivedQFvalue?.DecodedVal < (qFactorNearest - 1) || receivedQFvalue?.DecodedVal > (qFactorNearest + 1))
+                                if (receivedQFvalue == null || receivedQFvalue.DecodedVal < (qFactorNearest - 1) || receivedQFvalue.DecodedVal > (qFactorNearest + 1))
                                     testResult_itr.UpdateTestResult(TestResult.Error);
                                 else
                                     testResult_itr.UpdateTestResult(TestResult.OVERRIDE);
-                                testResult_itr.UpdateTestDesc("Tester set FOD/QF value to " + receivedQFvalue.DecodedVal.ToString("#0.##"), -1);
+                                testResult_itr.UpdateTestDesc("Tester set FOD/QF value to " + receivedQFvalue?.DecodedVal.ToString("#0.##"), -1);
                             }
                             else if (fodDetection?.DecodedVal == 1)
                             {
@@ -487,11 +487,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // accepted.
                                 int RF_Nearest = ObjComm.objhelper.nearestNumberToDouble(ExpRFreq + (ExpRFreq * 2 / 100));
                                 QIMsgElement receivedRFvalue = ObjComm.objhelper.GetQIdecodedElement(qimsg.iMsgElements, MsgDecodedEnum.FODstatus_FODqualityfactor);
-                                if (receivedRFvalue?.DecodedVal < (RF_Nearest - 1) || receivedRFvalue?.DecodedVal > (RF_Nearest + 1))
+                                if (receivedRFvalue == null || receivedRFvalue.DecodedVal < (RF_Nearest - 1) || receivedRFvalue.DecodedVal > (RF_Nearest + 1))
                                     testResult_itr.UpdateTestResult(TestResult.Error);
                                 else
                                     testResult_itr.UpdateTestResult(TestResult.OVERRIDE);
-                                testResult_itr.UpdateTestDesc("Tester set FOD/RF value to " + receivedRFvalue.DecodedVal.ToString("#0.##"), -1);
+                                testResult_itr.UpdateTestDesc("Tester set FOD/RF value to " + receivedRFvalue?.DecodedVal.ToString("#0.##"), -1);
                             }
                         }
                     }
