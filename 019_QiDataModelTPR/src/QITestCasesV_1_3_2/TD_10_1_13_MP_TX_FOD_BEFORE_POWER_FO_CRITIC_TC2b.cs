@@ -457,13 +457,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 iQfactor = ObjComm.objhelper.nearestNumberToDouble(m_qfactor - (m_qfactor * 10 / 100));
                                 QIMsgElement qIMsgElementfactor = ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.QiFODParameter);
 
-                                // A missing parameter element makes both comparisons false, so the
-                                // branch falls to Pass.
-                                if (qIMsgElementfactor?.DecodedVal < iQfactor - 1 || qIMsgElementfactor?.DecodedVal > iQfactor + 1)
+                                // A missing parameter element gives Tester_Fail.
+                                if (qIMsgElementfactor == null || qIMsgElementfactor.DecodedVal < iQfactor - 1 || qIMsgElementfactor.DecodedVal > iQfactor + 1)
                                     qITestResult.UpdateTestResult(TestResult.Tester_Fail);
                                 else
                                     qITestResult.UpdateTestResult(TestResult.PASS);
-                                qITestResult.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElementfactor.DecodedVal.ToString("#0.##"), -1);
+                                qITestResult.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElementfactor?.DecodedVal.ToString("#0.##"), -1);
                             }
                             else if (qIMsgElement != null && qIMsgElement.DecodedVal == 1)
                             {
@@ -474,11 +473,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 iResonanceFreq = ObjComm.objhelper.nearestNumberToDouble(m_resonanceFreq + (m_resonanceFreq * 2 / 100));
                                 QIMsgElement qIMsgElementfactor = ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.QiFODParameter);
 
-                                if (qIMsgElementfactor?.DecodedVal < iResonanceFreq - 1 || qIMsgElementfactor?.DecodedVal > iResonanceFreq + 1)
+                                if (qIMsgElementfactor == null || qIMsgElementfactor.DecodedVal < iResonanceFreq - 1 || qIMsgElementfactor.DecodedVal > iResonanceFreq + 1)
                                     qITestResult.UpdateTestResult(TestResult.Tester_Fail);
                                 else
                                     qITestResult.UpdateTestResult(TestResult.PASS);
-                                qITestResult.UpdateTestDesc("Tester set FOD/RF value to " + qIMsgElementfactor.DecodedVal.ToString("#0.##"), -1);
+                                qITestResult.UpdateTestDesc("Tester set FOD/RF value to " + qIMsgElementfactor?.DecodedVal.ToString("#0.##"), -1);
                             }
                         }
                     }
