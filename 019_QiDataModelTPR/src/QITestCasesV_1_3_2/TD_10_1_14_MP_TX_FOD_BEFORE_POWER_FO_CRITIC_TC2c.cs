@@ -480,10 +480,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // 44 to 46 pass.
                                 int nearestValue = ObjComm.objhelper.nearestNumberToDouble(refQ_fac - (refQ_fac * 10 / 100));
                                 QIMsgElement qIMsgElement2 = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FOD_Rf);
-                                if (qIMsgElement2?.DecodedVal < nearestValue - 1 || qIMsgElement2?.DecodedVal > nearestValue + 1)
+                                if (qIMsgElement2 == null || qIMsgElement2.DecodedVal < nearestValue - 1 || qIMsgElement2.DecodedVal > nearestValue + 1)
                                     qlogicTestResult.UpdateTestResult(TestResult.ToBeVerified);
                                 else qlogicTestResult.UpdateTestResult(TestResult.PASS);
-                                qlogicTestResult.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElement2.DecodedVal.ToString("#0.##"), -1);
+                                qlogicTestResult.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElement2?.DecodedVal.ToString("#0.##"), -1);
 
                             }
 
@@ -495,10 +495,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // 102, and values 101 to 103 pass.
                                 int nearestValue = ObjComm.objhelper.nearestNumberToDouble(refResonenseFreq + (refResonenseFreq * 2 / 100));
                                 QIMsgElement qIMsgElement2 = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FOD_Rf);
-                                if (qIMsgElement2?.DecodedVal < nearestValue - 1 || qIMsgElement2?.DecodedVal > nearestValue + 1)
+                                if (qIMsgElement2 == null || qIMsgElement2.DecodedVal < nearestValue - 1 || qIMsgElement2.DecodedVal > nearestValue + 1)
                                     qlogicTestResult.UpdateTestResult(TestResult.ToBeVerified);
                                 else qlogicTestResult.UpdateTestResult(TestResult.PASS);
-                                qlogicTestResult.UpdateTestDesc("Tester set FOD/RF value to " + qIMsgElement2.DecodedVal.ToString("#0.##"), -1);
+                                qlogicTestResult.UpdateTestDesc("Tester set FOD/RF value to " + qIMsgElement2?.DecodedVal.ToString("#0.##"), -1);
 
                             }
                         }
