@@ -153,14 +153,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int expectqf = this.ObjComm.objhelper.nearestNumberToDouble(QFactor + (QFactor * Convert.ToDouble(10)) / 100);
                                 focodStatus = "FOD/QF";
                                 QIMsgElement directmeasureqFactorValue = this.ObjComm.objhelper.GetQIdecodedElement(FodPacket.iMsgElements, MsgDecodedEnum.Q_FACTOR);
-                                // If the element is missing, the lifted comparisons are both false
-                                // and the branch records PASS. The description line below then
-                                // dereferences null, and the outer catch ends validation.
-                                if (directmeasureqFactorValue?.DecodedVal < (expectqf - 1) || directmeasureqFactorValue?.DecodedVal > (expectqf + 1))
+                                // If the element is missing, the branch records NotTested.
+                                if (directmeasureqFactorValue == null || directmeasureqFactorValue.DecodedVal < (expectqf - 1) || directmeasureqFactorValue.DecodedVal > (expectqf + 1))
                                     FodTestCaseResult.UpdateTestResult(TestResult.NotTested);
                                 else
                                     FodTestCaseResult.UpdateTestResult(TestResult.PASS);
-                                FodTestCaseResult.UpdateTestDesc("Tester set FOD/QF value to " + directmeasureqFactorValue.DecodedVal.ToString("#0.##"));
+                                FodTestCaseResult.UpdateTestDesc("Tester set FOD/QF value to " + directmeasureqFactorValue?.DecodedVal.ToString("#0.##"));
                             }
                             else if (fodDetected != null && fodDetected.DecodedVal == 1)
                             {
@@ -172,12 +170,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // This reads the element decoded as Q_FACTOR, and the code
                                 // compares that value against the frequency expectation.
                                 QIMsgElement directmeasureresFreqValue = this.ObjComm.objhelper.GetQIdecodedElement(FodPacket.iMsgElements, MsgDecodedEnum.Q_FACTOR);
-                                if (directmeasureresFreqValue?.DecodedVal < (expectresf - 1) || directmeasureresFreqValue?.DecodedVal > (expectresf + 1))
+                                if (directmeasureresFreqValue == null || directmeasureresFreqValue.DecodedVal < (expectresf - 1) || directmeasureresFreqValue.DecodedVal > (expectresf + 1))
                                     FodTestCaseResult.UpdateTestResult(TestResult.NotTested);
                                 else
                                     FodTestCaseResult.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(FodTestCaseResult, FodPacket.GlobalPktIndex, FodPacket.dStartTime, FodPacket.dStartTime);
-                                FodTestCaseResult.UpdateTestDesc("Tester set FOD/RF value to " + directmeasureresFreqValue.DecodedVal.ToString("#0.##"));
+                                FodTestCaseResult.UpdateTestDesc("Tester set FOD/RF value to " + directmeasureresFreqValue?.DecodedVal.ToString("#0.##"));
                             }
                             QIMsg responsemsg = this.ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, FodPacket, MsgDecodedEnum.noPET);
                             if (responsemsg != null)
