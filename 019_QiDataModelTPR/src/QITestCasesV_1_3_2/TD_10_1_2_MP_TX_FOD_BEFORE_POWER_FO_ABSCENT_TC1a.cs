@@ -157,10 +157,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int expQ = ObjComm.objhelper.nearestNumberToDouble(Q_FACT + (Q_FACT * 10) / 100);
                                 strFOD = "FOD/QF";
                                 QIMsgElement qIMsgElement_FODThresholdQ = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.en_FODQFactor);
-                                // If the element is missing, both comparisons with null are false,
-                                // so the check is marked Pass and the description shows an empty
-                                // value.
-                                if (qIMsgElement_FODThresholdQ?.DecodedVal < (expQ - 1) || qIMsgElement_FODThresholdQ?.DecodedVal > (expQ + 1))
+                                // If the element is missing, the check fails and the description
+                                // shows an empty value.
+                                if (qIMsgElement_FODThresholdQ == null || qIMsgElement_FODThresholdQ.DecodedVal < (expQ - 1) || qIMsgElement_FODThresholdQ.DecodedVal > (expQ + 1))
                                     qit_3.UpdateTestResult(TestResult.FAIL);
                                 else
                                     qit_3.UpdateTestResult(TestResult.PASS);
@@ -175,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 strFOD = "FOD/RF";
                                 // The RF value is also read from the en_FODQFactor element.
                                 QIMsgElement qIMsgElement_FODResonanceF = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.en_FODQFactor);
-                                if (qIMsgElement_FODResonanceF?.DecodedVal < (expR - 1) || qIMsgElement_FODResonanceF?.DecodedVal > (expR + 1))
+                                if (qIMsgElement_FODResonanceF == null || qIMsgElement_FODResonanceF.DecodedVal < (expR - 1) || qIMsgElement_FODResonanceF.DecodedVal > (expR + 1))
                                     qit_3.UpdateTestResult(TestResult.FAIL);
                                 else
                                     qit_3.UpdateTestResult(TestResult.PASS);
