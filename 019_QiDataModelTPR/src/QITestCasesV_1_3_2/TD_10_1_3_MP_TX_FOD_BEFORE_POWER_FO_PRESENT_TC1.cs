@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             int expQ = ObjComm.objhelper.nearestNumberToDouble(Q_FACT - (Q_FACT * 10) / 100);
                             strFOD = "FOD/QF";
                             QIMsgElement qIMsgElement_FODThresholdQ = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.en_FODQFactor);
-                            if (qIMsgElement_FODThresholdQ?.DecodedVal < (expQ - 1) || qIMsgElement_FODThresholdQ?.DecodedVal > (expQ + 1))
+                            if (qIMsgElement_FODThresholdQ == null || qIMsgElement_FODThresholdQ.DecodedVal < (expQ - 1) || qIMsgElement_FODThresholdQ.DecodedVal > (expQ + 1))
                                 qit_3.UpdateTestResult(TestResult.FAIL);
                             else
                                 qit_3.UpdateTestResult(TestResult.PASS);
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             int expR = ObjComm.objhelper.nearestNumberToDouble(Res_FREQ + (Res_FREQ * 2) / 100);
                             strFOD = "FOD/RF";
                             QIMsgElement qIMsgElement_FODResonanceF = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.en_FODQFactor);
-                            if (qIMsgElement_FODResonanceF?.DecodedVal < (expR - 1) || qIMsgElement_FODResonanceF?.DecodedVal > (expR + 1))
+                            if (qIMsgElement_FODResonanceF == null || qIMsgElement_FODResonanceF.DecodedVal < (expR - 1) || qIMsgElement_FODResonanceF.DecodedVal > (expR + 1))
                                 qit_3.UpdateTestResult(TestResult.FAIL);
                             else
                                 qit_3.UpdateTestResult(TestResult.PASS);
