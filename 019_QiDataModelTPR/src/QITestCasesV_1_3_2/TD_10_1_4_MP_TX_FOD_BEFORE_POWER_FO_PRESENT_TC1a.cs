@@ -175,14 +175,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             int sqrt = ObjComm.objhelper.nearestNumberToDouble(Rcoilqf - ((Rcoilqf * 10) / 100));
                             qi = "FOD/QF";
                             QIMsgElement qIMsgElement1 = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.qiMsgFODChecksum_QF);
-                            // A missing value element makes both null comparisons false, so it
-                            // counts as PASS. The description line after this would then throw,
-                            // and the catch logs it.
-                            if (qIMsgElement1?.DecodedVal < sqrt-1 || qIMsgElement1?.DecodedVal > sqrt + 1)
+                            // A missing value element counts as INCONCLUSIVE.
+                            if (qIMsgElement1 == null || qIMsgElement1.DecodedVal < sqrt-1 || qIMsgElement1.DecodedVal > sqrt + 1)
                                 qITestsubpcks.UpdateTestResult(TestResult.INCONCLUSIVE);
                             else
                                 qITestsubpcks.UpdateTestResult(TestResult.PASS);
-                            qITestsubpcks.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElement1.DecodedVal.ToString("#0.##"));
+                            qITestsubpcks.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElement1?.DecodedVal.ToString("#0.##"));
                         }
                         else if (qIMsgElement != null && (qIMsgElement.DecodedVal == 0x01))
                         {
@@ -191,11 +189,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             int sqrt = ObjComm.objhelper.nearestNumberToDouble(Wcoilqf + (Wcoilqf * 2 / 100));
                             qi = "FOD/RF";
                             QIMsgElement qIMsgElement1 = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.qiMsgFODChecksum_QF);
-                            if (qIMsgElement1?.DecodedVal < sqrt-1 || qIMsgElement1?.DecodedVal > sqrt + 1)
+                            if (qIMsgElement1 == null || qIMsgElement1.DecodedVal < sqrt-1 || qIMsgElement1.DecodedVal > sqrt + 1)
                                 qITestsubpcks.UpdateTestResult(TestResult.INCONCLUSIVE);
                             else
                                 qITestsubpcks.UpdateTestResult(TestResult.PASS);
-                            qITestsubpcks.UpdateTestDesc("Tester set " + "FOD/RF" + " value to " + qIMsgElement1.DecodedVal.ToString("#0.##"));
+                            qITestsubpcks.UpdateTestDesc("Tester set " + "FOD/RF" + " value to " + qIMsgElement1?.DecodedVal.ToString("#0.##"));
                         }
                         QIMsg qIMsgr = ObjComm.objhelper.GetQImessageResponse(qIPhaseControl.qIMsgs, qIMsg, MsgDecodedEnum.BSUT_Message);
 
