@@ -147,11 +147,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             int sqrt = ObjComm.objhelper.nearestNumberToDouble(Rcoilqf - ((Rcoilqf * 10) / 100));
                             qi = "FOD/QF";
                             QIMsgElement qIMsgElement1 = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.qiMsgFODChecksum_QF);
-                            if (qIMsgElement1?.DecodedVal < sqrt-1 || qIMsgElement1?.DecodedVal > sqrt + 1)
+                            if (qIMsgElement1 == null || qIMsgElement1.DecodedVal < sqrt-1 || qIMsgElement1.DecodedVal > sqrt + 1)
                                 qITestsubpcks.UpdateTestResult(TestResult.INCONCLUSIVE);
                             else
                                 qITestsubpcks.UpdateTestResult(TestResult.PASS);
-                            qITestsubpcks.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElement1.DecodedVal.ToString("#0.##"));
+                            qITestsubpcks.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElement1?.DecodedVal.ToString("#0.##"));
                         }
                         else if (qIMsgElement != null && (qIMsgElement.DecodedVal == 0x01))
                         {
@@ -160,11 +160,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             int sqrt = ObjComm.objhelper.nearestNumberToDouble(Wcoilqf + (Wcoilqf * 2 / 100));
                             qi = "FOD/RF";
                             QIMsgElement qIMsgElement1 = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.qiMsgFODChecksum_QF);
-                            if (qIMsgElement1?.DecodedVal < sqrt - 1 || qIMsgElement1?.DecodedVal > sqrt + 1)
+                            if (qIMsgElement1 == null || qIMsgElement1.DecodedVal < sqrt - 1 || qIMsgElement1.DecodedVal > sqrt + 1)
                                 qITestsubpcks.UpdateTestResult(TestResult.INCONCLUSIVE);
                             else
                                 qITestsubpcks.UpdateTestResult(TestResult.PASS);
-                            qITestsubpcks.UpdateTestDesc("Tester set " + "FOD/RF" + " value to " + qIMsgElement1.DecodedVal.ToString("#0.##"));
+                            qITestsubpcks.UpdateTestDesc("Tester set " + "FOD/RF" + " value to " + qIMsgElement1?.DecodedVal.ToString("#0.##"));
                         }
                         QIMsg qIMsgr = ObjComm.objhelper.GetQImessageResponse(qIPhaseControl.qIMsgs, qIMsg, MsgDecodedEnum.BSUT_Message);
 
