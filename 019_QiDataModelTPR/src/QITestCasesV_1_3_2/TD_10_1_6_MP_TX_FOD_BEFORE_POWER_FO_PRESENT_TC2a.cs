@@ -146,10 +146,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             int lowerLimit = ObjComm.objhelper.nearestNumberToDouble(expectQ - (expectQ * 10 / 100));
                             testMode = "FOD/QF";
                             var receivedQ = ObjComm.objhelper.GetQIdecodedElement(qi.iMsgElements, MsgDecodedEnum.FodQfRfValue);
-                            // When the value element is missing, the lifted comparisons are false
-                            // and the check passes, but the description line below then throws on
-                            // the null, and the catch block logs it.
-                            if (receivedQ?.DecodedVal < (lowerLimit - 1) || receivedQ?.DecodedVal > (lowerLimit + 1))
+                            // When the value element is missing, the check fails.
+                            if (receivedQ == null || receivedQ.DecodedVal < (lowerLimit - 1) || receivedQ.DecodedVal > (lowerLimit + 1))
                             {
                                 t101631.UpdateTestResult(TestResult.FAIL);
                             }
@@ -157,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 t101631.UpdateTestResult(TestResult.PASS);
                             }
-                            t101631.UpdateTestDesc("Tester set FOD/QF value to " + receivedQ.DecodedVal.ToString("#0.##"));
+                            t101631.UpdateTestDesc("Tester set FOD/QF value to " + receivedQ?.DecodedVal.ToString("#0.##"));
 
                         }
                         else if (fodStatus != null && fodStatus.DecodedVal == 1)
@@ -168,11 +166,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             int lowerLimit = ObjComm.objhelper.nearestNumberToDouble(expectedfreq + (expectedfreq * 2 / 100));
                             testMode = "FOD/RF";
                             var receivedQ = ObjComm.objhelper.GetQIdecodedElement(qi.iMsgElements, MsgDecodedEnum.FodQfRfValue);
-                            if (receivedQ?.DecodedVal < (lowerLimit - 1) || receivedQ?.DecodedVal > (lowerLimit + 1))
+                            if (receivedQ == null || receivedQ.DecodedVal < (lowerLimit - 1) || receivedQ.DecodedVal > (lowerLimit + 1))
                                 t101631.UpdateTestResult(TestResult.FAIL);
                             else
                                 t101631.UpdateTestResult(TestResult.PASS);
-                            t101631.UpdateTestDesc("Tester set FOD/RF value to " + receivedQ.DecodedVal.ToString("#0.##"));
+                            t101631.UpdateTestDesc("Tester set FOD/RF value to " + receivedQ?.DecodedVal.ToString("#0.##"));
 
                         }
                         QIMsg phase5_Msg = ObjComm.objhelper.GetQImessageResponse(phase4.qIMsgs, qi, MsgDecodedEnum.test_status);
