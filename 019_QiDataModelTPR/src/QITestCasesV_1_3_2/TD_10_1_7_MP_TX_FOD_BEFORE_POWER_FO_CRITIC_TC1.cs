@@ -462,16 +462,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int QFActor = ObjComm.objhelper.nearestNumberToDouble(MaxPing - ((MaxPing * 10) / 100));
                                 //FOD/QF value received should not differ by more than 10% of tester can set.
                                 _qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(objqi.iMsgElements, MsgDecodedEnum.Q_F);
-                                // If the Q_F element is missing, both null comparisons are false,
-                                // so the check passes. The description line that follows would
-                                // then dereference null.
-                                if (_qIMsgElement?.DecodedVal < (QFActor - 1) || _qIMsgElement?.DecodedVal > (QFActor + 1))
+                                // If the Q_F element is missing, the check is NOT_EXECUTED.
+                                if (_qIMsgElement == null || _qIMsgElement.DecodedVal < (QFActor - 1) || _qIMsgElement.DecodedVal > (QFActor + 1))
                                 {
                                     qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 }
                                 else
                                     qITestResult.UpdateTestResult(TestResult.PASS);
-                                qITestResult.UpdateTestDesc("Tester set FOD/QF value to " + _qIMsgElement.DecodedVal.ToString("#0.##"));
+                                qITestResult.UpdateTestDesc("Tester set FOD/QF value to " + _qIMsgElement?.DecodedVal.ToString("#0.##"));
                             }
                             else if (_qIMsgElement != null && _qIMsgElement.DecodedVal == 1)
                             {
@@ -481,13 +479,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int RFActor = ObjComm.objhelper.nearestNumberToDouble(MaxFreq + ((MaxFreq * 2) / 100));
                                 //FOD/RF value received should not differ by more than 2% of tester can set.
                                 _qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(objqi.iMsgElements, MsgDecodedEnum.Q_F);
-                                if (_qIMsgElement?.DecodedVal < (RFActor - 1) || _qIMsgElement?.DecodedVal > (RFActor + 1))
+                                if (_qIMsgElement == null || _qIMsgElement.DecodedVal < (RFActor - 1) || _qIMsgElement.DecodedVal > (RFActor + 1))
                                 {
                                     qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 }
                                 else
                                     qITestResult.UpdateTestResult(TestResult.PASS);
-                                qITestResult.UpdateTestDesc("Tester set FOD/RF value to " + _qIMsgElement.DecodedVal.ToString("#0.##"));
+                                qITestResult.UpdateTestDesc("Tester set FOD/RF value to " + _qIMsgElement?.DecodedVal.ToString("#0.##"));
                                 
                             }
                         }
