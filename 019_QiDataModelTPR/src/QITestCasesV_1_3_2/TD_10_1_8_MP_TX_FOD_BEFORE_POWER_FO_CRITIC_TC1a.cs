@@ -452,13 +452,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // to 46 passes.
                                 int expectedValue = ObjComm.objhelper.nearestNumberToDouble(fodQual - (fodQual * 10d / 100d));
                                 QIMsgElement qIMsgElement1 = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.FO_Q_Factor);
-                                if (qIMsgElement1?.DecodedVal < expectedValue - 1 || qIMsgElement1?.DecodedVal > expectedValue + 1)
+                                if (qIMsgElement1 == null || qIMsgElement1.DecodedVal < expectedValue - 1 || qIMsgElement1.DecodedVal > expectedValue + 1)
                                     Test.UpdateTestResult(TestResult.Error);
                                 else
                                     Test.UpdateTestResult(TestResult.PASS);
                                 // When both packets are present, the later one in the loop
                                 // overwrites the result set by the first.
-                                Test.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElement1.DecodedVal.ToString("#0.##"));
+                                Test.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElement1?.DecodedVal.ToString("#0.##"));
                             }
                             else if (qIMsgElement != null && qIMsgElement.DecodedVal == 1)
                             {
@@ -467,11 +467,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // 103 passes.
                                 int expectedValue = ObjComm.objhelper.nearestNumberToDouble(fodPingfreq + (fodPingfreq * 2d / 100d));//Ping Freq consider 2% offset
                                 QIMsgElement qIMsgElement1 = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.FO_Q_Factor);
-                                if (qIMsgElement1?.DecodedVal < expectedValue - 1 || qIMsgElement1?.DecodedVal > expectedValue + 1)
+                                if (qIMsgElement1 == null || qIMsgElement1.DecodedVal < expectedValue - 1 || qIMsgElement1.DecodedVal > expectedValue + 1)
                                     Test.UpdateTestResult(TestResult.Error);
                                 else
                                     Test.UpdateTestResult(TestResult.PASS);
-                                Test.UpdateTestDesc("Tester set FOD/RF value to " + qIMsgElement1.DecodedVal.ToString("#0.##"));
+                                Test.UpdateTestDesc("Tester set FOD/RF value to " + qIMsgElement1?.DecodedVal.ToString("#0.##"));
                             }
                         }
                     }
