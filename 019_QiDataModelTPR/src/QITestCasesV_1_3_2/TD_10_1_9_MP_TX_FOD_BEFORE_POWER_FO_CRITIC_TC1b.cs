@@ -416,9 +416,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 var fod3Q = ObjComm.objhelper.GetQIdecodedElement(gp.iMsgElements, MsgDecodedEnum.FOD_Q_value);
                                 // A value outside the tolerance gives UnableToTest rather than
                                 // Fail, since the value was set by the tester.
-                                if (fod3Q?.DecodedVal < ta3 - 1 || fod3Q?.DecodedVal > ta3 + 1) { qiTest.UpdateTestResult(TestResult.Unable_To_Test); }
+                                if (fod3Q == null || fod3Q.DecodedVal < ta3 - 1 || fod3Q.DecodedVal > ta3 + 1) { qiTest.UpdateTestResult(TestResult.Unable_To_Test); }
                                 else { qiTest.UpdateTestResult(TestResult.PASS); }
-                                qiTest.UpdateTestDesc($"Tester set FOD/QF value to " + fod3Q.DecodedVal.ToString("#0.##"));
+                                qiTest.UpdateTestDesc($"Tester set FOD/QF value to " + fod3Q?.DecodedVal.ToString("#0.##"));
                             }
                             else if (InvalidCheckCondition?.DecodedVal == 1)
                             {
@@ -427,9 +427,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // is compared against the FOD_Q_value element.
                                 var ta2 = ObjComm.objhelper.nearestNumberToDouble((updated_r_value + (updated_r_value * 2 / 100)));
                                 var fod3R = ObjComm.objhelper.GetQIdecodedElement(gp.iMsgElements, MsgDecodedEnum.FOD_Q_value);
-                                if (fod3R?.DecodedVal < ta2 - 1 || fod3R?.DecodedVal > ta2 + 1) { qiTest.UpdateTestResult(TestResult.Unable_To_Test); }
+                                if (fod3R == null || fod3R.DecodedVal < ta2 - 1 || fod3R.DecodedVal > ta2 + 1) { qiTest.UpdateTestResult(TestResult.Unable_To_Test); }
                                 else { qiTest.UpdateTestResult(TestResult.PASS); }
-                                qiTest.UpdateTestDesc($"Tester set FOD/RF value to " + fod3R.DecodedVal.ToString("#0.##"));
+                                qiTest.UpdateTestDesc($"Tester set FOD/RF value to " + fod3R?.DecodedVal.ToString("#0.##"));
                             }
                         }
                     }
