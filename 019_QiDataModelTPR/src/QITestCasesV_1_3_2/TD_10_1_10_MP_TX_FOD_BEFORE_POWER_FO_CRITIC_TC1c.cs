@@ -148,11 +148,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (!Isvaliddatapckets && ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Power_Loss && !ModuleHelperTPR.fodReachedMaxTemp
                 && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Tester_Communication_Failed) == null)
             {
-                List<QIMsg> powerMsgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Power_Loss);
+                List<QIMsg> powerMsgs = ObjComm.m_StrmSrv.QiMsgList.Skip(iQimsgCount).Where(x => x.msgType == MsgType.Power_Loss).ToList();
                 // Time is measured from the first Power_Loss start to the last Power_Loss stop.
                 // remainingTime stays 0 once the window has already passed, so the retry waits
                 // about 10 more.
-                double elapsedTime = powerMsgs.Last().dStopTime - powerMsgs.First().dStartTime;
+                double elapsedTime = powerMsgs.Count > 0 ? powerMsgs.Last().dStopTime - powerMsgs.First().dStartTime : 0;
                 int remainingTime = 0;
                 if (elapsedTime < ObjComm.QITimingParameters._10_MinutesDelay)
                     remainingTime = ObjComm.QITimingParameters._10_MinutesDelay - (int)elapsedTime;
