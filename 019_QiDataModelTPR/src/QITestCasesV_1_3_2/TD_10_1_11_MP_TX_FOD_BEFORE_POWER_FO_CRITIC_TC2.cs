@@ -167,11 +167,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // retried for the rest of the ten-minute window rather than ending the run.
             if(!isexpectedvalid && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.FOD_Status && !ModuleHelperTPR.fodReachedMaxTemp && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Criticle_Error) == null)
             {
-                List<QIMsg> lstqi = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.FOD_Status);
+                List<QIMsg> lstqi = ObjComm.m_StrmSrv.QiMsgList.Skip(iQimsgCount).Where(x => x.msgType == MsgType.FOD_Status).ToList();
                 // Elapsed time runs from the first FOD status packet's start to the last one's
                 // stop. Only the remaining part of the ten-minute delay is waited again; if the
                 // elapsed time already exceeds it, totaldelay stays 0 and the retry waits 10 only.
-                double delay = lstqi.Last().dStopTime - lstqi.First().dStartTime;
+                double delay = lstqi.Count > 0 ? lstqi.Last().dStopTime - lstqi.First().dStartTime : 0;
                 int totaldelay = 0;
                 if (delay < ObjComm.QITimingParameters._10_MinutesDelay)
                 {
