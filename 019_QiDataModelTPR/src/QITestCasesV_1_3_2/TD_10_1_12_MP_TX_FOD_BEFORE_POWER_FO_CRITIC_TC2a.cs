@@ -162,10 +162,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // was raised.
             if (!valid && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Signal_Strength && !ModuleHelperTPR.fodReachedMaxTemp && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.QiStackTimeOut) == null)
             {
-                List<QIMsg> sigStr = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => (x.msgType == MsgType.Signal_Strength));
-                // sigStr is not empty here because the last message was a signal strength packet.
-                // The span runs from the first packet's start to the last packet's stop.
-                double sigStrTime = sigStr.Last().dStopTime - sigStr.First().dStartTime;
+                List<QIMsg> sigStr = ObjComm.m_StrmSrv.QiMsgList.Skip(iQimsgCount).Where(x => (x.msgType == MsgType.Signal_Strength)).ToList();
+                // The span runs from the first packet's start in this run to the last packet's
+                // stop; with none in this run it is 0.
+                double sigStrTime = sigStr.Count > 0 ? sigStr.Last().dStopTime - sigStr.First().dStartTime : 0;
                 int retrydelay = 0;
                 // The retry waits only for whatever is left of the 10-minute window. If the signal
                 // has already lasted the full window, retrydelay stays 0 and the wait is 10 s.
