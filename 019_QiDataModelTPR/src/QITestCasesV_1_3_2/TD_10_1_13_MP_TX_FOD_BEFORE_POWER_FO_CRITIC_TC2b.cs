@@ -149,13 +149,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (bValidation == false && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.QiRPevent && ModuleHelperTPR.fodReachedMaxTemp == false
                 && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Power_transmitter_terminates_Ping) == null)
             {
-                List<QIMsg> listQIMsg = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.QiRPevent);
+                List<QIMsg> listQIMsg = ObjComm.m_StrmSrv.QiMsgList.Skip(iQimsgCount).Where(x => x.msgType == MsgType.QiRPevent).ToList();
 
                 // The time already spent in power transfer runs from the first RP event's start to
                 // the last RP event's stop. Only the rest of the ten-minute window is waited
                 // again. If that span already covers the window, timeLeft stays 0 and only the
                 // extra 10 on the timeout remains.
-                double iTimediff = (listQIMsg.Last().dStopTime - listQIMsg.First().dStartTime);
+                double iTimediff = listQIMsg.Count > 0 ? (listQIMsg.Last().dStopTime - listQIMsg.First().dStartTime) : 0;
                 int timeLeft = 0;
                 if (iTimediff < ObjComm.QITimingParameters._10_MinutesDelay)
                     timeLeft = ObjComm.QITimingParameters._10_MinutesDelay - (int)iTimediff;
