@@ -158,8 +158,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // out.
             if (!msgCapture && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.QIPtkChrStatusTxMsg && !fodReachedMaxTemp && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TestFailed) == null)
             {
-                List<QIMsg> qIMsgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.QIPtkChrStatusTxMsg);
-                double tiemdiff = qIMsgs.Last().dStopTime - qIMsgs.First().dStartTime;
+                List<QIMsg> qIMsgs = ObjComm.m_StrmSrv.QiMsgList.Skip(iQimsgCount).Where(x => x.msgType == MsgType.QIPtkChrStatusTxMsg).ToList();
+                double tiemdiff = qIMsgs.Count > 0 ? qIMsgs.Last().dStopTime - qIMsgs.First().dStartTime : 0;
                 int differce = 0;
                 // The second wait covers just the rest of the 10-minute window. For example, with
                 // a delay of 600 and 450 already elapsed between the first and last status packet,
