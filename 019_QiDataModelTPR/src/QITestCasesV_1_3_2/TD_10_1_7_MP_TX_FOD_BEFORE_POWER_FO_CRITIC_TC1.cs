@@ -156,11 +156,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // was seen. It tops the RP/3 stream up to the full ten-minute window.
             if (!bfodstatus && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.RP_3 && !ModuleHelperTPR.fodReachedMaxTemp && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.CURRENT_LIMIT_REACHED) == null)
             {
-                List<QIMsg> rpMsgList = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.RP_3);
-                // Elapsed RP/3 time spans from the first RP/3 start to the last RP/3 stop.
-                // rpMsgList is non-empty here because the last QI message was just checked to be
-                // RP/3.
-                var _tpms = rpMsgList.Last().dStopTime - rpMsgList.First().dStartTime;
+                List<QIMsg> rpMsgList = ObjComm.m_StrmSrv.QiMsgList.Skip(iQImsgCount).Where(x => x.msgType == MsgType.RP_3).ToList();
+                // Elapsed RP/3 time spans from the first RP/3 start of this run to the last RP/3
+                // stop; with none in this run it is 0.
+                var _tpms = rpMsgList.Count > 0 ? rpMsgList.Last().dStopTime - rpMsgList.First().dStartTime : 0;
                 int remainingDelay = 0;
                 // If the RP/3 span already covers the ten-minute delay, remainingDelay stays 0 and
                 // the second wait uses only its 10-unit margin.
