@@ -139,8 +139,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // 180.
             if (!wait && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Rx_ReceivedPower && !ModuleHelperTPR.fodReachedMaxTemp && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FOD_status_reached_10_minutes_threshold) == null)
             {
-                List<QIMsg> rpMsgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Rx_ReceivedPower);
-                double diffTime = rpMsgs.Last().dStopTime - rpMsgs.First().dStartTime;
+                List<QIMsg> rpMsgs = ObjComm.m_StrmSrv.QiMsgList.Skip(iQImsgCount).Where(x => x.msgType == MsgType.Rx_ReceivedPower).ToList();
+                double diffTime = rpMsgs.Count > 0 ? rpMsgs.Last().dStopTime - rpMsgs.First().dStartTime : 0;
                 int tempDelay = 0;
                 // If the packets already span the full threshold, tempDelay stays 0 and the second
                 // wait gets only its extra 10.
