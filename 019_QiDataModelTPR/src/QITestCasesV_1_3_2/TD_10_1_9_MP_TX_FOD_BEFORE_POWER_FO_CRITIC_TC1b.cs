@@ -129,10 +129,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // the remaining part of the ten-minute window is waited out below.
             if (result1==false && ObjComm.m_StrmSrv.QiMsgList.Last().msgType==MsgType.PID && ModuleHelperTPR.fodReachedMaxTemp == false && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Timeout) == null)
             {
-                var lstPIDMesgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.PID);
+                var lstPIDMesgs = ObjComm.m_StrmSrv.QiMsgList.Skip(iQImsgCount).Where(x => x.msgType == MsgType.PID).ToList();
                 // FOD time already spent runs from the start of the first PID message to the stop
                 // of the last one.
-                double alreadyFODtime = lstPIDMesgs.Last().dStopTime- lstPIDMesgs.First().dStartTime;
+                double alreadyFODtime = lstPIDMesgs.Count > 0 ? lstPIDMesgs.Last().dStopTime- lstPIDMesgs.First().dStartTime : 0;
                 int delayrequired = 0;
                 // Whole elapsed time is subtracted from the ten-minute delay; if the dwell is
                 // already met, delayrequired stays 0 and the second wait gets only the 10 extra
