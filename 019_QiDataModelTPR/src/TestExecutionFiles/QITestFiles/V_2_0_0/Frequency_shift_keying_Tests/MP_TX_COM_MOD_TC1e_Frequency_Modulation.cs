@@ -293,10 +293,33 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     qISignalLane.UpdateEdgeCrossings(qISignalLane.m_Signal.HighValue, qISignalLane.m_Signal.LowValue, 0, qISignalLane.m_Signal.DataChunkBuffer.Length);
 
                                                     // In the waveform branch the three measurements are
-                                                    // computed, but no pass/fail is set and no
-                                                    // measurement is recorded here. Only the DMA1 branch
-                                                    // above adds results 1 to 3.
+                                                    // judged and recorded as in the DMA1 branch above.
                                                     qISignalLane.GetFrequencyModulationDepth(-15, out mean_t1t2, out std_fop, out std_fmod, ModuleHelperTPR.scopeModeOfRun);
+                                                    mean_t1t2 = -mean_t1t2;
+                                                    if (mean_t1t2 >= -63.25 && mean_t1t2 <= -30.25)
+                                                        qITestResult1.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        qITestResult1.UpdateTestResult(TestResult.FAIL);
+                                                    qITestResult1.UpdateTestDesc("Difference of the average cycle lengths is :" + mean_t1t2.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.DifferenceOfTheAvgCycleLengths, rpMsg != null ? rpMsg.dStopTime.ToString() : null, mean_t1t2, Measurement_Unit.Amps, Measurement_Unit_Prefix.nano));
+
+                                                    if (std_fop <= 8)
+                                                        qITestResult2.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        qITestResult2.UpdateTestResult(TestResult.FAIL);
+                                                    qITestResult2.UpdateTestDesc("standard deviation of f_op is :" + std_fop.ToString("#0.0#") + "ns Limit :[<=8ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.StandardDeviationOfF_Op, rpMsg != null ? rpMsg.dStopTime.ToString() : null, std_fop, Measurement_Unit.Amps, Measurement_Unit_Prefix.nano));
+
+                                                    if (std_fmod <= 8)
+                                                        qITestResult3.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        qITestResult3.UpdateTestResult(TestResult.FAIL);
+                                                    qITestResult3.UpdateTestDesc("standard deviation of f_mod is :" + std_fmod.ToString("#0.0#") + "ns Limit :[<=8ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.StandardDeviationOfF_Op, rpMsg != null ? rpMsg.dStopTime.ToString() : null, std_fmod, Measurement_Unit.Amps, Measurement_Unit_Prefix.nano));
+
+                                                    testCase.TestResultObject.AddTest(qITestResult1, true);
+                                                    testCase.TestResultObject.AddTest(qITestResult2, true);
+                                                    testCase.TestResultObject.AddTest(qITestResult3, true);
                                                 }
                                             }
                                             else
