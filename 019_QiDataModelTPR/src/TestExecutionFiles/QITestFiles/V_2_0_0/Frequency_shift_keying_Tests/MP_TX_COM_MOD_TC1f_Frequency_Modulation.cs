@@ -275,11 +275,29 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 else
                                                 {
                                                     // In the scope path the three measurements are
-                                                    // computed from the saved file, but no pass/fail
-                                                    // result or measurement entry is added for them.
+                                                    // computed from the saved file and judged and
+                                                    // recorded as in the stream path above.
                                                     _QISignalLane.ReadSignal(outloaction, 45);
                                                     _QISignalLane.UpdateEdgeCrossings(_QISignalLane.m_Signal.HighValue, _QISignalLane.m_Signal.LowValue, 0L, _QISignalLane.m_Signal.DataChunkBuffer.Length);
                                                     _QISignalLane.GetFrequencyModulationDepth(-15, out absd_op, out std_op, out std_mod, ModuleHelperTPR.scopeModeOfRun, null, null);
+                                                    absd_op = -absd_op;
+                                                    if (absd_op >= -63.25 && absd_op <= -30.25)
+                                                        testObj1.UpdateTestResult(TestResult.PASS);
+                                                    else
+                                                        testObj1.UpdateTestResult(TestResult.FAIL);
+                                                    testObj1.UpdateTestDesc("Difference of the average cycle lengths is :" + absd_op.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.fskabsolutedifferenceofcyclelength, powerPacket != null ? powerPacket.dStopTime.ToString() : null, absd_op, Measurement_Unit.Time, Measurement_Unit_Prefix.nano));
+
+                                                    if (std_op <= 8) testObj2.UpdateTestResult(TestResult.PASS); else testObj2.UpdateTestResult(TestResult.FAIL);
+                                                    testObj2.UpdateTestDesc("standard deviation of f_op is :" + std_op.ToString("#0.0#") + "ns Limit :[<=8ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Modulationfrequencytolernace, powerPacket != null ? powerPacket.dStopTime.ToString() : null, std_op, Measurement_Unit.Time, Measurement_Unit_Prefix.nano));
+
+                                                    if (std_mod <= 8) testObj3.UpdateTestResult(TestResult.PASS); else testObj3.UpdateTestResult(TestResult.FAIL);
+                                                    testObj3.UpdateTestDesc("standard deviation of f_mod is :" + std_mod.ToString("#0.0#") + "ns Limit :[<=8ns]");
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Modulationfrequencytolernace, powerPacket != null ? powerPacket.dStopTime.ToString() : null, std_mod, Measurement_Unit.Time, Measurement_Unit_Prefix.nano));
+                                                    testCase.TestResultObject.AddTest(testObj1);
+                                                    testCase.TestResultObject.AddTest(testObj2);
+                                                    testCase.TestResultObject.AddTest(testObj3);
                                                 }
                                             }
                                             else
