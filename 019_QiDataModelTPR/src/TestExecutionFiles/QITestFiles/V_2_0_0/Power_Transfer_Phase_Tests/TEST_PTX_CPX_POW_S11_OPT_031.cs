@@ -28,7 +28,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
 
                 ObjComm.StartTestCase_V_1_3(53, CoilType.HeadRoom, SectionID.A11_S3_9, false, false, pBytes, false, -1, true);
-                ObjComm.Pol_UserInteractions(TestAction.TestStart, CoilType.BSUT);
+                ObjComm.Pol_UserInteractions(TestAction.TestStart, CoilType.HeadRoom);
 
                 ObjComm.WaitFor(500);
                 ObjComm.Pol_UserInteractions(TestAction.TestStop, CoilType.HeadRoom);
