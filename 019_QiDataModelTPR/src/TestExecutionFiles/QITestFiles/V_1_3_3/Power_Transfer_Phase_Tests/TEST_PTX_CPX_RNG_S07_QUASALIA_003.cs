@@ -144,8 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
 
 
-                                // ItestPwrTrfPhase is updated here but is added to qITest only in
-                                // the no-groups branch.
+                                qITest.AddTest(ItestPwrTrfPhase);
                                 break;
                             }
 
