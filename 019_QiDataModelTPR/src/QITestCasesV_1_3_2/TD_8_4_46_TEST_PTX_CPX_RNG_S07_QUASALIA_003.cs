@@ -135,6 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     qIPowerphase.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
                                     qIPowerphase.UpdateTestResult(TestResult.Warning);
                                 }
+                                qITest.AddTest(qIPowerphase);
                                 break;
                             }
                         }
