@@ -123,8 +123,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         SEQ_OF_PACKET.UpdateTestResult(TestResult.PASS);
                         SEQ_OF_PACKET.UpdateTestDesc("Tester sent NEGO - SRQ/fsk - SRQ/en sequence for 5 times.", -1);
                         
-                        // The last sequence with an FSK packet decides the SRQ/fsk verdict. If
-                        // none has one, sub-result 5 is added without being set.
+                        // The SRQ/fsk verdict is set from each sequence in turn and stops at the
+                        // first FSK packet that is not acknowledged. If none has one, sub-result 5
+                        // is added without being set.
                         foreach (List<QIMsg> inner in ALL_SEQ)
                         {
                             SRQ_FSK_QIMSG = inner.Find(x => x.MsgDesc.Contains("FSK configuration"));
@@ -136,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     if (response_SRQ_FSK.msgType == (MsgType)(0xaae7))
                                         qITest_SRQ_FSK_SMARTRNG.UpdateTestResult(TestResult.PASS);
                                     else 
-                                        qITest_SRQ_FSK_SMARTRNG.UpdateTestResult(TestResult.Test_CouldNotBeExecuted);
+                                        qITest_SRQ_FSK_SMARTRNG.UpdateTestResult(TestResult.FAIL);
                                     qITest_SRQ_FSK_SMARTRNG.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}",response_SRQ_FSK.msgType,StaticHelpers.FormatTime(response_SRQ_FSK.dStartTime, Units.MILLI)), -1);
                                 }
                                 else
@@ -144,6 +145,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     qITest_SRQ_FSK_SMARTRNG.UpdateTestResult(TestResult.Test_CouldNotBeExecuted);
                                     qITest_SRQ_FSK_SMARTRNG.UpdateTestDesc("No response received for SRQ/fsk data packet", -1);
                                 }
+                                if (qITest_SRQ_FSK_SMARTRNG.TestResult != TestResult.PASS)
+                                    break;
                             }
                             
                         }
