@@ -169,9 +169,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             #region validate prop response from sequences
 
 
-                            // Each sequence with an FSK configuration message overwrites
-                            // eQIPacket, so the last one found decides its result. If no sequence
-                            // has one, the entry is added without a result being set.
+                            // The SRQ/fsk verdict is set from each sequence in turn and stops at the
+                            // first FSK packet that is not acknowledged. If no sequence has one, the
+                            // entry is added without a result being set.
                             foreach (var actQIMsgsInPh in activeNego)
                             {
                                 var qIMsg = actQIMsgsInPh.Find(x => x.MsgDesc.Contains("FSK configuration"));
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         if (qimsgres.msgType == MsgType.Acknowledgement)
                                             eQIPacket.UpdateTestResult(TestResult.PASS);
                                         else
-                                            eQIPacket.UpdateTestResult(TestResult.TEST_EXCEPTION);
+                                            eQIPacket.UpdateTestResult(TestResult.FAIL);
 
                                         eQIPacket.UpdateTestDesc($"Received {qimsgres.msgType} response for SRQ/fsk packet at { StaticHelpers.FormatTime(qimsgres.dStartTime,Units.SECONDS) }");
                                     }
@@ -193,6 +193,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         eQIPacket.UpdateTestDesc("No response received for SRQ/fsk data packet");
 
                                     }
+                                    if (eQIPacket.TestResult != TestResult.PASS)
+                                        break;
 
                                 }
 
