@@ -155,9 +155,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             #region validate prop response from sequences
 
 
-                            // The last sequence with an FSK configuration message decides
-                            // eQIPacket. If none has one, the entry is added without a result
-                            // being set.
+                            // The SRQ/fsk verdict is set from each sequence in turn and stops at the
+                            // first FSK packet that is not acknowledged. If no sequence has one, the
+                            // entry is added without a result being set.
                             foreach (var actQIMsgsInPh in activeNego)
                             {
                                 var qIMsg = actQIMsgsInPh.Find(x => x.MsgDesc.Contains("FSK configuration"));
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         if (qimsgres.msgType == MsgType.Acknowledgement)
                                             eQIPacket.UpdateTestResult(TestResult.PASS);
                                         else
-                                            eQIPacket.UpdateTestResult(TestResult.TEST_EXCEPTION);
+                                            eQIPacket.UpdateTestResult(TestResult.FAIL);
 
                                         eQIPacket.UpdateTestDesc($"Received {qimsgres.msgType} response for SRQ/fsk packet at { StaticHelpers.FormatTime(qimsgres.dStartTime,Units.SECONDS) }");
                                     }
@@ -179,6 +179,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         eQIPacket.UpdateTestDesc("No response received for SRQ/fsk data packet");
 
                                     }
+                                    if (eQIPacket.TestResult != TestResult.PASS)
+                                        break;
 
                                 }
 
