@@ -269,6 +269,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             catch (Exception e)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + e);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc("Could not validate the captured messages, verify setup and re-run");
 
             }
             return result;
