@@ -288,9 +288,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             }
             catch (Exception ex)
             {
-                // Errors are only logged here. Sub-results added before the error stay in place,
-                // and the method still returns false.
+                // Errors are logged and fail the test. Sub-results added before the error stay in
+                // place, and the method still returns false.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc("Could not validate the captured messages, verify setup and re-run");
             }
             return tStatus;
 
