@@ -280,8 +280,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             }
             catch (Exception ex)
             {
-                // Only logs the error; results already added are kept and false is returned.
+                // Logs the error and fails the test; results already added are kept and false is
+                // returned.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc("Could not validate the captured messages, verify setup and re-run");
             }
             return tStatus;
 
