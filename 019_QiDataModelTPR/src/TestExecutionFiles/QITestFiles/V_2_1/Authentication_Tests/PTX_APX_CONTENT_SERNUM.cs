@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
 
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.NotTested)
+            else if (testCase.TestResultObject.TestResult != TestResult.NotTested && testCase.TestResultObject.TestResult != TestResult.NO_OP)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.NotAccessible);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
