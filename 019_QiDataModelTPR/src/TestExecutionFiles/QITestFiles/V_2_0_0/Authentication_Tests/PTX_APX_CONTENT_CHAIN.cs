@@ -247,6 +247,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             catch (Exception e)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestCaseEnum + " --> ValidateTest()" + e);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc("Certificate chain could not be parsed, the downloaded content is incomplete or malformed");
             }
             return vRes;
         }
@@ -284,8 +286,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
         {
             var listBytes = new List<byte>();
 
-            // Unlike the attribute test, only the 0x82 long-form length is accepted. A 0x81 header
-            // is reported as invalid, and its length byte is left in the queue.
+            // As in the attribute test, the 0x81 and 0x82 long-form lengths are accepted.
             if (CertRawdata.Count > 2)
             {
                 var bt1 = CertRawdata.Dequeue();
@@ -304,6 +305,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         listBytes.Add(bt4);
                         var firstBytes = (bt3 << 8) | bt4;
                         listBytes.AddRange(DequeCertainBytes(CertRawdata, firstBytes));
+                    }
+                    else if (bt2 == 0x81)
+                    {
+                        validCertificate = true;
+                        var bt3 = CertRawdata.Dequeue();
+                        listBytes.Add(bt3);
+                        listBytes.AddRange(DequeCertainBytes(CertRawdata, bt3));
                     }
                     if (!validCertificate)
                     {
