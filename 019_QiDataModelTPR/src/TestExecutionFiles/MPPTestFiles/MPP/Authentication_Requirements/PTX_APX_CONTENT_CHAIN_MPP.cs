@@ -237,6 +237,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + ex);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc("Certificate chain could not be parsed, the downloaded content is incomplete or malformed", -1);
             }
             return status;
         }
@@ -315,8 +317,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
         }
 
         /// <summary>
-        /// Reads one DER-style certificate from the queue: a tag of 0x30 or 0x31, then 0x82, then a
-        /// two-byte big-endian length and that many bytes.
+        /// Reads one DER-style certificate from the queue: a tag of 0x30 or 0x31, then 0x82 and a
+        /// two-byte big-endian length, or 0x81 and a one-byte length, and that many bytes.
         /// </summary>
         List<byte> GetCertificateRawData(QITestResult qITest, Queue<byte> CertRawdata)
         {
@@ -347,8 +349,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         int certificatedatalength = (ByteCount << 8) | remByteCount;
                         rawData.AddRange(DequeCertainBytes(CertRawdata, certificatedatalength));
                     }
-                    // When the tag is right but the second byte is not 0x82, the two bytes are
-                    // consumed and the test fails without reading the body.
+                    else if (SecondByte == 0x81)
+                    {
+                        firstBytevalid = true;
+                        var ByteCount = CertRawdata.Dequeue();
+                        rawData.Add(ByteCount);
+                        rawData.AddRange(DequeCertainBytes(CertRawdata, ByteCount));
+                    }
+                    // When the tag is right but the second byte is neither 0x82 nor 0x81, the two
+                    // bytes are consumed and the test fails without reading the body.
                     if (!firstBytevalid)
                     {
                         qITest.UpdateTestResult(TestResult.FAIL);
