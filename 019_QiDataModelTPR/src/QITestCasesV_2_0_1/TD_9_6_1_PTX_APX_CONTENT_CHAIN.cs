@@ -250,6 +250,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             catch (Exception upex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.LogUIMsgs, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + upex);
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc("Certificate chain could not be parsed, the downloaded content is incomplete or malformed");
 
             }
             return retResult;
@@ -293,8 +295,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 certBytes.Add((byte)byte2);
 
                 bool isValid = false;
-                // DER SEQUENCE (0x30) or SET (0x31) tag. Only the 0x82 long form is accepted here:
-                // two length bytes follow, so 0x30 0x82 0x01 0x2C carries 300 content bytes.
+                // DER SEQUENCE (0x30) or SET (0x31) tag. The 0x82 long form has two length bytes,
+                // so 0x30 0x82 0x01 0x2C carries 300 content bytes; 0x81 has one length byte.
                 if (byte1 == 0x30 || byte1 == 0x31)
                 {
                     if (byte2 == 0x82)
@@ -308,6 +310,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // A short content section yields only the 4-byte header, because
                         // DequeCertainBytes takes all or nothing.
                         certBytes.AddRange(DequeCertainBytes(CertRawdata, length));
+                    }
+                    else if (byte2 == 0x81)
+                    {
+                        isValid = true;
+                        byte byte3 = CertRawdata.Dequeue();
+                        certBytes.Add(byte3);
+                        certBytes.AddRange(DequeCertainBytes(CertRawdata, byte3));
                     }
                     if (!isValid)
                     {
