@@ -117,7 +117,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
         }
         /// <summary>
         /// Reads certificates from the stream service's AuthMsgList, not from the helper passed in.
-        /// Any exception is only logged, and the method always returns false.
+        /// An exception is logged and fails the RSID comparison, and the method always returns
+        /// false.
         /// </summary>
         public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
         {
@@ -222,6 +223,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.FH, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + ex);
+                testResult2.UpdateTestResult(TestResult.FAIL);
+                testResult2.UpdateTestDesc("Tester unable to read RSID of Leafs");
+                qITest.AddTest(testResult2);
             }
             return (bRet);
         }
