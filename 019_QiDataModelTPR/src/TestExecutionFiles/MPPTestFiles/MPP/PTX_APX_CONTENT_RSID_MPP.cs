@@ -206,8 +206,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP
 
 
                             // A missing serial field makes Find return null. The following
-                            // DecodedData access then throws into the catch, and the remaining
-                            // results are lost.
+                            // DecodedData access then throws into the catch, which records the
+                            // RSID comparison as not done.
                             leafFieldElement = certchainobj.certificateFields.Find(x => x.FieldName == MsgDecodedEnum.Product_leafCert_SerialNumber);
 
                             if (certificateCount > 1)
@@ -262,9 +262,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP
                 }
                 catch (Exception e)
                 {
-                    // The error is logged only. Partial results already added stay attached to
-                    // qITest.
+                    // The error is logged and the RSID comparison is added as not done. Partial
+                    // results already added stay attached to qITest.
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, this.testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + e);
+                    qiTest_RSIDCompare.UpdateTestResult(TestResult.Abortbyuser);
+                    qiTest_RSIDCompare.UpdateTestDesc("Tester unable to read RSID of Leafs");
+                    qITest.AddTest(qiTest_RSIDCompare);
                 }
 
                 // Always returns false; the outcome lives in the result objects.
