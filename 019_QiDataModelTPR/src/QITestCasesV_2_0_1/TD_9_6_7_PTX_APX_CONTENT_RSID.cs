@@ -168,6 +168,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
         {
             bool ret = false;
+            QITestResult CmpRSID = new QITestResult("Compare RSID of Leafs", 2);
             try
             {
                 int nCertCount = 0;
@@ -246,7 +247,6 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // The index 2 is fixed, and the comparison runs only when at least two certificate
                 // messages were found.
-                QITestResult CmpRSID = new QITestResult("Compare RSID of Leafs", 2);
                 if (CertAuthMsgList?.Count > 1)
                 {
                     // Uniqueness is an ordinal string compare; different RSIDs give REVIEW, not
@@ -272,6 +272,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             catch (Exception e)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.LogMsgBox, testCase.TestCaseEnum +" --> ValidateTest()" + e);
+                CmpRSID.UpdateTestResult(TestResult.Tool_Error);
+                CmpRSID.UpdateTestDesc("Tester unable to read RSID of Leafs");
+                qITest.AddTest(CmpRSID, true);
             }
             // This always returns false; the findings are only the sub-tests added to qITest.
             return ret;
