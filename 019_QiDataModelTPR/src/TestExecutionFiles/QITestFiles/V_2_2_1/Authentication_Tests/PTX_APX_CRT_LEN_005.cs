@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Authentication_T
                 // The first argument, 19, is the only value that differs between CRT_LEN_004, 005
                 // and 006; it selects the tester sequence for this case.
                 ObjComm.StartTestCase_V_1_3(19, CoilType._6_78uHCoil, SectionID.AuthenticationTestsTPR, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion.V2_2_1);
-                ObjComm.Pol_UserInteractions(TestAction.StartReadingData, CoilType._11_83uHCoil, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.StartReadingData, CoilType._6_78uHCoil, true, true);
                 // Short pause between starting the data read and the operator intervention prompt.
                 ObjComm.WaitFor(500);
                 ObjComm.Pol_UserInteractions(TestAction.Intervention, CoilType._6_78uHCoil, true, true);
