@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 // The built payload is passed to the tester for this run, so the transmitter's
                 // reply can be checked against the same manufacturer code.
                 ObjComm.StartTestCase_V_1_3(0, CoilType._6_78uHCoil, SectionID.EPP_Timing, false, true, payload, false, -1, true, 0, false, false, -1, QISpecVersion.V2_2_1);
-                ObjComm.Pol_UserInteractions(TestAction.StartReadingData, CoilType._11_83uHCoil, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.StartReadingData, CoilType._6_78uHCoil, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Intervention, CoilType._6_78uHCoil, true, true);
                 // The wait stops once a Received Power packet is seen or when the time limit is
                 // reached.
