@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                  // The shared validator checks the RP and ID packets in the configuration phase
                  // against the manufacturer code sent above.
                  ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, Test2, Test3, 2, mancode
-                     , Phase_Type.QI_PHASE_CFG, MsgType.MSG_EPP);
+                     , Phase_Type.QI_PHASE_CFG, (AppController.projectConfiguration.TesterConfigurationModel.valmedex.TryGetValue(ValmedexNumber.CFG20_Load_Modulation_Prologue_or_Epilogue, out var val) && val.isActive) ? MsgType.MSG_EPP : MsgType.MSG_XPP);
             }
             catch (Exception exc)
             {
