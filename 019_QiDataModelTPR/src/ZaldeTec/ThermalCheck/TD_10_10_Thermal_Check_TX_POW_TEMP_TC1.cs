@@ -443,8 +443,9 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                         if (writeID_Pkt_1 != null)
                                         {
                                             // This window starts at the Request_PP_TX start and
-                                            // ends at the Request_PP_ID start.
-                                            List<QIMsg> controlerrpkts_3_1Cs = PhasesetPhase.qIMsgs.FindAll(x => x.dStartTime >= ctrlMsgpkt.dStartTime && x.dStartTime <= writeID_Pkt_1.dStartTime && x.msgType == MsgType.Control_Error);
+                                            // ends at the Request_PP_ID start; it is empty when
+                                            // Request_PP_TX was not found.
+                                            List<QIMsg> controlerrpkts_3_1Cs = ctrlMsgpkt == null ? new List<QIMsg>() : PhasesetPhase.qIMsgs.FindAll(x => x.dStartTime >= ctrlMsgpkt.dStartTime && x.dStartTime <= writeID_Pkt_1.dStartTime && x.msgType == MsgType.Control_Error);
                                             if (controlerrpkts_3_1Cs.Count >= 10)
                                             {
                                                 testCase8.UpdateTestResult(TestResult.PASS);
