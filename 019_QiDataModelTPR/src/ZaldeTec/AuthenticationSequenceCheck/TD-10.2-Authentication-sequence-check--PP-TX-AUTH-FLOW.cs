@@ -412,9 +412,11 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
             }
             catch (Exception ex)
             {
-                // Any exception from the helpers is only logged. Sub-results already added to
-                // qITest stay in place, and the rest are not reported.
+                // Any exception from the helpers is logged and marks the test aborted unless a
+                // PASS or FAIL is already set. Sub-results already added to qITest stay in place,
+                // and the rest are not reported.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.LOG_EXCEPTION, "TD_10_2_Authentication_sequence_check_PP_TX_AUTH_FLOW -> ValidateTest1()" + ex);
+                qITest.UpdateTestResult(TestResult.Aborted);
             }
             return returnval;
         }
