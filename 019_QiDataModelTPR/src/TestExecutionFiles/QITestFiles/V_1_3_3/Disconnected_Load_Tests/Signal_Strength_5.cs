@@ -189,10 +189,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                            + StaticHelpers.FormatVolt(dRxAV, Units.MILLI, 3) + " Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiSubTest3, assersionMsg.GlobalPktIndex, assersionMsg.dStartTime, assersionMsg.dStopTime);
-                        // Recorded with the Milli prefix although dRxAV is compared against 3 and
-                        // 9.
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vr_MaxMin_Check, assersionMsg?.dStartTime.ToString(),
-                            dRxAV, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
+                            dRxAV, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
                         qITest.AddTest(qiSubTest3, true);
 
 
