@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiSubTest3, assersionMsg.GlobalPktIndex, assersionMsg.dStartTime, assersionMsg.dStopTime);
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vr_MaxMin_Check, assersionMsg?.dStartTime.ToString(),
-                            dRxAV, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
+                            dRxAV, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
                         qITest.AddTest(qiSubTest3, true);
 
 
