@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         }
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tch21test3, assersionMsg.GlobalPktIndex, assersionMsg.dStartTime, assersionMsg.dStopTime);
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.meas_V_rect, assersionMsg?.dStartTime.ToString(), dAverageRectVoltage, Measurement_Unit.Volt, Measurement_Unit_Prefix.m));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.meas_V_rect, assersionMsg?.dStartTime.ToString(), dAverageRectVoltage, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
                         qITest.AddTest(tch21test3, true);
 
                         QIMsg startBit = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.DATA_PKT, 1);
