@@ -105,6 +105,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 QITestResult itest5 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.Signal_Strength_Packet_Timing, true), 5);
 
                 AssersionMsg assert_ExeStart = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.TestExecutionStart && x.testStatus == TestStatus.Execution_Started);
+                if (assert_ExeStart == null)
+                {
+                    qITest.UpdateTestResult(TestResult.NA);
+                    qITest.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+                    return status;
+                }
                 // Falls back to the last captured message when no stop assertion exists, so the
                 // search window still has an upper bound.
                 iMsg assert_testStop = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.TestExecutionStart && x.testStatus == TestStatus.ExecutionStopped);
@@ -114,8 +120,6 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 // If a test-assertion marker sits directly before the start assertion, the window
                 // begins at that marker so its messages are included.
                 QIMsg CheckPresent_ExeStart = (QIMsg)qIvalidationhelper.allmgs.Find(x => (int)x.msgType == (int)MsgType.TestAssertionIncluded && x.iMsgInd == assert_ExeStart.iMsgInd - 1);
-                // Throws when the start assertion is missing; the catch below logs it and the
-                // method returns false with no sub-results added.
                 int startInd = assert_ExeStart.iMsgInd;
                 if (CheckPresent_ExeStart != null)
                     startInd = CheckPresent_ExeStart.iMsgInd;
