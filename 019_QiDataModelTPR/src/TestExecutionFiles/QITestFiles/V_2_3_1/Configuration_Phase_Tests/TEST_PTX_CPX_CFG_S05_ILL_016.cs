@@ -114,6 +114,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 // The framework assertion messages of type 0x0FEA with start and stop status mark
                 // the window in which the test ran.
                 AssersionMsg assert_ExeStart = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == 0x0FEA && x.testStatus == TestStatus.ExecutingStart);
+                if (assert_ExeStart == null)
+                {
+                    qITest.UpdateTestResult(TestResult.Cant_Measure_Inconclusive);
+                    qITest.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+                    return retvalue;
+                }
                 iMsg assert_testStop = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == 0x0FEA && x.testStatus == TestStatus.ExecutingStop);
                 DetachPktGroups = new List<List<QIMsg>>();
                 // If no stop assertion was captured, the window runs to the last captured message.
