@@ -86,6 +86,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                 // Message type 4074 with START and END status marks the test window. If END is
                 // missing, the last captured message closes the window.
                 var assert_ExeStart = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)4074 && x.testStatus == TestStatus.START);
+                if (assert_ExeStart == null)
+                {
+                    qITest.UpdateTestResult(TestResult.INCONCLUSIVE);
+                    qITest.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+                    return retVal;
+                }
                 iMsg assert_testStop = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)4074 && x.testStatus == TestStatus.Test_End);
                 var attachedpktlist = new List<List<QIMsg>>();
                 List<QIMsg> illegalAttachedpktlist = new List<QIMsg>();
