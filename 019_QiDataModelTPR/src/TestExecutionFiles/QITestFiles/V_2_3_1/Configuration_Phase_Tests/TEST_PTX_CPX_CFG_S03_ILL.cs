@@ -115,9 +115,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 // Only an injected Identification packet takes the manufacturer-code path below.
                 bool IsReservedIllegalPkt = illegalPktType == MsgType.Identification;
                 QIMsg filllegalpacket = null;
-                // The Executing status is required. If it is missing, its dereference below
-                // throws, and the catch only logs the error.
+                // The Executing status is required. If it is missing, the capture is reported as
+                // incomplete.
                 var assert_ExeStart = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.FW_TestStatus && x.testStatus == TestStatus.Executing);
+                if (assert_ExeStart == null)
+                {
+                    qITest.UpdateTestResult(TestResult.NoResult);
+                    qITest.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
+                    return baseres;
+                }
                 var assert_testStop = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.FW_TestStatus && x.testStatus == TestStatus.Test_Stop);
                 // If the firmware never reported Stop, the last captured message closes the
                 // window, so a capture that ends early still gives a finite range.
