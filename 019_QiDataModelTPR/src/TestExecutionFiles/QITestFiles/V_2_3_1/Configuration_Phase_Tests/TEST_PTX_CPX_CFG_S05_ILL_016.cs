@@ -379,9 +379,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
         {
             List<byte> packet = new List<byte>();
             illegalpktname = string.Empty;
-            // Only the name and decoded enum are reset. paramValue1, decodedValue and RPPMode keep
-            // any values from an earlier call on the same instance.
+            // All expectations are reset, so cases that do not set them leave them null.
             expectedDecodedEnum = null;
+            paramValue1 = null;
+            decodedValue = null;
+            RPPMode = null;
             try
             {
                 switch (testCaseID)
