@@ -466,6 +466,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         }
                     }
                 }
+                bRetValue = true;
             }
             catch (Exception ex)
             {
