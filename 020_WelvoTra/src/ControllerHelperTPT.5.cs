@@ -46,9 +46,8 @@ namespace WelvoTra
                 // Only the first byte of the original header is reused. That byte is the tag, so
                 // the element keeps its original tag.
                 fieldBytes = new List<byte>() { fieldFinded.TagHeader[0] };
-                // This is a single short-form length byte, so the encoded value must be under 128
-                // bytes to be read as a length. The cast keeps only the low 8 bits, so 300 bytes
-                // would be written as 44.
+                // This is a single short-form length byte, which fits encodings under 128 bytes;
+                // the signature and public key, which can be longer, take the long form.
                 fieldBytes.Add((byte)fieldEncodedBytes.Length);
                 // Example: tag 0x02 with a 3-byte value gives 02 03 followed by those three bytes.
                 fieldBytes.AddRange(fieldEncodedBytes);
@@ -80,7 +79,7 @@ namespace WelvoTra
                 List<byte> fieldBytes;
                 byte[] fieldEncodedBytes = aux.EncodeGeneric(fieldFinded.DataType, certificate.ProductCertificate.Signature.Value);
                 fieldBytes = new List<byte>() { fieldFinded.TagHeader[0] };
-                fieldBytes.Add((byte)fieldEncodedBytes.Length);
+                fieldBytes.AddRange(EncodeManufacturerFieldLength(fieldEncodedBytes.Length));
                 fieldBytes.AddRange(fieldEncodedBytes);
                 decoder.SaveEditedCertificateChanges(item, fieldFinded.DataType, fieldBytes.ToArray(), fieldFinded.OffSet, fieldFinded.TotalBytesLength);
 
@@ -207,7 +206,7 @@ namespace WelvoTra
                 List<byte> fieldBytes;
                 byte[] fieldEncodedBytes = aux.EncodeGeneric(fieldFinded.DataType, certificate.ProductCertificate.SubjectPublicKeyInfoSubjectPublicKey.Value);
                 fieldBytes = new List<byte>() { fieldFinded.TagHeader[0] };
-                fieldBytes.Add((byte)fieldEncodedBytes.Length);
+                fieldBytes.AddRange(EncodeManufacturerFieldLength(fieldEncodedBytes.Length));
                 fieldBytes.AddRange(fieldEncodedBytes);
                 decoder.SaveEditedCertificateChanges(item, fieldFinded.DataType, fieldBytes.ToArray(), fieldFinded.OffSet, fieldFinded.TotalBytesLength);
 
