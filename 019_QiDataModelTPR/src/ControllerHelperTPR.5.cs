@@ -48,9 +48,8 @@ namespace QiDataModelTPR
                 // Only the first byte of the original tag header is kept as the tag, so the new
                 // element reuses the field's original tag with a freshly computed length.
                 List<byte> updatedbytelist = new List<byte>() { _fieldElement.TagHeader[0] };
-                // The length is written as a single byte, so this is only a valid short-form
-                // length while the encoded value is at most 127 bytes; a longer value is cut to
-                // its low eight bits by the cast.
+                // The length is written as a single short-form byte, which fits encodings of at
+                // most 127 bytes; the signature and public key, which can be longer, take the long form.
                 updatedbytelist.Add((byte)updatedbytes.Length);
                 updatedbytelist.AddRange(updatedbytes);
                 // Each save uses the offset and total length recorded when the certificate was
@@ -77,7 +76,7 @@ namespace QiDataModelTPR
             {
                 byte[] updatedbytes = _asn1bytes.EncodeGeneric(_fieldElement.DataType, certificate.ProductCertificate.Signature.Value);
                 List<byte> updatedbytelist = new List<byte>() { _fieldElement.TagHeader[0] };
-                updatedbytelist.Add((byte)updatedbytes.Length);
+                updatedbytelist.AddRange(EncodeFieldLength(updatedbytes.Length));
                 updatedbytelist.AddRange(updatedbytes);
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }
@@ -169,7 +168,7 @@ namespace QiDataModelTPR
             {
                 byte[] updatedbytes = _asn1bytes.EncodeGeneric(_fieldElement.DataType, certificate.ProductCertificate.SubjectPublicKeyInfoSubjectPublicKey.Value);
                 List<byte> updatedbytelist = new List<byte>() { _fieldElement.TagHeader[0] };
-                updatedbytelist.Add((byte)updatedbytes.Length);
+                updatedbytelist.AddRange(EncodeFieldLength(updatedbytes.Length));
                 updatedbytelist.AddRange(updatedbytes);
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }
