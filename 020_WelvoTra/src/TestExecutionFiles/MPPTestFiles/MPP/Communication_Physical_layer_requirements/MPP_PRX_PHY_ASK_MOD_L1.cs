@@ -136,11 +136,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                 if (reqPktslist?.Count > 0)
                     testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.CrosstalkDuringBoundsChecking, reqPktslist.FirstOrDefault().dStartTime, NePass, Measurement_Unit.EMPTY, Measurement_Unit_Prefix.No_Prefix));
 
-                // This runs after the interrupt check, so an interrupted run still ends as PASS or
-                // FAIL instead of INC.
-                if (NePass >= 2)
+                // An interrupted run keeps its INC; otherwise the run ends as PASS or FAIL.
+                if (!isTestCaseInterrupted && NePass >= 2)
                     passCnt.UpdateTestResult(TestResult.PASS);
-                else
+                else if (!isTestCaseInterrupted)
                     passCnt.UpdateTestResult(TestResult.FAIL);
 
                 passCnt.UpdateTestDesc(
