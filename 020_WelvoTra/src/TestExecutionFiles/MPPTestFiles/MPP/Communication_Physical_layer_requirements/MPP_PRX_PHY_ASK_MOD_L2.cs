@@ -123,10 +123,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                 }
 
 
-                // This overrides any INC set above, including an interrupt.
-                if (NePass >= 2)
+                // This overrides an INC set above for a missing packet, but not an interrupt.
+                if (!isTestCaseInterrupted && NePass >= 2)
                     passCnt.UpdateTestResult(TestResult.PASS);
-                else
+                else if (!isTestCaseInterrupted)
                     passCnt.UpdateTestResult(TestResult.FAIL);
 
                 passCnt.UpdateTestDesc(
