@@ -203,7 +203,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
                     {
                         testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.ASK_Npass, askPktsin3sec_360.FirstOrDefault().dStartTime, Npass, Measurement_Unit.Hexidecimal));
                     }
-                    validateNpass360.UpdateTestResult(Npass >= maxfloor95 ? TestResult.PASS : TestResult.FAIL);
+                    if (!skipExecution)
+                        validateNpass360.UpdateTestResult(Npass >= maxfloor95 ? TestResult.PASS : TestResult.FAIL);
                     validateNpass360.UpdateTestDesc($"Npass_mag: {NpassMag}\n" +
                                 $"Npass_phase: {NpassPhase}\n" +
                                 $"Ntotal: {NTotal}\n" +
