@@ -404,6 +404,111 @@ namespace Tests.WebApp
             Assert.Contains("Challenge Auth response 2 is not valid", signatures.TestDesc);
         }
 
+        /// <summary>
+        /// An RP/1 packet that the base answers with an ACK, not a reject, fails the response
+        /// check and the test, in both RP/1 tests.
+        /// </summary>
+        [Fact]
+        public void AnRp1PacketAnsweredWithAnAckFails()
+        {
+            List<QITestResult> results = new List<QITestResult>();
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                foreach (string name in new[] { "TEST_PTX_CPX_POW_S13_RP1_002", "TEST_PTX_CPX_POW_S13_RP1_003" })
+                {
+                    // SRQ/2 and the inserted SRQ/3 in the negotiation phase, each acknowledged;
+                    // then two RP/1 packets in power transfer, each answered with an ACK.
+                    Phase_Type neg = Phase_Type.Negotiation_phase, power = Phase_Type.Power_Carrier;
+                    QIMsg inserted = Packet(MsgType.QIMsg32B2_V1_0_SRQ, 1.100, 1.110, MsgDecodedEnum.PIN, 3);
+                    inserted.iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Vendor_Specific_Request, 3, 3));
+                    results.Add(ValidateNewerTest("QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_Phase_Tests." + name, new List<iMsg>
+                    {
+                        InPhase(Packet(MsgType.QIMsg32B2_V1_0_SRQ, 1.000, 1.010, MsgDecodedEnum.PIN, 2), neg),
+                        InPhase(Packet(MsgType.QIMsg20B6_V1_0_ACK, 1.020, 1.025), neg, MsgCategory.Response),
+                        InPhase(inserted, neg),
+                        InPhase(Packet(MsgType.QIMsg20B6_V1_0_ACK, 1.120, 1.125), neg, MsgCategory.Response),
+                        InPhase(Packet(MsgType.QIMsg32F1_V1_3_RP_1, 2.000, 2.010, MsgDecodedEnum.rp_kind, 1), power),
+                        InPhase(Packet(MsgType.QIMsg20B6_V1_0_ACK, 2.020, 2.025), power, MsgCategory.Response),
+                        InPhase(Packet(MsgType.QIMsg32F1_V1_3_RP_1, 3.000, 3.010, MsgDecodedEnum.rp_kind, 1), power),
+                        InPhase(Packet(MsgType.QIMsg20B6_V1_0_ACK, 3.020, 3.025), power, MsgCategory.Response),
+                    }, "V_2_0_0").TestResultObject);
+                }
+            });
+
+            foreach (QITestResult result in results)
+            {
+                List<QITestResult> responses = result.TestList.FindAll(t => t.TestName.EndsWith("Verify Responses of RP/1 packets"));
+                Assert.Equal(2, responses.Count);
+                Assert.All(responses, response => Assert.Equal(TestResult.FAIL, response.TestResult));
+                Assert.EndsWith(" is QIMsg20B6_V1_0_ACK", responses[0].TestDesc);
+                Assert.Equal(TestResult.FAIL, result.TestResult);
+            }
+        }
+
+        /// <summary>
+        /// A shutdown phase after the EPT/cc packet that holds no detach message fails the
+        /// shutdown time, which is reported, not lost with an exception.
+        /// </summary>
+        [Fact]
+        public void AShutdownWithoutADetachFailsTheShutdownTime()
+        {
+            TestCaseDetails ept = null;
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                // A control error and the EPT/cc packet, then a shutdown phase holding an
+                // undecoded packet and no detach.
+                Phase_Type power = Phase_Type.Power_transfer_Phase;
+                ept = ValidateNewerTest("QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests.TEST_PTX_CPX_POW_SXF_EPT_001", new List<iMsg>
+                {
+                    InPhase(Packet(MsgType.Control_Error, 0.900, 0.910), power),
+                    InPhase(Packet(MsgType.End_power, 1.000, 1.010, MsgDecodedEnum.EPT_Configuration_0, 1), power),
+                    InPhase(Packet(MsgType.Unknown, 1.100, 1.110), Phase_Type.Shutdown),
+                });
+            });
+
+            Assert.Equal(TestResult.PASS, ept.TestResultObject.TestList.Find(t => t.TestName.EndsWith(" : Verify EPT/cc packet"))?.TestResult);
+            QITestResult shutdownTime = ept.TestResultObject.TestList.Find(t => t.TestName.EndsWith(" : Measure Shutdown time"));
+            Assert.Equal(TestResult.FAIL, shutdownTime?.TestResult);
+            Assert.Equal("BSUT failed to detach", shutdownTime.TestDesc);
+            Assert.Equal(TestResult.FAIL, ept.TestResultObject.TestResult);
+        }
+
+        /// <summary>
+        /// An illegal packet sent outside its window fails, and the pass of its repeats' timing
+        /// and value does not overwrite that: a PCH packet 9 s after the first control error, an
+        /// SRQ packet 9 s after the EOP packet.
+        /// </summary>
+        [Fact]
+        public void AnIllegalPacketOutsideItsWindowFailsThoughItsRepeatsPass()
+        {
+            TestCaseDetails hold = null, request = null;
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                // Twenty control errors from 1 s; PCH packets (0x0A) from 10 s, 5 s apart; the
+                // EOC 20 ms after the last.
+                List<iMsg> packets = Enumerable.Range(0, 20).Select(i => (iMsg)InPhase(Packet(MsgType.Control_Error, 1.0 + 0.25 * i, 1.01 + 0.25 * i), Phase_Type.Power_transfer_Phase)).ToList();
+                packets.AddRange(Enumerable.Range(0, 5).Select(i => (iMsg)InPhase(Packet(MsgType.Power_Control_Hold_off, 10.0 + 5 * i, 10.01 + 5 * i, MsgDecodedEnum.Power_Control_Hold_Off_DataPacket, 0x0A), Phase_Type.Negotiation_phase)));
+                packets.Add(InPhase(Packet(MsgType.End_Of_Charge, 30.030, 30.040), Phase_Type.power_removed));
+                hold = ValidateNewerTest("QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests.TEST_PTX_CPX_POW_S11_ILL_002", packets);
+
+                // Twenty control errors and the EOP at 6 s; in interrogation a control error,
+                // then SRQ packets (0x01) from 15 s, 5 s apart; the CFG 20 ms after the last.
+                packets = Enumerable.Range(0, 20).Select(i => (iMsg)InPhase(Packet(MsgType.Control_Error, 1.0 + 0.25 * i, 1.01 + 0.25 * i), Phase_Type.Power_transfer_Phase)).ToList();
+                packets.Add(InPhase(Packet(MsgType.End_of_packet, 6.000, 6.010), Phase_Type.Power_transfer_Phase));
+                packets.Add(InPhase(Packet(MsgType.Control_Error, 6.500, 6.510), Phase_Type.Power_Signal_Interrogation));
+                packets.AddRange(Enumerable.Range(0, 5).Select(i => (iMsg)InPhase(Packet(MsgType.Specific_Request_packet_first_data_byte, 15.0 + 5 * i, 15.01 + 5 * i, MsgDecodedEnum.Specific_Request_Packet_Data, 0x01), Phase_Type.Power_Signal_Interrogation)));
+                packets.Add(InPhase(Packet(MsgType.Configuration_packet1, 35.030, 35.040), Phase_Type.Identification_And_Configuration_Phase));
+                request = ValidateNewerTest("QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests.TEST_PTX_CPX_POW_S11_ILL_004", packets);
+            });
+
+            QITestResult pch = hold.TestResultObject.TestList.Find(t => t.TestName.EndsWith(" : Verify Power Control Hold off packet"));
+            Assert.Equal(TestResult.FAIL, pch?.TestResult);
+            Assert.StartsWith("Power Control Hold off packet is observed at ", pch.TestDesc);
+            QITestResult srq = request.TestResultObject.TestList.Find(t => t.TestName.EndsWith(" : Verify Specific Request packet"));
+            Assert.Equal(TestResult.FAIL, srq?.TestResult);
+            Assert.StartsWith("Tester sent Specific Request packet at ", srq.TestDesc);
+        }
+
         /// <summary>The packet in the given phase, of the given category.</summary>
         private static QIMsg InPhase(QIMsg packet, Phase_Type phase, MsgCategory category = MsgCategory.RPP)
         {
