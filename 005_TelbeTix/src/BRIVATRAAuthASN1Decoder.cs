@@ -288,7 +288,7 @@ namespace TelbeTix
             ResizeAncestors(parent, parent.RawData.Length - oldLength);
         }
 
-        private static byte[] EncodeLength(int length)
+        public static byte[] EncodeLength(int length)
         {
             if (length < 0x80)
                 return new byte[] { (byte)length };

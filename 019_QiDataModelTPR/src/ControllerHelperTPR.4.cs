@@ -89,7 +89,7 @@ namespace QiDataModelTPR
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.Signature.Value);
                 var listToTransmit2 = new List<byte> { version.TagHeader[0] };
-                listToTransmit2.AddRange(EncodeFieldLength(tdata2.Length));
+                listToTransmit2.AddRange(BRIVATRAAuthASN1Decoder.EncodeLength(tdata2.Length));
                 listToTransmit2.AddRange(tdata2);
                 decoder.SaveEditedCertificateChanges(tbs, version.DataType, listToTransmit2.ToArray(), version.OffSet, version.TotalBytesLength);
             }
@@ -166,7 +166,7 @@ namespace QiDataModelTPR
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.SubjectPublicKeyInfoSubjectPublicKey.Value);
                 var listToTransmit2 = new List<byte> { version.TagHeader[0] };
-                listToTransmit2.AddRange(EncodeFieldLength(tdata2.Length));
+                listToTransmit2.AddRange(BRIVATRAAuthASN1Decoder.EncodeLength(tdata2.Length));
                 listToTransmit2.AddRange(tdata2);
                 decoder.SaveEditedCertificateChanges(tbs, version.DataType, listToTransmit2.ToArray(), version.OffSet, version.TotalBytesLength);
             }
@@ -254,20 +254,6 @@ namespace QiDataModelTPR
 
 
 
-        }
-
-        private static byte[] EncodeFieldLength(int length)
-        {
-            if (length < 0x80)
-                return new byte[] { (byte)length };
-            List<byte> lenBytes = new List<byte>();
-            while (length > 0)
-            {
-                lenBytes.Insert(0, (byte)(length & 0xFF));
-                length >>= 8;
-            }
-            lenBytes.Insert(0, (byte)(0x80 | lenBytes.Count));
-            return lenBytes.ToArray();
         }
     }
 }

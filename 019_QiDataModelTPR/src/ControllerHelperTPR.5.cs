@@ -76,7 +76,7 @@ namespace QiDataModelTPR
             {
                 byte[] updatedbytes = _asn1bytes.EncodeGeneric(_fieldElement.DataType, certificate.ProductCertificate.Signature.Value);
                 List<byte> updatedbytelist = new List<byte>() { _fieldElement.TagHeader[0] };
-                updatedbytelist.AddRange(EncodeFieldLength(updatedbytes.Length));
+                updatedbytelist.AddRange(BRIVATRAAuthASN1Decoder.EncodeLength(updatedbytes.Length));
                 updatedbytelist.AddRange(updatedbytes);
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }
@@ -168,7 +168,7 @@ namespace QiDataModelTPR
             {
                 byte[] updatedbytes = _asn1bytes.EncodeGeneric(_fieldElement.DataType, certificate.ProductCertificate.SubjectPublicKeyInfoSubjectPublicKey.Value);
                 List<byte> updatedbytelist = new List<byte>() { _fieldElement.TagHeader[0] };
-                updatedbytelist.AddRange(EncodeFieldLength(updatedbytes.Length));
+                updatedbytelist.AddRange(BRIVATRAAuthASN1Decoder.EncodeLength(updatedbytes.Length));
                 updatedbytelist.AddRange(updatedbytes);
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }

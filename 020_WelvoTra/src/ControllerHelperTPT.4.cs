@@ -78,7 +78,7 @@ namespace WelvoTra
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.Signature.Value);
                 List<byte> packetData_ = new List<byte>() { fieldElement.TagHeader[0] };
-                packetData_.AddRange(EncodeManufacturerFieldLength(encodedBytes.Length));
+                packetData_.AddRange(BRIVATRAAuthASN1Decoder.EncodeLength(encodedBytes.Length));
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
@@ -141,7 +141,7 @@ namespace WelvoTra
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.SubjectPublicKeyInfoSubjectPublicKey.Value);
                 List<byte> packetData_ = new List<byte>() { fieldElement.TagHeader[0] };
-                packetData_.AddRange(EncodeManufacturerFieldLength(encodedBytes.Length));
+                packetData_.AddRange(BRIVATRAAuthASN1Decoder.EncodeLength(encodedBytes.Length));
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
@@ -212,20 +212,6 @@ namespace WelvoTra
             // The result is read from the root RawData of the tree after all edits and returned as
             // a new list.
             return tree.RawData.ToList();
-        }
-
-        private static byte[] EncodeManufacturerFieldLength(int length)
-        {
-            if (length < 0x80)
-                return new byte[] { (byte)length };
-            List<byte> lenBytes = new List<byte>();
-            while (length > 0)
-            {
-                lenBytes.Insert(0, (byte)(length & 0xFF));
-                length >>= 8;
-            }
-            lenBytes.Insert(0, (byte)(0x80 | lenBytes.Count));
-            return lenBytes.ToArray();
         }
     }
 }

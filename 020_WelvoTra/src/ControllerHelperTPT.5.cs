@@ -79,7 +79,7 @@ namespace WelvoTra
                 List<byte> fieldBytes;
                 byte[] fieldEncodedBytes = aux.EncodeGeneric(fieldFinded.DataType, certificate.ProductCertificate.Signature.Value);
                 fieldBytes = new List<byte>() { fieldFinded.TagHeader[0] };
-                fieldBytes.AddRange(EncodeManufacturerFieldLength(fieldEncodedBytes.Length));
+                fieldBytes.AddRange(BRIVATRAAuthASN1Decoder.EncodeLength(fieldEncodedBytes.Length));
                 fieldBytes.AddRange(fieldEncodedBytes);
                 decoder.SaveEditedCertificateChanges(item, fieldFinded.DataType, fieldBytes.ToArray(), fieldFinded.OffSet, fieldFinded.TotalBytesLength);
 
@@ -206,7 +206,7 @@ namespace WelvoTra
                 List<byte> fieldBytes;
                 byte[] fieldEncodedBytes = aux.EncodeGeneric(fieldFinded.DataType, certificate.ProductCertificate.SubjectPublicKeyInfoSubjectPublicKey.Value);
                 fieldBytes = new List<byte>() { fieldFinded.TagHeader[0] };
-                fieldBytes.AddRange(EncodeManufacturerFieldLength(fieldEncodedBytes.Length));
+                fieldBytes.AddRange(BRIVATRAAuthASN1Decoder.EncodeLength(fieldEncodedBytes.Length));
                 fieldBytes.AddRange(fieldEncodedBytes);
                 decoder.SaveEditedCertificateChanges(item, fieldFinded.DataType, fieldBytes.ToArray(), fieldFinded.OffSet, fieldFinded.TotalBytesLength);
 
