@@ -344,7 +344,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 itest3.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, nextQIMsg, "Received PRX S-ADT retry packet at " + StaticHelpers.FormatTime(nextQIMsg.dStartTime, Units.SECONDS));
-                QIMsg retSDSRack = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, nextQIMsg, Constants_MPP_TPT.SDSRAuthUnexpectedExpMsgEle, null, default(MsgType), true);
+                QIMsg retSDSRack = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, nextQIMsg, null, Constants_MPP_TPT.SDSRAuthACKExpMsgEle, default(MsgType), true);
                 if (retSDSRack != null)
                 {
                     itest3.UpdateTestResult(TestResult.PASS);
