@@ -317,14 +317,15 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             // Entry point for validation. Flow: find the ATN/DSR poll, collect the extended data
             // stream messages, then require two SADC/OPEN sequences. The first must end in an SDSR
             // carrying 0 (reported as ACK); the second must end in an SDSR carrying 3 (reported as
-            // ERR_CRC). PASS is set only when the second sequence verifies. Otherwise the result
-            // stays as the helpers left it.
+            // ERR_CRC). PASS is set only when the second sequence verifies. Otherwise FAIL is
+            // recorded, unless the helpers left Warning.
             bool check = true;
             // omit_id is the sequence stage: 1 means the first (ACK) sequence is expected, 2 means
             // the second (ERR_CRC) sequence is expected. It never advances past 2.
             int omit_id = 1;
             bool sdsr_or_stream_response = false;
             int stream_number = 1;
+            bool sequences_passed = false;
             verify_atn_dsr_poll(QiPktData, ref start_index, stop_index, ref check);
             if (check)
             {
@@ -366,12 +367,16 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                 if (sdsr_or_stream_response)
                                 {
                                     // A PASS here is the only place this flow sets success. If the
-                                    // loop ends without it, the result is whatever FAIL or WARN
-                                    // the helpers recorded, or its prior value.
+                                    // loop ends without it, FAIL is recorded unless Warning was set.
+                                    sequences_passed = true;
                                     itest1.UpdateTestResult(TestResult.PASS);/*we found two secuence dont compare dsr or stream*/
                                     break;
                                 }
                             }
+                        }
+                        if (!sequences_passed && (itest1.TestResult != TestResult.Warning))
+                        {
+                            itest1.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
@@ -429,6 +434,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             // SADC/CLOSE is the first StartXmit after this OPEN whose stream-select value is 3. If
             // the close of an earlier stream is still pending, it would be matched here.
             QIMsg xmit_stop = eds_msgs.Find(x => ((x.iMsgInd > msg.iMsgInd) && ((x.msgType == MsgType.StartXmit)
+                                                       && (ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.MppTxDataStreamNumberSelect) != null)
                                                        && (ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.MppTxDataStreamNumberSelect).DecodedVal == 3))));
             if (xmit_stop != null)
             {
