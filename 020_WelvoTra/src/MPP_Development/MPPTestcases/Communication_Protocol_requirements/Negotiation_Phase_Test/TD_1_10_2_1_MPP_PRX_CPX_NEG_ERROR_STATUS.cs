@@ -367,7 +367,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, get_error_status, "");
                 // Only the first response after the request is taken. If it is not FSK, the test
                 // fails rather than searching further.
-                var fsk_response = QiPktData.qIMsgs.Find(x => x.iMsgInd > new_index && x.msgCategory == MsgCategory.Response);
+                var fsk_response = QiPktData.qIMsgs.Find(x => x.iMsgInd > new_index && x.iMsgInd <= stop_index && x.msgCategory == MsgCategory.Response);
                 if (fsk_response != null && fsk_response.msgType == MsgType.Renegotiate)
                 {
                     start_index = fsk_response.iMsgInd;
