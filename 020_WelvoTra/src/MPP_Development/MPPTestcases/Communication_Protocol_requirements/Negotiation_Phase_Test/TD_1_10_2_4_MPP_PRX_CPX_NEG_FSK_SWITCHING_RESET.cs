@@ -157,7 +157,8 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 bool bRes = VerifySRQfreqPktRec(QiPktData, itest1, ref stInd, spInd, testobj);
 
                 //Step 13
-                bRes = VerifyTPTRePings(QiPktData, itest1, ref stInd, spInd);
+                if (bRes)
+                    bRes = VerifyTPTRePings(QiPktData, itest1, ref stInd, spInd);
 
 
                 //Step 16
