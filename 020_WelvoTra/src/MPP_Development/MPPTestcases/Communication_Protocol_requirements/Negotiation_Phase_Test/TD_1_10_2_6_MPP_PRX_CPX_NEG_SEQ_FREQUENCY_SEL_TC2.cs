@@ -145,9 +145,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, SRQ_FreqSelPacket, "PRx sent SRQ/freqsel set to 360kHz B1:b1-b0=1 at " + StaticHelpers.FormatTime(SRQ_FreqSelPacket.dStartTime, Units.MILLI));
 
                     StInd = SRQ_FreqSelPacket.iMsgInd;
+                    if (SpInd < StInd)
+                    {
+                        SpInd = IndPingISR;
+                    }
 
-                    // The terminating SRQ (value 0) is searched after the freqsel but only up to
-                    // SpInd; if SpInd is earlier than the freqsel, this fails.
+                    // The terminating SRQ (value 0) is searched after the freqsel up to SpInd;
+                    // if SpInd is earlier than the freqsel, the original stop index is used.
                     SRQ_FreqSelPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.SRQ_FreqSel, MsgDecodedEnum.ReqLimReq, 0, out SRQ_FreqSel, StInd, SpInd, true, MsgCategory.FullCoilDetection);
 
                     if (SRQ_FreqSelPacket != null)
