@@ -179,9 +179,8 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testRes, _360IdPkt, $"ID Packet found at {AppFrameWork.StaticHelpers.FormatTime(_360IdPkt.dStartTime, Units.SECONDS)}");
 
-                // The version check runs first and the extension-bit check runs second. Each one
-                // overwrites the result, so a version PASS can end as FAIL, and a version FAIL can
-                // be overwritten by a PASS from the extension bit.
+                // The version check runs first and the extension-bit check runs second, on the
+                // same result. A version PASS can end as FAIL, and a version FAIL stands.
                 ValIdVersionFld(testRes, _360IdPkt);
 
                 ValidateExtBit(testRes, _360IdPkt);
