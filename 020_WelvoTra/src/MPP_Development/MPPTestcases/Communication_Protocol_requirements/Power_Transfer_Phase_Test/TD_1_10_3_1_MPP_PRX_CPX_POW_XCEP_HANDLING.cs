@@ -141,7 +141,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     int TDelay = Step_2_3_UpdatetDelayValue(_128khzResultObj, ref StInd);
 
                     // At least 100 XCE packets must follow the last PCH for timings to be checked.
-                    bool Req_Msgs = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(_360khzResultObj1, _360kHzList, out XcePackets, StInd, SpInd, MsgType.CCE, 100);
+                    bool Req_Msgs = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(_360khzResultObj1, _360kHzList, out XcePackets, StInd, SpInd, MsgType.Extended_Control_Error, 100);
                     if (Req_Msgs)
                     {
                         CalculateTimeInterval(_360khzResultObj2, XcePackets, _360kHzList, TDelay);
