@@ -198,8 +198,8 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
         }
 
         /// <summary>
-        /// Both calls report into itest3, and the second call overwrites the result of the first. A
-        /// pass on the last 8 packets hides a failure on the first 7.
+        /// Both calls report into itest3. A pass on the last 8 packets keeps a failure recorded on
+        /// the first 7.
         /// </summary>
         private void VerifyResponseWithResType(QIvalidationhelper QiPktData, List<QIMsg> PlaPkt, MsgType expectedResponse = MsgType.Unknown, bool calculateTpla_fast = false)
         {
@@ -246,7 +246,8 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         testDesc = $"Received proper {expectedResponse} reponses for PLA packets from ";
                     else
                         testDesc = "PTx muted responses properly for PLA packets from ";
-                    itest3.UpdateTestResult(TestResult.PASS);
+                    if (itest3.TestResult != TestResult.TEST_SETUP_FAIL)
+                        itest3.UpdateTestResult(TestResult.PASS);
 
                     // Only the normal-response group is mapped to packet positions; the other
                     // groups get only a text note.
