@@ -188,10 +188,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                 {
                     StartIndex = TestStartAssertion.iMsgInd;
                     LastIndex = StartIndex;
-                    // The stop marker is the first pass or fail assertion anywhere in the list, or
-                    // a later start assertion, whichever comes first in list order. The index
-                    // filter applies only to the start alternative.
-                    var TestStopAssertion = QiPktData.FWassersionMsgs.Find(x => x.testStatus == TestStatus.TEST_STATUS_PASS || x.testStatus == TestStatus.TEST_STATUS_FAIL || (x.testStatus == TestStatus.TEST_STATUS_START && x.iMsgInd > LastIndex));
+                    // The stop marker is the first pass, fail or start assertion after the start
+                    // assertion, whichever comes first in list order.
+                    var TestStopAssertion = QiPktData.FWassersionMsgs.Find(x => (x.testStatus == TestStatus.TEST_STATUS_PASS || x.testStatus == TestStatus.TEST_STATUS_FAIL || x.testStatus == TestStatus.TEST_STATUS_START) && x.iMsgInd > LastIndex);
                     if (TestStopAssertion != null)
                     {
                         LastIndex = TestStopAssertion.iMsgInd;
