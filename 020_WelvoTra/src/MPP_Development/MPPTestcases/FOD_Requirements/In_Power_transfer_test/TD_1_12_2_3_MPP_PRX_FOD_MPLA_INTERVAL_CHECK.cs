@@ -233,9 +233,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                 double prect_val1 = ObjComm.obj_MPPhelper.GetQIdecodedElement(pla_stop.iMsgElements, MsgDecodedEnum.PRX_PRX_Measured_Power).DecodedVal;
                 if (prect_val > 7.5 && prect_val1 > 7.5)
                 {
-                    // This is a signed difference, so any drop in power passes; for example, 9.0
+                    // This is an absolute difference, so a drop counts like a rise; for example, 9.0
                     // to 10.1 W gives 1.1, which fails.
-                    double diff = prect_val1 - prect_val;
+                    double diff = Math.Abs(prect_val1 - prect_val);
                     // The limit here is 1.05 W, looser than the 1 W named in the sub-result title.
                     if (diff <= 1.05)
                     {
