@@ -231,12 +231,19 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.Pre_Power_trans
 
                     foreach (AssersionMsg qAssertion in temp_Assersions)
                     {
-                        // The decode success flag is ignored, so a failed decode is still summed
-                        // into the average.
+                        // A failed decode is left out of the sum and the sample count.
                         var (result, something) = ObjComm.obj_MPPhelper.GetAssrtEleDecodedVal(qAssertion.assertionMsgElements, MsgDecodedEnum.Q_OBSERVED);
-                        temp = temp + result;
+                        if (something) temp = temp + result;
+                        else count--;
                     }
 
+                    if (count <= 0)
+                    {
+                        proceed = false;
+                        itest1.UpdateTestResult(TestResult.INCOMPLETE);
+                        itest1.UpdateTestDesc("Couldn't measure " + type + " value");
+                        return;
+                    }
                     if (isOpen) Qopen = temp / count;
                     else QPRX = temp / count;
                     proceed = true;
@@ -244,7 +251,8 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.Pre_Power_trans
             }
             catch (Exception ex)
             {
-                // An exception leaves proceed unchanged from its value on entry.
+                // An exception sets proceed false.
+                proceed = false;
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, MethodBase.GetCurrentMethod().Name + ex);
             }
         }
