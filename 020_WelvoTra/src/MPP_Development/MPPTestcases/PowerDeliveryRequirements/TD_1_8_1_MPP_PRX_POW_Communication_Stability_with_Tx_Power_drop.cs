@@ -318,14 +318,25 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                     {
                         double PCERT2Val = 0;
                         var ele = ObjComm.obj_MPPhelper.GetQIdecodedElement(PLAPkt.iMsgElements, MsgDecodedEnum.PowerControl_PTx_IN_REQ_Changed);
-                        // If the element is not decoded, P2 stays 0, which always passes P2 ≤ P1 ×
-                        // V2 / V1 when V1 and V2 are positive.
+                        // If the element is not decoded, P2 stays 0 and the result is
+                        // Inconclusive.
                         if (ele != null) PCERT2Val = ele.DecodedVal;
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, PLAPkt, "Received PLA packet" + string.Format(" at {0}. P2:{1}W", StaticHelpers.FormatTime(PLAPkt.dStartTime), PCERT2Val));
                         double V2 = GetRMSVtgVal(itest3, PLAPkt, "V2");
 
                         #region verify if the P2 between the specified range
-                        VerifyP2WithinRange(itest3, V1, V2, PCERT1Val, PCERT2Val);
+                        if (ele == null)
+                        {
+                            itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
+                            itest3.UpdateTestDesc("[INC]:P2 value was not decoded from the PLA packet");
+                        }
+                        else if (V1 == -1 || V2 == -1)
+                        {
+                            itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
+                            itest3.UpdateTestDesc("[INC]:Couldn't measure V1 or V2");
+                        }
+                        else
+                            VerifyP2WithinRange(itest3, V1, V2, PCERT1Val, PCERT2Val);
 
                         #endregion verify if the P2 between the specified range
                     }
@@ -352,8 +363,8 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
 
         private double ValidateRMS(double startTime, QITestResult itest, string desc = "")
         {
-            // Returns -1 when no samples exist or an exception is caught. A caller then uses -1 as
-            // the voltage in the ratio.
+            // Returns -1 when no samples exist or an exception is caught. Callers skip the ratio
+            // when either voltage is -1.
             double rmsVal = -1;
             try
             {
