@@ -167,9 +167,8 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
             double p_exp = TragetLoadPrect * MaxPowerSup;
 
             int StInd = 0;
-            // tcParams is read here before the null check below, so a null QiPktData or tcParams
-            // throws into the catch instead of reaching the INC branch.
-            int stop_index = QiPktData.tcParams.TestStopInd;
+            // tcParams may be null here; the null check below then takes the INC branch.
+            int stop_index = QiPktData?.tcParams?.TestStopInd ?? 0;
 
             QITestResult itest1 = new QITestResult("Verify control stabilises", 1);
             QITestResult itest2 = new QITestResult("Verify |XCEV|stable", 2);
@@ -309,8 +308,8 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                 if (flg)
                 {
                     string msgfail = "";
-                    // The limit is applied to maxVal, not maxAbsVal, even though the description
-                    // reports it as |XCEV|.
+                    // The helper's first out value is the largest |XCE| of the run (the second is
+                    // the smallest), so the limit is applied to maxVal.
                     if (maxVal <= 1)
                     {
                         itest1.UpdateTestResult(TestResult.PASS);
