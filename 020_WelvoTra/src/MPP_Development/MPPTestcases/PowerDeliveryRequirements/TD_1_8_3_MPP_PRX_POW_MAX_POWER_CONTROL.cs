@@ -105,9 +105,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                 #region validation
 
                 int StInd = 0;
-                // Read before the null check on QiPktData and tcParams, so a null there is caught
-                // and logged and never reaches the INC branch.
-                int stop_index = QiPktData.tcParams.TestStopInd;
+                // Read before the null check on QiPktData and tcParams; a null there leaves 0 and
+                // reaches the INC branch below.
+                int stop_index = QiPktData?.tcParams?.TestStopInd ?? 0;
 
                 if (QiPktData != null && QiPktData.tcParams != null)
                 {
