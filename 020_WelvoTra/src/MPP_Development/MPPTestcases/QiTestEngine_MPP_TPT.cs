@@ -279,7 +279,8 @@ namespace WelvoTra.MPP_Development.MPPTestcases
                                             // token is found, the match is empty and the name is
                                             // left unchanged before the suffix.
                                             string subteststring = Regex.Match(testCase.testCase.groupingFolderName, "TC" + @"\d+").Value;
-                                            testCase.testCase.groupingFolderName = testCase.testCase.groupingFolderName.Replace(subteststring, "");
+                                            if (!string.IsNullOrEmpty(subteststring))
+                                                testCase.testCase.groupingFolderName = testCase.testCase.groupingFolderName.Replace(subteststring, "");
                                             testCase.testCase.groupingFolderName += mppGroupName;
                                         }
                                         else
@@ -443,6 +444,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases
                     string multiMppGrp = EnumHelper.GetTestGroupEnum(testObj.TestCaseEnum);
                     Assembly AssemObj = Assembly.GetExecutingAssembly();
                     Type testScriptobj = AssemObj.GetTypes().FirstOrDefault(t => t.Name == multiMppGrp);
+                    testScriptobj = UpdateTestScriptObjV21(multiMppGrp, AssemObj, testScriptobj);
                     if (testScriptobj != null)
                     {
                         CoilType currentRefCoil = CoilType.NoNotificationRPP;
@@ -533,6 +535,8 @@ namespace WelvoTra.MPP_Development.MPPTestcases
                 List<TestCaseDetails> multiCondTestCore = CommonHelper.sortedTestcasesWrtPosition.FindAll(x => x.TestCaseEnum.ToString().Contains(mppGrp));
                 foreach (TestCaseDetails tc in multiCondTestCore)
                 {
+                    if (!tc.IsSelected)
+                        continue;
                     string multiCondPos = CommonHelper.GetPositionInfo_MPP(tc.TestCaseEnum);
                     // Siblings at other coil positions are left for their own position group.
                     if (coilPosition != multiCondPos)
