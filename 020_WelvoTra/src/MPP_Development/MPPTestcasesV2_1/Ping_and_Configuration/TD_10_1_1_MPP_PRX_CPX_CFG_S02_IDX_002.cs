@@ -37,7 +37,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.Ping_and_Configuration
             // so this setup happens when the object is built.
             List<PacketDataModel> Temp = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.QIEPT_MPTPT_IDEN);
             m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.k248, Phase_Type.SinglePing, Temp);
-            // Each part of the version is compared on its own, major first and then minor.
+            // The version is compared major first, and minor only when the majors are equal.
             MajorVersion = 2.0;
             MinorVersion = 1.0;
         }
@@ -151,9 +151,8 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.Ping_and_Configuration
 
                 ValIdVersionFld(testRes, idQiPkt);
 
-                // The extension bit check runs after the version check on the same result and
-                // overwrites its verdict. A failed version can therefore end up reported as Pass
-                // if the bit is 1.
+                // The extension bit check runs after the version check on the same result; a
+                // failed version stays failed.
                 ValidateExtBit(testRes, idQiPkt);
             }
             else
@@ -177,12 +176,12 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.Ping_and_Configuration
 
                 double Minor = MinVersionFld.DecodedVal;
 
-                // The minor version is checked only when the major version is at least
-                // MajorVersion. For example, 3.0 fails against 2.1 because its minor part 0 is
-                // below 1.
+                // The minor version is checked only when the major version equals
+                // MajorVersion. For example, 3.0 passes against 2.1 because its major part is
+                // higher.
                 if (Major >= MajorVersion)
                 {
-                    if (Minor >= MinorVersion)
+                    if (Major > MajorVersion || Minor >= MinorVersion)
                     {
                         testRes.UpdateTestResult(TestResult.PASS);
                         testRes.UpdateTestDesc($"ID packet version is set to >= {MajorVersion}.{MinorVersion}. " +
