@@ -75,7 +75,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV_2_0_1
                     // Forwarded at call time rather than in the constructor, because testCase is
                     // assigned later by the caller.
                     reflectionTestObj.testCase = this.testObj;
-                    reflectionTestObj.ExecuteTestcase();
+                    status = reflectionTestObj.ExecuteTestcase();
                     // Shares the wrapped test's list. Edits made through qIvalidationhelpers reach
                     // the wrapped test directly.
                     this._qivalidation = reflectionTestObj.qIvalidationhelpers;
@@ -91,7 +91,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV_2_0_1
                     // by the caller after the run.
                     reflectionTestObj.testCase = this.testObj;
                     reflectionTestObj.qIvalidationhelpers = this.qIvalidationhelpers;
-                    reflectionTestObj.ValidateTest();
+                    status = reflectionTestObj.ValidateTest();
                     
 
                     return status;
