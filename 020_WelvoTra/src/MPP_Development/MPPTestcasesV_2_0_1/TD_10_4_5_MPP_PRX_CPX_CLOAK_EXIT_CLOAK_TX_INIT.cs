@@ -76,7 +76,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV_2_0_1
                     // testCase is pushed down at run time, so it needs to be set before
                     // ExecuteTestcase is called.
                     reflectionTestObj.testCase = this.testObj;
-                    reflectionTestObj.ExecuteTestcase();
+                    status = reflectionTestObj.ExecuteTestcase();
                     // After this line, both objects refer to one list. The constructor's list is
                     // discarded.
                     this._qivalidation = reflectionTestObj.qIvalidationhelpers;
@@ -94,7 +94,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV_2_0_1
                     reflectionTestObj.testCase = this.testObj;
                     
                     reflectionTestObj.qIvalidationhelpers = this.qIvalidationhelpers;
-                    reflectionTestObj.ValidateTest();
+                    status = reflectionTestObj.ValidateTest();
                     
 
                     return status;
