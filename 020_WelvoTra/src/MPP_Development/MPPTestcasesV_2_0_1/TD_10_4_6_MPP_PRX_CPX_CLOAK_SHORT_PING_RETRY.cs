@@ -76,7 +76,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV_2_0_1
                     // testCase is copied down at call time, which allows it to be set after
                     // construction.
                     reflectionTestObj.testCase = this.testObj;
-                    reflectionTestObj.ExecuteTestcase();
+                    status = reflectionTestObj.ExecuteTestcase();
                     // Adopts the wrapped test's helper list by reference, not as a copy.
                     this._qivalidation = reflectionTestObj.qIvalidationhelpers;
 
@@ -91,7 +91,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV_2_0_1
                     // the caller is the one checked.
                     reflectionTestObj.testCase = this.testObj;
                     reflectionTestObj.qIvalidationhelpers = this.qIvalidationhelpers;
-                    reflectionTestObj.ValidateTest();
+                    status = reflectionTestObj.ValidateTest();
                     
 
                     return status;
