@@ -77,7 +77,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV_2_0_1
                     // Forwarded on each run. testCase set before this call reaches the wrapped
                     // test.
                     reflectionTestObj.testCase = this.testObj;
-                    reflectionTestObj.ExecuteTestcase();
+                    status = reflectionTestObj.ExecuteTestcase();
                     // This class now holds the wrapped test's own list, and the constructor's
                     // empty list is dropped.
                     this._qivalidation = reflectionTestObj.qIvalidationhelpers;
@@ -93,7 +93,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV_2_0_1
                     // now.
                     reflectionTestObj.testCase = this.testObj;
                     reflectionTestObj.qIvalidationhelpers = this.qIvalidationhelpers;
-                    reflectionTestObj.ValidateTest();                    
+                    status = reflectionTestObj.ValidateTest();                    
                     
                     return status;
                 }
