@@ -83,7 +83,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV_2_0_1
                 // Re-sends the inputs so that a list replaced after the run is the one used.
                 reflectionTestObj.testCase = this.testObj;
                 reflectionTestObj.qIvalidationhelpers = this.qIvalidationhelpers;
-                reflectionTestObj.ValidateTest();                
+                status = reflectionTestObj.ValidateTest();
 
                 return status;
             }
