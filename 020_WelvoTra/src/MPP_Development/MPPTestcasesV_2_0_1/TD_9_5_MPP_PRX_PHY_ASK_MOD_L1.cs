@@ -84,7 +84,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV_2_0_1
                 reflectionTestObj.testCase = this.testObj;
                 
                 reflectionTestObj.qIvalidationhelpers = this.qIvalidationhelpers;
-                reflectionTestObj.ValidateTest();
+                status = reflectionTestObj.ValidateTest();
                 
 
                 return status;
