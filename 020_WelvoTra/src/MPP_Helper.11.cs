@@ -257,9 +257,8 @@ namespace WelvoTra
                             foreach (var pkt in ILProtPkts)
                             {
                                 var elem = GetQIdecodedElement(pkt.iMsgElements, MsgDecodedEnum.MPP_PTU_PLA);
-                                // This threshold is a fixed 17 and does not follow maxLoadCheck.
-                                // The failure message, however, reports maxLoadCheck.
-                                if (elem != null && elem.DecodedVal > 17)
+                                // This threshold follows maxLoadCheck, as does the failure message.
+                                if (elem != null && elem.DecodedVal > maxLoadCheck)
                                 {
                                     itest1.UpdateTestResult(TestResult.FAIL);
                                     UpdateTestResultswithMapping(itest1, pkt,
@@ -360,6 +359,12 @@ namespace WelvoTra
                                     UpdateTestResultswithMapping(itest1, prect_Pkt,
                                         "[FAIL] Prect is not within the expected range of Load power");
                                 }
+                            }
+                            else
+                            {
+                                // itest1 holds the PASS of the stabilization check, which UpdateTestResult keeps.
+                                itest1.TestResult = TestResult.INCONCLUSIVE;
+                                itest1.UpdateTestDesc($"[INC] PLA control error packet was not found, verify the setup and rerun");
                             }
                         }
                     }
