@@ -28,8 +28,8 @@ namespace WelvoTra
         /// <returns>Pass Count of Mag and Phase (Nmag, Nphase)</returns>
         public (int Nmag, int Nphase) ValidateQiPkt(QIMsg askPkt, QITestResult PktItest, EyeResultsLimits PhaseResults, EyeResultsLimits MagResults, AskEyeSummaryModel eyeSummaryModel)
         {
-            // Nmag and Nphase are never changed in this method, so the tuple is always (0, 0),
-            // even when MagStatus or PhaseStatus is true.
+            // Nmag and Nphase are set to 1 when MagStatus or PhaseStatus is true, otherwise they
+            // stay 0.
             int Nmag = 0, Nphase = 0;
             try
             {
@@ -53,6 +53,9 @@ namespace WelvoTra
 
                     ValidateASKEyeMeasurements(EyePhaseMeasurementsData, PhaseResults, PhaseItest, MeasurementChannels.Phase, isPhaseDatafnd, ref eyeSummaryModel, ref PhaseStatus);
                 }
+
+                Nmag = MagStatus ? 1 : 0;
+                Nphase = PhaseStatus ? 1 : 0;
 
                 // PktItest gets both sub-results when the two statuses agree (both true or both
                 // false), otherwise only the channel whose status is true. If the magnitude test
@@ -376,8 +379,8 @@ namespace WelvoTra
 
                     (portPass, portPhasePass) = ValidateQiPkt(ASKQiMsg, itest, PhaseEyeResults, MagEyeResults, eyeSummaryModel);
 
-                    // ValidateQiPkt always returns zeros, so these counters and NPass are not
-                    // incremented here.
+                    // A packet counts as passed when either its magnitude or its phase check
+                    // passed.
                     if (portPass > 0 || portPhasePass > 0)
                     {
                         NPass++;
