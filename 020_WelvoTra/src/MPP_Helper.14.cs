@@ -45,12 +45,11 @@ namespace WelvoTra
             // Condition added to not filter PrU with Data Stream Id.
             if (tc_eds_1)
             {
-                // This replaces the result of the filter above, so stream_number and the SADT type
-                // list no longer narrow the range on their own. The conditions are joined with OR:
-                // any message in the index window matches, any 0xFF4800 message matches anywhere
-                // in the log, and SADT messages on the given stream match anywhere in the log.
-                sadt = QiPktData.qIMsgs.FindAll(x => (x.iMsgInd > start_index && x.iMsgInd <= stop_index) || ((int)x.msgType == 0xFF4800) ||
-                (WelvoTra.MPP_Development.Constants_MPP_TPT.SADTMessagesList.Contains(x.msgType) && GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.MSG_DE_31_13_PROTOCOL_STREAM_NUM).DecodedVal == stream_number));
+                // This replaces the result of the filter above. Within the index window, any
+                // 0xFF4800 message matches, and SADT messages on the given stream (any stream
+                // for -1) match.
+                sadt = QiPktData.qIMsgs.FindAll(x => (x.iMsgInd > start_index && x.iMsgInd <= stop_index) && (((int)x.msgType == 0xFF4800) ||
+                (WelvoTra.MPP_Development.Constants_MPP_TPT.SADTMessagesList.Contains(x.msgType) && (stream_number == -1 || GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.MSG_DE_31_13_PROTOCOL_STREAM_NUM)?.DecodedVal == stream_number))));
             }
             // Applied after all the filters above, so it narrows whichever list was chosen. The
             // initial TESTER_INITIATED_RESP value is always overwritten by one of the two
@@ -87,8 +86,8 @@ namespace WelvoTra
 
             if (stream_number != -1)
             {
-                // Unlike get_sadt, there is no ?. here, so a message of one of these types that
-                // lacks a stream-number element throws a NullReferenceException inside FindAll.
+                // As in get_sadt, a message of one of these types that lacks a stream-number
+                // element gives null from the ?. chain and is dropped.
                 sadt = QiPktData.qIMsgs.FindAll(x => (x.iMsgInd > start_index && x.iMsgInd <= stop_index && (
                 (int)x.msgType == 0xFF2600 ||
                 (int)x.msgType == 0xFF2700 ||
@@ -104,7 +103,7 @@ namespace WelvoTra
                 (int)x.msgType == 0xFF7700 ||
                 (int)x.msgType == 0xFF4800 ||
                 (int)x.msgType == 0xFF3800) &&
-                GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.MSG_DE_31_13_PROTOCOL_STREAM_NUM).DecodedVal == stream_number));
+                GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.MSG_DE_31_13_PROTOCOL_STREAM_NUM)?.DecodedVal == stream_number));
             }
             else
             {
@@ -189,6 +188,7 @@ namespace WelvoTra
                 {
                     itest4.UpdateTestResult(TestResult.INCOMPLETE);
                     itest4.UpdateTestDesc("[INC]:PRx does not support Qi Authentication. Couldn't capture PRx EDS packet with Qi Authentication stream enabled", -1);
+                    testobj.AddTest(itest4, true);
                 }
             }
             catch (Exception e)
