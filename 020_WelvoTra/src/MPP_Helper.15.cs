@@ -42,7 +42,6 @@ namespace WelvoTra
                     case SDFSupportType.PRxinitiatesCloak:
                         AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.PRx_Can_Initiate_Cloak_EPP, out SdfFlag);
                         failureReason = "DUT cannot initiate cloak";
-                        SdfFlag = PRxDetectPing(description);
                         break;
 
                     case SDFSupportType.PrxPowerTransition:
@@ -351,7 +350,7 @@ namespace WelvoTra
             List<QIMsg> authpkts;
             try
             {
-                obtainedpkts = qIMsgs.FindAll(x => x.msgType == msgType || x.msgType == MsgType.ASK_CLOAK2 && x.iMsgInd >= StInd && x.iMsgInd <= SpInd);
+                obtainedpkts = qIMsgs.FindAll(x => (x.msgType == msgType || x.msgType == MsgType.ASK_CLOAK2) && x.iMsgInd >= StInd && x.iMsgInd <= SpInd);
                 authpkts = obtainedpkts.FindAll(x => x.msgType == msgType);
                 // Needs at least requiredCnt packets of msgType. The mapping spans from the first
                 // to the requiredCnt-th, not to the last one found.
