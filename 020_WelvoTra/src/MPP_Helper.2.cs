@@ -36,10 +36,11 @@ namespace WelvoTra
                         // Resumes the scan just after the found message. This relies on iMsgInd
                         // being that message's position in qIMsgs.
                         i = iMsg.iMsgInd;
-                        qIMsgElement = GetQIdecodedElement(iMsg.iMsgElements, msgDecodedEnum);
+                        QIMsgElement msgEle = GetQIdecodedElement(iMsg.iMsgElements, msgDecodedEnum);
 
-                        if (qIMsgElement != null)
+                        if (msgEle != null)
                         {
+                            qIMsgElement = msgEle;
                             qim = iMsg;
                             // With isLast the scan continues, so each later match overwrites qim
                             // and the final one wins.
@@ -77,15 +78,17 @@ namespace WelvoTra
                 for (int i = StInd; i <= SpInd; i++)
                 {
                     QIMsg iMsg = null;
-                    iMsg = GetExpectedQIMessage(qIMsgs, msgType, msgDecodedEnum, out qIMsgElement, i, SpInd, false, msgCategory);
+                    QIMsgElement msgEle = null;
+                    iMsg = GetExpectedQIMessage(qIMsgs, msgType, msgDecodedEnum, out msgEle, i, SpInd, false, msgCategory);
 
                     if (iMsg != null)
                     {
                         i = iMsg.iMsgInd;
-                        // qIMsgElement is non-null here, because the inner lookup only returns a
+                        // msgEle is non-null here, because the inner lookup only returns a
                         // message after finding the element.
-                        if (qIMsgElement.DecodedVal == ExpectedValue)
+                        if (msgEle.DecodedVal == ExpectedValue)
                         {
+                            qIMsgElement = msgEle;
                             qim = iMsg;
                             if (isLast)
                                 continue;
@@ -576,7 +579,7 @@ namespace WelvoTra
             double timestamp = msg.dStopTime;
             double hv = response.dStopTime;
             double actual = hv - timestamp;
-            if (actual == 0.020)
+            if (Math.Round(actual, 3) == 0.020)
                 testobj.UpdateTestResult(TestResult.PASS);
             else
                 testobj.UpdateTestResult(TestResult.FAIL);
@@ -789,6 +792,7 @@ namespace WelvoTra
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc(string.Format("PTx initiated {0} response for {1} packet", res1.msgType, CE_Msg[i].msgType),-1);
+                        MPPACK = false;
                         break;
                     }
                 }
@@ -796,11 +800,12 @@ namespace WelvoTra
                 {
                     testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testobj.UpdateTestDesc(string.Format("PTx failed to initiated MPP ACK response for {0} packet", CE_Msg[i].msgType), -1);
+                    MPPACK = false;
                     break;
                 }
             }
-            // PASS is written whenever at least one MPP_ACK was seen, after any FAIL or
-            // INCONCLUSIVE recorded in the loop.
+            // PASS is written only when every CE packet was answered with an MPP_ACK and no
+            // FAIL or INCONCLUSIVE was recorded in the loop.
             if (MPPACK)
             {
                 testobj.UpdateTestResult(TestResult.PASS);
