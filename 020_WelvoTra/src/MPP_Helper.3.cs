@@ -601,7 +601,7 @@ namespace WelvoTra
                                 if (numberList.ParamValue > 3)
                                     break;
                             }
-                            else if (ii == 4)
+                            if (ii == I + 4)
                             {
                                 XCE2msg = XCEmsgList[ii];
                                 break;
