@@ -15,8 +15,7 @@ namespace WelvoTra
         /// transfer, re-ping at 360kHz, 360kHz ID and configuration, and 360kHz negotiation. A
         /// missing phase returns false at once and leaves the later report fields unset. A missing
         /// packet or measurement inside a phase only marks the result Check, adds a description and
-        /// goes on. Any exception is swallowed by the empty catch and the method still returns
-        /// true, so a true result does not mean every field was filled.
+        /// goes on. Any exception marks the result Check and the method returns false.
         /// </summary>
         public bool ValidateMPP_Default_Sequence_DataFields(QITestResult testobj, QIvalidationhelper QIPktData)
         {
@@ -116,7 +115,7 @@ namespace WelvoTra
                 if (qIPhase_CFG_128k != null)
                 {
                     // Last() throws if the configuration phase has no messages. That exception is
-                    // caught by the outer catch and the method returns true with the remaining
+                    // caught by the outer catch and the method returns false with the remaining
                     // fields unset. The SystemState search starts after the last configuration
                     // message, so it reads the state reached once configuration has ended.
                     AssersionMsg mX_cfg128k = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.SystemState && !(x.MsgDesc.Contains("Depth")) && x.iMsgInd > qIPhase_CFG_128k.qIMsgs.Last().iMsgInd);
@@ -826,10 +825,12 @@ namespace WelvoTra
             }
             catch (System.Exception)
             {
-
+                testobj.UpdateTestResult(TestResult.Check);
+                testobj.UpdateTestDesc("Validation stopped on an unexpected error, Verify setup and Rerun.", -1);
+                return false;
             }
-            // This is reached both on normal completion and after any caught exception. Only the
-            // explicit early returns give false.
+            // This is reached only on normal completion. The explicit early returns and any
+            // caught exception give false.
             return true;
         }
     }
