@@ -30,11 +30,13 @@ namespace WelvoTra
                 var reqdata = datalist.Substring(datalist.IndexOf('('));
                 if (reqdata != null)
                 {
-                    // A group longer than 6 characters with fewer than two commas makes words[2]
-                    // throw IndexOutOfRangeException.
+                    // A group longer than 6 characters with fewer than two commas, or with no
+                    // closing bracket after the second comma, gives null.
                     if (reqdata.Length > 6)
                     {
                         string[] words = reqdata.Split(',');
+                        if (words.Length < 3 || words[2].IndexOf(')') < 0)
+                            return null;
                         words[2] = words[2].Remove(words[2].IndexOf(')'));
                         return words;
                     }
