@@ -421,8 +421,8 @@ namespace WelvoTra
             int matchingCount = 0;
             // Walks the phases looking for an unbroken run of Ping, Modulation,
             // ApplicationLayerForwardCommunication and PowerTransmission, and returns the index of
-            // the Ping that starts the run, or -1. Any phase out of sequence resets both the count
-            // and the index, so a later Ping can start a new run.
+            // the Ping that starts the run, or -1. A Ping out of sequence starts a new run at once;
+            // any other phase out of sequence resets both the count and the index.
             for (int i = 0; i < qIphases?.Count; i++)
             {
                 if (qIphases[i].PhaseType == Phase_Type.Ping_Phase)
@@ -473,6 +473,10 @@ namespace WelvoTra
                     }
                     if (matchingCount == phaseVerifyFormat.Count)
                         break;
+                }
+                else if (qIphases[i].PhaseType == Phase_Type.Ping_Phase)
+                {
+                    matchingCount = 1;
                 }
                 else
                 {
