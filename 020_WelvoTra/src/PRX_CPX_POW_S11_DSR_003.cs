@@ -83,7 +83,7 @@ namespace WelvoTra
 						// There is a possibility that the TPT doesn't log 40 DSR in the same section before UUT falls silently
 						// so taking that as 40 from all the msgs present from this
 						var dsrs = QiPktData.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.Data && x.msgType == MsgType.Data_Stream_Response 
-																	&& x.dStopTime <= (ShutDown == null ?  QiPktData.allmgs.Last().iMsgInd :ShutDown.iMsgInd)) ?? new List<QIMsg>();
+																	&& x.dStopTime <= (ShutDown == null ?  QiPktData.allmgs.Last().dStopTime :ShutDown.dStartTime)) ?? new List<QIMsg>();
 						
 						if (dsrs.Count > 0)
 						{
