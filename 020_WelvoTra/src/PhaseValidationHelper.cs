@@ -439,8 +439,8 @@ namespace WelvoTra
         /// <summary>
         /// Searches the capture for each expected packet of one phase, in list order, starting from
         /// StInd. Each matched packet gets packetFnd set, and StInd moves forward to the furthest
-        /// matched index so the next phase starts there. Returns true if at least one expected
-        /// packet matched, not only when all matched. Missing packets are reported through
+        /// matched index so the next phase starts there. Returns true only when every expected
+        /// packet matched. Missing packets are reported through
         /// UpdateTestRes, which marks the test failed.
         /// </summary>
         private bool ValidatePhasePktList(List<QIMsg> QiMsgPktLst, CompletePhaseInfo compPhasePktLst, QiDataResultsModel.QITestResult testRes, ref int StInd)
@@ -542,6 +542,7 @@ namespace WelvoTra
 
                 if (askPktsNotFnd.Count > 0 || fskPktsNotFnd.Count > 0)
                 {
+                    retValue = false;
                     UpdateTestRes(compPhasePktLst, testRes, askPktsNotFnd, fskPktsNotFnd);
                 }
             }
@@ -641,6 +642,7 @@ namespace WelvoTra
 
                     if (askPktsNotFnd.Count > 0 || fskPktsNotFnd.Count > 0)
                     {
+                        retValue = false;
                         UpdateTestRes(compPhasePktLst, testRes, askPktsNotFnd, fskPktsNotFnd);
                     }
                 }
