@@ -321,10 +321,10 @@ namespace WelvoTra
 						GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate = HostState.READY;
 						GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate = HostState.READY;
 					}
-					// This check is not chained to the .wfm check, so a path that is not .bin
-					// falls into the else branch below and is also loaded through the capture
-					// engine, .wfm paths included.
-					if (path.Contains(".bin"))
+					// This check is chained to the .wfm check, so only a path that is neither
+					// .wfm nor .bin falls into the else branch below and is loaded through the
+					// capture engine.
+					else if (path.Contains(".bin"))
 					{
 						// A .bin file outside TPT mode is accepted and reported as loaded without
 						// being read.
