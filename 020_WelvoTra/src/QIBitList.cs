@@ -45,7 +45,7 @@ namespace WelvoTra
             this.bitInfo.bitStartTime = bitStartTime;
 
             //For now bit matching is unknown then we assume bit time stamps are maching to sample indeses.
-            this.bitInfo.bitStopTime = bitStartTime + (stopIndex - startIndex * sampleinterval_s);
+            this.bitInfo.bitStopTime = bitStartTime + ((stopIndex - startIndex) * sampleinterval_s);
 
         }
         public override string ToString()
