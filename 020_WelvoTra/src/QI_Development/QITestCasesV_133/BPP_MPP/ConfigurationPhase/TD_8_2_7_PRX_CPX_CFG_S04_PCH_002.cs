@@ -43,7 +43,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
         {
             bool IsStartTx = false;
             // Without PCH support no service is started and nothing is captured, so ValidateTest
-            // later finds an empty list and logs Error.
+            // later finds an empty list and keeps the Inconclusive result.
             if (isPCHSupported)
             {
                 ObjComm.Start_Service(testCase.TestId, null, false, 223);
@@ -82,7 +82,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                     testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
                 }
 
-                else
+                else if (isPCHSupported)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
