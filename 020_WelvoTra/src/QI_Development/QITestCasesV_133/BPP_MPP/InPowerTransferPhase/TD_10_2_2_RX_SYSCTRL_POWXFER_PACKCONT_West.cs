@@ -230,6 +230,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
             catch (Exception exp)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.All, string.Format(@"{0} {1}", MethodBase.GetCurrentMethod().Name, exp));
+                testobj.UpdateTestDesc("Validation could not be completed, Verify the setup and rerun", -1);
+                testobj.UpdateTestResult(TestResult.FAIL);
             }
             return flag;
         }
