@@ -59,8 +59,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
             }
 
             // The status text is shown unless the run was force-stopped with no messages captured.
-            // An empty helper list would make the index throw here.
-            if (!CommonHelper.ForceStoptestCase || qIvalidationhelpers[0].qIMsgs.Count > 0)
+            // An empty helper list counts as no messages captured.
+            if (!CommonHelper.ForceStoptestCase || (qIvalidationhelpers.Count > 0 && qIvalidationhelpers[0].qIMsgs.Count > 0))
                 ObjComm.UpdateStatus("Processing the measurement data.\\nPlease wait for few minutes ...");
             ObjComm.Stop_Service(testCase.TestId);
             return retval;
@@ -1329,12 +1329,15 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                     _imd1 = Math.Abs(qISignalLane1.m_Signal.HighValue - qISignalLane1.m_Signal.LowValue);
                 }
                 // Min and Average on an empty list throw InvalidOperationException. If no rising
-                // or no falling edge was found, the method leaves here for the catch: the
-                // edge-based histogram fields stay at -1 and the subtest is not graded.
-                histogramDataCurrent0.OldEdgeMinValue = magHi.Min();
-                histogramDataCurrent0.OldEdgeMaxValue = magHi.Max();
-                histogramDataCurrent0.OldEdgeLowValue = magLo.Average();
-                histogramDataCurrent0.OldEdgeHighValue = magHi.Average();
+                // or no falling edge was found, the matching edge-based histogram fields stay at
+                // -1 and grading still runs.
+                if (magHi.Count > 0)
+                {
+                    histogramDataCurrent0.OldEdgeMinValue = magHi.Min();
+                    histogramDataCurrent0.OldEdgeMaxValue = magHi.Max();
+                }
+                if (magLo.Count > 0) histogramDataCurrent0.OldEdgeLowValue = magLo.Average();
+                if (magHi.Count > 0) histogramDataCurrent0.OldEdgeHighValue = magHi.Average();
 
                 GenerateCSVFile("CurrImd116AvgMagHi", packeName, magHi);
                 GenerateCSVFile("CurrImd116AvgMagLo", packeName, magLo);
@@ -1443,10 +1446,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                     it4 = qISignalLane2.m_Signal.LowValue;
                     _imd2 = Math.Abs(qISignalLane2.m_Signal.HighValue - qISignalLane2.m_Signal.LowValue);
                 }
-                histogramDataCurrent1.OldEdgeMinValue = magHi.Min();
-                histogramDataCurrent1.OldEdgeMaxValue = magHi.Max();
-                histogramDataCurrent1.OldEdgeLowValue = magLo.Average();
-                histogramDataCurrent1.OldEdgeHighValue = magHi.Average();
+                if (magHi.Count > 0)
+                {
+                    histogramDataCurrent1.OldEdgeMinValue = magHi.Min();
+                    histogramDataCurrent1.OldEdgeMaxValue = magHi.Max();
+                }
+                if (magLo.Count > 0) histogramDataCurrent1.OldEdgeLowValue = magLo.Average();
+                if (magHi.Count > 0) histogramDataCurrent1.OldEdgeHighValue = magHi.Average();
 
                 GenerateCSVFile("CurrImd216AvgMagHi", packeName, magHi);
                 GenerateCSVFile("CurrImd216AvgMagLo", packeName, magLo);
