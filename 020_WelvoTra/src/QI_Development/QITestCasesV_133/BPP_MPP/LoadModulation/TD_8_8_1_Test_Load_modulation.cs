@@ -111,8 +111,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
 
             // If the test is unselected and not force-stopped, the list is empty but the left
             // operand is already true, so index 0 is never read; when force-stopped with an empty
-            // list, qIvalidationhelpers[0] throws.
-            if (!CommonHelper.ForceStoptestCase || qIvalidationhelpers[0].qIMsgs.Count > 0)
+            // list, the count check skips reading qIvalidationhelpers[0].
+            if (!CommonHelper.ForceStoptestCase || (qIvalidationhelpers.Count > 0 && qIvalidationhelpers[0].qIMsgs.Count > 0))
                 ObjComm.UpdateStatus("Processing the measurement data.\\nPlease wait for few minutes ...");
             ObjComm.Stop_Service(testCase.TestId, null, false);
 
