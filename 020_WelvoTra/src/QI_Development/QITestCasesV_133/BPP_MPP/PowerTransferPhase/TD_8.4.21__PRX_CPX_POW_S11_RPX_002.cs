@@ -94,15 +94,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         foreach (QIMsg item in RPPkt)
                         {
                             var reservedbit = item.iMsgElements.GetMsgElement(MsgDecodedEnum.ReservedBitField);
-                            // Any value other than 0 or 1 leaves the result unchanged and the loop
-                            // goes on.
+                            // Any non-zero value sets FAIL and stops the loop.
                             if (reservedbit.DecodedVal == 0)
                             {
-                                // PASS is set once for each zero packet. If a packet with value 1
-                                // comes later, it overwrites that PASS and stops the loop.
+                                // PASS is set once for each zero packet. If a packet with a non-zero
+                                // value comes later, it overwrites that PASS and stops the loop.
                                 itest2.UpdateTestResult(TestResult.PASS);
                             }
-                            else if (reservedbit.DecodedVal == 1)
+                            else
                             {
                                 itest2.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest2, item.GlobalPktIndex, item.dStartTime, item.dStopTime, "ReservedBit fields in the logged data packets are are set to ONE");
@@ -113,8 +112,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
 
                             }
                         }
-                        // If no reserved field decoded to 0 or 1, itest2 stays in its initial
-                        // state and is never added.
+                        // itest2 is added here only when every reserved field decoded to 0.
                         if (itest2.TestResult == TestResult.PASS)
                         {
                             itest2.UpdateTestDesc(string.Format("ReservedBit fields in the logged RP data packets are set to ZERO "));
