@@ -119,7 +119,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     var packIndexLastRP = packetindexes2.FindLastIndex(x => x.msgType == MsgType.PTC || (int)x.msgType == (0xFC31) || x.msgType == MsgType.RenegotiationRequest);
                     if (packIndexLastRP != -1)
                     {
-                        packetindexes2.RemoveAll(x => x.iMsgInd >= packetIndexReNego && x.iMsgInd <= packIndexLastRP);
+                        var reNegoMsgInd = packetindexes2[packetIndexReNego].iMsgInd;
+                        var lastRPMsgInd = packetindexes2[packIndexLastRP].iMsgInd;
+                        packetindexes2.RemoveAll(x => x.iMsgInd >= reNegoMsgInd && x.iMsgInd <= lastRPMsgInd);
                     }
                 }
                 // The allowed set adds the PTC, 0xFC31, RenegotiationRequest and null packet types
@@ -150,9 +152,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 else
                 {
                     // The 500-packet check uses the unfiltered count. A capture with enough
-                    // packets overall passes once no wrong types are found, even if few of them
-                    // came after calibration.
-                    if (packetindexes.Count >= 500)
+                    // packets overall passes once no wrong types are found, provided at least one
+                    // of them came after calibration.
+                    if (packetindexes.Count >= 500 && packetindexes2.Count > 0)
                     {
                         TD_8_4_17_Test1.UpdateTestResult(TestResult.PASS);
                         ObjComm.objhelper.UpdateTestResultswithMapping(TD_8_4_17_Test1, packetindexes.First().GlobalPktIndex, packetindexes.First().dStartTime, packetindexes.Last().dStopTime, "The tests passes as the logged data packets are in the set { ADC, ADT, CE, CHS, DSR, EPT, PROP, RP }");
