@@ -153,17 +153,16 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                 // missing element throws here, and the catch leaves Itest2
                                 // unadded.
                                 QIMsgElement element = qmsg.iMsgElements.GetMsgElement(MsgDecodedEnum.MsgReservedBitFld);
-                                // A value other than 0 or 1 changes neither branch, so Itest2
-                                // keeps its previous result.
+                                // Any nonzero value is reported as a failure.
                                 if (element.DecodedVal == 0)
                                 {
                                     Itest2.UpdateTestResult(TestResult.PASS);
                                 }
-                                if (element.DecodedVal == 1)
+                                if (element.DecodedVal != 0)
                                 {
                                     Itest2.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(Itest2, qmsg.GlobalPktIndex
-                                   , qmsg.dStartTime, qmsg.dStopTime, "ReservedBit fields in the logged data packets are are set to ONE");
+                                   , qmsg.dStartTime, qmsg.dStopTime, "ReservedBit fields in the logged data packets are not set to ZERO");
                                     testobj.AddTest(Itest2);
                                     // Stops at the first packet with a set reserved bit so that
                                     // Itest2 is added only once.
