@@ -86,13 +86,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             try
             {
                 // The list is empty when authentication is unsupported or the test was not
-                // selected. This is then reported as INSUFFICIENT.
+                // selected. Only the latter is reported as INSUFFICIENT.
                 if (qIvalidationhelpers.Count > 0)
                 {
                     ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
                     testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
                 }
-                else
+                else if (isAuthSup)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.INSUFFICIENT);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
