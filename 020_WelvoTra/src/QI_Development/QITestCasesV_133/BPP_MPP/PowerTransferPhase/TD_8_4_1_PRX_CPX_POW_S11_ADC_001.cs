@@ -140,8 +140,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         subtest1.UpdateTestResult(TestResult.FAIL);
 
                     // On Fail, the mapping and the count cover every data packet that was logged.
-                    ObjComm.objhelper.UpdateTestResultswithMapping(subtest1, dataPackets.First().GlobalPktIndex, dataPackets.First().dStartTime,
-                    dataPackets.Last().dStopTime, string.Format("TPT logged {0} data packets", dataPackets.Count));
+                    if (dataPackets.Count > 0)
+                        ObjComm.objhelper.UpdateTestResultswithMapping(subtest1, dataPackets.First().GlobalPktIndex, dataPackets.First().dStartTime,
+                        dataPackets.Last().dStopTime, string.Format("TPT logged {0} data packets", dataPackets.Count));
                     testobj.AddTest(subtest1);
 
                     #region subtest2
