@@ -47,6 +47,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
         }
         QI_TesterCommCfg m_ObjComm = null;
 
+        int m_fskResponseCount = 0;
+
         List<QIvalidationhelper> _qivalidation = null;
         public List<QIvalidationhelper> qIvalidationhelpers
         {
@@ -145,9 +147,10 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     //When a PRx doesn't respond any, but only logged the Control Error packet, we take first attach & detach as Max messages, which contains only the Control Error packets in it
                     #region Validate PRx does not respond to ADC, ADT and DSR
                     int responseCount = 0;
-                    // responseCount is passed by value, so it stays zero here and this subtest can
-                    // only reach the Passed branch.
+                    // responseCount is passed by value, so the counted total is read back from
+                    // m_fskResponseCount after the call.
                     ValidateFSKResponse(msgs, responseCount);
+                    responseCount = m_fskResponseCount;
                     string finalMesg = "";
                     if (responseCount > 0)
                     {
@@ -180,9 +183,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         test1_subtest2.UpdateTestDesc("TPT logged more than 100 CE data packets in Power Transfer phase");
                     }
 
-                    // First() throws when no CE packet is present, and the catch below then drops
-                    // this subtest and the interval subtest with it.
-                    ObjComm.objhelper.UpdateTestResultswithMapping(test1_subtest2, controlErrorMsgs.First().GlobalPktIndex, controlErrorMsgs.First().dStartTime, controlErrorMsgs.Last().dStopTime, "");
+                    // Mapping needs at least one CE packet; without one the subtest is added unmapped.
+                    if (controlErrorMsgs.Count > 0)
+                        ObjComm.objhelper.UpdateTestResultswithMapping(test1_subtest2, controlErrorMsgs.First().GlobalPktIndex, controlErrorMsgs.First().dStartTime, controlErrorMsgs.Last().dStopTime, "");
                     testobj.AddTest(test1_subtest2, true);
                     #endregion
 
@@ -222,6 +225,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     }
                 }
             }
+            m_fskResponseCount = responseCount;
         }
 
         public StatusMessage AddStatusMsgs()
