@@ -172,8 +172,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         description = $"TPT logged {CEPackets.Count} CE data packets";
                     }
 
-                    ObjComm.objhelper.UpdateTestResultswithMapping(subtest3, logPackets.First().GlobalPktIndex, logPackets.First().dStartTime,
-                    logPackets.Last().dStopTime, description);
+                    if (logPackets.Count > 0)
+                        ObjComm.objhelper.UpdateTestResultswithMapping(subtest3, logPackets.First().GlobalPktIndex, logPackets.First().dStartTime,
+                        logPackets.Last().dStopTime, description);
+                    else
+                        subtest3.UpdateTestDesc(description);
 
                     testobj.AddTest(subtest3);
 
