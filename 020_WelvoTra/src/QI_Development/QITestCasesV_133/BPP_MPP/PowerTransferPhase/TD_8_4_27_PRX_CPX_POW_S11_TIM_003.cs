@@ -183,9 +183,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         finalMesg = string.Format("TPT logged more than {0} CE data packets", minCEPacketsLoggedinHistory_min);
                     }
 
-                    // First() throws when no CE packet exists, so the count and timing subtests
-                    // are not added.
-                    ObjComm.objhelper.UpdateTestResultswithMapping(test1_subtest4, controlErrorMsgs.First().GlobalPktIndex, controlErrorMsgs.First().dStartTime, controlErrorMsgs.Last().dStopTime, finalMesg);
+                    // With no CE packet logged there is nothing to map, so only the description is set.
+                    if (controlErrorMsgs.Count > 0)
+                        ObjComm.objhelper.UpdateTestResultswithMapping(test1_subtest4, controlErrorMsgs.First().GlobalPktIndex, controlErrorMsgs.First().dStartTime, controlErrorMsgs.Last().dStopTime, finalMesg);
+                    else
+                        test1_subtest4.UpdateTestDesc(finalMesg);
                     testobj.AddTest(test1_subtest4, true);
                     #endregion minimum CE data packets count
 
@@ -222,6 +224,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, string.Format("{0} {1}", MethodInfo.GetCurrentMethod().Name, ex));
+                test1_subtest1.UpdateTestResult(TestResult.INCOMPLETE);
+                test1_subtest1.UpdateTestDesc("Could not validate complete messages, Verify the setup and rerun");
+                testobj.AddTest(test1_subtest1, true);
             }
             return retVal;
         }
