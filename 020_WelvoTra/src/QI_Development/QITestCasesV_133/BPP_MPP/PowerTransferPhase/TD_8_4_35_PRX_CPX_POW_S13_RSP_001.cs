@@ -216,22 +216,36 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     {
                         var Msgs = respMsgs.FindAll(x => x.msgType == MsgType.RP0).ToList();
 
-                        // One ATN reply to any RP0 sets PASS; the loop does not verify that the
-                        // ATN fell on every second RP0.
+                        // PASS only if ATN replies fall on alternate RP0 packets and the
+                        // other answered RP0 packets are not replied to with ATN.
+                        int atnPhase = -1;
+                        bool everySecond = true;
+                        var nonAtnParity = new bool[2];
                         for (int k = 0; k < Msgs.Count; k++)
                         {
                             var bit = Msgs[k];
                             var resp = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, bit as QIMsg);
                             if (resp != null)
                             {
-                                if (resp.msgType == MsgType.ATN)
+                                bool isAtn = resp.msgType == MsgType.ATN;
+                                if (isAtn && ajustMsg == null)
                                 {
-                                    if (ajustMsg == null)
-                                        ajustMsg = resp;
-                                    tr5.UpdateTestResult(TestResult.PASS);
+                                    ajustMsg = resp;
+                                    atnPhase = k % 2;
+                                    if (nonAtnParity[atnPhase])
+                                        everySecond = false;
                                 }
+                                if (atnPhase >= 0)
+                                {
+                                    if (isAtn != (k % 2 == atnPhase))
+                                        everySecond = false;
+                                }
+                                else
+                                    nonAtnParity[k % 2] = true;
                             }
                         }
+                        if (ajustMsg != null && everySecond)
+                            tr5.UpdateTestResult(TestResult.PASS);
                     }
                     if (tr5.TestResult == TestResult.PASS)
                     {
