@@ -161,9 +161,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                             testobj.AddTest(tr3);
                         }
 
-                        // The follow-up packet check runs only when the power level was not
-                        // confirmed, so a passing tr3 means tr4 is never added.
-                        if (!PowerLevelChecked)
+                        // The follow-up packet check runs whatever the power level result is.
+                        if (renegSequence.Count > 0)
                         {
                             foreach (var PktList in renegSequence)
                             {
@@ -182,9 +181,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                             bool CheckMaxPackets = CheckRequiredPackets(nextmsg);
                                             if (CheckMaxPackets)
                                             {
-                                                // Each renegotiation overwrites tr4, so the result
-                                                // reflects the last sequence that had a judged
-                                                // follow-up, not all of them.
+                                                // tr4 passes only while no earlier renegotiation
+                                                // had a disallowed follow-up.
                                                 tr4.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
