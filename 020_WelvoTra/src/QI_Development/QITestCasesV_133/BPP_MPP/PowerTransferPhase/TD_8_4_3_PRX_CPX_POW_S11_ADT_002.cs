@@ -267,10 +267,10 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         }
                         else
                         {
-                            // When no ATN response was found, no pair exists and the ATN sub-test
-                            // is recorded as PASS, while the identical-pair sub-test is never
+                            // When no pair exists, the ATN sub-test is recorded as PASS only if an
+                            // ATN response was found, while the identical-pair sub-test is never
                             // added.
-                            QI_8_4_3_a.UpdateTestResult(TestResult.PASS);
+                            QI_8_4_3_a.UpdateTestResult(atn != null ? TestResult.PASS : TestResult.NotCaptured);
                             QI_8_4_3_a.UpdateTestDesc("TPT has not logged a pair of ADT data packets");
                             testobj.AddTest(QI_8_4_3_a, true);
                         }
