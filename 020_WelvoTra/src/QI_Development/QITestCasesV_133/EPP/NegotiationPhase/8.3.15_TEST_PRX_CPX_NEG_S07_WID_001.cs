@@ -239,8 +239,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 ObjComm.objhelper.UpdateTestResultswithMapping(step3Result, sortedWIDpackets.First().GlobalPktIndex, sortedWIDpackets.First().dStartTime, sortedWIDpackets.Last().dStopTime);
                                 
                                 // The first non-ACK response stops the loop and leaves step 3
-                                // failed. A missing response marks a failure, but the loop carries
-                                // on, so a later ACK can set the result back to Pass.
+                                // failed. A missing response also fails step 3; the loop carries on,
+                                // but FAIL is sticky, so a later ACK cannot set it back to Pass.
                                 foreach (var WIDpacket in sortedWIDpackets)
                                 {
                                     QIMsg WIDpktResponse = ObjComm.objhelper.GetQImessageResponse(sequence, WIDpacket);
