@@ -172,7 +172,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
         private void Neg_8_3_1(QITestResult testobj, QIvalidationhelper QiPktData, string FODField, MsgType ExpectedResponse, int FODValue)
         {
             List<MsgType> SetOfPackets = new List<MsgType>() { MsgType.ChargeCtrlErr, MsgType.ChargeCtrlErrExt,
-            MsgType.ChargeCtrlMode, MsgType.Rp8_Strength};
+            MsgType.ChargeCtrlMode, MsgType.Rp8_Strength, MsgType.FOD_Status};
             QITestResult ss1 = new QITestResult(string.Format("TD_8_3_1 : Verify " + FODField + " data packet"), 1);
             QITestResult ss2 = new QITestResult(string.Format("TD_8_3_1 : Respond with {0} for all {1} data packets", ExpectedResponse, FODField), 2);
             QITestResult ss3 = new QITestResult("TD_8_3_1 : Log data packets upto second RP8 data packet", 3);
@@ -245,7 +245,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                     foreach (var item in setOfmgs)
                                     {
                                         // PROP packets are accepted through allPropMsgTypes
-                                        // besides the CE, CHS, EPT and RP8 types. The first packet
+                                        // besides the CE, CHS, EPT, FOD and RP8 types. The first packet
                                         // outside that set sets FAIL and stops the loop.
                                         if (SetOfPackets.Contains(item.msgType)|| CommonHelper.allPropMsgTypes.Contains(item.msgType))
                                         {
@@ -277,9 +277,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                     {
                                         foreach(var item in FODfields)
                                         {
-                                            // Takes the first packet in the window that starts
+                                            // Takes the last packet in the window that starts
                                             // before this FOD packet.
-                                            nextPkt = setOfmgs.FindAll(x => x.dStartTime < item.dStartTime && item.dStartTime < _2ndRPOrLastMsg.dStartTime).FirstOrDefault();
+                                            nextPkt = setOfmgs.FindAll(x => x.dStartTime < item.dStartTime && item.dStartTime < _2ndRPOrLastMsg.dStartTime).LastOrDefault();
                                             if (nextPkt != null)
                                             {
                                                 if(nextPkt.msgType != MsgType.FOD_Status)
