@@ -131,6 +131,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         // Option flag value 0 picks out the SRQ/en requests from the other SRQ
                         // packets.
                         List<QIMsg> enPkt = srqmsg.FindAll(x=>x.iMsgElements.GetMsgElement(MsgDecodedEnum.Option_Flags_25).DecodedVal == 0);
+                        if (enPkt.Count == 0)
+                        {
+                            testobj.UpdateTestResult(TestResult.Error);
+                            testobj.UpdateTestDesc("TPT failed to log SRQ/en data packet", -1);
+                        }
                         QIMsg atnedSrq = null;
                         // When each request passes, atnedSrq ends up as the last accepted request.
                         // Later packets are counted from it. The first failure stops the loop and
