@@ -110,10 +110,10 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         if (RPS.Count > 0)
                         {
                             // Position of the first RP within the data-packet list, counted from
-                            // zero. An RP at index 64 is the 65th data packet and fails; index 64
-                            // or below... index 0 through 64 passes.
+                            // zero. An RP at index 64 is the 65th data packet and fails; index 0
+                            // through 63 passes.
                             int firstRPindex = _rprLst.FindIndex(0, x => x.iMsgInd == RPS[0].iMsgInd);
-                            if (firstRPindex > 64)
+                            if (firstRPindex >= 64)
                             {
                                 dataPktCnt_Log.UpdateTestResult(TestResult.FAIL);
                                 dataPktCnt_Log.UpdateTestDesc("TPT failed to log RP data packet within the first 64 received data packets", -1);
