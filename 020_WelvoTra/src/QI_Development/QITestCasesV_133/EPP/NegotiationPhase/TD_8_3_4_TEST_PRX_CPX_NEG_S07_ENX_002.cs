@@ -155,8 +155,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     var srq_gp = Negphase.qIMsgs.Find(x => x.msgType == MsgType.SendRequestData && x.iMsgElements.GetMsgElement(MsgDecodedEnum.data_packet_ID).DecodedVal == (int)QITestScriptCommandTPT.Renegotiation_Request_Negotiable_Load_Power);
                     if (srq_gp != null)
                     {
-                        // A Requested Load Power of 5 W or less, a missing reply or a non-NAK
-                        // reply adds no itest4 entry, so no pass or fail is recorded.
+                        // A Requested Load Power of 5 W or less adds no itest4 entry, so no pass
+                        // or fail is recorded.
                         if (srq_gp.iMsgElements.GetMsgElement(MsgDecodedEnum.Negotiable_Load_Power).DecodedVal > (int)Negotiable_Load_Power.Negotiable_Load_Power_5W)
                         {
                             var srq_gpAckRcvdMsg = ObjComm.objhelper.GetQImessageResponse(Negphase.qIMsgs, srq_gp, MsgDecodedEnum.MsgAckRcvdTime);
@@ -169,6 +169,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 itest4.UpdateTestDesc("PRx responded NAK for SRQ/gp");
                                 testobj.AddTest(itest4, true);
                             }
+                            else
+                            {
+                                itest4.UpdateTestResult(TestResult.FAIL);
+                                ObjComm.objhelper.UpdateTestResultswithMapping(itest4, srq_gp);
+                                itest4.UpdateTestDesc("PRx didn't respond NAK for SRQ/gp");
+                                testobj.AddTest(itest4, true);
+                            }
                         }
                     }
                     //TPT SHALL send SRQ/rep only for Guaranteed Ping Delay value other than 12.6 seconds
@@ -178,13 +185,20 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         if (srq_rep.iMsgElements.GetMsgElement(MsgDecodedEnum.GuaranteedPingDelayParam).DecodedVal != (int)GuaranteedPingDelayValue.GuaranteedPingDelayValue_12_6sec)
                         {
                             var srq_repAckRcvdMsg = ObjComm.objhelper.GetQImessageResponse(Negphase.qIMsgs, srq_rep, MsgDecodedEnum.MsgAckRcvdTime);
-                            // As with SRQ/gp, itest5 is added only when a NAK reply is found;
-                            // otherwise it is omitted.
+                            // As with SRQ/gp, itest5 passes when a NAK reply is found and fails
+                            // otherwise.
                             if (srq_repAckRcvdMsg != null && srq_repAckRcvdMsg.msgType == MsgType.ReceiveSpecificAcknowledgement)
                             {
                                 itest5.UpdateTestResult(TestResult.PASS);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest5, srq_rep);
                                 itest5.UpdateTestDesc("PRx responded NAK for SRQ/rep");
+                                testobj.AddTest(itest5, true);
+                            }
+                            else
+                            {
+                                itest5.UpdateTestResult(TestResult.FAIL);
+                                ObjComm.objhelper.UpdateTestResultswithMapping(itest5, srq_rep);
+                                itest5.UpdateTestDesc("PRx didn't respond NAK for SRQ/rep");
                                 testobj.AddTest(itest5, true);
                             }
                         }
