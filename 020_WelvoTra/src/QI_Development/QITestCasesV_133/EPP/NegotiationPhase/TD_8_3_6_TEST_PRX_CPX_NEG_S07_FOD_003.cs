@@ -119,10 +119,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             else if (FODtypeElement.DecodedVal== 1)
                                 rf_FODpkt = qi;
                             
+                            if (wrng_qiFod != null)
+                                continue;
                             var ele = ObjComm.objhelper.GetQIdecodedElement(qi.iMsgElements,  MsgDecodedEnum.FODReserved);
-                            // A pass here can be overwritten by a later packet, but the loop stops
-                            // at the first packet with non-zero reserved bits, so that failure
-                            // stands.
+                            // A pass here can be overwritten by a later packet, but reserved bits
+                            // are not checked after the first packet with non-zero reserved bits,
+                            // so that failure stands.
                             if (ele.DecodedVal == 0)
                                 qi_test1_1.UpdateTestResult(TestResult.PASS);
                             else
@@ -130,15 +132,15 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 wrng_qiFod = qi;
                                 qi_test1_1.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(qi_test1_1, wrng_qiFod, $"Reserved bits set to {ele.DecodedVal} in FOD packet at {StaticHelpers.FormatTime(wrng_qiFod.dStartTime)}");
-                                // Packets after the first failure are never examined, so a qf or
-                                // rf packet that comes after it is reported as not logged.
-                                break;                                
+                                // Packets after the first failure are only examined for their
+                                // FOD type, so a later qf or rf packet is still recorded.
+                                continue;                                
                             }
                             
                         }
                         
-                        // This runs after the loop, so a missing type replaces Passed or Failed
-                        // with Test_Error.
+                        // This runs after the loop. A missing type adds its not-logged line;
+                        // Passed or Failed is kept, not replaced with Error.
                         VerifyFODqf(qi_test1_1, qf_FODpkt, rf_FODpkt);
                         if (qi_test1_1.TestResult == TestResult.PASS)
                             qi_test1_1.UpdateTestDesc($"Reserved bits in all logged FOD data packet are set to zero");
