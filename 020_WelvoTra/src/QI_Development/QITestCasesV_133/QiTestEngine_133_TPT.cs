@@ -140,11 +140,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133
                                         {
                                             if (CommonHelper.PopUpRequired[testObjFirstSelTC.TestResultObject.TestCoilType])
                                             {
-                                                // This is set to the same text that positionUpdate
-                                                // uses for the default position, so the
-                                                // centre-placement prompt is not shown again right
-                                                // after the coil is connected.
-                                                positionCheck = "Place PRx sample at Centre or Optimum coil position \nIf already placed click OK";
+                                                // When no position is remembered yet, this is set to
+                                                // the same text that positionUpdate uses for the
+                                                // default position, so the centre-placement prompt is
+                                                // not shown again right after the coil is connected.
+                                                if (positionCheck == "") positionCheck = "Place PRx sample at Centre or Optimum coil position \nIf already placed click OK";
                                             }
                                             else
                                             {
@@ -220,11 +220,10 @@ namespace WelvoTra.QI_Development.QITestCasesV_133
                                                     }
                                                     // Only the first "TCnnn" match is stripped from the
                                                     // folder name before the group suffix is added. If
-                                                    // there is no match, Value is an empty string, and
-                                                    // String.Replace throws on an empty old value, so
-                                                    // the outer catch ends the validation for this test.
+                                                    // there is no match, Value is an empty string and
+                                                    // the name is left unchanged before the suffix.
                                                     var TCid = Regex.Match(objTestCase.testCase.groupingFolderName, @"TC\d+").Value;
-                                                    objTestCase.testCase.groupingFolderName = objTestCase.testCase.groupingFolderName.Replace(TCid, "");
+                                                    if (TCid != "") objTestCase.testCase.groupingFolderName = objTestCase.testCase.groupingFolderName.Replace(TCid, "");
                                                     objTestCase.testCase.groupingFolderName += grpName;
                                                 }
                                                 else
