@@ -199,6 +199,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.InPowerTransferPhas
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} {ex}");
+                recvpwr.UpdateTestDesc("Unable to validate Estimated Transmitted/Received Power Level pairs");
+                recvpwr.TestResult = TestResult.Error;
+                testobj.AddTest(recvpwr, true);
             }
             return status;
         }
