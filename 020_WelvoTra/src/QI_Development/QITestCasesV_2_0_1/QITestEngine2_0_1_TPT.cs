@@ -122,10 +122,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1
                                         {
                                             if (CommonHelper.PopUpRequired[testObjFirstSelTC.TestResultObject.TestCoilType])
                                             {
-                                                // Presetting positionCheck to the centre message
-                                                // stops positionUpdate from repeating that prompt
-                                                // when the coil is already in place.
-                                                positionCheck = "Place PRx sample at Centre or Optimum coil position \nIf already placed click OK";
+                                                // When no prompt has been shown yet, presetting
+                                                // positionCheck to the centre message stops
+                                                // positionUpdate from repeating that prompt when
+                                                // the coil is already in place.
+                                                if (positionCheck == "")
+                                                    positionCheck = "Place PRx sample at Centre or Optimum coil position \nIf already placed click OK";
                                             }
                                             else
                                             {
@@ -183,7 +185,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1
                                                     // folder name so that all conditions of a group
                                                     // share one folder.
                                                     string toBeDeltetedstr = Regex.Match(testCase.testCase.groupingFolderName, @"TC\d+").Value;
-                                                    testCase.testCase.groupingFolderName = testCase.testCase.groupingFolderName.Replace(toBeDeltetedstr, "");
+                                                    if (!string.IsNullOrEmpty(toBeDeltetedstr))
+                                                        testCase.testCase.groupingFolderName = testCase.testCase.groupingFolderName.Replace(toBeDeltetedstr, "");
                                                     testCase.testCase.groupingFolderName += testGrpLbl;
                                                 }
                                                 else
