@@ -125,10 +125,10 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
                 if (packetValidationMessage != null)
                 {
                     ModuleHelperTPT.Map_TestResult_Index_Timing(_subtest, packetValidationMessage.GlobalPktIndex, packetValidationMessage.dStartTime, packetValidationMessage.dStopTime);
-                    // The byte is read at index B1 although the descriptions name B0. If no
+                    // The byte is read at index B0, as the descriptions name it. If no
                     // element has that index, Find returns null and the catch below swallows the
                     // exception, so the subtest is never added.
-                    int XIDMSB = packetValidationMessage.iMsgElements.Find(x => x.ByteIndex == ByteInd.B1).ParamValue;
+                    int XIDMSB = packetValidationMessage.iMsgElements.Find(x => x.ByteIndex == ByteInd.B0).ParamValue;
                     if (XIDMSB == 0xFE)
                     {
                         _subtest.UpdateTestResult(TestResult.PASS);
