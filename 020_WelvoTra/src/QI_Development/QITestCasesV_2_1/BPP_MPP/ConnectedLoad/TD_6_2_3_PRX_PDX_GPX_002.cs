@@ -41,6 +41,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConnectedLoad
             ModuleHelperTPT.testSpecificPhaseCheck.pTPhaseCheck = true;
             bool legacyProtocolDual;
             AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.Extended_protocol_supported, out legacyProtocolDual, ESDFComboBoxEntries.Yes);
+            isExtendedProtocolSupported = legacyProtocolDual;
         }
         public bool ExecuteTestcase()
         {
