@@ -373,6 +373,7 @@ namespace WelvoTra
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Payload, MethodBase.GetCurrentMethod().Name + ex);
+                status = false;
             }
 
             return status;
