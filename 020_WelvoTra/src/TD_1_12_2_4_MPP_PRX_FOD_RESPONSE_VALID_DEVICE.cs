@@ -261,6 +261,7 @@ namespace WelvoTra
                 try
                 {
                     int pktCount = 0;
+                    int pfoCount = 0;
                     // Packets are taken from qIMsgs between stInd and spInd, with 40 as the
                     // expected count. qIMsgs1 is filled through the out parameter.
                     ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(itest3, qiPktData.qIMsgs, out qIMsgs1,
@@ -273,15 +274,14 @@ namespace WelvoTra
 
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, qIMsg, "");
 
-                        // Element1 (PDET_LOSSES) is summed into prectValTotal, and element2
-                        // (PRECT) into pinRxTotal and the loss difference. The variable names do
-                        // not match the decoded element types.
+                        // Element1 (PDET_LOSSES) must be present, and element2 (PRECT) is
+                        // summed into prectValTotal, pinRxTotal and the loss difference.
                         QIMsgElement qIMsgElement1 = qIMsg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.PDET_LOSSES);
                         QIMsgElement qIMsgElement2 = qIMsg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.PRECT);
                         if (qIMsgElement1 != null && qIMsgElement2 != null)
                         {
                             pktCount++;
-                            prectValTotal += qIMsgElement1.DecodedVal;
+                            prectValTotal += qIMsgElement2.DecodedVal;
                             pinRxTotal += qIMsgElement2.DecodedVal;
                             int startInd = qIMsg.iMsgInd;
                             // The search window for the engineering assertion runs from this
@@ -301,6 +301,7 @@ namespace WelvoTra
                                 if (status)
                                 {
                                     pfoLossTotal += temp;
+                                    pfoCount++;
                                     // Per-packet PFO is the MPLA loss minus PRECT, in watts. For
                                     // example, 5.10 minus 5.00 gives 0.10 W, which is stored as
                                     // 100 mW.
@@ -336,15 +337,16 @@ namespace WelvoTra
                     if (pktCount > 0)
                     {
                         PrectValAvg = (prectValTotal / pktCount);
-                        PFOLossAvg = (prectLossValAvg / pktCount) * 1000;
+                        PFOLossAvg = pfoCount > 0 ? (prectLossValAvg / pfoCount) * 1000 : 0;
                         // pinRxTotal is reused here to hold the average.
                         pinRxTotal = pinRxTotal / pktCount;
-                        pinTxAvg = pfoLossTotal / pktCount;
+                        pinTxAvg = pfoCount > 0 ? pfoLossTotal / pfoCount : 0;
                     }
 
-                    // Set to PASS unconditionally after the loop, even if INC was recorded for
-                    // individual packets.
-                    itest3.UpdateTestResult(TestResult.PASS);
+                    // Set to PASS only when 40 packets were counted; otherwise the INC recorded
+                    // above stays.
+                    if (bPktFoundStatus)
+                        itest3.UpdateTestResult(TestResult.PASS);
                     itest3.UpdateTestDesc(string.Format("Measured average PRECT:{0}W", PrectValAvg) +
                         string.Format("\nAverage PinTx:{0}W \nAverage received power {1}W \nAverage PFO Loss:{2}mW",
                         pinTxAvg, pinRxTotal, PFOLossAvg), -1);
@@ -371,7 +373,7 @@ namespace WelvoTra
                     double pfoAvgMin;
                     double pfoAvgMax;
 
-                    // The limits depend on the average computed from PDET_LOSSES. Above 10 they
+                    // The limits depend on the average computed from PRECT. Above 10 they
                     // are ±285 mW per value and ±240 mW for the average, and otherwise ±200 and
                     // ±155.
                     if (prectVal > 10)
