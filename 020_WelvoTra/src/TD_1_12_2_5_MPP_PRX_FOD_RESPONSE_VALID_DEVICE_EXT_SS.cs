@@ -288,6 +288,7 @@ namespace WelvoTra
                 try
                 {
                     int pktCount = 0;
+                    int pfoCount = 0;
 
                     // Fewer than 10 packets is recorded as INC, but averaging still proceeds over
                     // whatever packets were found.
@@ -328,6 +329,7 @@ namespace WelvoTra
                                 if (status)
                                 {
                                     pfoLossTotal += temp;
+                                    pfoCount++;
                                     // Accumulates MPLA loss minus PRECT per packet in watts, and
                                     // the average is converted to mW afterwards.
                                     prectLossValAvg += temp - qIMsgElement.DecodedVal;
@@ -357,13 +359,14 @@ namespace WelvoTra
 
                     if (pktCount > 0)
                     {
-                        PFOLossAvg = (prectLossValAvg / pktCount) * 1000;
+                        PFOLossAvg = pfoCount > 0 ? (prectLossValAvg / pfoCount) * 1000 : 0;
                         pinRxTotal = pinRxTotal / pktCount;
-                        pinTxAvg = pfoLossTotal / pktCount;
+                        pinTxAvg = pfoCount > 0 ? pfoLossTotal / pfoCount : 0;
                     }
 
-                    // PASS is set unconditionally here, after any INC was recorded above.
-                    itest3.UpdateTestResult(TestResult.PASS);
+                    // PASS is set here only if no INC was recorded above.
+                    if (itest3.TestResult != TestResult.INCOMPLETE)
+                        itest3.UpdateTestResult(TestResult.PASS);
                     itest3.UpdateTestDesc(string.Format("Measured average PinTx:{0}W", pinTxAvg) +
                         string.Format(" \nAvg received power {0}W \nAvg PFO Loss:{1}mW",
                         pinRxTotal, PFOLossAvg), -1);
