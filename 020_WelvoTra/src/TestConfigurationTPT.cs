@@ -968,9 +968,9 @@ namespace WelvoTra
             // returns true.
             if (detectedResult.ESDFchangesAreOK && detectedResult.dialogUserOption == System.Windows.Forms.DialogResult.Yes)
             {
-                // Only the first entry of AllMoiTestList is trimmed. If the list is empty, First()
-                // throws, and no entry is removed for any other mode.
-                CommonHelper.AllMoiTestList.First().Value.RemoveAll(x => filteredRemovedTestNames.Contains(x.TestCaseEnum));
+                // Every entry of AllMoiTestList is trimmed. An empty list leaves nothing to trim.
+                foreach (var moiTests in CommonHelper.AllMoiTestList.Values)
+                    moiTests.RemoveAll(x => filteredRemovedTestNames.Contains(x.TestCaseEnum));
                 CommonHelper.resultsKeeper.RemoveAll(x => filteredRemovedTestNames.Contains(x.updatedTestCaseDetails.TestCaseEnum));
                 // The project's ESDF model is swapped for the edited one only while the report
                 // values are rebuilt. The finally block restores the backup even when the update
