@@ -79,9 +79,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                     pfoAverageRes.UpdateTestDesc("TPT failed to log power transfer phase");
                     return iStatus;
                 }
-                // CheckforCloakPkt returns true when cloak entry is not shown, so the cloak result
-                // replaces the PFO result in the finally block; the PFO check runs only when cloak
-                // entry was confirmed.
+                // CheckforCloakPkt returns true when cloak entry is not shown, and the PFO check
+                // runs; when cloak entry was confirmed, the cloak result replaces the PFO result in
+                // the finally block.
                 bool isExpected = CheckforCloakPkt(ptPhase, cloakState);
                 if (isExpected)
                 {
@@ -217,7 +217,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
             {
                 if (crunchTestCase)
                 {
-                    // Only the cloak result is posted when cloak entry was not confirmed;
+                    // Only the cloak result is posted when cloak entry was confirmed;
                     // otherwise the PFO result is posted.
                     localResTemp = new List<QITestResult>() { cloakState };
                 }
