@@ -330,6 +330,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
             if (lstPLAPkt != null && lstPLAPkt.Count > 1)
             {
                 bool verVal = true;
+                bool anyDecoded = false;
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, lstPLAPkt[0].GlobalPktIndex, lstPLAPkt.FirstOrDefault().dStartTime, lstPLAPkt.LastOrDefault().dStartTime);
                 for (int i = 0; i < lstPLAPkt.Count - 1; i++)
                 {
@@ -341,6 +342,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
 
                     if (pLAPkt11 != null && pLAPkt2 != null)
                     {
+                        anyDecoded = true;
                         var prectdiff = pLAPkt2.DecodedVal - pLAPkt11.DecodedVal;
 
                         // A rise of up to 0.1 between consecutive packets is tolerated. Any larger
@@ -358,19 +360,19 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                     }
                     else
                     {
-                        // An undecodable pair marks the step INCOMPLETE, but a PASS or FAIL set
-                        // after the loop replaces it. The result then rests only on the pairs that
-                        // could be decoded.
+                        // An undecodable pair marks the step INCOMPLETE, but when any pair could be
+                        // decoded, a PASS or FAIL set after the loop replaces it. The result then
+                        // rests only on the pairs that could be decoded.
                         itest3.UpdateTestResult(TestResult.INCOMPLETE);
                         itest3.UpdateTestDesc("[INC]:Couldn't decode Prect value", -1);
                     }
                 }
-                if (verVal)
+                if (verVal && anyDecoded)
                 {
                     itest3.UpdateTestResult(TestResult.PASS);
                     itest3.UpdateTestDesc("PRx responds to NAK by reducing its Prect until an ACK reply is received", -1);
                 }
-                else
+                else if (!verVal)
                 {
                     itest3.UpdateTestResult(TestResult.FAIL);
                     itest3.UpdateTestDesc("[FAIL]:PRx failed to reduce its Prect value", -1);
