@@ -498,9 +498,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                     itest2.UpdateTestDesc($"Ptx XID: {ptxXID.dStartTime}s");
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, ptxXID);
                     bool isptphasedone = Verify_pt_phase(QiPktData, true);
-                    // When power transfer does not resume, Verify_pt_phase has already set itest2
-                    // to INCOMPLETE. Any earlier FAIL from the timing or ID check is overwritten
-                    // by that call or by the PASS set here.
+                    // When power transfer does not resume, Verify_pt_phase sets itest2 to
+                    // INCOMPLETE. An earlier FAIL from the timing or ID check is kept, because
+                    // UpdateTestResult never changes a FAIL.
                     if (isptphasedone)
                     {
                         itest2.UpdateTestResult(TestResult.PASS);
