@@ -422,7 +422,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                     foreach (var msg in msgs)
                     {
                         var resmsg = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, msg, MsgDecodedEnum.Data_Response, MsgDecodedEnum.Data_Response);
-                        if (resmsg?.msgType != MsgType.invalid_response)
+                        if (resmsg?.msgType != MsgType.qi_msg_invalid_response)
                         {
                             NotOkMsg = msg;
                             break;
