@@ -217,9 +217,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(
                                     MeasurementType_TPT.Npass_100142, filteredAsks.FirstOrDefault().dStartTime, Npass));
 
-                                // A user abort sets NOT_TESTED above, but this comparison
-                                // overwrites it with PASSED or FAILED.
-                                if (Npass >= Npass_limit)
+                                // A user abort keeps the NotTested result set above.
+                                if (testcase_aborted)
+                                    test1.UpdateTestResult(TestResult.NotTested);
+                                else if (Npass >= Npass_limit)
                                     test1.UpdateTestResult(TestResult.PASS);
                                 else
                                     test1.UpdateTestResult(TestResult.FAIL);
