@@ -249,9 +249,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                             BoolRet = true;
                             qITest.UpdateTestResult(TestResult.PASS);
                             qITest.UpdateTestDesc(string.Format("SDSR/{0} response for packet received at {1}s, found at {2}s", response_string, msg_start.dStartTime, msg_next.dStartTime));
-                            // Response time is recorded only on a pass, taken from the reply
-                            // packet's start time.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.ExtdnDataAuthResponseTime, msg_next.dStartTime));
+                            // Response time is recorded only on a pass, at the reply packet's
+                            // start time, as the delay in ms from the start packet to the reply.
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.ExtdnDataAuthResponseTime, msg_next.dStartTime, (msg_next.dStartTime - msg_start.dStartTime) * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                         }
                         else
                         {
