@@ -111,9 +111,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
         }
 
         /// <summary>
-        /// Every SADC with anomaly flag 1 and capture index 3 sets itest2 from its own response, so
-        /// the last such packet decides the result. An SADC with the anomaly flag not 1 marks
-        /// inconclusive, but a later packet can overwrite it.
+        /// Every SADC with anomaly flag 1 and capture index 3 sets itest2 from its own response; a
+        /// correct response does not replace an earlier failed or inconclusive result. An SADC with
+        /// the anomaly flag not 1 marks inconclusive.
         /// </summary>
         private void ValidateCRCReport(QIvalidationhelper QiPktData, QITestResult itest2, int StInd, int SpInd)
         {
@@ -151,7 +151,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                                             // since the null-conditional compare is then false.
                                             if (errorcheck?.DecodedVal == 0)
                                             {
-                                                itest2.UpdateTestResult(TestResult.PASS);
+                                                if (itest2.TestResult != TestResult.FAIL && itest2.TestResult != TestResult.FAIL_INCONCLUSIVE)
+                                                    itest2.UpdateTestResult(TestResult.PASS);
                                                 voltageCheck = "proper";
                                             }
                                             else
