@@ -371,7 +371,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 itest3.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, nextQIMsg, "Received PRX S-ADT retry packet at " + nextQIMsg.dStartTime.FormatTime(Units.MILLI));
 
-                QIMsg retAuthSuccQIMsg = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, nextQIMsg, Constants_MPP_TPT.SDSRAuthUnexpectedExpMsgEle, null, MsgType.ShortRPP, true);
+                QIMsg retAuthSuccQIMsg = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, nextQIMsg, null, Constants_MPP_TPT.SDSRAuthACKExpMsgEle, MsgType.ShortRPP, true);
                 if (retAuthSuccQIMsg != null)
                 {
                     itest3.UpdateTestResult(TestResult.PASS);
