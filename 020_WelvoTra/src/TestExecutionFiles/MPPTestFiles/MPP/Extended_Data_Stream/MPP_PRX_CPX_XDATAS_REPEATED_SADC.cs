@@ -392,14 +392,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
 
         /// <summary>
         /// The SADTStop and SADTStart names are used the other way round by the callers: SADTStart
-        /// is the earlier bound and SADTStop the later one. A null SADTStop fails itest3, and
-        /// SADTStart is then dereferenced, so it must not be null.
+        /// is the earlier bound and SADTStop the later one. A null SADTStop or SADTStart fails
+        /// itest3.
         /// </summary>
         private bool VerifySADTPktsWithSeq(QIvalidationhelper QiPktData, QIMsg SADTStop, QIMsg SADTStart, bool Proceed)
         {
             try
             {
-                if (SADTStop != null)
+                if (SADTStop != null && SADTStart != null)
                 {
                     var result = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > SADTStart.iMsgInd && x.iMsgInd < SADTStop.iMsgInd && x.msgCategory == MsgCategory.Uplink && Constants_MPP_TPT.SADTMessagesList.Contains(x.msgType) &&
                                                        ((MPP_Helper)ObjComm.obj_MPPhelper).GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.SDST_INFO_COMPLETE_BIT)?.DecodedVal == 1);
@@ -426,7 +426,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 else
                 {
                     itest3.UpdateTestResult(TestResult.FAIL);
-                    itest3.UpdateTestDesc($"PTx failed to send Reponse for SADC/{reqType} packet at {StaticHelpers.FormatTime(SADTStart.dStartTime)}");
+                    itest3.UpdateTestDesc($"PTx failed to send Reponse for SADC/{reqType} packet at {StaticHelpers.FormatTime((SADTStart ?? SADTStop).dStartTime)}");
                 }
             }
             catch (Exception ee)
