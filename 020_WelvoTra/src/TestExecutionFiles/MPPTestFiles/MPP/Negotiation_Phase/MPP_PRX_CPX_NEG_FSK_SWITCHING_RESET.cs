@@ -107,12 +107,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 // testStartAss.iMsgInd  --  testStopAssertion.iMsgInd
 
                 bool result = VerifySRQfreqPktRec(QiPktData, itest1, ref stInd, spInd, testobj);
-                // Overwrites result, so only the re-ping outcome is kept; the re-ping search
-                // starts at the index left by the SRQ check, even when that check stopped early.
-                result = VerifyTPTRePings(QiPktData, itest1, ref stInd, spInd);
+                // The re-ping check runs only once the SRQ/freqsel packet and its ACK were found,
+                // so an incomplete verdict from the SRQ check is kept.
+                if (result)
+                    result = VerifyTPTRePings(QiPktData, itest1, ref stInd, spInd);
 
-                // Starts where the re-ping check left stInd, so the configuration packet must
-                // follow the new 128kHz ping.
+                // Starts where the earlier checks left stInd, so after a re-ping the configuration
+                // packet must follow the new 128kHz ping.
                 VerifyCFGPktRec(QiPktData, itest2, ref stInd, spInd);
 
             }
