@@ -222,10 +222,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
                 // rejects every packet instead of dereferencing null.
                 var NegRspPkt = _360PktLst.Find(x => NegPhaseAsser != null && x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST).DecodedVal==0 && x.dStartTime>NegPhaseAsser.dStartTime);
                
-                // Both the negotiation flow check on the 360 kHz packets and the presence of the
-                // negotiation assertion are required to pass. The throwaway result object keeps
+                // The negotiation flow check on the 360 kHz packets, the presence of the
+                // negotiation assertion and the SRQ/en packet after it are required to pass. The throwaway result object keeps
                 // the flow check's own sub-results out of the report.
-                if ((ObjComm.obj_MPPhelper.ValidateNegotiationflowCheck(qITestResult, _360PktLst,false)) && (NegPhaseAsser!=null))
+                if ((ObjComm.obj_MPPhelper.ValidateNegotiationflowCheck(qITestResult, _360PktLst,false)) && (NegPhaseAsser!=null) && (NegRspPkt!=null))
                 {
                     result=true;
                     itest2_2.UpdateTestResult(TestResult.PASS);
