@@ -144,9 +144,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             if (_360IdPkt != null)
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testRes, _360IdPkt, "ID Packet found at " + _360IdPkt.dStartTime.FormatTime(Units.MICRO));
-                // The Ext-bit check runs after the version check and overwrites its verdict, so
-                // the final result reflects the Ext bit, with the version result only left in the
-                // description.
+                // The Ext-bit check runs after the version check on the same result, and a
+                // version failure stands, so the final result reflects both checks.
                 ValIdVersionFld(testRes, _360IdPkt);
                 ValidateExtBit(testRes, _360IdPkt);
 
