@@ -267,8 +267,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                     {
                         double P2 = 0;
                         var elemt = ObjComm.obj_MPPhelper.GetQIdecodedElement((BcomPLAPkt as QIMsg).iMsgElements, MsgDecodedEnum.PLALimitDesiredRPut);
-                        // If the element is missing, P2 stays 0, which always satisfies the P2 ≤
-                        // P1 x V2 / V1 check.
+                        // If the element is missing, P2 stays 0 and the P2 ≤ P1 x V2 / V1 check
+                        // is not run.
                         if (elemt != null)
                             P2 = elemt.DecodedVal;
 
@@ -286,7 +286,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                          BcomPLAPkt.dStartTime, V2,
                          Measurement_Unit.U_Volt, Measurement_Unit_Prefix.P_Milli));
 
-                        VerifyP2WithinRange(itest3, V1, V2, PCERT1Val, P2);
+                        if (elemt != null && V1 >= 0 && V2 >= 0)
+                            VerifyP2WithinRange(itest3, V1, V2, PCERT1Val, P2);
+                        else
+                        {
+                            itest3.UpdateTestResult(TestResult.INCOMPLETE);
+                            itest3.UpdateTestDesc("[INC]:Couldn't measure P2, V1 or V2, please verify setup and rerun");
+                        }
                     }
                     else
                     {
@@ -307,8 +313,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
         }
 
         /// <summary>
-        /// Returns -1 when no samples arrive or an exception is thrown; callers use the value
-        /// unchecked.
+        /// Returns -1 when no samples arrive or an exception is thrown; the P2 check is then not
+        /// run.
         /// </summary>
         private double ValidateRMS(double startTime, QiDataResultsModel.QITestResult itest, string desc = "")
         {
