@@ -49,7 +49,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     CoilType Drvcoil = CoilType.NotSelected;
                     ObjComm.startTestCase_MPP((int)ComplianceSubtestEnum.Tnegtransition_MPP, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.power_transfer_phase, true);
                     ObjComm.waitforvalidMsgs(10, waitime, ObjComm.iFWmsupdateCount, new StatusMessage());
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.CoilOffset, Drvcoil));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Tnegtransition_MPP, Drvcoil));
                 }
                 ObjComm.Stop_Service(testCase.TestId);
             }
