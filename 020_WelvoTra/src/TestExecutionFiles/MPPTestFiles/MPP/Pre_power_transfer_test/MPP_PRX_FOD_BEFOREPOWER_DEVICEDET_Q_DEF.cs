@@ -201,8 +201,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_test
 
         /// <summary>
         /// Averages one set of Q readings, optionally corrects it for cable and capacitance, and
-        /// stores the result in Qopen or QPRX. An exception is only logged and leaves proceed
-        /// unchanged.
+        /// stores the result in Qopen or QPRX. An exception is logged and sets proceed false.
         /// </summary>
         private void Update_Qopen_QPRX(QITestResult itest1, List<AssersionMsg> QopenAsser, List<AssersionMsg> FopenAsser, AssersionMsg? ctx, ref bool proceed, QMeasurementType type)
         {
@@ -260,6 +259,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_test
             }
             catch (Exception ex)
             {
+                proceed = false;
+                itest1.UpdateTestResult(TestResult.Error);
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, System.Reflection.MethodBase.GetCurrentMethod().Name + ex);
             }
         }
