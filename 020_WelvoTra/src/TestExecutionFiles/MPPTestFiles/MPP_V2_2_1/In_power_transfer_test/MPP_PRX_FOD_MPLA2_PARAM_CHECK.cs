@@ -89,11 +89,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
         public override bool ValidateTest()
         {
             bool retval = false;
-            // Validation reads the second captured helper, so at least two helpers must be
+            // Validation reads the last captured helper, so at least one helper must be
             // present. Otherwise the run is marked Incomplete.
-            if (qIvalidationhelpers.Count > 1)
+            if (qIvalidationhelpers.Count > 0)
             {
-                ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[1]);
+                ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers.Last());
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
             else
@@ -184,10 +184,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
 
                     StartIndex = TestStartAsrt.iMsgInd;
                     LastIndex = TestStartAsrt.iMsgInd;
-                    // A stop is the first Pass or Fail assertion anywhere in the log, with no
-                    // index filter, or the next Add_Management assertion after this condition's
-                    // start. Either one closes the current position's window.
-                    AssersionMsg TestStopAsrt = QiPktData.FWassersionMsgs.Find(x => (x.testStatus == TestStatus.Fail || x.testStatus == TestStatus.Pass) || (x.testStatus == TestStatus.Add_Management && x.iMsgInd > LastIndex));
+                    // A stop is the first Pass, Fail or Add_Management assertion after this
+                    // condition's start. Either one closes the current position's window.
+                    AssersionMsg TestStopAsrt = QiPktData.FWassersionMsgs.Find(x => (x.testStatus == TestStatus.Fail || x.testStatus == TestStatus.Pass || x.testStatus == TestStatus.Add_Management) && x.iMsgInd > LastIndex);
 
                     if (TestStopAsrt != null)
                     {
