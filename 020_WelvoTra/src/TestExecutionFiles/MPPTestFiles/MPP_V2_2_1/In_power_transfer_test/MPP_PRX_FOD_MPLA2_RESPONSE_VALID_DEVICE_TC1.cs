@@ -117,7 +117,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                         // The null-conditional check treats a null list like an empty one, so
                         // neither range check runs.
                         if (recorded && pfoLossList?.Count > 0)
-                            VerifyPFORange(prectVal, pfoLossAvg, pfoLossList, pfoAvgTest, pfoValuesTest, msrMsg);
+                            VerifyPFORange(prectVal, pfoLossAvg, pfoLossList, pfoAvgTest, pfoValuesTest, xceStabilized);
                     }
                     else
                     {
@@ -150,7 +150,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
         /// Above 10 the wider limits apply: ±285 mW per value and ±240 mW for the average;
         /// otherwise ±200 and ±155. Both bounds are inclusive.
         /// </summary>
-        private void VerifyPFORange(double prectVal, double pFOLossAvg, List<double> PFOLossList, QITestResult PFOAvgTest, QITestResult PFOValuesTest, QIMsg qIMsg)
+        private void VerifyPFORange(double prectVal, double pFOLossAvg, List<double> PFOLossList, QITestResult PFOAvgTest, QITestResult PFOValuesTest, iMsg qIMsg)
         {
             try
             {
