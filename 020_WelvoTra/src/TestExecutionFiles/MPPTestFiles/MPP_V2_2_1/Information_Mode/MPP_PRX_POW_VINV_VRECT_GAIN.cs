@@ -32,8 +32,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Information_Mode
             MPP_Helper.isMultipleCondition = false;
             resistanceLimit = 1.5;
             gainLimit = 0.95;
-            // Nominal resistance that appears only in the expected-limit text. The pass check
-            // compares the computed impedance directly against resistanceLimit.
+            // Nominal resistance. The pass check compares the computed impedance's deviation
+            // from this value against resistanceLimit.
             differenceValue = 14.4;
         }
 
@@ -171,7 +171,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Information_Mode
                 else { iTestTR1.UpdateTestResult(TestResult.FAIL); }
 
                 //setting the imprendence test result
-                if(dImpedance <= resistanceLimit)
+                if(Math.Abs(dImpedance - differenceValue) <= resistanceLimit)
                 {
                     iTestTR2.UpdateTestResult(TestResult.PASS);
                 }else { iTestTR2.UpdateTestResult(TestResult.FAIL); }
