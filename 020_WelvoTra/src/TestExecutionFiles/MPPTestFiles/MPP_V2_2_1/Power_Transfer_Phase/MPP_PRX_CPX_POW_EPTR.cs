@@ -188,7 +188,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
             }
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(iTestTR1, eptPacket);
 
-            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.EPT_set_EPTValue, eptPacket.dStartTime, 0d));
+            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.EPT_set_EPTValue, eptPacket.dStartTime, (double)sourceFinalEPTValue));
         }
 
         private void TestResult2(QITestResult iTestTR2, QIMsg eptrPacket, QIMsg eptPacket)
