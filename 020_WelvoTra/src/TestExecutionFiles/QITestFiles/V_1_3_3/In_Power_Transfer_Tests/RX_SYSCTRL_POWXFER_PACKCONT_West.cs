@@ -107,7 +107,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                 if (powerTransferPhase != null)
                 {
                     // verify phase duration
-                    QIPhaseControl phaseObj = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.PTx_Phase_PowerTransferReady, powerTransferPhase.index);
+                    QIPhaseControl phaseObj = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, powerTransferPhase.index);
                     if (phaseObj != null)
                     {
                         // search for 0 from ENP
@@ -166,6 +166,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
             {
 
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
+                testobj.UpdateTestResult(TestResult.FAIL);
             }
             return status;
         }
