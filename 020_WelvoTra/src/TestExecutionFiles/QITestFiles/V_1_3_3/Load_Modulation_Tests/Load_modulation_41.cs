@@ -44,10 +44,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.PRIMARY_TEST, testCase.TestResultObject.TestCoilType));
             }
 
-            // Processing is announced unless a forced stop left no messages. Indexing [0] throws
-            // if nothing was captured, for example when the test was not selected and no helper
-            // was added.
-            if (!CommonHelper.ForceStoptestCase || this.qIvalidationhelpers[0].qIMsgs.Count > 0)
+            // Processing is announced unless a forced stop left no messages. An empty helper list,
+            // for example when the test was not selected, counts as no messages.
+            if (!CommonHelper.ForceStoptestCase || (this.qIvalidationhelpers.Count > 0 && this.qIvalidationhelpers[0].qIMsgs.Count > 0))
                 this.ObjComm.UpdateStatus("Processing the measurement data.\nPlease wait for few minutes ...");
 
             ObjComm.Stop_Service(testCase.TestId, null, false);
@@ -1262,14 +1261,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                     _imd1 = Math.Abs(qISignalLane1.m_Signal.HighValue - qISignalLane1.m_Signal.LowValue);
                 }
 
-                // magHi.Min/Max/Average throw on an empty list, which lands in the catch below.
-                // That skips the CSV files, the pass/fail update and the measurement entry even
-                // though _imd1 was already computed, so the sub-result keeps whatever state it
-                // had.
-                histogramDataCurrent0.OldEdgeMinValue = magHi.Min();
-                histogramDataCurrent0.OldEdgeMaxValue = magHi.Max();
-                histogramDataCurrent0.OldEdgeLowValue = magLo.Average();
-                histogramDataCurrent0.OldEdgeHighValue = magHi.Average();
+                // magHi or magLo can be empty when no rising or falling segment was found; the
+                // edge columns then keep -1 and the pass/fail update and measurement still run.
+                histogramDataCurrent0.OldEdgeMinValue = magHi.Count > 0 ? magHi.Min() : -1;
+                histogramDataCurrent0.OldEdgeMaxValue = magHi.Count > 0 ? magHi.Max() : -1;
+                histogramDataCurrent0.OldEdgeLowValue = magLo.Count > 0 ? magLo.Average() : -1;
+                histogramDataCurrent0.OldEdgeHighValue = magHi.Count > 0 ? magHi.Average() : -1;
 
                 #region Saving Current1 mag data
 
@@ -1390,10 +1387,10 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                     _imd2 = Math.Abs(qISignalLane2.m_Signal.HighValue - qISignalLane2.m_Signal.LowValue);
                 }
 
-                histogramDataCurrent1.OldEdgeMinValue = magHi.Min();
-                histogramDataCurrent1.OldEdgeMaxValue = magHi.Max();
-                histogramDataCurrent1.OldEdgeLowValue = magLo.Average();
-                histogramDataCurrent1.OldEdgeHighValue = magHi.Average();
+                histogramDataCurrent1.OldEdgeMinValue = magHi.Count > 0 ? magHi.Min() : -1;
+                histogramDataCurrent1.OldEdgeMaxValue = magHi.Count > 0 ? magHi.Max() : -1;
+                histogramDataCurrent1.OldEdgeLowValue = magLo.Count > 0 ? magLo.Average() : -1;
+                histogramDataCurrent1.OldEdgeHighValue = magHi.Count > 0 ? magHi.Average() : -1;
 
                 #region Saving Current1 mag data
 
