@@ -121,7 +121,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
 
             // The index is read only when the test was force-stopped. Short-circuit skips it
             // otherwise.
-            if (!CommonHelper.ForceStoptestCase || qIvalidationhelpers[0].qIMsgs.Count > 0)
+            if (!CommonHelper.ForceStoptestCase || (qIvalidationhelpers.Count > 0 && qIvalidationhelpers[0].qIMsgs.Count > 0))
                 ObjComm.UpdateStatus("Processing the measurement data.\\nPlease wait for few minutes ...");
 
             // Stop runs whether or not the test was selected.
