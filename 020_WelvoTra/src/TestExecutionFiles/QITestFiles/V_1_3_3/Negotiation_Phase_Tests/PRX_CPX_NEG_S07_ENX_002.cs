@@ -74,8 +74,8 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
 
         /// <summary>
         /// Builds up to five sub-results. The first three are added on every path through a
-        /// non-null phase. The fourth and fifth are added only when a matching request got a NAK,
-        /// so an ACK or a missing request adds nothing for them.
+        /// non-null phase. The fourth and fifth are added only when a matching request is logged;
+        /// a NAK passes them and an ACK or a missing response fails them.
         /// </summary>
         public bool ValidateSubtest(QITestResult testobj, QIvalidationhelper QiPktData)
         {
@@ -168,6 +168,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                 itest4.UpdateTestDesc("PRx responded NAK for SRQ/gp", -1);
                                 testobj.AddTest(itest4);
                             }
+                            else
+                            {
+                                itest4.UpdateTestResult(TestResult.FAIL);
+                                ObjComm.objhelper.UpdateTestResultswithMapping(itest4, SRQ_GP_UX, "");
+                                itest4.UpdateTestDesc("PRx didn't respond NAK for SRQ/gp", -1);
+                                testobj.AddTest(itest4);
+                            }
 
 
                         }
@@ -193,6 +200,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                 itest5.UpdateTestResult(TestResult.PASS);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest5, SRQ_REP, "");
                                 itest5.UpdateTestDesc("PRx responded NAK for SRQ/rep", -1);
+                                testobj.AddTest(itest5);
+                            }
+                            else
+                            {
+                                itest5.UpdateTestResult(TestResult.FAIL);
+                                ObjComm.objhelper.UpdateTestResultswithMapping(itest5, SRQ_REP, "");
+                                itest5.UpdateTestDesc("PRx didn't respond NAK for SRQ/rep", -1);
                                 testobj.AddTest(itest5);
                             }
                         }
