@@ -76,6 +76,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                            ObjComm.objhelper.UpdateTestResultswithTimeMapping(testResult1, negPhaseMsgsGrp.qIMsgs.First().dStartTime, negPhaseMsgsGrp.qIMsgs.Last().dStopTime);
                         //Part III: To check whether the logged packet is FOD/qf or FOD/rf
                         QIMsg FOD_qf=null, FOD_rf=null, packetnotstartingwith00 = null;
+                        bool reservedFail = false;
                         foreach (QIMsg packet in FODPkts)
                         {
                             // Records the last packet of each type, so later duplicates replace
@@ -89,26 +90,24 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
 
                             //Part IV: To check the reserved bits
                             QIMsgElement valueofreservedbit = ObjComm.objhelper.GetQIdecodedElement(packet.iMsgElements, MsgDecodedEnum.resbits);
-                            // Result flips to pass per packet; the first nonzero reserved field
-                            // fails and stops the loop, so packets after it are neither classified
-                            // nor checked.
+                            // Result flips to pass per packet until the first nonzero reserved
+                            // field fails; that fail is kept while later packets are still classified.
                             if (valueofreservedbit.DecodedVal == 0)
                             {
                                 //package without error/specific cases
                                 testResult1.UpdateTestResult(TestResult.PASS);
                             }
-                            else
+                            else if (!reservedFail)
                             {
                                 //invaled packet logged
                                 testResult1.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(testResult1, packet, string.Format("Reserved bits set to {0} in FOD packet at {1}", valueofreservedbit.DecodedVal, StaticHelpers.FormatTime(packet.dStartTime, Units.milliSec)));
-                                break;
+                                reservedFail = true;
                             }
                         }
 
-                        // Runs after the reserved bit check and can turn a pass or a fail into
-                        // error when either packet type is missing; when both are missing the rf
-                        // message replaces the qf one.
+                        // Runs after the reserved bit check and adds a not-logged line for each
+                        // missing packet type; a pass or a fail is kept, not turned into error.
                         VerifyFODqf(testResult1, FOD_qf, FOD_rf);
                         if (testResult1.TestResult == TestResult.PASS)
                             testResult1.UpdateTestDesc("Reserved bits in all logged FOD data packet are set to zero");
