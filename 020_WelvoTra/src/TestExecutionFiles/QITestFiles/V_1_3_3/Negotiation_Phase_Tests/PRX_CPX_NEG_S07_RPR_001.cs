@@ -101,7 +101,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                 else
                                 {
                                     itest2.UpdateTestResult(TestResult.FAIL);
-                                    ObjComm.objhelper.UpdateTestResultswithMapping(itest2, msg, string.Format("TPT logged SRQ/rpr with parameter as 0x{0:X}", value));
+                                    ObjComm.objhelper.UpdateTestResultswithMapping(itest2, msg, string.Format("TPT logged SRQ/rpr with parameter as 0x{0:X}", (long)value));
                                     testobj.AddTest(itest2, true);
                                     // The first mismatch ends the check, and later packets are not
                                     // examined.
