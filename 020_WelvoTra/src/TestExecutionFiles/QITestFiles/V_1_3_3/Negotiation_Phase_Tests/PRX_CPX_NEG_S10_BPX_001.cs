@@ -145,8 +145,8 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                         }
                                         else
                                         {
-                                            ObjComm.objhelper.UpdateTestResultswithMapping(testChunk2Result, NAKies,
-                                              string.Format("TPT logged {0} response to SRQ/en data packet", EnumHelper.GetEnumDescription(NAKies.msgType)));
+                                            ObjComm.objhelper.UpdateTestResultswithMapping(testChunk2Result, NAKies ?? item,
+                                              string.Format("TPT logged {0} response to SRQ/en data packet", NAKies != null ? EnumHelper.GetEnumDescription(NAKies.msgType) : "no"));
                                             testChunk2Result.UpdateTestResult(TestResult.FAIL);
                                             testobj.AddTest(testChunk2Result, true);
                                             break;
@@ -197,7 +197,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(testChunk5Result, RP8_Raw as QIMsg,
                                       string.Format("TPT logged RP data packet"));
-                                    testChunk5Result.UpdateTestResult(default(TestResult));
+                                    testChunk5Result.UpdateTestResult(TestResult.PASS);
                                 }
                                 else if (RpMsgs != null)
                                 {
