@@ -100,9 +100,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         if (RPS.Count > 0)
                         {
                             // pktInd is zero-based among data packets, so an RP at index 64 is the
-                            // 65th packet yet still passes; failure needs index 65 or more.
+                            // 65th packet; failure needs index 64 or more.
                             var pktInd = pt_onlyData_msgs.FindIndex(0, x => x.iMsgInd == RPS[0].iMsgInd);
-                            if (pktInd > 64)
+                            if (pktInd >= 64)
                             {
                                 testResult_1_3_3_3_3_32_6_8_CPX.UpdateTestResult(TestResult.FAIL);
                                 testResult_1_3_3_3_3_32_6_8_CPX.UpdateTestDesc("TPT failed to log RP data packet within the first 64 received data packets");
