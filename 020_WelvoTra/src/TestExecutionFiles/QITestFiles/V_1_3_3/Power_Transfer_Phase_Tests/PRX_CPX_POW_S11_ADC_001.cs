@@ -93,9 +93,10 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     else
                         itest1.UpdateTestResult(TestResult.NC);
 
-                    // First() throws on an empty list, so an empty capture lands in the catch
-                    // block and no sub-result is recorded.
-                    ObjComm.objhelper.UpdateTestResultswithMapping(itest1, msgs.First().GlobalPktIndex, msgs.First().dStartTime, msgs.Last().dStopTime, string.Format("TPT logged {0} data packets", msgs.Count));
+                    // First() throws on an empty list, so an empty capture skips the mapping
+                    // and is reported as inconclusive below.
+                    if (msgs.Count > 0)
+                        ObjComm.objhelper.UpdateTestResultswithMapping(itest1, msgs.First().GlobalPktIndex, msgs.First().dStartTime, msgs.Last().dStopTime, string.Format("TPT logged {0} data packets", msgs.Count));
 
                     testobj.AddTest(itest1);
                     if (msgs?.Count > 0)
