@@ -87,12 +87,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
                 var CalbrationPhase_1 = QiPktData.qIMsgs.Find(x => x.phaseType == Phase_Type.Calibration_Start);//getting calibration index
                 // Packets after Calibration_Start only; with no calibration marker the null
-                // comparison is false for every packet, leaving Allmsg empty and skipping the type
-                // check.
+                // comparison is false for every packet and Allmsg is empty, which is not passed.
                 var Allmsg = iMsgElements.FindAll(x => x.iMsgInd > CalbrationPhase_1?.iMsgInd);//assuming calibration index exists till the end
 
-                // FindIndex gives a position in Allmsg, while the RemoveAll below compares it with
-                // iMsgInd values.
+                // FindIndex gives a position in Allmsg; the RemoveAll below compares the iMsgInd
+                // values of the packets at those positions.
                 var IndexOfReNego = Allmsg.FindIndex(x => (x.msgType == MsgType.Renegotiate));//getting index of renego
 
                 if (IndexOfReNego != -1)//if renego present,delete renego packets
@@ -101,7 +100,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // nothing is removed.
                     var lastIndex = Allmsg.FindLastIndex(x => x.msgType == MsgType.PROP || x.msgType == MsgType._24_bit_Received_Power || x.msgType == MsgType.EPR);//finding the last response packet index
                     if(lastIndex!=-1)
-                       Allmsg.RemoveAll(x => x.iMsgInd >= IndexOfReNego && x.iMsgInd <= lastIndex);//deleting all other packets beclong to renego
+                    {
+                       var reNegoStartInd = Allmsg[IndexOfReNego].iMsgInd;
+                       var reNegoEndInd = Allmsg[lastIndex].iMsgInd;
+                       Allmsg.RemoveAll(x => x.iMsgInd >= reNegoStartInd && x.iMsgInd <= reNegoEndInd);//deleting all other packets beclong to renego
+                    }
                 }
                 
                 // Allowed types are these plus every ADT and proprietary type; GetNullPkt supplies
@@ -119,7 +122,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     ObjComm.objhelper.UpdateTestResultswithMapping(testResulte, invalidDataPackeys.First().GlobalPktIndex, invalidDataPackeys.First().dStartTime, invalidDataPackeys.Last().dStopTime, "The tests fails as the logged data packets are outside the set { ADC, ADT, CE, CHS, DSR, EPT, PROP, RP }"); //upatating test result table with indexes.
 
                 }
-                else if (iMsgElements.Count >= 500)//if at least 500 packets are logged, pass it
+                else if (iMsgElements.Count >= 500 && Allmsg.Count > 0)//if at least 500 packets are logged, pass it
                 {
                     testResulte.UpdateTestResult(TestResult.PASS);
                     
