@@ -170,8 +170,8 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         if (RP0.RpPkts?.Count > 0)
                         {
                             RPFound = true;
-                            // If both RP/0 and RP/4 are present, both are checked, and the RP/4
-                            // result overwrites the RP/0 one.
+                            // If both RP/0 and RP/4 are present, both are checked on the same
+                            // result, and a failure of either stands.
                             ProcessRP0RP4Sequence(rpLast2, itest2, RP0, RPPkts, "RP/0");
                         }
 
