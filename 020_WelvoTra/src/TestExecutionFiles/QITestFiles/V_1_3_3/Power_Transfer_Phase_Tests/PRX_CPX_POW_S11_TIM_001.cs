@@ -94,6 +94,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // tdelayminus goes in as 0 and the returned value is passed on to
                     // UpdateTdelay_MinMAx.
                     tdelayminus = ModuleHelperTPT.MeasureTdelay(testCaseC, pdata, QiPktData.qIMsgs, tdelayminus, testCase.m_MeasurementObj);
+                    testobj.AddTest(testCaseC, false);
                    
                     List<iMsg> pdataCE = pdata.FindAll(x => x.msgType == MsgType.Control_Error) ?? new List<iMsg>();
 
