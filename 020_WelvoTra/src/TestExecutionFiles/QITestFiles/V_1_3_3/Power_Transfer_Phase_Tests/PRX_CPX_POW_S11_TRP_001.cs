@@ -121,8 +121,8 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             ls_maxTimeDif = new List<QIMsg>() { SRQEnQIMsg, Qi_Temp };
                         }
                         var rp1tempcount = 10;
-                        // Fewer than 10 RP/1 packets marks Not Tested, but the intervals are still
-                        // measured; the pass/fail below then overwrites that result.
+                        // Fewer than 10 RP/1 packets marks Not Tested and ends validation without
+                        // a pass/fail verdict.
                         if (firstRP1QIMsgs.Count < 10)//less than 10 RP/1 shouldn't be validated
                                 {
                             oTestResult.UpdateTestResult(TestResult.TR_Not_Tested);
@@ -132,6 +132,8 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                 ModuleHelperTPT.Map_TestResult_Index_Timing(oTestResult, firstRP1QIMsgs.First().GlobalPktIndex, firstRP1QIMsgs.First().dStartTime, firstRP1QIMsgs.Last().dStopTime);
 
                             rp1tempcount = firstRP1QIMsgs.Count;
+                            testobj.AddTest(oTestResult);
+                            return isvalidated;
                         }
                         // Only the first 10 RP/1 packets are used, giving at most 9 consecutive
                         // intervals plus the first one, ten in all.
