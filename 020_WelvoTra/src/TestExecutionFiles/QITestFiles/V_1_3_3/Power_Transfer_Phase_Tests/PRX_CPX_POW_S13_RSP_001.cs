@@ -292,32 +292,41 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     if (ReceivedMsgs?.Count > 0)
                     {
                         // Each received RP packet is paired with the ATN response that the helper
-                        // finds for it in the full message list. One CR-typed response is enough
-                        // to mark this check Complete. The first such response is kept as the
-                        // mapping anchor for the result.
+                        // finds for it in the full message list. The check is Complete when CR-typed
+                        // responses are found and no two RP packets in a row lack one. The first such
+                        // response is kept as the mapping anchor for the result.
                         List<QIMsg> RpRequest = ReceivedMsgs.FindAll(x => x.msgType == MsgType.DigitalPingResponse_RP_0x04).ToList();
+                        bool prevMissed = false;
+                        bool missedConsecutive = false;
                         for (int i = 0; i < RpRequest.Count; i++)
                         {
                             QIMsg req = RpRequest[i];
                             var rsp = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, req,
                                 MsgDecodedEnum.PTtoPRCtrlPkt_ATN_0x0A);
+                            bool answered = false;
                             if (rsp != null)
                             {
                                 if (rsp.msgType == MsgType.AcknowledgeAdditionalInformation_CR_0x08)
                                 {
                                     if (Request_filtered == null)
                                         Request_filtered = rsp;
-                                    ValidateRespond.UpdateTestResult(TestResult.Complete);
+                                    answered = true;
                                 }
                             }
 
+                            if (!answered && prevMissed)
+                                missedConsecutive = true;
+                            prevMissed = !answered;
                         }
+
+                        if (Request_filtered != null && !missedConsecutive)
+                            ValidateRespond.UpdateTestResult(TestResult.Complete);
 
 
                     }
 
-                    // Complete is set only inside the loop, so no RP packets, or no matching CR
-                    // response, leads to Fail.
+                    // Complete is set only after the loop, so no RP packets, no matching CR
+                    // response, or two RP packets in a row without one, leads to Fail.
                     if (ValidateRespond.TestResult == TestResult.Complete)
                     {
                         ObjComm.objhelper.UpdateTestResultswithMapping(ValidateRespond, Request_filtered,
