@@ -416,9 +416,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             // fail.
                             if (failindicator>5)
                             {
-                                // The value recorded as the tatn measurement is the fail share
-                                // when the test fails and the pass share when it passes. Either
-                                // way it is a percentage, not a time in milliseconds.
+                                // passtestpercentage holds the fail share when the test fails
+                                // and the pass share when it passes. The tatn measurement
+                                // records the last measured interval in milliseconds.
                                 passtestpercentage = failindicator;
                                 subTestresult2.UpdateTestResult(TestResult.FAIL);
                                 subTestresult2.UpdateTestDesc(
@@ -433,7 +433,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             }
                                 
 
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.tatn, 0, passtestpercentage, Measurement_Unit.time, Measurement_Unit_Prefix.milli));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.tatn, 0, tdsr * 1000, Measurement_Unit.time, Measurement_Unit_Prefix.milli));
                             
                         }
                         testobj.AddTest(subTestresult2, true);
