@@ -90,11 +90,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
                     ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
                     testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
                 }
-                else
+                else if (testCase.TestResultObject.TestResult != TestResult.TestNotSupported)
                 {
 
-                    // An empty helper list means nothing was collected, either because the test
-                    // was unselected or unsupported, or because the capture failed.
+                    // An empty helper list on a supported test means nothing was collected, either
+                    // because the test was unselected or because the capture failed.
                     testCase.TestResultObject.UpdateTestResult(TestResult.FailedTechnicalReasons); ;
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
