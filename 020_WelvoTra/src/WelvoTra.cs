@@ -90,7 +90,7 @@ namespace WelvoTra
 
                     coilType_TPR = coil;
                     CompSubtestEnum = Subtstenum;
-                    if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.MPP, QIAppMode.MPP_ALIGNMENT_ALIGNED_TEST_TPP, CoilType.AIRFUEL_MACCABI_POWERMAT, CoilType.AIRFUEL_MACCABI_POWERMAT))
+                    if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.MPP, QIAppMode.MPP_ALIGNMENT_ALIGNED_TEST_TPP, QIHelper.SelectedcoilTypeinFW, CoilType.AIRFUEL_MACCABI_POWERMAT))
                     {
                         // Aligned test on the AIRFUEL_MACCABI_POWERMAT coil: phases are built from
                         // all messages, firmware messages included, for the L_D or unloaded test
