@@ -349,7 +349,7 @@ namespace QiDataResultsModel
                 if (FWAppObj.FWHost.AppMode == AppModule.BBDT || FWAppObj.FWHost.AppMode == AppModule.BPPTx)
                 {
                     fileNamejson = folderLocation + "\\" + AppController.getShotNameForAppMode(LordeLix.QIHelper.QIAppmode) + "_Run" + CommonHelper.RunCount.ToString()
-                      + AddRepeatCountToFileName() + StaticHelpers.getManufacturerAndModelNameSuffix(splStrManufactureTxt, StrModalNoTxt) + "_TestBackup.gproj";
+                      + AddRepeatCountToFileName() + StaticHelpers.getManufacturerAndModelNameSuffix(splStrManufactureTxt, StaticHelpers.RemoveSpecialCharacters(StrModalNoTxt)) + "_TestBackup.gproj";
                     obj.testBkpAppMode = LordeLix.QIHelper.QIAppmode;
                     obj.testBkpAppModeString = EnumHelper.GetEnumDescription(LordeLix.QIHelper.QIAppmode);
                     obj.testBkpDutCap = LordeLix.QIHelper.objgetCap;
@@ -363,7 +363,7 @@ namespace QiDataResultsModel
                     // This branch builds its name from the TPR app mode, the same as the branch
                     // above, while the mode stored in the object comes from the TPT helper.
                     fileNamejson = folderLocation + "\\" + AppController.getShotNameForAppMode(LordeLix.QIHelper.QIAppmode) + "_Run" + CommonHelper.RunCount.ToString()
-                      + AddRepeatCountToFileName() + StaticHelpers.getManufacturerAndModelNameSuffix(splStrManufactureTxt, StrModalNoTxt) + "_TestBackup.gproj";
+                      + AddRepeatCountToFileName() + StaticHelpers.getManufacturerAndModelNameSuffix(splStrManufactureTxt, StaticHelpers.RemoveSpecialCharacters(StrModalNoTxt)) + "_TestBackup.gproj";
                     obj.testBkpAppMode = ElteNor.QIHelper.QIAppmodeTPT;
                     obj.testBkpAppModeString = EnumHelper.GetEnumDescription(ElteNor.QIHelper.QIAppmodeTPT);
                     obj.testBkpDutCap = ElteNor.QIHelper.objgetCap;
@@ -435,7 +435,7 @@ namespace QiDataResultsModel
                 if (!string.IsNullOrEmpty(folderlocation))
                 {
                     // Creating bacup file path
-                    string destinationPath = System.IO.Path.Combine(folderlocation, AppController.getShotNameForAppMode(LordeLix.QIHelper.QIAppmode) + "_Final_TestBackup.gproj");
+                    string destinationPath = System.IO.Path.Combine(folderlocation, AppController.getShotNameForAppMode((FWAppObj.FWHost.AppMode == AppModule.BBDT || FWAppObj.FWHost.AppMode == AppModule.BPPTx) ? LordeLix.QIHelper.QIAppmode : ElteNor.QIHelper.QIAppmodeTPT) + "_Final_TestBackup.gproj");
                     // The variable called sourcePath is the copy target inside ReferenceData, and
                     // destinationPath is the freshly written final backup that is read from. The
                     // file name is the same in both places.
