@@ -171,6 +171,14 @@ namespace QiDataResultsModel
                 passTestsResults = string.Concat(passTestsResults, testResult.TestDesc, "\n");
             }
 
+            return IterateSubTests(testResult, ref passTestsResults);
+        }
+
+        /// <summary>
+        /// Appends every child's name and tab-indented description, recursing depth first.
+        /// </summary>
+        private string IterateSubTests(QITestResult testResult, ref string passTestsResults)
+        {
             foreach (var nTestCount in testResult.TestList)
             {
                 passTestsResults = string.Concat(passTestsResults, nTestCount.TestName, "\n");
@@ -187,7 +195,7 @@ namespace QiDataResultsModel
 
                 if (nTestCount.TestList.Count > 0) //keep going until no sub tests
                 {
-                    IterateTestList(nTestCount, ref passTestsResults);
+                    IterateSubTests(nTestCount, ref passTestsResults);
                 }
             }
 
