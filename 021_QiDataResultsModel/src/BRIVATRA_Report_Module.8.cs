@@ -31,6 +31,7 @@ namespace QiDataResultsModel
             // closed in the finally block before CreateHtmlDoc writes to the same path, so the
             // file is not held open twice.
             StreamWriter sw = new StreamWriter(reportFilename, false, System.Text.Encoding.GetEncoding("windows-1250"));
+            bool reportBuilt = false;
             try
             {
                 if (IsExerciserMode)
@@ -54,10 +55,9 @@ namespace QiDataResultsModel
 
                     table7.AddTableRow(lisHtmlTabColumn, true, -1, "null", -1);
                     int maxCount = 0;
-                    // Both lists are indexed up to the longer count, so they must be the same
-                    // length; if they differ, the indexer throws, the empty catch swallows it, and
-                    // the report keeps only the rows added so far.
-                    maxCount = testobjsUnitcases.Count >= testObjsGoldenSample.Count ? testobjsUnitcases.Count : testObjsGoldenSample.Count;
+                    // Both lists are indexed up to the shorter count, so extra entries in the
+                    // longer list are left out of the report.
+                    maxCount = Math.Min(testobjsUnitcases.Count, testObjsGoldenSample.Count);
                     int ds = 2;
                     TestCaseDetails objdupTestcase = null;
                     for (int i = 0; i < maxCount; i++)
@@ -286,7 +286,7 @@ namespace QiDataResultsModel
 
                     table7.AddTableRow(lisHtmlTabColumn, true, -1, "null", -1);
                     int maxCount = 0;
-                    maxCount = testobjsUnitcases.Count >= testObjsGoldenSample.Count ? testobjsUnitcases.Count : testObjsGoldenSample.Count;
+                    maxCount = Math.Min(testobjsUnitcases.Count, testObjsGoldenSample.Count);
                     int ds = 2;
                     TestCaseDetails objdupTestcase = null;
                     for (int i = 0; i < maxCount; i++)
@@ -466,17 +466,20 @@ namespace QiDataResultsModel
                     htmlObj.AddTable(table3);
                     #endregion
                 }
+                reportBuilt = true;
             }
 
-            catch (Exception)
+            catch (Exception ex)
             {
+                HostRef.WriteToDebugLogger(DebugModeType.Error, MethodBase.GetCurrentMethod().Name + " - ", ex);
+                throw;
             }
             finally
             {
                 sw.Close();
-                // The report is written even after an exception, so a partial report can replace
-                // an earlier complete one at the same path.
-                htmlObj.CreateHtmlDoc(reportFilename);
+                // The report is written only when all tables were built.
+                if (reportBuilt)
+                    htmlObj.CreateHtmlDoc(reportFilename);
             }
         }
         /// <summary>
