@@ -412,7 +412,7 @@ namespace QiDataResultsModel
                     // ESDFComboBoxEntries.True is passed as the default used by this extraction.
                     AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.ExtendedProtocol, out bool isExtendedProtocol, ESDFComboBoxEntries.True);
                     reportDoc.Add_ParameterValuePairNOk9("Extended Protocol supported", isExtendedProtocol.ToString(), Colors.Black);
-                    reportDoc.Add_ParameterValuePairNOk9("Unpopulated Slot Number", string.Join(", ", unpolatedslotNumbers), Colors.Black);
+                    reportDoc.Add_ParameterValuePairNOk9("Unpopulated Slot Number", string.Join(", ", unpolatedslotNumbers ?? new List<string>()), Colors.Black);
                 }
                 else if (FWAppObj.FWHost.AppMode == AppModule.Complience)
                 {
