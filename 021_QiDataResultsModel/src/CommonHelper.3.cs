@@ -80,8 +80,10 @@ namespace QiDataResultsModel
             if (retValue.gproj_version >= 2.0)
             {
                 if (retValue.gproj_version_MPPTPT < 0.3)
+                {
                     message = "The uploaded project is not supported by this software version. Please upload data generated with the latest version. You may continue in view-only mode, but test cases cannot be executed. Click 'OK' to proceed.";
-                FWAppObj.FWHost.ShowMessage(message, "Unsupported .gproj File Version", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    FWAppObj.FWHost.ShowMessage(message, "Unsupported .gproj File Version", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                }
             }
         }
 
@@ -94,8 +96,10 @@ namespace QiDataResultsModel
             if (retValue.gproj_version >= 2.0)
             {
                 if (retValue.gproj_version_BPPEPPTPT < 0.5)
+                {
                     message = "The uploaded project is not supported by this software version. Please upload data generated with the latest version. You may continue in view-only mode, but test cases cannot be executed. Click 'OK' to proceed.";
-                FWAppObj.FWHost.ShowMessage(message, "Unsupported .gproj File Version", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    FWAppObj.FWHost.ShowMessage(message, "Unsupported .gproj File Version", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                }
             }
             
         }
