@@ -135,6 +135,7 @@ namespace QiDataResultsModel
                     // and returns false with the generic project error.
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.TraceException, StaticHelpers.GetCurrentClassMethodName(ex));
                     valid = false;
+                    executedata = null;
                 }
             }
             if (executedata != null)
@@ -221,8 +222,12 @@ namespace QiDataResultsModel
         /// </summary>
         private static VerifyESDFResponse GetESDFFieldsfromGProj(ref bool IsDataFetched, TestExecutedDataBackup gproj_data, ref MOIConfiguration.ESDFModel loadedESDFInfo, bool isCustomloc = false, string loadedGProjFilePath = "")
         {
-            // testBkpProjectConfiguration is dereferenced without a null check, so it must be
-            // present on the deserialized project.
+            // A project without testBkpProjectConfiguration has no ESDF data to fetch.
+            if (gproj_data.testBkpProjectConfiguration == null)
+            {
+                IsDataFetched = false;
+                return new VerifyESDFResponse { Message = "Loaded .gproj file does not contain a project configuration." };
+            }
             if (!string.IsNullOrEmpty(gproj_data.testBkpProjectConfiguration.SignedESDFFilePath))
             {
                 string esdfFilePath = ResolveSignedESDFFilePath(gproj_data.testBkpProjectConfiguration.SignedESDFFilePath, isCustomloc, loadedGProjFilePath);
