@@ -699,7 +699,7 @@ namespace QiDataResultsModel
 
             // A null or empty list is rebuilt. Vbr and Ibr are added only when DMA1 decoding is
             // on, while Vrp and Pch are always added.
-            if (ADCcnlList == null || FWAppObj.FWHost.isSimpleMode)
+            if (ADCcnlList == null || ADCcnlList.Count == 0 || FWAppObj.FWHost.isSimpleMode)
             {
                 ADCcnlList = new List<MeasurementChannels>();
                 if (FWAppObj.FWHost.testCaseReqDma1decoding)
