@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace QiDataResultsModel.Models
 {
@@ -55,8 +56,12 @@ namespace QiDataResultsModel.Models
                     this.NegotiationPhaseSetting.GuaranteedPowerValue == currentSettings.NegotiationPhaseSetting.GuaranteedPowerValue &&
                     this.NegotiationPhaseSetting.PotentialPowerClass == currentSettings.NegotiationPhaseSetting.PotentialPowerClass &&
                     this.NegotiationPhaseSetting.PotentialPowerValue == currentSettings.NegotiationPhaseSetting.PotentialPowerValue &&
-                    this.NegotiationPhaseSetting.ModulationDepth == currentSettings.NegotiationPhaseSetting.ModulationDepth &&
-                    this.NegotiationPhaseSetting.ModulationCycles == currentSettings.NegotiationPhaseSetting.ModulationCycles &&
+                    (this.NegotiationPhaseSetting.ModulationDepth == currentSettings.NegotiationPhaseSetting.ModulationDepth ||
+                     (this.NegotiationPhaseSetting.ModulationDepth != null && currentSettings.NegotiationPhaseSetting.ModulationDepth != null &&
+                      this.NegotiationPhaseSetting.ModulationDepth.SequenceEqual(currentSettings.NegotiationPhaseSetting.ModulationDepth))) &&
+                    (this.NegotiationPhaseSetting.ModulationCycles == currentSettings.NegotiationPhaseSetting.ModulationCycles ||
+                     (this.NegotiationPhaseSetting.ModulationCycles != null && currentSettings.NegotiationPhaseSetting.ModulationCycles != null &&
+                      this.NegotiationPhaseSetting.ModulationCycles.SequenceEqual(currentSettings.NegotiationPhaseSetting.ModulationCycles))) &&
                     this.NegotiationPhaseSetting.WPID == currentSettings.NegotiationPhaseSetting.WPID &&
                     this.NegotiationPhaseSetting.NotResonsnce == currentSettings.NegotiationPhaseSetting.NotResonsnce &&
                     this.NegotiationPhaseSetting.ForceACKonSrqEn == currentSettings.NegotiationPhaseSetting.ForceACKonSrqEn &&
