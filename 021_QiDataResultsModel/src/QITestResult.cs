@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using AppFrameWork;
 using QiDataResultsModel.BEClassObj;
@@ -208,7 +209,7 @@ namespace QiDataResultsModel
 
         private string round_double_value(Match match)
         {
-            if (double.TryParse(match.Value, out double value))
+            if (double.TryParse(match.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double value))
             {
                 // Midpoints go away from zero, and ToString uses the current culture, so the
                 // decimal separator can differ from the one in the input.
