@@ -559,17 +559,17 @@ namespace QiDataResultsModel
                     objPdfWriter.Add_ParameterValuePair("PTX DESIGN", dutInfo.ptxDesign, Colors.Black);
                     objPdfWriter.Add_ParameterValuePair("USB POWER SUPPLY", GetYesNoString(testReport.DutInfo.PTx.USBPowerSupplySupport), Colors.Black);
                     objPdfWriter.Add_ParameterValuePair("NFC TAG PROTECTION", GetYesNoString(testReport.DutInfo.PTx.NFCTagProtectionSupport), Colors.Black);
-                    objPdfWriter.Add_ParameterValuePair("SUPPORTED OPTIONAL GRQ REQUESTS", string.Join(", ", testReport.DutInfo.PTx.SupportedOptionalGRQRequests), Colors.Black);
+                    objPdfWriter.Add_ParameterValuePair("SUPPORTED OPTIONAL GRQ REQUESTS", JoinList(testReport.DutInfo.PTx.SupportedOptionalGRQRequests), Colors.Black);
                     objPdfWriter.Add_ParameterValuePair("AUTHENTICATION", dutInfo.authenticationSupport, Colors.Black);
                     objPdfWriter.Add_ParameterValuePair("WPID", dutInfo.wpidSupport, Colors.Black);
-                    objPdfWriter.Add_ParameterValuePair("SUPPORTED OPTIONAL PROTOCOLS", string.Join(", ", testReport.DutInfo.PTx.SupportedOptionalProtocols), Colors.Black);
+                    objPdfWriter.Add_ParameterValuePair("SUPPORTED OPTIONAL PROTOCOLS", JoinList(testReport.DutInfo.PTx.SupportedOptionalProtocols), Colors.Black);
                     objPdfWriter.Add_ParameterValuePair("POTENTIAL LOAD POWER IN EXTENDED PROTOCOL", testReport.DutInfo.PTx.PotentialLoadPowerEP.ToString(), Colors.Black);
-                    objPdfWriter.Add_ParameterValuePair("UNPOPULATED SLOT NUMBERS", string.Join(", ", testReport.DutInfo.PTx.UnpopulatedSlotNumbers), Colors.Black);
-                    objPdfWriter.Add_ParameterValuePair("SUPPORTED PRX PROP DATA PACKETS", string.Join(", ", testReport.DutInfo.PTx.SupportedPRxPROPDataPackets), Colors.Black);
-                    objPdfWriter.Add_ParameterValuePair("SUPPORTED PTX PROP DATA PACKETS", string.Join(", ", testReport.DutInfo.PTx.SupportedPTxPROPDataPackets), Colors.Black);
-                    objPdfWriter.Add_ParameterValuePair("SUPPORTED SRQ PROP DATA PACKETS", string.Join(", ", testReport.DutInfo.PTx.SupportedSRQPROPDataPackets), Colors.Black);
-                    objPdfWriter.Add_ParameterValuePair("SUPPORTED ADC PROP DATA PACKETS", string.Join(", ", testReport.DutInfo.PTx.SupportedADCPROPDataPackets), Colors.Black);
-                    objPdfWriter.Add_ParameterValuePair("SUPPORTED OPTIONAL GET REQUESTS", string.Join(", ", testReport.DutInfo.PTx.SupportedOptionalGetRequests), Colors.Black);
+                    objPdfWriter.Add_ParameterValuePair("UNPOPULATED SLOT NUMBERS", JoinList(testReport.DutInfo.PTx.UnpopulatedSlotNumbers), Colors.Black);
+                    objPdfWriter.Add_ParameterValuePair("SUPPORTED PRX PROP DATA PACKETS", JoinList(testReport.DutInfo.PTx.SupportedPRxPROPDataPackets), Colors.Black);
+                    objPdfWriter.Add_ParameterValuePair("SUPPORTED PTX PROP DATA PACKETS", JoinList(testReport.DutInfo.PTx.SupportedPTxPROPDataPackets), Colors.Black);
+                    objPdfWriter.Add_ParameterValuePair("SUPPORTED SRQ PROP DATA PACKETS", JoinList(testReport.DutInfo.PTx.SupportedSRQPROPDataPackets), Colors.Black);
+                    objPdfWriter.Add_ParameterValuePair("SUPPORTED ADC PROP DATA PACKETS", JoinList(testReport.DutInfo.PTx.SupportedADCPROPDataPackets), Colors.Black);
+                    objPdfWriter.Add_ParameterValuePair("SUPPORTED OPTIONAL GET REQUESTS", JoinList(testReport.DutInfo.PTx.SupportedOptionalGetRequests), Colors.Black);
                     objPdfWriter.Add_ParameterValuePair("PTX-INITIATED CLOAK", GetYesNoString(testReport.DutInfo.PTx.PTxInitiatedCloakSupport), Colors.Black);
                     objPdfWriter.Add_ParameterValuePair("UNIQUE IDENTIFIER", GetYesNoString(testReport.DutInfo.PTx.UniqueIdentifierSupport), Colors.Black);
                     objPdfWriter.Add_ParameterValuePair("INCREASED COVER THICKNESS", GetYesNoString(testReport.DutInfo.PTx.IncreasedCoverThickness), Colors.Black);
@@ -817,18 +817,18 @@ namespace QiDataResultsModel
                 objPdfWriter.Add_ParameterValuePair("AUTHENTICATION", dutInfo.authenticationSupport, Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("OUT OF BAND COMMUNICATION", GetYesNoString(testReport.DutInfo.PRx.OBSupport), Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("DUPLEX SUPPORT", GetYesNoString(testReport.DutInfo.PRx.DupSupport), Colors.Black);
-                objPdfWriter.Add_ParameterValuePair("SUPPORTED PTx PROP DATA PACKETS", string.Join(", ", testReport.DutInfo.PRx.SupportedPTxPROPDataPackets), Colors.Black);
+                objPdfWriter.Add_ParameterValuePair("SUPPORTED PTx PROP DATA PACKETS", JoinList(testReport.DutInfo.PRx.SupportedPTxPROPDataPackets), Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("XID DATA PACKET", GetYesNoString(testReport.DutInfo.PRx.XIDDataPacketSupport), Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("PCH DATA PACKET", GetYesNoString(testReport.DutInfo.PRx.PCHDataPacketSupport), Colors.Black);
-                objPdfWriter.Add_ParameterValuePair("SUPPORTED OPTIONAL PROTOCOLS", string.Join(", ", testReport.DutInfo.PRx.SupportedOptionalProtocols), Colors.Black);
+                objPdfWriter.Add_ParameterValuePair("SUPPORTED OPTIONAL PROTOCOLS", JoinList(testReport.DutInfo.PRx.SupportedOptionalProtocols), Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("GUARANTEED LOAD POWER", testReport.DutInfo.PRx.GuaranteedLoadPower.ToString(), Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("RESTRICTED MODE", GetYesNoString(testReport.DutInfo.PRx.RestrictedModeSupport), Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("RESTRICTED TO-FULL MODE", GetYesNoString(testReport.DutInfo.PRx.RestrictedToFullMode), Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("CLOAK", GetYesNoString(testReport.DutInfo.PRx.CloakSupport), Colors.Black);
-                objPdfWriter.Add_ParameterValuePair("SUPPORTED CLOAK REASONS", string.Join(", ", testReport.DutInfo.PRx.SupportedCloakReasons), Colors.Black);
+                objPdfWriter.Add_ParameterValuePair("SUPPORTED CLOAK REASONS", JoinList(testReport.DutInfo.PRx.SupportedCloakReasons), Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("CLOAK RETRY COUNT", testReport.DutInfo.PRx.CloakRetryCount.ToString(), Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("DETECT PING", GetYesNoString(testReport.DutInfo.PRx.DetectPingSupport), Colors.Black);
-                objPdfWriter.Add_ParameterValuePair("SUPPORTED OPTIONAL GET REQUESTS", string.Join(", ", testReport.DutInfo.PRx.SupportedOptionalGetRequests), Colors.Black);
+                objPdfWriter.Add_ParameterValuePair("SUPPORTED OPTIONAL GET REQUESTS", JoinList(testReport.DutInfo.PRx.SupportedOptionalGetRequests), Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("SRQ VERSION SELECT", GetYesNoString(testReport.DutInfo.PRx.SRQVerSelSupport), Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("DPLOSS CALIBRATION", GetYesNoString(testReport.DutInfo.PRx.DPLOSSCalibrationSupport), Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("SUPPORTED POWER MODES", testReport.DutInfo.PRx.SupportedPowerModes, Colors.Black);
@@ -1098,13 +1098,13 @@ namespace QiDataResultsModel
                             AddHtmlTableRow(objHtmlTable, "NFC Supported", GetYesNoString(isNFCTagProtectionSupp), iTab123Col1, iTab123Col2);
                             AddHtmlTableRow(objHtmlTable, "GRQ/XCAP Supported", GetYesNoString(isGrqSupported), iTab123Col1, iTab123Col2);
                             AddHtmlTableRow(objHtmlTable, "Extended Protocol supported", GetYesNoString(ExtendedProtoSupp), iTab123Col1, iTab123Col2);
-                            AddHtmlTableRow(objHtmlTable, "Unpopulated Slot Number", string.Join(", ", testReport.DutInfo.PTx.UnpopulatedSlotNumbers), iTab123Col1, iTab123Col2);
+                            AddHtmlTableRow(objHtmlTable, "Unpopulated Slot Number", JoinList(testReport.DutInfo.PTx.UnpopulatedSlotNumbers), iTab123Col1, iTab123Col2);
                         }
 
                     }
                     else if (testReport.DutInfo?.DutType == "PRx")
                     {
-                        AddHtmlTableRow(objHtmlTable, "Transmitter Type", string.Join(", ", new string[] { testReport.DutInfo.PTx.PTxDesign }), iTab123Col1, iTab123Col2);
+                        AddHtmlTableRow(objHtmlTable, "Transmitter Type", string.Join(", ", new string[] { testReport.DutInfo.PTx?.PTxDesign ?? "" }), iTab123Col1, iTab123Col2);
                         AddHtmlTableRow(objHtmlTable, "Certification", testReport.DutInfo?.SpecificationSupported ?? "", iTab123Col1, iTab123Col2);
                         AddHtmlTableRow(objHtmlTable, testReport.DutInfo?.DutType + " Profile", testReport.DutInfo?.PowerProfile ?? "", iTab123Col1, iTab123Col2);
                     }
@@ -1485,6 +1485,11 @@ namespace QiDataResultsModel
         /// Helper method to get yes/no system string from boolean value
         /// </summary>
         private static string GetYesNoString(bool? value) => ((value != null) && (value == true)) ? "Yes" : "No";
+
+        /// <summary>
+        /// Joins list items with ", "; an absent list gives an empty string
+        /// </summary>
+        private static string JoinList<T>(IEnumerable<T> items) => items == null ? "" : string.Join(", ", items);
         /// <summary>
         /// Improved method to get colored test result for HTML (with support for full-cell backgrounds)
         /// </summary>
