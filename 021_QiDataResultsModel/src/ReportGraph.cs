@@ -115,11 +115,10 @@ namespace QiDataResultsModel
                             xAxisPoints = GetXAxisPoints(y2AxisPoints, diffTime);
                             dXAxisMin = FindAxisMin(xAxisPoints);
                             dXAxisMax = FindAxisMax(xAxisPoints);
-                            // yAxisPoints still holds the list from the previous call or null
-                            // here, and FindAxisMin on null logs the error and returns 0, giving
-                            // -1.
-                            dYAxisMin = FindAxisMin(yAxisPoints) - 1;
-                            dYAxisMax = FindAxisMax(yAxisPoints)+1;
+                            // The current is drawn on the primary axis here, so that axis is
+                            // scaled from the current samples with one unit of margin.
+                            dYAxisMin = FindAxisMin(y2AxisPoints) - 1;
+                            dYAxisMax = FindAxisMax(y2AxisPoints)+1;
                             dY2AxisMin = FindAxisMin(y2AxisPoints)-1;
                             dY2AxisMax = FindAxisMax(y2AxisPoints)+1;
                             voltSUnit = FindIntervalPerUnit(dYAxisMin, dYAxisMax, out intervalPerUnit, 10, 1);
