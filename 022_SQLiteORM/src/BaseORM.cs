@@ -1,5 +1,6 @@
 using Microsoft.Data.Sqlite;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 namespace SQLiteORM
 {
@@ -91,12 +92,20 @@ namespace SQLiteORM
 
         private SqliteDataReader ExecuteQuery(string query)
         {
-            // Neither connection nor command is disposed here, because the reader still needs them
-            // after this returns.
+            // On success neither connection nor command is disposed here, because the reader still
+            // needs them after this returns; disposing the reader closes the connection.
             var connection = database.GetConnection();
-            connection.Open();
-            var command = new SqliteCommand(query, connection);
-            return command.ExecuteReader();
+            try
+            {
+                connection.Open();
+                var command = new SqliteCommand(query, connection);
+                return command.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
+            }
         }
     }
 }
