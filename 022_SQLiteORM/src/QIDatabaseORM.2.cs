@@ -18,8 +18,11 @@ namespace SQLiteORM
 
         public List<QiTestCaseModel> GetTestlist(QiQueryObject testmodel)
         {
-            List<QiTestCaseModel> filteredTestlist = MapResult(GetCustomQuery(GenerateDBQuery(testmodel)));
-            return filteredTestlist;
+            using (var reader = GetCustomQuery(GenerateDBQuery(testmodel)))
+            {
+                List<QiTestCaseModel> filteredTestlist = MapResult(reader);
+                return filteredTestlist;
+            }
         }
 
         #region Private members
@@ -75,7 +78,7 @@ namespace SQLiteORM
 
 
                         // A '|' anywhere in the text routes the value here, yet the split below is
-                        // on ','; a row holding '|' whose property is not a List is left unset.
+                        // on ','; a row holding '|' whose property is neither a List nor a string is left unset.
                         if (value.ToString().Contains('|'))
                         {// Special case for a List<enums>                           
                             if (propertyType.IsGenericType && propertyType.GetGenericTypeDefinition() == typeof(List<>) && propertyType.GenericTypeArguments[0].IsEnum)
@@ -105,6 +108,10 @@ namespace SQLiteORM
                             {  
                                 List<string> convertedList = value .ToString().Split(',').Select(v => v.Trim()).ToList();                                                                                    
                                 property.SetValue(testcase, convertedList);
+                            }
+                            else if (propertyType == typeof(string))
+                            {
+                                property.SetValue(testcase, Convert.ToString(value));
                             }
                         }
                         else
