@@ -28,9 +28,11 @@ namespace SQLiteORM
         {
 
             // Generate SQL query based on testmodel
-            var result = MapResult(GetCustomQuery
-                (GenerateDBQuery(testmodel)));
-            return result;
+            using (var reader = GetCustomQuery(GenerateDBQuery(testmodel)))
+            {
+                var result = MapResult(reader);
+                return result;
+            }
         }
 
 
@@ -151,14 +153,14 @@ namespace SQLiteORM
                 {
                     var dbValueobj = reader[property.Name];
                     var propertyType = property.PropertyType;
-                    // Only values containing "|" are split into lists, and then they are split on
-                    // commas, so the "|" stays in an item. Other property types get nothing set.
-                    if (dbValueobj.ToString().Contains("|"))
+                    // List properties whose value is not a JSON array are split on commas or "|".
+                    // Other list element types get nothing set.
+                    if (propertyType.IsGenericType && propertyType.GetGenericTypeDefinition() == typeof(List<>) && !dbValueobj.ToString().StartsWith("["))
                     {
                         if (propertyType.IsGenericType && propertyType.GetGenericTypeDefinition() == typeof(List<>) && propertyType.GenericTypeArguments[0].IsEnum)
                         {
                             var enumType = propertyType.GenericTypeArguments[0];
-                            var parsedStrings = dbValueobj.ToString().Split(',');
+                            var parsedStrings = dbValueobj.ToString().Split(new[] { ',', '|' });
                             var listInstance = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(enumType));
                             foreach (var str in parsedStrings)
                             {
@@ -171,14 +173,14 @@ namespace SQLiteORM
                         }
                         else if (propertyType.IsGenericType && propertyType.GetGenericTypeDefinition() == typeof(List<>) && propertyType.GenericTypeArguments[0] == typeof(int))
                         {
-                            var parsedStrings = dbValueobj.ToString().Split(',');
+                            var parsedStrings = dbValueobj.ToString().Split(new[] { ',', '|' });
                             // Any item that is not an integer throws.
                             var intList = parsedStrings.Select(int.Parse).ToList();
                             property.SetValue(instance, intList);
                         }
                         else if (propertyType.IsGenericType && propertyType.GetGenericTypeDefinition() == typeof(List<>) && propertyType.GenericTypeArguments[0] == typeof(string))
                         {
-                            var parsedStrings = dbValueobj.ToString().Split(',').Select(v => v.Trim()).ToList();
+                            var parsedStrings = dbValueobj.ToString().Split(new[] { ',', '|' }).Select(v => v.Trim()).ToList();
                             property.SetValue(instance, parsedStrings);
                         }
                     }
