@@ -123,10 +123,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                 }
 
 
-                // This overrides an INC set above for a missing packet, but not an interrupt.
-                if (!isTestCaseInterrupted && NePass >= 2)
+                // An INC set above, for a missing packet or an interrupt, is kept.
+                if (passCnt.TestResult != TestResult.INCOMPLETE && NePass >= 2)
                     passCnt.UpdateTestResult(TestResult.PASS);
-                else if (!isTestCaseInterrupted)
+                else if (passCnt.TestResult != TestResult.INCOMPLETE)
                     passCnt.UpdateTestResult(TestResult.FAIL);
 
                 passCnt.UpdateTestDesc(
