@@ -679,9 +679,9 @@ namespace WelvoTra
                     if (item.msgType == MsgType.Received_Power_Packet)
                     {
                             // For each received power packet, the last ETPV that starts before it
-                            // within the phase window is taken; Last throws when no such ETPV
-                            // exists, so the method relies on one preceding every RP.
-                            matchingETPV = lstETPV_ALL.FindAll(x => x.dStartTime < item.dStartTime)?.Last();
+                            // within the phase window is taken; an RP with no such ETPV is
+                            // skipped.
+                            matchingETPV = lstETPV_ALL.FindAll(x => x.dStartTime < item.dStartTime)?.LastOrDefault();
 
                             if (matchingETPV != null)
                             {
@@ -816,10 +816,10 @@ namespace WelvoTra
                     {
                         break;
                     }
-                    // A chunk is taken only when its timestamp is at or before startTime and at or
+                    // A chunk is taken only when its timestamp is at or after startTime and at or
                     // before stopTime; chunks after stopTime end the scan because the list is read
                     // in time order.
-                    if (startTime >= tempChunk[i].TimeStamp)
+                    if (startTime <= tempChunk[i].TimeStamp)
                     {
                         // Each chunk contributes to at most one list: channel 6 takes precedence
                         // over 15, and 15 over 16.
@@ -1357,6 +1357,8 @@ namespace WelvoTra
                 if (item.msgType == MsgType.Received_Power_Packet_RP || item.msgType == MsgType.Received_Power_Packet)
                 {
                     Values(testCase, allEtpv, out currEtpv, out deltaPr_1, out Pr, out Pt, fiveWatts, tenwatts, item);
+                    if (currEtpv == null)
+                        continue;
                     offset.Append($"{Pr},{Pt},{deltaPr_1}\n");
                 }
             }
@@ -1369,6 +1371,8 @@ namespace WelvoTra
                 if (item.msgType == MsgType.Received_Power_Packet_RP || item.msgType == MsgType.Received_Power_Packet)
                 {
                     Values(testCase, allEtpv, out currEtpv, out deltaPr_1, out Pr, out Pt, fiveWatts, tenwatts, item);
+                    if (currEtpv == null)
+                        continue;
                     double Pt_Plus_Delta = Pt + deltaPr_1;
 
                     if (!(Pr >= Pt && Pr <= Pt_Plus_Delta))
@@ -1429,8 +1433,8 @@ namespace WelvoTra
                 }
 
             }
-            // LastOrDefault is dereferenced directly, so an empty ETPV list throws here before any
-            // result is added.
+            // The measurement is added only when ETPV packets were logged.
+            if (allEtpv.Count > 0)
             measurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Estimated_Transmit_Power, allEtpv.LastOrDefault().dStartTime,
                 allEtpv.LastOrDefault().EstimatedPowerTxVal * 1000, Measurement_Unit.Watt, Measurement_Unit_Prefix.Milli));
 
@@ -1511,11 +1515,11 @@ namespace WelvoTra
         static void Values(TestCaseDetails testCase, List<AssersionMsg> allEtpv, out AssersionMsg currEtpv, out double delta_Pr, out double Pr, out double Pt, int fiveWatts, int tenwatts, iMsg item)
         {
             // The matching ETPV is the first assertion starting after the received power packet;
-            // First throws when none follows, so the caller must have ETPV packets after every RP.
-            currEtpv = allEtpv.FindAll(x => x.dStartTime > item.dStartTime)?.First();
+            // currEtpv is null when none follows, and the caller skips that packet.
+            currEtpv = allEtpv.FindAll(x => x.dStartTime > item.dStartTime)?.FirstOrDefault();
 
             Pr = ((QIMsg)item).iMsgElements.GetMsgElement(MsgDecodedEnum.Power_Received).DecodedVal;
-            Pt = currEtpv.EstimatedPowerTxVal;
+            Pt = currEtpv?.EstimatedPowerTxVal ?? 0;
 
             // Rounding to 4 decimals makes the Pt <= Pr <= Pt + delta comparison stable against
             // representation noise in decoded values.
