@@ -203,7 +203,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                 // The reply is the first FSK message after the GET, so any other FSK type in that
                 // position counts as a failure and is not skipped over.
-                QIMsg response = QiPktData.qIMsgs.Find(x => x.iMsgInd > new_index && x.msgCategory == MsgCategory.FSK);
+                QIMsg response = QiPktData.qIMsgs.Find(x => x.iMsgInd > new_index && x.iMsgInd <= stop_index && x.msgCategory == MsgCategory.FSK);
                 if (response != null && response.msgType == MsgType.ASK)
                 {
                     start_index = response.iMsgInd;
