@@ -105,6 +105,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     // The next two searches only look after the freqsel packet, so the order
                     // freqsel, SRQ/en, EPT/rep is enforced.
                     StInd = msg1.iMsgInd;
+                    if (SpInd < StInd)
+                    {
+                        SpInd = OpfreqSpInd;
+                    }
 
                     // Checking 360kHz selcted B1:b1-b0=0
                     QIMsg msg;
