@@ -128,7 +128,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                     // Requires 100 XCE packets; the count is recorded in the first sub-result
                     // together with the assertion checks.
-                    bool Req_Msgs = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(_128khzResultObj, _360kHzList, out XcePackets, StInd, SpInd, MsgType.CCE, 100);
+                    bool Req_Msgs = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(_128khzResultObj, _360kHzList, out XcePackets, StInd, SpInd, MsgType.Extended_Control_Error, 100);
                     if (Req_Msgs)
                     {
                         CalculateTimeInterval(_360khzResultObj1, XcePackets);
