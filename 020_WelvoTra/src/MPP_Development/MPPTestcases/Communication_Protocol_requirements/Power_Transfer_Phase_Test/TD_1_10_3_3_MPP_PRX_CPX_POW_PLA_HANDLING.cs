@@ -135,16 +135,16 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (!boolRet)
                     return boolReturn;
 
-                // No upper bound on SpInd here, unlike the XCE handling case; the CCE search below
+                // No upper bound on SpInd here, unlike the XCE handling case; the XCE search below
                 // applies SpInd itself.
                 List<QIMsg> _360kHzList = qIvalidationhelper.qIMsgs.FindAll(x => x.iMsgInd > StInd);
 
                 if (_360kHzList.Count > 0)
                 {
                     StInd = _360kHzList.First().iMsgInd;
-                    // An XCE (CCE type) packet marks entry into power transfer; PLA counting
+                    // An XCE packet marks entry into power transfer; PLA counting
                     // starts from it.
-                    QIMsg temp = _360kHzList.Find(x => x.msgType == MsgType.CCE && x.iMsgInd >= StInd && x.iMsgInd <= SpInd);
+                    QIMsg temp = _360kHzList.Find(x => x.msgType == MsgType.Extended_Control_Error && x.iMsgInd >= StInd && x.iMsgInd <= SpInd);
 
                     if (temp != null)
                     {
