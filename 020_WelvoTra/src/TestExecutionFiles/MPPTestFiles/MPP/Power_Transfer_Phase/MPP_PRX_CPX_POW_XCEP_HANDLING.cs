@@ -123,7 +123,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     // Only XCE packets after StartInd (the last PCH, if there was one) count, and
                     // at least 100 are needed.
                     chkRes = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(testResultObj: MPH_PRX_CPX_XCEP_HANDL_sTestResult2, msgs: TempDatacap,
-                                        filterPkts: out XcePackets, StInd: StartInd, EndInd: EndInd, MType: MsgType.Extended_Control_End_Power_Transfer, MinPktCount: 100);
+                                        filterPkts: out XcePackets, StInd: StartInd, EndInd: EndInd, MType: MsgType.Extended_Control_Error, MinPktCount: 100);
                     #endregion --- verify XCE packets from Start Index ---
 
                     #region --- Using the captured XCE packets, calulate the time between two packets ---
