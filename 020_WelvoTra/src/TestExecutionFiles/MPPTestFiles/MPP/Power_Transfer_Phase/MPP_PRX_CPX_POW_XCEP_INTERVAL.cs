@@ -101,7 +101,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
 
                     #region --- Check for Min 100 XCE with clock ---
                     chkRes = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgTypeandCloak(testResultObj: MP_XCEP_INTRVL_sTestResult1, msgs: tempDatacap,
-                                        filterPkts: out XcePacketswithCloak, StInd: StartInd, EndInd: EndInd, MType: MsgType.Extended_Control_End_Power_Transfer, MinPktCount: 100);
+                                        filterPkts: out XcePacketswithCloak, StInd: StartInd, EndInd: EndInd, MType: MsgType.Extended_Control_Error, MinPktCount: 100);
                     #endregion --- Check for Min 100 XCE with clock ---
 
                     #region --- Using the captured XCE packets, calulate the time between two packets ---
@@ -149,8 +149,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     QIMsg pkt2 = xcePktswithCloak[cnt + 1];
                     // The filtered list can hold non-XCE entries, so each pair is checked before
                     // it is measured.
-                    if ((pkt1.msgType != MsgType.Extended_Control_End_Power_Transfer) ||
-                        (pkt2.msgType != MsgType.Extended_Control_End_Power_Transfer)) continue;
+                    if ((pkt1.msgType != MsgType.Extended_Control_Error) ||
+                        (pkt2.msgType != MsgType.Extended_Control_Error)) continue;
 
                     double timeDifr = (pkt2.dStartTime - pkt1.dStartTime) * 1000;
 
@@ -178,7 +178,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 // UpdateTestResult call below then overwrites that verdict.
                 if (count < 100)
                 {
-                    QIMsg qIMsg1 = xcePktswithCloak.LastOrDefault(x => x.msgType == MsgType.Extended_Control_End_Power_Transfer);
+                    QIMsg qIMsg1 = xcePktswithCloak.LastOrDefault(x => x.msgType == MsgType.Extended_Control_Error);
                     testobj.UpdateTestResult(TestResult.INCOMPLETE);
                     testobj.UpdateTestDesc("[INC]:PRx failed to send XCE Packet after XCE packet at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.SECONDS), -1);
                 }
