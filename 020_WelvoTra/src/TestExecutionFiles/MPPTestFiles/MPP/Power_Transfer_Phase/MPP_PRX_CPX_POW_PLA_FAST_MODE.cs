@@ -191,7 +191,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     if (expectedResponse != MsgType.CAT_None)
                         testDesc = $"Received proper {expectedResponse} reponses for PLA packets from ";
                     else testDesc = "PTx muted responses properly for PLA packets from ";
-                    itest3.UpdateTestResult(TestResult.PASS);
+                    if (itest3.TestResult != TestResult.INCOMPLETE)
+                        itest3.UpdateTestResult(TestResult.PASS);
                     // Only the ACK group is mapped to its packet range; other groups just get a
                     // text description over the same time span.
                     if (expectedResponse == MsgType.CAT_SS_MPP_ACK)
