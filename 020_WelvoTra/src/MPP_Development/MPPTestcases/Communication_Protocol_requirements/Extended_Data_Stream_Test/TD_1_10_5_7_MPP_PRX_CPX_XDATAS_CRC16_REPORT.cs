@@ -162,8 +162,8 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 // Incomplete. The null-conditional check keeps a null list from throwing.
                 if (SADTPktes?.Count >= 2)
                 {
-                    // Every packet updates the same result, so the last packet checked decides the
-                    // final result.
+                    // Every packet updates the same result; a correct response does not replace an
+                    // earlier failed or incomplete result.
                     for (int i = 0; i < SADTPktes.Count; i++)
                     {
                         var Cmdbit = SADTPktes[i].iMsgElements.GetMsgElement(MsgDecodedEnum.Streamer_Command_bit);
@@ -190,7 +190,8 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                             if (CrcCheck?.DecodedVal == 0)
                                             {
                                                
-                                                itest2.UpdateTestResult(TestResult.PASS);
+                                                if (itest2.TestResult != TestResult.INCOMPLETE)
+                                                    itest2.UpdateTestResult(TestResult.PASS);
                                                 value = "proper";
                                             }
                                            else
