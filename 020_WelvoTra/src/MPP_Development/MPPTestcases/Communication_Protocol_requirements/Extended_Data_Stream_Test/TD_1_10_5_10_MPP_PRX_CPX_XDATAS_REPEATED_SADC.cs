@@ -507,15 +507,15 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
         /// <summary>
         /// The parameter names are reversed relative to their roles. SADTStart is the lower index
-        /// bound and SADTStop the upper one, and both bounds are exclusive. A null SADTStop fails
-        /// itest3 without any search.
+        /// bound and SADTStop the upper one, and both bounds are exclusive. A null SADTStop or
+        /// SADTStart fails itest3 without any search.
         /// </summary>
         private bool VerifySADTPktsWithSeq(QIvalidationhelper QiPktData, QIMsg SADTStop, QIMsg SADTStart, bool Proceed)
         {
             List<QIMsg> SADTPkts;
             try
             {
-                if (SADTStop != null)
+                if (SADTStop != null && SADTStart != null)
                 {
                     SADTPkts = QiPktData.qIMsgs.FindAll(x =>
                   x.iMsgInd > SADTStart.iMsgInd && x.iMsgInd < SADTStop.iMsgInd
@@ -546,7 +546,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 else
                 {
                     itest3.UpdateTestResult(TestResult.FAIL);
-                    itest3.UpdateTestDesc($"PTx failed to send Reponse for SADC/{reqType} packet at " + StaticHelpers.FormatTime(SADTStart.dStartTime));
+                    itest3.UpdateTestDesc($"PTx failed to send Reponse for SADC/{reqType} packet at " + StaticHelpers.FormatTime((SADTStart ?? SADTStop).dStartTime));
                 }
             }
             catch (Exception ex)
