@@ -49,7 +49,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 // Blocks until valid messages arrive or the wait time runs out; whatever was
                 // captured by then is handed to validation.
                 ObjComm.waitforvalidMsgs(10, waitime, ObjComm.iFWmsupdateCount, new StatusMessage());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.CoilOffset, Drvcoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ILLEGALPACKETS, Drvcoil));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return prevalidpassed;
