@@ -72,9 +72,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
             try
             {
                 int StInd = 0;
-                // This reads tcParams before the null check below, so a null helper or null
-                // tcParams throws here and lands in the catch block.
-                int SpInd = QiPktData.tcParams.TestStopInd;
+                // This reads tcParams before the null check below; a null helper or null
+                // tcParams leaves 0 and reaches the INC branch below.
+                int SpInd = QiPktData?.tcParams?.TestStopInd ?? 0;
                 if (QiPktData != null && QiPktData.tcParams != null)
                 {
                     _128kHzAssertion = QiPktData.tcParams._128kHzAssertion;
