@@ -159,6 +159,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
             try
             {
                 int count = 0;
+                int pfoCount = 0;
                 // PRPkts is used below without a null check; if it is null or empty, First()
                 // throws and the catch returns false.
                 ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(itest3, qiPktData.qIMsgs,out PRPkts, stInd, spInd, MsgType.PropReport, 40);
@@ -191,6 +192,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                             if (isValuePresent)
                             {
                                 pAveSum += pTx;
+                                pfoCount++;
                                 tempRecvdVal = pTx - rpElm.DecodedVal;
                                 PFOValuesLst.Add(tempRecvdVal * 1000);
                                 ReceivedSumAvg += tempRecvdVal;
@@ -220,11 +222,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                 if (count > 0)
                 {
                     PrectValAvg = prectSum / count;
-                    // Every divide uses count, including packets without a PinTx value, so a
-                    // missing assertion pulls the average toward zero.
-                    PFOLossAvg = ReceivedSumAvg / count * 1000;
+                    // The PinTx and PFO sums are divided by the packets that had a PinTx value.
+                    PFOLossAvg = pfoCount > 0 ? ReceivedSumAvg / pfoCount * 1000 : 0;
                     pInAvg = ReceivedSum / count;
-                    pAveSum = pAveSum / count;
+                    pAveSum = pfoCount > 0 ? pAveSum / pfoCount : 0;
                 }
                 // This overwrites any ValidationIncomplete set in the loop with Pass.
                 itest3.UpdateTestResult(TestResult.PASS);
