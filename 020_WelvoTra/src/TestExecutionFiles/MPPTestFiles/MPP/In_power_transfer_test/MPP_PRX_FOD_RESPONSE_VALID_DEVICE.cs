@@ -227,8 +227,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                     pInAvg = ReceivedSum / count;
                     pAveSum = pfoCount > 0 ? pAveSum / pfoCount : 0;
                 }
-                // This overwrites any ValidationIncomplete set in the loop with Pass.
-                itest3.UpdateTestResult(TestResult.PASS);
+                // Pass only once 40 packets were counted; otherwise the INC set above stays.
+                if (retVal)
+                    itest3.UpdateTestResult(TestResult.PASS);
                 itest3.UpdateTestDesc(string.Format("Measured average Prect:{0}W", PrectValAvg) +
                     string.Format("\nAverage PinTx:{0}W \nAverage received power {1}W \nAverage PFO Loss:{2}mW", pAveSum, pInAvg, PFOLossAvg));
             }
