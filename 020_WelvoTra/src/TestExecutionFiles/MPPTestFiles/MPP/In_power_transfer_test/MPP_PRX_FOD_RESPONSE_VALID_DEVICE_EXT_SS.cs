@@ -196,6 +196,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
             // FindAll never returns null, so the ?? fallback never applies.
             List<QIMsg> PRPkts = qiPktData.qIMsgs.FindAll(x => x.iMsgInd > stInd && x.iMsgInd < spInd && x.msgType == MsgType.PropReport) ?? new List<QIMsg>();
             int count = 0;
+            int pfoCount = 0;
             try
             {
                 // Fewer than 10 packets only adds a note; the loop still runs and averages
@@ -231,6 +232,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                             if (isValuePresent)
                             {
                                 pAveSum += pTx;
+                                pfoCount++;
                                 ReceivedSumAvg += pTx - rpElm.DecodedVal;
                             }
                             else
@@ -256,9 +258,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                 }
                 if (count > 0)
                 {
-                    PFOLossAvg = ReceivedSumAvg / count * 1000;
+                    PFOLossAvg = pfoCount > 0 ? ReceivedSumAvg / pfoCount * 1000 : 0;
                     pInAvg = ReceivedSum / count;
-                    pAveSum = pAveSum / count;
+                    pAveSum = pfoCount > 0 ? pAveSum / pfoCount : 0;
                 }
                 // Pass here overwrites any earlier ValidationIncomplete, including the one for too
                 // few packets.
