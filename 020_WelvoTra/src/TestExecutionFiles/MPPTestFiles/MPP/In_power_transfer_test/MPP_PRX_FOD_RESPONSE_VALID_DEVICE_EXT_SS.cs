@@ -262,9 +262,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                     pInAvg = ReceivedSum / count;
                     pAveSum = pfoCount > 0 ? pAveSum / pfoCount : 0;
                 }
-                // Pass here overwrites any earlier ValidationIncomplete, including the one for too
-                // few packets.
-                itest3.UpdateTestResult(TestResult.PASS);
+                // Pass only if no ValidationIncomplete was recorded above, including the one for
+                // too few packets.
+                if (itest3.TestResult != TestResult.ValidationIncomplete)
+                    itest3.UpdateTestResult(TestResult.PASS);
                 itest3.UpdateTestDesc(string.Format("Measured average PinTx:{0}W",  pAveSum) +
                     string.Format(" \nAvg received power {0}W \nAvg PFO Loss:{1}mW", pInAvg, PFOLossAvg));
             }
