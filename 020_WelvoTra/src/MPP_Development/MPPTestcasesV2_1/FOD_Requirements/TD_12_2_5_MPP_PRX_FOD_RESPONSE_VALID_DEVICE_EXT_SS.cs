@@ -268,6 +268,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.FOD_Requirements
             List<QIMsg> PLAPkts = qiPktData.qIMsgs.FindAll(x => x.iMsgInd > stInd && x.iMsgInd < spInd && x.msgType == MsgType.QIEPT_MPTPT_PLA) ?? new List<QIMsg>();
             // Counts only PLA packets that carry a ReceivedPower element.
             int pLCounter = 0;
+            int pfoCounter = 0;
             // Fewer than 10 packets is reported as Incomplete, but averaging still runs over the
             // packets that were found.
             if (PLAPkts.Count < 10)
@@ -314,9 +315,10 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.FOD_Requirements
                             {
                                 pinTxAvg = tempFiled;
                                 totalPinTxPwr += pinTxAvg;
-                                // Loss is calculated per packet in watts. A packet without a PinTx
-                                // value still counts toward pLCounter, which pulls the average
-                                // down.
+                                pfoCounter++;
+                                // Loss is calculated per packet in watts. Only packets with a PinTx
+                                // value count toward pfoCounter, which divides the loss and PinTx
+                                // sums.
                                 totalPFOloss += (pinTxAvg - receivedPwrEle.DecodedVal);
                             }
                             else
@@ -346,9 +348,9 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.FOD_Requirements
                 {
                     // Converts watts to milliwatts. For example, a total loss of 2.5 W over 10
                     // packets gives 250 mW.
-                    PFOLossAvg = (totalPFOloss / pLCounter)*1000;
+                    PFOLossAvg = pfoCounter > 0 ? (totalPFOloss / pfoCounter)*1000 : 0;
                     totalRcptPwr = RcvPwrFrmPLAPkt / pLCounter;
-                    pinTxAvg = totalPinTxPwr / pLCounter;
+                    pinTxAvg = pfoCounter > 0 ? totalPinTxPwr / pfoCounter : 0;
 
                 }
                 // Sets Pass unconditionally, which overwrites any earlier Incomplete.
