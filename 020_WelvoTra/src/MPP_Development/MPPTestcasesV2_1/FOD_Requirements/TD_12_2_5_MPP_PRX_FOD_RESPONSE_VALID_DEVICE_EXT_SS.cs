@@ -353,9 +353,10 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.FOD_Requirements
                     pinTxAvg = pfoCounter > 0 ? totalPinTxPwr / pfoCounter : 0;
 
                 }
-                // Sets Pass unconditionally, which overwrites any earlier Incomplete.
-                // VerifyPFORange then decides the final verdict.
-                itest3.UpdateTestResult(TestResult.PASS);
+                // Sets Pass only if no Incomplete was recorded above. VerifyPFORange then
+                // decides the final verdict.
+                if (itest3.TestResult != TestResult.INCOMPLETE)
+                    itest3.UpdateTestResult(TestResult.PASS);
                 itest3.UpdateTestDesc($"Measured average PinTx:{pinTxAvg}W" +
                     $" \nAvg received power {totalRcptPwr}W" +
                     $" \nAvg PFO Loss:{PFOLossAvg}mW",-1);
