@@ -706,6 +706,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
             try
             {
                 int counter = 0;
+                int pfoCounter = 0;
                 // Only the first requiredPktCnt matching packets are kept, since
                 // VerifyPktCntWithMsgType trims the list to that count.
                 var result = VerifyPktCntWithMsgType(itest1, qIMsgs, out _4114_Pkts, MsgType.PowerControlHold_4114, stInd, requiredCnt: requiredPktCnt);
@@ -742,6 +743,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
                                 if (isFound)
                                 {
                                     pintx_pwr_Avg += value;
+                                    pfoCounter++;
                                     var pfoLoss = value - pfo.DecodedVal;
                                     PFOValuesLst.Add((pfoLoss * 1000));
                                     pfo_max += pfoLoss;
@@ -768,16 +770,16 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
                         }
                     }
                 }
-                // Averages are taken only over packets that had both elements; with none, every
-                // output stays at 0.
+                // Averages are taken only over packets that had both elements (PFO and PinTx only
+                // over those that also had a PinTx value); with none, every output stays at 0.
                 if (counter > 0)
                 {
                     PrectValAvg = control_Error_Avg / counter;
                     // pfo_max holds the sum of losses in watts, not a maximum; example: sum 0.3 W
-                    // over 3 packets gives 100 mW.
-                    PFOLossAvg = ((pfo_max / counter) * 1000);// milliwatts
+                    // over 3 packets with a PinTx value gives 100 mW.
+                    PFOLossAvg = pfoCounter > 0 ? ((pfo_max / pfoCounter) * 1000) : 0;// milliwatts
                     rxPowerAvg = rxPowerAvg / counter;
-                    pintx_pwr_Avg = pintx_pwr_Avg / counter;
+                    pintx_pwr_Avg = pfoCounter > 0 ? pintx_pwr_Avg / pfoCounter : 0;
                 }
                 // The final Pass update comes after any Fail set in the loop, so its effect
                 // depends on how UpdateTestResult combines results.
