@@ -295,6 +295,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
             if (lstPLAPkt != null && lstPLAPkt.Count > 1)
             {
                 bool Res = true;
+                bool anyDecoded = false;
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, lstPLAPkt[0].GlobalPktIndex,
                     lstPLAPkt.FirstOrDefault().dStartTime, lstPLAPkt.LastOrDefault().dStartTime);
                 for (int i = 0; i < lstPLAPkt.Count - 1; i++)
@@ -309,6 +310,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                     int errorpercent = 2;
                     if (curPrectObj != null && nextPrectObj != null)
                     {
+                        anyDecoded = true;
                         double errorval = ((curPrectObj.DecodedVal * errorpercent) / 100.00);
                         // The second comparison can only be true when the first is, so in effect
                         // the next value passes whenever it is at most the current value plus 2%.
@@ -326,18 +328,18 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                     }
                     else
                     {
-                        // An undecodable pair marks the subtest Inconclusive, but the verdict
-                        // after the loop still sets Pass or Fail.
+                        // An undecodable pair marks the subtest Inconclusive, but when any pair
+                        // could be decoded, the verdict after the loop still sets Pass or Fail.
                         itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest3.UpdateTestDesc("[INC]:Couldn't decode PRECT value");
                     }
                 }
-                if (Res)
+                if (Res && anyDecoded)
                 {
                     itest3.UpdateTestResult(TestResult.PASS);
                     itest3.UpdateTestDesc("PRx responds to NAK by reducing its PRECT until an ACK reply is received");
                 }
-                else
+                else if (!Res)
                 {
                     itest3.UpdateTestResult(TestResult.FAIL);
                     itest3.UpdateTestDesc("[FAIL]:PRx failed to reduce its PRECT value");
