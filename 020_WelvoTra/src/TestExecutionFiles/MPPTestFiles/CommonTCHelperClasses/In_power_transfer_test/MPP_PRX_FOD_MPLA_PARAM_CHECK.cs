@@ -243,9 +243,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                     StartIndex = TestStartAsrt.iMsgInd;
                     LastIndex = TestStartAsrt.iMsgInd;
 
-                    // The end is the first Stopped or Abandoned assertion, or the next Started
-                    // after this one. This search has no index floor.
-                    AssersionMsg TestStopAsrt = QiPktData.FWassersionMsgs.Find(x => x.testStatus == TestStatus.Stopped || x.testStatus == TestStatus.Abandoned || (x.testStatus == TestStatus.Test_Started && x.iMsgInd > LastIndex));
+                    // The end is the first Stopped, Abandoned or Started assertion after this
+                    // one.
+                    AssersionMsg TestStopAsrt = QiPktData.FWassersionMsgs.Find(x => (x.testStatus == TestStatus.Stopped || x.testStatus == TestStatus.Abandoned || x.testStatus == TestStatus.Test_Started) && x.iMsgInd > LastIndex);
                     if (TestStopAsrt != null)
                     {
                         LastIndex = TestStopAsrt.iMsgInd;
