@@ -214,7 +214,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                     else
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itestb, final_pair_list.First().GlobalPktIndex, final_pair_list.First().dStartTime, final_pair_list.Last().dStartTime, "");
 
-                    //Always added, because else no data will not be displayed, if PLA -> PRECT from higher to lower, pass           
+                    //Always added, because else no data will not be displayed when all pairs pass           
                     if (PRECTDELTA.Count > 0)
                         itestb.UpdateTestDesc(string.Format("Measured Min PRECT_delta: {0}W at {1}s \n", PRECTDELTA.Min(), minPair.First().dStartTime) +
                             string.Format("Measured Max PRECT_delta: {0}W at {1}s", PRECTDELTA.Max(), maxPair.First().dStartTime), -1);
@@ -252,9 +252,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                 // below is ignored.
                 if(dPrecentIni > 7.5 && dPrecentFinal > 7.5)
                 {
-                    // The delta is signed, so a drop in received power gives a negative delta and
-                    // always passes; for example, going from 9 W to 8 W gives -1 W.
-                    double dPrecentDelta = dPrecentFinal - dPrecentIni;
+                    // The delta is absolute, so a drop in received power counts like a rise; for
+                    // example, going from 9 W to 8 W gives 1 W.
+                    double dPrecentDelta = Math.Abs(dPrecentFinal - dPrecentIni);
 
                     PRECTDELTA.Add(dPrecentDelta);
 
