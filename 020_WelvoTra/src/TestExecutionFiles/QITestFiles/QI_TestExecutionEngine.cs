@@ -190,11 +190,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles
                                             }
 
                                             // Strips the first "TC<digits>" token from the folder
-                                            // name. If there is none, Match.Value is empty and
-                                            // Replace throws, and the exception is logged by the
-                                            // catch below.
+                                            // name. If there is none, Match.Value is empty and the
+                                            // name is left unchanged before the suffix.
                                             string tcIDreplaceStr = System.Text.RegularExpressions.Regex.Match(testObj.testCase.groupingFolderName, "TC\\d+").Value;
-                                            testObj.testCase.groupingFolderName = testObj.testCase.groupingFolderName.Replace(tcIDreplaceStr, "");
+                                            if (!string.IsNullOrEmpty(tcIDreplaceStr))
+                                                testObj.testCase.groupingFolderName = testObj.testCase.groupingFolderName.Replace(tcIDreplaceStr, "");
                                             testObj.testCase.groupingFolderName += suffixGrpFolderName;
                                         }
                                         else
