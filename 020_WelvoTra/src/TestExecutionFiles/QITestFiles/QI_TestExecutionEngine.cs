@@ -117,7 +117,8 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles
                                 {
                                     if (CommonHelper.PopUpRequired[testObjFirstSelTC.TestResultObject.TestCoilType])
                                     {
-                                        positionCheck = "Place PRx sample at Centre or Optimum coil position " +
+                                        if (positionCheck == "")
+                                            positionCheck = "Place PRx sample at Centre or Optimum coil position " +
                                        "\nIf already placed click OK";
                                     }
                                     else
