@@ -191,6 +191,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.FrequencyShiftKeying
             catch (Exception exp)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.All, string.Format(@"{0} {1}", MethodBase.GetCurrentMethod().Name, exp));
+                testobj.UpdateTestResult(TestResult.FAIL);
             }
 
         }
