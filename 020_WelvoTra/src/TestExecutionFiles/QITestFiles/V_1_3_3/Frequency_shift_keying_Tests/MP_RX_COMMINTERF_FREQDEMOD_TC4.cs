@@ -106,8 +106,10 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_keying
             }
             catch (Exception e)
             {
-                // A failure here is logged, and ValidateTest still goes on to re-apply the result.
+                // A failure here is logged and marks the result Error before ValidateTest
+                // re-applies it.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
+                testobj.UpdateTestResult(TestResult.Error);
             }
         }
         public StatusMessage AddStatusMsgs()
