@@ -84,11 +84,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
                 if (XIDMsg != null)
                 {
                     ModuleHelperTPT.Map_TestResult_Index_Timing(te, XIDMsg.GlobalPktIndex, XIDMsg.dStartTime, XIDMsg.dStopTime);
-                    // Find returns null when no element has index B1, and reading ParamValue then
+                    // Find returns null when no element has index B0, and reading ParamValue then
                     // throws; the catch only logs it, so the sub-result is never added.
-                    int intValue = XIDMsg.iMsgElements.Find(x => x.ByteIndex == ByteInd.B1).ParamValue;
-                    // The value read from element B1 is compared with 0xFE, while the descriptions
-                    // refer to it as byte B0.
+                    int intValue = XIDMsg.iMsgElements.Find(x => x.ByteIndex == ByteInd.B0).ParamValue;
                     if (intValue == 0xFE)
                     {
                         te.UpdateTestResult(TestResult.PASS);
