@@ -102,7 +102,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                     ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
                     testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult, -1, -1);
                 }
-                else
+                else if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE, -1, -1);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
