@@ -133,7 +133,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.ConfigurationPhase
                     // to record the final state.
                     testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
                 }
-                else
+                else if (testCase.TestResultObject.TestResult != TestResult.NOTAPPLICABLE)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.NOTAVAILABLE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
