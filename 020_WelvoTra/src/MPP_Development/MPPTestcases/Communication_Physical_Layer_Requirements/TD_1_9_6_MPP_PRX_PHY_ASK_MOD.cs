@@ -158,9 +158,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
                             // floor(38.0) = 38, and 1 packet gives floor(0.95) = 0, which is
                             // raised to 1.
                             double limit = Math.Max(Math.Floor(iTotalpkts * 0.95), 1);
-                            if (Npass >= limit)
+                            if (!userstop && Npass >= limit)
                                 NpassTest.UpdateTestResult(TestResult.PASS);
-                            else
+                            else if (!userstop)
                                 NpassTest.UpdateTestResult(TestResult.FAIL);
 
                             // The description shows the magnitude and phase counts next to the
