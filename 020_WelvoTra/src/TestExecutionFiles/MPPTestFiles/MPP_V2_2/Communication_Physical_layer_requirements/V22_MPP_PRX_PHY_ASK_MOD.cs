@@ -155,9 +155,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2.Communication_Physic
                             //Call the end product function
                             (NpassCount, eharq_FE_cnt, eharq_Phase_FE_cnt, blnUsrSkip) = this.ObjComm.obj_MPPhelper.UpdateEyeMeasureForQIPkts(PktsTest, tempList, NpassIndex, MagEyeResults, PhaseEyeResults);
 
-                            // A user skip marks the block as a technical failure. The Npass check
-                            // below still runs and overwrites that result, but the skip
-                            // description is kept.
+                            // A user skip marks the block as a technical failure, and the Npass
+                            // check below then leaves that result in place.
                             if (blnUsrSkip)
                             {
                                 blockTest.UpdateTestDesc("[INC]:User stopped or skipped the test case");
@@ -170,11 +169,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2.Communication_Physic
                             // never less than one. With 40 packets the limit is floor(38.0) = 38.
                             // With 1 packet floor(0.95) = 0, so the floor of 1 applies.
                             int Noffset = (int)Math.Max(Math.Floor(tempFECnt * 0.95), 1); //Pass criteria
-                            if (NpassCount >= Noffset)
+                            if (!blnUsrSkip && NpassCount >= Noffset)
                             {
                                 blockTest.UpdateTestResult(TestResult.PASS);
                             }
-                            else
+                            else if (!blnUsrSkip)
                             {
                                 blockTest.UpdateTestResult(TestResult.FAIL);
 
