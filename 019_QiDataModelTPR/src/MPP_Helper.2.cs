@@ -521,7 +521,7 @@ namespace QiDataModelTPR
             double currTime = response.dStopTime;
 
             var tresponsetime = currTime - prevTime;
-            if (tresponsetime == 0.02) //XCE_Final_State_Timeout //xce_dataxfer_rx_data_timeout
+            if (Math.Round(tresponsetime, 3) == 0.02) //XCE_Final_State_Timeout //xce_dataxfer_rx_data_timeout
                 testobj.UpdateTestResult(TestResult.PASS);
             else
                 testobj.UpdateTestResult(TestResult.FAIL);
