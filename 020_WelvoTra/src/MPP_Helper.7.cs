@@ -54,8 +54,8 @@ namespace WelvoTra
                     }
 
                     // msgPing1 is dereferenced here even when the branch above found no
-                    // Digital_Ping. In that case the lambda throws, the empty catch swallows it,
-                    // and the method returns true with the remaining fields unfilled.
+                    // Digital_Ping. In that case the lambda throws, the catch records it, and the
+                    // method returns false with the remaining fields unfilled.
                     assersionMsg = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.OpTest && !x.MsgDesc.Contains("Depth") && x.iMsgInd > msgPing1.iMsgInd);
                     if (assersionMsg != null)
                     {
@@ -800,10 +800,13 @@ namespace WelvoTra
             }
             catch (Exception)        //Exception Handling is Mandatory, 
             {
+                testobj.UpdateTestResult(TestResult.FAIL);
+                testobj.UpdateTestDesc("Validation stopped on an unexpected error, Verify setup and Rerun.", -1);
+                return false;
             }
-            // Reached after the try block finishes or after any exception, since the catch is
-            // empty. So true only means no phase was missing. Packet-level failures are recorded
-            // on testobj, not in this return value.
+            // Reached only when the try block finishes. So true only means no phase was missing
+            // and no exception occurred. Packet-level failures are recorded on testobj, not in
+            // this return value.
             Validate_MPP_Success = true; // All packets are found
             return Validate_MPP_Success;
         }
