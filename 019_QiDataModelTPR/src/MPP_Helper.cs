@@ -496,11 +496,14 @@ namespace QiDataModelTPR
                     if (k == phasetype.Count)
                         break;
                 }
+                else if (qIphases[i].PhaseType == Phase_Type.Initial_Digital_Ping)
+                {
+                    // An Initial Digital Ping out of order starts a new run at once.
+                    k = 1;
+                }
                 else
                 {
-                    // A phase out of order drops the partial run and its candidate index. The
-                    // phase that broke the run is not checked as a new start, unless it is an
-                    // Initial Digital Ping, which sets index again on the next matching pass.
+                    // Any other phase out of order drops the partial run and its candidate index.
                     k = 0;
                     index = -1;
                 }
