@@ -685,9 +685,14 @@ namespace QiDataModelTPR
                     if (PhaseIndex == PhaseTypes.Count)
                         break;
                 }
+                else if (qIphases[i].PhaseType == Phase_Type.Selection_Phase)
+                {
+                    // A Selection phase out of order starts a new match at once.
+                    PhaseIndex = 1;
+                }
                 else
                 {
-                    // Any phase out of the expected order discards the partial match.
+                    // Any other phase out of the expected order discards the partial match.
                     PhaseIndex = 0;
                     PTCindex = -1;
                 }
