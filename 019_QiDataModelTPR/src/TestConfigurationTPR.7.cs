@@ -165,9 +165,11 @@ namespace QiDataModelTPR
             // counts as success.
             if (res && dr == DialogResult.Yes)
             {
-                // Only the first entry of the MOI test list dictionary is pruned; results for the
-                // removed tests are dropped as well, so no result survives without its test.
-                QiDataResultsModel.CommonHelper.AllMoiTestList.First().Value.RemoveAll(x => filteredRemovedTestNames.Contains(x.TestCaseEnum));
+                // Every entry of the MOI test list dictionary is pruned (an empty one leaves nothing
+                // to prune); results for the removed tests are dropped as well, so no result
+                // survives without its test.
+                foreach (var moiTests in QiDataResultsModel.CommonHelper.AllMoiTestList.Values)
+                    moiTests.RemoveAll(x => filteredRemovedTestNames.Contains(x.TestCaseEnum));
                 QiDataResultsModel.CommonHelper.resultsKeeper.RemoveAll(x => filteredRemovedTestNames.Contains(x.updatedTestCaseDetails.TestCaseEnum));
                 // Two clones are taken so that the edit can be applied to one copy while the
                 // untouched copy is kept for restoring.
