@@ -157,6 +157,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, $"{MethodBase.GetCurrentMethod().Name} {ex}");
+                testobj.UpdateTestResult(TestResult.FAIL);
             }
             return b;
         }
