@@ -92,13 +92,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         foreach (var iMsg in msgs)
                         {
                             var ReservedBit = ((QIMsg)iMsg).iMsgElements.GetMsgElement(MsgDecodedEnum.XX01_ReservedBit);
-                            // A value other than 0 or 1 leaves the result unchanged.
+                            // Any non-zero value sets FAIL and stops the loop.
                             if (ReservedBit.DecodedVal == 0)
                             {
                                 itest3.UpdateTestResult(TestResult.PASS);
                             }
 
-                            if (ReservedBit.DecodedVal == 1)
+                            if (ReservedBit.DecodedVal != 0)
                             {
                                 itest3.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest3, iMsg.GlobalPktIndex, iMsg.dStartTime, iMsg.dStopTime, "ReservedBit fields in the logged data packets are are set to ONE");
@@ -109,8 +109,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
                             }
                         }
-                        // Pass is reached only if some packet had the bit at zero and none had it
-                        // at one.
+                        // Pass is reached only if every packet had the bits at zero.
                         if (itest3.TestResult == TestResult.PASS)
                         {
                             itest3.UpdateTestDesc("ReservedBit fields in the logged RP data packets are set to ZERO ");
