@@ -129,9 +129,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     //Capture till 5 MIN disconnect
                     iMsg ShutDown = QiPktData.FWassersionMsgs.Find((x) => x.msgType == MsgType.AssertionLine && x.dStartTime > Control_error.dStartTime);
                     // DSR packets are limited to those whose stop time is not past the bound; with
-                    // no assertion line found, the last captured message's index is the bound.
+                    // no assertion line found, the last captured message's stop time is the bound.
                     List<QIMsg> DSRMsg = QiPktData.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.FSK && x.msgType == MsgType.PRx_ControlStatus
-                    && x.dStopTime <= (ShutDown == null ? QiPktData.allmgs.Last().iMsgInd : ShutDown.iMsgInd)) ?? new List<QIMsg>();
+                    && x.dStopTime <= (ShutDown == null ? QiPktData.allmgs.Last().dStopTime : ShutDown.dStartTime)) ?? new List<QIMsg>();
 
                     if (DSRMsg.Count > 0)
                     {
