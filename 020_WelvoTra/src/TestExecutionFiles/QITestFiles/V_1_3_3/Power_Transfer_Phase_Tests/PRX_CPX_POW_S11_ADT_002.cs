@@ -220,8 +220,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         }
                         else
                         {
-                            // When no pair was formed, itest2 passes and itest3 is never added.
-                            itest2.UpdateTestResult(TestResult.PASS);
+                            // When no pair was formed, itest2 passes only if an ATN was found, and
+                            // itest3 is never added.
+                            itest2.UpdateTestResult(TPXFirstAtn != null ? TestResult.PASS : TestResult.NA);
                             itest2.UpdateTestDesc($"TPT has not logged a pair of ADT data packets");
                             testobj.AddTest(itest2, true);
                         }
