@@ -244,9 +244,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         }
                         else
                         {
-                            // With no ADT pair logged, subtest 2 is reported as a pass and subtest
-                            // 3 is never recorded.
-                            objResSubTest2.UpdateTestResult(TestResult.PASS);
+                            // With no ADT pair logged, subtest 2 is reported as a pass only if a
+                            // NAK was found, and subtest 3 is never recorded.
+                            objResSubTest2.UpdateTestResult(validResponse_Msg != null ? TestResult.PASS : TestResult.FAIL);
                             objResSubTest2.UpdateTestDesc("TPT has not logged a pair of ADT data packets", -1);
                             testobj.AddTest(objResSubTest2, true);
                         }
