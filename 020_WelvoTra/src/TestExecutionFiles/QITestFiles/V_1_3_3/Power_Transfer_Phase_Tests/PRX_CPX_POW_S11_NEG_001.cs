@@ -121,19 +121,19 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                 negoMsg.Last().dStopTime, $"TPT has logged Reneg data packet");
                             testobj.AddTest(itest2);
 
-                            // The first packet with the bit set to one gives a warning and stops
-                            // the loop; packets after it are not checked.
+                            // The first packet with a nonzero reserved field gives a warning and
+                            // stops the loop; packets after it are not checked.
                             foreach (QIMsg item in negoMsg)
                             {
                                QIMsgElement element = item.iMsgElements.GetMsgElement(MsgDecodedEnum.ReservedBit);
                                if (element.DecodedVal == 0)
                                     itest3.UpdateTestResult(TestResult.PASS);
 
-                                if (element.DecodedVal == 1)
+                                if (element.DecodedVal != 0)
                                 {
                                     itest3.UpdateTestResult(TestResult.Warning);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest3, item.GlobalPktIndex, item.dStartTime, 
-                                        item.dStopTime, "ReservedBit fields in the logged data packets are are set to ONE");
+                                        item.dStopTime, "ReservedBit fields in the logged data packets are not set to ZERO");
                                     testobj.AddTest(itest3);
                                     break;
                                 }
