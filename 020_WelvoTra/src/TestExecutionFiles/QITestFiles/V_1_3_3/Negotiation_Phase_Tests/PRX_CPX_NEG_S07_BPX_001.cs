@@ -159,7 +159,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
         /// </summary>
         private void Neg_8_3_1(QITestResult testobj, QIvalidationhelper QiPktData, string FODField, MsgType ExpectedResponse, int FODValue)
         {
-            List<MsgType> ExpPktTypes = new List<MsgType>() { MsgType.Charge_Status, MsgType.Control_Error, MsgType.End_Power_Transfer, MsgType._8_bit_Received_Power };
+            List<MsgType> ExpPktTypes = new List<MsgType>() { MsgType.Charge_Status, MsgType.Control_Error, MsgType.End_Power_Transfer, MsgType._8_bit_Received_Power, MsgType.FOD_Status };
 
             var T1_6 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify {FODField} data packet", (int)eTestClassifier.Validation);
             var T1_7 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Respond with {ExpectedResponse} for all {FODField} data packets", (int)eTestClassifier.Negotiation);
@@ -230,9 +230,6 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                 {
                                     foreach (var msg in _2ndRP_or_lastMsgs)
                                     {
-                                        // FOD is absent from ExpPktTypes, so any FOD packet in the
-                                        // window yields a Warning even though the message text
-                                        // lists FOD as allowed.
                                         if (ExpPktTypes.Contains(msg.msgType) || CommonHelper.allPropMsgTypes.Contains(msg.msgType))
                                         {
                                             T1_8.UpdateTestResult(TestResult.PASS);
@@ -259,11 +256,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                     {
                                         foreach (var item in FODpktsCount)
                                         {
-                                            // Takes the earliest packet in the window that starts
-                                            // before this FOD, not the one immediately before it,
-                                            // and First throws when the list is empty, which ends
-                                            // validation through the catch below.
-                                            var msgbefore = _2ndRP_or_lastMsgs.FindAll(x => x.dStartTime < item.dStartTime && item.dStartTime < _2ndRPOrLastMsg.dStartTime)?.First();
+                                            // Takes the packet in the window directly before this
+                                            // FOD, or null when the FOD is the first one.
+                                            var msgbefore = _2ndRP_or_lastMsgs.FindAll(x => x.dStartTime < item.dStartTime && item.dStartTime < _2ndRPOrLastMsg.dStartTime)?.LastOrDefault();
                                             previousNonFODPkt = msgbefore;
                                             if (previousNonFODPkt is null == false)
                                             {
