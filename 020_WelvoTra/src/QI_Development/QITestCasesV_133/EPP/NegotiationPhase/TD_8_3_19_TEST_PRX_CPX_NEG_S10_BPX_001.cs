@@ -177,15 +177,15 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                         var response = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, srq, MsgDecodedEnum.Response);
                                         // A reply counts as correct only when the message paired
                                         // with it decodes as SRQ. The first reply with any other
-                                        // response records that response, fails subtest 2 and
-                                        // stops the loop, so later replies are not checked.
+                                        // response or none records it, fails subtest 2 and stops
+                                        // the loop, so later replies are not checked.
                                         if (response?.msgType == MsgType.Specific_Request)
                                         {
                                             tr2_result.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
-                                            ObjComm.objhelper.UpdateTestResultswithMapping(tr2_result, response, string.Format("TPT logged {0} response to SRQ/en data packet", EnumHelper.GetEnumDescription(response.msgType)));
+                                            ObjComm.objhelper.UpdateTestResultswithMapping(tr2_result, response ?? srq, string.Format("TPT logged {0} response to SRQ/en data packet", response != null ? EnumHelper.GetEnumDescription(response.msgType) : "no"));
                                             tr2_result.UpdateTestResult(TestResult.FAIL);
                                             testobj.AddTest(tr2_result);
                                             break;
