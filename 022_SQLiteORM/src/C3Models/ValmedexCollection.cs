@@ -3,7 +3,7 @@ namespace SQLiteORM.C3Models
 {
     public class ValmedexCollection {
         /// <summary>
-        /// The value must hold "|" and use commas between numbers to be read as a list.
+        /// A value that is not a JSON array is read as a list split on commas or "|".
         /// </summary>
         public List<int> ValmedexApplicability { get; set; }
     }
