@@ -2,8 +2,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.RegularExpressions;
 using AppFrameWork;
 using Newtonsoft.Json.Linq;
 using QiDataResultsModel;
@@ -124,6 +127,40 @@ namespace Tests.Results
         }
 
         [Fact]
+        public void PdfReportWritesTheDescriptionOfASubTestWithStepsOnce()
+        {
+            QITestResult load = new QITestResult("Load step");
+            load.UpdateTestDesc("Ripple within limit");
+            load.AddTest(new QITestResult("Settle step"));
+            CommonHelper.SelectedTestCaseList.Single().TestResultObject.AddTest(load);
+
+            Assert.True(m_Report.GenerateParentPDF_Report("010225_1000", m_Folder + Path.DirectorySeparatorChar));
+
+            string text = PdfText(File.ReadAllBytes(Directory.GetFiles(m_Folder, "*.pdf").Single()));
+            Assert.Contains("Settle step", text);
+            Assert.Single(Regex.Matches(text, "Ripple within limit"));
+        }
+
+        /// <summary>
+        /// The words a PDF shows, in order: its Flate streams inflated, and the glyph strings of
+        /// its text operators read back through the fonts' ToUnicode ranges.
+        /// </summary>
+        private static string PdfText(byte[] pdf)
+        {
+            Encoding latin1 = Encoding.GetEncoding("ISO-8859-1");
+            string streams = string.Concat(Regex.Matches(latin1.GetString(pdf), "(?<!end)stream\r?\n").Cast<Match>().Select(m =>
+            {
+                int start = m.Index + m.Length + 2; // past the zlib header
+                using (var inflated = new StreamReader(new DeflateStream(new MemoryStream(pdf, start, pdf.Length - start), CompressionMode.Decompress), latin1))
+                    return inflated.ReadToEnd();
+            }));
+            var chars = Regex.Matches(streams, "<(\\w{4})><\\1><(\\w{4})>").Cast<Match>().GroupBy(m => m.Groups[1].Value)
+                .ToDictionary(g => g.Key, g => (char)Convert.ToInt32(g.First().Groups[2].Value, 16));
+            return string.Join(" ", Regex.Matches(streams, "<(\\w*)> Tj").Cast<Match>().Select(m => new string(
+                Enumerable.Range(0, m.Groups[1].Length / 4).Select(i => chars[m.Groups[1].Value.Substring(4 * i, 4)]).ToArray())));
+        }
+
+        [Fact]
         public void JsonReportHoldsTheTestResult()
         {
             m_Report.GenerateJsonReport("01/02/2025 10:00:00", m_Folder + Path.DirectorySeparatorChar);
@@ -136,6 +173,32 @@ namespace Tests.Results
             // The tool block comes from what the tester reported into the property bag.
             Assert.Equal("C3-0042", (string)report["TestToolInfo"]["SerialNumber"]);
             Assert.Equal("E-2.6", (string)report["TestToolInfo"]["HardwareVersion"]);
+        }
+
+        // The report viewer's reports of a saved JSON report, and the final report of a saved project.
+
+        [Fact]
+        public void OfflinePdfReportOfAPtxWithoutItsOptionalListsKeepsTheRowsAfterThem()
+        {
+            byte[] pdf = new ReportAnalyzerService().GenerateJsonPDF_Report(JObject.Parse(
+                "{ 'DutInfo': { 'DutType': 'PTx', 'PTx': { 'SupportedPowerModes': 'BPP' } } }"));
+
+            string text = PdfText(pdf);
+            Assert.Contains("SUPPORTED OPTIONAL GRQ REQUESTS :", text);
+            Assert.Contains("SUPPORTED POWER MODES : BPP", text);
+            Assert.Contains("MULTIPLE TX PTX : No", text);
+        }
+
+        [Fact]
+        public void FinalReportOfAProjectSavedWithoutItsConfigurationIsRefusedAsInvalid()
+        {
+            string project = Path.Combine(m_Folder, "Pad-1.gproj");
+            File.WriteAllText(project, "{ \"appModule\": \"C3_TPR\", \"testBkpProjectConfiguration\": null }");
+
+            var result = CommonHelper.PutGProjFinalReport(project);
+
+            Assert.Equal("FAIL", result.passOrFail);
+            Assert.Equal("Invalid Project was loaded, Please load the " + FWAppObj.FWHost.ApplicationLoc + " Project File.", result.description);
         }
     }
 }
