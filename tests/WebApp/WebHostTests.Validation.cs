@@ -370,8 +370,8 @@ namespace Tests.WebApp
         }
 
         /// <summary>
-        /// A bad answer that used to end validation early, or not be looked at, is not passed: a
-        /// NAK to the GRQ/id packet, an invalid signature in the second Challenge Auth response.
+        /// A bad answer is not passed: a NAK to the GRQ/id packet, an invalid signature in the
+        /// second Challenge Auth response.
         /// </summary>
         [Fact]
         public void ABadAnswerIsNotMaskedAsAPass()
