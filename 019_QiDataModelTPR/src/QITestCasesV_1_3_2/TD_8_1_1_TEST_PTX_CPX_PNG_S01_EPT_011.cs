@@ -49,7 +49,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
 
                 List<byte> payload;
-                payload = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)(AdditionalTestcasesEnum_V_1_3.EPT), -1);
+                payload = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.EPT, -1);
                 // The payload is the decoded byte list for the EPT entry; the other arguments
                 // match the sibling EPT cases, so only the payload tells them apart.
                 ObjComm.StartTestCase_V_1_3(1, CoilType.L_CoilType, SectionID.CompliancePowerTransfer, false, true, payload, false, -1);

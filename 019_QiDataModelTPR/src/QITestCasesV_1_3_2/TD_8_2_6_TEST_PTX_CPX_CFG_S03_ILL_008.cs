@@ -150,14 +150,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             // Same termination order as the data-stream test: coil-voltage
                             // assertion first, then ID-complete, otherwise Fail.
-                            AssersionMsg assertMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (MsgType)x.msgType == MsgType.Mod_Coil_Ass && x.dStartTime > Illegal_pkt.dStartTime);
+                            AssersionMsg assertMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Mod_Coil_Ass && x.dStartTime > Illegal_pkt.dStartTime);
                             if (assertMsg != null)
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(qIT_Tter, assertMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
-                                QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => (MsgType)x.msgType == MsgType.QI_IDComplete && x.dStartTime > Illegal_pkt.dStartTime );
+                                QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QI_IDComplete && x.dStartTime > Illegal_pkt.dStartTime );
                                 if (qIMsg != null)
                                 {
                                     ObjComm.objhelper.GetT_terminate(qIT_Tter, qIMsg, Illegal_pkt, ObjComm.m_MeasurementObj);

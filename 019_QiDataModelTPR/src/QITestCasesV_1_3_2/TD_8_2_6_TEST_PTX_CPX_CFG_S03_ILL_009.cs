@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Termination is measured from the first coil-voltage assertion
                                 // after the illegal packet. This is preferred over message timing
                                 // when such an assertion exists.
-                                AssersionMsg assertMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (MsgType)x.msgType == MsgType.Mod_Coil_Ass && x.dStartTime > Illegal_pkt.dStartTime);
+                                AssersionMsg assertMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Mod_Coil_Ass && x.dStartTime > Illegal_pkt.dStartTime);
 
                                 if (assertMsg != null)
                                 {
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // As a fallback, the first ID-complete message after the
                                     // illegal packet marks termination. Having neither counts as a
                                     // failure to detach.
-                                    QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => (MsgType)x.msgType == MsgType.QI_IDComplete && x.dStartTime > Illegal_pkt.dStartTime);
+                                    QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QI_IDComplete && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (qIMsg != null)
                                     {
                                         ObjComm.objhelper.GetT_terminate(qIT_Tter, qIMsg, Illegal_pkt, ObjComm.m_MeasurementObj);

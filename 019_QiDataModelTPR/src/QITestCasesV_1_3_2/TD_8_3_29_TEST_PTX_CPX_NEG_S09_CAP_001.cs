@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // Any reply other than a capability packet fails the case. The
                             // capability fields are then not checked at all.
-                            if (qIMsg_capResponse.msgType == (MsgType)MsgType.COIL_POWER_PTC_CAPABILITIES)
+                            if (qIMsg_capResponse.msgType == MsgType.COIL_POWER_PTC_CAPABILITIES)
                             {
                                 // All capability sub-results point to the same response packet, so
                                 // each check links to the same index and timing.

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // transmission type checked in ValidateTest.
                 enumData = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)(AdditionalTestcasesEnum_V_1_3.TESTCASES_TD8_3_3_PTX_S07_EPT_2_1_9));
                 ObjComm.StartTestCase_V_1_3(3, CoilType.PTx,
-                      (SectionID)SectionID.Negotiation_Phase, false, true, enumData);
+                      SectionID.Negotiation_Phase, false, true, enumData);
                 // The CPX side is locked and the PTx side unlocked so that only the PTx coil takes
                 // part in the exchange.
                 ObjComm.Pol_UserInteractions(TestAction.Lock, CoilType.CPX);

@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Verify RP/0 during power transfer if present in start of power transfer phase.
 
 
-                    QIMsg ConfReceived = ObjComm.objhelper.GetExpectedQIMessage(QITP.qIMsgs, (MsgType)MsgType.CheckRPTifDataSTF, MsgDecodedEnum.Received, 0);
+                    QIMsg ConfReceived = ObjComm.objhelper.GetExpectedQIMessage(QITP.qIMsgs, MsgType.CheckRPTifDataSTF, MsgDecodedEnum.Received, 0);
                     // The received reference message anchors both the ADT/2e search start and its
                     // timing window.
                     if (ConfReceived != null)

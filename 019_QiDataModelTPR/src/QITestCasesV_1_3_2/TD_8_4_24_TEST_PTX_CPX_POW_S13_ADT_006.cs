@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qITest.AddTest(qITestResulttd24_1);
                     // The INCOMPLETE message is the time reference: the first ADT packet must
                     // start more than 1 and less than 5 time units after it.
-                    QIMsg incompletelowerbound = m_ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, (MsgType)MsgType.INCOMPLETE, MsgDecodedEnum.INCOMPLETE);
+                    QIMsg incompletelowerbound = m_ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.INCOMPLETE, MsgDecodedEnum.INCOMPLETE);
                     if (incompletelowerbound != null)
                     {
                         // The search starts at the INCOMPLETE message's index over the full

@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qITest.AddTest(qITestResulttd24_1);
                     // The INCOMPLETE message anchors the timing window for the first ADT/4e
                     // packet.
-                    QIMsg incompletelowerbound = m_ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, (MsgType)MsgType.INCOMPLETE, MsgDecodedEnum.INCOMPLETE);
+                    QIMsg incompletelowerbound = m_ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.INCOMPLETE, MsgDecodedEnum.INCOMPLETE);
                     if (incompletelowerbound != null)
                     {
                         // The search begins at the INCOMPLETE message's index, so earlier ADT/4e

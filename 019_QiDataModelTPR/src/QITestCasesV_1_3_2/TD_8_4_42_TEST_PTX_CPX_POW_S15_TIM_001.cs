@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg qiMsg = ObjComm.objhelper.GetExpectedQIMessage(qiPhase.qIMsgs, MsgType.MSG_ANY, MsgDecodedEnum.FW_MSG_SIG_STRENGTH);
                     // Looks up the poll by its payload value 51, which is the single 0x33 byte
                     // placed in the looped packet by ExecuteTestcase.
-                    QIMsg dspkt = ObjComm.objhelper.GetExpectedQIMessage(qiPhase.qIMsgs, (MsgType)MsgType.RP_DSR, MsgDecodedEnum.UNCATEGORIZED, 51);
+                    QIMsg dspkt = ObjComm.objhelper.GetExpectedQIMessage(qiPhase.qIMsgs, MsgType.RP_DSR, MsgDecodedEnum.UNCATEGORIZED, 51);
                     if (qiMsg != null)
                     {
                         if (dspkt != null)
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
 
 
-                    List<QIMsg> rp0pkts = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qiPhase.qIMsgs, (MsgType)MsgType.RP_DSR);
+                    List<QIMsg> rp0pkts = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qiPhase.qIMsgs, MsgType.RP_DSR);
                     // Poll spacing is checked over every captured poll, even when the first-poll
                     // check above already failed, and the outcome lands on the same testRP0
                     // result.
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             g.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             st.Add(g);
 
-            StatusMessageElement d = new StatusMessageElement((MsgType)MsgType.RP_DSR, false, 2);
+            StatusMessageElement d = new StatusMessageElement(MsgType.RP_DSR, false, 2);
             d.strReceivedExpData = "Tester sent DSR/poll data packet.";
             d.strNotreceivedExpData = "Tester yet to send DSR/poll data packet, please adjust the coil!";
             st.Add(d);

@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 Phase_Type.ce_Termination, ce_phase.index,1);
                             if (QIPhase != null)
                             {
-                              var  Illegal_pkt_HOST = ObjComm.objhelper.GetExpectedPacketfromPhase(QIPhase, (MsgType)MsgType.Termination, 1);
+                              var  Illegal_pkt_HOST = ObjComm.objhelper.GetExpectedPacketfromPhase(QIPhase, MsgType.Termination, 1);
                               ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Tracker_T_terminate, last_ce_phase_pkt, Illegal_pkt_HOST,
                                   EnumHelper.GetMsgLengthfromEnum(MsgType.msgIllegal_6B));
                             }

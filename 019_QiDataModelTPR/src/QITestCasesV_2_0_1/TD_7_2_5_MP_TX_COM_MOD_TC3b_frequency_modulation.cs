@@ -89,7 +89,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // The packet trigger is armed on RP/1 before the test case starts, and
                             // it is cleared by passing 0 after the waveform location is known. The
                             // trigger has to be cleared before the service is stopped.
-                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, (MsgType)MsgType.RP1, false, (GeneralRequest)GeneralRequest.Wait, (SpecificRequest)SpecificRequest.Continue);
+                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.RP1, false, (GeneralRequest)GeneralRequest.Wait, (SpecificRequest)SpecificRequest.Continue);
                             List<byte> TestPolilcyVerifiction = new List<byte>();
                             TestPolilcyVerifiction = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TD_5_2_1);
                             // Two bytes are appended to the decoded TD_5_2_1 policy before
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 ObjComm.Start_Service(testObj.TestId);
                                 ObjComm.ScopeObj.RunSingle();
                                 ObjComm.ScopeObj.Wait();
-                                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, (MsgType)MsgType.RP1, false, (GeneralRequest)GeneralRequest.Wait, (SpecificRequest)SpecificRequest.Continue);
+                                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.RP1, false, (GeneralRequest)GeneralRequest.Wait, (SpecificRequest)SpecificRequest.Continue);
                                 List<byte> TestPolilcyVerifiction = new List<byte>();
                                 TestPolilcyVerifiction = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TD_5_2_1);
                                 TestPolilcyVerifiction.Add(3);

@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         {
                             // Any answer other than an XCAP packet fails the step, and none of the
                             // field checks below run.
-                            if (BSUT_GRQ_XCPS_Response.msgType == (MsgType)MsgType.Power_Transmitter_Extended_Capability)
+                            if (BSUT_GRQ_XCPS_Response.msgType == MsgType.Power_Transmitter_Extended_Capability)
                             {
                                 Tester_GRQ_XCPS.UpdateTestResult(TestResult.PASS);
                                 Tester_GRQ_XCPS.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " +
@@ -296,7 +296,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             TesterGRQ_XCAP.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             lststatusMeg.Add(TesterGRQ_XCAP);
 
-            var BSUTXCPS = new StatusMessageElement((MsgType)MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.Generic_Duration);
+            var BSUTXCPS = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.Generic_Duration);
 
             BSUTXCPS.strReceivedExpData = "BSUT sent XCAP packet.";
             BSUTXCPS.strNotreceivedExpData = "BSUT yet to send XCAP packet!";

@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         if (BSUT_GRQ_XCPS_Response != null)
                         {
                             // A non-XCAP answer fails the step and skips every field check.
-                            if (BSUT_GRQ_XCPS_Response.msgType == (MsgType)MsgType.Power_Transmitter_Extended_Capability)
+                            if (BSUT_GRQ_XCPS_Response.msgType == MsgType.Power_Transmitter_Extended_Capability)
                             {
                                 Tester_GRQ_XCPS.UpdateTestResult(TestResult.PASS);
                                 Tester_GRQ_XCPS.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " +
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             TesterGRQ_XCAP.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             lststatusMeg.Add(TesterGRQ_XCAP);
 
-            var BSUTXCPS = new StatusMessageElement((MsgType)MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.Generic_Duration);
+            var BSUTXCPS = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.Generic_Duration);
 
             BSUTXCPS.strReceivedExpData = "BSUT sent XCAP packet.";
             BSUTXCPS.strNotreceivedExpData = "BSUT yet to send XCAP packet!";

@@ -295,7 +295,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
 
                                     if (ppIDMsg != null)
                                     {
-                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(ppIDMsg, (MsgType)MsgType.PP_ID, Test_Verify_PP_ID);
+                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(ppIDMsg, MsgType.PP_ID, Test_Verify_PP_ID);
                                         qITest.AddTest(Test_Verify_PP_ID, true);
                                     }
                                     else
@@ -392,7 +392,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
 
                                         if (ppSETMsg != null)
                                         {
-                                            ObjComm.objhelper.Verify_PPDE_2_0_Response(ppSETMsg, (MsgType)MsgType.PP_SET, Test_Verify_PP_SET);
+                                            ObjComm.objhelper.Verify_PPDE_2_0_Response(ppSETMsg, MsgType.PP_SET, Test_Verify_PP_SET);
                                             qITest.AddTest(Test_Verify_PP_SET, true);
                                             // The LED sub-result is recorded only when the EPT/if
                                             // packet is found. If EPT is missing, only the EPT

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     {
                         // The load state message must come after the 15000 load message in message
                         // order.
-                        AssersionMsg loadRamp_1071 = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > Irect.iMsgInd && (MsgType)x.msgType == MsgType.CentroidLoadState_msg);
+                        AssersionMsg loadRamp_1071 = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > Irect.iMsgInd && x.msgType == MsgType.CentroidLoadState_msg);
                         if (loadRamp_1071 != null)
                         {
                             Testcase2.UpdateTestResult(TestResult.PASS);
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                             testobj.AddTest(Testcase2);
                             // Searching starts after the load ramp, so a charge status message
                             // from before the load change is not used.
-                            AssersionMsg ExpectedAssersionMsg = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRamp_1071.iMsgInd && (MsgType)x.msgType == MsgType.Chrg_status_msg);
+                            AssersionMsg ExpectedAssersionMsg = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRamp_1071.iMsgInd && x.msgType == MsgType.Chrg_status_msg);
                             //>> 4.2.Verifying stable power delivery
                             if (ExpectedAssersionMsg != null)
                             {
@@ -124,12 +124,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                 // Step 4 is added on both branches.
                                 testobj.AddTest(Testcase4);
                                 //>> 4.3.Verify: XCE checksum error testcase 
-                                AssersionMsg checkSum_Invert = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > msgXCE.iMsgInd && (MsgType)x.msgType == MsgType.MPP_Checksum_Invert);
+                                AssersionMsg checkSum_Invert = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > msgXCE.iMsgInd && x.msgType == MsgType.MPP_Checksum_Invert);
                                 if (checkSum_Invert != null)
                                 {
                                     // Only extended control messages after the checksum inversion
                                     // count as retry packets.
-                                    List<QIMsg> Re_attempt_impair_Xce = QIPktData.qIMsgs.FindAll(x => x.iMsgInd > checkSum_Invert.iMsgInd && (MsgType)x.msgType == MsgType.Extended_Control_Error);
+                                    List<QIMsg> Re_attempt_impair_Xce = QIPktData.qIMsgs.FindAll(x => x.iMsgInd > checkSum_Invert.iMsgInd && x.msgType == MsgType.Extended_Control_Error);
                                    
                                     // At least two are needed: the first is graded, and the second
                                     // sets where the search for the end-of-power message starts.
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                             // The end-of-power message is searched only after the
                                             // second retry, so it must come after both corrupted
                                             // attempts.
-                                            var Force_PT_End_Xce = QIPktData.qIMsgs.Find(x => x.iMsgInd > Re_attempt_impair_Xce[1].iMsgInd  && (MsgType)x.msgType== MsgType.App_base_pwr_msg);
+                                            var Force_PT_End_Xce = QIPktData.qIMsgs.Find(x => x.iMsgInd > Re_attempt_impair_Xce[1].iMsgInd  && x.msgType== MsgType.App_base_pwr_msg);
 
                                             if (Force_PT_End_Xce != null)
                                             {

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     // The load state message must come after the load message in message order
                     // (iMsgInd), not just anywhere in the capture.
                     if (Irect != null)
-                        loadRampEnd = QIPktData.FWassersionMsgs.Find(x => (MsgType)x.msgType == MsgType.CentroidLoadState_msg && x.iMsgInd > Irect.iMsgInd);
+                        loadRampEnd = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.CentroidLoadState_msg && x.iMsgInd > Irect.iMsgInd);
 
                     // If either message is missing, step 2 is a warning rather than a fail,
                     // because the setup is treated as incomplete.
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     multyplewindows = QIPktData.allmgs.FindAll(assrmsg => (MsgCategory)assrmsg.msgCategory == MsgCategory.MeasuredValue).Cast<AssersionMsg>().ToList();
                     if (multyplewindows.Count > 0)
                     {
-                        AssersionMsg request = multyplewindows.Find(x=> (MsgType)x.msgType == MsgType.MPP_FCLK);
+                        AssersionMsg request = multyplewindows.Find(x=> x.msgType == MsgType.MPP_FCLK);
                         
                         if (request != null) 
                         {
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         {
                             // The charge status message must come after the load ramp; the XCE
                             // packet is then taken from just before it.
-                            AssersionMsg ExpectedAssersionMsg = QIPktData.FWassersionMsgs.Find(x => (MsgType)x.msgType == MsgType.Chrg_status_msg && x.iMsgInd > loadRampEnd.iMsgInd);
+                            AssersionMsg ExpectedAssersionMsg = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Chrg_status_msg && x.iMsgInd > loadRampEnd.iMsgInd);
 
                             if (ExpectedAssersionMsg != null)
                             {

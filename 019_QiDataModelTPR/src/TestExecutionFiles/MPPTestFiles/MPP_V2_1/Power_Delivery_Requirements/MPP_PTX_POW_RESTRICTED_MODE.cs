@@ -238,7 +238,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                         // current session, so the initial detect records stay available. The list
                         // is reassigned, so later searches in this method see only the filtered
                         // assertions.
-                        QiPktData.FWassersionMsgs = QiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > Ilim_phase.qIMsgs.First().iMsgInd || ((MsgType)x.msgType == (MsgType)MsgType.eQIVersionMsg && (x.testAction == TestAction.eDetect || x.testAction == TestAction.eRemoveDetect)));
+                        QiPktData.FWassersionMsgs = QiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > Ilim_phase.qIMsgs.First().iMsgInd || ((MsgType)x.msgType == MsgType.eQIVersionMsg && (x.testAction == TestAction.eDetect || x.testAction == TestAction.eRemoveDetect)));
                         // The initial load must regulate to exactly 400mA in current-limit mode.
                         // Without it, no target-voltage or stability check is attempted.
                         AssersionMsg Msg_Ilim = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 400, EloadMode.eRegulateILIM);
@@ -247,13 +247,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                             // The first current-block assertion after negotiation starts marks the
                             // initial rectified-current setup. Both the 40 CE window and the
                             // stable-point search start from it.
-                            AssersionMsg init_Irect = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > NegotiationPhase1.qIMsgs.First().iMsgInd && (MsgType)x.msgType == (MsgType)MsgType.eCurrentBlockMsgs);
+                            AssersionMsg init_Irect = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > NegotiationPhase1.qIMsgs.First().iMsgInd && (MsgType)x.msgType == MsgType.eCurrentBlockMsgs);
                             if (init_Irect != null)
                             {
                                 // The first ideal-voltage assertion after that current setup
                                 // closes the window in which control errors are expected to
                                 // settle.
-                                AssersionMsg msg_xce_idealLast = QiPktData.FWassersionMsgs.Find(x => (MsgType)x.msgType == (MsgType)MsgType.IdealVoltageMsg && x.iMsgInd > init_Irect.iMsgInd);
+                                AssersionMsg msg_xce_idealLast = QiPktData.FWassersionMsgs.Find(x => (MsgType)x.msgType == MsgType.IdealVoltageMsg && x.iMsgInd > init_Irect.iMsgInd);
 
                                 if (msg_xce_idealLast != null)
                                 {
