@@ -566,7 +566,7 @@ namespace AppFrameWork
                 int length = 0;
                 // Both the start and the clamp below use the normalized length when
                 // interpolating, and the stored RecordLength otherwise.
-                long recordLimit = m_InterpolateData ? (long)m_WfmHeader.RecordLengthNormalized : (long)m_WfmHeader.RecordLength;
+                long recordLimit = m_InterpolateData ? m_WfmHeader.RecordLengthNormalized : m_WfmHeader.RecordLength;
                 if (readStartIndex >= recordLimit)
                 {
                     return false;

@@ -92,7 +92,7 @@ namespace WelvoTra.MPP_Development
             QISignalLane lane = new QISignalLane(pktInfo);
             lane.ReadSignal(data, -1);
             if (decodeEdges)
-                lane.UpdateEdgeCrossings(lane.m_Signal.HighValue, lane.m_Signal.LowValue, 0, (long)lane.m_Signal.RecordLength - 1);
+                lane.UpdateEdgeCrossings(lane.m_Signal.HighValue, lane.m_Signal.LowValue, 0, lane.m_Signal.RecordLength - 1);
             return lane;
         }
 
@@ -105,7 +105,7 @@ namespace WelvoTra.MPP_Development
             QISignalLane lane = new QISignalLane(index > 0 ? pktInfo + "_" + index : pktInfo);
             lane.ReadSignal(data, -1);
             if (decodeEdges)
-                lane.UpdateEdgeCrossings(lane.m_Signal.HighValue, lane.m_Signal.LowValue, 0, (long)lane.m_Signal.RecordLength - 1, useCurveMethodYth);
+                lane.UpdateEdgeCrossings(lane.m_Signal.HighValue, lane.m_Signal.LowValue, 0, lane.m_Signal.RecordLength - 1, useCurveMethodYth);
             return lane;
         }
 

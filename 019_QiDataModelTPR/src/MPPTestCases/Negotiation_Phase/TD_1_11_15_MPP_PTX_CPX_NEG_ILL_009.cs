@@ -61,7 +61,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 s_param.Add(0x10); 
                 s_param.Add(0x10); 
                 s_param.Add(0x10); 
-                ObjComm.startTestCase_MPP((int)11, em_PortType, MPP_TestCase_Phase.QI_phase5_Neg, true, true, s_param);
+                ObjComm.startTestCase_MPP(11, em_PortType, MPP_TestCase_Phase.QI_phase5_Neg, true, true, s_param);
                 ObjComm.Pol_UserInteractions(TestAction.Convey_CLientreadytoTest_action_Pol, CoilType.Power_Rx, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.StartTestCase_action, em_PortType, true, true);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
