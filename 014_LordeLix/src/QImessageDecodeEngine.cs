@@ -310,26 +310,26 @@ namespace LordeLix
                                 }
                                 else
                                 {
-                                    if ((m.msgType == (MsgType)4) && (QIHelper.QI_Spec_Version == QISpecVersion.QI_V12))
-                                        m.msgType = (MsgType)64516;
+                                    if ((m.msgType == MsgType._8_bit_Received_Power) && (QIHelper.QI_Spec_Version == QISpecVersion.QI_V12))
+                                        m.msgType = MsgType.Rectified_Power;
                                     qIPacketDecode.QIMessageDecoder(m);
                                 }
                                 if (FWAppObj.FWHost.PacketDataManager.QImsgList?.Count > 0)
                                 {
                                     LastPacket = FWAppObj.FWHost.PacketDataManager.QImsgList.Last();
-                                    if (LastPacket?.msgType == (MsgType)9)
+                                    if (LastPacket?.msgType == MsgType.Renegotiate)
                                     {
-                                        if (m.msgType == (MsgType)3)
+                                        if (m.msgType == MsgType.Control_Error)
                                             QIHelper.IsRenegotiationPhaseCompleted = true;
                                     }
-                                    else if ((LastPacket?.phaseType == Phase_Type.Renegotiation_phase) && ((m.msgType == (MsgType)3) || (m.msgType == (MsgType)49) || (m.msgType == (MsgType)64561)))
+                                    else if ((LastPacket?.phaseType == Phase_Type.Renegotiation_phase) && ((m.msgType == MsgType.Control_Error) || (m.msgType == MsgType._24_bit_Received_Power) || (m.msgType == MsgType._16_bit_Received_Power)))
                                         QIHelper.IsRenegotiationPhaseCompleted = true;
                                 }
-                                if ((m.msgType == (MsgType)24) || (m.msgType == (MsgType)25) || (m.msgType == (MsgType)40) || (m.msgType == (MsgType)41) || (m.msgType == (MsgType)56) || (m.msgType == (MsgType)72) || (m.msgType == (MsgType)88) ||
-                                    (m.msgType == (MsgType)104) || (m.msgType == (MsgType)120) || (m.msgType == (MsgType)132) || (m.msgType == (MsgType)164) || (m.msgType == (MsgType)196) || (m.msgType == (MsgType)226))
+                                if ((m.msgType == MsgType.Proprietary_0x18) || (m.msgType == MsgType.Proprietary_0x19) || (m.msgType == MsgType.Proprietary_0x28) || (m.msgType == MsgType.Proprietary_0x29) || (m.msgType == MsgType.Proprietary_0x38) || (m.msgType == MsgType.Proprietary_0x48) || (m.msgType == MsgType.Proprietary_0x58) ||
+                                    (m.msgType == MsgType.Proprietary_0x68) || (m.msgType == MsgType.Proprietary_0x78) || (m.msgType == MsgType.Proprietary_0x84) || (m.msgType == MsgType.Proprietary_0xA4) || (m.msgType == MsgType.Proprietary_0xC4) || (m.msgType == MsgType.Proprietary_0xE2))
                                 {
 
-                                    if (m.msgType == (MsgType)40)
+                                    if (m.msgType == MsgType.Proprietary_0x28)
                                     {
                                         if (QIHelper.QIAppmode == QIAppMode.PP_QUAVILOR)
                                             if (m.PktByteList.Count == 4)
@@ -391,7 +391,7 @@ namespace LordeLix
                                     if (QIHelper.QIAppmode == QIAppMode.MPP)
                                     {
                                         Update_MPP_Phase(m);
-                                        if (m.msgType == (MsgType)32 && m.iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)25).ParamValue == 0)
+                                        if (m.msgType == MsgType.Specific_Request && m.iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)25).ParamValue == 0)
                                         {
                                             if (QIHelper.isMPPNegPhaseCompleted)
                                                 m.phaseType = Phase_Type.Negotiation_phase;
@@ -504,13 +504,13 @@ namespace LordeLix
                             }
                             else if (ErrorSelectorLst[2] == 16)
                             {
-                                m.msgType = (MsgType)43760;
+                                m.msgType = MsgType.MPP_ACK;
                                 m.PktByteList.Clear();
                                 m.PktByteList.Add(0x88);
                             }
                             else if (ErrorSelectorLst[2] == 32)
                             {
-                                m.msgType = (MsgType)43761;
+                                m.msgType = MsgType.APP;
                                 m.PktByteList.Clear();
                                 m.PktByteList.Add(0xf0);
                             }
@@ -553,7 +553,7 @@ namespace LordeLix
                                     m.MsgDesc = "[Byte Cnt Error]";
                                 }
                                 else
-                                    m.msgType = (MsgType)47875; //FSK_Unknown_Error;
+                                    m.msgType = MsgType.FSK_Error; //FSK_Unknown_Error;
 
                                 m.PktByteList.Clear();
                                 m.PktByteList.AddRange(ErrorSelectorLst);
@@ -565,9 +565,9 @@ namespace LordeLix
                             if (QIHelper.QIAppmode == QIAppMode.MPP)
                             {
                                 double dpreamblestart = 0, dpreambledelta = 0;
-                                if (m.msgType == (MsgType)16717824 || m.msgType == (MsgType)16719363 || m.msgType == (MsgType)5 || m.msgType == (MsgType)16721920 || m.msgType == (MsgType)65321 ||
-                                    m.msgType == (MsgType)16727808 || m.msgType == (MsgType)16726016 || m.msgType == (MsgType)16727810 || m.msgType == (MsgType)16728063 || m.msgType == (MsgType)16730112 ||
-                                    m.msgType == (MsgType)16734208 || m.msgType == (MsgType)16748288 || m.msgType == (MsgType)16748304 || m.msgType == (MsgType)16742400)
+                                if (m.msgType == MsgType.Cloak || m.msgType == MsgType.Regulation_Control_Status || m.msgType == MsgType.Charge_Status || m.msgType == MsgType.Get_Request || m.msgType == MsgType.Enabled_Data_Streams ||
+                                    m.msgType == MsgType.Inverter_Voltage || m.msgType == MsgType.Simultaneous_Data_Stream_Response || m.msgType == MsgType.Estimated_K || m.msgType == MsgType.Pong || m.msgType == MsgType.Simultaneous_Auxilory_Data_Control ||
+                                    m.msgType == MsgType.Report || m.msgType == MsgType.Extended_Power_Transmitter_Identification || m.msgType == MsgType.Extended_Power_Transmitter_Extended_Capabilities || m.msgType == MsgType.Power_Loss_Accounting_Parameters)
                                 {
                                     dpreamblestart = 128 * (1 / QIHelper.Curr_operatingFreq);// tiime for 128 cycles
                                     dpreambledelta = Math.Round(dpreamblestart * 4, 2);
@@ -587,7 +587,7 @@ namespace LordeLix
                             else if (
                                 (QIHelper.QIAppmode == QIAppMode.PP_QUAVILOR
                                 || QIHelper.QIAppmode == QIAppMode.PP)
-                                && ((m.msgType == (MsgType)65282) || (m.msgType == (MsgType)65521) || (m.msgType == (MsgType)65281) || (m.msgType == (MsgType)65290) || (m.msgType == (MsgType)65285)))
+                                && ((m.msgType == MsgType.PP_TX) || (m.msgType == MsgType.Tx_Type) || (m.msgType == MsgType.PP_ID) || (m.msgType == MsgType.PP_SET) || (m.msgType == MsgType.Charge_stop)))
                             {
                                 qIPacketDecode_PPDE.QIMessageDecoder(m);
                                 m.Checksum = wrdBytes[wrdBytes.Count - 1];
@@ -607,7 +607,7 @@ namespace LordeLix
                             {
                                 LastPacket = FWAppObj.FWHost.PacketDataManager.QImsgList.Last();
                                 m.phaseType = LastPacket.phaseType;
-                                if ((LastPacket.msgType == (MsgType)49) || (LastPacket.msgType == (MsgType)64561))
+                                if ((LastPacket.msgType == MsgType._24_bit_Received_Power) || (LastPacket.msgType == MsgType._16_bit_Received_Power))
                                 {
                                     if ((LastPacket.PktByteList[1] & 0x7) == 2)  // 08-05-2017  // Implemented to work in v1.3 mode to enable renegotiation phase
                                     {
@@ -627,11 +627,11 @@ namespace LordeLix
                                         }
                                     }
                                 }
-                                else if ((LastPacket.msgType == (MsgType)32) && (LastPacket.PktByteList[1] == 0))
+                                else if ((LastPacket.msgType == MsgType.Specific_Request) && (LastPacket.PktByteList[1] == 0))
                                 {
                                     QIHelper.IsRenegotiationPhaseCompleted = true;
                                 }
-                                else if (LastPacket.msgType == (MsgType)37)
+                                else if (LastPacket.msgType == MsgType.Auxiliary_Data_Control)
                                 {
                                     if (m.msgType != MsgType.ACK)
                                         QIHelper.ADCData = ADCDataControl.None;
@@ -641,7 +641,7 @@ namespace LordeLix
                             if (QIHelper.QIAppmode == QIAppMode.MPP)
                             {
                                 Update_MPP_Phase(m);
-                                if ((LastPacket != null) && (LastPacket.msgType == (MsgType)32) && (LastPacket.iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)25).ParamValue == 0))
+                                if ((LastPacket != null) && (LastPacket.msgType == MsgType.Specific_Request) && (LastPacket.iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)25).ParamValue == 0))
                                 {
                                     if ((m.msgType == MsgType.ACK) || (m.msgType == MsgType.NAK))
                                         m.phaseType = Phase_Type.Negotiation_phase;
@@ -1616,7 +1616,7 @@ namespace LordeLix
                     unwrdmsgelement.sDecodedValue = msg.iMsgElements[countmsg].msgDecoded.ToString();
                     unwrdmsgelement.sDescription = msg.iMsgElements[countmsg].ElementDes;
 
-                    if (msg.msgType == (MsgType)3)
+                    if (msg.msgType == MsgType.Control_Error)
                     {
                         if (msg.iMsgElements[countmsg].DecodedVal > 0)
                             wrdesc = "+" + msg.iMsgElements[countmsg].DecodedVal.ToString();
@@ -1625,7 +1625,7 @@ namespace LordeLix
                         else
                             wrdesc = msg.iMsgElements[countmsg].DecodedVal.ToString();
                     }
-                    else if ((msg.msgType == (MsgType)4) || (msg.msgType == (MsgType)64516))
+                    else if ((msg.msgType == MsgType._8_bit_Received_Power) || (msg.msgType == MsgType.Rectified_Power))
                     {
                         if (QIHelper.QI_Spec_Version == QISpecVersion.QI_V12)
                             wrdesc = "{" + msg.iMsgElements[countmsg].DecodedVal.ToString() + "%}";
@@ -1634,9 +1634,9 @@ namespace LordeLix
                         QIHelper.additionalInfoRpp = wrdesc;
 
                     }
-                    else if (msg.msgType == (MsgType)1)
+                    else if (msg.msgType == MsgType.Signal_Strength)
                         wrdesc = msg.iMsgElements[countmsg].DecodedVal.ToString();
-                    else if (msg.msgType == (MsgType)2)
+                    else if (msg.msgType == MsgType.End_Power_Transfer)
                     {
                         wrdesc = msg.iMsgElements[countmsg].DecodedVal.ToString();
                         switch (msg.iMsgElements[countmsg].DecodedVal)
@@ -1688,9 +1688,9 @@ namespace LordeLix
                                 break;
                         }
                     }
-                    else if (msg.msgType == (MsgType)6)
+                    else if (msg.msgType == MsgType.Power_Control_Hold_off)
                         wrdesc = msg.iMsgElements[countmsg].DecodedVal.ToString() + "ms";
-                    else if ((msg.msgType == (MsgType)64561) || (msg.msgType == (MsgType)49))
+                    else if ((msg.msgType == MsgType._16_bit_Received_Power) || (msg.msgType == MsgType._24_bit_Received_Power))
                     {
                         if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)24)
                             wrdesc1 = $"{{Mode:" + msg.iMsgElements[countmsg].ParamValue.ToString();
@@ -1698,7 +1698,7 @@ namespace LordeLix
                             wrdesc1 += $", " + msg.iMsgElements[countmsg].DecodedVal.ToString() + "w}";
                         QIHelper.additionalInfoRpp = msg.iMsgElements[countmsg].DecodedVal.ToString() + "w";
                     }
-                    else if (msg.msgType == (MsgType)113)
+                    else if (msg.msgType == MsgType.Identification)
                     {
                         if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)16)
                             wrdesc1 = "{" + msg.iMsgElements[countmsg].ParamValue.ToString();
@@ -1709,7 +1709,7 @@ namespace LordeLix
                         if ((QIHelper.QIAppmode == QIAppMode.MPP) && ((int)msg.iMsgElements[countmsg].msgDecoded == 2017))
                             wrdesc1 += $", 0x" + msg.iMsgElements[countmsg].ParamValue.ToString("X").PadLeft(4, '0') + "}";
                     }
-                    else if (msg.msgType == (MsgType)81)
+                    else if (msg.msgType == MsgType.Configuration)
                     {
                         if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)30)
                         {
@@ -1738,9 +1738,9 @@ namespace LordeLix
                             wrdesc1 += "Dep:" + msg.iMsgElements[countmsg].ParamValue.ToString() + "}";
                         }
                     }
-                    else if (msg.msgType == (MsgType)5)
+                    else if (msg.msgType == MsgType.Charge_Status)
                         wrdesc = msg.iMsgElements[countmsg].DecodedVal.ToString();
-                    else if (msg.msgType == (MsgType)7)
+                    else if (msg.msgType == MsgType.General_Request)
                     {
                         if (msg.iMsgElements[countmsg].ParamValue == 0x00)
                             wrdesc1 = "{PT-NULL 0x00}";
@@ -1755,7 +1755,7 @@ namespace LordeLix
                         if (PTxPropBytes.Contains((byte)msg.iMsgElements[countmsg].ParamValue))
                             wrdesc1 = "{PT-Prop}";
                     }
-                    else if (msg.msgType == (MsgType)32)
+                    else if (msg.msgType == MsgType.Specific_Request)
                     {
                         if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)25)
                         {
@@ -1807,7 +1807,7 @@ namespace LordeLix
                             wrdesc1 += $"NCycles {value} ,";
                         }
                     }
-                    else if (msg.msgType == (MsgType)34)
+                    else if (msg.msgType == MsgType.FOD_Status)
                     {
                         if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)31 || msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)47)
                         {
@@ -1830,7 +1830,7 @@ namespace LordeLix
                                 wrdesc1 += $"{{Mode:" + msg.iMsgElements[countmsg].ParamValue.ToString() + ":";
                         }
                     }
-                    else if (msg.msgType == (MsgType)129)
+                    else if (msg.msgType == MsgType.Extended_Identification)
                     {
                         if (countmsg == 0)
                             wrdesc1 += "{EXID:0x";
@@ -1839,16 +1839,16 @@ namespace LordeLix
                         if (countmsg + 1 == msg.iMsgElements.Count())
                             wrdesc1 += "}";
                     }
-                    else if (msg.msgType == (MsgType)37)
+                    else if (msg.msgType == MsgType.Auxiliary_Data_Control)
                     {
                         if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)25)
                             wrdesc1 += "{" + msg.iMsgElements[countmsg].ElementDes;
                         if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)26)
                             wrdesc1 += ": " + msg.iMsgElements[countmsg].ParamValue.ToString() + " bytes}";
                     }
-                    else if ((msg.msgType == (MsgType)22) || (msg.msgType == (MsgType)23) || (msg.msgType == (MsgType)38) || (msg.msgType == (MsgType)39) || (msg.msgType == (MsgType)54) || (msg.msgType == (MsgType)55) ||
-                        (msg.msgType == (MsgType)70) || (msg.msgType == (MsgType)71) || (msg.msgType == (MsgType)86) || (msg.msgType == (MsgType)87) || (msg.msgType == (MsgType)102) || (msg.msgType == (MsgType)103) ||
-                        (msg.msgType == (MsgType)118) || (msg.msgType == (MsgType)119) || (msg.msgType == (MsgType)13222) || (msg.msgType == (MsgType)13223) || (msg.msgType == (MsgType)13286) || (msg.msgType == (MsgType)13287) ||
+                    else if ((msg.msgType == MsgType.Auxiliary_Data_Transport_1_Even) || (msg.msgType == MsgType.Auxiliary_Data_Transport_1_Odd) || (msg.msgType == MsgType.Auxiliary_Data_Transport_2_Even) || (msg.msgType == MsgType.Auxiliary_Data_Transport_2_Odd) || (msg.msgType == MsgType.Auxiliary_Data_Transport_3_Even) || (msg.msgType == MsgType.Auxiliary_Data_Transport_3_Odd) ||
+                        (msg.msgType == MsgType.Auxiliary_Data_Transport_4_Even) || (msg.msgType == MsgType.Auxiliary_Data_Transport_4_Odd) || (msg.msgType == MsgType.Auxiliary_Data_Transport_5_Even) || (msg.msgType == MsgType.Auxiliary_Data_Transport_5_Odd) || (msg.msgType == MsgType.Auxiliary_Data_Transport_6_Even) || (msg.msgType == MsgType.Auxiliary_Data_Transport_6_Odd) ||
+                        (msg.msgType == MsgType.Auxiliary_Data_Transport_7_Even) || (msg.msgType == MsgType.Auxiliary_Data_Transport_7_Odd) || (msg.msgType == (MsgType)13222) || (msg.msgType == (MsgType)13223) || (msg.msgType == (MsgType)13286) || (msg.msgType == (MsgType)13287) ||
                         (msg.msgType == (MsgType)13308) || (msg.msgType == (MsgType)13309))
                     {
                         if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)52)
@@ -1867,16 +1867,16 @@ namespace LordeLix
                             wrdesc1 += "{Error} ";
 
                     }
-                    else if (msg.msgType == (MsgType)21)
+                    else if (msg.msgType == MsgType.Data_Stream_Response)
                     {
                         if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)38)
                         {
                             wrdesc1 += "{" + msg.iMsgElements[countmsg].ElementDes + "}";
                         }
                     }
-                    else if ((msg.msgType == (MsgType)24) || ((msg.msgType == (MsgType)40) && ((QIHelper.QIAppmode == QIAppMode.PP_QUAVILOR) || (QIHelper.QIAppmode == QIAppMode.PP))))
+                    else if ((msg.msgType == MsgType.Proprietary_0x18) || ((msg.msgType == MsgType.Proprietary_0x28) && ((QIHelper.QIAppmode == QIAppMode.PP_QUAVILOR) || (QIHelper.QIAppmode == QIAppMode.PP))))
                     {
-                        if (msg.msgType == (MsgType)40)
+                        if (msg.msgType == MsgType.Proprietary_0x28)
                         {
                             if (msg.iMsgElements.Count == 3)
                             {
@@ -1904,7 +1904,7 @@ namespace LordeLix
                                 }
                             }
                         }
-                        else if (msg.msgType == (MsgType)24)
+                        else if (msg.msgType == MsgType.Proprietary_0x18)
                         {
                             if (msg.iMsgElements.Count == 2)
                             {
@@ -1913,7 +1913,7 @@ namespace LordeLix
                             }
                         }
                     }
-                    else if (msg.msgType == (MsgType)65305)
+                    else if (msg.msgType == MsgType.Extended_Control_Error)
                     {
                         if (msg.iMsgElements.Count == 1)
                         {
@@ -1923,7 +1923,7 @@ namespace LordeLix
                                 wrdesc1 = msg.iMsgElements[0].ParamValue.ToString();
                         }
                     }
-                    else if (msg.msgType == (MsgType)16721920) //Mode3, mode0 of extended ID packet
+                    else if (msg.msgType == MsgType.Get_Request) //Mode3, mode0 of extended ID packet
                     {
                         if (msg.iMsgElements.Count == 3)
                         {
@@ -2319,14 +2319,14 @@ namespace LordeLix
         /// <param name="qIMsg"></param>
         public void UpdatePhase(QIMsg qIMsg)
         {
-            if ((qIMsg.msgType == MsgType.attach) || (qIMsg.msgType == (MsgType)1))
+            if ((qIMsg.msgType == MsgType.attach) || (qIMsg.msgType == MsgType.Signal_Strength))
                 qIMsg.phaseType = Phase_Type.Ping_Phase;
-            else if ((qIMsg.msgType == (MsgType)2) || (qIMsg.msgType == (MsgType)3) || (qIMsg.msgType == (MsgType)4) || (qIMsg.msgType == (MsgType)64516) || (qIMsg.msgType == (MsgType)5)
-                || (qIMsg.msgType == (MsgType)9) || (qIMsg.msgType == (MsgType)49) || (qIMsg.msgType == (MsgType)64561) || (qIMsg.msgType == (MsgType)37)
-                || (qIMsg.msgType == (MsgType)22) || (qIMsg.msgType == (MsgType)23) || (qIMsg.msgType == (MsgType)38) || (qIMsg.msgType == (MsgType)39) || (qIMsg.msgType == (MsgType)54) || (qIMsg.msgType == (MsgType)55)
-                || (qIMsg.msgType == (MsgType)70) || (qIMsg.msgType == (MsgType)71) || (qIMsg.msgType == (MsgType)86) || (qIMsg.msgType == (MsgType)87) || (qIMsg.msgType == (MsgType)102) || (qIMsg.msgType == (MsgType)103)
-                || (qIMsg.msgType == (MsgType)118) || (qIMsg.msgType == (MsgType)119) || (qIMsg.msgType == (MsgType)13222) || (qIMsg.msgType == (MsgType)13223) || (qIMsg.msgType == (MsgType)13286) || (qIMsg.msgType == (MsgType)13287)
-                || (qIMsg.msgType == (MsgType)13308) || (qIMsg.msgType == (MsgType)13309) || (qIMsg.msgType == (MsgType)21))
+            else if ((qIMsg.msgType == MsgType.End_Power_Transfer) || (qIMsg.msgType == MsgType.Control_Error) || (qIMsg.msgType == MsgType._8_bit_Received_Power) || (qIMsg.msgType == MsgType.Rectified_Power) || (qIMsg.msgType == MsgType.Charge_Status)
+                || (qIMsg.msgType == MsgType.Renegotiate) || (qIMsg.msgType == MsgType._24_bit_Received_Power) || (qIMsg.msgType == MsgType._16_bit_Received_Power) || (qIMsg.msgType == MsgType.Auxiliary_Data_Control)
+                || (qIMsg.msgType == MsgType.Auxiliary_Data_Transport_1_Even) || (qIMsg.msgType == MsgType.Auxiliary_Data_Transport_1_Odd) || (qIMsg.msgType == MsgType.Auxiliary_Data_Transport_2_Even) || (qIMsg.msgType == MsgType.Auxiliary_Data_Transport_2_Odd) || (qIMsg.msgType == MsgType.Auxiliary_Data_Transport_3_Even) || (qIMsg.msgType == MsgType.Auxiliary_Data_Transport_3_Odd)
+                || (qIMsg.msgType == MsgType.Auxiliary_Data_Transport_4_Even) || (qIMsg.msgType == MsgType.Auxiliary_Data_Transport_4_Odd) || (qIMsg.msgType == MsgType.Auxiliary_Data_Transport_5_Even) || (qIMsg.msgType == MsgType.Auxiliary_Data_Transport_5_Odd) || (qIMsg.msgType == MsgType.Auxiliary_Data_Transport_6_Even) || (qIMsg.msgType == MsgType.Auxiliary_Data_Transport_6_Odd)
+                || (qIMsg.msgType == MsgType.Auxiliary_Data_Transport_7_Even) || (qIMsg.msgType == MsgType.Auxiliary_Data_Transport_7_Odd) || (qIMsg.msgType == (MsgType)13222) || (qIMsg.msgType == (MsgType)13223) || (qIMsg.msgType == (MsgType)13286) || (qIMsg.msgType == (MsgType)13287)
+                || (qIMsg.msgType == (MsgType)13308) || (qIMsg.msgType == (MsgType)13309) || (qIMsg.msgType == MsgType.Data_Stream_Response))
             {
                 if (QIHelper._dutProfile == DutProfile.NONE)
                     qIMsg.phaseType = Phase_Type.Power_transfer_Phase;
@@ -2334,7 +2334,7 @@ namespace LordeLix
                 {
                     if (QIHelper.IsRenegotiationPhaseCompleted)
                     {
-                        if ((!QIHelper.IsCalibrationPhaseCompleted) && ((qIMsg.msgType == (MsgType)3) || (qIMsg.msgType == (MsgType)49) || (qIMsg.msgType == (MsgType)64561)))
+                        if ((!QIHelper.IsCalibrationPhaseCompleted) && ((qIMsg.msgType == MsgType.Control_Error) || (qIMsg.msgType == MsgType._24_bit_Received_Power) || (qIMsg.msgType == MsgType._16_bit_Received_Power)))
                         {
                             CoilType coilType = FWAppObj.FWHost.PacketDataManager.CoiltypeOfflinepacketupdate;
                             if ((coilType == (CoilType)6) || (coilType >= (CoilType)12 && coilType <= (CoilType)17) || (coilType == (CoilType)19) || (coilType == (CoilType)20))
@@ -2349,21 +2349,21 @@ namespace LordeLix
                         qIMsg.phaseType = Phase_Type.Renegotiation_phase;
                 }
             }
-            else if ((qIMsg.msgType == (MsgType)32) || (qIMsg.msgType == (MsgType)7) || (qIMsg.msgType == (MsgType)34) || (qIMsg.msgType == (MsgType)85) || (qIMsg.msgType == (MsgType)84)
+            else if ((qIMsg.msgType == MsgType.Specific_Request) || (qIMsg.msgType == MsgType.General_Request) || (qIMsg.msgType == MsgType.FOD_Status) || (qIMsg.msgType == MsgType.WPID_LSB) || (qIMsg.msgType == MsgType.WPID_MSB)
                 || (qIMsg.msgType == MsgType.ACK) || (qIMsg.msgType == MsgType.NAK) || (qIMsg.msgType == MsgType.ND) || (qIMsg.msgType == MsgType.ATN)
-                || (qIMsg.msgType == (MsgType)65328) || (qIMsg.msgType == (MsgType)65280) || (qIMsg.msgType == (MsgType)65329) || (qIMsg.msgType == (MsgType)65330)
+                || (qIMsg.msgType == MsgType.Power_Transmitter_Identification) || (qIMsg.msgType == MsgType.Power_Transmitter_Data_Not_Available) || (qIMsg.msgType == MsgType.Power_Transmitter_Capability) || (qIMsg.msgType == MsgType.Power_Transmitter_Extended_Capability)
                 || ((int)qIMsg.msgType >= 228 && (int)qIMsg.msgType <= 242)
-                || (qIMsg.msgType == (MsgType)26) || (qIMsg.msgType == (MsgType)27) || (qIMsg.msgType == (MsgType)28) || (qIMsg.msgType == (MsgType)29) || (qIMsg.msgType == (MsgType)30) || (qIMsg.msgType == (MsgType)31))
+                || (qIMsg.msgType == MsgType.Reserved_1A) || (qIMsg.msgType == MsgType.Reserved_1B) || (qIMsg.msgType == MsgType.Reserved_1C) || (qIMsg.msgType == MsgType.Reserved_1D) || (qIMsg.msgType == MsgType.Reserved_1E) || (qIMsg.msgType == MsgType.Reserved_1F))
             {
                 if (QIHelper.IsRenegotiationPhaseCompleted)
                     qIMsg.phaseType = Phase_Type.Negotiation_phase;
                 else
                     qIMsg.phaseType = Phase_Type.Renegotiation_phase;
             }
-            else if ((qIMsg.msgType == (MsgType)113) || (qIMsg.msgType == (MsgType)81) || (qIMsg.msgType == (MsgType)129) || (qIMsg.msgType == (MsgType)6)
-                || (qIMsg.msgType == (MsgType)24) || (qIMsg.msgType == (MsgType)25) || (qIMsg.msgType == (MsgType)40) || (qIMsg.msgType == (MsgType)41) || (qIMsg.msgType == (MsgType)56) || (qIMsg.msgType == (MsgType)72)
-                || (qIMsg.msgType == (MsgType)88) || (qIMsg.msgType == (MsgType)104) || (qIMsg.msgType == (MsgType)120) || (qIMsg.msgType == (MsgType)132) || (qIMsg.msgType == (MsgType)164) || (qIMsg.msgType == (MsgType)196)
-                || (qIMsg.msgType == (MsgType)226))
+            else if ((qIMsg.msgType == MsgType.Identification) || (qIMsg.msgType == MsgType.Configuration) || (qIMsg.msgType == MsgType.Extended_Identification) || (qIMsg.msgType == MsgType.Power_Control_Hold_off)
+                || (qIMsg.msgType == MsgType.Proprietary_0x18) || (qIMsg.msgType == MsgType.Proprietary_0x19) || (qIMsg.msgType == MsgType.Proprietary_0x28) || (qIMsg.msgType == MsgType.Proprietary_0x29) || (qIMsg.msgType == MsgType.Proprietary_0x38) || (qIMsg.msgType == MsgType.Proprietary_0x48)
+                || (qIMsg.msgType == MsgType.Proprietary_0x58) || (qIMsg.msgType == MsgType.Proprietary_0x68) || (qIMsg.msgType == MsgType.Proprietary_0x78) || (qIMsg.msgType == MsgType.Proprietary_0x84) || (qIMsg.msgType == MsgType.Proprietary_0xA4) || (qIMsg.msgType == MsgType.Proprietary_0xC4)
+                || (qIMsg.msgType == MsgType.Proprietary_0xE2))
             {
                 qIMsg.phaseType = Phase_Type.Identification_And_Configuration_Phase;
             }
@@ -2383,36 +2383,36 @@ namespace LordeLix
         /// <param name="qIMsg"></param>
         public void Update_MPP_Phase(QIMsg qIMsg)
         {
-            if ((qIMsg.msgType == MsgType.attach) || (qIMsg.msgType == (MsgType)1))
+            if ((qIMsg.msgType == MsgType.attach) || (qIMsg.msgType == MsgType.Signal_Strength))
                 qIMsg.phaseType = Phase_Type.Ping_Phase;
-            else if ((qIMsg.msgType == (MsgType)113) || (qIMsg.msgType == (MsgType)81) || (qIMsg.msgType == (MsgType)16744958)
-                || (qIMsg.msgType == (MsgType)129) || (qIMsg.msgType == (MsgType)6))
+            else if ((qIMsg.msgType == MsgType.Identification) || (qIMsg.msgType == MsgType.Configuration) || (qIMsg.msgType == MsgType.MPP_Extended_Identification)
+                || (qIMsg.msgType == MsgType.Extended_Identification) || (qIMsg.msgType == MsgType.Power_Control_Hold_off))
                 qIMsg.phaseType = Phase_Type.Identification_And_Configuration_Phase;
-            else if ((qIMsg.msgType == (MsgType)32) || (qIMsg.msgType == (MsgType)16721920) || (qIMsg.msgType == (MsgType)16745472)
-                || (qIMsg.msgType == (MsgType)16745984) || (qIMsg.msgType == (MsgType)16734208) || (qIMsg.msgType == (MsgType)16734209) || (qIMsg.msgType == (MsgType)16742400))
+            else if ((qIMsg.msgType == MsgType.Specific_Request) || (qIMsg.msgType == MsgType.Get_Request) || (qIMsg.msgType == MsgType.Extended_Power_Receiver_Capabilities)
+                || (qIMsg.msgType == MsgType.Power_Loss_Accounting_Parameters_Extended) || (qIMsg.msgType == MsgType.Report) || (qIMsg.msgType == MsgType.Power_Loss_Accounting) || (qIMsg.msgType == MsgType.Power_Loss_Accounting_Parameters))
             {
-                if (QIHelper.IsCloakPhaseEntered && ((qIMsg.msgType == (MsgType)16721920) || (qIMsg.msgType == (MsgType)16734208)))
+                if (QIHelper.IsCloakPhaseEntered && ((qIMsg.msgType == MsgType.Get_Request) || (qIMsg.msgType == MsgType.Report)))
                     qIMsg.phaseType = Phase_Type.MPP_CloakPhase;
                 else if (!QIHelper.isMPPNegPhaseCompleted)
                     qIMsg.phaseType = Phase_Type.Negotiation_phase;
                 else
                     qIMsg.phaseType = Phase_Type.MPP_Neg_PT;
             }
-            else if ((qIMsg.msgType == (MsgType)2) || (qIMsg.msgType == (MsgType)65305) || (qIMsg.msgType == (MsgType)16726016) || (qIMsg.msgType == (MsgType)16730112) ||
-                (qIMsg.msgType == (MsgType)65321) || (qIMsg.msgType == (MsgType)65384) || (qIMsg.msgType == (MsgType)16721408) || (qIMsg.msgType == (MsgType)16721664) ||
-                (qIMsg.msgType == (MsgType)16725504) || (qIMsg.msgType == (MsgType)16729600) || (qIMsg.msgType == (MsgType)16733696) || (qIMsg.msgType == (MsgType)16737792) || (qIMsg.msgType == (MsgType)16741888))
+            else if ((qIMsg.msgType == MsgType.End_Power_Transfer) || (qIMsg.msgType == MsgType.Extended_Control_Error) || (qIMsg.msgType == MsgType.Simultaneous_Data_Stream_Response) || (qIMsg.msgType == MsgType.Simultaneous_Auxilory_Data_Control) ||
+                (qIMsg.msgType == MsgType.Enabled_Data_Streams) || (qIMsg.msgType == MsgType.Power_Loss_Accounting_Extended) || (qIMsg.msgType == MsgType.Simultaneous_Auxiliary_Data_Transport_1_even) || (qIMsg.msgType == MsgType.Simultaneous_Auxiliary_Data_Transport_1_odd) ||
+                (qIMsg.msgType == MsgType.Simultaneous_Auxiliary_Data_Transport_2_even) || (qIMsg.msgType == MsgType.Simultaneous_Auxiliary_Data_Transport_3_even) || (qIMsg.msgType == MsgType.Simultaneous_Auxiliary_Data_Transport_4_even) || (qIMsg.msgType == MsgType.Simultaneous_Auxiliary_Data_Transport_5_even) || (qIMsg.msgType == MsgType.Simultaneous_Auxiliary_Data_Transport_6_even))
             {
-                if (QIHelper.isMPPNegPhaseCompleted || (QIHelper.isMPPRestrictedmode && (qIMsg.msgType == (MsgType)2)))
+                if (QIHelper.isMPPNegPhaseCompleted || (QIHelper.isMPPRestrictedmode && (qIMsg.msgType == MsgType.End_Power_Transfer)))
                     qIMsg.phaseType = Phase_Type.MPP_Neg_PT;
                 else
                     qIMsg.phaseType = Phase_Type.Negotiation_phase;
             }
-            else if ((qIMsg.msgType == (MsgType)16717824))
+            else if ((qIMsg.msgType == MsgType.Cloak))
             {
                 qIMsg.phaseType = Phase_Type.MPP_CloakPhase;
             }
-            else if ((qIMsg.msgType == (MsgType)3) || (qIMsg.msgType == (MsgType)4) || (qIMsg.msgType == (MsgType)64561)
-                || (qIMsg.msgType == (MsgType)49) || (qIMsg.msgType == (MsgType)5) || (qIMsg.msgType == (MsgType)21))
+            else if ((qIMsg.msgType == MsgType.Control_Error) || (qIMsg.msgType == MsgType._8_bit_Received_Power) || (qIMsg.msgType == MsgType._16_bit_Received_Power)
+                || (qIMsg.msgType == MsgType._24_bit_Received_Power) || (qIMsg.msgType == MsgType.Charge_Status) || (qIMsg.msgType == MsgType.Data_Stream_Response))
             {
                 qIMsg.phaseType = Phase_Type.Power_transfer_Phase;
             }
@@ -2428,14 +2428,14 @@ namespace LordeLix
                         qIMsg.phaseType = Phase_Type.Negotiation_phase;
                 }
             }
-            else if ((qIMsg.msgType == (MsgType)43760))
+            else if ((qIMsg.msgType == MsgType.MPP_ACK))
             {
                 if (QIHelper.isMPPRestrictedmode)
                     qIMsg.phaseType = Phase_Type.Power_transfer_Phase;
                 else
                     qIMsg.phaseType = Phase_Type.Identification_And_Configuration_Phase;
             }
-            else if ((qIMsg.msgType == (MsgType)9))
+            else if ((qIMsg.msgType == MsgType.Renegotiate))
             {
                 qIMsg.phaseType = Phase_Type.Renegotiation_phase;
             }
@@ -2534,103 +2534,103 @@ namespace LordeLix
             {
                 if ((byte)((selector >> 4) & 0x0f) == 0)
                 {
-                    msg.msgType = (MsgType)(16717824);
+                    msg.msgType = MsgType.Cloak;
                     ismpppkt = true;
                 }
             }
             else if ((header == 0x19))
             {
-                msg.msgType = (MsgType)65305;
+                msg.msgType = MsgType.Extended_Control_Error;
                 ismpppkt = true;
             }
             else if ((header == 0x20) && ((selector == 0xf0) || ((selector >= 242) && (selector <= 248))))
             {
-                msg.msgType = (MsgType)32;
+                msg.msgType = MsgType.Specific_Request;
                 ismpppkt = true;
             }
             else if ((header == 0x28) && (selector == 0x00))
             {
-                msg.msgType = (MsgType)16721920;
+                msg.msgType = MsgType.Get_Request;
                 ismpppkt = true;
             }
             else if ((header == 0x26))
             {
-                msg.msgType = (MsgType)16721408;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_1_even;
                 ismpppkt = true;
             }
             else if ((header == 0x27))
             {
-                msg.msgType = (MsgType)16721664;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_1_odd;
                 ismpppkt = true;
             }
             else if ((header == 0x36))
             {
-                msg.msgType = (MsgType)16725504;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_2_even;
                 ismpppkt = true;
             }
             else if ((header == 0x37))
             {
-                msg.msgType = (MsgType)16725760;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_2_odd;
                 ismpppkt = true;
             }
             else if ((header == 0x46))
             {
-                msg.msgType = (MsgType)16729600;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_3_even;
                 ismpppkt = true;
             }
             else if ((header == 0x47))
             {
-                msg.msgType = (MsgType)16729856;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_3_odd;
                 ismpppkt = true;
             }
             else if ((header == 0x56))
             {
-                msg.msgType = (MsgType)16733696;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_4_even;
                 ismpppkt = true;
             }
             else if ((header == 0x57))
             {
-                msg.msgType = (MsgType)16733952;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_4_odd;
                 ismpppkt = true;
             }
             else if ((header == 0x66))
             {
-                msg.msgType = (MsgType)16737792;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_5_even;
                 ismpppkt = true;
             }
             else if ((header == 0x67))
             {
-                msg.msgType = (MsgType)16738048;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_5_odd;
                 ismpppkt = true;
             }
             else if ((header == 0x76))
             {
-                msg.msgType = (MsgType)16741888;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_6_even;
                 ismpppkt = true;
             }
             else if ((header == 0x77))
             {
-                msg.msgType = (MsgType)16742144;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_6_odd;
                 ismpppkt = true;
             }
             else if ((header == 0x29))
             {
-                msg.msgType = (MsgType)65321;
+                msg.msgType = MsgType.Enabled_Data_Streams;
                 ismpppkt = true;
             }
             else if ((header == 0x38) && (selector == 0xff))
             {
-                msg.msgType = (MsgType)16726271;
+                msg.msgType = MsgType.Ping;
                 ismpppkt = true;
             }
             else if ((header == 0x38) && (selector == 0x00))
             {
-                msg.msgType = (MsgType)16726016;
+                msg.msgType = MsgType.Simultaneous_Data_Stream_Response;
                 ismpppkt = true;
             }
             else if ((header == 0x48) && (selector == 0x00))
             {
-                msg.msgType = (MsgType)16730112;
+                msg.msgType = MsgType.Simultaneous_Auxilory_Data_Control;
                 ismpppkt = true;
             }
             else if ((header == 0x58))
@@ -2639,32 +2639,32 @@ namespace LordeLix
                 if (selector == 0)
                     msg.msgType = (MsgType)16734208; // no mode value in packet,so directly putting the FCLR address instead of enumerator type
                 else if (selector == 0x01)
-                    msg.msgType = (MsgType)16734209;
+                    msg.msgType = MsgType.Power_Loss_Accounting;
                 ismpppkt = true;
             }
             else if ((header == 0x78) && (selector == 0x00))
             {
-                msg.msgType = (MsgType)16742400;
+                msg.msgType = MsgType.Power_Loss_Accounting_Parameters;
                 ismpppkt = true;
             }
             else if ((header == 0x81) && (selector == 0xfe))
             {
-                msg.msgType = (MsgType)16744958;
+                msg.msgType = MsgType.MPP_Extended_Identification;
                 ismpppkt = true;
             }
             else if ((header == 0x84) && (selector == 0))
             {
-                msg.msgType = (MsgType)16745472;
+                msg.msgType = MsgType.Extended_Power_Receiver_Capabilities;
                 ismpppkt = true;
             }
             else if ((header == 0x86))
             {
-                msg.msgType = (MsgType)16745984;
+                msg.msgType = MsgType.Power_Loss_Accounting_Parameters_Extended;
                 ismpppkt = true;
             }
             else if ((header == 0x71))
             {
-                msg.msgType = (MsgType)0x0071;
+                msg.msgType = MsgType.Identification;
                 ismpppkt = true;
             }
 
@@ -2688,41 +2688,41 @@ namespace LordeLix
             }
             else if ((header == 0x1f))
             {
-                msg.msgType = (MsgType)5;
+                msg.msgType = MsgType.Charge_Status;
                 ismpppkt = true;
             }
             else if ((header == 0x2e) && (selector == 0x00))
             {
-                msg.msgType = (MsgType)16721920;
+                msg.msgType = MsgType.Get_Request;
                 ismpppkt = true;
             }
             else if ((header == 0x2f))
             {
-                msg.msgType = (MsgType)65321;
+                msg.msgType = MsgType.Enabled_Data_Streams;
                 ismpppkt = true;
             }
             else if ((header == 0x3f))
             {
                 ismpppkt = true;
                 if (selector == 0x00)
-                    msg.msgType = (MsgType)16727808;
+                    msg.msgType = MsgType.Inverter_Voltage;
                 else if (selector == 0x01)
-                    msg.msgType = (MsgType)16726016;
+                    msg.msgType = MsgType.Simultaneous_Data_Stream_Response;
                 else if (selector == 0x02)
-                    msg.msgType = (MsgType)16727810;
+                    msg.msgType = MsgType.Estimated_K;
                 else if (selector == 0xff)
-                    msg.msgType = (MsgType)16728063;
+                    msg.msgType = MsgType.Pong;
                 else
                     ismpppkt = false;
             }
             else if ((header == 0x4F) && (selector == 0x00))
             {
-                msg.msgType = (MsgType)16730112;
+                msg.msgType = MsgType.Simultaneous_Auxilory_Data_Control;
                 ismpppkt = true;
             }
             else if ((header == 0x5f))
             {
-                msg.msgType = (MsgType)16742400;
+                msg.msgType = MsgType.Power_Loss_Accounting_Parameters;
                 ismpppkt = true;
             }
             else if ((header == 0x8f))
@@ -2730,70 +2730,70 @@ namespace LordeLix
                 ismpppkt = true;
                 selector &= 0xF0;
                 if (selector == 0x00)
-                    msg.msgType = (MsgType)16748288;
+                    msg.msgType = MsgType.Extended_Power_Transmitter_Identification;
                 else if (selector == 0x10)
-                    msg.msgType = (MsgType)16748304;
+                    msg.msgType = MsgType.Extended_Power_Transmitter_Extended_Capabilities;
                 else
                     ismpppkt = false;
             }
             else if ((header == 0x26))
             {
-                msg.msgType = (MsgType)16721408;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_1_even;
                 ismpppkt = true;
             }
             else if ((header == 0x27))
             {
-                msg.msgType = (MsgType)16721664;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_1_odd;
                 ismpppkt = true;
             }
             else if ((header == 0x36))
             {
-                msg.msgType = (MsgType)16725504;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_2_even;
                 ismpppkt = true;
             }
             else if ((header == 0x37))
             {
-                msg.msgType = (MsgType)16725760;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_2_odd;
                 ismpppkt = true;
             }
             else if ((header == 0x46))
             {
-                msg.msgType = (MsgType)16729600;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_3_even;
                 ismpppkt = true;
             }
             else if ((header == 0x47))
             {
-                msg.msgType = (MsgType)16729856;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_3_odd;
                 ismpppkt = true;
             }
             else if ((header == 0x56))
             {
-                msg.msgType = (MsgType)16733696;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_4_even;
                 ismpppkt = true;
             }
             else if ((header == 0x57))
             {
-                msg.msgType = (MsgType)16733952;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_4_odd;
                 ismpppkt = true;
             }
             else if ((header == 0x66))
             {
-                msg.msgType = (MsgType)16737792;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_5_even;
                 ismpppkt = true;
             }
             else if ((header == 0x67))
             {
-                msg.msgType = (MsgType)16738048;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_5_odd;
                 ismpppkt = true;
             }
             else if ((header == 0x76))
             {
-                msg.msgType = (MsgType)16741888;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_6_even;
                 ismpppkt = true;
             }
             else if ((header == 0x77))
             {
-                msg.msgType = (MsgType)16742144;
+                msg.msgType = MsgType.Simultaneous_Auxiliary_Data_Transport_6_odd;
                 ismpppkt = true;
             }
 
@@ -2811,43 +2811,43 @@ namespace LordeLix
             {
                 if (selector == 0)
                 {    
-                    msg.msgType = (MsgType)(16717824);
+                    msg.msgType = MsgType.Cloak;
                     ismpppkt = true;
                 }
                 else if (selector == 1)
                 {
-                    msg.msgType = (MsgType)(16717825);
+                    msg.msgType = MsgType.Power_Role_Swap_Request;
                     ismpppkt = true;
                 }
             }
             else if ((header == 0x19))
             {
-                msg.msgType = (MsgType)65305;
+                msg.msgType = MsgType.Extended_Control_Error;
                 ismpppkt = true;
             }
             else if ((header == 0x20) && ((selector == 0xf0) || ((selector >= 242) && (selector <= 248))))
             {
-                msg.msgType = (MsgType)32;
+                msg.msgType = MsgType.Specific_Request;
                 ismpppkt = true;
             }
             else if ((header == 0x28) && (selector == 0x00))
             {
-                msg.msgType = (MsgType)16721920;
+                msg.msgType = MsgType.Get_Request;
                 ismpppkt = true;
             }
             else if ((header == 0x29))
             {
-                msg.msgType = (MsgType)65321;
+                msg.msgType = MsgType.Enabled_Data_Streams;
                 ismpppkt = true;
             }
             else if ((header == 0x38) && (selector == 0xff))
             {
-                msg.msgType = (MsgType)16726271;
+                msg.msgType = MsgType.Ping;
                 ismpppkt = true;
             }
             else if ((header == 0x48) && (selector == 0x00))
             {
-                msg.msgType = (MsgType)16730112;
+                msg.msgType = MsgType.Simultaneous_Auxilory_Data_Control;
                 ismpppkt = true;
             }
             else if ((header == 0x58) && (selector == 0x00))
@@ -2857,27 +2857,27 @@ namespace LordeLix
             }
             else if ((header == 0x68))
             {
-                msg.msgType = (MsgType)65384;
+                msg.msgType = MsgType.Power_Loss_Accounting_Extended;
                 ismpppkt = true;
             }
              else if ((header == 0x81) && (selector == 0xfe))
              {
-                 msg.msgType = (MsgType)16744958;
+                 msg.msgType = MsgType.MPP_Extended_Identification;
                  ismpppkt = true;
              }
              else if ((header == 0x84) && (selector == 0))
              {
-                 msg.msgType = (MsgType)16745472;
+                 msg.msgType = MsgType.Extended_Power_Receiver_Capabilities;
                  ismpppkt = true;
              }
              else if ((header == 0x86))
              {
-                 msg.msgType = (MsgType)16745984;
+                 msg.msgType = MsgType.Power_Loss_Accounting_Parameters_Extended;
                  ismpppkt = true;
              }
              else if ((header == 0x71))
              {
-                 msg.msgType = (MsgType)0x0071;
+                 msg.msgType = MsgType.Identification;
                  ismpppkt = true;
              }
 
@@ -2899,7 +2899,7 @@ namespace LordeLix
                 if (selector == 0x00)
                     msg.msgType = (MsgType)16717824; // PTA_HEADER
                 else if (selector == 0x10)
-                    msg.msgType = (MsgType)16717825; //MPP
+                    msg.msgType = MsgType.Power_Role_Swap_Request; //MPP
                 else if (selector == 0x30)
                     msg.msgType = (MsgType)16719363; // Updated as GP_Cap
                 else if (selector == 0x40)
@@ -2909,41 +2909,41 @@ namespace LordeLix
             }
             else if ((header == 0x1f))
             {
-                msg.msgType = (MsgType)5;
+                msg.msgType = MsgType.Charge_Status;
                 ismpppkt = true;
             }
             else if ((header == 0x2e) && (selector == 0x00))
             {
-                msg.msgType = (MsgType)16721920;
+                msg.msgType = MsgType.Get_Request;
                 ismpppkt = true;
             }
             else if ((header == 0x2f))
             {
-                msg.msgType = (MsgType)65321;
+                msg.msgType = MsgType.Enabled_Data_Streams;
                 ismpppkt = true;
             }
             else if ((header == 0x3f))
             {
                 ismpppkt = true;
                 if (selector == 0x00)
-                    msg.msgType = (MsgType)16727808;
+                    msg.msgType = MsgType.Inverter_Voltage;
                 else if (selector == 0x01)
-                    msg.msgType = (MsgType)16726016;
+                    msg.msgType = MsgType.Simultaneous_Data_Stream_Response;
                 else if (selector == 0x02)
-                    msg.msgType = (MsgType)16727810;
+                    msg.msgType = MsgType.Estimated_K;
                 else if (selector == 0xff)
-                    msg.msgType = (MsgType)16728063;
+                    msg.msgType = MsgType.Pong;
                 else
                     ismpppkt = false;
             }
             else if ((header == 0x4F) && (selector == 0x00))
             {
-                msg.msgType = (MsgType)16730112;
+                msg.msgType = MsgType.Simultaneous_Auxilory_Data_Control;
                 ismpppkt = true;
             }
             else if ((header == 0x5f))
             {
-                msg.msgType = (MsgType)16734208;
+                msg.msgType = MsgType.Report;
                 ismpppkt = true;
             }
             else if ((header == 0x8f))
@@ -2951,11 +2951,11 @@ namespace LordeLix
                 ismpppkt = true;
                 selector &= 0xF0;
                 if (selector == 0x00)
-                    msg.msgType = (MsgType)16748288;
+                    msg.msgType = MsgType.Extended_Power_Transmitter_Identification;
                 else if (selector == 0x10)
-                    msg.msgType = (MsgType)16748304;
+                    msg.msgType = MsgType.Extended_Power_Transmitter_Extended_Capabilities;
                 else if (selector == 0x20)
-                    msg.msgType = (MsgType)16742400;
+                    msg.msgType = MsgType.Power_Loss_Accounting_Parameters;
                 else
                     ismpppkt = false;
             }
@@ -2987,20 +2987,20 @@ namespace LordeLix
             if (bIsKnownPkt)
             {
                 if ((B | 0xFF00) == 0xFF02)
-                    fskMsgType = (MsgType)0xFF02;
+                    fskMsgType = MsgType.PP_TX;
                 else if (QIHelper.QIAppmode == QIAppMode.PP_QUAVILOR)
                 {
                     if ((B | 0xFF00) == 0xFF01)
-                        fskMsgType = (MsgType)65521;
+                        fskMsgType = MsgType.Tx_Type;
                 }
                 else if (QIHelper.QIAppmode == QIAppMode.PP)
                 {
                     if ((B | 0xFF00) == 0xFF0A)
-                        fskMsgType = (MsgType)0xFF0A;
+                        fskMsgType = MsgType.PP_SET;
                     else if ((B | 0xFF00) == 0xFF01)
-                        fskMsgType = (MsgType)0xFF01;
+                        fskMsgType = MsgType.PP_ID;
                     else if ((B | 0xFF00) == 0xFF05)
-                        fskMsgType = (MsgType)0xFF05;
+                        fskMsgType = MsgType.Charge_stop;
                     else
                         fskMsgType = (MsgType)(B);
                 }
@@ -3010,7 +3010,7 @@ namespace LordeLix
                     fskMsgType = (MsgType)(B);
             }
             else if (((B | 0xFF00) == 0xFF03) || ((B | 0xFF00) == 0xFF02) || ((B | 0xFF00) == 0xFF01) || ((B | 0xFF00) == 0xFF1E))
-                fskMsgType = (MsgType)47875; //FSK_Unknown_Error;
+                fskMsgType = MsgType.FSK_Error; //FSK_Unknown_Error;
             else
                 fskMsgType = (MsgType)(B | 0xFF00);
 
@@ -3033,7 +3033,7 @@ namespace LordeLix
             {
                 if (qIMsg != null)
                 {
-                    if (qIMsg.msgType == (MsgType)37)
+                    if (qIMsg.msgType == MsgType.Auxiliary_Data_Control)
                     {
                         QIMsgElement list = qIMsg.iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)25);
                         if (list != null)
@@ -3058,7 +3058,7 @@ namespace LordeLix
                             authMsgobj = new AuthMsg();
                         }
                     }
-                    else if ((qIMsg.msgType == (MsgType)65280) && (QIHelper.QIAppmode != QIAppMode.PP))    // Preliminary check
+                    else if ((qIMsg.msgType == MsgType.Power_Transmitter_Data_Not_Available) && (QIHelper.QIAppmode != QIAppMode.PP))    // Preliminary check
                     {
                         QIMsg lastPtnullresp = GetLastPTNullResp(qIMsg);
                         if (lastPtnullresp != null)
@@ -3069,7 +3069,7 @@ namespace LordeLix
                             authMsgobj = new AuthMsg();
                         }
                     }
-                    if ((QIHelper.QIAppmode == QIAppMode.PP) && (qIMsg.msgType == (MsgType)37))   // To handle ADC end response with DSR
+                    if ((QIHelper.QIAppmode == QIAppMode.PP) && (qIMsg.msgType == MsgType.Auxiliary_Data_Control))   // To handle ADC end response with DSR
                     {
                         QIMsg lastadcEndresp = GetLastADCEndRespwihtDSR(qIMsg);
                         if (lastadcEndresp != null)
@@ -3151,7 +3151,7 @@ namespace LordeLix
                     }
                     if (authMsgobj.AuthMsgType != AuthenticationMsgType.start)
                     {
-                        if (IsAuthenticationDataPacket(qIMsg.msgType) || (qIMsg.msgType == (MsgType)21) || (qIMsg.msgType == (MsgType)37))
+                        if (IsAuthenticationDataPacket(qIMsg.msgType) || (qIMsg.msgType == MsgType.Data_Stream_Response) || (qIMsg.msgType == MsgType.Auxiliary_Data_Control))
                         {
                             authMsgobj.QiMsgs.Add(qIMsg);
                         }
@@ -3165,7 +3165,7 @@ namespace LordeLix
                                     authMsgobj.Payload.Add(lastResp.PktByteList[i]);
                             }
                         }
-                        if (qIMsg.msgType == (MsgType)21)
+                        if (qIMsg.msgType == MsgType.Data_Stream_Response)
                         {
                             QIMsgElement list = qIMsg.iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)38);
                             if ((list != null) && (list.ParamValue == 0xff))
@@ -3202,9 +3202,9 @@ namespace LordeLix
         /// <returns></returns>
         private static bool IsAuthenticationDataPacket(MsgType msgType)
         {
-            return (msgType == (MsgType)22) || (msgType == (MsgType)23) || (msgType == (MsgType)38) || (msgType == (MsgType)39) || (msgType == (MsgType)54) || (msgType == (MsgType)55) ||
-                (msgType == (MsgType)70) || (msgType == (MsgType)71) || (msgType == (MsgType)86) || (msgType == (MsgType)87) || (msgType == (MsgType)102) || (msgType == (MsgType)103) ||
-                (msgType == (MsgType)118) || (msgType == (MsgType)119) || (msgType == (MsgType)13222) || (msgType == (MsgType)13223) || (msgType == (MsgType)13286) || (msgType == (MsgType)13287) ||
+            return (msgType == MsgType.Auxiliary_Data_Transport_1_Even) || (msgType == MsgType.Auxiliary_Data_Transport_1_Odd) || (msgType == MsgType.Auxiliary_Data_Transport_2_Even) || (msgType == MsgType.Auxiliary_Data_Transport_2_Odd) || (msgType == MsgType.Auxiliary_Data_Transport_3_Even) || (msgType == MsgType.Auxiliary_Data_Transport_3_Odd) ||
+                (msgType == MsgType.Auxiliary_Data_Transport_4_Even) || (msgType == MsgType.Auxiliary_Data_Transport_4_Odd) || (msgType == MsgType.Auxiliary_Data_Transport_5_Even) || (msgType == MsgType.Auxiliary_Data_Transport_5_Odd) || (msgType == MsgType.Auxiliary_Data_Transport_6_Even) || (msgType == MsgType.Auxiliary_Data_Transport_6_Odd) ||
+                (msgType == MsgType.Auxiliary_Data_Transport_7_Even) || (msgType == MsgType.Auxiliary_Data_Transport_7_Odd) || (msgType == (MsgType)13222) || (msgType == (MsgType)13223) || (msgType == (MsgType)13286) || (msgType == (MsgType)13287) ||
                 (msgType == (MsgType)13308) || (msgType == (MsgType)13309);
         }
         /// <summary>
@@ -3219,7 +3219,7 @@ namespace LordeLix
             {
                 for (int i = FWAppObj.FWHost.PacketDataManager.QImsgList.Count - 1; i > (FWAppObj.FWHost.PacketDataManager.QImsgList.Count - 7); i--)
                 {
-                    if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == (MsgType)21) && (respmsg.msgType == (MsgType)65280))
+                    if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == MsgType.Data_Stream_Response) && (respmsg.msgType == MsgType.Power_Transmitter_Data_Not_Available))
                     {
                         lastresp = FWAppObj.FWHost.PacketDataManager.QImsgList[i];
                         break;
@@ -3240,11 +3240,11 @@ namespace LordeLix
             {
                 for (int i = FWAppObj.FWHost.PacketDataManager.QImsgList.Count - 1; i > (FWAppObj.FWHost.PacketDataManager.QImsgList.Count - 7); i--)
                 {
-                    if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == (MsgType)64561 || FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == (MsgType)49) && (respmsg.msgType == MsgType.ACK))
+                    if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == MsgType._16_bit_Received_Power || FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == MsgType._24_bit_Received_Power) && (respmsg.msgType == MsgType.ACK))
                     {
                         break;
                     }
-                    else if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == (MsgType)37) && (respmsg.msgType == MsgType.ACK))
+                    else if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == MsgType.Auxiliary_Data_Control) && (respmsg.msgType == MsgType.ACK))
                     {
                         QIMsgElement _list = FWAppObj.FWHost.PacketDataManager.QImsgList[i].iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)25);
                         if ((_list != null) && ((_list.ParamValue == 0x00) || (_list.ParamValue == 0x05)))
@@ -3269,11 +3269,11 @@ namespace LordeLix
             {
                 for (int i = FWAppObj.FWHost.PacketDataManager.QImsgList.Count - 1; i > (FWAppObj.FWHost.PacketDataManager.QImsgList.Count - 7); i--)
                 {
-                    if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == (MsgType)64561 || FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == (MsgType)49) && (respmsg.msgType == MsgType.ACK))
+                    if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == MsgType._16_bit_Received_Power || FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == MsgType._24_bit_Received_Power) && (respmsg.msgType == MsgType.ACK))
                     {
                         break;
                     }
-                    else if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == (MsgType)21) && (respmsg.msgType == (MsgType)37))  // adc end running respond along with FSKerror gives DSR error
+                    else if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == MsgType.Data_Stream_Response) && (respmsg.msgType == MsgType.Auxiliary_Data_Control))  // adc end running respond along with FSKerror gives DSR error
                     {
                         QIMsgElement _list = respmsg.iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)25);
                         if ((_list != null) && ((_list.ParamValue == 0x00) || (_list.ParamValue == 0x05)))
@@ -3299,11 +3299,11 @@ namespace LordeLix
             {
                 for (int i = FWAppObj.FWHost.PacketDataManager.QImsgList.Count - 1; i > (FWAppObj.FWHost.PacketDataManager.QImsgList.Count - 7); i--)
                 {
-                    if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == (MsgType)64561 || FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == (MsgType)49) && (respmsg.msgType == MsgType.ACK))
+                    if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == MsgType._16_bit_Received_Power || FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == MsgType._24_bit_Received_Power) && (respmsg.msgType == MsgType.ACK))
                     {
                         break;
                     }
-                    else if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == (MsgType)37))
+                    else if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == MsgType.Auxiliary_Data_Control))
                     {
                         break;
                     }

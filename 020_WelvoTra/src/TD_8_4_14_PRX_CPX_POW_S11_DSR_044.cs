@@ -147,7 +147,7 @@ namespace WelvoTra
 
                     // This checks that the receiver answers packet 0xFF7F with a DSR/nd-type
                     // response. The other arguments are passed on to the shared helper unchanged.
-                    ModuleHelperTPT.VerifyPowerReceiverResponse(QiPktData, testres, (MsgType)0xFF7F, (MsgDecodedEnum)QIController.InvalidMsgEnum.DSR_Res, 0, false, 50, 10, 0, default(MsgType), DSR_Response.DC_INT_COMPLETE);
+                    ModuleHelperTPT.VerifyPowerReceiverResponse(QiPktData, testres, MsgType.Proprietary_0x7F, (MsgDecodedEnum)QIController.InvalidMsgEnum.DSR_Res, 0, false, 50, 10, 0, default(MsgType), DSR_Response.DC_INT_COMPLETE);
 
                     // The verdict is added to the case through the testObj field, not the testobj
                     // parameter.

@@ -250,7 +250,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         var chpmsg = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, qimsg, false, MsgDecodedEnum.dlSignalStrength);
                         if (chpmsg != null)
-                            if (chpmsg.msgType == (MsgType)0xAAE8)
+                            if (chpmsg.msgType == MsgType.NAK)
                                 validatechp = true;
                     }
                     if (l.Count > 0 || validatechp)

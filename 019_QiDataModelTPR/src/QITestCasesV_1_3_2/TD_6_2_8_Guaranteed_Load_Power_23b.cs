@@ -422,11 +422,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             l1.Add(stm1);
             // 4076 is cast straight to MsgType here and is used as the load-event type for both
             // steps.
-            StatusMessageElement stm2 = new StatusMessageElement((MsgType)4076, true, 2);
+            StatusMessageElement stm2 = new StatusMessageElement(MsgType.HW_Peripheral_Control, true, 2);
             stm2.EloadinOhms = 16;
             stm2.strReceivedExpData = "Tester draws Load of 16 ohms.";
             l1.Add(stm2);
-            StatusMessageElement stm3 = new StatusMessageElement((MsgType)4076, true, 3);
+            StatusMessageElement stm3 = new StatusMessageElement(MsgType.HW_Peripheral_Control, true, 3);
             stm3.EloadinOhms = 8.7;
             stm3.strReceivedExpData = "Tester draws Load of 8.7 ohms.";
             l1.Add(stm3);

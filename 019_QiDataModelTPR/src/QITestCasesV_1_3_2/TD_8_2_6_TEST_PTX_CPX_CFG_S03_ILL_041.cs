@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qiPhCtrl = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_D, 0, 2);
                 if (qiPhCtrl != null)
                 {
-                    QIMsg Illegal_pkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qiPhCtrl, (MsgType)0x84, 1);
+                    QIMsg Illegal_pkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qiPhCtrl, MsgType.Proprietary_0x84, 1);
                     if (Illegal_pkt != null)
                     {
                         //TD_8_2_6 : Verify Illegal packet 
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    m_ObjComm.objhelper.ValidateIllegalPacketsTermination(badPktTest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((MsgType)0x84));
+                    m_ObjComm.objhelper.ValidateIllegalPacketsTermination(badPktTest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary_0x84));
                     qITest.AddTest(badPktTest);
 
                 }
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             //Msg#   Rxed      
             List<StatusMessageElement> statusMsgList = new List<StatusMessageElement>();
 
-            StatusMessageElement strMsg = new StatusMessageElement((MsgType)0x84, false, 1);
+            StatusMessageElement strMsg = new StatusMessageElement(MsgType.Proprietary_0x84, false, 1);
             strMsg.strReceivedExpData = "Tester sent Prop/8 data packet.";
             strMsg.strNotreceivedExpData = "Tester yet to send Prop/8 data packet, please adjust the coil!";
 

@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qiPhCtrl = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_D, 0, 2);
                 if (qiPhCtrl != null)
                 {
-                    QIMsg Illegal_pkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qiPhCtrl, (MsgType)0xA4, 1);
+                    QIMsg Illegal_pkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qiPhCtrl, MsgType.Proprietary_0xA4, 1);
                     if (Illegal_pkt != null)
                     {
                         //TD_8_2_6 : Verify Illegal packet 
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    m_ObjComm.objhelper.ValidateIllegalPacketsTermination(badPktTest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((MsgType)0xA4));
+                    m_ObjComm.objhelper.ValidateIllegalPacketsTermination(badPktTest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary_0xA4));
                     qITest.AddTest(badPktTest);
 
                 }
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             //Msg#   Rxed      
             List<StatusMessageElement> statusMsgList = new List<StatusMessageElement>();
 
-            StatusMessageElement strMsg = new StatusMessageElement((MsgType)0xA4, false, 1);
+            StatusMessageElement strMsg = new StatusMessageElement(MsgType.Proprietary_0xA4, false, 1);
             strMsg.strReceivedExpData = "Tester sent Prop/12 data packet.";
             strMsg.strNotreceivedExpData = "Tester yet to send Prop/12 data packet, please adjust the coil!";
 

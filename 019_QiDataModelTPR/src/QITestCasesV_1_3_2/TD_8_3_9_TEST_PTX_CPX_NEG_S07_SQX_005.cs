@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIMsg specificrp = null;
                 // Type 32 packets are filtered further below by their decoded bitmap and payload
                 // values.
-                List<QIMsg> lstmsg = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == (MsgType)32);
+                List<QIMsg> lstmsg = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.Specific_Request);
                 foreach (QIMsg msg in lstmsg)
                 {
                     QIMsgElement decodeBufferId = ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.DecodeControlBITMAP);
@@ -156,9 +156,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // For this packet 0xAAE7 passes, which differs from the proprietary
                             // cases that pass on 0xAAE9; 0xAAFF, 0xAAE9 and 0xAAE8 give a warning.
-                            if (nextmsg.msgType == (MsgType)0xAAE7)
+                            if (nextmsg.msgType == MsgType.ACK)
                                 test_step2.UpdateTestResult(TestResult.PASS);
-                            else if (nextmsg.msgType == (MsgType)0xAAFF || nextmsg.msgType == (MsgType)0xAAE9 || nextmsg.msgType == (MsgType)0xAAE8)
+                            else if (nextmsg.msgType == MsgType.ATN || nextmsg.msgType == MsgType.ND || nextmsg.msgType == MsgType.NAK)
                                 test_step2.UpdateTestResult(TestResult.Warning);
                             else
                                 test_step2.UpdateTestResult(TestResult.FAIL);
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> lst_SatusMsges = new List<StatusMessageElement>();
             // Waits on the PayloadBytes element of a type 32 packet, which must match the element
             // ValidateTest inspects.
-            StatusMessageElement obj1 = new StatusMessageElement((MsgType)32, false, 1, MsgDecodedEnum.PayloadBytes);
+            StatusMessageElement obj1 = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.PayloadBytes);
             obj1.strReceivedExpData = "Tester sent SRQ/RP data packet.";
             obj1.strNotreceivedExpData = "Tester yet to send SRQ/RP data packet, please adjust the coil!";
             lst_SatusMsges.Add(obj1);

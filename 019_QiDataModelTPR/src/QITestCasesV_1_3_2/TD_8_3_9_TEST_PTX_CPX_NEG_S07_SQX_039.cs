@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             // The type is built by casting 0x84 to MsgType, the same value filtered on in
             // ValidateTest.
-            StatusMessageElement Prop84 = new StatusMessageElement((MsgType)0x84, false, FWConstants.LevelOne, MsgDecodedEnum.Prop_Format_Decoded, null);
+            StatusMessageElement Prop84 = new StatusMessageElement(MsgType.Proprietary_0x84, false, FWConstants.LevelOne, MsgDecodedEnum.Prop_Format_Decoded, null);
             Prop84.strReceivedExpData = "Tester sent Proprietary 0x84 data packet.";
             Prop84.strNotreceivedExpData = "Tester yet to send Proprietary 0x84 data packet, please adjust the coil!";
             msgCheck.Add(Prop84);

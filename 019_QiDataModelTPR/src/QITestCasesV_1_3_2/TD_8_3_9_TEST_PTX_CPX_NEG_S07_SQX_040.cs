@@ -106,7 +106,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult test_step2 = new QITestResult("TD_8_3_9 : Verify the Response of Proprietary/12 packet", 2);
                 QIMsg punsolinResp = null;
                 // 164 is 0xA4, the same value the tester is told to send in ExecuteTestcase.
-                List<QIMsg> lstmsg = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == (MsgType)164);
+                List<QIMsg> lstmsg = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.Proprietary_0xA4);
                 foreach (QIMsg msg in lstmsg)
                 {
                     // The first 0xA4 packet whose preceding request command is a configuration
@@ -139,9 +139,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // 0xAAE9 is the only reply that passes; 0xAAFF, 0xAAE7 and 0xAAE8 give
                             // a warning, and any other reply fails.
-                            if (nextmsg.msgType == (MsgType)0xAAE9)
+                            if (nextmsg.msgType == MsgType.ND)
                                 test_step2.UpdateTestResult(TestResult.PASS);
-                            else if (nextmsg.msgType == (MsgType)0xAAFF || nextmsg.msgType == (MsgType)0xAAE7 || nextmsg.msgType == (MsgType)0xAAE8)
+                            else if (nextmsg.msgType == MsgType.ATN || nextmsg.msgType == MsgType.ACK || nextmsg.msgType == MsgType.NAK)
                                 test_step2.UpdateTestResult(TestResult.Warning);
                             else
                                 test_step2.UpdateTestResult(TestResult.FAIL);
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> lst_SatusMsges = new List<StatusMessageElement>();
             // Must match the packet type and decode value used in ValidateTest, or the wait can
             // finish without the packet that is checked.
-            StatusMessageElement obj1 = new StatusMessageElement((MsgType)164, false, 1, (MsgDecodedEnum)2128);
+            StatusMessageElement obj1 = new StatusMessageElement(MsgType.Proprietary_0xA4, false, 1, (MsgDecodedEnum)2128);
             obj1.strReceivedExpData = "Tester sent Proprietary 0xA4 data packet.";
             obj1.strNotreceivedExpData = "Tester yet to send Proprietary 0xA4 data packet, please adjust the coil!";
             lst_SatusMsges.Add(obj1);

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult test_step2 = new QITestResult("TD_8_3_9 : Verify the Response of Proprietary/16 packet", 2);
                 QIMsg punsolinResp = null;
                 // 196 is 0xC4, the same value sent in ExecuteTestcase.
-                List<QIMsg> lstmsg = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == (MsgType)196);
+                List<QIMsg> lstmsg = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.Proprietary_0xC4);
                 foreach (QIMsg msg in lstmsg)
                 {
                     // The first 0xC4 packet whose preceding request command is a configuration
@@ -127,9 +127,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // 0xAAE9 passes; 0xAAFF, 0xAAE7 and 0xAAE8 give a warning; any other
                             // reply fails.
-                            if (nextmsg.msgType == (MsgType)0xAAE9)
+                            if (nextmsg.msgType == MsgType.ND)
                                 test_step2.UpdateTestResult(TestResult.PASS);
-                            else if (nextmsg.msgType == (MsgType)0xAAFF || nextmsg.msgType == (MsgType)0xAAE7 || nextmsg.msgType == (MsgType)0xAAE8)
+                            else if (nextmsg.msgType == MsgType.ATN || nextmsg.msgType == MsgType.ACK || nextmsg.msgType == MsgType.NAK)
                                 test_step2.UpdateTestResult(TestResult.Warning);
                             else
                                 test_step2.UpdateTestResult(TestResult.FAIL);
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> lst_SatusMsges = new List<StatusMessageElement>();
             // Type and decode value must match those used in ValidateTest.
-            StatusMessageElement obj1 = new StatusMessageElement((MsgType)196, false, 1, (MsgDecodedEnum)2128);
+            StatusMessageElement obj1 = new StatusMessageElement(MsgType.Proprietary_0xC4, false, 1, (MsgDecodedEnum)2128);
             obj1.strReceivedExpData = "Tester sent Proprietary 0xC4 data packet.";
             obj1.strNotreceivedExpData = "Tester yet to send Proprietary 0xC4 data packet, please adjust the coil!";
             lst_SatusMsges.Add(obj1);

@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Expected Id: RP/0 CE ADT/5e
                         // Observed Id: RP/0 CE ADT/5e RP/0 CE ADT/5e RP/0 CE ADT/5e RP/0 CE ADT/5e
-                        var _ObjMsgSeqReceived = new List<MsgType> { (MsgType)0xFC31, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_5_Even };
+                        var _ObjMsgSeqReceived = new List<MsgType> { MsgType._16_bit_Received_Power, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_5_Even };
                         List<MsgType> _msgSeqreceived = null;
                         // Checks the first five occurrences of the sequence. Each value of k asks
                         // for the next occurrence, so every pass of the loop adds its own pair of

@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Expected Id: RP/0 CE ADT/5o
                         // Observed Id: RP/0 CE ADT/5o RP/0 CE ADT/5o RP/0 CE ADT/5o RP/0 CE ADT/5o
-                        var _ObjMsgSeqReceived = new List<MsgType> { (MsgType)0xFC31, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_5_Odd };
+                        var _ObjMsgSeqReceived = new List<MsgType> { MsgType._16_bit_Received_Power, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_5_Odd };
                         List<MsgType> _msgSeqreceived = null;
                         // Checks the first five occurrences of the sequence. k picks which
                         // occurrence the helper returns.

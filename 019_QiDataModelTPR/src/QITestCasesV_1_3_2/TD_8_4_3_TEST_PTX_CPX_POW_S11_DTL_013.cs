@@ -134,18 +134,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // This call only checks that a power transfer phase containing 0x36 exists. The
                 // phase actually examined is the one returned by GetMaxPhaseMsgs below.
-                QIPhaseControl qIPhasePp = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, (MsgType)0x36);
+                QIPhaseControl qIPhasePp = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_3_Even);
 
                 if (qIPhasePp != null)
                 {
 
-                    qIPhasePp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, (MsgType)0x36);
+                    qIPhasePp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_3_Even);
                     PPtest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PPtest, true);
 
                     #region Sec-1(Test related messages)
                     // testing msgs
-                    var expected_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePp, (MsgType)0x36, 1);
+                    var expected_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePp, MsgType.Auxiliary_Data_Transport_3_Even, 1);
                     if (expected_msg != null)
                     {
                         uadt.UpdateTestResult(TestResult.PASS);
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(uadt, true);
 
                         #region Sec-2(Inserted Packets sequence validation)
-                        List<MsgType> Expectedmsgsseq = new List<MsgType>() { MsgType._24_bit_Received_Power, MsgType.CC, (MsgType)0x36 };
+                        List<MsgType> Expectedmsgsseq = new List<MsgType>() { MsgType._24_bit_Received_Power, MsgType.CC, MsgType.Auxiliary_Data_Transport_3_Even };
                         List<MsgType> missingMsgs = null;
                         List<QIMsg> lineo;
                         int CounterFour = 0;
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 // The response is looked up for the 0x36 packet found inside this
                                 // occurrence, not for the first one in the phase.
-                                QIMsg Ctrlmsg = lineo.Find(x => x.msgType == (MsgType)0x36); //cntrlpkt msg
+                                QIMsg Ctrlmsg = lineo.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_3_Even); //cntrlpkt msg
                                 if (Ctrlmsg != null)
                                 {
                                     var response = ObjComm.objhelper.GetQImessageResponse(qIPhasePp.qIMsgs, Ctrlmsg, MsgDecodedEnum.DSXcde);
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             objscommest.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lStatusList.Add(objscommest);
 
-            StatusMessageElement objseInit = new StatusMessageElement((MsgType)0x36, false, 2, MsgDecodedEnum.DSXcde);
+            StatusMessageElement objseInit = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_3_Even, false, 2, MsgDecodedEnum.DSXcde);
             objseInit.strReceivedExpData = "Tester sent ADT/3e data packet.";
             objseInit.strNotreceivedExpData = "Tester yet to send ADT/3e, please adjust the coil!";
             lStatusList.Add(objseInit);

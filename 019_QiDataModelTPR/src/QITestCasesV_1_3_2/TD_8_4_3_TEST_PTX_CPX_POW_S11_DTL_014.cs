@@ -131,18 +131,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // This call only confirms that a suitable phase exists. The phase validated is the
                 // one returned by GetMaxPhaseMsgs below.
-                QIPhaseControl qIPhasePp = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, (MsgType)0x37);
+                QIPhaseControl qIPhasePp = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_3_Odd);
 
 
                 if (qIPhasePp != null)
                 {
-                    qIPhasePp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, (MsgType)0x37);
+                    qIPhasePp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_3_Odd);
                     PPtest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PPtest, true);
 
                     #region Sec-1(Test related messages)
                     // testing msgs
-                    var expected_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePp, (MsgType)0x37, 1);
+                    var expected_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePp, MsgType.Auxiliary_Data_Transport_3_Odd, 1);
                     if (expected_msg != null)
                     {
                         uadt.UpdateTestResult(TestResult.PASS);
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(uadt, true);
 
                         #region Sec-2(Inserted Packets sequence validation)
-                        List<MsgType> Expectedmsgsseq = new List<MsgType>() { MsgType._24_bit_Received_Power, MsgType.CC, (MsgType)0x37 };
+                        List<MsgType> Expectedmsgsseq = new List<MsgType>() { MsgType._24_bit_Received_Power, MsgType.CC, MsgType.Auxiliary_Data_Transport_3_Odd };
                         List<MsgType> missingMsgs = null;
                         List<QIMsg> lineo;
                         int CounterFour = 0;
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     Ipkttest.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/3o at { StaticHelpers.FormatTime(lineo.First().dStartTime, Units.SI_Unit)}");
                                 }
                                 // sec-3
-                                QIMsg Ctrlmsg = lineo.Find(x => x.msgType == (MsgType)0x37); //cntrlpkt msg
+                                QIMsg Ctrlmsg = lineo.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_3_Odd); //cntrlpkt msg
                                 // Searches for the response to the 0x37 packet of this occurrence
                                 // only.
                                 if (Ctrlmsg != null)
@@ -285,7 +285,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             objscommest.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lStatusList.Add(objscommest);
 
-            StatusMessageElement objseInit = new StatusMessageElement((MsgType)0x37, false, 2, MsgDecodedEnum.DSXcde);
+            StatusMessageElement objseInit = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_3_Odd, false, 2, MsgDecodedEnum.DSXcde);
             objseInit.strReceivedExpData = "Tester sent ADT/3o data packet.";
             objseInit.strNotreceivedExpData = "Tester yet to send ADT/3o, please adjust the coil!";
             lStatusList.Add(objseInit);

@@ -194,9 +194,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // Only these four types map to a verdict. Any other
                                         // response type keeps the sub-test's default result but
                                         // still gets the description and timing.
-                                        if (rspmsg.msgType == (MsgType)0xAAFF || rspmsg.msgType == (MsgType)0xAAE9)
+                                        if (rspmsg.msgType == MsgType.ATN || rspmsg.msgType == MsgType.ND)
                                             subQiTest_ADT5e_Resp.UpdateTestResult(TestResult.PASS);
-                                        else if (rspmsg.msgType == (MsgType)0xAAE8 || rspmsg.msgType == (MsgType)0xAAE7)
+                                        else if (rspmsg.msgType == MsgType.NAK || rspmsg.msgType == MsgType.ACK)
                                             subQiTest_ADT5e_Resp.UpdateTestResult(TestResult.FAIL);
                                         subQiTest_ADT5e_Resp.UpdateTestDesc("BSUT generated " + rspmsg.msgType.ToString() + " response for ADT/5e packet at" +
                                             StaticHelpers.FormatTime(rspmsg.dStartTime, Units.MILLI));

@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     List<List<QIMsg>> Sequences_List = new List<List<QIMsg>>();
                     // Packet types that mark a sequence: NEGO, SRQ/fsk and the type used for RP.
-                    List<MsgType> _checktypes = new List<MsgType>() { MsgType.qi_msg_NEGO, MsgType.qi_msg_SRQ_FSK, (MsgType)64561 };
+                    List<MsgType> _checktypes = new List<MsgType>() { MsgType.qi_msg_NEGO, MsgType.qi_msg_SRQ_FSK, MsgType._16_bit_Received_Power };
                     QIMsg Negoqimsgs = null, SRqfskmsg = null;
                     for (int imsgcount = 0; imsgcount < lstfirstset.Count; imsgcount++)
                     {
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Entry to power transfer is accepted when the group holds either
                                 // an ID packet or a packet of the same type used as the RP step in
                                 // the sequence filter.
-                                var v_QIMsgs1st = lstfirstset[imsgcount].Find(x => ((x.msgType == MsgType.qi_msg_ID || x.msgType == (MsgType)64561)));
+                                var v_QIMsgs1st = lstfirstset[imsgcount].Find(x => ((x.msgType == MsgType.qi_msg_ID || x.msgType == MsgType._16_bit_Received_Power)));
                                 if (v_QIMsgs1st != null)
                                     PTXphase.UpdateTestResult(TestResult.PASS);
                                 else
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // Only an ACK response passes. The first sequence
                                             // whose SRQ/fsk is acknowledged ends the loop, so
                                             // later sequences are not inspected.
-                                            if (SRqfskmsg != null && SRqfskmsg.msgType == (MsgType)43751) //ACK
+                                            if (SRqfskmsg != null && SRqfskmsg.msgType == MsgType.ACK) //ACK
                                             {
                                                 Sr_respense.TestResult = TestResult.PASS;
                                                 Sr_respense.UpdateTestDesc("Response generated for SRQ/fsk packet at " + StaticHelpers.FormatTime(SRqfskmsg.dStartTime) + " is ACK.");
@@ -387,7 +387,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             smSrqfskmsg.strReceivedExpData = "Tester sent SRQ/fsk data packet.";
             smSrqfskmsg.strNotreceivedExpData = "Tester yet to send SRQ/fsk data packet, please adjust the coil!";
             stequencelement.Add(smSrqfskmsg);
-            StatusMessageElement smRPmsg = new StatusMessageElement((MsgType)64561, false, 4, MsgDecodedEnum.Mode, 0);
+            StatusMessageElement smRPmsg = new StatusMessageElement(MsgType._16_bit_Received_Power, false, 4, MsgDecodedEnum.Mode, 0);
             smRPmsg.strReceivedExpData = "Tester sent RP/0 data packet.";
             smRPmsg.strNotreceivedExpData = "Tester yet to send RP/0 data packet, please adjust the coil!";
             stequencelement.Add(smRPmsg);

@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // Arms the packet trigger on message type 64561, the same type
                         // ValidateTest later looks for to find the request phase. Line 135 re-arms
                         // it on the start-up message once the capture is done.
-                        m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, (MsgType)64561, false, GeneralRequest.REQ, SpecificRequest.fsk);
+                        m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType._16_bit_Received_Power, false, GeneralRequest.REQ, SpecificRequest.fsk);
                         
                         List<byte> reqparams = new List<byte>();
 
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                             m_ObjComm.ScopeObj.Wait();
 
-                            m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, (MsgType)64561, false, GeneralRequest.REQ, SpecificRequest.fsk);
+                            m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType._16_bit_Received_Power, false, GeneralRequest.REQ, SpecificRequest.fsk);
 
                             List<byte> Cfg_params = new List<byte>();
 
@@ -269,7 +269,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         // The request phase is the Negotiation phase that holds message type
                         // 64561. Without it, the case is reported as failing to enter Calibration.
-                        var requestPhase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, (MsgType)64561);
+                        var requestPhase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, MsgType._16_bit_Received_Power);
 
                         if (requestPhase != null)
                         {
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // Only response type 43751 counts as accepting the
                                                 // FSK request; any other response fails t4 and skips
                                                 // the measurements.
-                                                if (responseMsg.msgType == (MsgType)43751)
+                                                if (responseMsg.msgType == MsgType.ACK)
                                                 {
                                                     IsResponsereceived = true;
                                                     t4.UpdateTestResult(TestResult.PASS);
@@ -329,7 +329,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                             if (IsResponsereceived)
                                             {
-                                                QIMsg RP_1 = m_ObjComm.objhelper.GetExpectedQIMessage(requestPhase.qIMsgs, (MsgType)64561, MsgDecodedEnum.Specific_Request, 1);
+                                                QIMsg RP_1 = m_ObjComm.objhelper.GetExpectedQIMessage(requestPhase.qIMsgs, MsgType._16_bit_Received_Power, MsgDecodedEnum.Specific_Request, 1);
 
                                                 // rp_0 is the first header packet after RP_1 starts.
                                                 // It marks the end of the stream window. The

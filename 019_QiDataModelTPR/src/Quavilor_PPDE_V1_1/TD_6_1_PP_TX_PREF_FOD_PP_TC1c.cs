@@ -401,7 +401,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     {
                         // The load search starts at the first 0xFF5 assertion. An exact 100 mA
                         // sink is tried first, then anything from 98 to 102 mA.
-                        int iFodInd = qIvalidationhelper.FWassersionMsgs.FindIndex(x => x.msgType == (MsgType)0xFF5);
+                        int iFodInd = qIvalidationhelper.FWassersionMsgs.FindIndex(x => x.msgType == MsgType.FOD_Test_Case_Info);
 
                         AssersionMsg asrLoad100mA = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 100, EloadMode.SINK, iFodInd);
                         if (asrLoad100mA == null)

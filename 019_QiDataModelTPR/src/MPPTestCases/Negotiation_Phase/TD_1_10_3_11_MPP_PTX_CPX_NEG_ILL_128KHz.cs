@@ -133,7 +133,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(illegalpktResult, Illegal_Pkt, "Tester initiated illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime) + ".");
                                 testobj.AddTest(illegalpktResult, true);
                                 //Find next ping packet after the illegal packet
-                                QIPhaseControl ExpPingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, ExpPowXferPhase.index, 0, (MsgType)0x0FE2, 0);
+                                QIPhaseControl ExpPingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, ExpPowXferPhase.index, 0, MsgType.Shutdown, 0);
 
                                 if (ExpPingPhase != null)
                                 {

@@ -360,16 +360,16 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 case 15: return MsgType.PRMfmt;
                 case 16: return MsgType.PRMcap;
                 case 17: return MsgType.PRMaxRtn;
-                case 18: return (MsgType)0xff4800;
-                case 19: return (MsgType)0xff3800;
-                case 20: return (MsgType)0xff2600;
+                case 18: return MsgType.Simultaneous_Auxilory_Data_Control;
+                case 19: return MsgType.Simultaneous_Data_Stream_Response;
+                case 20: return MsgType.Simultaneous_Auxiliary_Data_Transport_1_even;
                 case 21: return MsgType.PRMloss;
                 case 22: return MsgType.PRMsiss;
-                case 23: return (MsgType)0xff81fe;
+                case 23: return MsgType.MPP_Extended_Identification;
                 case 24: return MsgType.PTidf;
                 case 25: return MsgType.PTx_0xFF19;
                 case 26: return MsgType.PFman;
-                case 27: return (MsgType)0xff5801;
+                case 27: return MsgType.Power_Loss_Accounting;
                 default: return MsgType.UndefinedMessage;
             }
         }
@@ -400,15 +400,15 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             {
                 qx.Add((byte)0x15); qx.Add((byte)0xff);
             }
-            else if (illegalMsgType == (MsgType)0xff4800)
+            else if (illegalMsgType == MsgType.Simultaneous_Auxilory_Data_Control)
             {
                 qx.Add((byte)0x48); qx.Add((byte)0x08); qx.Add((byte)0x09); qx.Add((byte)0xff); qx.Add((byte)0xff);
             }
-            else if (illegalMsgType == (MsgType)0xff3800)
+            else if (illegalMsgType == MsgType.Simultaneous_Data_Stream_Response)
             {
                 qx.Add((byte)0x38); qx.Add((byte)0x01); qx.Add((byte)0x09); qx.Add((byte)0x04);
             }
-            else if (illegalMsgType == (MsgType)0xff2600)
+            else if (illegalMsgType == MsgType.Simultaneous_Auxiliary_Data_Transport_1_even)
             {
                 qx.Add((byte)0x26); qx.Add((byte)0x10); qx.Add((byte)0xff);
             }
@@ -422,7 +422,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 qx.Add((byte)0x71); qx.Add((byte)0x10); qx.Add((byte)0x10); qx.Add((byte)0x10);
                 qx.Add((byte)0x10); qx.Add((byte)0x10); qx.Add((byte)0x10); qx.Add((byte)0x10);
             }
-            else if (illegalMsgType == (MsgType)0xff81fe)
+            else if (illegalMsgType == MsgType.MPP_Extended_Identification)
             {
                 qx.Add((byte)0x81); qx.Add((byte)0xfe); qx.Add((byte)0x10); qx.Add((byte)0x10);
                 qx.Add((byte)0x10); qx.Add((byte)0x10); qx.Add((byte)0x10); qx.Add((byte)0x10);
@@ -436,7 +436,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             {
                 qx.Add((byte)0x03); qx.Add((byte)0x09);
             }
-            else if (illegalMsgType == (MsgType)0xff5801)
+            else if (illegalMsgType == MsgType.Power_Loss_Accounting)
             {
                 qx.Add((byte)0x58); qx.Add((byte)0x20); qx.Add((byte)0x10); qx.Add((byte)0x10);
                 qx.Add((byte)0x10); qx.Add((byte)0x10);

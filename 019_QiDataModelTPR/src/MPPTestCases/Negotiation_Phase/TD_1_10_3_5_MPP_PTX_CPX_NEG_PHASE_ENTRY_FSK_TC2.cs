@@ -196,7 +196,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         // The numeric message types here and below are cast directly to MsgType.
                         // They must match the decoder's values exactly, or the lookup returns null
                         // and the subtest aborts.
-                        var obj_QIMsg1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(obj_IdentificationPhase.qIMsgs, (MsgType)16744958, MsgDecodedEnum.XID);
+                        var obj_QIMsg1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(obj_IdentificationPhase.qIMsgs, MsgType.MPP_Extended_Identification, MsgDecodedEnum.XID);
 
                         if (obj_QIMsg1 != null)
                         {
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             // GET requests share one tester message type and differ only by their
                             // data byte. In this chain, 0x00, 0x04, 0x03 and 0x07 pick the PTx
                             // XID, ECAP, PLAP and PTx Estimated K requests.
-                            var obj_QIMsg2 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, (MsgType)16721920, MsgDecodedEnum.TesterMsg, 0x00);
+                            var obj_QIMsg2 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.TesterMsg, 0x00);
 
                             if (obj_QIMsg2 != null)
                             {
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                 // A response is accepted only when it has the type expected for
                                 // this request. Any other reply counts as missing, not as failed.
-                                if (obj_QIMsg2b != null && obj_QIMsg2b.msgType == (MsgType)16748288)
+                                if (obj_QIMsg2b != null && obj_QIMsg2b.msgType == MsgType.Extended_Power_Transmitter_Identification)
                                 {
                                     var dTimediff = obj_QIMsg2b.dStopTime - obj_QIMsg2b.dStartTime;
 
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                           
                             // For ECAP and PLAP, the tester's own message is located directly with
                             // Find, and then the matching PTx response pattern is looked up.
-                            var obj_QIMsg3 = qIPhase_Neg.qIMsgs.Find(x=>x.msgType== (MsgType)16745472 && x.IsTesterMsg);
+                            var obj_QIMsg3 = qIPhase_Neg.qIMsgs.Find(x=>x.msgType== MsgType.Extended_Power_Receiver_Capabilities && x.IsTesterMsg);
 
                             if (obj_QIMsg3 != null)
                             {
@@ -317,13 +317,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                             testobj.AddTest(tdResult5);
 
-                            var obj_QIMsg4 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, (MsgType)16721920, MsgDecodedEnum.TesterMsg, 0x04);
+                            var obj_QIMsg4 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.TesterMsg, 0x04);
 
                             if (obj_QIMsg4 != null)
                             {
                                 var obj_QIMsg4b = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_Neg.qIMsgs, obj_QIMsg4, MsgDecodedEnum.BsutResponse);
 
-                                if (obj_QIMsg4b != null && obj_QIMsg4b.msgType == (MsgType)16748304)
+                                if (obj_QIMsg4b != null && obj_QIMsg4b.msgType == MsgType.Extended_Power_Transmitter_Extended_Capabilities)
                                 {
                                     var ObjAssertionmsg = ObjComm.obj_MPPhelper.GetFOP_msgAfterFSK_Packet(obj_QIMsg4b, QIPktData.FWassersionMsgs, qIPhase_Neg.qIMsgs);
                                     if (ObjAssertionmsg != null)
@@ -353,13 +353,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                             testobj.AddTest(tdResult6);
 
-                            var obj_QIMsg5 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, (MsgType)16721920, MsgDecodedEnum.TesterMsg, 0x03);
+                            var obj_QIMsg5 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.TesterMsg, 0x03);
 
                             if (obj_QIMsg5 != null)
                             {
                                 var obj_QIMsg5b = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_Neg.qIMsgs, obj_QIMsg5, MsgDecodedEnum.BsutResponse);
 
-                                if (obj_QIMsg5b != null && obj_QIMsg5b.msgType == (MsgType)16742400)
+                                if (obj_QIMsg5b != null && obj_QIMsg5b.msgType == MsgType.Power_Loss_Accounting_Parameters)
                                 {
                                     var ObjAssertionmsg = ObjComm.obj_MPPhelper.GetFOP_msgAfterFSK_Packet(obj_QIMsg5b, QIPktData.FWassersionMsgs, qIPhase_Neg.qIMsgs );
                                     if (ObjAssertionmsg != null)
@@ -387,7 +387,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             }
                             testobj.AddTest(tdResult7);
 
-                            var obj_QIMsg6 = qIPhase_Neg.qIMsgs.Find(x => x.msgType == (MsgType)16742400 && x.IsTesterMsg);
+                            var obj_QIMsg6 = qIPhase_Neg.qIMsgs.Find(x => x.msgType == MsgType.Power_Loss_Accounting_Parameters && x.IsTesterMsg);
 
                             if (obj_QIMsg6 != null)
                             {
@@ -492,13 +492,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                             testobj.AddTest(tdResult10);
 
-                            var obj_QIMsg9 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, (MsgType)16721920, MsgDecodedEnum.TesterMsg, 0x07);
+                            var obj_QIMsg9 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.TesterMsg, 0x07);
 
                             if (obj_QIMsg9 != null)
                             {
                                 QIMsg obj_QIMsg9b = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_Neg.qIMsgs, obj_QIMsg9, MsgDecodedEnum.BsutResponse);
 
-                                if (obj_QIMsg9b != null && obj_QIMsg9b.msgType == (MsgType)16727810)
+                                if (obj_QIMsg9b != null && obj_QIMsg9b.msgType == MsgType.Estimated_K)
                                 {
                                     var ObjAssertionmsg = ObjComm.obj_MPPhelper.GetFOP_msgAfterFSK_Packet(obj_QIMsg9b, QIPktData.FWassersionMsgs, qIPhase_Neg.qIMsgs);
                                     if (ObjAssertionmsg != null)

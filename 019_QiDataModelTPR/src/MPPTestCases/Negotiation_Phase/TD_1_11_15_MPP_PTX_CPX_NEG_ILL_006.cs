@@ -16,7 +16,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
         /// A raw value cast to MsgType. It is used both to find the negotiation phase and to pick
         /// out the packet inside it.
         /// </summary>
-        private const MsgType Illegal_Pkt_MsgType = (MsgType)0xFF4800;
+        private const MsgType Illegal_Pkt_MsgType = MsgType.Simultaneous_Auxilory_Data_Control;
 
         private QI_TesterCommCfg m_ObjComm = null;
         private TestCaseDetails testObj = null;

@@ -314,7 +314,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                         testobj.AddTest(Checkpoint_Test_ID_21, true);
                         
                         //160kHz Get request messages
-                        QIPhaseControl qIPhaseControl_160 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhaseControl.index, 0, (MsgType)0xff19, 0);
+                        QIPhaseControl qIPhaseControl_160 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhaseControl.index, 0, MsgType.Extended_Control_Error, 0);
                         if (qIPhaseControl_160 != null)
                         {
 

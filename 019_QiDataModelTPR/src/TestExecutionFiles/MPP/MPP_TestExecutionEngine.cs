@@ -360,7 +360,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                     qITestResult = new QITestResult("Verify FSK Preamble", 0);
                     // This failure is recorded at most once, from the first matching message in
                     // the first phase only.
-                    QIMsg fskerror = qIvalidationhelpers[0].qIMsgs.Find(x => x.msgType == (MsgType)48072);
+                    QIMsg fskerror = qIvalidationhelpers[0].qIMsgs.Find(x => x.msgType == MsgType.FSK_Error_80);
                     if (fskerror != null)
                     {
                         qITestResult.UpdateTestResult(TestResult.FAIL);
@@ -436,7 +436,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                 
                 // Every matching message is scanned, but the loop stops at the first one with
                 // status 1, 2 or 3, so at most one failure is added.
-                List<QIMsg> cal_RSP_OP = qIvalidationhelpers[0].qIMsgs.FindAll(x => x.msgType == (MsgType)16776987);
+                List<QIMsg> cal_RSP_OP = qIvalidationhelpers[0].qIMsgs.FindAll(x => x.msgType == MsgType.CAL_Op_Rsp);
                 
 
                 for(int cnt=0; cnt<cal_RSP_OP.Count; cnt++)

@@ -272,7 +272,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     {
                                         #region Validate PPTX_RespMsg
                                         //find proprietary PPTX Response message (0x02 01)
-                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(Prop280C_xpektd, (MsgType)65282, VPPTX2, false);
+                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(Prop280C_xpektd, MsgType.PP_TX, VPPTX2, false);
                                         qITest.AddTest(VPPTX2, true);
                                         #endregion 
                                     }

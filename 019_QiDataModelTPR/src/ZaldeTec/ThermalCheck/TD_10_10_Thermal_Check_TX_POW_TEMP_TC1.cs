@@ -416,7 +416,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                                 // The expected message type is passed as a raw cast.
                                                 // Verify_PPDE_2_0_Response writes the verdict into
                                                 // testCase7 itself.
-                                                ObjComm.objhelper.Verify_PPDE_2_0_Response(before280Cpkt, (MsgType)0xFF02, testCase7);
+                                                ObjComm.objhelper.Verify_PPDE_2_0_Response(before280Cpkt, MsgType.PP_TX, testCase7);
                                                 qITest.AddTest(testCase7);
                                             }
                                             else
@@ -468,7 +468,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                             before2801pkt = ObjComm.objhelper.GetQImessageResponse_PPDE(PhasesetPhase.qIMsgs, MsgType.ControlMessage, writeID_Pkt_1);
                                             if (before2801pkt != null)
                                             {
-                                                ObjComm.objhelper.Verify_PPDE_2_0_Response(before2801pkt, (MsgType)0xFF01, testCase10);
+                                                ObjComm.objhelper.Verify_PPDE_2_0_Response(before2801pkt, MsgType.PP_ID, testCase10);
                                                 qITest.AddTest(testCase10);
                                             }
                                             else
@@ -564,7 +564,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                                 ppsetmsg = ObjComm.objhelper.GetQImessageResponse_PPDE(PhasesetPhase.qIMsgs, MsgType.ControlMessage, setid_Pkt_1);
                                                 if (ppsetmsg != null)
                                                 {
-                                                    ObjComm.objhelper.Verify_PPDE_2_0_Response(ppsetmsg, (MsgType)0xFF0A, testCase12);
+                                                    ObjComm.objhelper.Verify_PPDE_2_0_Response(ppsetmsg, MsgType.PP_SET, testCase12);
                                                     qITest.AddTest(testCase12);
 
                                                     /// get assertion msgs of the vs

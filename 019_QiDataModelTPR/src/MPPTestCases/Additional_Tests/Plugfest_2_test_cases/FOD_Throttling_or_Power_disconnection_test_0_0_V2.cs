@@ -171,7 +171,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     }
                     // This firmware assertion marks the point the error messages call the final
                     // load. Only PLA packets sent after it are graded for received power.
-                    AssersionMsg msg_Load = QiPktData.FWassersionMsgs.Find(x => x.msgType == (MsgType)4095);
+                    AssersionMsg msg_Load = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Load_Ramp_End);
                     if (msg_Load != null)
                     {
                         // Find returns the first PLA packet after the assertion, so only that
@@ -229,12 +229,12 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
 
                     // This firmware assertion marks where the FOD offset took effect. Only PLA
                     // packets after it count toward a detach response.
-                    AssersionMsg msg_MPPFOD = QiPktData.FWassersionMsgs.Find(x => x.msgType == (MsgType)4097);
+                    AssersionMsg msg_MPPFOD = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.MPP_FOD);
                     if (msg_MPPFOD != null)
                     {
                         // An end-of-charge packet anywhere in the PT phase counts the same as a
                         // detach. Either one means the charger reacted to the offset.
-                        var Eocmessage = qIPhase_PT360.qIMsgs.Find(x => x.msgType == (MsgType)0xFE2);
+                        var Eocmessage = qIPhase_PT360.qIMsgs.Find(x => x.msgType == MsgType.Shutdown);
                         var messages_Plamultiple = qIPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.Power_Loss_Accounting && x.iMsgInd > msg_MPPFOD.iMsgInd);
                         bool Detachfound = false;
                         foreach (QIMsg Plamultiple in messages_Plamultiple)

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 
 				// Every later check in this method depends on this power transfer phase; when it
 				// is null, only sub-test 1 is reported, as Inconclusive.
-				QIPhaseControl qiPhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, (MsgType)0xFF19);
+				QIPhaseControl qiPhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Extended_Control_Error);
 				if (qiPhase360 != null)
 				{
 					AssersionMsg msgLOadEnd = QIPktData.FWassersionMsgs.Find(item => item.msgType == MsgType.End_Power_Transfer);
@@ -74,7 +74,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 					{
 						// Only 0xFF19 messages logged after the EPT assertion count, so packets
 						// from before the load ramp ended cannot satisfy the consecutive check.
-						List<QIMsg> qimsg = qiPhase360.qIMsgs.FindAll(item => item.msgType == (MsgType)0xFF19 && item.iMsgInd > msgLOadEnd.iMsgInd);
+						List<QIMsg> qimsg = qiPhase360.qIMsgs.FindAll(item => item.msgType == MsgType.Extended_Control_Error && item.iMsgInd > msgLOadEnd.iMsgInd);
 						// Any positive return is treated as a pass; zero or a negative value
 						// leaves sub-test 2 without a Passed result, though it is still added.
 						int result = ObjComm.obj_MPPhelper.IsconsecutiveXCE(_objsubTest2, out _, out _, qimsg, 3, 5);
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 				QITestResult _objsubTest3 = new QITestResult(@"TD_1_16_2_5 : Verify power signal disconnect", 3);
 				QITestResult _objsubTest4 = new QITestResult(@"TD_1_16_2_5 : Verify VSafe after NAK response", 3);
 
-				QIPhaseControl qiPhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, (MsgType)0xFF19);
+				QIPhaseControl qiPhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Extended_Control_Error);
 				if (qiPhase360 != null)
 				{
 					AssersionMsg msgLoad_rampEnd = QIPktData.FWassersionMsgs.Find(item => item.msgType == MsgType.End_Power_Transfer);
@@ -489,7 +489,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 				QITestResult _objsubTest2 = new QITestResult(@"TD_1_16_2_6 : Verify load power", 2);
 				QITestResult _objsubTest3 = new QITestResult(@"TD_1_16_2_6 : Verify Max Temperature", 3);
 
-				QIPhaseControl qiPhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, (MsgType)0xFF19);
+				QIPhaseControl qiPhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Extended_Control_Error);
 				if (qiPhase360 != null)
 				{
 					AssersionMsg msgLOadEnd = QIPktData.FWassersionMsgs.Find(item => item.msgType == MsgType.End_Power_Transfer);

@@ -168,7 +168,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                         double t_terminate = (MsgShutdown.dStartTime - Illegal_Pkt.dStopTime);
                                         // If a renegotiation phase was triggered by clear ping,
                                         // timing is reported as inconclusive instead of graded.
-                                        QIPhaseControl clearPingtriggerednegophase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation_phase, ExpectedmsginPhase: (MsgType)65305);
+                                        QIPhaseControl clearPingtriggerednegophase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation_phase, ExpectedmsginPhase: MsgType.Extended_Control_Error);
                                         if (clearPingtriggerednegophase == null)
                                         {
                                             if (MsgShutdown != null && MsgShutdown.msgType == MsgType.SetSignalShutdownCommand)

@@ -124,12 +124,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                             // The same code is used as the phase detail and as the packet type on
                             // the next line, so the phase and the illegal packet are found by one
                             // value.
-                            QIPhaseControl NegPhase2 = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: (MsgType)16734209);
+                            QIPhaseControl NegPhase2 = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: MsgType.Power_Loss_Accounting);
                             if (NegPhase2 != null)
                             {
                                 // Used without a null check. If no packet is found, the exception
                                 // is caught and logged, and Z and A are never added.
-                                QIMsg Illegal_Pkt = m_ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(NegPhase2, (MsgType)16734209);
+                                QIMsg Illegal_Pkt = m_ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(NegPhase2, MsgType.Power_Loss_Accounting);
 
                                 Z.UpdateTestResult(TestResult.PASS);
                                 m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Z, Illegal_Pkt, "Tester Initiated Illegal packet at " + Illegal_Pkt.dStartTime.FormatTime(Units.MilliSec));
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                     // the shutdown. For example, 0.0512 − 0.0400 = 0.0112 s, which
                                     // is within 0.028.
                                     double t_terminate = (MsgShutdown.dStartTime - Illegal_Pkt.dStopTime);
-                                    QIPhaseControl clearPingtriggerednegophase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation_phase, ExpectedmsginPhase: (MsgType)65305);
+                                    QIPhaseControl clearPingtriggerednegophase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation_phase, ExpectedmsginPhase: MsgType.Extended_Control_Error);
                                     if (clearPingtriggerednegophase == null)
                                     {
                                         if (MsgShutdown != null && MsgShutdown.msgType == MsgType.SetSignalShutdownCommand)

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
             {
                 // All later lookups search this power transfer phase; if it is missing, only the
                 // communication check is reported.
-                QIPhaseControl qIXCEPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, (MsgType)0xFF19);
+                QIPhaseControl qIXCEPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Extended_Control_Error);
 
                 if (qIXCEPhase1 != null)
                 {
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             // Last() throws when no packet of that type precedes the XCE; the
                             // catch below then logs it and no further results are added, so the
                             // null check after it never sees null.
-                            var PrectXCE1 = qIXCEPhase1.qIMsgs.FindAll(x => x.msgType == (MsgType)0xFF19 && x.dStartTime < XCE_Ideal.dStartTime).Last();
+                            var PrectXCE1 = qIXCEPhase1.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error && x.dStartTime < XCE_Ideal.dStartTime).Last();
                             if (PrectXCE1 != null)
                             {
                             double StbFinVrect, StbFinIrect;
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
 
                                 if (msg_550mA_InitialLoad != null)
                                 {
-                                    var end = qIXCEPhase1.qIMsgs.FindAll(x => x.iMsgInd > msg_550mA_InitialLoad.iMsgInd && x.msgType == (MsgType)0xFF19 && x.dStartTime > msg_550mA_InitialLoad.dStartTime);
+                                    var end = qIXCEPhase1.qIMsgs.FindAll(x => x.iMsgInd > msg_550mA_InitialLoad.iMsgInd && x.msgType == MsgType.Extended_Control_Error && x.dStartTime > msg_550mA_InitialLoad.dStartTime);
                                     // A positive return is used as the message index of the stable
                                     // packet; zero or less means five consecutive packets were not
                                     // found.
@@ -353,13 +353,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                             // Any identification phase found after the power
                                             // transfer phase counts as the power signal being
                                             // removed, and the check fails.
-                                            QIPhaseControl qIPT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTxIdent, qIXCEPhase1.index, 0, (MsgType)0x0FE2);
+                                            QIPhaseControl qIPT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTxIdent, qIXCEPhase1.index, 0, MsgType.Shutdown);
                                             if (qIPT_Phase != null)
                                             {
                                                 // FindLast on an empty list returns null and the
                                                 // property access throws; this is reached when no
                                                 // PLA was seen after 50 mA.
-                                                var PT_Ident = qIPT_Phase.qIMsgs.Find(x => x.msgType == (MsgType)0x0FE2 && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null).dStartTime);
+                                                var PT_Ident = qIPT_Phase.qIMsgs.Find(x => x.msgType == MsgType.Shutdown && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null).dStartTime);
 
                                                 testPTx_Doesnotremovepowersignal.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testPTx_Doesnotremovepowersignal, PT_Ident, "PTx removed power signal before Power Transfer stabilized");

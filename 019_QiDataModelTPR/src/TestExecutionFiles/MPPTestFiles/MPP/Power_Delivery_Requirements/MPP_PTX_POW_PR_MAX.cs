@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                 int TargetLoad = 400;//400mA
 
                 //Localize the result from the expected point of negotiation based on the control error clear message and also the first ASK 
-                var qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, (MsgType)0xFF8400, 0);
+                var qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.Extended_Power_Receiver_Capabilities, 0);
                 // With no negotiation phase, nothing after it can be located, so only this one
                 // sub-result is recorded.
                 if (qIPhase_Neg != null)

@@ -216,7 +216,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex_260511_1
                                                                                             // Only this response type counts as PASS; any other
                                                                                             // response gives FAIL, while no response gives
                                                                                             // INCMPLT.
-                                                                                            if (PTx_ResponseForGeneralRequest.msgType == (MsgType)0xff30)
+                                                                                            if (PTx_ResponseForGeneralRequest.msgType == MsgType.Power_Transmitter_Identification)
                                                                                             {
                                                                                                 Test8.UpdateTestResult(TestResult.PASS);
                                                                                             }

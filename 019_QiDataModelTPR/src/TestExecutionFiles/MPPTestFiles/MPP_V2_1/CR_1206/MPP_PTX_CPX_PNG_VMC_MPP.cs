@@ -128,17 +128,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.CR_1206
                 var Id_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IDandCfg, 0, 0, MsgType.Identification);
                 if (Id_phase != null)
                 {
-                    ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(Test1, Id_phase, MsgType.Configuration, MsgDecodedEnum.Ping, 0, (MsgType)0xAAF0, false, false);
+                    ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(Test1, Id_phase, MsgType.Configuration, MsgDecodedEnum.Ping, 0, MsgType.MPP_ACK, false, false);
                     testobj.AddTest(Test1, true);
 
                     // The search starts at the ID phase index, so a power transfer phase that
                     // comes before identification is not picked up.
-                    var pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, Id_phase.index, 0, (MsgType)65305);
+                    var pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, Id_phase.index, 0, MsgType.Extended_Control_Error);
 
                     if (pt_phase != null)
                     {
                         //PLA Msg to be sent in after the PT phase is initiated.
-                        if (pt_phase.qIMsgs.Find(QIMsg=>QIMsg.msgType==((MsgType)0xFF5801))!=null)
+                        if (pt_phase.qIMsgs.Find(QIMsg=>QIMsg.msgType==(MsgType.Power_Loss_Accounting))!=null)
                         {
                             // Takes the last calibration phase carrying a Ping that lies strictly
                             // between the ID phase and the power transfer phase, meaning the ping
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.CR_1206
                             if (preDigipolaPhase != null)
                             {
                                 var pingRPP = preDigipolaPhase.qIMsgs.Find(x => x.msgType == MsgType.Ping);
-                                var pingPLA = pt_phase.qIMsgs.Find(x => x.msgType == (MsgType)0xFF5801);
+                                var pingPLA = pt_phase.qIMsgs.Find(x => x.msgType == MsgType.Power_Loss_Accounting);
                                 // The limit is inclusive, with times in seconds; for example a
                                 // ping at 1.200 and a PLA at 4.200 give 3.000, which passes,
                                 // although the description text says "<3".

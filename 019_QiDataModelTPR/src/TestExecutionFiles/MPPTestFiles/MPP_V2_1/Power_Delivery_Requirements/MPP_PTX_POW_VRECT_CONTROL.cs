@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                                 // initial condition. The search is bounded by the
                                                 // Ack, so later messages from the second load cannot
                                                 // be picked up.
-                                                QIMsg VrectTpr = qIPhase_PT.qIMsgs.FindLast(x => x.iMsgInd < xce_ideal_1.iMsgInd && x.msgType == (MsgType)0xFF19);
+                                                QIMsg VrectTpr = qIPhase_PT.qIMsgs.FindLast(x => x.iMsgInd < xce_ideal_1.iMsgInd && x.msgType == MsgType.Extended_Control_Error);
                                                 if (VrectTpr != null)
                                                 {
                                                     verify_InitialCondition.UpdateTestResult(TestResult.PASS);
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                                         xce_ideal_2 = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > load_ramp_end_2ndmA.iMsgInd && x.msgType == MsgType.ACK);//stable rectified value
                                                         if (xce_ideal_2?.msgType == MsgType.ACK)
                                                         {
-                                                            QIMsg finalVrectTpr = qIPhase_PT.qIMsgs.FindLast(x => x.iMsgInd < xce_ideal_2.iMsgInd && x.msgType == (MsgType)0xFF19);
+                                                            QIMsg finalVrectTpr = qIPhase_PT.qIMsgs.FindLast(x => x.iMsgInd < xce_ideal_2.iMsgInd && x.msgType == MsgType.Extended_Control_Error);
                                                             if (finalVrectTpr != null)
                                                             {
                                                                 verify_finalCondition.UpdateTestResult(TestResult.PASS);

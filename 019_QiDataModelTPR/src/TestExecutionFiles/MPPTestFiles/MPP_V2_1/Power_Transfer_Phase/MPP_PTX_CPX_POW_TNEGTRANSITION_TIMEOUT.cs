@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                     // This is the first power transfer phase in the capture. Later steps depend on
                     // its message range, and a null here skips every step from power transfer
                     // onward.
-                    QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhaseType_PTA, 0, 0, (MsgType)0x03, 0);
+                    QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhaseType_PTA, 0, 0, MsgType.Control_Error, 0);
 
                     // If no first power transfer phase is found, the last captured phase bounds
                     // the search, so the identification lookups still run over the whole capture.
@@ -161,11 +161,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_ID_128kHz, qIPhase_ID_128.qIMsgs.First().GlobalPktIndex, qIPhase_ID_128.qIMsgs.First().dStartTime, qIPhase_ID_128.qIMsgs.Last().dStopTime);
                         testobj.AddTest(test_ID_128kHz);
                         //Take Determine phase of 128kHz
-                        QIPhaseControl detphase128kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhaseType_DET, qIPhase_ID_128.index, 0, (MsgType)0x0FE2, 0);
+                        QIPhaseControl detphase128kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhaseType_DET, qIPhase_ID_128.index, 0, MsgType.Shutdown, 0);
                         if (detphase128kHz != null)
                         {
                             //Find Ping response phase in 128kHz sequence
-                            QIPhaseControl pResponse128kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhaseType_Response, detphase128kHz.index, 0, (MsgType)0x0FE1, 0);
+                            QIPhaseControl pResponse128kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhaseType_Response, detphase128kHz.index, 0, MsgType.Ping_Detected, 0);
                             // A ping response after the 128 kHz detach is taken as the re-ping at
                             // 360 kHz.
                             if (pResponse128kHz != null)
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(test_ID_360kHz, QIXid, 254);
 
                                 //Validate PCH packet in 360 kHz sequecnce
-                                QIMsg pch_360 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qIPhase_ID_360kHz, (MsgType)0x06, 1);
+                                QIMsg pch_360 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qIPhase_ID_360kHz, MsgType.Power_Control_Hold_off, 1);
                                 if (pch_360 != null)
                                 {
                                     QIMsgElement pchOffTime = pch_360.iMsgElements.GetMsgElement((MsgDecodedEnum)0x0F);
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                         // first power transfer phase, compared by message index. Assertions at the
                         // phase's first or last message are excluded.
                         AssersionMsg loadRampEnd = QiPktData.FWassersionMsgs.FindLast(x => x.iMsgInd > PT_Phase_1.qIMsgs.First().iMsgInd
-                                                          && x.msgType == (MsgType)0x0FFF
+                                                          && x.msgType == MsgType.Load_Ramp_End
                                                           && x.iMsgInd < PT_Phase_1.qIMsgs.Last().iMsgInd);
 
                         if (loadRampEnd != null)
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             // search is not limited to the power transfer phase, so it may match a
                             // later point in the capture.
                             AssersionMsg outPutPowerEnd = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRampEnd.iMsgInd
-                                                                                   && x.msgType == (MsgType)0x1002);
+                                                                                   && x.msgType == MsgType.MPP_XCEV_Ideal);
                             //Validate Pt rectified power stablized or not
                             if (outPutPowerEnd != null)
                             {
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                 // The detach index defaults to the last captured phase, so the
                                 // renegotiation search still covers the whole capture when no
                                 // detach follows the first power transfer phase.
-                                QIPhaseControl detachphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhaseType_DET, PT_Phase_1.index, extmsgtype: (MsgType)0x0FE2);
+                                QIPhaseControl detachphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhaseType_DET, PT_Phase_1.index, extmsgtype: MsgType.Shutdown);
                                 if (detachphase != null)
                                     detach_index = detachphase.index;
 
@@ -341,7 +341,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                             testobj.AddTest(test_PTx_Rendo);
 
                                             //Find Negociation phase (7)
-                                            QIPhaseControl negotiationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, renegotiationphase.index, extmsgtype: (MsgType)0xFF2800);
+                                            QIPhaseControl negotiationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, renegotiationphase.index, extmsgtype: MsgType.Get_Request);
                                             // The negotiation phase is searched from the
                                             // renegotiation phase onward. The timeout check below
                                             // is nested under the ECAP lookup, so a missing
@@ -349,7 +349,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                             // result is recorded.
                                             if (negotiationphase != null)
                                             {
-                                                QIMsg TxCAP = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(negotiationphase, (MsgType)0xFF8400, 1);
+                                                QIMsg TxCAP = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(negotiationphase, MsgType.Extended_Power_Receiver_Capabilities, 1);
                                                 if (TxCAP != null)
                                                 {
                                                     //Validate Response for ECAP Packet
@@ -361,21 +361,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                     if (PrxECAPRes != null && PrxECAPRes.msgType == MsgType.ACK)
                                                     {
                                                         //Find GET[ECAP] Packet
-                                                        QIMsg qReqMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, (MsgType)0xFF2800, MsgDecodedEnum.EXA_ValArr, 4);
+                                                        QIMsg qReqMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.EXA_ValArr, 4);
                                                         if (qReqMsg != null)
                                                         {
                                                             //Find response for GET[ECAP] Packet
                                                             QIMsg qPTXResMsg = ObjComm.obj_MPPhelper.GetQImessageResponse(negotiationphase.qIMsgs, qReqMsg, MsgDecodedEnum.OpenMessage);
-                                                            if (qPTXResMsg != null && qPTXResMsg.msgType == (MsgType)0xFF8F10)
+                                                            if (qPTXResMsg != null && qPTXResMsg.msgType == MsgType.Extended_Power_Transmitter_Extended_Capabilities)
                                                             {
 
                                                                 //Find GET[PLAP] Packet
-                                                                QIMsg qReqPLAPMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, (MsgType)0xFF2800, MsgDecodedEnum.EXA_ValArr, 3);
+                                                                QIMsg qReqPLAPMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.EXA_ValArr, 3);
                                                                 if (qReqPLAPMsg != null)
                                                                 {
                                                                     //Find response for GET[PLAP] Packet
                                                                     QIMsg qPTXPLAPResMsg = ObjComm.obj_MPPhelper.GetQImessageResponse(negotiationphase.qIMsgs, qReqPLAPMsg, MsgDecodedEnum.OpenMessage);
-                                                                    if (qPTXPLAPResMsg != null && qPTXPLAPResMsg.msgType == (MsgType)0xFF7800)
+                                                                    if (qPTXPLAPResMsg != null && qPTXPLAPResMsg.msgType == MsgType.Power_Loss_Accounting_Parameters)
                                                                         test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.PASS);
                                                                     else
                                                                     {
@@ -429,7 +429,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                             // The detach phase was found by this same message
                                                             // type, so the message is looked up inside it to
                                                             // obtain its exact stop time.
-                                                            var detachmsg = detachphase.qIMsgs.Find(x => x.msgType == (MsgType)0x0FE2);
+                                                            var detachmsg = detachphase.qIMsgs.Find(x => x.msgType == MsgType.Shutdown);
                                                             // The time runs from the end of the renegotiate
                                                             // request to the end of the detach message. It
                                                             // therefore covers the timeout plus the termination

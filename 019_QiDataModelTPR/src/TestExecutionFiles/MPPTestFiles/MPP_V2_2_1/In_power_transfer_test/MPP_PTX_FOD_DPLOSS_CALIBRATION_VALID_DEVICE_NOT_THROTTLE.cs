@@ -216,7 +216,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
 
                 // Looks for an FOD detection phase starting at the power transfer phase's index;
                 // finding one means the power signal was removed.
-                QIPhaseControl qIPhase_PT_Fail = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.FOD_Detection, qIPhase_PT_360.index, 0, (MsgType)4066);
+                QIPhaseControl qIPhase_PT_Fail = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.FOD_Detection, qIPhase_PT_360.index, 0, MsgType.Shutdown);
 
                 // This branch is never taken when called from ValidateSubTest, which passes only a
                 // non-null phase; the index used just above would already have thrown.

@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                 var CountOfack_atnACk = (ackcount: 0, atncount: 0, naccount: 0);
                 // The 360 kHz power-transfer phase lookup records its own outcome in itest1; a
                 // null return skips the other checks.
-                QIPhaseControl qIPhaseControl = ObjComm.obj_MPPhelper.verify360PTPhase(itest1, QiPktData, false, (MsgType)0xFF19);
+                QIPhaseControl qIPhaseControl = ObjComm.obj_MPPhelper.verify360PTPhase(itest1, QiPktData, false, MsgType.Extended_Control_Error);
                 if (qIPhaseControl != null)
                 {
                     (bool PowerStabilisesornot, bool TPRTerminatedOrNot, QIMsg ReceivedxceidealorTimeoutmssg) = ObjComm.obj_MPPhelper.PowerStabilisesOrNotInPhase(itest1, qIPhaseControl.qIMsgs, QiPktData.FWassersionMsgs);

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 var TestResult3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 3);
 
                 var IllegalPackets = new List<QIMsg>();
-                var expectedData = new List<MsgType>() { MsgType.QIDT_PING, MsgType.EXT_IDENT, (MsgType)196 };
+                var expectedData = new List<MsgType>() { MsgType.QIDT_PING, MsgType.EXT_IDENT, MsgType.Proprietary_0xC4 };
                 // These are the captured sequences that match ping, extended identification, then
                 // type 196, in that order.
                 var QImsgs = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, expectedData);
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no matching sequence, termination is judged from the whole capture,
                     // using the message length of type 196.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((MsgType)196));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary_0xC4));
                     qITest.AddTest(TestResult1);
                 }
             }
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             List<StatusMessageElement> statusMessages = new List<StatusMessageElement>();
             // The status message waits for one packet of type 196 before waitforvalidMsgs can
             // finish early.
-            StatusMessageElement statmsg = new StatusMessageElement((MsgType)196, false, 1, AppFrameWork.MsgDecodedEnum.Identify);
+            StatusMessageElement statmsg = new StatusMessageElement(MsgType.Proprietary_0xC4, false, 1, AppFrameWork.MsgDecodedEnum.Identify);
             statmsg.strReceivedExpData = "Tester sent Prop/16 data packet.";
             statmsg.strNotreceivedExpData = "Tester yet to send Prop/16 data packet, please adjust the coil!";
             statusMessages.Add(statmsg);

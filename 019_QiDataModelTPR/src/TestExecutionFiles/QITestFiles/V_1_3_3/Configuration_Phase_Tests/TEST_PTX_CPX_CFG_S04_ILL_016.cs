@@ -68,11 +68,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult _T_terminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2); 
                 // Looks up the expected phase by a fixed phase type and index; a null result sends
                 // validation down the absence check in the else branch.
-                QIPhaseControl _Prequalification = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, (Phase_Type)4, (byte)0, 1, (MsgType)0);
+                QIPhaseControl _Prequalification = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, (Phase_Type)4, (byte)0, 1, MsgType.NONE);
                 if (_Prequalification != null)
                 {
                     // Pkt to check RP
-                    QIMsg _FAll_off = ObjComm.objhelper.GetExpectedPacketfromPhase(_Prequalification, (MsgType)64561, 1);
+                    QIMsg _FAll_off = ObjComm.objhelper.GetExpectedPacketfromPhase(_Prequalification, MsgType._16_bit_Received_Power, 1);
                     if (_FAll_off != null)
                     {
                         QIMsgElement Re_fall = ObjComm.objhelper.GetQIdecodedElement(_FAll_off.iMsgElements, (MsgDecodedEnum)13);
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // When the expected phase never appeared, the check instead uses the packet's
                     // message length to decide how termination is judged.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_illegal_pkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)(MsgType)64561)); //Validate for absence of respective packet.
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_illegal_pkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)MsgType._16_bit_Received_Power)); //Validate for absence of respective packet.
                     qITest.AddTest(_illegal_pkt, true);
                 }
             }
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElementstemp = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement((MsgType)64561, false, 1, (MsgDecodedEnum)2298, default(int?));
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType._16_bit_Received_Power, false, 1, (MsgDecodedEnum)2298, default(int?));
             statusMessageElement.strReceivedExpData = "Tester sent RP data packet.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to send RP data packet, please adjust the coil!";
             statusMessageElementstemp.Add(statusMessageElement);

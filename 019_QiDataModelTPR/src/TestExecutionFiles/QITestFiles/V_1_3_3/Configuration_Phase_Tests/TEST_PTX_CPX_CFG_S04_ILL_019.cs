@@ -62,10 +62,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // Check if Tester sent Illegal pkt as per its spec version.
                 QITestResult _illegal_pkt = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT/4e packet", 1);
                 QITestResult _T_terminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2); //New testresult added  to validate Tterminate value.
-                QIPhaseControl _Prequalification = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, (Phase_Type)4, (byte)0, 1, (MsgType)0);
+                QIPhaseControl _Prequalification = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, (Phase_Type)4, (byte)0, 1, MsgType.NONE);
                 if (_Prequalification != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_Prequalification, (MsgType)70, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_Prequalification, MsgType.Auxiliary_Data_Transport_4_Even, 1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_illegal_pkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     // The phase is absent, so the check uses the packet's length instead.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_illegal_pkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)(MsgType)70)); //Validate for absence of respective packet.
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_illegal_pkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.Auxiliary_Data_Transport_4_Even)); //Validate for absence of respective packet.
                     qITest.AddTest(_illegal_pkt, true);
                 }
             }
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElementstemp = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement((MsgType)70, false, 1, (MsgDecodedEnum)2298, default(int?));
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_4_Even, false, 1, (MsgDecodedEnum)2298, default(int?));
             statusMessageElement.strReceivedExpData = "Tester sent ADT/4e data packet.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to send ADT/4e data packet, please adjust the coil!";
             statusMessageElementstemp.Add(statusMessageElement);

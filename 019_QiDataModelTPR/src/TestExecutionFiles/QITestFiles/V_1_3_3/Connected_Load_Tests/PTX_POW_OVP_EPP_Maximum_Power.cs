@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     QITestResult dummy = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : dummy", 6);
                     
                     QIMsg cetimeout = ObjComm.objhelper.GetNextMsg(dummy, powerTransfer.qIMsgs, powerTransfer.qIMsgs.First(), MsgType._24_bit_Received_Power, MsgDecodedEnum.RP_Val, 2, 
-                        new List<MsgType> { (MsgType)43751 }, false);
+                        new List<MsgType> { MsgType.ACK }, false);
                     var PCHmsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(powerTransfer.qIMsgs, MsgType.Control_Error);
                     foreach (QIMsg msg in PCHmsgs)
                     {
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             _statusele.Add(obj1);
 
             // Second status step: expects the tester to draw an 820-ohm load.
-            StatusMessageElement obj2 = new StatusMessageElement((MsgType)4076, true, 2, MsgDecodedEnum.Ping_Mode);
+            StatusMessageElement obj2 = new StatusMessageElement(MsgType.HW_Peripheral_Control, true, 2, MsgDecodedEnum.Ping_Mode);
             obj2.EloadinOhms = 820;
             obj2.strReceivedExpData = "Tester draws Load of 820 ohms.";
             _statusele.Add(obj2);

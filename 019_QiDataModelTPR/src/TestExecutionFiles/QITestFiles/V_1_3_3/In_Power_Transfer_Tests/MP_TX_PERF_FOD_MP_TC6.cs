@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     if (endMsg !=null)
                     {
                         nextMsg = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, endMsg);
-                        if(nextMsg!=null ? nextMsg.msgType == (AppFrameWork.MsgType)43752:false)
+                        if(nextMsg!=null ? nextMsg.msgType == AppFrameWork.MsgType.NAK:false)
                             r1 = true;
                     }
                     // The non-short-circuit "|" evaluates both sides; both are plain bools here,

@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // Expected order of each insertion: the packet typed 0xfc31 (reported as RP),
                     // then CE, then ADT/2e.
                     List<MsgType> msgtypes = new List<MsgType>()
-                    { (MsgType)0xfc31, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_2_Even };
+                    { MsgType._16_bit_Received_Power, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_2_Even };
                     List<MsgType> subResult;
                     // Four rounds, each with its own numbered sequence and response entries; a
                     // round whose sequence is missing still adds both entries as not applicable.
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // instead of throwing.
                         if (src?.Count == msgtypes.Count)
                         {
-                            if (src[0].msgType == (MsgType)0xfc31)
+                            if (src[0].msgType == MsgType._16_bit_Received_Power)
                             {
                                 var dio = ObjComm.objhelper.GetQIdecodedElement(src[0].iMsgElements, MsgDecodedEnum.Req_Power_mW);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Sequence, src[0].GlobalPktIndex, src[0].dStartTime, src[0].dStopTime);

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // Expected insertion order: packet typed 0xfc31 (reported as RP), CE, then
                     // ADT/2o.
                     List<MsgType> msgtypes = new List<MsgType>()
-                    { (MsgType)0xfc31, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_2_Odd };
+                    { MsgType._16_bit_Received_Power, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_2_Odd };
                     List<MsgType> subResult;
                     // Four rounds; every round adds one sequence and one response entry, even when
                     // the sequence is absent.
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // when incomplete.
                         if (src?.Count == msgtypes.Count)
                         {
-                            if (src[0].msgType == (MsgType)0xfc31)
+                            if (src[0].msgType == MsgType._16_bit_Received_Power)
                             {
                                 var dio = ObjComm.objhelper.GetQIdecodedElement(src[0].iMsgElements, MsgDecodedEnum.Req_Power_mW);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Sequence, src[0].GlobalPktIndex, src[0].dStartTime, src[0].dStopTime);

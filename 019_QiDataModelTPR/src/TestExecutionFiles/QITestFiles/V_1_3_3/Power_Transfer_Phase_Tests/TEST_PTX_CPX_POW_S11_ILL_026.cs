@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 StaticHelpers.FormatTime(CE_pkt.dStartTime + 8, Units.MILLI) + " ]");
 
                             /*Verify given Illegal packet resentation*/
-                            List<QIMsg> lIllegal = pLOGQI.qIMsgs.FindAll(x => x.msgType == (MsgType)103);
+                            List<QIMsg> lIllegal = pLOGQI.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_6_Odd);
                             if (lIllegal.Count > 0)
                                 Illegal_pkt = lIllegal.Last<QIMsg>();
                             else
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             element1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             listEntries.Add(element1);
 
-            StatusMessageElement element2 = new StatusMessageElement((MsgType)103, false, 2, MsgDecodedEnum.FWQitest);
+            StatusMessageElement element2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_6_Odd, false, 2, MsgDecodedEnum.FWQitest);
             element2.strReceivedExpData = "Tester sent ADT/6o data packet.";
             element2.strNotreceivedExpData = "Tester yet to send ADT/6o data packet, please adjust the coil!";
             listEntries.Add(element2);

@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 StaticHelpers.FormatTime(CE_pkt.dStartTime + 8, Units.MILLI) + " ]");
 
                             /*Verify given Illegal packet resentation*/
-                            List<QIMsg> lIllegal = pLOGQI.qIMsgs.FindAll(x => x.msgType == (MsgType)118);
+                            List<QIMsg> lIllegal = pLOGQI.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_7_Even);
                             if (lIllegal.Count > 0)
                                 Illegal_pkt = lIllegal.Last<QIMsg>();
                             else
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             element1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             listEntries.Add(element1);
 
-            StatusMessageElement element2 = new StatusMessageElement((MsgType)118, false, 2, MsgDecodedEnum.FWQitest);
+            StatusMessageElement element2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_7_Even, false, 2, MsgDecodedEnum.FWQitest);
             element2.strReceivedExpData = "Tester sent ADT/7e data packet.";
             element2.strNotreceivedExpData = "Tester yet to send ADT/7e data packet, please adjust the coil!";
             listEntries.Add(element2);

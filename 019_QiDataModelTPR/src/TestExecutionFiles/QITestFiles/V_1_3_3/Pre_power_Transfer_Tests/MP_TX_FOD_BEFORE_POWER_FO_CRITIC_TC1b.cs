@@ -324,7 +324,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
 
             bool isval;
             bool isprompted;
-            isval = ObjComm.waitforexpectedMsgandResponse_multiple(60, ObjComm.QITimingParameters._10_MinutesDelay, out isprompted, MsgType.Renegotiate, (MsgType)43752, ObjComm.iFWmsupdateCount);
+            isval = ObjComm.waitforexpectedMsgandResponse_multiple(60, ObjComm.QITimingParameters._10_MinutesDelay, out isprompted, MsgType.Renegotiate, MsgType.NAK, ObjComm.iFWmsupdateCount);
             if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.");

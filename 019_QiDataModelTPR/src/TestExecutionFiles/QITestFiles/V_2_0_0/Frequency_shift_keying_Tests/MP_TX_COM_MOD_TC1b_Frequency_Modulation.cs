@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                     }
                     //Disable Packet  for TX Peruser, SRQ/fsk; and NPS/pei & STA/done or STA/done-err, and RCP/ack & NOT RCP/ack-err or RCP/nak
-                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, (MsgType)0, false, GeneralRequest.STP_dataTrigCondFromPTONowTillFirstSTA, SpecificRequest.MPP_and_PT_NPSTA_PTO_and_PerUserBeforeSRQ);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, GeneralRequest.STP_dataTrigCondFromPTONowTillFirstSTA, SpecificRequest.MPP_and_PT_NPSTA_PTO_and_PerUserBeforeSRQ);
                     // Stop Monitoring Datastream
                     ObjComm.Stop_Service(testCase.TestId);
                 }
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.ScopeObj.Wait(); 
                         //######## Test Command Submission #########################################
                         //Disable Packet  for TX Peruser, SRQ/fsk; and NPS/pei & STA/done or STA/done-err, and RCP/ack & NOT RCP/ack-err or RCP/nak
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, (MsgType)0, false, GeneralRequest.STP_dataTrigCondFromPTONowTillFirstSTA, SpecificRequest.MPP_and_PT_NPSTA_PTO_and_PerUserBeforeSRQ);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, GeneralRequest.STP_dataTrigCondFromPTONowTillFirstSTA, SpecificRequest.MPP_and_PT_NPSTA_PTO_and_PerUserBeforeSRQ);
                         // Stop Monitoring Datastream
                         ObjComm.Stop_Service(testCase.TestId);
                     }

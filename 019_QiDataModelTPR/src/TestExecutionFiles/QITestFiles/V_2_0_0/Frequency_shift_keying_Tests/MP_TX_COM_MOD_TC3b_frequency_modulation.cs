@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     ObjComm.Start_Service(testCase.TestId, null, false, 223);
                     //Only for TX
 
-                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, (MsgType)0xFC31, false, (GeneralRequest)0x90, (SpecificRequest)0x100, 0, 0);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType._16_bit_Received_Power, false, (GeneralRequest)0x90, (SpecificRequest)0x100, 0, 0);
 
                     //Sending Start TestCase
                     List<byte> extratestcaseids = new List<byte>();
@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         outloaction = FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                     }
                     //Finished
-                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, (MsgType)0, false, (GeneralRequest)0x90, (SpecificRequest)0x100, 0, 0);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, (GeneralRequest)0x90, (SpecificRequest)0x100, 0, 0);
                     ObjComm.Stop_Service(testCase.TestId, null, false);
                 }
                 else // tek scope connected Mode
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.ScopeObj.RunSingle();
                         ObjComm.ScopeObj.Wait();
 
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, (MsgType)0xFC31, false, (GeneralRequest)0x90, (SpecificRequest)0x100, 0, 0);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType._16_bit_Received_Power, false, (GeneralRequest)0x90, (SpecificRequest)0x100, 0, 0);
 
                         //Sending Start TestCase
                         List<byte> extratestcaseids = new List<byte>();
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.ScopeObj.Wait();
 
                         //Finished
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, (MsgType)0, false, (GeneralRequest)0x90, (SpecificRequest)0x100, 0, 0);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, (GeneralRequest)0x90, (SpecificRequest)0x100, 0, 0);
                         ObjComm.Stop_Service(testCase.TestId, null, false);
                     }
                     else // tek scope is not connected
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     QITestResult Res_VerifySRQ = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate SRQ/fsk data packet fields", 4);
                     bool isPktSent = false;
                     //captured data msg
-                    QIPhaseControl PhaseFrmToProcess = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, (MsgType)0xFC31, -1, MsgDecodedEnum.Data_Capture_Configuration, false);
+                    QIPhaseControl PhaseFrmToProcess = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType._16_bit_Received_Power, -1, MsgDecodedEnum.Data_Capture_Configuration, false);
                     if (PhaseFrmToProcess != null)
                     {
                         if (File.Exists(outloaction))
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             // Only this response type counts as acceptance. Any
                                             // other decoded response to the request is recorded as
                                             // Fail, with its type and time in the description.
-                                            if (responseResp_2298.msgType == (MsgType)0xAAE7)
+                                            if (responseResp_2298.msgType == MsgType.ACK)
                                             {
                                                 isPktSent = true;
                                                 Res_VerifySRQ.UpdateTestResult(TestResult.PASS);
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         if (isPktSent)
                                         {
                                             QIMsg responseMsg, responseToMsg;
-                                            responseMsg = ObjComm.objhelper.GetExpectedQIMessage(PhaseFrmToProcess.qIMsgs, (MsgType)0xFC31, MsgDecodedEnum.Data_Capture_Configuration, 1);
+                                            responseMsg = ObjComm.objhelper.GetExpectedQIMessage(PhaseFrmToProcess.qIMsgs, MsgType._16_bit_Received_Power, MsgDecodedEnum.Data_Capture_Configuration, 1);
                                             QIMsg responseRPM1_61RP = ObjComm.objhelper.GetReceivedPowerPacket1_WithResponse(PhaseFrmToProcess.qIMsgs, out responseToMsg);
                                             // responseToMsg is non-null on this path, so the null
                                             // checks inside the measurement calls below always

@@ -103,10 +103,10 @@ internal class TEST_PTX_CPX_POW_S15_TIM_001 : TCExecutionAbstract
                     // The first request, with value 2, must be present before the second, with
                     // value 3, is looked for. If it is missing, the inserted request is failed
                     // without checking the second one.
-                    QIMsg expectedQIMessage = this.ObjComm.objhelper.GetExpectedQIMessage(previousQIPhase.qIMsgs, (MsgType)32, MsgDecodedEnum.ID_SRQ, 2.0);
+                    QIMsg expectedQIMessage = this.ObjComm.objhelper.GetExpectedQIMessage(previousQIPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.ID_SRQ, 2.0);
                     if (expectedQIMessage != null)
                     {
-                        QIMsg expectedQIMessage2 = this.ObjComm.objhelper.GetExpectedQIMessage(previousQIPhase.qIMsgs, (MsgType)32, MsgDecodedEnum.ID_SRQ, 3.0);
+                        QIMsg expectedQIMessage2 = this.ObjComm.objhelper.GetExpectedQIMessage(previousQIPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.ID_SRQ, 3.0);
                         if (expectedQIMessage2 != null)
                         {
                             this.ObjComm.objhelper.VerifySpecificRequest_V2_0(qITestResult4, expectedQIMessage2, 3);
@@ -148,8 +148,8 @@ internal class TEST_PTX_CPX_POW_S15_TIM_001 : TCExecutionAbstract
                     }
                     // The NACK and the poll carrying payload 51 are both taken from the power
                     // transfer phase. The poll timing is measured from the NACK.
-                    QIMsg expectedQIMessage3 = this.ObjComm.objhelper.GetExpectedQIMessage(expectedQIphase.qIMsgs, (MsgType)64561, MsgDecodedEnum.NACK, 0.0);
-                    QIMsg expectedQIMessage4 = this.ObjComm.objhelper.GetExpectedQIMessage(expectedQIphase.qIMsgs, (MsgType)21, MsgDecodedEnum.ID_CLEAR_CHARGE_STATUS, 51.0);
+                    QIMsg expectedQIMessage3 = this.ObjComm.objhelper.GetExpectedQIMessage(expectedQIphase.qIMsgs, MsgType._16_bit_Received_Power, MsgDecodedEnum.NACK, 0.0);
+                    QIMsg expectedQIMessage4 = this.ObjComm.objhelper.GetExpectedQIMessage(expectedQIphase.qIMsgs, MsgType.Data_Stream_Response, MsgDecodedEnum.ID_CLEAR_CHARGE_STATUS, 51.0);
                     if (expectedQIMessage3 != null)
                     {
                         if (expectedQIMessage4 != null)
@@ -180,7 +180,7 @@ internal class TEST_PTX_CPX_POW_S15_TIM_001 : TCExecutionAbstract
                         qITestResult2.UpdateTestResult(TestResult.FAIL);
                         qITestResult2.UpdateTestDesc("Tester unable to send RP/0 data packet .");
                     }
-                    List<QIMsg> listOfSimilarPacketsinPhase = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(previousQIPhase.qIMsgs, (MsgType)21);
+                    List<QIMsg> listOfSimilarPacketsinPhase = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(previousQIPhase.qIMsgs, MsgType.Data_Stream_Response);
                     // The gap between consecutive polls is checked with the bounds 5000 and 1000,
                     // and the outcome is written into the poll result before that result is added.
                     this.ObjComm.objhelper.ValidateConsecutivePacketTiming_UpperBound(qITestResult2, listOfSimilarPacketsinPhase, 5000.0, 1000.0);
@@ -265,12 +265,12 @@ internal class TEST_PTX_CPX_POW_S15_TIM_001 : TCExecutionAbstract
     public StatusMessage AddStatusMsgs()
     {
         List<StatusMessageElement> list = new List<StatusMessageElement>();
-        list.Add(new StatusMessageElement((MsgType)3, false, 1, MsgDecodedEnum.ID_DISC_LBL_S)
+        list.Add(new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.ID_DISC_LBL_S)
         {
             strReceivedExpData = "Tester establishes Communication with BSUT.",
             strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"
         });
-        list.Add(new StatusMessageElement((MsgType)21, false, 2, MsgDecodedEnum.ID_DISC_LBL_S)
+        list.Add(new StatusMessageElement(MsgType.Data_Stream_Response, false, 2, MsgDecodedEnum.ID_DISC_LBL_S)
         {
             strReceivedExpData = "Tester sent DSR/poll data packet.",
             strNotreceivedExpData = "Tester yet to send DSR/poll data packet, please adjust the coil!"
@@ -364,10 +364,10 @@ internal class TEST_PTX_CPX_POW_S15_TIM_003 : TCExecutionAbstract
                     // The first request, with value 2, must be present before the second, with
                     // value 3, is looked for. If it is missing, the inserted request is failed
                     // without checking the second one.
-                    QIMsg expectedQIMessage = this.ObjComm.objhelper.GetExpectedQIMessage(previousQIPhase.qIMsgs, (MsgType)32, MsgDecodedEnum.ID_SRQ, 2.0);
+                    QIMsg expectedQIMessage = this.ObjComm.objhelper.GetExpectedQIMessage(previousQIPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.ID_SRQ, 2.0);
                     if (expectedQIMessage != null)
                     {
-                        QIMsg expectedQIMessage2 = this.ObjComm.objhelper.GetExpectedQIMessage(previousQIPhase.qIMsgs, (MsgType)32, MsgDecodedEnum.ID_SRQ, 3.0);
+                        QIMsg expectedQIMessage2 = this.ObjComm.objhelper.GetExpectedQIMessage(previousQIPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.ID_SRQ, 3.0);
                         if (expectedQIMessage2 != null)
                         {
                             // Unlike the test above, this call passes the extra arguments -1 and
@@ -411,8 +411,8 @@ internal class TEST_PTX_CPX_POW_S15_TIM_003 : TCExecutionAbstract
                     }
                     // The NACK and the poll carrying payload 51 are both taken from the power
                     // transfer phase. The poll timing is measured from the NACK.
-                    QIMsg expectedQIMessage3 = this.ObjComm.objhelper.GetExpectedQIMessage(expectedQIphase.qIMsgs, (MsgType)64561, MsgDecodedEnum.NACK, 0.0);
-                    QIMsg expectedQIMessage4 = this.ObjComm.objhelper.GetExpectedQIMessage(expectedQIphase.qIMsgs, (MsgType)21, MsgDecodedEnum.ID_CLEAR_CHARGE_STATUS, 51.0);
+                    QIMsg expectedQIMessage3 = this.ObjComm.objhelper.GetExpectedQIMessage(expectedQIphase.qIMsgs, MsgType._16_bit_Received_Power, MsgDecodedEnum.NACK, 0.0);
+                    QIMsg expectedQIMessage4 = this.ObjComm.objhelper.GetExpectedQIMessage(expectedQIphase.qIMsgs, MsgType.Data_Stream_Response, MsgDecodedEnum.ID_CLEAR_CHARGE_STATUS, 51.0);
                     if (expectedQIMessage3 != null)
                     {
                         if (expectedQIMessage4 != null)
@@ -443,7 +443,7 @@ internal class TEST_PTX_CPX_POW_S15_TIM_003 : TCExecutionAbstract
                         qITestResult2.UpdateTestResult(TestResult.FAIL);
                         qITestResult2.UpdateTestDesc("Tester unable to send RP/0 data packet .");
                     }
-                    List<QIMsg> listOfSimilarPacketsinPhase = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(previousQIPhase.qIMsgs, (MsgType)21);
+                    List<QIMsg> listOfSimilarPacketsinPhase = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(previousQIPhase.qIMsgs, MsgType.Data_Stream_Response);
                     // The gap between consecutive polls is checked with the bounds 5000 and 1000,
                     // and the outcome is written into the poll result before that result is added.
                     this.ObjComm.objhelper.ValidateConsecutivePacketTiming_UpperBound(qITestResult2, listOfSimilarPacketsinPhase, 5000.0, 1000.0);
@@ -528,12 +528,12 @@ internal class TEST_PTX_CPX_POW_S15_TIM_003 : TCExecutionAbstract
     public StatusMessage AddStatusMsgs()
     {
         List<StatusMessageElement> list = new List<StatusMessageElement>();
-        list.Add(new StatusMessageElement((MsgType)34, false, 1, MsgDecodedEnum.ID_DISC_LBL_S)
+        list.Add(new StatusMessageElement(MsgType.FOD_Status, false, 1, MsgDecodedEnum.ID_DISC_LBL_S)
         {
             strReceivedExpData = "BSUT entered into Negotiation Phase.",
             strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!"
         });
-        list.Add(new StatusMessageElement((MsgType)32, false, 2, MsgDecodedEnum.ID_DISC_LBL_S)
+        list.Add(new StatusMessageElement(MsgType.Specific_Request, false, 2, MsgDecodedEnum.ID_DISC_LBL_S)
         {
             strReceivedExpData = "Tester sent SRQ data packet.",
             strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!"

@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 QIMsg response_SRQ_FSK = ObjComm.objhelper.GetQImessageResponse(QIMsgs_In_PT, SRQ_FSK_QIMSG, MsgDecodedEnum.NegotiatedPowerResponse);
                                 if(response_SRQ_FSK != null)
                                 {
-                                    if (response_SRQ_FSK.msgType == (MsgType)(0xaae7))
+                                    if (response_SRQ_FSK.msgType == MsgType.ACK)
                                         qITest_SRQ_FSK_SMARTRNG.UpdateTestResult(TestResult.PASS);
                                     else 
                                         qITest_SRQ_FSK_SMARTRNG.UpdateTestResult(TestResult.FAIL);
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         {
                             if (ALL_SEQ_REQ[0].Count > 1)
                             {
-                                if(ALL_SEQ_REQ[0][1].msgType == (MsgType)0xaae7 || ALL_SEQ_REQ[0][1].msgType == (MsgType)0xaaff)
+                                if(ALL_SEQ_REQ[0][1].msgType == MsgType.ACK || ALL_SEQ_REQ[0][1].msgType == MsgType.ATN)
                                     qITest_NEG_RESPONSE.UpdateTestResult(TestResult.PASS);
                                 else
                                     qITest_NEG_RESPONSE.UpdateTestResult(TestResult.FAIL);
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             {
                                 for(int iteration_2 = 0; iteration_2 < ALL_SEQ_REQ[iteration_1].Count;iteration_2++)
                                 {
-                                    if (ALL_SEQ_REQ[iteration_1][iteration_2].msgType == (MsgType)0xaae7 || ALL_SEQ_REQ[iteration_1][iteration_2].msgType == (MsgType)0xaaff)
+                                    if (ALL_SEQ_REQ[iteration_1][iteration_2].msgType == MsgType.ACK || ALL_SEQ_REQ[iteration_1][iteration_2].msgType == MsgType.ATN)
                                         count_ACK++;
                                 }
                             }
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             {
                                 for(int iteration_2 = 0; iteration_2 <ALL_SEQ_REQ[iteration_1].Count;iteration_2++)
                                 {
-                                    if (ALL_SEQ_REQ[iteration_1][iteration_2].msgType == (MsgType)0xaae8)
+                                    if (ALL_SEQ_REQ[iteration_1][iteration_2].msgType == MsgType.NAK)
                                         count_NAK++;
                                 }
                             }

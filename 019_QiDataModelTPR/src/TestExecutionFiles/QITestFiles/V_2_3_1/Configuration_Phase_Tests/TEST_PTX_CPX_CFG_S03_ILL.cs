@@ -562,7 +562,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         paramVal = 0x7463;
                         // This case returns early so the assignment from data[0] at the end of the
                         // method does not overwrite this packet type.
-                        illegalPktType = (MsgType)0xFC31;//as this is already decoded
+                        illegalPktType = MsgType._16_bit_Received_Power;//as this is already decoded
                         return data;
                     case 22:
                         data.Add((byte)MsgType.Not_defined_54);

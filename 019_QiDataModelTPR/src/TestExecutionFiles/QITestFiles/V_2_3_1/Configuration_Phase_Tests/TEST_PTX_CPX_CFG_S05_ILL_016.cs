@@ -418,7 +418,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         packet.Add(0x00);//RPP Mode 0 Request at 5W
                         packet.Add(0x3A);
                         packet.Add(0x12);
-                        illegalPktType = (MsgType)0xfc31;
+                        illegalPktType = MsgType._16_bit_Received_Power;
                         illegalpktname = EnumHelper.GetEnumDescription(illegalPktType, true);
                         RPPMode = 0;
                         paramValue1 = 0;
@@ -429,7 +429,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         packet.Add(0x3A);
                         packet.Add(0x12);
                         expectedDecodedEnum = MsgDecodedEnum.CAPABILITY;
-                        illegalPktType = (MsgType)0xfc31;
+                        illegalPktType = MsgType._16_bit_Received_Power;
                         illegalpktname = EnumHelper.GetEnumDescription(illegalPktType, true);
                         RPPMode = 1;
                         expectedDecodedEnum = MsgDecodedEnum.CAPABILITY;
@@ -440,7 +440,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         packet.Add(0x3A);
                         packet.Add(0x12);
                         expectedDecodedEnum = MsgDecodedEnum.CAPABILITY;
-                        illegalPktType = (MsgType)0xfc31;
+                        illegalPktType = MsgType._16_bit_Received_Power;
                         illegalpktname = EnumHelper.GetEnumDescription(illegalPktType, true);
                         RPPMode = 2;
                         expectedDecodedEnum = MsgDecodedEnum.CAPABILITY;
@@ -451,7 +451,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         packet.Add(0x3A);
                         packet.Add(0x12);
                         expectedDecodedEnum = MsgDecodedEnum.CAPABILITY;
-                        illegalPktType = (MsgType)0xfc31;
+                        illegalPktType = MsgType._16_bit_Received_Power;
                         illegalpktname = EnumHelper.GetEnumDescription(illegalPktType, true);
                         RPPMode = 4;
                         expectedDecodedEnum = MsgDecodedEnum.CAPABILITY;

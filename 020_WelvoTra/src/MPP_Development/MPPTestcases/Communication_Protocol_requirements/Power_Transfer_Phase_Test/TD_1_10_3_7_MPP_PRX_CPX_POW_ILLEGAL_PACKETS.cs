@@ -144,7 +144,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (bres)
                 {
                     // verify other packets other than XCE and PLA
-                    List<QIMsg> txPkts = _360kHzMsgs.FindAll(x => x.msgType == MsgType.CEP || x.msgType == MsgType.Charge_Status || x.msgType == (MsgType)(0xFC31) || x.msgType == MsgType.BXM);
+                    List<QIMsg> txPkts = _360kHzMsgs.FindAll(x => x.msgType == MsgType.CEP || x.msgType == MsgType.Charge_Status || x.msgType == MsgType._16_bit_Received_Power || x.msgType == MsgType.BXM);
                     if (txPkts != null && txPkts.Count > 0)
                     {
                         itest2.UpdateTestResult(TestResult.PASS);

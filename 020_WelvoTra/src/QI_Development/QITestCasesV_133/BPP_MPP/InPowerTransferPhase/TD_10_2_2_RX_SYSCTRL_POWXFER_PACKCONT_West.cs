@@ -160,7 +160,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
             {
                 // Picks the power transfer phase with the most messages of the given type. A null
                 // result means none was logged and is handled by the final else.
-                QIPhaseControl maxPTphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, (MsgType)0xFC31, true);
+                QIPhaseControl maxPTphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, MsgType._16_bit_Received_Power, true);
                 if (maxPTphase != null)
                 {
                     // Searches back from the power transfer phase index, so the negotiation phase

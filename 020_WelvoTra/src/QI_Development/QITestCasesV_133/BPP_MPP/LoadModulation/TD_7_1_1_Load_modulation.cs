@@ -976,7 +976,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                 if (retVal == null) // Power Transfer Sequence is not logged in main protocol Or DUT is not sending specifed CE values
                 {
                     // Lets check for Identificaton Phase
-                    QIPhaseControl identificationPhaseSeq = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, (MsgType)0, 0);
+                    QIPhaseControl identificationPhaseSeq = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.NONE, 0);
                     if (identificationPhaseSeq != null)
                     {
                         // Has logged identification sequence, lets verify, whether it sent Identification packet
@@ -994,7 +994,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                                 // The response type is compared with this fixed value. Only on a
                                 // match are control errors taken from the I2C sequence; any other
                                 // response leaves retVal null.
-                                if (respMsg.msgType == (MsgType)43751)
+                                if (respMsg.msgType == MsgType.ACK)
                                 {
                                     // TX is PPM, getting msgs from Power Transfer phase in i2C sequence
                                     retVal = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.I2C, MsgType.Control_Error, true);

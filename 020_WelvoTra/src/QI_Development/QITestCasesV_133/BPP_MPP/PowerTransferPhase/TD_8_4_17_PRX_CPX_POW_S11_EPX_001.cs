@@ -135,7 +135,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         MsgType.DigSig_SignedMeasurements,
                         MsgType.End_Power_Transfer,
                         MsgType.PTC,
-                        (MsgType)0xFC31,
+                        MsgType._16_bit_Received_Power,
                         MsgType.RenegotiationRequest,
                         ObjComm.objhelper.GetNullPkt()                           
                     };

@@ -203,7 +203,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             try
             {
                 QIMsgElement msgElemnt = null;
-                var EDS = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, (MsgType)0xFF29, MsgDecodedEnum.mpp_auth_authentication_initiate, 2, out msgElemnt, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
+                var EDS = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Enabled_Data_Streams, MsgDecodedEnum.mpp_auth_authentication_initiate, 2, out msgElemnt, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
                 if (EDS != null)
                 {
                     Map_update_itest(EDS, itest1);
@@ -240,7 +240,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             try
             {
                 QIMsgElement msgEle = null;
-                var sadc_open = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, (MsgType)0xFF4800, MsgDecodedEnum.SADC_Req, 4, out msgEle, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
+                var sadc_open = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Simultaneous_Auxilory_Data_Control, MsgDecodedEnum.SADC_Req, 4, out msgEle, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
                 if (sadc_open != null)
                 {
                     itest2.UpdateTestDesc(String.Format("PRx: SADC[OPEN], {0}s", sadc_open.dStartTime), -1);
@@ -280,8 +280,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             bool status3 = false;
             // This is the first XCE or PLA after the SADT1 found in step 2, taken as proof that
             // power transfer resumed.
-            var poll_dsr = QiPktData.qIMsgs.Find(x => x.iMsgInd > START_INDEX && x.iMsgInd <= STOP_INDEX && (x.msgType == (MsgType)0xFF19 ||
-            x.msgType == (MsgType)0xFF5801));
+            var poll_dsr = QiPktData.qIMsgs.Find(x => x.iMsgInd > START_INDEX && x.iMsgInd <= STOP_INDEX && (x.msgType == MsgType.Extended_Control_Error ||
+            x.msgType == MsgType.Power_Loss_Accounting));
             if (poll_dsr != null)
             {
                 Map_update_itest(poll_dsr, itest3);
@@ -289,27 +289,27 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 // The PTx ATN that answers the first XCE/PLA is the cue for the PRx to go on to
                 // DSR/POLL. Only the request is mapped here, so START_INDEX is not moved past the
                 // ATN.
-                var poll_dsr_atn = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, poll_dsr, null, null, (MsgType)0xAAFF, true);
+                var poll_dsr_atn = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, poll_dsr, null, null, MsgType.ATN, true);
                 if (poll_dsr_atn != null)
                 {
                     Map_update_itest(poll_dsr, itest3);
                     itest3.UpdateTestDesc(String.Format("PTx: ATN, {0}s", poll_dsr_atn.dStartTime), -1);
                     QIMsgElement msgEle = null;
                     // A window of 51 is passed for the DSR/POLL that asks for cloak.
-                    var ask_cloak = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, (MsgType)0x15, MsgDecodedEnum.SDSR_ACK, 51, out msgEle, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
+                    var ask_cloak = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Data_Stream_Response, MsgDecodedEnum.SDSR_ACK, 51, out msgEle, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
                     // 51s Tcloak Cloak
                     if (ask_cloak != null)
                     {
                         Map_update_itest(ask_cloak, itest3);
                         itest3.UpdateTestDesc(String.Format("PRx: DSR/POLL, {0}s", ask_cloak.dStartTime), -1);
-                        var ask_cloak_rsp = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, (MsgType)0xFF1800, MsgDecodedEnum.ASK_CLOAK, 4, out msgEle, START_INDEX, STOP_INDEX, false, MsgCategory.MPPRegulate);
+                        var ask_cloak_rsp = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Cloak, MsgDecodedEnum.ASK_CLOAK, 4, out msgEle, START_INDEX, STOP_INDEX, false, MsgCategory.MPPRegulate);
 
                         if (ask_cloak_rsp != null)
                         {
                             Map_update_itest(ask_cloak_rsp, itest3);
                             itest3.UpdateTestDesc(String.Format("PTx: CLOAK, {0}s", ask_cloak_rsp.dStartTime), -1);
 
-                            var ask_cloak_prx = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, (MsgType)0xFF1800, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
+                            var ask_cloak_prx = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Cloak, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
                             if (ask_cloak_prx != null)
                             {
                                 // The index of the PRx CLOAK packet is kept as the lower edge of
@@ -360,12 +360,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             QIMsgElement msgEle = null;
             // This is the same SADC[OPEN] search as in step 2, but START_INDEX now lies after the
             // cloak sequence, so it only matches the reopened stream.
-            SADC_OPEN = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, (MsgType)0xFF4800, MsgDecodedEnum.SADC_Req, 4, out msgEle, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
+            SADC_OPEN = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Simultaneous_Auxilory_Data_Control, MsgDecodedEnum.SADC_Req, 4, out msgEle, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
             if (SADC_OPEN != null)
             {
                 Map_update_itest(SADC_OPEN, itest4);
                 itest4.UpdateTestDesc(String.Format("PRx: SADC[OPEN], {0}s", SADC_OPEN.dStartTime), -1);
-                var sdsr_ack = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, (MsgType)0xFF3800, MsgDecodedEnum.SDSR_ACK, 0, out msgEle, START_INDEX, STOP_INDEX, false, MsgCategory.MPPRegulate);
+                var sdsr_ack = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Simultaneous_Data_Stream_Response, MsgDecodedEnum.SDSR_ACK, 0, out msgEle, START_INDEX, STOP_INDEX, false, MsgCategory.MPPRegulate);
                 if (sdsr_ack != null)
                 {
                     Map_update_itest(sdsr_ack, itest4);
@@ -378,7 +378,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                         START_INDEX = data.iMsgInd;
                         itest4.UpdateTestDesc(String.Format("PRx: SADT, {0}s", data.dStartTime), -1);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, data, "");
-                        var sadc_close = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, (MsgType)0xFF4800, MsgDecodedEnum.SADC_Req, 3, out msgEle, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
+                        var sadc_close = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Simultaneous_Auxilory_Data_Control, MsgDecodedEnum.SADC_Req, 3, out msgEle, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
                         if (sadc_close != null)
                         {
                             itest4.UpdateTestDesc(String.Format("PRx: SADC[CLOSE], {0}s", sadc_close.dStartTime), -1);
@@ -434,18 +434,18 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 // Searching resumes after the last of these assertions, so the DSR/POLL found next
                 // belongs to the end of the cloak period and not to its entry.
                 START_INDEX = droop_acks.Last().iMsgInd;
-                var dsr_poll = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, (MsgType)0xFF1800, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
+                var dsr_poll = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Cloak, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
                 if (dsr_poll != null)
                 {
                     Map_update_itest(dsr_poll, itest3);
-                    var dsr_poll_atn = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, dsr_poll, null, null, (MsgType)0xAAFF, true);
+                    var dsr_poll_atn = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, dsr_poll, null, null, MsgType.ATN, true);
                     if (dsr_poll_atn != null)
                     {
                         Map_update_itest(dsr_poll_atn, itest3);
                         itest3.UpdateTestDesc(String.Format("PTx: ATN, {0}s", dsr_poll_atn.dStartTime), -1);
                         QIMsgElement msgEle = null;
                         //rp
-                        var rp = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, (MsgType)0xFF5800, MsgDecodedEnum.RP, 2, out msgEle, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
+                        var rp = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Report, MsgDecodedEnum.RP, 2, out msgEle, START_INDEX, STOP_INDEX, false, MsgCategory.MPPListen);
                         if (rp != null)
                         {
                             Map_update_itest(rp, itest3);

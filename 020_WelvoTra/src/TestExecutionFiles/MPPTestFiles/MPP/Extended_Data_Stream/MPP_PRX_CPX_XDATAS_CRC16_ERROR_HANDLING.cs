@@ -121,7 +121,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 // Entering negotiation is judged by the ping period being above the minimum, not
                 // by a specific packet. On success the search start moves to that message so every
                 // later lookup only sees traffic after it.
-                QIMsg nextDet_Msg = ObjComm.obj_MPPhelper.ValidatePacket(QiPktData.allmgs, (MsgType)0xFF8F10, MsgDecodedEnum.MSG_ENCODED_PERIOD_MIN_TM_SP, 0, itest1, iStInd, SpInd, out bool Above_Min_Time, "Verify time between pings is longer than minimum range for PRx in negotiation phase", false, MsgCategory.INFO);
+                QIMsg nextDet_Msg = ObjComm.obj_MPPhelper.ValidatePacket(QiPktData.allmgs, MsgType.Extended_Power_Transmitter_Extended_Capabilities, MsgDecodedEnum.MSG_ENCODED_PERIOD_MIN_TM_SP, 0, itest1, iStInd, SpInd, out bool Above_Min_Time, "Verify time between pings is longer than minimum range for PRx in negotiation phase", false, MsgCategory.INFO);
                 if (Above_Min_Time)
                 {
                     iStInd = nextDet_Msg.iMsgInd;
@@ -133,7 +133,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     ObjComm.obj_MPPhelper.ValidateEDS(itest1, QiPktData, ref iStInd, SpInd);
 
 
-                    QIMsg nextXCE_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, (MsgType)0xFF19, iStInd, SpInd);
+                    QIMsg nextXCE_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Extended_Control_Error, iStInd, SpInd);
                     if (nextXCE_Msg != null)
                     {
                         itest2.UpdateTestDesc("System enterted power transfer phase");
@@ -176,7 +176,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             try
             {
                 // PART 5
-                QIMsg nextSADCRes3_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, (MsgType)0xFF4800, Constants_MPP_TPT.SADCAuthOpenExpMsgEle, StInd, SpInd, category: MsgCategory.CHECK);
+                QIMsg nextSADCRes3_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Simultaneous_Auxilory_Data_Control, Constants_MPP_TPT.SADCAuthOpenExpMsgEle, StInd, SpInd, category: MsgCategory.CHECK);
 
                 if (nextSADCRes3_Msg != null)
                 {
@@ -220,7 +220,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             try
             {
                 // PART 5
-                QIMsg nextSADCCloseDataRes3_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, (MsgType)0xFF4800, Constants_MPP_TPT.SADCAuthCloseCompDataExpMsgEle, StInd, SpInd, category: MsgCategory.CHECK);
+                QIMsg nextSADCCloseDataRes3_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Simultaneous_Auxilory_Data_Control, Constants_MPP_TPT.SADCAuthCloseCompDataExpMsgEle, StInd, SpInd, category: MsgCategory.CHECK);
 
                 if (nextSADCCloseDataRes3_Msg != null)
                 {
@@ -265,7 +265,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             try
             {
                 // PART 6
-                QIMsg nextSADCRes4_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, (MsgType)0xFF4800, Constants_MPP_TPT.SADCAuthOpenExpMsgEle, StInd, SpInd, category: MsgCategory.CHECK);
+                QIMsg nextSADCRes4_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Simultaneous_Auxilory_Data_Control, Constants_MPP_TPT.SADCAuthOpenExpMsgEle, StInd, SpInd, category: MsgCategory.CHECK);
 
                 if (nextSADCRes4_Msg != null)
                 {

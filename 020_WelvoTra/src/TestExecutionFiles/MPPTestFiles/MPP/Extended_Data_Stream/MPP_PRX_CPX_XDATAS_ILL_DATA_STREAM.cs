@@ -228,7 +228,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                            msgquery.msgType == MsgType.Sys_ModeTransit_PowTrans_session_switch || msgquery.msgType == MsgType.Sys_ModeTransit_PowTrans_session_switch_NBBPP ||
                            msgquery.msgType == MsgType.Sys_ModeTransit_PowTrans_idle || msgquery.msgType == MsgType.Sys_ModeTransit_PowTrans_idle_NBBPP ||
                            msgquery.msgType == MsgType.Sys_Streamer_Debug || msgquery.msgType == MsgType.Sys_Streamer_Debug_NBBPP ||
-                           msgquery.msgType == (MsgType)119)
+                           msgquery.msgType == MsgType.Auxiliary_Data_Transport_7_Odd)
                     {
                         clockSYNCright.Add(msgquery);
                     }

@@ -117,7 +117,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                 // The value 0x4 is the GET request code from the subtest text (B1:b4-b0=4), and
                 // MeasurementType_TPT._45 is the slot this case logs into.
-                ObjComm.obj_MPPhelper.ValForNegSeqSRQ_en(mpp_comm_1, qiData.allmgs, StInd, SpInd, (MsgType)0xff2800, MsgDecodedEnum.MSG_DE_NEGOTIATED_V, 0x4, MsgCategory.MSG_CAT_GET, testCase.m_MeasurementObj, MeasurementType_TPT._45);
+                ObjComm.obj_MPPhelper.ValForNegSeqSRQ_en(mpp_comm_1, qiData.allmgs, StInd, SpInd, MsgType.Get_Request, MsgDecodedEnum.MSG_DE_NEGOTIATED_V, 0x4, MsgCategory.MSG_CAT_GET, testCase.m_MeasurementObj, MeasurementType_TPT._45);
 
             }
             catch (Exception ex)

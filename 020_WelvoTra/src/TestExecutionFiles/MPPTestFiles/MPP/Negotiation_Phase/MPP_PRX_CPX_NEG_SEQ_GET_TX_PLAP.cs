@@ -113,7 +113,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 }
 
                 // The value 0x3 matches the subtest text B1:b4-b0=3.
-                ObjComm.obj_MPPhelper.ValForNegSeqSRQ_en(mpp_comm_1, qiData.allmgs, StInd, SpInd, (MsgType)0xff2800, MsgDecodedEnum.MSG_DE_NEGOTIATED_V, 0x3, MsgCategory.MSG_CAT_GET, testCase.m_MeasurementObj, MeasurementType_TPT._46);
+                ObjComm.obj_MPPhelper.ValForNegSeqSRQ_en(mpp_comm_1, qiData.allmgs, StInd, SpInd, MsgType.Get_Request, MsgDecodedEnum.MSG_DE_NEGOTIATED_V, 0x3, MsgCategory.MSG_CAT_GET, testCase.m_MeasurementObj, MeasurementType_TPT._46);
 
 
             }

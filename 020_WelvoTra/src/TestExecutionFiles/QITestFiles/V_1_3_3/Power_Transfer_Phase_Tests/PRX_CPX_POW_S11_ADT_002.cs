@@ -153,7 +153,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             {
                                 // Only a reply of this type counts. Any other reply, or no reply,
                                 // leaves the packet unpaired, and the next packet is tried.
-                                if (TPTATNAckmsg.msgType == (MsgType)0xAAFF)
+                                if (TPTATNAckmsg.msgType == MsgType.ATN)
                                 {
                                     if(TPXFirstAtn==null)
                                         TPXFirstAtn = TPTATNAckmsg;
