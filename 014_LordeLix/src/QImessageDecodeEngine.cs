@@ -391,7 +391,7 @@ namespace LordeLix
                                     if (QIHelper.QIAppmode == QIAppMode.MPP)
                                     {
                                         Update_MPP_Phase(m);
-                                        if (m.msgType == MsgType.Specific_Request && m.iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)25).ParamValue == 0)
+                                        if (m.msgType == MsgType.Specific_Request && m.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Request).ParamValue == 0)
                                         {
                                             if (QIHelper.isMPPNegPhaseCompleted)
                                                 m.phaseType = Phase_Type.Negotiation_phase;
@@ -641,7 +641,7 @@ namespace LordeLix
                             if (QIHelper.QIAppmode == QIAppMode.MPP)
                             {
                                 Update_MPP_Phase(m);
-                                if ((LastPacket != null) && (LastPacket.msgType == MsgType.Specific_Request) && (LastPacket.iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)25).ParamValue == 0))
+                                if ((LastPacket != null) && (LastPacket.msgType == MsgType.Specific_Request) && (LastPacket.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Request).ParamValue == 0))
                                 {
                                     if ((m.msgType == MsgType.ACK) || (m.msgType == MsgType.NAK))
                                         m.phaseType = Phase_Type.Negotiation_phase;
@@ -1692,48 +1692,48 @@ namespace LordeLix
                         wrdesc = msg.iMsgElements[countmsg].DecodedVal.ToString() + "ms";
                     else if ((msg.msgType == MsgType._16_bit_Received_Power) || (msg.msgType == MsgType._24_bit_Received_Power))
                     {
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)24)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Mode)
                             wrdesc1 = $"{{Mode:" + msg.iMsgElements[countmsg].ParamValue.ToString();
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)13)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Received_Power_Value)
                             wrdesc1 += $", " + msg.iMsgElements[countmsg].DecodedVal.ToString() + "w}";
                         QIHelper.additionalInfoRpp = msg.iMsgElements[countmsg].DecodedVal.ToString() + "w";
                     }
                     else if (msg.msgType == MsgType.Identification)
                     {
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)16)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Major_Version)
                             wrdesc1 = "{" + msg.iMsgElements[countmsg].ParamValue.ToString();
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)17)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Minor_Version)
                             wrdesc1 += "." + msg.iMsgElements[countmsg].ParamValue.ToString();
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)18)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Manufacturer_Code)
                             wrdesc1 += $", 0x" + msg.iMsgElements[countmsg].ParamValue.ToString("X").PadLeft(4, '0') + "}";
                         if ((QIHelper.QIAppmode == QIAppMode.MPP) && ((int)msg.iMsgElements[countmsg].msgDecoded == 2017))
                             wrdesc1 += $", 0x" + msg.iMsgElements[countmsg].ParamValue.ToString("X").PadLeft(4, '0') + "}";
                     }
                     else if (msg.msgType == MsgType.Configuration)
                     {
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)30)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Maximum_Power_Value)
                         {
                             wrdesc1 = "{" + msg.iMsgElements[countmsg].DecodedVal.ToString() + "W,";
                         }
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)4)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Count)
                         {
                             wrdesc1 += "Count:" + msg.iMsgElements[countmsg].ParamValue.ToString() + ", ";
                         }
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)7)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Neg)
                         {
                             string comppolteAcktype = "false";
                             if (msg.iMsgElements[countmsg].ParamValue == 1)
                                 comppolteAcktype = "true";
                             wrdesc1 += "Neg:" + comppolteAcktype + ", ";
                         }
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)8)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Polarity)
                         {
                             string PolarAcktype = "+ve";
                             if (msg.iMsgElements[countmsg].ParamValue == 1)
                                 PolarAcktype = "-ve";
                             wrdesc1 += "Pol:" + PolarAcktype + ", ";
                         }
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)9)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Depth)
                         {
                             wrdesc1 += "Dep:" + msg.iMsgElements[countmsg].ParamValue.ToString() + "}";
                         }
@@ -1757,7 +1757,7 @@ namespace LordeLix
                     }
                     else if (msg.msgType == MsgType.Specific_Request)
                     {
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)25)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Request)
                         {
                             if (msg.iMsgElements[countmsg].ElementDes == "Reserved")
                                 wrdesc1 = "{" + msg.iMsgElements[countmsg].ElementDes + "}";
@@ -1766,32 +1766,32 @@ namespace LordeLix
                                 wrdesc1 = "{" + msg.iMsgElements[countmsg].ElementDes.Replace("_", " ") + ": ";
                             }
                         }
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)27)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Change_Count)
                             wrdesc1 += msg.iMsgElements[countmsg].ParamValue.ToString() + "}";
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)28)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Guaranteed_Power_Value)
                             wrdesc1 += msg.iMsgElements[countmsg].DecodedVal.ToString() + "W}";
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)29)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Received_Power_Packet_Header)
                             wrdesc1 += "0x" + msg.iMsgElements[countmsg].ParamValue.ToString("X").PadLeft(2, '0') + "}";
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)8)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Polarity)
                         {
                             string Polarbitvalue = "+ve";
                             if (msg.iMsgElements[countmsg].ParamValue == 1)
                                 Polarbitvalue = "-ve";
                             wrdesc1 += "Pol:" + Polarbitvalue + ",";
                         }
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)9)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Depth)
                             wrdesc1 += "Dep:" + msg.iMsgElements[countmsg].ParamValue.ToString() + "}";
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)30 || msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)44)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Maximum_Power_Value || msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Reference_Power_Value)
                             wrdesc1 += msg.iMsgElements[countmsg].DecodedVal.ToString() + "W}";
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)36)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Proprietary_byte)
                             wrdesc1 += "0x" + msg.iMsgElements[countmsg].ParamValue.ToString("X").PadLeft(2, '0') + "}";
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)32)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Re_ping_time)
                             wrdesc1 += " Re-Ping value " + msg.iMsgElements[countmsg].ParamValue.ToString() + "}";
-                        if ((msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)1) && (msg.iMsgElements[countmsg].ElementDes.Contains("RCS")))
+                        if ((msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Reserved) && (msg.iMsgElements[countmsg].ElementDes.Contains("RCS")))
                         {
                             wrdesc1 += "Reserved 0x" + msg.iMsgElements[countmsg].ParamValue.ToString("X").PadLeft(2, '0') + "}";
                         }
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)120)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.NCYCLES)
                         {
                             int value = -1;
                             if (msg.iMsgElements[countmsg].DecodedVal == 0)
@@ -1809,11 +1809,11 @@ namespace LordeLix
                     }
                     else if (msg.msgType == MsgType.FOD_Status)
                     {
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)31 || msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)47)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Reference_Quality_Factor_Value || msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.FOD_support_data)
                         {
                             wrdesc1 += msg.iMsgElements[countmsg].ParamValue.ToString() + "}";
                         }
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)38)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Type)
                         {
                             if (msg.iMsgElements[countmsg].DecodedVal == 0)
                                 wrdesc1 += $"{{Qf:";
@@ -1822,7 +1822,7 @@ namespace LordeLix
                             else
                                 wrdesc1 += $"{{Type:" + msg.iMsgElements[countmsg].ParamValue.ToString() + ":";
                         }
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)24)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Mode)
                         {
                             if (msg.iMsgElements[countmsg].DecodedVal == 0)
                                 wrdesc1 += $"{{Qf:";
@@ -1834,16 +1834,16 @@ namespace LordeLix
                     {
                         if (countmsg == 0)
                             wrdesc1 += "{EXID:0x";
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)23)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Extended_Device_Identifier)
                             wrdesc1 += msg.iMsgElements[countmsg].ParamValue.ToString("X");
                         if (countmsg + 1 == msg.iMsgElements.Count())
                             wrdesc1 += "}";
                     }
                     else if (msg.msgType == MsgType.Auxiliary_Data_Control)
                     {
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)25)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Request)
                             wrdesc1 += "{" + msg.iMsgElements[countmsg].ElementDes;
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)26)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Request_Parameter)
                             wrdesc1 += ": " + msg.iMsgElements[countmsg].ParamValue.ToString() + " bytes}";
                     }
                     else if ((msg.msgType == MsgType.Auxiliary_Data_Transport_1_Even) || (msg.msgType == MsgType.Auxiliary_Data_Transport_1_Odd) || (msg.msgType == MsgType.Auxiliary_Data_Transport_2_Even) || (msg.msgType == MsgType.Auxiliary_Data_Transport_2_Odd) || (msg.msgType == MsgType.Auxiliary_Data_Transport_3_Even) || (msg.msgType == MsgType.Auxiliary_Data_Transport_3_Odd) ||
@@ -1851,25 +1851,25 @@ namespace LordeLix
                         (msg.msgType == MsgType.Auxiliary_Data_Transport_7_Even) || (msg.msgType == MsgType.Auxiliary_Data_Transport_7_Odd) || (msg.msgType == (MsgType)13222) || (msg.msgType == (MsgType)13223) || (msg.msgType == (MsgType)13286) || (msg.msgType == (MsgType)13287) ||
                         (msg.msgType == (MsgType)13308) || (msg.msgType == (MsgType)13309))
                     {
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)52)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Digests)
                             wrdesc1 += "{Digests} ";
-                        else if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)57)
+                        else if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Get_Certificate)
                             wrdesc1 += "{Get_Certificate} ";
-                        else if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)56)
+                        else if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Get_Digests)
                             wrdesc1 += "{Get_Digests} ";
-                        else if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)58)
+                        else if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Challenge)
                             wrdesc1 += "{Challenge} ";
-                        else if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)53)
+                        else if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Certificate)
                             wrdesc1 += "{Certificate} ";
-                        else if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)54)
+                        else if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Challenge_Auth)
                             wrdesc1 += "{Challenge_Auth} ";
-                        else if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)55)
+                        else if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Error)
                             wrdesc1 += "{Error} ";
 
                     }
                     else if (msg.msgType == MsgType.Data_Stream_Response)
                     {
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)38)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Type)
                         {
                             wrdesc1 += "{" + msg.iMsgElements[countmsg].ElementDes + "}";
                         }
@@ -1960,13 +1960,13 @@ namespace LordeLix
                     }
                     else if ((int)msg.msgType == 16734209)
                     {
-                        var msgelementq = msg.iMsgElements.GetMsgElement((MsgDecodedEnum)13);
+                        var msgelementq = msg.iMsgElements.GetMsgElement(MsgDecodedEnum.Received_Power_Value);
                         if (msgelementq != null)
                             wrdesc1 = "{" + msgelementq.DecodedVal.ToString() + "W}";
                     }
                     else if ((int)msg.msgType == 0xFFA8)
                     {
-                        if (msg.iMsgElements[countmsg].msgDecoded == (MsgDecodedEnum)13)
+                        if (msg.iMsgElements[countmsg].msgDecoded == MsgDecodedEnum.Received_Power_Value)
                             wrdesc1 += $" {{Received Power Value : " + msg.iMsgElements[countmsg].DecodedVal.ToString() + "W}";
                     }
                     if (wrdesc != "")
@@ -3035,7 +3035,7 @@ namespace LordeLix
                 {
                     if (qIMsg.msgType == MsgType.Auxiliary_Data_Control)
                     {
-                        QIMsgElement list = qIMsg.iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)25);
+                        QIMsgElement list = qIMsg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Request);
                         if (list != null)
                         {
                             if ((list.ParamValue == 2) || ((list.ParamValue >= 16) && (list.ParamValue <= 31)) || (list.ParamValue == 1))
@@ -3087,42 +3087,42 @@ namespace LordeLix
                             QIHelper.ADCData = ADCDataControl.None;
                             for (int i = 0; i < qIMsg.iMsgElements.Count; i++)
                             {
-                                if (qIMsg.iMsgElements[i].msgDecoded == (MsgDecodedEnum)57)
+                                if (qIMsg.iMsgElements[i].msgDecoded == MsgDecodedEnum.Get_Certificate)
                                 {
                                     authMsgobj.AuthMsgType = AuthenticationMsgType.GetCert;
                                     break;
                                 }
-                                else if (qIMsg.iMsgElements[i].msgDecoded == (MsgDecodedEnum)56)
+                                else if (qIMsg.iMsgElements[i].msgDecoded == MsgDecodedEnum.Get_Digests)
                                 {
                                     authMsgobj.AuthMsgType = AuthenticationMsgType.GetCertDigest;
                                     break;
                                 }
-                                else if (qIMsg.iMsgElements[i].msgDecoded == (MsgDecodedEnum)52)
+                                else if (qIMsg.iMsgElements[i].msgDecoded == MsgDecodedEnum.Digests)
                                 {
                                     authMsgobj.AuthMsgType = AuthenticationMsgType.GET_DIGESTS;
                                     break;
                                 }
-                                else if (qIMsg.iMsgElements[i].msgDecoded == (MsgDecodedEnum)54)
+                                else if (qIMsg.iMsgElements[i].msgDecoded == MsgDecodedEnum.Challenge_Auth)
                                 {
                                     authMsgobj.AuthMsgType = AuthenticationMsgType.ChallengeResp;
                                     break;
                                 }
-                                else if (qIMsg.iMsgElements[i].msgDecoded == (MsgDecodedEnum)58)
+                                else if (qIMsg.iMsgElements[i].msgDecoded == MsgDecodedEnum.Challenge)
                                 {
                                     authMsgobj.AuthMsgType = AuthenticationMsgType.CHALLENGE;
                                     break;
                                 }
-                                else if (qIMsg.iMsgElements[i].msgDecoded == (MsgDecodedEnum)53)
+                                else if (qIMsg.iMsgElements[i].msgDecoded == MsgDecodedEnum.Certificate)
                                 {
                                     authMsgobj.AuthMsgType = AuthenticationMsgType.Cert;
                                     break;
                                 }
-                                else if (qIMsg.iMsgElements[i].msgDecoded == (MsgDecodedEnum)55)
+                                else if (qIMsg.iMsgElements[i].msgDecoded == MsgDecodedEnum.Error)
                                 {
                                     authMsgobj.AuthMsgType = AuthenticationMsgType.ERROR;
                                     break;
                                 }
-                                else if (qIMsg.iMsgElements[i].msgDecoded == (MsgDecodedEnum)1)
+                                else if (qIMsg.iMsgElements[i].msgDecoded == MsgDecodedEnum.Reserved)
                                 {
                                     authMsgobj.AuthMsgType = AuthenticationMsgType.Digest;
                                     break;
@@ -3167,7 +3167,7 @@ namespace LordeLix
                         }
                         if (qIMsg.msgType == MsgType.Data_Stream_Response)
                         {
-                            QIMsgElement list = qIMsg.iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)38);
+                            QIMsgElement list = qIMsg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Type);
                             if ((list != null) && (list.ParamValue == 0xff))
                             {
                                 QIMsg lastResp = GetLastADTResp(qIMsg, MsgCategory.Qi_PrxMessageC2);
@@ -3246,7 +3246,7 @@ namespace LordeLix
                     }
                     else if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == MsgType.Auxiliary_Data_Control) && (respmsg.msgType == MsgType.ACK))
                     {
-                        QIMsgElement _list = FWAppObj.FWHost.PacketDataManager.QImsgList[i].iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)25);
+                        QIMsgElement _list = FWAppObj.FWHost.PacketDataManager.QImsgList[i].iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Request);
                         if ((_list != null) && ((_list.ParamValue == 0x00) || (_list.ParamValue == 0x05)))
                         {
                             lastresp = FWAppObj.FWHost.PacketDataManager.QImsgList[i];
@@ -3275,7 +3275,7 @@ namespace LordeLix
                     }
                     else if ((FWAppObj.FWHost.PacketDataManager.QImsgList[i].msgType == MsgType.Data_Stream_Response) && (respmsg.msgType == MsgType.Auxiliary_Data_Control))  // adc end running respond along with FSKerror gives DSR error
                     {
-                        QIMsgElement _list = respmsg.iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)25);
+                        QIMsgElement _list = respmsg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Request);
                         if ((_list != null) && ((_list.ParamValue == 0x00) || (_list.ParamValue == 0x05)))
                         {
                             lastresp = FWAppObj.FWHost.PacketDataManager.QImsgList[i];

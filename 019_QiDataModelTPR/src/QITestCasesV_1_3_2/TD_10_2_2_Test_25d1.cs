@@ -367,7 +367,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> se = new List<StatusMessageElement>();
             // The expected status is an MPP long packet with the decoded value cast from 2128. It
             // tells the operator when communication has been established.
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.MPP_Long_Bidirection_Packet, false, 1, (MsgDecodedEnum)2128);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.MPP_Long_Bidirection_Packet, false, 1, MsgDecodedEnum.Op_Freq);
             statusMessageElement.strReceivedExpData = "Tester established Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             se.Add(statusMessageElement);

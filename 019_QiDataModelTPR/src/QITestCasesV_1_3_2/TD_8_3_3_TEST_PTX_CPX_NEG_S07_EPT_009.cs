@@ -222,7 +222,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // status list has a count of 1.
             List<StatusMessageElement> lStatus = new List<StatusMessageElement>();
 
-            StatusMessageElement QiStatus1 = new StatusMessageElement(MsgType.PkA, false, 1, (MsgDecodedEnum)2128);
+            StatusMessageElement QiStatus1 = new StatusMessageElement(MsgType.PkA, false, 1, MsgDecodedEnum.Op_Freq);
             QiStatus1.strReceivedExpData = "Tester sent EPT data packet.";
             QiStatus1.strNotreceivedExpData = "Tester yet to send EPT data packet, please adjust the coil!";
             lStatus.Add(QiStatus1);

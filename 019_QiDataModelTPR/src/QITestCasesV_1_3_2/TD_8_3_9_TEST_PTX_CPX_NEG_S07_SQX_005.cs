@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // to check test step 2
                     if (specificrp != null)
                     {
-                        QIMsg nextmsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, specificrp, (MsgDecodedEnum)2128);
+                        QIMsg nextmsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, specificrp, MsgDecodedEnum.Op_Freq);
                         if (nextmsg != null)
                         {
                             // For this packet 0xAAE7 passes, which differs from the proprietary

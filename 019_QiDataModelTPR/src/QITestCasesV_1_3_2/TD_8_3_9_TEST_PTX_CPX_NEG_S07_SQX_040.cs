@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // to check test step 2
                     if (punsolinResp != null)
                     {
-                        QIMsg nextmsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, punsolinResp, (MsgDecodedEnum)2128);
+                        QIMsg nextmsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, punsolinResp, MsgDecodedEnum.Op_Freq);
                         if (nextmsg != null)
                         {
                             // 0xAAE9 is the only reply that passes; 0xAAFF, 0xAAE7 and 0xAAE8 give
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> lst_SatusMsges = new List<StatusMessageElement>();
             // Must match the packet type and decode value used in ValidateTest, or the wait can
             // finish without the packet that is checked.
-            StatusMessageElement obj1 = new StatusMessageElement(MsgType.Proprietary_0xA4, false, 1, (MsgDecodedEnum)2128);
+            StatusMessageElement obj1 = new StatusMessageElement(MsgType.Proprietary_0xA4, false, 1, MsgDecodedEnum.Op_Freq);
             obj1.strReceivedExpData = "Tester sent Proprietary 0xA4 data packet.";
             obj1.strNotreceivedExpData = "Tester yet to send Proprietary 0xA4 data packet, please adjust the coil!";
             lst_SatusMsges.Add(obj1);

@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // to check test step 2
                     if (punsolinResp != null)
                     {
-                        QIMsg nextmsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, punsolinResp, (MsgDecodedEnum)2128);
+                        QIMsg nextmsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, punsolinResp, MsgDecodedEnum.Op_Freq);
                         if (nextmsg != null)
                         {
                             // 0xAAE9 passes; 0xAAFF, 0xAAE7 and 0xAAE8 give a warning; any other
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> lst_SatusMsges = new List<StatusMessageElement>();
             // Type and decode value must match those used in ValidateTest.
-            StatusMessageElement obj1 = new StatusMessageElement(MsgType.Proprietary_0xC4, false, 1, (MsgDecodedEnum)2128);
+            StatusMessageElement obj1 = new StatusMessageElement(MsgType.Proprietary_0xC4, false, 1, MsgDecodedEnum.Op_Freq);
             obj1.strReceivedExpData = "Tester sent Proprietary 0xC4 data packet.";
             obj1.strNotreceivedExpData = "Tester yet to send Proprietary 0xC4 data packet, please adjust the coil!";
             lst_SatusMsges.Add(obj1);

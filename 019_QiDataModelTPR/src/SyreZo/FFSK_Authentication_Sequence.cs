@@ -163,7 +163,7 @@ namespace QiDataModelTPR.SyreZo
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
            // This message is shown while the wait keeps running, and it reports whether the tester
            // has sent the SRQ/FFSK packet.
-           StatusMessageElement SRQmsgCondI = new StatusMessageElement(MsgType.FFSK_MSG, false, (int)NoOfMsgItersToSaveStatus.INFINITE, (MsgDecodedEnum)120) { strReceivedExpData = "Tester sent SRQ/FFSK packet.", strNotreceivedExpData = "Tester yet to send SRQ/FFSK packet, please adjust the coil!" };
+           StatusMessageElement SRQmsgCondI = new StatusMessageElement(MsgType.FFSK_MSG, false, (int)NoOfMsgItersToSaveStatus.INFINITE, MsgDecodedEnum.NCYCLES) { strReceivedExpData = "Tester sent SRQ/FFSK packet.", strNotreceivedExpData = "Tester yet to send SRQ/FFSK packet, please adjust the coil!" };
          
 
             statusMsgElements.Add(SRQmsgCondI);

@@ -154,7 +154,7 @@ namespace QiDataModelTPR.SyreZo
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
-           StatusMessageElement SRQmsgCondI = new StatusMessageElement(MsgType.FFSK_MSG, false, (int)NoOfMsgItersToSaveStatus.INFINITE, (MsgDecodedEnum)120) { strReceivedExpData = "Tester sent SRQ/FFSK packet.", strNotreceivedExpData = "Tester yet to send SRQ/FFSK packet, please adjust the coil!" };
+           StatusMessageElement SRQmsgCondI = new StatusMessageElement(MsgType.FFSK_MSG, false, (int)NoOfMsgItersToSaveStatus.INFINITE, MsgDecodedEnum.NCYCLES) { strReceivedExpData = "Tester sent SRQ/FFSK packet.", strNotreceivedExpData = "Tester yet to send SRQ/FFSK packet, please adjust the coil!" };
          
 
             statusMsgElements.Add(SRQmsgCondI);

@@ -293,7 +293,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                                 // value instead of MsgDecodedEnum.CP_GET_REQ, which every other
                                 // checkpoint uses, so it must not be aligned with the others
                                 // without checking how Verify_tResponse uses that argument.
-                                ObjComm.obj_MPPhelper.Verify_tResponse(qIPhaseControl.qIMsgs, Checkpoint_Test_ID_21, req_9_First, (MsgDecodedEnum)55, false);
+                                ObjComm.obj_MPPhelper.Verify_tResponse(qIPhaseControl.qIMsgs, Checkpoint_Test_ID_21, req_9_First, MsgDecodedEnum.Error, false);
 
                             }
                             else

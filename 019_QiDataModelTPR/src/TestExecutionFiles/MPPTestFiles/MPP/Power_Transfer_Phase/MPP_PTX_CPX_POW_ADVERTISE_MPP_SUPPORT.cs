@@ -106,13 +106,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     }
                     if (Pt_Phase_2 != null)
                     {
-                        QIMsg QI_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Pt_Phase_2.qIMsgs, MsgType.MPP_SID_Defenition, (MsgDecodedEnum)16);
+                        QIMsg QI_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Pt_Phase_2.qIMsgs, MsgType.MPP_SID_Defenition, MsgDecodedEnum.Major_Version);
                         if (QI_Msg != null)
                         {
                             // The XID lookup runs only once an identification packet was found, so
                             // a missing ID packet also skips the XID check.
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(PingVerification_QI360, QI_Msg, 2, 0);
-                            QIMsg QIxid_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Pt_Phase_2.qIMsgs, MsgType.MPP_XID, (MsgDecodedEnum)2026, 1);
+                            QIMsg QIxid_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Pt_Phase_2.qIMsgs, MsgType.MPP_XID, MsgDecodedEnum.Restricted, 1);
                             if (QIxid_Msg != null)
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(PingVerification_QI360, QIxid_Msg, 254, 1);
                             else
@@ -167,18 +167,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                     if (PI_Phase_2 != null)
                     {
-                        QIMsg QIMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PI_Phase_2.qIMsgs, MsgType.MPP_SID_Defenition, (MsgDecodedEnum)16);
+                        QIMsg QIMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PI_Phase_2.qIMsgs, MsgType.MPP_SID_Defenition, MsgDecodedEnum.Major_Version);
                         if (QIMsg != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(IDVerification_QI360, QIMsg, 2, 0);
-                            QIMsg QIxidMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PI_Phase_2.qIMsgs, MsgType.MPP_XID, (MsgDecodedEnum)2026, 1);
+                            QIMsg QIxidMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PI_Phase_2.qIMsgs, MsgType.MPP_XID, MsgDecodedEnum.Restricted, 1);
                             if (QIxidMsg != null)
                             {
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(IDVerification_QI360, QIxidMsg, 254, 1);
                                 QIMsg PchMsg = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(PI_Phase_2, MsgType.Power_Control_Hold_off, 1);
                                 if (PchMsg != null)
                                 {
-                                    QIMsgElement elemt = PchMsg.iMsgElements.GetMsgElement((MsgDecodedEnum)15);
+                                    QIMsgElement elemt = PchMsg.iMsgElements.GetMsgElement(MsgDecodedEnum.Power_Control_Hold_Off_Time);
                                     if (elemt != null)
                                     {
                                         // Only a decoded value of exactly 20 passes; any other

@@ -122,13 +122,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex_260511_1
                 {
                     Test1.UpdateTestResult(TestResult.PASS);
                     Test1.UpdateTestDesc("Tester entered identification and configuration phase.");
-                    var TesterID_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Id_phase.qIMsgs, MsgType.Identification,(MsgDecodedEnum)0x10);
+                    var TesterID_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Id_phase.qIMsgs, MsgType.Identification,MsgDecodedEnum.Major_Version);
                     if (TesterID_Msg != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(Test1, TesterID_Msg, 2, 0, -1, 1, -1, -1);
                         testobj.AddTest(Test1, true);
                         //Check XID packet
-                        var TesterXID_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Id_phase.qIMsgs, MsgType.Extended_Identification, (MsgDecodedEnum)0x7E9);
+                        var TesterXID_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Id_phase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.XID_Selector);
                         if (TesterXID_Msg != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(Test2, TesterXID_Msg, 0xFE, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
@@ -139,10 +139,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex_260511_1
                             if (NegotiationPhase_1 != null)
                             {
                                 //Check SRQ/freqsel
-                                var SRQfreqsel = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegotiationPhase_1.qIMsgs, MsgType.Specific_Request,(MsgDecodedEnum)0x19,240);
+                                var SRQfreqsel = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegotiationPhase_1.qIMsgs, MsgType.Specific_Request,MsgDecodedEnum.Request,240);
                                 if (SRQfreqsel != null)
                                 {
-                                    var bitField = SRQfreqsel.iMsgElements.GetMsgElement((MsgDecodedEnum)0x7D4);
+                                    var bitField = SRQfreqsel.iMsgElements.GetMsgElement(MsgDecodedEnum.Frequency_Selector);
                                     // A bit field value of 1 is read as a 360kHz
                                     // preferred-frequency request.
                                     if (bitField.ParamValue == 0x1)
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex_260511_1
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test4, PtxResponse, $"PTx sent {PtxResponse.msgType} at {StaticHelpers.FormatTime(PtxResponse.dStartTime)}.");
                                                 testobj.AddTest(Test4, true);
                                                 //Check SRQ/en
-                                                var SRQen = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegotiationPhase_1.qIMsgs, MsgType.Specific_Request, (MsgDecodedEnum)0x19, 0);
+                                                var SRQen = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegotiationPhase_1.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 0);
                                                 if (SRQen != null)
                                                 {
                                                     var SRQEnResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(NegotiationPhase_1.qIMsgs, SRQen, MsgDecodedEnum.ACK);
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex_260511_1
                                                             var PTP = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0);
                                                             if(PTP!=null)
                                                             {
-                                                                var EPTRep=ObjComm.obj_MPPhelper.GetExpectedQIMessage(PTP.qIMsgs, MsgType.End_Power_Transfer, (MsgDecodedEnum)0x0B,12);
+                                                                var EPTRep=ObjComm.obj_MPPhelper.GetExpectedQIMessage(PTP.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.End_Power_Transfer_Code,12);
                                                                 if (EPTRep != null)
                                                                 {
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test5, EPTRep, $"Tester sent {EPTRep.msgType} packet at {StaticHelpers.FormatTime(EPTRep.dStartTime)}.");
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex_260511_1
                                                                     if (NegotiationPhase_1_15 != null)
                                                                     {
                                                                         //Then check ID
-                                                                        var TesterID_Msg_15 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegotiationPhase_1_15.qIMsgs, MsgType.Identification, (MsgDecodedEnum)0x10);
+                                                                        var TesterID_Msg_15 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegotiationPhase_1_15.qIMsgs, MsgType.Identification, MsgDecodedEnum.Major_Version);
                                                                         if (TesterID_Msg_15 != null)
                                                                         {
                                                                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(Test6, TesterID_Msg_15, 2, 0, -1, 1, -1, -1);
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex_260511_1
                                                                             // Verify_MPP_IdentificationPacket is overwritten.
                                                                             Test6.UpdateTestResult(TestResult.PASS);
                                                                             testobj.AddTest(Test6, true);
-                                                                            var TesterXID_Msg_15 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegotiationPhase_1_15.qIMsgs, MsgType.Extended_Identification, (MsgDecodedEnum)0x7E9);
+                                                                            var TesterXID_Msg_15 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegotiationPhase_1_15.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.XID_Selector);
                                                                             if (TesterXID_Msg_15 != null)
                                                                             {
                                                                                 //Check XID
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex_260511_1
                                                                                 var NegotiationPhase_16_0 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, NegotiationPhase_1_15.index, 0);
                                                                                 if(NegotiationPhase_16_0!=null)
                                                                                 {
-                                                                                    var GeneralRequestPinningCap = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegotiationPhase_16_0.qIMsgs, MsgType.General_Request, (MsgDecodedEnum)0x19, 48);
+                                                                                    var GeneralRequestPinningCap = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegotiationPhase_16_0.qIMsgs, MsgType.General_Request, MsgDecodedEnum.Request, 48);
                                                                                     if (GeneralRequestPinningCap != null)
                                                                                     {
                                                                                         //Check PTx ACK

@@ -136,12 +136,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                     {
                         // The ping is looked up by a decoded-value index of -1, and the XID is
                         // looked up by index 1. These are selectors passed to the helper.
-                        QIMsg qIPing = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_128.qIMsgs, MsgType.Ping, (MsgDecodedEnum)0x10, -1);
+                        QIMsg qIPing = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_128.qIMsgs, MsgType.Ping, MsgDecodedEnum.Major_Version, -1);
                         if (qIPing != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(test_ID_128kHz, qIPing);
 
-                            QIMsg QIXid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_128.qIMsgs, MsgType.Extended_Identification, (MsgDecodedEnum)0x7EA, 1);
+                            QIMsg QIXid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_128.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.Restricted, 1);
                             if (QIXid != null)
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(test_ID_128kHz, QIXid, 254);
                             else
@@ -198,12 +198,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                     //Get 360Khz Identification phase message and validate ID and XID paket
                     if (qIPhase_ID_360kHz != null)
                     {
-                        QIMsg qIPing = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_360kHz.qIMsgs, MsgType.Ping, (MsgDecodedEnum)0x10, -1);
+                        QIMsg qIPing = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_360kHz.qIMsgs, MsgType.Ping, MsgDecodedEnum.Major_Version, -1);
                         if (qIPing != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(test_ID_360kHz, qIPing);
 
-                            QIMsg QIXid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_360kHz.qIMsgs, MsgType.Extended_Identification, (MsgDecodedEnum)0x7EA, 1);
+                            QIMsg QIXid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_360kHz.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.Restricted, 1);
                             if (QIXid != null)
                             {
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(test_ID_360kHz, QIXid, 254);
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                 QIMsg pch_360 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qIPhase_ID_360kHz, MsgType.Power_Control_Hold_off, 1);
                                 if (pch_360 != null)
                                 {
-                                    QIMsgElement pchOffTime = pch_360.iMsgElements.GetMsgElement((MsgDecodedEnum)0x0F);
+                                    QIMsgElement pchOffTime = pch_360.iMsgElements.GetMsgElement(MsgDecodedEnum.Power_Control_Hold_Off_Time);
                                     // If the PCH packet lacks the off-time element, the 360 kHz
                                     // subtest keeps the result set by the XID verification and
                                     // gets no extra description.
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                 // subtest and the start point of the timeout measurement.
                                 if (renegotiationphase != null)
                                 {
-                                    QIMsg QIRenego = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(renegotiationphase.qIMsgs, MsgType.PRx, (MsgDecodedEnum)0x01);
+                                    QIMsg QIRenego = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(renegotiationphase.qIMsgs, MsgType.PRx, MsgDecodedEnum.Reserved);
                                     if (QIRenego != null)
                                     {
                                         QIMsg QRenoResponseMSG = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, QIRenego, MsgDecodedEnum.OpenMessage);

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     QIMsg _FAll_off = ObjComm.objhelper.GetExpectedPacketfromPhase(_Prequalification, MsgType._16_bit_Received_Power, 1);
                     if (_FAll_off != null)
                     {
-                        QIMsgElement Re_fall = ObjComm.objhelper.GetQIdecodedElement(_FAll_off.iMsgElements, (MsgDecodedEnum)13);
+                        QIMsgElement Re_fall = ObjComm.objhelper.GetQIdecodedElement(_FAll_off.iMsgElements, MsgDecodedEnum.Received_Power_Value);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_illegal_pkt, _FAll_off.GlobalPktIndex, _FAll_off.dStartTime, _FAll_off.dStopTime);
                         // Pass depends only on the decoded element matching this one value; any
                         // other value fails, though the description text is the same either way.
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElementstemp = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType._16_bit_Received_Power, false, 1, (MsgDecodedEnum)2298, default(int?));
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType._16_bit_Received_Power, false, 1, MsgDecodedEnum.NONE, default(int?));
             statusMessageElement.strReceivedExpData = "Tester sent RP data packet.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to send RP data packet, please adjust the coil!";
             statusMessageElementstemp.Add(statusMessageElement);

@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElementstemp = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_4_Even, false, 1, (MsgDecodedEnum)2298, default(int?));
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_4_Even, false, 1, MsgDecodedEnum.NONE, default(int?));
             statusMessageElement.strReceivedExpData = "Tester sent ADT/4e data packet.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to send ADT/4e data packet, please adjust the coil!";
             statusMessageElementstemp.Add(statusMessageElement);

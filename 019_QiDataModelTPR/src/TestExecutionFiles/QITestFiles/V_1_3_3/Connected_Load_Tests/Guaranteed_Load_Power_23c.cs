@@ -425,29 +425,29 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
         {
             var msglist = new List<StatusMessageElement>();
 
-            StatusMessageElement msgel = new StatusMessageElement(MsgType.PeakToPeak, false, 1,(MsgDecodedEnum)2298);
+            StatusMessageElement msgel = new StatusMessageElement(MsgType.PeakToPeak, false, 1,MsgDecodedEnum.NONE);
             msgel.strReceivedExpData = "Tester established Communication with BSUT.";
             msgel.strNotreceivedExpData = $"Tester yet to establish Communication with BSUT, please adjust the coil!";
             msglist.Add(msgel);
 
             // The assertion steps set a load in ohms. The flag that differs from the communication
             // step marks these elements as assertion based.
-            var msgel2 = new StatusMessageElement(MsgType.AssertionPacket2, true, 2,(MsgDecodedEnum)2298);
+            var msgel2 = new StatusMessageElement(MsgType.AssertionPacket2, true, 2,MsgDecodedEnum.NONE);
             msgel2.EloadinOhms = 64;
             msgel2.strReceivedExpData = $"Tester draws Load of 64 ohms.";
             msglist.Add(msgel2);
 
-            var msgel3 = new StatusMessageElement(MsgType.AssertionPacket2, true, 3, (MsgDecodedEnum)2298);
+            var msgel3 = new StatusMessageElement(MsgType.AssertionPacket2, true, 3, MsgDecodedEnum.NONE);
             msgel3.EloadinOhms = 32;
             msgel3.strReceivedExpData = $"Tester draws Load of 32 ohms.";
             msglist.Add(msgel3);
 
-            var msgel4 = new StatusMessageElement(MsgType.AssertionPacket2, true, 4, (MsgDecodedEnum)2298);
+            var msgel4 = new StatusMessageElement(MsgType.AssertionPacket2, true, 4, MsgDecodedEnum.NONE);
             msgel4.EloadinOhms = 16;
             msgel4.strReceivedExpData = $"Tester draws Load of 16 ohms.";
             msglist.Add(msgel4);
 
-            var msgel5 = new StatusMessageElement(MsgType.AssertionPacket2, true, 5, (MsgDecodedEnum)2298);
+            var msgel5 = new StatusMessageElement(MsgType.AssertionPacket2, true, 5, MsgDecodedEnum.NONE);
             msgel5.EloadinOhms = 10;
             msgel5.strReceivedExpData = $"Tester draws Load of 10 ohms.";
             msglist.Add(msgel5);

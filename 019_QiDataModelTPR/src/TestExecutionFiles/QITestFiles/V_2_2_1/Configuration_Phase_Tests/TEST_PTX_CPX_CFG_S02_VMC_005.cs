@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
             maximumOneRPmsgType = (AppController.projectConfiguration.TesterConfigurationModel.valmedex.TryGetValue(ValmedexNumber.Valmedex_13, out Notals val1) && val1.isActive) ? MsgType.F5 : MsgType.B8;
 
             List<StatusMessageElement> statusMessageElementsRcvd = new List<StatusMessageElement>();
-            StatusMessageElement s2a = new StatusMessageElement(maximumOneRPmsgType, false, 1, (MsgDecodedEnum)2298);
+            StatusMessageElement s2a = new StatusMessageElement(maximumOneRPmsgType, false, 1, MsgDecodedEnum.NONE);
             s2a.strReceivedExpData = string.Format("Tester sent {0} data packet.", maximumOneRPmsgType);
             s2a.strNotreceivedExpData = string.Format("Tester yet to send {0} data packet, please adjust the coil!", maximumOneRPmsgType);
             statusMessageElementsRcvd.Add(s2a);

@@ -154,9 +154,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             if (ReqRenegPhase.Count > 0)
             {
                 // Keeps only packets of this type whose element decodes to 1.
-                List<QIMsg> ReqSRQ_Packets = ReqRenegPhase.FindAll(x => x.msgType == MsgType.Specific_Request && (x.iMsgElements.GetMsgElement((MsgDecodedEnum)0x19).DecodedVal) == 1);
+                List<QIMsg> ReqSRQ_Packets = ReqRenegPhase.FindAll(x => x.msgType == MsgType.Specific_Request && (x.iMsgElements.GetMsgElement(MsgDecodedEnum.Request).DecodedVal) == 1);
                 //check if EPT packet is found in ReqRenegPhase list
-                QIMsg ept = ReqRenegPhase.Find(x => x.msgType == MsgType.End_Power_Transfer && (x.iMsgElements.GetMsgElement((MsgDecodedEnum)0x0B)?.ParamValue == 0));
+                QIMsg ept = ReqRenegPhase.Find(x => x.msgType == MsgType.End_Power_Transfer && (x.iMsgElements.GetMsgElement(MsgDecodedEnum.End_Power_Transfer_Code)?.ParamValue == 0));
                 // A matching EPT ends grading here and leaves the power subtest unset.
                 if (ept != null)
                 {
