@@ -744,13 +744,13 @@ namespace LordeLix
                                                 if (QIHelper.IsCalibrationPhaseCompleted)
                                                 {
                                                     // Store current Dave for load calculation.
-                                                    if (QIHelper.SelectedcoilTypeinFW == (CoilType)12)
+                                                    if (QIHelper.SelectedcoilTypeinFW == CoilType.TPR_7)
                                                         ivoltage = 5000; // Need default Voltage based upon power level mode
-                                                    else if (QIHelper.SelectedcoilTypeinFW == (CoilType)17 || QIHelper.SelectedcoilTypeinFW == (CoilType)14)
+                                                    else if (QIHelper.SelectedcoilTypeinFW == CoilType.TPR_MP3 || QIHelper.SelectedcoilTypeinFW == CoilType.TPR_MP1B)
                                                         ivoltage = 12000;
-                                                    else if (QIHelper.SelectedcoilTypeinFW == (CoilType)6)
+                                                    else if (QIHelper.SelectedcoilTypeinFW == CoilType.TPR_1F)
                                                         ivoltage = 7000; // Need default Voltage
-                                                    else if (QIHelper.SelectedcoilTypeinFW == (CoilType)20)
+                                                    else if (QIHelper.SelectedcoilTypeinFW == CoilType.TPR_MP4)
                                                         ivoltage = 9000; // Need default Voltage
 
                                                     amsg.EloadValue = Math.Round((ivoltage / (rEloadValue / 1000)));
@@ -2337,7 +2337,7 @@ namespace LordeLix
                         if ((!QIHelper.IsCalibrationPhaseCompleted) && ((qIMsg.msgType == MsgType.Control_Error) || (qIMsg.msgType == MsgType._24_bit_Received_Power) || (qIMsg.msgType == MsgType._16_bit_Received_Power)))
                         {
                             CoilType coilType = FWAppObj.FWHost.PacketDataManager.CoiltypeOfflinepacketupdate;
-                            if ((coilType == (CoilType)6) || (coilType >= (CoilType)12 && coilType <= (CoilType)17) || (coilType == (CoilType)19) || (coilType == (CoilType)20))
+                            if ((coilType == CoilType.TPR_1F) || (coilType >= CoilType.TPR_7 && coilType <= CoilType.TPR_MP3) || (coilType == CoilType.TPR_THERMAL_15W) || (coilType == CoilType.TPR_MP4))
                                 qIMsg.phaseType = Phase_Type.Calibration_Phase;
                             else
                                 qIMsg.phaseType = Phase_Type.Power_transfer_Phase;

@@ -686,8 +686,8 @@ namespace ElteNor
 
                 // The condition is true for coil types up to 11 other than 6, and for coil type
                 // 18. For those types, an identification packet marks calibration as complete.
-                if (!((AppFrameWork.FWAppObj.FWHost.PacketDataManager.CoiltypeOfflinepacketupdate > (CoilType)5 && AppFrameWork.FWAppObj.FWHost.PacketDataManager.CoiltypeOfflinepacketupdate < (CoilType)7) ||
-                    AppFrameWork.FWAppObj.FWHost.PacketDataManager.CoiltypeOfflinepacketupdate > (CoilType)11) || AppFrameWork.FWAppObj.FWHost.PacketDataManager.CoiltypeOfflinepacketupdate == (CoilType)18)
+                if (!((AppFrameWork.FWAppObj.FWHost.PacketDataManager.CoiltypeOfflinepacketupdate > CoilType.TPR_1E && AppFrameWork.FWAppObj.FWHost.PacketDataManager.CoiltypeOfflinepacketupdate < CoilType.TPR_2) ||
+                    AppFrameWork.FWAppObj.FWHost.PacketDataManager.CoiltypeOfflinepacketupdate > CoilType.TPR_6) || AppFrameWork.FWAppObj.FWHost.PacketDataManager.CoiltypeOfflinepacketupdate == CoilType.TPR_THERMAL_5W)
                     QIHelper.IsCalibrationPhaseCompleted = true;
 
                 bitmaskrange = "[7:0]";

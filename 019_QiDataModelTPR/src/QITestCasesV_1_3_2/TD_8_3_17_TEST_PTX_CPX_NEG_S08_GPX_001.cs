@@ -47,19 +47,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 parameters.Add(1);//set the Requested transfer
                 parameters.Add(28);//multiple value of potential power
                 //start test case with update test parameters,dont enter power transfer,stop test case after neg phase.
-                ObjComm.StartTestCase_V_1_3(17, (CoilType)6, SectionID.UNKNOWN, false, true, parameters, false, -1, true, 0);
+                ObjComm.StartTestCase_V_1_3(17, CoilType.TPR_1F, SectionID.UNKNOWN, false, true, parameters, false, -1, true, 0);
                 // This must run after StartTestCase_V_1_3 and before the coil is placed, so the
                 // first SRQ/gp the tester sends already uses the potential-power rule.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.negotiateGuarenteedPowerbasedonPotentialPower(true);
 
                 //Tell the user what to do
                 ObjComm.Pol_UserInteractions(TestAction.Load_Starting_Point, CoilType.RouteToEliminate);
-                ObjComm.Pol_UserInteractions(TestAction.Adjust_Coil_To_Pass, (CoilType)6);
+                ObjComm.Pol_UserInteractions(TestAction.Adjust_Coil_To_Pass, CoilType.TPR_1F);
                 //wait till all messages are received
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 //add the data to the list for validation
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.subtest1, (CoilType)6));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.subtest1, CoilType.TPR_1F));
 
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.negotiateGuarenteedPowerbasedonPotentialPower(false);
             }

@@ -41,18 +41,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
 
                 //start test case with update test parameters,dont enter power transfer,stop test case after neg phase.
-                ObjComm.StartTestCase_V_1_3(18, (CoilType)6, SectionID.UNKNOWN, false, true, null, false, -1, true, 0);
+                ObjComm.StartTestCase_V_1_3(18, CoilType.TPR_1F, SectionID.UNKNOWN, false, true, null, false, -1, true, 0);
                 //Tell the user what to do
                 ObjComm.Pol_UserInteractions(TestAction.Load_Starting_Point, CoilType.RouteToEliminate);
                 // Coil type 6 here must match the coil passed to StartTestCase_V_1_3 and to the
                 // validation helper below, or the captured messages are tagged against a different
                 // coil.
-                ObjComm.Pol_UserInteractions(TestAction.Adjust_Coil_To_Pass, (CoilType)6);
+                ObjComm.Pol_UserInteractions(TestAction.Adjust_Coil_To_Pass, CoilType.TPR_1F);
                 //wait till all messages are received
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 //add the data to the list for validation
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.subtest1, (CoilType)6));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.subtest1, CoilType.TPR_1F));
 
             }
             ObjComm.Stop_Service(testCase.TestId);

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // plus the packet itself totals 78.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.ADT_7_Pkt_length);
 
-                ObjComm.Pol_UserInteractions(TestAction.STD_CHARGING, (CoilType)1, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.STD_CHARGING, CoilType.TPR_1A, true, true);
                 // Standard charging is started before the illegal packet action, so the packet
                 // lands once negotiation is under way.
                 ObjComm.Pol_UserInteractions(TestAction.ILLEGAL_PACKET, CoilType.BSUT1_COIL, true, true);

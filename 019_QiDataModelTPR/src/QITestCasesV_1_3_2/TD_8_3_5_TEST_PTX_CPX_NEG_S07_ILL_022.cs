@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The gap is 78 minus the ADT packet length, so the packet plus the gap totals 78.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.ADT_7_Pkt_length);
 
-                ObjComm.Pol_UserInteractions(TestAction.STD_CHARGING, (CoilType)1, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.STD_CHARGING, CoilType.TPR_1A, true, true);
                 // Charging is started first, so the illegal packet is injected during negotiation.
                 ObjComm.Pol_UserInteractions(TestAction.ILLEGAL_PACKET, CoilType.BSUT1_COIL, true, true);
 

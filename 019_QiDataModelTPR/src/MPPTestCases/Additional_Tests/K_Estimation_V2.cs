@@ -65,7 +65,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                 // must come from this same session.
                 ObjComm.startTestCase_MPP(3, tempCoil, MPP_TestCase_Phase.ping_phase, false, false, null, 0, 0, false, true);
                 // This call passes the raw enum value 1 as the coil, not tempCoil.
-                ObjComm.Pol_UserInteractions(TestAction.ScriptDefinedUI, (CoilType)1);
+                ObjComm.Pol_UserInteractions(TestAction.ScriptDefinedUI, CoilType.TPR_1A);
                 ObjComm.Pol_UserInteractions(TestAction.ScriptDefinedMppPlacements, tempCoil);
                 // Waits for the message update count to move past the count captured at this
                 // moment. The capture then feeds the validation helper on the next line.

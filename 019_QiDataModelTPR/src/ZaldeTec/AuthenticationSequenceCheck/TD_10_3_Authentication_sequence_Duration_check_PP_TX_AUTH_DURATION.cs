@@ -89,7 +89,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                 ObjComm.startTestCaseZaldeTec(8, CoilType.TX_L58_4_BPP, SectionID_PPDE_2_0.PP_TX_AUTH_3_0);
 
                 // Set Tx reference Voltage
-                ObjComm.Pol_UserInteractions(TestAction.SET_TX_VTG, (CoilType)1, true);
+                ObjComm.Pol_UserInteractions(TestAction.SET_TX_VTG, CoilType.TPR_1A, true);
                 ObjComm.WaitFor(500);
                 // The reference voltage is set before the coil is applied, with a pause between
                 // the two calls.

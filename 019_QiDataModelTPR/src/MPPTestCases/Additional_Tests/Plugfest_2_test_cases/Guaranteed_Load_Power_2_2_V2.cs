@@ -41,7 +41,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
             if (testCase.TestResultObject.m_IsSelected)
             {
                 //Test Comamnd to tester
-                CoilType id_PowerCoil = (CoilType)24;
+                CoilType id_PowerCoil = CoilType.TPR_MPP1;
                 // The spec version, coil, guaranteed power and FOD offset are set before
                 // startTestCase_MPP, so the session starts with these settings.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Spec_Version(QIAppMode.MP_Extended_22QI, true);

@@ -38,7 +38,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Digital_Ping
             int durationInSec = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel;
             if (testCase.TestResultObject.m_IsSelected)
             {
-                var coilType = (CoilType)25;
+                var coilType = CoilType.TPT_MPP1;
                 // Runs as TestId_1 in the digital ping phase.
                 ObjComm.startTestCase_MPP((int)MPP_TestCase_TPT.TestId_1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Digital_Ping, true, 0);
                 ObjComm.waitforvalidMsgs(10, durationInSec, ObjComm.iFWmsupdateCount);

@@ -25,9 +25,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             {
                 List<byte> Enableadditionaltests = new List<byte>();
                 Enableadditionaltests = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)822113379, -1); // Enable the required optional tests.
-                ObjComm.StartTestCase_V_1_3(8, (CoilType)1, (SectionID)8, false, true, Enableadditionaltests, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3); // Start the test case [POL - A2, Section VIII]
-                ObjComm.Pol_UserInteractions(TestAction.StartTest, (CoilType)1, true, true, false); // Provide the required test action.
-                ObjComm.Pol_UserInteractions(TestAction.PlaceComplaintDevice, (CoilType)1, true, true, false); // Provide the required test action.
+                ObjComm.StartTestCase_V_1_3(8, CoilType.TPR_1A, (SectionID)8, false, true, Enableadditionaltests, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3); // Start the test case [POL - A2, Section VIII]
+                ObjComm.Pol_UserInteractions(TestAction.StartTest, CoilType.TPR_1A, true, true, false); // Provide the required test action.
+                ObjComm.Pol_UserInteractions(TestAction.PlaceComplaintDevice, CoilType.TPR_1A, true, true, false); // Provide the required test action.
                 // Blocks until the status element from AddStatusMsgs is seen or the one-minute
                 // limit runs out; whatever was captured by then is validated.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs()); // Wait for reception of the complete response.

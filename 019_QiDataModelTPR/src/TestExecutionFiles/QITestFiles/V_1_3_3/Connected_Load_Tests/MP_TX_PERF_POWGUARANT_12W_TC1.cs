@@ -28,7 +28,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             // The same coil cast is passed to STARTRECORD and the validation helper, and it feeds
             // the supply voltage used in the Vr calculation inside ValidateSubTest, so all of
             // these must change together.
-            CoilType cl = (CoilType)15;
+            CoilType cl = CoilType.TPR_MP1C;
             // When the case is not selected nothing is captured, qIvalidationhelpers stays empty,
             // and ValidateTest takes its no-data branch.
             if (testCase.TestResultObject.m_IsSelected)
@@ -36,14 +36,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 ObjComm.StartTestCase_V_1_3(16, cl, SectionID.PARALLEL_COIL_SECTION, true, true, null, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3);
                 // Regulate 
                 ObjComm.Pol_UserInteractions(TestAction.REGULATE, CoilType.NONE);
-                ObjComm.Pol_UserInteractions(TestAction.STARTRECORD, (CoilType)15);
+                ObjComm.Pol_UserInteractions(TestAction.STARTRECORD, CoilType.TPR_MP1C);
                 // The capture waits for the ten status steps built by AddStatusMsgs_MP1C, up to
                 // the five minute limit; the count 10 here must match the number of elements and
                 // the count passed to the StatusMessage.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs_MP1C());
                 // Only the first helper is read by ValidateTest, so this case expects exactly one
                 // capture per run.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, (CoilType)15));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.TPR_MP1C));
             }
             ObjComm.Stop_Service(testCase.TestId);
             // Always false; callers cannot tell from this value whether the capture succeeded,

@@ -79,24 +79,24 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             // RUN_Load returns false only when the wait succeeded, the operator
                             // confirmed cool-down, and MaxLoad is still above 400, so this loop
                             // repeats one load step per cool-down until a result is recorded.
-                            while (!RUN_Load(testCase.TestResultObject, (CoilType)20, 60))
+                            while (!RUN_Load(testCase.TestResultObject, CoilType.TPR_MP4, 60))
                                 ;
 
                             // icount equals the number of RUN_Load calls, so the capture stopped
                             // here is named after the last load step.
                             ObjComm.Stop_Service(testCase.TestId + icount.ToString(), null);
 
-                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), (ComplianceSubtestEnum)0, (CoilType)1));
+                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), (ComplianceSubtestEnum)0, CoilType.TPR_1A));
                         }
                         else
                         {
-                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), (ComplianceSubtestEnum)0, (CoilType)1));
+                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), (ComplianceSubtestEnum)0, CoilType.TPR_1A));
                             ObjComm.Stop_Service(testCase.TestId + icount.ToString(), null);
                         }
                     }
                     else
                     {
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), (ComplianceSubtestEnum)0, (CoilType)1));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), (ComplianceSubtestEnum)0, CoilType.TPR_1A));
                         ObjComm.Stop_Service(testCase.TestId + "0_Position", null);
                         testCase.TestResultObject.UpdateTestResult((TestResult)11);
                         testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.", -1);
@@ -313,7 +313,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             bool bcurrentTestRes = false;
             IterateCount++;
             ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false, false);
-            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection((CoilType)20, true, true);
+            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.TPR_MP4, true, true);
             ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureRefQ_Factor(true, 10);
             ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureResonanse_Freq(false, 2);
             QIHelper.IsFODTestEnabled = false;
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigSRQGP(true, 5);
             // The search always starts the tester at the v1.2.20 Candidate 3 spec level with coil
             // type 20, the same coil the load steps use.
-            ObjComm.StartTestCase_V_1_3(11, (CoilType)20, (SectionID)12, false, false, null, false, -1, false, 0, false, false, -1, QISpecVersion.v1_2_20_Candidate_3);
+            ObjComm.StartTestCase_V_1_3(11, CoilType.TPR_MP4, (SectionID)12, false, false, null, false, -1, false, 0, false, false, -1, QISpecVersion.v1_2_20_Candidate_3);
             CommonHelper.IsTestcasesavin = false;
 
             // Three range offsets of 300 with zero scaling are applied before the load resistance

@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     FSK.Add(0x03);
                     FSK.Add(0x00);
                     ObjComm.StartTestCase_V_1_3(1, coilType_2_0, SectionID.Frequency_Modulation_2_0_0, true, true, FSK, false, -1, true, 0, false, false, -1, QISpecVersion.v_2_0_0);
-                    ObjComm.Pol_UserInteractions(TestAction.Start, (CoilType)1, true, true);
+                    ObjComm.Pol_UserInteractions(TestAction.Start, CoilType.TPR_1A, true, true);
                     ObjComm.Pol_UserInteractions(TestAction.Stop, coilType_2_0, true);
                     // This blocks until the status messages from AddStatusMsgs are seen or the
                     // five-minute delay runs out. The captured messages are then stored for
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         FSK.Add(0x03);
                         FSK.Add(0x00);
                         ObjComm.StartTestCase_V_1_3(1, coilType_2_0, SectionID.Frequency_Modulation_2_0_0, true, true, FSK, false, -1, true, 0, false, false, -1, QISpecVersion.v_2_0_0);//new testid
-                        ObjComm.Pol_UserInteractions(TestAction.Start, (CoilType)1, true, true);
+                        ObjComm.Pol_UserInteractions(TestAction.Start, CoilType.TPR_1A, true, true);
                         ObjComm.Pol_UserInteractions(TestAction.Stop, coilType_2_0, true);
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay,ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), (ComplianceSubtestEnum)0, coilType_2_0));

@@ -49,7 +49,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                 // Note : Nothing TBD
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    CoilType coil = (CoilType)25;
+                    CoilType coil = CoilType.TPT_MPP1;
                     // The wait scales with the number of selected test cases; for example, 3
                     // selected cases wait three times the single-case time.
                     int timeout = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel;

@@ -54,7 +54,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                 // Note : Nothing TBD
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    CoilType coil = (CoilType)25;
+                    CoilType coil = CoilType.TPT_MPP1;
                     int timeout = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel;
                     // This differs from the sibling test only in the sub-test number passed here.
                     ObjComm.startTestCase_MPP(3, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.ReceiptCount_Validation);

@@ -41,7 +41,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
             {
                 // Coil type 25 is passed unchanged into the validation helper; no meaning is
                 // attached to it here.
-                var coilType = (CoilType)25;
+                var coilType = CoilType.TPT_MPP1;
                 // The wait scales with the number of selected test cases, e.g. a 3 second constant
                 // with 4 selected gives 12 seconds.
                 int durationInSec = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel;

@@ -64,7 +64,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
             if (testCase.TestResultObject.m_IsSelected)
             {                                                          
                 ObjComm.startTestCase_V201(SectionID_V201.COMM_TESTS, 10, MPP_Helper.subTestId,
-                    (CoilType)27);
+                    CoilType.TPT_2);
                 // The wait scales with the number of selected test cases, for example two selected
                 // cases give twice the two-minute delay.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay * MPP_Helper.noOfTestCaseSel, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));

@@ -55,7 +55,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 // Subtest id 1 and a 120 second wait are fixed here, unlike 8.2.10, which takes
                 // both from MPP_Helper.
                 ObjComm.startTestCase_V201(SectionID_V201.COMM_TESTS, 11, 
-                    1, (CoilType)27);
+                    1, CoilType.TPT_2);
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), (ComplianceSubtestEnum)0, testCase.TestResultObject.TestCoilType));
             }

@@ -27,7 +27,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             {
                 // The capture and the wait only happen for a selected test. The wait allows up to
                 // five minutes for valid messages.
-                ObjComm.startTestCase_V201(SectionID_V201.BPP, 15, 1, (CoilType)28);
+                ObjComm.startTestCase_V201(SectionID_V201.BPP, 15, 1, CoilType.TPT_MP1);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // The captured messages are wrapped with the default subtest value and the test's
                 // coil type for later validation.
@@ -284,7 +284,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             ObjComm.Start_Service(testCase.TestId, null, false, isubsample: 223);            
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.startTestCase_V201(SectionID_V201.BPP, 15, 1, (CoilType)28);
+                ObjComm.startTestCase_V201(SectionID_V201.BPP, 15, 1, CoilType.TPT_MP1);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), testCase.TestResultObject.TestCoilType));

@@ -19,7 +19,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
         /// Coil type cast from a raw value; the same value is passed to startTestCase_V201 so the
         /// run uses this coil.
         /// </summary>
-        private const CoilType ComplianceCoilType = (CoilType)28;
+        private const CoilType ComplianceCoilType = CoilType.TPT_MP1;
 
         #region Construction
         public PRX_CPX_POW_S11_ADT_001()

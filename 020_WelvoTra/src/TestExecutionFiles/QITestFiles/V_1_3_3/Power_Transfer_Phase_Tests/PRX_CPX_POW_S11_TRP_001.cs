@@ -14,7 +14,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
     /// </summary>
     public class PRX_CPX_POW_S11_TRP_001 : TCExecutionAbstract
     {
-        private const CoilType ComplianceCoilType = (CoilType)28;
+        private const CoilType ComplianceCoilType = CoilType.TPT_MP1;
 
         #region Construction
         public PRX_CPX_POW_S11_TRP_001()
