@@ -279,10 +279,10 @@ namespace LordeLix
                                 m.iSubtestmsgind = isubtestCasemsgind_Qimsg++;
                                 m.Checksum = wrdBytes[wrdBytes.Count - 1];
 
-                                if ((QIHelper.QIAppmode == (QIAppMode)2 || QIHelper.QIAppmode == (QIAppMode)6 || QIHelper.QIAppmode == (QIAppMode)7 || QIHelper.QIAppmode == (QIAppMode)11 ||
-                                    QIHelper.QIAppmode == (QIAppMode)8 || QIHelper.QIAppmode == (QIAppMode)10 || QIHelper.QIAppmode == (QIAppMode)12 || QIHelper.QIAppmode == (QIAppMode)13 ||
-                                    QIHelper.QIAppmode == (QIAppMode)16 || QIHelper.QIAppmode == (QIAppMode)17 || QIHelper.QIAppmode == (QIAppMode)21 || QIHelper.QIAppmode == (QIAppMode)18 ||
-                                    QIHelper.QIAppmode == (QIAppMode)20 || QIHelper.QIAppmode == (QIAppMode)22 || QIHelper.QIAppmode == QIAppMode.PP || QIHelper.QIAppmode == QIAppMode.TechDevops))
+                                if ((QIHelper.QIAppmode == QIAppMode.V_1_3 || QIHelper.QIAppmode == QIAppMode.BPP_V1_3 || QIHelper.QIAppmode == QIAppMode.EPP_V1_3 || QIHelper.QIAppmode == QIAppMode.EPP5_V1_3 ||
+                                    QIHelper.QIAppmode == QIAppMode.BPP_and_EPP_V1_3 || QIHelper.QIAppmode == QIAppMode.EPP_and_EPP5_V1_3 || QIHelper.QIAppmode == QIAppMode.BPP_EPP_EPP5_V1_3 || QIHelper.QIAppmode == QIAppMode.V_1_3_3 ||
+                                    QIHelper.QIAppmode == QIAppMode.BPP_V1_3_3 || QIHelper.QIAppmode == QIAppMode.EPP_V1_3_3 || QIHelper.QIAppmode == QIAppMode.EPP5_V1_3_3 || QIHelper.QIAppmode == QIAppMode.BPP_and_EPP_V1_3_3 ||
+                                    QIHelper.QIAppmode == QIAppMode.EPP_and_EPP5_V1_3_3 || QIHelper.QIAppmode == QIAppMode.BPP_EPP_EPP5_V1_3_3 || QIHelper.QIAppmode == QIAppMode.PP || QIHelper.QIAppmode == QIAppMode.TechDevops))
                                 {
 
                                     if (wrdBytes[0] == 0x31)
@@ -576,10 +576,10 @@ namespace LordeLix
                             }
                             m.iMsgInd = iQImsgind++;
                             m.iSubtestmsgind = isubtestCasemsgind_Qimsg++;
-                            if ((QIHelper.QIAppmode == (QIAppMode)2 || QIHelper.QIAppmode == (QIAppMode)6 || QIHelper.QIAppmode == (QIAppMode)7 || QIHelper.QIAppmode == (QIAppMode)11 ||
-                               QIHelper.QIAppmode == (QIAppMode)8 || QIHelper.QIAppmode == (QIAppMode)10 || QIHelper.QIAppmode == (QIAppMode)12 || QIHelper.QIAppmode == (QIAppMode)13 ||
-                               QIHelper.QIAppmode == (QIAppMode)16 || QIHelper.QIAppmode == (QIAppMode)17 || QIHelper.QIAppmode == (QIAppMode)21 || QIHelper.QIAppmode == (QIAppMode)18 ||
-                               QIHelper.QIAppmode == (QIAppMode)20 || QIHelper.QIAppmode == (QIAppMode)22 || QIHelper.QIAppmode == QIAppMode.TechDevops))
+                            if ((QIHelper.QIAppmode == QIAppMode.V_1_3 || QIHelper.QIAppmode == QIAppMode.BPP_V1_3 || QIHelper.QIAppmode == QIAppMode.EPP_V1_3 || QIHelper.QIAppmode == QIAppMode.EPP5_V1_3 ||
+                               QIHelper.QIAppmode == QIAppMode.BPP_and_EPP_V1_3 || QIHelper.QIAppmode == QIAppMode.EPP_and_EPP5_V1_3 || QIHelper.QIAppmode == QIAppMode.BPP_EPP_EPP5_V1_3 || QIHelper.QIAppmode == QIAppMode.V_1_3_3 ||
+                               QIHelper.QIAppmode == QIAppMode.BPP_V1_3_3 || QIHelper.QIAppmode == QIAppMode.EPP_V1_3_3 || QIHelper.QIAppmode == QIAppMode.EPP5_V1_3_3 || QIHelper.QIAppmode == QIAppMode.BPP_and_EPP_V1_3_3 ||
+                               QIHelper.QIAppmode == QIAppMode.EPP_and_EPP5_V1_3_3 || QIHelper.QIAppmode == QIAppMode.BPP_EPP_EPP5_V1_3_3 || QIHelper.QIAppmode == QIAppMode.TechDevops))
                             {
                                 qIPacketDecode_V13.QIMessageDecoder_V13(m); // 30-08-2017 
                                 UpdateAuthenticationMessages(m);
@@ -613,7 +613,7 @@ namespace LordeLix
                                     {
                                         if (m.msgType == MsgType.ACK)
                                         {
-                                            if (QIHelper.QIAppmode == (QIAppMode)3 || QIHelper.QIAppmode == (QIAppMode)4 || QIHelper.QIAppmode == (QIAppMode)5 || QIHelper.QIAppmode == (QIAppMode)1 ||
+                                            if (QIHelper.QIAppmode == QIAppMode.BPP_V1_2_4 || QIHelper.QIAppmode == QIAppMode.EPP_V1_2_4 || QIHelper.QIAppmode == QIAppMode.BPP_and_EPP_V1_2_4 || QIHelper.QIAppmode == QIAppMode.V_1_2_4 ||
                                                 QIHelper.QIAppmode == QIAppMode.PP_QUAVILOR)
                                             {
                                                 QIHelper.IsCalibrationPhaseCompleted = true;
@@ -1678,7 +1678,7 @@ namespace LordeLix
                                 wrdesc = wrdesc + " [EPT/nfc]";
                                 break;
                             case 14:
-                                if (QIHelper.QIAppmode == (QIAppMode)13)
+                                if (QIHelper.QIAppmode == QIAppMode.V_1_3_3)
                                     wrdesc = wrdesc + " [EPT/ptxnfc]";
                                 else
                                     wrdesc = wrdesc + " [EPT/reserved]";
