@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Starts the tester in section 4 using the WPC coil, then drives ping
                         // followed by identification and configuration. These steps must run in
                         // that order before messages are collected.
-                        ObjComm.StartTestCase_V_1_3(2, cointype, (SectionID)4, false, true, null, false, -1, true, 0, false, false, -1);
+                        ObjComm.StartTestCase_V_1_3(2, cointype, SectionID.Disconnected_Load, false, true, null, false, -1, true, 0, false, false, -1);
                         ObjComm.Pol_UserInteractions(TestAction.WBC10StartPing, cointype, true, true, false);
                         ObjComm.Pol_UserInteractions(TestAction.WBC10StartIdentificationConfigurationV1_3, cointype, true, true, false);
 

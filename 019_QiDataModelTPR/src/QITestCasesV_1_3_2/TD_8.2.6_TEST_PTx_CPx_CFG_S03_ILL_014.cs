@@ -51,7 +51,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 List<byte> lstTestIds = new List<byte>();
                 // A different cast number from the FOD case, selecting the SRQ tester action.
-                lstTestIds = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)2097420L, -1);
+                lstTestIds = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Illegal_SRQ_GP, -1);
                 ObjComm.StartTestCase_V_1_3(6, CoilType.Primary, SectionID.Section03, false, true, lstTestIds, false, -1, true, 0);
                 ObjComm.Pol_UserInteractions(TestAction.NoLoad, CoilType.Primary);
                 ObjComm.Pol_UserInteractions(TestAction.FullLoad, CoilType.Primary);

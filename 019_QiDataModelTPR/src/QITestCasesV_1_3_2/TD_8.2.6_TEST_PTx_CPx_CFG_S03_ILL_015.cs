@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> lstTestIds = new List<byte>();
                 // The cast number selects which additional tester actions to enable;
                 // EnumDecodeV_1_3 turns it into the byte list the tester firmware expects.
-                lstTestIds = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)2228281L, -1);
+                lstTestIds = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Illegal_FOD_QF, -1);
                 ObjComm.StartTestCase_V_1_3(6, CoilType.Primary, SectionID.Section03, false, true, lstTestIds, false, -1, true, 0);
                 // NoLoad is prompted before FullLoad; the capture below relies on the operator
                 // having gone through both steps in this order.

@@ -44,7 +44,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                // The packet list fed to the tester comes from this enum value. The -1 argument is
                // passed through as it stands.
-               List<byte> bPackets=ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)0x4822446688,-1);
+               List<byte> bPackets=ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Illegal_PROP_4,-1);
                 CoilType tCoil = CoilType.DC_64_76;
                 // The test starts in the power transfer phase on the DC_64_76 coil, section S11.
                 // The packet list decoded above is handed to the tester here.

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> additionalcustomizablebytes = new List<byte>();
                 // The customizable bytes come from decoding the enum value. The list allocated on
                 // the line above is replaced at once.
-                additionalcustomizablebytes = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)2428944);
+                additionalcustomizablebytes = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Illegal_ADC_AUTH);
                 // Execute test case
                 ObjComm.StartTestCase_V_1_3(Convert.ToInt16(2), CoilType.TPR_Primary, SectionID.Proprietary, false, true,
                     additionalcustomizablebytes, false, -1, true);

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> additionalcustomizablebytes = new List<byte>();
                 // This overload takes a second argument, 5, unlike the single-argument decode used
                 // in other cases. The list allocated above is replaced at once.
-                additionalcustomizablebytes = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)89103391532032, Convert.ToInt16(5));
+                additionalcustomizablebytes = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Illegal_CFG_BP, Convert.ToInt16(5));
                 // Execute test case
                 ObjComm.StartTestCase_V_1_3(Convert.ToInt16(2), CoilType.TPR_Primary, SectionID.Proprietary, false, true,
                     additionalcustomizablebytes, false, -1, true);

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The enum entry selects the malformed packet variant for this case. Only that
                 // entry differs between these sibling cases.
                 AdditionalValues = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TD_8_2_12_IllTP_10);
-                ObjComm.StartTestCase_V_1_3(17, CoilType.TX, (SectionID)8, false, true, AdditionalValues);
+                ObjComm.StartTestCase_V_1_3(17, CoilType.TX, SectionID.Configuration_Phase, false, true, AdditionalValues);
                 ObjComm.Pol_UserInteractions(TestAction.INTIATE_QI, CoilType.TX, true,true);
                 ObjComm.Pol_UserInteractions(TestAction.PLACE_RX, CoilType.TX, true,true);
                 // The wait holds until the status messages from AddStatusMsgs are seen or the

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The assembled payload1 is passed here, not payload, so the code byte goes out
                 // with the data.
-                ObjComm.StartTestCase_V_1_3(6, CoilType.PowerTX, (SectionID)8,false, true, payload1,false,-1,true);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.PowerTX, SectionID.Configuration_Phase,false, true, payload1,false,-1,true);
 
                 // The coil is moved closer and then away, so the capture covers a full session
                 // start and the power removal after it.

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 Payload.Add((byte)randomPacket.First());
                 Payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)randomPacket.First()));
 
-                ObjComm.StartTestCase_V_1_3(6, CoilType.GRID_COIL, (SectionID)8, false, true, Payload);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.GRID_COIL, SectionID.Configuration_Phase, false, true, Payload);
                 ObjComm.Pol_UserInteractions(TestAction.Attach, CoilType.GRID_COIL, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Detach, CoilType.GRID_COIL, true, true, false);
                 // AddStatusMsgs reads randomPacket, so it must run after the packet is picked

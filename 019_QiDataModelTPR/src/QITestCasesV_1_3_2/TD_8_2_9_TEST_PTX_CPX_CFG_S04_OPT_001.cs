@@ -89,7 +89,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Differs from TD_8_2_6 in the first argument and the two trailing arguments; this
                 // test waits 180 instead of the one-minute constant.
-                ObjComm.StartTestCase_V_1_3(9, CoilType.GRID_COIL, (SectionID)8, false, true, Payload, true, 4);
+                ObjComm.StartTestCase_V_1_3(9, CoilType.GRID_COIL, SectionID.Configuration_Phase, false, true, Payload, true, 4);
                 ObjComm.Pol_UserInteractions(TestAction.Attach, CoilType.GRID_COIL, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Detach, CoilType.GRID_COIL, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());

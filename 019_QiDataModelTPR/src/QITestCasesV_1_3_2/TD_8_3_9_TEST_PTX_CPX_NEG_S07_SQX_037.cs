@@ -81,7 +81,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // searched for in ValidateTest.
                 List<byte> Newpayload = new List<byte>() { 0x68 };
                 Newpayload.AddRange(ObjComm.objhelper.UpdatePayload(0x68));
-                ObjComm.StartTestCase_V_1_3(9, CoilType.MPP_HPP, (SectionID)9, false, true, Newpayload, false, -1, true, 0, false, false, -1);
+                ObjComm.StartTestCase_V_1_3(9, CoilType.MPP_HPP, SectionID.Negotiation_Phase, false, true, Newpayload, false, -1, true, 0, false, false, -1);
                 // The operator is first asked to adjust the coil, then to remove it;
                 // waitforvalidMsgs below waits for the Prop_0x68 packet listed in AddStatusMsgs.
                 ObjComm.Pol_UserInteractions(TestAction.Adjust, CoilType.NA, true, true, false);

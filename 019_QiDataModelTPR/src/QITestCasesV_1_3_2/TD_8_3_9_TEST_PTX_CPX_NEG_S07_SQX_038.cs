@@ -77,7 +77,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // match the Prop_0x78 type searched for in ValidateTest.
                 List<byte> Newpayload = new List<byte>() { 0x78 };
                 Newpayload.AddRange(ObjComm.objhelper.UpdatePayload(0x78));
-                ObjComm.StartTestCase_V_1_3(9, CoilType.MPP_HPP, (SectionID)9, false, true, Newpayload, false, -1, true, 0, false, false, -1);
+                ObjComm.StartTestCase_V_1_3(9, CoilType.MPP_HPP, SectionID.Negotiation_Phase, false, true, Newpayload, false, -1, true, 0, false, false, -1);
                 ObjComm.Pol_UserInteractions(TestAction.Adjust, CoilType.NA, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.MPP_HPP, true, true, false);
                 ObjComm.waitforvalidMsgs(FWConstants.Ten, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Looping is armed before the test starts so packets go out once the phase allows.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(true, ModeFieldValues.RCV, Packets);
                 //test_start
-                ObjComm.StartTestCase_V_1_3(phasestep, modifiedcoil, (SectionID)10);
+                ObjComm.StartTestCase_V_1_3(phasestep, modifiedcoil, SectionID.Power_Transfer_Phase);
                 ObjComm.Pol_UserInteractions(TestAction.StatusCheck, CoilType.All, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Adjust_coil, modifiedcoil);
                 ObjComm.waitforvalidMsgs(phasetimout, (int)ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

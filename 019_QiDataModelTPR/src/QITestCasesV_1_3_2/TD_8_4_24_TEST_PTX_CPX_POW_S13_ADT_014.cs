@@ -65,7 +65,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // as the link reaches the right phase.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(true, ModeFieldValues.RCV, Packets);
                 //test_start
-                ObjComm.StartTestCase_V_1_3(phasestep, modifiedcoil, (SectionID)10);
+                ObjComm.StartTestCase_V_1_3(phasestep, modifiedcoil, SectionID.Power_Transfer_Phase);
                 ObjComm.Pol_UserInteractions(TestAction.StatusCheck, CoilType.All, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Adjust_coil, modifiedcoil);
                 // Waits up to the two-minute delay for the status messages from AddStatusMsgs; the

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // so the illegal packet is ready once power transfer begins.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.Transmit, qiPackets);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.Primary_Coil, (SectionID)10, false);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.Primary_Coil, SectionID.Power_Transfer_Phase, false);
                 ObjComm.Pol_UserInteractions(TestAction.Coil_Adjust, CoilType.Primary_Coil, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Remove_Coil, CoilType.Primary_Coil, true, true);
                 // Waits for up to three minutes until the control-error and ADT/6e status entries

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // out during power transfer.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.Transmit, qiPackets);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.Primary_Coil, (SectionID)10, false);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.Primary_Coil, SectionID.Power_Transfer_Phase, false);
                 ObjComm.Pol_UserInteractions(TestAction.Coil_Adjust, CoilType.Primary_Coil, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Remove_Coil, CoilType.Primary_Coil, true, true);
                 // Waits up to three minutes for the control-error and ADT/6o status entries.

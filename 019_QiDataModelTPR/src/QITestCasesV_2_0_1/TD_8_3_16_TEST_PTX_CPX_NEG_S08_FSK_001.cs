@@ -74,7 +74,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 lstMisc_SRQ.Add(1);
                 // Hands the payload to the tester to insert during the negotiation run on the CP
                 // unit.
-                ObjComm.StartTestCase_V_1_3(16, CoilType.CPunit, (SectionID)9, false, true, lstMisc_SRQ, false, -1, true, 0, false, false, -1);
+                ObjComm.StartTestCase_V_1_3(16, CoilType.CPunit, SectionID.Negotiation_Phase, false, true, lstMisc_SRQ, false, -1, true, 0, false, false, -1);
                 // Shuts down the PTx and then starts the CP unit, so the capture begins from a
                 // fresh power-up.
                 ObjComm.Pol_UserInteractions(TestAction.Shutdown, CoilType.PTx, true, true, false);

@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 var LDO_Debug_Messages = new List<byte>();
                 // This enum value selects the extension bytes that make the tester send a
                 // charge-status packet in configuration.
-                LDO_Debug_Messages = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)1362L, -1);
+                LDO_Debug_Messages = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Illegal_CHS, -1);
                 ObjComm.StartTestCase_V_1_3(6, CoilType.PTx, SectionID.Configuration_Phase, false, true,
                                                        LDO_Debug_Messages, false, -1, true, 0, false, false, -1, QISpecVersion.Typical);
                 ObjComm.Pol_UserInteractions(TestAction.PlacetheDevice, CoilType.PTx,

@@ -24,8 +24,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<byte> Enableadditionaltests = new List<byte>();
-                Enableadditionaltests = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)822113379, -1); // Enable the required optional tests.
-                ObjComm.StartTestCase_V_1_3(8, CoilType.TPR_1A, (SectionID)8, false, true, Enableadditionaltests, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3); // Start the test case [POL - A2, Section VIII]
+                Enableadditionaltests = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Illegal_RP, -1); // Enable the required optional tests.
+                ObjComm.StartTestCase_V_1_3(8, CoilType.TPR_1A, SectionID.Configuration_Phase, false, true, Enableadditionaltests, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3); // Start the test case [POL - A2, Section VIII]
                 ObjComm.Pol_UserInteractions(TestAction.StartTest, CoilType.TPR_1A, true, true, false); // Provide the required test action.
                 ObjComm.Pol_UserInteractions(TestAction.PlaceComplaintDevice, CoilType.TPR_1A, true, true, false); // Provide the required test action.
                 // Blocks until the status element from AddStatusMsgs is seen or the one-minute

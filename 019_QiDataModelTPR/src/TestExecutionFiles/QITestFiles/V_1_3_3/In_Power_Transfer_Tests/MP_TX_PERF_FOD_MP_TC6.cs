@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 			    QIHelper.IsFODTestEnabled = false;
 			    FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
 			    ObjComm.ShowMessage_Place_and_remove("Place the Coil on base Station along with FOD and click Ok.", FWAppObj.FWHost.AppDisplayName, System.Windows.Forms.MessageBoxButtons.OK, false);
-			    ObjComm.StartTestCase_V_1_3(3, coil, (SectionID)13, true, false);
+			    ObjComm.StartTestCase_V_1_3(3, coil, SectionID.In_Power_Transfer, true, false);
 			    // Load resistance scales inversely with MaxLoad: 5000/MaxLoad*1000, so 1000 gives
 			    // 5000 and 400 gives 12500. Each retry lowers MaxLoad by 50, which raises the
 			    // resistance and lightens the load.

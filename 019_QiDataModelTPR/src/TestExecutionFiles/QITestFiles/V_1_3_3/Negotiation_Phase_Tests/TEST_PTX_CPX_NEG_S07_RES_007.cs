@@ -24,7 +24,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<byte> lstrequestParams = new List<byte>();
-                lstrequestParams = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)32);
+                lstrequestParams = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.SRQ);
                 // The two bytes appended after the decoded enum parameters are the request value 4
                 // and a second byte. The request value must match the 4 checked in
                 // ValidateSubTest.

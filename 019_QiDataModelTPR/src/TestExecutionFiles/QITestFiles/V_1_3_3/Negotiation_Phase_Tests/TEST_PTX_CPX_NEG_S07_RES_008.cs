@@ -24,7 +24,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<byte> lstrequestParams = new List<byte>();
-                lstrequestParams = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)32);
+                lstrequestParams = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.SRQ);
                 // Request value 5 must match the DecodedVal check and the VerifySpecificRequest
                 // argument in ValidateSubTest.
                 lstrequestParams.Add(5);

@@ -17,7 +17,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<byte> lstCFG = new List<byte>();
-                lstCFG = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)93611205153734, -1);
+                lstCFG = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Illegal_WPID_LO, -1);
 
                 ObjComm.StartTestCase_V_1_3(9, CoilType.FAT, SectionID.SectionID_9, false, true, lstCFG, false);
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.INCOIL, CoilType.PRI, true, true, false);

@@ -28,7 +28,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 List<byte> pcontrol = new List<byte>();
                 // Unlike the other cases in this group, the packet bytes come from a fixed enum
                 // entry, so this packet's content is the same on every run.
-                pcontrol = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)0x31007463, -1);
+                pcontrol = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Illegal_RP, -1);
 
                 // The scenario must be set up before the coil is connected and power transfer
                 // starts, because those steps run inside it.

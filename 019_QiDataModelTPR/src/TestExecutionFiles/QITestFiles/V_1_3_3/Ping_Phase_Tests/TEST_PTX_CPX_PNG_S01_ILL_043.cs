@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
             {
                 var payLoad = new List<byte>();
                 // Code 226 both picks the header bytes and sizes the payload bytes that follow it.
-                payLoad = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)226);//Send with only header packet;
+                payLoad = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.PROP_20);//Send with only header packet;
                 payLoad.AddRange(ObjComm.objhelper.UpdatePayload(226));
                 // msgCont 1 sends the built packet once. storemsgs must stay true or
                 // Getupdatedmsgs has nothing to collect.

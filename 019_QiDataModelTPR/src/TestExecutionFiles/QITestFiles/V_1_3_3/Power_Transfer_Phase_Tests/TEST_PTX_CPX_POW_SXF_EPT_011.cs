@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The integer is cast to the additional-test enum and selects which EPT reason the
                 // tester is told to send. It must match the code checked in ValidateSubTest, or
                 // check 1 reports NOT_TESTED.
-                lstAddTestParameters = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)525, -1);
+                lstAddTestParameters = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.EPT_NFC, -1);
                 ObjComm.StartTestCase_V_1_3(44, CoilType.SMALL, SectionID.COMPLIANCE_POWER_TRANSFER_PHASE, false, true, lstAddTestParameters, false, -1, true, 5);
                 ObjComm.Pol_UserInteractions(TestAction.Continue, CoilType.SMALL);
                 ObjComm.Pol_UserInteractions(TestAction.Passed, CoilType.SMALL);

@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 List<byte> lstAddTestParameters = new List<byte>();
                 // This selector must request the reason code 8 that is checked in ValidateSubTest.
                 // A mismatch shows up only as NOT_TESTED on check 1.
-                lstAddTestParameters = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)520, -1);
+                lstAddTestParameters = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.EPT_NR, -1);
                 ObjComm.StartTestCase_V_1_3(44, CoilType.SMALL, SectionID.COMPLIANCE_POWER_TRANSFER_PHASE, false, true, lstAddTestParameters, false, -1, true, 5);
                 ObjComm.Pol_UserInteractions(TestAction.Continue, CoilType.SMALL);
                 ObjComm.Pol_UserInteractions(TestAction.Passed, CoilType.SMALL);

@@ -86,17 +86,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             // here is named after the last load step.
                             ObjComm.Stop_Service(testCase.TestId + icount.ToString(), null);
 
-                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), (ComplianceSubtestEnum)0, CoilType.TPR_1A));
+                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.NONE, CoilType.TPR_1A));
                         }
                         else
                         {
-                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), (ComplianceSubtestEnum)0, CoilType.TPR_1A));
+                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.NONE, CoilType.TPR_1A));
                             ObjComm.Stop_Service(testCase.TestId + icount.ToString(), null);
                         }
                     }
                     else
                     {
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), (ComplianceSubtestEnum)0, CoilType.TPR_1A));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.NONE, CoilType.TPR_1A));
                         ObjComm.Stop_Service(testCase.TestId + "0_Position", null);
                         testCase.TestResultObject.UpdateTestResult((TestResult)11);
                         testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.", -1);
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigSRQGP(true, 5);
             // The search always starts the tester at the v1.2.20 Candidate 3 spec level with coil
             // type 20, the same coil the load steps use.
-            ObjComm.StartTestCase_V_1_3(11, CoilType.TPR_MP4, (SectionID)12, false, false, null, false, -1, false, 0, false, false, -1, QISpecVersion.v1_2_20_Candidate_3);
+            ObjComm.StartTestCase_V_1_3(11, CoilType.TPR_MP4, SectionID.Pre_Power_Transfer, false, false, null, false, -1, false, 0, false, false, -1, QISpecVersion.v1_2_20_Candidate_3);
             CommonHelper.IsTestcasesavin = false;
 
             // Three range offsets of 300 with zero scaling are applied before the load resistance

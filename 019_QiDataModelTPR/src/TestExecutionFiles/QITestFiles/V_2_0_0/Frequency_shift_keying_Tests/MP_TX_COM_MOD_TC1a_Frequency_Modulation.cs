@@ -53,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // ValidateTest always reads qIvalidationhelpers[0], so this must be the first
                     // helper added for the run.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), (ComplianceSubtestEnum)0, coilType_2_0));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType_2_0));
 
                     // In Mode2 the captured data comes from the DMA3 log named by AppController,
                     // not from a waveform file.
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.Pol_UserInteractions(TestAction.Start, CoilType.TPR_1A, true, true);
                         ObjComm.Pol_UserInteractions(TestAction.Stop, coilType_2_0, true);
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay,ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), (ComplianceSubtestEnum)0, coilType_2_0));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType_2_0));
 
                         FWAppObj.FWHost.ShowMessage("Verify scope acquired signal or not, if not yet acquired, remove and place the coil again.\n once captured click OK");
                         // SaveSignal writes the path into outloaction through its out parameter.

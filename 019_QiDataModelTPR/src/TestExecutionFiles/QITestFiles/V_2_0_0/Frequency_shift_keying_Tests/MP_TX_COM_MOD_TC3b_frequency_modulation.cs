@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                     //Sending Start TestCase
                     List<byte> extratestcaseids = new List<byte>();
-                    extratestcaseids = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)32, -1);
+                    extratestcaseids = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.SRQ, -1);
                     // Two extra bytes, high then low, are appended after the decoded IDs. The
                     // order matters because they are read as MSB then LSB.
                     extratestcaseids.Add(03);//MSB
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                         //Sending Start TestCase
                         List<byte> extratestcaseids = new List<byte>();
-                        extratestcaseids = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)32, -1);
+                        extratestcaseids = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.SRQ, -1);
                         extratestcaseids.Add(03);//MSB
                         extratestcaseids.Add(23);//LSB
                         ObjComm.StartTestCase_V_1_3(0x01, coilTypetoSend, SectionID.COM_Mod, true, true, extratestcaseids, false, -1, true, 0, false, false, -1, QISpecVersion.v2_3_0);

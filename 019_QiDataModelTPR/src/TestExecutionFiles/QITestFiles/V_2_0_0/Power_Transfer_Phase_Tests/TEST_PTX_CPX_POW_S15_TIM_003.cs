@@ -43,7 +43,7 @@ internal class TEST_PTX_CPX_POW_S15_TIM_001 : TCExecutionAbstract
             this.ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(true, ModeFieldValues.Normal, list);
             CoilType coilType = CoilType.Ultrathin_A11;
             List<byte> list2 = new List<byte>();
-            list2 = this.ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)32L, -1);
+            list2 = this.ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.SRQ, -1);
             // Two bytes are appended to the decoded test configuration. Here they are 3 and 0, and
             // in the other test case they are 3 and 8.
             list2.Add(3);
@@ -304,7 +304,7 @@ internal class TEST_PTX_CPX_POW_S15_TIM_003 : TCExecutionAbstract
             this.ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(true, ModeFieldValues.Normal, list);
             CoilType coilType = CoilType.Ultrathin_A11;
             List<byte> list2 = new List<byte>();
-            list2 = this.ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)32L, -1);
+            list2 = this.ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.SRQ, -1);
             // Two bytes are appended to the decoded test configuration. Here they are 3 and 8, and
             // in the other test case they are 3 and 0.
             list2.Add(3);

@@ -98,7 +98,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             CoilType _kHz = CoilType.CoilTypeAll;
             ObjComm.startTestCase_MPP(3, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.PT_TO_BE_DETERMINED, true, OperatingFrequency.OpFreqAll);
             ObjComm.waitforvalidMsgs((int)MPP_TestCase_Phase_TPT.PT_TO_BE_DETERMINED, iTestTimerInSec, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), (ComplianceSubtestEnum)0, _kHz));
+            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, _kHz));
             //Stop service
             ObjComm.Stop_Service(testCase.TestId, null, false);
             // Always returns false. The outcome is carried by the test result objects.

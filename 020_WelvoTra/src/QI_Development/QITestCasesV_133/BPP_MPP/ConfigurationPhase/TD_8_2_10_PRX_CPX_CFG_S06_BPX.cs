@@ -70,7 +70,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay * MPP_Helper.noOfTestCaseSel, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Only the first helper is read during validation, so one capture per run is
                 // expected.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), (ComplianceSubtestEnum)0, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return bStatus;

@@ -33,7 +33,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                 // The section, test number and coil type passed here select which scripted run the
                 // tester performs; the other configuration tests in this folder differ only in the
                 // test number.
-                ObjComm.startTestCase_V201((SectionID_V201)2, 11, 1, CoilType.TPT_2);
+                ObjComm.startTestCase_V201(SectionID_V201.Configuration_Phase, 11, 1, CoilType.TPT_2);
                 StatusMessage msgElements = new StatusMessage(new List<StatusMessageElement>(), 0);
                 // Waits for messages with an empty status list, so nothing specific is awaited;
                 // the captured set may lack the CFG/ep packet, which ValidateSubtest reports as

@@ -28,7 +28,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
             {
                 // Test number 12 selects this scripted run; the rest of the setup matches the
                 // other tests in this phase.
-                ObjComm.startTestCase_V201((SectionID_V201)2, 12, 1, CoilType.TPT_2);
+                ObjComm.startTestCase_V201(SectionID_V201.Configuration_Phase, 12, 1, CoilType.TPT_2);
                 StatusMessage msgElements = new StatusMessage(new List<StatusMessageElement>(), 0);
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, msgElements);
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));

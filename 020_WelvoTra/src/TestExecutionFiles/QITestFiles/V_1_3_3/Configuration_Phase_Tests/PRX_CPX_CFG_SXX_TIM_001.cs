@@ -27,7 +27,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
             ObjComm.Start_Service(testCase.TestId, null, false);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.startTestCase_V201((SectionID_V201)2, 13, 1, CoilType.TPT_2);
+                ObjComm.startTestCase_V201(SectionID_V201.Configuration_Phase, 13, 1, CoilType.TPT_2);
                 // Waits for Signal Strength, Identification and CFG/ep to be logged before the
                 // capture is taken, so the timing window is expected to be complete.
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, AddStatusMsgs());

@@ -27,7 +27,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             {
                 // Starts the tester test case with a near-field coil. The waiting step below then
                 // collects messages for up to the ten-minute timing parameter.
-                ObjComm.startTestCase_V201((SectionID_V201)3, 35, 1,CoilType.NearField);
+                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 35, 1,CoilType.NearField);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay,
                     ObjComm.iFWmsupdateCount, AddStatusMsgs());
 

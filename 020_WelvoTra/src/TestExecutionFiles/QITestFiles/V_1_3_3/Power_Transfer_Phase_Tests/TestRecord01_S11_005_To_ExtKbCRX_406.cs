@@ -27,7 +27,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             {
                 // This starts the CHS test run with a BPP coil. The waiting below uses the status
                 // elements from AddStatusMsgs, for up to the 10-minute timing parameter.
-                ObjComm.startTestCase_V201((SectionID_V201)3, 2, 1, CoilType.BPP);
+                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 2, 1, CoilType.BPP);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(
                     ObjComm.Getupdatedmsgs(),
@@ -241,7 +241,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             {
                 // The DSR test starts with an EPP coil and waits with an empty status list. Its
                 // cast and numbers differ from the CHS test only in the second argument.
-                ObjComm.startTestCase_V201((SectionID_V201)3, 13, 1, CoilType.EPP);
+                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 13, 1, CoilType.EPP);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(
                     ObjComm.Getupdatedmsgs(),
