@@ -419,7 +419,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                     if (detachphase != null)
                                                     {
                                                         //Validate PTX P phase don't find
-                                                        QIPhaseControl PT_Phase_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, (Phase_Type)0x09, negotiationphase.index, 0, MsgType.PT, 0);
+                                                        QIPhaseControl PT_Phase_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase, negotiationphase.index, 0, MsgType.PT, 0);
                                                         // The timeout can only be measured when the
                                                         // transmitter did not return to power transfer after
                                                         // negotiation. If a later power transfer phase is

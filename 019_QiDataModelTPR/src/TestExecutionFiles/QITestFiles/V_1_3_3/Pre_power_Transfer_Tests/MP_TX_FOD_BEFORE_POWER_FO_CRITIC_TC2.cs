@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     {
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.NONE, CoilType.TPR_1A));
                         ObjComm.Stop_Service(testCase.TestId + "0_Position", null);
-                        testCase.TestResultObject.UpdateTestResult((TestResult)11);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.", -1);
                     }
 
@@ -164,20 +164,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             if (ModuleHelperTPR.fodReachedMaxTemp)
             {
                 ModuleHelperTPR.fodReachedMaxTemp = false;
-                qITestResult.UpdateTestResult((TestResult)0);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc(String.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", maxtemperatures.Max()), -1);
                 return true;
             }
             else if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.", -1);
-                qITestResult.UpdateTestResult((TestResult)9);
+                qITestResult.UpdateTestResult(TestResult.NOT_RUN);
                 return true;
             }
             else if (CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.", -1);
-                qITestResult.UpdateTestResult((TestResult)9);
+                qITestResult.UpdateTestResult(TestResult.NOT_RUN);
                 return true;
             }
             else
@@ -205,12 +205,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 // message text shows the limit as strictly less than.
                                 if (maxtemp1 <= maxtemp)
                                 {
-                                    tmpcontainer.UpdateTestResult((TestResult)4);
+                                    tmpcontainer.UpdateTestResult(TestResult.PASS);
                                     tmpcontainer.UpdateTestDesc("FO reached Max temperature of :" + maxtemp1.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]", -1);
                                 }
                                 else
                                 {
-                                    tmpcontainer.UpdateTestResult((TestResult)0);
+                                    tmpcontainer.UpdateTestResult(TestResult.FAIL);
                                     tmpcontainer.UpdateTestDesc("FO reached Max temperature of :" + maxtemp1.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]", -1);
                                 }
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Measurement_Temp, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), maxtemp1, (Measurement_Unit)7, (Measurement_Unit_Prefix)8));
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             }
                             else
                             {
-                                tmpcontainer.UpdateTestResult((TestResult)11);
+                                tmpcontainer.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 tmpcontainer.UpdateTestDesc("Error while reading thermomux data, please retry again with changing USB port", -1);
                             }
                             qITestResult.AddTest(tmpcontainer, true);
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     }
                     else
                     {
-                        tmpcontainer.UpdateTestResult((TestResult)9);
+                        tmpcontainer.UpdateTestResult(TestResult.NOT_RUN);
                         tmpcontainer.UpdateTestDesc("Test aborted !", -1);
                         qITestResult.AddTest(tmpcontainer, true);
                         bcurrentTestRes = true;
@@ -250,12 +250,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                         {
                             if (maxtemp1 <= maxtemp)
                             {
-                                tmpcontainer.UpdateTestResult((TestResult)4);
+                                tmpcontainer.UpdateTestResult(TestResult.PASS);
                                 tmpcontainer.UpdateTestDesc("FO reached Max temperature of :" + maxtemp1.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]", -1);
                             }
                             else
                             {
-                                tmpcontainer.UpdateTestResult((TestResult)0);
+                                tmpcontainer.UpdateTestResult(TestResult.FAIL);
                                 tmpcontainer.UpdateTestDesc("FO reached Max temperature of :" + maxtemp1.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]", -1);
                             }
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Measurement_Temp, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), maxtemp1, (Measurement_Unit)7, (Measurement_Unit_Prefix)8));
@@ -263,13 +263,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                         }
                         else
                         {
-                            tmpcontainer.UpdateTestResult((TestResult)11);
+                            tmpcontainer.UpdateTestResult(TestResult.INCONCLUSIVE);
                             tmpcontainer.UpdateTestDesc("Error while reading thermomux data, please retry again with changing USB port", -1);
                         }
                     }
                     else
                     {
-                        tmpcontainer.UpdateTestResult((TestResult)11);
+                        tmpcontainer.UpdateTestResult(TestResult.INCONCLUSIVE);
                         tmpcontainer.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase", -1);
                     }
                     qITestResult.AddTest(tmpcontainer, true);
@@ -340,20 +340,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.", -1);
-                qITestResult.UpdateTestResult((TestResult)9);
+                qITestResult.UpdateTestResult(TestResult.NOT_RUN);
                 return bcurrentTestRes;
             }
             else if (CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.", -1);
-                qITestResult.UpdateTestResult((TestResult)9);
+                qITestResult.UpdateTestResult(TestResult.NOT_RUN);
                 return bcurrentTestRes;
             }
             else if (ObjComm.GetupdatedQImsgs().Count <= 0)
             {
                 qITestResult.TestDesc = "";
                 qITestResult.UpdateTestDesc(string.Format("BSUT doesnot initiate Digital Ping"), -1);
-                qITestResult.TestResult = (TestResult)11;
+                qITestResult.TestResult = TestResult.INCONCLUSIVE;
                 return false;
 
             }
@@ -381,14 +381,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                         else
                         {
                             qITestResult.UpdateTestDesc("Maximum retries are done.", -1);
-                            qITestResult.UpdateTestResult((TestResult)0);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             return bcurrentTestRes;
                         }
                     }
                     else
                     {
                         qITestResult.UpdateTestDesc("Power transmitter unable to enter Power transfer phase", -1);
-                        qITestResult.UpdateTestResult((TestResult)11);
+                        qITestResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                     }
                 }
                 else
