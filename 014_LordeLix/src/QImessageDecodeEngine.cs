@@ -197,7 +197,7 @@ namespace LordeLix
                         if (rdBytes.Count >= 12)
                         {
                             msg.msgType = MsgType.detach;
-                            msg.msgCategory = (MsgCategory)4;
+                            msg.msgCategory = MsgCategory.TPT_Removed;
                             msg.IsTesterMsg = true;
                             msg.dStartTime = dTime;
                             msg.dStartTick = (long)ulTicks;
@@ -815,10 +815,10 @@ namespace LordeLix
                                             amsg.MsgDesc = Math.Round(amsg.EloadValue, 2).ToString() + " mA";
                                 }
                                 if ((FWAppObj.FWHost.PacketDataManager.IgnoreEloadpackets) ||
-                                    ((amsg.pheripheralSet == HW_PheripheralSet.LOAD_CELL) && (amsg.EloadSwitchState == SwitchState.OFF) && (amsg.eloadMode == (EloadMode)0)))
+                                    ((amsg.pheripheralSet == HW_PheripheralSet.LOAD_CELL) && (amsg.EloadSwitchState == SwitchState.OFF) && (amsg.eloadMode == EloadMode.CC_Mode)))
                                 {
                                     amsg.testAction = (TestAction)13; // invalid action
-                                    if ((amsg.pheripheralSet == HW_PheripheralSet.LOAD_CELL) && (amsg.EloadSwitchState == SwitchState.OFF) && (amsg.eloadMode == (EloadMode)0))
+                                    if ((amsg.pheripheralSet == HW_PheripheralSet.LOAD_CELL) && (amsg.EloadSwitchState == SwitchState.OFF) && (amsg.eloadMode == EloadMode.CC_Mode))
                                         FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, $"Ignore Set packet Sequence =." + amsg.EloadValue.ToString());
 
                                 }
@@ -2115,7 +2115,7 @@ namespace LordeLix
                         }
                         else
                         {
-                            if ((QIHelper.QIAppmode == QIAppMode.PP_QUAVILOR || QIHelper.QIAppmode == QIAppMode.PP || QIHelper.QIAppmode == QIAppMode.MPP) && msg.pheripheralSet == HW_PheripheralSet.LOAD_CELL && (msg.eloadMode == (EloadMode)0))
+                            if ((QIHelper.QIAppmode == QIAppMode.PP_QUAVILOR || QIHelper.QIAppmode == QIAppMode.PP || QIHelper.QIAppmode == QIAppMode.MPP) && msg.pheripheralSet == HW_PheripheralSet.LOAD_CELL && (msg.eloadMode == EloadMode.CC_Mode))
                             {
                                 if (QIHelper.QIAppmode == QIAppMode.PP_QUAVILOR && msg.EloadValue == 820)
                                     MsgDesc = MsgDesc + msg.EloadValue.ToString() + "ohms";

@@ -402,7 +402,7 @@ namespace ElteNor
                 byte csval = qIMsg.PktByteList[1];
                 string chargestat = "Charge Status Value : 0x" + csval.ToString("X");
                 if (csval == 0xFF) chargestat = "Charge Status : load does not contain battery";
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_14, csval, csval, chargestat, (ByteInd)1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_14, csval, csval, chargestat, ByteInd.B0, bitmaskrange));
             }
             return iMsgElements;
         }
@@ -423,7 +423,7 @@ namespace ElteNor
                 // to decode stops the 16-bit decoder's rectified-power fallback, even when the
                 // power field is zero.
                 IsMaxPowerUpdatedFromCFG = true;
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_0, powerclassvalue, powerclassvalue, "Power Class :" + powerclassvalue.ToString(), (ByteInd)1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_0, powerclassvalue, powerclassvalue, "Power Class :" + powerclassvalue.ToString(), ByteInd.B0, bitmaskrange));
                 byte maximumpower = (byte)(data & 0x3F);
                 bitmaskrange = "[5:0]";
                 // Maximum power is (6-bit value / 2) × 10^class, rounded to 2 places. For example,
@@ -432,7 +432,7 @@ namespace ElteNor
                 MaximumPowerValue = Math.Round(((double)maximumpower / 2) * (Math.Pow(10, powerclassvalue)), 2);
                 // The raw 6-bit field and the scaled watt value are both kept, so the display
                 // shows watts while the raw bits stay available.
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_30, maximumpower, MaximumPowerValue, "Maximum Power Value :" + MaximumPowerValue.ToString() + "W", (ByteInd)1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_30, maximumpower, MaximumPowerValue, "Maximum Power Value :" + MaximumPowerValue.ToString() + "W", ByteInd.B0, bitmaskrange));
 
                 bitmaskrange = "[7:0]";
                 data = qIMsg.PktByteList[2];
@@ -528,7 +528,7 @@ namespace ElteNor
                 // 5.
                 int ctrlerr = QIHelper.ConvertTwosComplementByteToInteger(qIMsg.PktByteList[1]);
                 string winaddstr = "Control Error Value : " + ctrlerr.ToString();
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_12, ctrlerr, ctrlerr, winaddstr, (ByteInd)1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_12, ctrlerr, ctrlerr, winaddstr, ByteInd.B0, bitmaskrange));
             }
             return iMsgElements;
         }
@@ -590,7 +590,7 @@ namespace ElteNor
                     else stren += "Reserved";
                 }
                 else stren += "Reserved";
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_11, endptresponse, endptresponse, stren, (ByteInd)1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_11, endptresponse, endptresponse, stren, ByteInd.B0, bitmaskrange));
             }
             return iMsgElements;
         }
@@ -696,7 +696,7 @@ namespace ElteNor
                 // example, 0x00 0x2A gives 0x002A.
                 int mancode = ((majorver << 8) | qIMsg.PktByteList[3]);
 
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_18, mancode, mancode, "Manufacturer Code : 0x" + mancode.ToString("X").ToUpper().PadLeft(4, '0'), (ByteInd)26, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_18, mancode, mancode, "Manufacturer Code : 0x" + mancode.ToString("X").ToUpper().PadLeft(4, '0'), ByteInd.B1_B2, bitmaskrange));
                 bitmaskrange = "[7:7]";
                 majorver = qIMsg.PktByteList[4];
                 // Bit 7 of byte 4 is the extension flag, and the remaining 7 bits start the device
@@ -767,7 +767,7 @@ namespace ElteNor
                 if (QIHelper.QI_Spec_VersionTPT == QISpecVersion.QI_Spec_vFirst)
                 {
                     finalvalue = Math.Round((((double)receivedpower) / 128 * MaximumPowerValue), 2);
-                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_13, receivedpower, receivedpower, "Received Power Value : " + receivedpower.ToString() + "%", (ByteInd)1, bitmaskrange));
+                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_13, receivedpower, receivedpower, "Received Power Value : " + receivedpower.ToString() + "%", ByteInd.B0, bitmaskrange));
                 }
                 else
                 {
@@ -775,7 +775,7 @@ namespace ElteNor
                     // MaximumPowerValue, so a configuration packet decoded earlier changes the
                     // result.
                     finalvalue = Math.Round((((double)receivedpower) / 128 * MaximumPowerValue), 2);
-                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_13, receivedpower, finalvalue, "Received Power Value : " + finalvalue.ToString() + "W", (ByteInd)1, bitmaskrange));
+                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_13, receivedpower, finalvalue, "Received Power Value : " + finalvalue.ToString() + "W", ByteInd.B0, bitmaskrange));
                 }
                 QIHelper.IsCalibrationPhaseCompleted = true;
             }
@@ -799,12 +799,12 @@ namespace ElteNor
                 byte receivedpower2 = (byte)(receivedpower & 0x07);
                 bitmaskrange = "[2:0]";
 
-                if (receivedpower2 == 0) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_24, receivedpower2, receivedpower2, "RP/0 : ", (ByteInd)1, bitmaskrange));
-                else if (receivedpower2 == 1) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_24, receivedpower2, receivedpower2, "RP/1 : ", (ByteInd)1, bitmaskrange));
-                else if (receivedpower2 == 2) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_24, receivedpower2, receivedpower2, "RP/2 : ", (ByteInd)1, bitmaskrange));
-                else if (receivedpower2 == 3) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_24, receivedpower2, receivedpower2, "RP/3 : ", (ByteInd)1, bitmaskrange));
-                else if (receivedpower2 == 4) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_24, receivedpower2, receivedpower2, "RP/4 : ", (ByteInd)1, bitmaskrange));
-                else iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_24, receivedpower2, receivedpower2, "Reserved", (ByteInd)1, bitmaskrange));
+                if (receivedpower2 == 0) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_24, receivedpower2, receivedpower2, "RP/0 : ", ByteInd.B0, bitmaskrange));
+                else if (receivedpower2 == 1) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_24, receivedpower2, receivedpower2, "RP/1 : ", ByteInd.B0, bitmaskrange));
+                else if (receivedpower2 == 2) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_24, receivedpower2, receivedpower2, "RP/2 : ", ByteInd.B0, bitmaskrange));
+                else if (receivedpower2 == 3) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_24, receivedpower2, receivedpower2, "RP/3 : ", ByteInd.B0, bitmaskrange));
+                else if (receivedpower2 == 4) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_24, receivedpower2, receivedpower2, "RP/4 : ", ByteInd.B0, bitmaskrange));
+                else iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_24, receivedpower2, receivedpower2, "Reserved", ByteInd.B0, bitmaskrange));
                 // Only modes 0 and 4 complete calibration. The other modes leave the flag as it
                 // was.
                 if (receivedpower2 == 0 || receivedpower2 == 4) QIHelper.IsCalibrationPhaseCompleted = true;
@@ -889,7 +889,7 @@ namespace ElteNor
                 {
                     // Request values up to 6 are named through the SpecificRequestField_1_3 enum.
                     // The 0xF0 to 0xFF range is proprietary.
-                    if (byte1 <= 0x06) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, ((SpecificRequestField_1_3)byte1).ToString(), (ByteInd)1, bitmaskrange));
+                    if (byte1 <= 0x06) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, ((SpecificRequestField_1_3)byte1).ToString(), ByteInd.B0, bitmaskrange));
                     else if ((byte1 >= 0x07) && (byte1 <= 0xEF)) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, "Reserved", ByteInd.B1, bitmaskrange));
                     else if ((byte1 >= 0xF0)) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, "Proprietary".ToString(), ByteInd.B1, bitmaskrange));
 
@@ -919,7 +919,7 @@ namespace ElteNor
                         string polstr = "";
                         if (byte2 == 0) polstr = "Polarity : Default";
                         else polstr = "Polarity : Reserved";
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_8, byte2, byte2, polstr, (ByteInd)2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_8, byte2, byte2, polstr, ByteInd.B1, bitmaskrange));
                         bitmaskrange = "[1:0]";
                         byte2 = (byte)(qIMsg.PktByteList[2] & 0x03);
                         iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_9, byte2, byte2, "Depth : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
@@ -969,7 +969,7 @@ namespace ElteNor
 
                     // In this profile, request value 7 is also named, so the reserved range starts
                     // at 8.
-                    if (byte1 <= 0x07) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, ((SpecificRequestField_1_3)byte1).ToString(), (ByteInd)1, bitmaskrange));
+                    if (byte1 <= 0x07) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, ((SpecificRequestField_1_3)byte1).ToString(), ByteInd.B0, bitmaskrange));
                     else if ((byte1 >= 0x08) && (byte1 <= 0xEF)) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, "Reserved", ByteInd.B1, bitmaskrange));
                     else if ((byte1 >= 0xF0)) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, "Proprietary".ToString(), ByteInd.B1, bitmaskrange));
 
@@ -998,7 +998,7 @@ namespace ElteNor
                         string polstr = "";
                         if (byte2 == 0) polstr = "Polarity : Default";
                         else polstr = "Polarity : Reserved";
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_8, byte2, byte2, polstr, (ByteInd)2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_8, byte2, byte2, polstr, ByteInd.B1, bitmaskrange));
                         bitmaskrange = "[1:0]";
                         byte2 = (byte)(qIMsg.PktByteList[2] & 0x03);
                         iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_9, byte2, byte2, "Depth : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
@@ -1050,7 +1050,7 @@ namespace ElteNor
                         string polstr = "";
                         if (byte2 == 0) polstr = "Polarity : Default";
                         else polstr = "Polarity : Reserved";
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_8, byte2, byte2, polstr, (ByteInd)2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_8, byte2, byte2, polstr, ByteInd.B1, bitmaskrange));
                         bitmaskrange = "[1:0]";
                         byte2 = (byte)(qIMsg.PktByteList[2] & 0x03);
                         iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_9, byte2, byte2, "Depth : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
@@ -1155,7 +1155,7 @@ namespace ElteNor
             {
                 string bitmaskrange = "[7:0]";
                 byte ptdvalue = qIMsg.PktByteList[1];
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, ptdvalue, ptdvalue, " Reserved ", (ByteInd)1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, ptdvalue, ptdvalue, " Reserved ", ByteInd.B0, bitmaskrange));
             }
             return iMsgElements;
         }
@@ -1197,7 +1197,7 @@ namespace ElteNor
                 byte pctvalue = qIMsg.PktByteList[1];
                 byte pctvalue_res = (byte)((pctvalue >> 6) & 0x03);
 
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_0, pctvalue_res, pctvalue_res, "Reserved" + pctvalue_res.ToString(), (ByteInd)1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_0, pctvalue_res, pctvalue_res, "Reserved" + pctvalue_res.ToString(), ByteInd.B0, bitmaskrange));
 
                 bitmaskrange = "[5:0]";
                 pctvalue = qIMsg.PktByteList[1];
@@ -1239,7 +1239,7 @@ namespace ElteNor
                 bitmaskrange = "[1:1]";
                 pctvalue = qIMsg.PktByteList[3];
                 pctvalue_res = (byte)((pctvalue >> 1) & 0x01);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_20, pctvalue_res, pctvalue_res, "WPID :" + pctvalue_res.ToString(), (ByteInd)3, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_20, pctvalue_res, pctvalue_res, "WPID :" + pctvalue_res.ToString(), ByteInd.B2, bitmaskrange));
 
                 bitmaskrange = "[0:0]";
                 pctvalue = qIMsg.PktByteList[3];

@@ -24,7 +24,7 @@ namespace QiDataModelTPR
             try
             {
 
-                FWAppObj.FWHost.WriteToDebugLogger((DebugModeType)0, "*************************************************** Start of " + Freq + "kHz sequence configuration ***************************************************");
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "*************************************************** Start of " + Freq + "kHz sequence configuration ***************************************************");
 
                 HelperMethods_MPP_TPR helpertpr = new HelperMethods_MPP_TPR();
                 // The configured sequence is recorded before the tester is touched. It is rebuilt
@@ -433,14 +433,14 @@ namespace QiDataModelTPR
                 // This is reached only when every earlier tester call returned without throwing.
                 m_controllerHelper.ConfigQIpackets = qiPacketInfo;
 
-                FWAppObj.FWHost.WriteToDebugLogger((DebugModeType)0, "*************************************************** End of " + Freq + "kHz sequence configuration ***************************************************");
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "*************************************************** End of " + Freq + "kHz sequence configuration ***************************************************");
             }
             catch (Exception ex)
             {
                 // Exceptions are only logged, never rethrown. The caller cannot tell a failed
                 // configuration from a finished one, except that the stored packet info is not
                 // updated.
-                FWAppObj.FWHost.WriteToDebugLogger((DebugModeType)0, "CustomAPIConfiguration -> PutQiPacketInformation()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "CustomAPIConfiguration -> PutQiPacketInformation()" + ex);
             }
             finally
             {

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(coilType, true);
                         ObjComm.Start_Service(testObj.TestId);
                         //TPR_QIv1.3 page no 68, 7.2.2.------------------START   5.9       0                              0                 1000  
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Data, false, GeneralRequest.FOD_PARM_MULTICOIL_ID, (SpecificRequest)256, 0, 0);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Data, false, GeneralRequest.FOD_PARM_MULTICOIL_ID, SpecificRequest.None, 0, 0);
                         ObjComm.StartTestCase_V_1_3(1, coilType, SectionID.Power_Transfer_Phase, true);
                         ObjComm.Pol_UserInteractions(TestAction.TransToCommPhaseViaMove, CoilType.COIL_TPR_CVPLUS);
                         ObjComm.Pol_UserInteractions(TestAction.TransToFullWattPower, coilType, true, false);
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         // Disarms the packet trigger before stopping the service, in the reverse
                         // order of setup.
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, GeneralRequest.FOD_PARM_MULTICOIL_ID, (SpecificRequest)256, 0, 0);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, GeneralRequest.FOD_PARM_MULTICOIL_ID, SpecificRequest.None, 0, 0);
                         ObjComm.Stop_Service(testObj.TestId);
                     }
                     else //ModeOfRunningScope.Online
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             ObjComm.ScopeObj.RunSingle();
                             ObjComm.ScopeObj.Wait();
-                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Data, false, GeneralRequest.FOD_PARM_MULTICOIL_ID, (SpecificRequest)256, 0, 0);
+                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Data, false, GeneralRequest.FOD_PARM_MULTICOIL_ID, SpecificRequest.None, 0, 0);
                             ObjComm.StartTestCase_V_1_3(1, coilType, SectionID.Power_Transfer_Phase, true);
                             ObjComm.Pol_UserInteractions(TestAction.TransToCommPhaseViaMove, CoilType.COIL_TPR_CVPLUS);
                             ObjComm.Pol_UserInteractions(TestAction.TransToFullWattPower, coilType, true, false);
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
 
                             ObjComm.ScopeObj.Wait();
-                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, GeneralRequest.FOD_PARM_MULTICOIL_ID, (SpecificRequest)256, 0, 0);
+                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, GeneralRequest.FOD_PARM_MULTICOIL_ID, SpecificRequest.None, 0, 0);
                             ObjComm.Stop_Service(testObj.TestId);
                         }
                         else

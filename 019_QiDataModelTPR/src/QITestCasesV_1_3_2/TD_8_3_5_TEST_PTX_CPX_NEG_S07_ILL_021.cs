@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The packet being sent gives only WARN, because it proves the tester sent
                         // it, not how the device reacted.
                         QiTest_ILLPacket.UpdateTestResult(TestResult.Warning);
-                        QiTest_ILLPacket.UpdateTestDesc("Tester sent ADT/7e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, (Units)3));
+                        QiTest_ILLPacket.UpdateTestDesc("Tester sent ADT/7e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.BASE_UNIT));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QiTest_ILLPacket, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
                         qITest.AddTest(QiTest_ILLPacket);
 
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (objCFG_status.DecodedVal == 1)
                         {
                             ActualMsg = msg;
-                            QiTest_SRQ_GP.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(ActualMsg.dStartTime, (Units)3));
+                            QiTest_SRQ_GP.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(ActualMsg.dStartTime, Units.BASE_UNIT));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QiTest_SRQ_GP, ActualMsg.GlobalPktIndex, ActualMsg.dStartTime, ActualMsg.dStartTime);
                             break;
                         }

@@ -129,7 +129,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The packet being sent is only a WARN, since it shows the tester's action
                         // and not the device's response.
                         QiTest_ILLPacket.UpdateTestResult(TestResult.Warning);
-                        QiTest_ILLPacket.UpdateTestDesc("Tester sent ADT/7o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, (Units)3));
+                        QiTest_ILLPacket.UpdateTestDesc("Tester sent ADT/7o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.BASE_UNIT));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QiTest_ILLPacket, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
                         qITest.AddTest(QiTest_ILLPacket);
 
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (objCFG_status.DecodedVal == 1)
                         {
                             ActualMsg = msg;
-                            QiTest_SRQ_GP.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(ActualMsg.dStartTime, (Units)3));
+                            QiTest_SRQ_GP.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(ActualMsg.dStartTime, Units.BASE_UNIT));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QiTest_SRQ_GP, ActualMsg.GlobalPktIndex, ActualMsg.dStartTime, ActualMsg.dStartTime);
                             break;
                         }

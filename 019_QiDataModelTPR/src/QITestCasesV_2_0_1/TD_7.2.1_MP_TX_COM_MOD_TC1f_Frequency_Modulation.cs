@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // The scope packet trigger is armed for the modulation response before the
                         // test starts, and it is disarmed with MsgType.NONE after capture. Both
                         // calls use the same request values.
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.COMMUNICATION_MODULATION_RESPONSE, false, (GeneralRequest)0x90, (SpecificRequest)0x100);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.COMMUNICATION_MODULATION_RESPONSE, false, GeneralRequest.None, SpecificRequest.None);
 
                         List<byte> lstEnumerationPings = new List<byte>();
                         lstEnumerationPings = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TC1fFrequencyModulation);
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             outloaction = FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                         }
 
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, (GeneralRequest)0x90, (SpecificRequest)0x100);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, GeneralRequest.None, SpecificRequest.None);
                         ObjComm.Stop_Service(testObj.TestId);
                     }
                     else
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             ObjComm.ScopeObj.RunSingle();
                             ObjComm.ScopeObj.Wait();
 
-                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.COMMUNICATION_MODULATION_RESPONSE, false, (GeneralRequest)0x90, (SpecificRequest)0x100);
+                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.COMMUNICATION_MODULATION_RESPONSE, false, GeneralRequest.None, SpecificRequest.None);
 
                             List<byte> lstEnumerationPings = new List<byte>();
                             lstEnumerationPings = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TC1fFrequencyModulation);
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // The code waits for the scope before disarming the trigger and
                             // stopping the service.
                             ObjComm.ScopeObj.Wait();
-                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, (GeneralRequest)0x90, (SpecificRequest)0x100);
+                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, GeneralRequest.None, SpecificRequest.None);
                             ObjComm.Stop_Service(testObj.TestId);
                         }
                         else

@@ -189,15 +189,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                             // always checks the potential load power. CAL_OP_RSP is checked only
                             // for the profile 7 case, and only when the group is not on the
                             // excluded list.
-                            if ((qiAppMode == QIAppMode.AppMode_ICCWPP || qiAppMode == QIAppMode.MPP) && profile == (DutProfile)7 ||
+                            if ((qiAppMode == QIAppMode.AppMode_ICCWPP || qiAppMode == QIAppMode.MPP) && profile == DutProfile.MPP15 ||
                             (qiAppMode == QIAppMode.AppMode_WPP_5W || qiAppMode == QIAppMode.AppMode_WPP_15W))
                             {
                                 ValidatePotentialLoadPower(abstractTCObj, mppgrp);
                                 if (!(QIHelper.grlTestDev_TPR._TestNotreqCAL_Op_RSP_validation.Contains(mppgrp)))
-                                    if ((qiAppMode == QIAppMode.AppMode_ICCWPP || qiAppMode == QIAppMode.MPP) && profile == (DutProfile)7)
+                                    if ((qiAppMode == QIAppMode.AppMode_ICCWPP || qiAppMode == QIAppMode.MPP) && profile == DutProfile.MPP15)
                                         Validate_Cal_Op_Rsp_Status(abstractTCObj.testCase.TestResultObject, abstractTCObj.qIvalidationhelpers);
                             }
-                            else if ((qiAppMode == QIAppMode.AppMode_ICCWPP || qiAppMode == QIAppMode.MPP) && profile == (DutProfile)8)
+                            else if ((qiAppMode == QIAppMode.AppMode_ICCWPP || qiAppMode == QIAppMode.MPP) && profile == DutProfile.MPP25)
                             {
                                 ValidatePotentialLoadPower(abstractTCObj, mppgrp);
                                 if (!(QIHelper.grlTestDev_TPR._TestNotreqCAL_Op_RSP_validation.Contains(mppgrp)))

@@ -82,12 +82,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (Re_fall.ParamValue == 0x7463)
                         {
                             _illegal_pkt.UpdateTestResult(TestResult.PASS);
-                            _illegal_pkt.UpdateTestDesc("Tester sent RP data packet at " + StaticHelpers.FormatTime(_FAll_off.dStartTime, (Units)3), -1);
+                            _illegal_pkt.UpdateTestDesc("Tester sent RP data packet at " + StaticHelpers.FormatTime(_FAll_off.dStartTime, Units.BASE_UNIT), -1);
                         }
                         else
                         {
                             _illegal_pkt.UpdateTestResult(TestResult.FAIL);
-                            _illegal_pkt.UpdateTestDesc("Tester sent RP data packet at " + StaticHelpers.FormatTime(_FAll_off.dStartTime, (Units)3), -1);
+                            _illegal_pkt.UpdateTestDesc("Tester sent RP data packet at " + StaticHelpers.FormatTime(_FAll_off.dStartTime, Units.BASE_UNIT), -1);
                         }
                         qITest.AddTest(_illegal_pkt, true);
                         // The first ChargeServiceStop assertion after the packet's start time

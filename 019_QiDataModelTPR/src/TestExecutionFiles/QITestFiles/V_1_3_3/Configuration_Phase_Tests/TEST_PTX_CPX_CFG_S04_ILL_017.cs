@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // Pass is based only on the packet being present in the phase; its content
                         // is not checked.
                         _illegal_pkt.UpdateTestResult(TestResult.PASS);
-                        _illegal_pkt.UpdateTestDesc("Tester sent ADT/3e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, (Units)3), -1);
+                        _illegal_pkt.UpdateTestDesc("Tester sent ADT/3e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.BASE_UNIT), -1);
                         qITest.AddTest(_illegal_pkt, true);
                         // Only a ChargeServiceStop that starts strictly after the illegal packet
                         // counts as the response to it.

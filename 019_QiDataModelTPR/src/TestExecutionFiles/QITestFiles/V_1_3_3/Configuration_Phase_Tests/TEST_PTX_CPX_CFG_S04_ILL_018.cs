@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // Pass depends only on finding the packet; its payload is not inspected
                         // here.
                         _illegal_pkt.UpdateTestResult(TestResult.PASS);
-                        _illegal_pkt.UpdateTestDesc("Tester sent ADT/3o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, (Units)3), -1);
+                        _illegal_pkt.UpdateTestDesc("Tester sent ADT/3o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.BASE_UNIT), -1);
                         qITest.AddTest(_illegal_pkt, true);
                         // Only a stop assertion strictly later than the packet start is taken as
                         // the transmitter's reaction.

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // Pass depends only on the packet being present; its content is not
                         // checked.
                         _illegal_pkt.UpdateTestResult(TestResult.PASS);
-                        _illegal_pkt.UpdateTestDesc("Tester sent ADT/4e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, (Units)3), -1);
+                        _illegal_pkt.UpdateTestDesc("Tester sent ADT/4e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.BASE_UNIT), -1);
                         qITest.AddTest(_illegal_pkt, true);
                         // A ChargeServiceStop is accepted only if it starts strictly after the
                         // illegal packet.

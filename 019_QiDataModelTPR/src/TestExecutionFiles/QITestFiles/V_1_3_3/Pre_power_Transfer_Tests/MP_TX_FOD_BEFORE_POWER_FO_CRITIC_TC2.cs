@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                     tmpcontainer.UpdateTestResult(TestResult.FAIL);
                                     tmpcontainer.UpdateTestDesc("FO reached Max temperature of :" + maxtemp1.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]", -1);
                                 }
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Measurement_Temp, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), maxtemp1, (Measurement_Unit)7, (Measurement_Unit_Prefix)8));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Measurement_Temp, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), maxtemp1, Measurement_Unit.degC, Measurement_Unit_Prefix.None));
 
                             }
                             else
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 tmpcontainer.UpdateTestResult(TestResult.FAIL);
                                 tmpcontainer.UpdateTestDesc("FO reached Max temperature of :" + maxtemp1.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]", -1);
                             }
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Measurement_Temp, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), maxtemp1, (Measurement_Unit)7, (Measurement_Unit_Prefix)8));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Measurement_Temp, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), maxtemp1, Measurement_Unit.degC, Measurement_Unit_Prefix.None));
 
                         }
                         else

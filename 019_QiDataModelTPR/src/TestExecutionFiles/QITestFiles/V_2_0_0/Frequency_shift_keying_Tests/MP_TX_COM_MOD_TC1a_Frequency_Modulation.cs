@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 bTestRes = false;
                                                 SRQ_Data_packettestobj.UpdateTestResult(TestResult.FAIL);
                                             }
-                                            SRQ_Data_packettestobj.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", neg_RprFSK.msgType, StaticHelpers.FormatTime(neg_RprFSK.dStartTime, (Units)3)));
+                                            SRQ_Data_packettestobj.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", neg_RprFSK.msgType, StaticHelpers.FormatTime(neg_RprFSK.dStartTime, Units.BASE_UNIT)));
                                         }
                                         else
                                         {

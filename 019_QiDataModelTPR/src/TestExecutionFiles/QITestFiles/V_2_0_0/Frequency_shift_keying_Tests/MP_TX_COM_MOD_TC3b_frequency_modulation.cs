@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     ObjComm.Start_Service(testCase.TestId, null, false, 223);
                     //Only for TX
 
-                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType._16_bit_Received_Power, false, (GeneralRequest)0x90, (SpecificRequest)0x100, 0, 0);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType._16_bit_Received_Power, false, GeneralRequest.None, SpecificRequest.None, 0, 0);
 
                     //Sending Start TestCase
                     List<byte> extratestcaseids = new List<byte>();
@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         outloaction = FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                     }
                     //Finished
-                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, (GeneralRequest)0x90, (SpecificRequest)0x100, 0, 0);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, GeneralRequest.None, SpecificRequest.None, 0, 0);
                     ObjComm.Stop_Service(testCase.TestId, null, false);
                 }
                 else // tek scope connected Mode
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.ScopeObj.RunSingle();
                         ObjComm.ScopeObj.Wait();
 
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType._16_bit_Received_Power, false, (GeneralRequest)0x90, (SpecificRequest)0x100, 0, 0);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType._16_bit_Received_Power, false, GeneralRequest.None, SpecificRequest.None, 0, 0);
 
                         //Sending Start TestCase
                         List<byte> extratestcaseids = new List<byte>();
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.ScopeObj.Wait();
 
                         //Finished
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, (GeneralRequest)0x90, (SpecificRequest)0x100, 0, 0);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, GeneralRequest.None, SpecificRequest.None, 0, 0);
                         ObjComm.Stop_Service(testCase.TestId, null, false);
                     }
                     else // tek scope is not connected

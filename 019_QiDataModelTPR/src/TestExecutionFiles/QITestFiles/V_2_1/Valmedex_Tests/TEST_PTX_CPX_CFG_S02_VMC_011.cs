@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Valmedex_Tests
             Notals valmedexSet;
             // TryGetValue keeps a missing entry from throwing. A missing entry counts the same as
             // an inactive one.
-            bool IsCR1206 = QIHelper.qIConfiguration.valmedex.TryGetValue((ValmedexNumber)12060, out valmedexSet) && valmedexSet.isActive;
+            bool IsCR1206 = QIHelper.qIConfiguration.valmedex.TryGetValue(ValmedexNumber.Valmedex_CR1206, out valmedexSet) && valmedexSet.isActive;
 
             if (IsCR1206)
             {

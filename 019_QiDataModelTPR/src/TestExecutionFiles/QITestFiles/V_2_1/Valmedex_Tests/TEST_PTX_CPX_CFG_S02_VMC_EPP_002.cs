@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Valmedex_Tests
             Notals valmedexSet;
             // A missing entry 12060 is treated the same as an inactive one, and the result becomes
             // not applicable.
-            bool IsCR1206 = QIHelper.qIConfiguration.valmedex.TryGetValue((ValmedexNumber)12060, out valmedexSet) && valmedexSet.isActive;
+            bool IsCR1206 = QIHelper.qIConfiguration.valmedex.TryGetValue(ValmedexNumber.Valmedex_CR1206, out valmedexSet) && valmedexSet.isActive;
 
             if (IsCR1206)
             {

@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Valmedex_Tests
             Notals valmedexSet;
             // Requires entry 12060 to be present and active. Otherwise the result is not
             // applicable.
-            bool IsCR1206 = QIHelper.qIConfiguration.valmedex.TryGetValue((ValmedexNumber)12060, out valmedexSet) && valmedexSet.isActive;
+            bool IsCR1206 = QIHelper.qIConfiguration.valmedex.TryGetValue(ValmedexNumber.Valmedex_CR1206, out valmedexSet) && valmedexSet.isActive;
 
             if (IsCR1206)
             {

@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Valmedex_Tests
             bool retValue = false;
             Notals valmedexSet;
             // A missing or inactive entry 12060 makes the test not applicable.
-            bool IsCR1206 = QIHelper.qIConfiguration.valmedex.TryGetValue((ValmedexNumber)12060, out valmedexSet) && valmedexSet.isActive;
+            bool IsCR1206 = QIHelper.qIConfiguration.valmedex.TryGetValue(ValmedexNumber.Valmedex_CR1206, out valmedexSet) && valmedexSet.isActive;
 
             if (IsCR1206)
             {

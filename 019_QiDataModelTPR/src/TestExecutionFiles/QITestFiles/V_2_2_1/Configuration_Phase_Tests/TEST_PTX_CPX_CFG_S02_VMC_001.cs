@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
             }
             catch (Exception exc)
             {
-                FWAppObj.FWHost.WriteToDebugLogger((DebugModeType)(0), $"{testCase.TestId}" + "--> ValidateTest()" + exc);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, $"{testCase.TestId}" + "--> ValidateTest()" + exc);
             }
             return status;
         }
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
             }
             catch (Exception exc)
             {
-                FWAppObj.FWHost.WriteToDebugLogger((DebugModeType)(0), $"{testCase.TestId}" + "--> ValidateTest()" + exc);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, $"{testCase.TestId}" + "--> ValidateTest()" + exc);
             }
             return status;
         }
@@ -294,7 +294,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
             }
             catch (Exception exc)
             {
-                FWAppObj.FWHost.WriteToDebugLogger((DebugModeType)(0), $"{testCase.TestId}" + "--> ValidateTest()" + exc);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, $"{testCase.TestId}" + "--> ValidateTest()" + exc);
             }
             return status;
         }

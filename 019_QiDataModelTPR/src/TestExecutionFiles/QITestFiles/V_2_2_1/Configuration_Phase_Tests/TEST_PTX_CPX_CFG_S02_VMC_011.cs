@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
             }
             catch (Exception exc)
             {
-                FWAppObj.FWHost.WriteToDebugLogger((DebugModeType)(0), $"{testCase.TestId}" + "--> ValidateTest()" + exc);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, $"{testCase.TestId}" + "--> ValidateTest()" + exc);
             }
             return status;
         }

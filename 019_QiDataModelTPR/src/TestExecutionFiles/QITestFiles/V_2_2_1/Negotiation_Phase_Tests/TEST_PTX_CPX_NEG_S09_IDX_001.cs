@@ -210,7 +210,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
             {
                 // Exceptions are logged and add a failed response result after the sub-results
                 // added before the throw.
-                FWAppObj.FWHost.WriteToDebugLogger((DebugModeType)(0), $"{testCase.TestId} --> ValidateTest()" + exc);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, $"{testCase.TestId} --> ValidateTest()" + exc);
                 var Test5Error = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Response of GRQ/id packet", 5);
                 Test5Error.UpdateTestResult(TestResult.FAIL);
                 Test5Error.UpdateTestDesc("Could not validate the response of GRQ/id packet, Verify the setup and self declaration form and rerun");
