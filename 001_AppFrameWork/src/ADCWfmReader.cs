@@ -226,7 +226,7 @@ namespace AppFrameWork
                     // Samples per display point. DisplayBuffer takes a max and a min per bucket,
                     // so 2 * RecordLength / length gives bucket size. For RecordLength 10000 and a
                     // 1000-entry buffer, that is 20 samples per bucket.
-                    m_PlotChunkLength = (long)((double)(2 * RecordLength) / (double)DisplayBuffer.Length);
+                    m_PlotChunkLength = (long)(2 * RecordLength / (double)DisplayBuffer.Length);
                     double numSamplesInChunk = 0;
                     long chunkOffset = 0;
                     // When this chunk overlaps data already plotted, the overlapping samples are

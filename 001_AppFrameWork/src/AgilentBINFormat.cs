@@ -100,7 +100,7 @@ namespace AppFrameWork
                                 SampleRate = m_AWaveformHeader.XIncrement;
 
                                 //- calculate the trigger position
-                                double Ts = SampleRate * (double)RecordLength;
+                                double Ts = SampleRate * RecordLength;
                                 double XOrigin = m_AWaveformHeader.XOrigin;
                                 TriggerPosition = (Ts + m_AWaveformHeader.XOrigin) / Ts * 100.0;
                                 break;
@@ -298,7 +298,7 @@ namespace AppFrameWork
                     if (RecordLength > DataChunkBuffer.Length)
                     {
                         // Get the number of samples per pixel
-                        m_PlotChunkLength = (long)((double)(2 * RecordLength) / (double)DisplayBuffer.Length);
+                        m_PlotChunkLength = (long)(2 * RecordLength / (double)DisplayBuffer.Length);
 
                         double numSamplesInChunk = 0;
                         long chunkOffset = 0;

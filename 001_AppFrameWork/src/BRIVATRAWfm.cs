@@ -310,16 +310,16 @@ namespace AppFrameWork
 
                     // SampleRate holds the sample interval in seconds, not a rate: 100 ticks per
                     // sample gives 100 * 1e-8 = 1e-6 s.
-                    SampleRate = (double)m_WfmHeader.ADCsampleRateInTicks * 10E-9;
+                    SampleRate = m_WfmHeader.ADCsampleRateInTicks * 10E-9;
                     // With interpolation on, the record length counts raw sample positions (stored
                     // count times subSampleRatio), because the chunk buffer is rebuilt at full
                     // resolution.
-                    this.RecordLength = (long)m_WfmHeader.RecordLengthNormalized;
+                    this.RecordLength = m_WfmHeader.RecordLengthNormalized;
                 }
                 else
                 {
-                    SampleRate = (double)m_WfmHeader.ADCsampleRateInTicks * 10E-9;
-                    this.RecordLength = (long)m_WfmHeader.RecordLength;
+                    SampleRate = m_WfmHeader.ADCsampleRateInTicks * 10E-9;
+                    this.RecordLength = m_WfmHeader.RecordLength;
                     // The start index is checked against the normalized length here, and
                     // Read12BitADCDataFile checks it again against the stored RecordLength.
                     if (readStartIndex >= m_WfmHeader.RecordLengthNormalized)
@@ -489,7 +489,7 @@ namespace AppFrameWork
                     // Each sample is one ushort, so sample 1000 starts at Offset + 2000.
                     readStartPosition = sampleIndex * 2 + m_WfmHeader.Offset;
                 }
-                m_FileReader.BaseStream.Seek((long)readStartPosition, SeekOrigin.Begin);
+                m_FileReader.BaseStream.Seek(readStartPosition, SeekOrigin.Begin);
 
                 List<ushort> dataBuffer = new List<ushort>();
                 for (int ind = 0; ind < readLength; ind++)
@@ -587,7 +587,7 @@ namespace AppFrameWork
                     length = (int)(readLength / m_WfmHeader.subSampleRatio);
                     // Integer division snaps the start down to the stored sample at or before
                     // readStartIndex.
-                    readStartPosition = (long)((readStartIndex / m_WfmHeader.subSampleRatio) * 2 + m_WfmHeader.Offset);
+                    readStartPosition = (readStartIndex / m_WfmHeader.subSampleRatio) * 2 + m_WfmHeader.Offset;
 
                 }
                 else
@@ -672,13 +672,13 @@ namespace AppFrameWork
                 {
                     if (m_WfmHeader.IscurrentFactor)
                     {
-                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, rawData[index]);
+                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(m_WfmHeader.ChannelNumber, rawData[index]);
                     }
                     else
                     {
                         // Cable compensation is added to the raw count before decoding only for
                         // voltage channels. Current channels are decoded as stored.
-                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, (int)(rawData[index] + m_WfmHeader.CableComponsation));
+                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(m_WfmHeader.ChannelNumber, (int)(rawData[index] + m_WfmHeader.CableComponsation));
                     }
                     prevBuff.Add(currVal);
                 }
@@ -689,11 +689,11 @@ namespace AppFrameWork
                 {
                     if (m_WfmHeader.IscurrentFactor)
                     {
-                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, rawData[index]);
+                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(m_WfmHeader.ChannelNumber, rawData[index]);
                     }
                     else
                     {
-                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, (int)(rawData[index] + m_WfmHeader.CableComponsation));
+                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(m_WfmHeader.ChannelNumber, (int)(rawData[index] + m_WfmHeader.CableComponsation));
                     }
                     double avg = 0;
                     for (int x = 0; x < coeffs.Count; x++)
@@ -727,11 +727,11 @@ namespace AppFrameWork
                 {
                     if (m_WfmHeader.IscurrentFactor)
                     {
-                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, rawData[index]);
+                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(m_WfmHeader.ChannelNumber, rawData[index]);
                     }
                     else
                     {
-                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, (int)(rawData[index] + m_WfmHeader.CableComponsation));
+                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(m_WfmHeader.ChannelNumber, (int)(rawData[index] + m_WfmHeader.CableComponsation));
                     }
                     currAvgQueue.Add(currVal);
                     avg += currVal;
@@ -744,11 +744,11 @@ namespace AppFrameWork
                     double currADCVal = 0;
                     if (m_WfmHeader.IscurrentFactor)
                     {
-                        currADCVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, currRawData);
+                        currADCVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(m_WfmHeader.ChannelNumber, currRawData);
                     }
                     else
                     {
-                        currADCVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, (int)(currRawData + m_WfmHeader.CableComponsation));
+                        currADCVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(m_WfmHeader.ChannelNumber, (int)(currRawData + m_WfmHeader.CableComponsation));
                     }
                     // Keeping a running sum makes each step O(1) instead of re-adding the whole
                     // window.
@@ -786,8 +786,8 @@ namespace AppFrameWork
                     int nxtRawData = rawData[index + avgPoints];
                     double currADCVal = 0;
                     double nxtADCVal = 0;
-                    currADCVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, currRawData);
-                    nxtADCVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, nxtRawData);
+                    currADCVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(m_WfmHeader.ChannelNumber, currRawData);
+                    nxtADCVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(m_WfmHeader.ChannelNumber, nxtRawData);
 
                     if (Math.Abs(nxtADCVal - currADCVal) > avgTrhshold)
                     {
@@ -802,7 +802,7 @@ namespace AppFrameWork
                         avg = 0;
                         for (int x = 0; x < avgPoints; x++)
                         {
-                            currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, rawData[index + x]);
+                            currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(m_WfmHeader.ChannelNumber, rawData[index + x]);
                             currAvgQueue.Add(currVal);
                             avg += currVal;
                         }
@@ -848,7 +848,7 @@ namespace AppFrameWork
                 {
                     int currRawData = rawData[index];
                     double currADCVal = 0;
-                    currADCVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, currRawData);
+                    currADCVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(m_WfmHeader.ChannelNumber, currRawData);
 
 
                     if (currADCVal > minThreshold && currADCVal < maxThreshold)
@@ -862,7 +862,7 @@ namespace AppFrameWork
                         avg = 0;
                         for (int x = 0; x < avgPoints; x++)
                         {
-                            currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, rawData[index + x]);
+                            currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(m_WfmHeader.ChannelNumber, rawData[index + x]);
                             currAvgQueue.Add(currVal);
                             avg += currVal;
                         }
@@ -901,12 +901,12 @@ namespace AppFrameWork
                     int currRawData = rawData[ind];
                     if (m_WfmHeader.IscurrentFactor)
                     {
-                        double currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, currRawData);
+                        double currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(m_WfmHeader.ChannelNumber, currRawData);
                         adcData.Add(currVal);
                     }
                     else
                     {
-                        double currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, (int)(currRawData + m_WfmHeader.CableComponsation));
+                        double currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(m_WfmHeader.ChannelNumber, (int)(currRawData + m_WfmHeader.CableComponsation));
                         adcData.Add(currVal);
                     }
                 }
@@ -948,7 +948,7 @@ namespace AppFrameWork
                 {
                     // Each sample is two bytes, so a record of 1000 behind a 512-byte header
                     // should give a file of 2512 bytes.
-                    long expecteSize = (((long)m_WfmHeader.RecordLength) * 2) + m_WfmHeader.Offset;
+                    long expecteSize = (m_WfmHeader.RecordLength * 2) + m_WfmHeader.Offset;
                     long actualFileSize = m_FileWriter.BaseStream.Length;
                     string stream = "BRIVATRAWfm: write steamer : ";
                     if (expecteSize != actualFileSize)
@@ -1676,7 +1676,7 @@ namespace AppFrameWork
                     // A duplicate timestamp is rejected with false, and the first value is kept.
                     if (!QD_Data.ContainsKey(timeStamp))
                     {
-                        QD_Data.Add(timeStamp, (double)data);
+                        QD_Data.Add(timeStamp, data);
                         // QD points are flushed to the file every 500 entries.
                         if (QD_Data.Count >= m_iQDDataLimit)
                         {

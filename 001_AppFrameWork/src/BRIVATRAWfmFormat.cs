@@ -109,7 +109,7 @@ namespace AppFrameWork
                 m_FileReader.BaseStream.Seek(m_BRIVATRAWaveformHeader.HeaderSize, SeekOrigin.Begin);
                 RecordLength = m_BRIVATRAWaveformHeader.RecordLength;
 
-                FWAppObj.FWHost.ProgressValue = (int)(((double)readStartIndex / (double)RecordLength) * 100);
+                FWAppObj.FWHost.ProgressValue = (int)((readStartIndex / (double)RecordLength) * 100);
                 FWAppObj.FWHost.StatusMessage = " Reading " + Name + " waveform for processing..";
                 double[] dataBuffer = DataChunkBuffer;
 
@@ -138,7 +138,7 @@ namespace AppFrameWork
                 }
                 else
                 {
-                    ChunkEndIndex = ChunkStartIndex + Math.Min(readLength, (Int64)dataBuffer.Length);
+                    ChunkEndIndex = ChunkStartIndex + Math.Min(readLength, dataBuffer.Length);
                 }
                 ChunkLength = ChunkEndIndex - ChunkStartIndex;
 

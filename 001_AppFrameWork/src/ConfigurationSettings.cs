@@ -205,7 +205,7 @@ namespace AppFrameWork
                         // Any read or parse failure yields integer 0, except Enable_Qf_Valfrom_UI,
                         // which yields false, so callers get a value of some type instead of an
                         // exception.
-                        val = (int)0;
+                        val = 0;
                         if (cfgitem == ConfigurationItem.Enable_Qf_Valfrom_UI)
                             val = false;
                     }

@@ -456,13 +456,13 @@ namespace AppFrameWork
     public enum TuningValConfig
     {
         [Description("68nF")]
-        nF68 = (byte)0x07,
+        nF68 = 0x07,
         [Description("101nF")]
-        nF101 =(byte)0x06,
+        nF101 =0x06,
         [Description("134nF")]
-        nF134 = (byte)0x02,
+        nF134 = 0x02,
         [Description("458nF")]
-        nF458 = (byte)0x05
+        nF458 = 0x05
         , Freq_32kHz = 8
     }
     /// <summary>
@@ -472,15 +472,15 @@ namespace AppFrameWork
     public enum TuningValConfig50W
     {
         [Description("68nF")]
-        nF68 = (byte)0x07,
+        nF68 = 0x07,
         [Description("101nF")]
-        nF101 = (byte)0x06,
+        nF101 = 0x06,
         [Description("134nF")]
-        nF134 = (byte)0x02,
+        nF134 = 0x02,
         [Description("458nF")]
-        nF458 = (byte)0x05,
+        nF458 = 0x05,
         [Description("491nF")]
-        nF491 = (byte)0x04
+        nF491 = 0x04
     }
 
     /// <summary>
@@ -489,9 +489,9 @@ namespace AppFrameWork
     public enum TuningCaps_calib
     {
         [Description("710nF")]
-        Low = (byte)0x00,
+        Low = 0x00,
         [Description("174nF")]
-        High = (byte)0x01
+        High = 0x01
     }
 
     /// <summary>

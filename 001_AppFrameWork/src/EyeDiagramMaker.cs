@@ -490,8 +490,8 @@ namespace AppFrameWork
 
                 // Each ratio is matrix size divided by display size. Above 1 the display is
                 // smaller than the matrix; below 1 it is larger.
-                double ewAR = (double)m_MatrixWidthPixels / (double)eyeWidth;
-                double ehAR = (double)m_MatrixHeightPixels / (double)eyeHeight;
+                double ewAR = m_MatrixWidthPixels / (double)eyeWidth;
+                double ehAR = m_MatrixHeightPixels / (double)eyeHeight;
 
                 // This part of the code set the outer width size to 'bitmap' as well as compress,stretch or let it be the
                 // same as the original 2D array.

@@ -1862,7 +1862,7 @@ namespace AppFrameWork
                     if (Chandata != null && Chandata.Count > i)
                     {
                         value = GetVoltageValue_MPP(Chandata[i], offset, gradient_MPP).ToString();
-                        DecodedADCValue = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)channelData.Key, (int)Chandata[i]).ToString();
+                        DecodedADCValue = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(channelData.Key, Chandata[i]).ToString();
                     }
 
                     writer.WriteLine(string.Format("{0},{1},{2},{3},{4},{5},{6}", timeStamp, Rect_timeStampUpdate, val_Data, value, DecodedADCValue, val_Raw, val_Decoded));
@@ -1900,7 +1900,7 @@ namespace AppFrameWork
                     // RMSData is indexed without the bounds check used for val_Data. When another
                     // list is longer, the catch ends the file early.
                     val_Raw = GetVoltageValue_MPP(RMSData[i], offset, gradient_MPP).ToString();
-                    val_Decoded = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)channelData.Key, (int)RMSData[i]).ToString();
+                    val_Decoded = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(channelData.Key, (int)RMSData[i]).ToString();
 
                     writer.WriteLine(string.Format("{0},{1},{2},{3},{4}", Rect_timeStamp, Rect_timeStampUpdate, val_Data, val_Raw, val_Decoded));
                 }
@@ -2194,9 +2194,9 @@ namespace AppFrameWork
                             }
 
                             if (m_CurrentADCChunk_DC.ChannelInfo.ContainsKey(iChId))
-                                m_CurrentADCChunk_DC.ChannelInfo[iChId].AddPoint((UInt16)sampleValue);
+                                m_CurrentADCChunk_DC.ChannelInfo[iChId].AddPoint(sampleValue);
                             else
-                                m_CurrentADCChunk_DC.AddChannel(iChId, (UInt16)sampleValue, SAMPLE_PER_MILLISECOND);
+                                m_CurrentADCChunk_DC.AddChannel(iChId, sampleValue, SAMPLE_PER_MILLISECOND);
                         }
                     }
                 }
@@ -2255,9 +2255,9 @@ namespace AppFrameWork
 
                             for (int i = 0; i < icount; i++)
                             {
-                                double iAdc2 = Decode12BitADCValue(3, (int)(siIrect.Data[i]));
+                                double iAdc2 = Decode12BitADCValue(3, siIrect.Data[i]);
                                 var Efficinecy_Loss2 = (((iRPCB / 1000.0) * V_ptov) * iAdc2) * 1000.0;
-                                var ocpComp2 = ((ChannelBaseClass)objVsb[0]).Decode_ADC_ValueToCount((int)siVrect.Data[i],
+                                var ocpComp2 = objVsb[0].Decode_ADC_ValueToCount(siVrect.Data[i],
                                     (int)Efficinecy_Loss2);
                                 siVrect.Data[i] = (ushort)(ocpComp2 + siVrect.Data[i]);
                             }
@@ -2285,9 +2285,9 @@ namespace AppFrameWork
                     iTimestamp |= ((timeStampInByte[1] & (long)0xff) << 8);
                     iTimestamp |= ((timeStampInByte[2] & (long)0xff) << 16);
                     iTimestamp |= ((timeStampInByte[3] & (long)0xff) << 24);
-                    iTimestamp |= ((long)(timeStampInByte[4] & (long)0xff) << 32);
-                    iTimestamp |= ((long)(timeStampInByte[5] & (long)0xff) << 40);
-                    iTimestamp |= ((long)(timeStampInByte[6] & (long)0xff) << 48);
+                    iTimestamp |= ((timeStampInByte[4] & (long)0xff) << 32);
+                    iTimestamp |= ((timeStampInByte[5] & (long)0xff) << 40);
+                    iTimestamp |= ((timeStampInByte[6] & (long)0xff) << 48);
                 }
             }
             catch (Exception E)
@@ -3651,7 +3651,7 @@ namespace AppFrameWork
             double iDecodedValue = sampleValue;
             try
             {
-                iDecodedValue = SystemData_Mpp_Calib.Decode_ADC_CountToValue_CoilCurrent((VSB_CalibrationChannels)VSB_CalibrationChannels.TPT_AskCurrent, sampleValue, handleSignBit, m_MemBank_MPP);
+                iDecodedValue = SystemData_Mpp_Calib.Decode_ADC_CountToValue_CoilCurrent(VSB_CalibrationChannels.TPT_AskCurrent, sampleValue, handleSignBit, m_MemBank_MPP);
             }
             catch (Exception E)
             {
@@ -3775,7 +3775,7 @@ namespace AppFrameWork
             }
             else
             {
-                double factor = (double)(newSampleTime - previousSampleTime) / (double)(nextSampleTime - previousSampleTime);
+                double factor = (newSampleTime - previousSampleTime) / (double)(nextSampleTime - previousSampleTime);
                 double linearDifference = (nextSampleValue - previousSampleValue) * factor;
                 double newSampleValue = previousSampleValue + linearDifference;
                 return newSampleValue;
@@ -3980,7 +3980,7 @@ namespace AppFrameWork
                         // segment's line crosses zero. For example, points (0, 2038) and (2498,
                         // 2150) give a slope of 112 / 2498 ≈ 0.0448 and an offset of 2038.
                         double dgradiant = ((double)(iDAC2 - iDAC1) / (iSample2 - iSample1));
-                        double dConstOffset = ((double)(iDAC1) - dgradiant * ((double)(iSample1)));
+                        double dConstOffset = ((double)(iDAC1) - dgradiant * iSample1);
                         // The first segment of a channel creates its CalibrationData entry, and
                         // later segments are appended to that entry.
                         if (m_CalibrationData.ContainsKey((MeasurementChannels)(i - 1)))
@@ -4198,7 +4198,7 @@ namespace AppFrameWork
             MeasurementChannels measurementChanl = MeasurementChannels.NONE;
             for (int i = 0; i < ChannelsMapping.Count; i++)
             {
-                if ((int)ChannelsMapping[i].Item1 == chnlID)
+                if (ChannelsMapping[i].Item1 == chnlID)
                 {
                     if (ChannelsMapping[i].Item2 == IsrectifedVolt)
                         measurementChanl = ChannelsMapping[i].Item3;

@@ -60,7 +60,7 @@ namespace AppFrameWork
             else if (cls == H5T.H5TClass.STRING)
             {
                 int size = H5T.getSize(attrtype) - 1;
-                byte[] buf = new byte[Math.Max((long)size, storage)];
+                byte[] buf = new byte[Math.Max(size, storage)];
                 H5A.read<byte>(attributeId, attrtype, new H5Array<byte>(buf));
                 string value = Encoding.ASCII.GetString(buf, 0, size);
                 DataValue = value.ToString();
@@ -71,7 +71,7 @@ namespace AppFrameWork
             else
             {
                 int size = H5T.getSize(attrtype) - 1;
-                byte[] buf = new byte[Math.Max((long)size, storage)];
+                byte[] buf = new byte[Math.Max(size, storage)];
                 H5A.read<byte>(attributeId, attrtype, new H5Array<byte>(buf));
                 string value = H5T.enumNameOf<byte>(attrtype, ref buf[0]);
                 DataValue = value.ToString();

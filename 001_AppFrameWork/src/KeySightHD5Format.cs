@@ -180,7 +180,7 @@ namespace AppFrameWork
                 H5WaveformDataset oneWaveform = H5Waveform.getWaveformByDatasetChunk(DataSetId, ChunkStartIndex, ChunkLength)[0];
                 
 
-                FWAppObj.FWHost.ProgressValue = (int)(((double)readStartIndex / (double)RecordLength) * 100);
+                FWAppObj.FWHost.ProgressValue = (int)((readStartIndex / (double)RecordLength) * 100);
                 FWAppObj.FWHost.StatusMessage = " Reading " + H5FileHeader.FirstChannelName + " waveform for processing..";
 
                 for (int i = 0; i <= nLenRead; i++)
@@ -219,7 +219,7 @@ namespace AppFrameWork
                     if (ChunkStartIndex < m_PlotPrevEnd)
                     {
                         aLength = (nLenRead) - (m_PlotPrevEnd - ChunkStartIndex);
-                        aCurrentStart = (long)(m_PlotPrevEnd - ChunkStartIndex);
+                        aCurrentStart = m_PlotPrevEnd - ChunkStartIndex;
                         if (aLength < 0)
                             aLength = 0;
                     }

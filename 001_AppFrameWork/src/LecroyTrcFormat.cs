@@ -168,11 +168,11 @@ namespace AppFrameWork
 
                     //read comm_type
                     m_FileReader.BaseStream.Position = pos_comm_type;
-                    m_WaveformHeader.CommType = (int)m_FileReader.ReadInt16();
+                    m_WaveformHeader.CommType = m_FileReader.ReadInt16();
 
                     //read wave_desc_length
                     m_FileReader.BaseStream.Position = pos_wave_desc_len;
-                    int wave_desc_len = (int)m_FileReader.ReadInt32();
+                    int wave_desc_len = m_FileReader.ReadInt32();
 
                     //read user_text_length
                     m_FileReader.BaseStream.Position = pos_user_text_len;
@@ -180,32 +180,32 @@ namespace AppFrameWork
 
                     //read trig_time_length
                     m_FileReader.BaseStream.Position = pos_trig_time_len;
-                    int trig_time_length = (int)m_FileReader.ReadInt32();
+                    int trig_time_length = m_FileReader.ReadInt32();
 
                     //read nbufs
                     m_FileReader.BaseStream.Position = pos_nbufs;
-                    m_WaveformHeader.NWaveformBuffers = (int)m_FileReader.ReadInt32();
+                    m_WaveformHeader.NWaveformBuffers = m_FileReader.ReadInt32();
 
                     //read buffersize
                     if (m_WaveformHeader.NWaveformBuffers>1)
                     {
                         m_FileReader.BaseStream.Position = pos_subs_size;
-                        m_WaveformHeader.BufferSize = (int)m_FileReader.ReadInt32();
+                        m_WaveformHeader.BufferSize = m_FileReader.ReadInt32();
                     }
                     else
                     {
                         m_FileReader.BaseStream.Position = pos_buffer_size;
-                        m_WaveformHeader.BufferSize = (int)m_FileReader.ReadInt32();
+                        m_WaveformHeader.BufferSize = m_FileReader.ReadInt32();
                     }
                     //Waveform Gain
                     m_FileReader.BaseStream.Position = pos_v_gain;
-                    m_WaveformHeader.YGain = (float)m_FileReader.ReadSingle();
+                    m_WaveformHeader.YGain = m_FileReader.ReadSingle();
                     //Wavefromm offset
                     m_FileReader.BaseStream.Position = pos_v_off;
-                    m_WaveformHeader.YOffset = (float)m_FileReader.ReadSingle();
+                    m_WaveformHeader.YOffset = m_FileReader.ReadSingle();
                     //Xincrement
                     m_FileReader.BaseStream.Position = pos_xincr;
-                    m_WaveformHeader.XIncrement = (float)m_FileReader.ReadSingle();
+                    m_WaveformHeader.XIncrement = m_FileReader.ReadSingle();
                     //Xorigin
                     m_FileReader.BaseStream.Position = pos_xorg;
                     m_WaveformHeader.XOrigin = (float)m_FileReader.ReadDouble();
@@ -320,7 +320,7 @@ namespace AppFrameWork
                     
                 // The byte offset of the first sample is the data start plus index times the
                 // sample width.
-                long readPosition = ((long)m_WaveformHeader.EndOfDataHeaderPosition + (long)(numBytes * readStartIndex));
+                long readPosition = (m_WaveformHeader.EndOfDataHeaderPosition + (long)(numBytes * readStartIndex));
 
                 // Position the reader to to the right place
                 m_FileReader.BaseStream.Seek(readPosition, SeekOrigin.Begin);
@@ -389,7 +389,7 @@ namespace AppFrameWork
                             result -= 0x10000;
                         // Scaled value = raw * YGain - YOffset: for example a raw 100 with gain
                         // 0.01 and offset 0.5 gives 0.5.
-                        rawWaveForm[count] = (double)(result * (double)m_WaveformHeader.YGain) + (-1.0 * m_WaveformHeader.YOffset);
+                        rawWaveForm[count] = (double)(result * m_WaveformHeader.YGain) + (-1.0 * m_WaveformHeader.YOffset);
                         offset += 2;
                     }
                 }
@@ -402,7 +402,7 @@ namespace AppFrameWork
                         // 0xF0 (240) becomes -16.
                         if (result >= 0x80)
                             result = 0-(0x100-result);
-                        rawWaveForm[count] = (double)(result * (double)m_WaveformHeader.YGain) + (-1.0 * m_WaveformHeader.YOffset);
+                        rawWaveForm[count] = (double)(result * m_WaveformHeader.YGain) + (-1.0 * m_WaveformHeader.YOffset);
                     }    
                 }
 
@@ -426,14 +426,14 @@ namespace AppFrameWork
                     double tempMinLevel = rawWaveForm[0];
                     for (long localCount = 0; localCount < dataBufferReadLength; localCount++)
                     {
-                        if (tempMinLevel > rawWaveForm[((long)localCount)])
+                        if (tempMinLevel > rawWaveForm[localCount])
                         {
-                            tempMinLevel = rawWaveForm[(long)localCount];
+                            tempMinLevel = rawWaveForm[localCount];
                         }
 
-                        if (tempMaxLevel < rawWaveForm[((long)localCount)])
+                        if (tempMaxLevel < rawWaveForm[localCount])
                         {
-                            tempMaxLevel = rawWaveForm[((long)localCount)];
+                            tempMaxLevel = rawWaveForm[localCount];
                         }
                     }
 
@@ -464,7 +464,7 @@ namespace AppFrameWork
                     // Each display slot pair (max, min) covers this many samples: for example
                     // 1,000,000 samples with a 2000-entry display buffer gives 1000 samples per
                     // pair.
-                    m_PlotChunkLength = (long)((double)(2 * (long)RecordLength) / (double)DisplayBuffer.Length);
+                    m_PlotChunkLength = (long)(2 * RecordLength / (double)DisplayBuffer.Length);
                     chunkLength = 0;
                     long offSet = 0;
 

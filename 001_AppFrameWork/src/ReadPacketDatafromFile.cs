@@ -175,12 +175,12 @@ namespace AppFrameWork
             // A trailing piece shorter than 12 bytes throws IndexOutOfRange.
             for (int i = ind; i < (dmetaData.Length); i+= 12)
             {
-                int imsgstart = (int)dmetaData[i] | (((int)dmetaData[i + 1]) << 8) | (((int)dmetaData[i + 2]) << 16) | (((int)dmetaData[i + 3]) << 24);
+                int imsgstart = dmetaData[i] | (dmetaData[i + 1] << 8) | (dmetaData[i + 2] << 16) | (dmetaData[i + 3] << 24);
                 // Lengths of 32768 or more turn negative when cast to Int16.
                 Int16 imsglength = (Int16)(dmetaData[i + 4] | (dmetaData[i + 5] << 8));
                 Int16 ipading = (Int16)(dmetaData[i + 6] | (dmetaData[i + 7] << 8));
-                int imsgind = (int)dmetaData[i + 8] | (((int)dmetaData[i + 9]) << 8) | (((int)dmetaData[i + 10]) << 16) | (((int)dmetaData[i + 11]) << 24);
-                CClineraw.Add(new CClineMetaData(imsgstart, (short)imsglength, (short)ipading, imsgind));
+                int imsgind = dmetaData[i + 8] | (dmetaData[i + 9] << 8) | (dmetaData[i + 10] << 16) | (dmetaData[i + 11] << 24);
+                CClineraw.Add(new CClineMetaData(imsgstart, imsglength, ipading, imsgind));
             }
         }
 

@@ -1078,7 +1078,7 @@ namespace AppFrameWork
 
             // Passed
 
-            gfx.DrawString("Pass - "+(((double)pdfData.passCount / (double)noOfTest) * 100).ToString("00.00")+"%", new XFont("Arial", 10), passBrush, new XPoint(50, ytext));
+            gfx.DrawString("Pass - "+((pdfData.passCount / (double)noOfTest) * 100).ToString("00.00")+"%", new XFont("Arial", 10), passBrush, new XPoint(50, ytext));
             // Each chart is a full coloured disc covered by a white disc 4 points smaller, which
             // leaves an outline ring. The pie wedge is then drawn over both, starting at 270
             // degrees (the top) and sweeping clockwise by the computed angle.
@@ -1088,7 +1088,7 @@ namespace AppFrameWork
                 gfx.DrawPie(new XPen(pass), passBrush, 50, y, 50, 50, 270, PassPersentAngle);
 
             // Failed
-            gfx.DrawString("Fail - " + (((double)pdfData.failCount / (double)noOfTest) * 100).ToString("00.00") + "%", new XFont("Arial", 10), failBrush, new XPoint(160, ytext));
+            gfx.DrawString("Fail - " + ((pdfData.failCount / (double)noOfTest) * 100).ToString("00.00") + "%", new XFont("Arial", 10), failBrush, new XPoint(160, ytext));
             gfx.DrawEllipse(new XPen(fail), failBrush, 160,y, 50, 50);
             gfx.DrawEllipse(new XPen(white), whiteBrush, 162, yWhite, 46, 46);
             if (pdfData.failCount != 0)
@@ -1096,7 +1096,7 @@ namespace AppFrameWork
 
 
             //Inconclusive
-            gfx.DrawString("Inconclusive - " + (((double)pdfData.inconclusiveCount / (double)noOfTest) * 100).ToString("00.00") + "%", new XFont("Arial", 10), incoBrush, new XPoint(260, ytext));
+            gfx.DrawString("Inconclusive - " + ((pdfData.inconclusiveCount / (double)noOfTest) * 100).ToString("00.00") + "%", new XFont("Arial", 10), incoBrush, new XPoint(260, ytext));
             gfx.DrawEllipse(new XPen(inco), incoBrush, 270, y, 50, 50);
             gfx.DrawEllipse(new XPen(white), whiteBrush, 272, yWhite, 46, 46);
             if (pdfData.inconclusiveCount != 0)
@@ -1104,7 +1104,7 @@ namespace AppFrameWork
 
 
             //Not Run
-            gfx.DrawString("NotRun - " + (((double)pdfData.notRunCount / (double)noOfTest) * 100).ToString("00.00") + "%", new XFont("Arial", 10), notRunBrush, new XPoint(380, ytext));
+            gfx.DrawString("NotRun - " + ((pdfData.notRunCount / (double)noOfTest) * 100).ToString("00.00") + "%", new XFont("Arial", 10), notRunBrush, new XPoint(380, ytext));
             gfx.DrawEllipse(new XPen(notrun), notRunBrush, 380,y, 50, 50);
             gfx.DrawEllipse(new XPen(white), whiteBrush, 382, yWhite, 46, 46);
             if (pdfData.notRunCount != 0)

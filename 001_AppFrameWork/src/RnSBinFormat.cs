@@ -256,7 +256,7 @@ namespace AppFrameWork
                     // sample seeds both and is not compared again.
                     for (int rIndex = 1; rIndex < loopCnt; rIndex++)
                     {
-                        readBuffer[rIndex] = (double)m_FileReader.ReadSingle();
+                        readBuffer[rIndex] = m_FileReader.ReadSingle();
                         if (Calcapk2pk)
                         {
                             if (readBuffer[rIndex] < val)
@@ -306,7 +306,7 @@ namespace AppFrameWork
                         // Each display slot pair holds a max and a min, so each pair covers 2 *
                         // RecordLength / DisplayBuffer.Length samples. For example, 1,000,000
                         // samples into 2000 slots gives 1000 samples per pair.
-                        m_PlotChunkLength = (long)((double)(2 * RecordLength) / (double)DisplayBuffer.Length);
+                        m_PlotChunkLength = (long)(2 * RecordLength / (double)DisplayBuffer.Length);
                         double plotBufferOffset = 0, plotStartIndex = 0;
                         // When this chunk overlaps the previous one, samples already reduced are
                         // skipped: plotStartIndex jumps past the overlap, and plotBufferOffset

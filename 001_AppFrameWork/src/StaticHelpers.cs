@@ -207,7 +207,7 @@ namespace AppFrameWork
                     // Codes from 33 upward are shown as the character padded with a space on each
                     // side. Values too large for a char throw, and the decimal text is returned.
                     if (val >= 33)
-                        convertedString = " " + Convert.ToChar((int)val).ToString() + " ";
+                        convertedString = " " + Convert.ToChar(val).ToString() + " ";
                     else
                     {
                         // Names below 33 come from this table as written. Negative values
