@@ -20,7 +20,7 @@ namespace C3WebApp.Helpers
         private ControllerHelper(string AppMode)
         {
             C3Engine = new QI_Engine(AppMode);
-            PropertyBag = FWAppObj.FWHost.PropertyBag as PropertyBag;
+            PropertyBag = FWAppObj.FWHost.PropertyBag;
             FirmwareUpdateManager = new FirmwareUpdateManager();
         }
 
