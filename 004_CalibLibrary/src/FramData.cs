@@ -422,7 +422,7 @@ namespace CalibLibrary
                             break;
                         }
                         noOfBytesWritten += (int)_sectorLength;
-                        HelperModule.Debug($"Data transfered - {(int)((double)noOfBytesWritten / (double)noOfBytestoWrite * 100.0)}%");
+                        HelperModule.Debug($"Data transfered - {(int)(noOfBytesWritten / (double)noOfBytestoWrite * 100.0)}%");
                     }
                     while (data.Count > _sectorLength);
 
@@ -453,7 +453,7 @@ namespace CalibLibrary
 
                     HelperModule.Sleep(1000);
                     noOfBytesWritten += data.Count;
-                    HelperModule.Debug($"Data transfered - {(int)((double)noOfBytesWritten / (double)noOfBytestoWrite * 100.0)}%");
+                    HelperModule.Debug($"Data transfered - {(int)(noOfBytesWritten / (double)noOfBytestoWrite * 100.0)}%");
                 }
 
                 // The short fixture mode is reset only if no exception was thrown before this

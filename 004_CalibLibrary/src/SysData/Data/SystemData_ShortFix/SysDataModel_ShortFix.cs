@@ -325,7 +325,7 @@ namespace CalibLibrary.SysData.Data.SystemData_ShortFix
                                     negCalData.Type = calibrationData.Type;
                                     for (int i = 0; i < calibrationData.CalData.Count; i++)
                                     {
-                                        double setdata = (double)-1 * (double)calibrationData.CalData.GetKey(i);
+                                        double setdata = -1 * (double)calibrationData.CalData.GetKey(i);
                                         negCalData.AddCalData((ChannelElement)calibrationData.CalData.GetByIndex(i), setdata);
                                     }
                                     negCalData.SlopCalculation(false);
@@ -354,7 +354,7 @@ namespace CalibLibrary.SysData.Data.SystemData_ShortFix
                                     BANK1_CalData.TryGetValue(calibrationData.Channel, out ChannelCalibrationData_ShortFix tempCalData);
                                     for (int i = 0; i < calibrationData.CalData.Count; i++)
                                     {
-                                        double setdata = (double)-1 * (double)calibrationData.CalData.GetKey(i);
+                                        double setdata = -1 * (double)calibrationData.CalData.GetKey(i);
                                         ChannelElement adcData = (ChannelElement)calibrationData.CalData.GetByIndex(i);
                                         tempCalData.AddCalData(adcData, setdata);
                                     }
