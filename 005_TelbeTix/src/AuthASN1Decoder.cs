@@ -91,7 +91,7 @@ namespace TelbeTix
             // upper-case hex.
             for (int i = 1; i < count; i++)
             {
-                byteToHexOctet(str, (Byte)value[i], true);
+                byteToHexOctet(str, value[i], true);
             }
             return str.ToString();
         }
@@ -102,7 +102,7 @@ namespace TelbeTix
             StringBuilder str = new StringBuilder();
             for (int i = 0; i < count; i++)
             {
-                byteToHexOctet(str, (Byte)value[i], true);
+                byteToHexOctet(str, value[i], true);
             }
             return str.ToString();
         }
