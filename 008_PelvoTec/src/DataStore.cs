@@ -1790,8 +1790,8 @@ namespace PelvoTec
                     {
                         if (firstEntry.Value.m_Buffer0.GetFilsize > 0)
                         {
-                            bufferSize = (double)firstEntry.Value.m_Buffer0.GetFilsize;
-                            retVal = bufferSize.Value / (double)(1024 * 1024);
+                            bufferSize = firstEntry.Value.m_Buffer0.GetFilsize;
+                            retVal = bufferSize.Value / (1024 * 1024);
                         }
                     }
                     else

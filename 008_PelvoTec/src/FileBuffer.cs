@@ -700,7 +700,7 @@ namespace PelvoTec
                 if ((indexStart >= 0) && indexEnd > m_FileDataLength)
             {
                 fileStartIndex = indexStart;
-                fileEndIndex = (int)(m_FileDataLength);
+                fileEndIndex = m_FileDataLength;
                 bufferStartIndex = 0;
                 bufferEndIndex = indexEnd - m_FileDataLength;
             }

@@ -246,7 +246,7 @@ namespace PelvoTec
 
                 startInd += 4;
             }
-            m_BufferLength = (int)halfbufferLength;
+            m_BufferLength = halfbufferLength;
             m_SampleMultiplier *= 2;
             // Resets the incremental display cursor, because every index before compression is now
             // invalid.
@@ -372,7 +372,7 @@ namespace PelvoTec
                 if ((ChannelInd == 13 || ChannelInd == 14 || ChannelInd == 15) && ((index + 1) < indexEnd))
                 {
                     aSample = m_Buffer[index];
-                    aSample |= (ulong)((ulong)m_Buffer[index + 1] << 16);
+                    aSample |= (ulong)m_Buffer[index + 1] << 16;
                 }
                 if ((aSample < minVal) || sampleCount == 0)
                 {
@@ -435,7 +435,7 @@ namespace PelvoTec
                             if ((ChannelInd == 13 || ChannelInd == 14 || ChannelInd == 15) && ((index + 1) < m_BufferLength))
                             {
                                 aSample = m_Buffer[index];
-                                aSample |= (ulong)((ulong)m_Buffer[index + 1] << 16);
+                                aSample |= (ulong)m_Buffer[index + 1] << 16;
                             }
                             retVal.DisplayDataChunk.Add(aSample);
                         }
@@ -450,7 +450,7 @@ namespace PelvoTec
                             if ((ChannelInd == 13 || ChannelInd == 14 || ChannelInd == 15) && ((index + 1) < m_BufferLength))
                             {
                                 aSample = m_Buffer[index];
-                                aSample |= (ulong)((ulong)m_Buffer[index + 1] << 16);
+                                aSample |= (ulong)m_Buffer[index + 1] << 16;
                             }
                             retVal.DisplayDataChunk.Add(aSample);
                         }

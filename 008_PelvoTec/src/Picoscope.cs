@@ -176,7 +176,7 @@ namespace PelvoTec
             bool bsetchanneltrig = false;
             // Index 10 is the 20000 mV entry, so 1000 mV becomes PS6000_MAX_VALUE / 20 counts on
             // the Aux input.
-            short triggerVoltage = (short)(mv_to_adc(1000, 10));  
+            short triggerVoltage = mv_to_adc(1000, 10);  
             Status = Imports.SetSimpleTrigger(_handle, (short)Imports.Boolean.True, Imports.Channel.Aux, triggerVoltage, Imports.ThresholdDirection.Rising, 10, 10000);
             if (Status != (uint)Imports.PS6000Error.PS6000_OK)
                 bsetchanneltrig = false;
@@ -198,7 +198,7 @@ namespace PelvoTec
             // get channel selected 
             Imports.Channel enumchannel = (Imports.Channel)itrigchannel;
             // get minimum trigger value
-            short triggerVoltage = (short)(mv_to_adc(1000, (short)Imports.Range.Range_20V));
+            short triggerVoltage = mv_to_adc(1000, (short)Imports.Range.Range_20V);
 
             // The level uses the 20 V range the channels are set to, so the 1000 mV level is one
             // twentieth of PS6000_MAX_VALUE. The value 2560 is the hysteresis in ADC counts for both
@@ -226,7 +226,7 @@ namespace PelvoTec
 
             // The channel setup is reapplied before the trigger is set up.
             SetDefaultSettings();
-            SetTrigger(sourceDetails, (short)1, conditions, (short)1, directions, null, 0, (short)0, 0);
+            SetTrigger(sourceDetails, 1, conditions, 1, directions, null, 0, 0, 0);
         }
         public bool SetChannel(int ichnl, bool bEnable)
         {
@@ -308,7 +308,7 @@ namespace PelvoTec
             // The second argument indexes inputRanges, so the range enum order must match that
             // table. The product fits in Int32: 32767 * 50000 is about 1.64e9. Integer division
             // truncates toward zero.
-            return (raw * (Int32)inputRanges[ch]) / Imports.PS6000_MAX_VALUE;
+            return (raw * inputRanges[ch]) / Imports.PS6000_MAX_VALUE;
         }
 
         private short mv_to_adc(short mv, short ch)
@@ -456,7 +456,7 @@ namespace PelvoTec
                 // Pre- and post-trigger counts always sum to 100000, so preTrigger must not exceed
                 // 100000 or the unsigned subtraction wraps. The autostop flag of 1 lets the driver
                 // end the run, which sets _autoStop in the callback and ends the loop.
-                status = Imports.RunStreaming(_handle, ref iSamplingInterval, Imports.ReportedTimeUnits.MilliSeconds, preTrigger, 100000 - preTrigger, (short)1, 1, Imports.PS6000DownSampleRatioMode.PS6000_RATIO_MODE_NONE, sampleCount);
+                status = Imports.RunStreaming(_handle, ref iSamplingInterval, Imports.ReportedTimeUnits.MilliSeconds, preTrigger, 100000 - preTrigger, 1, 1, Imports.PS6000DownSampleRatioMode.PS6000_RATIO_MODE_NONE, sampleCount);
                 while (!_autoStop)
                 {
                     System.Threading.Thread.Sleep(100);
