@@ -463,7 +463,7 @@ namespace TelroTra
                                 foreach (KeyValuePair<int, RTChannelData> item in dataChunk.ChannelInfo)
                                 {
                                     if (forceStop) { break; }
-                                    _dataStore.AddRawData(item.Key, item.Value.Data, dataChunk.TimeStamp, (long)dataChunk.TicksPerSample);
+                                    _dataStore.AddRawData(item.Key, item.Value.Data, dataChunk.TimeStamp, dataChunk.TicksPerSample);
                                 }
                             }
 
@@ -505,7 +505,7 @@ namespace TelroTra
                     foreach (KeyValuePair<int, RTChannelData> item in dataChunk[i].ChannelInfo)
                     {
                         if (forceStop) { break; }
-                        _dataStore.AddRawData(item.Key, item.Value.Data, dataChunk[i].TimeStamp, (long)dataChunk[i].TicksPerSample);
+                        _dataStore.AddRawData(item.Key, item.Value.Data, dataChunk[i].TimeStamp, dataChunk[i].TicksPerSample);
                     }
                 }
 

@@ -360,7 +360,7 @@ namespace TelroTra.Calib
 
                     if (_isStopCalibration) return false;
                     // The eload takes the setpoint in milliamps, for example 1.25 A becomes 1250.
-                    qi_Controller.m_CommonAPIcontroller.SetEload((int)(appliedCurrent * 1000), Eload.EL1, EloadMode.CV_Mode, StepIncDec.Disable, (List<EloadChannels>)null);
+                    qi_Controller.m_CommonAPIcontroller.SetEload((int)(appliedCurrent * 1000), Eload.EL1, EloadMode.CV_Mode, StepIncDec.Disable, null);
                     BBCalStatus = "Drawing eLoad Currnet";
 
                     BBCalStatus = "Loading...";
@@ -543,11 +543,11 @@ namespace TelroTra.Calib
 
             // Each branch writes the number that heads the channel's DMM block in the sheet;
             // channels not listed get no header.
-            if (channel == ADC_Channel.BANK1_Coil_Voltage && eXT_Coil_ == EXT_Coil_Voltage.Minus) OutputCalib_DMM_Data.Add(((int)19).ToString());
-            else if (channel == ADC_Channel.BANK1_Coil_Voltage && eXT_Coil_ == EXT_Coil_Voltage.Plus) OutputCalib_DMM_Data.Add(((int)18).ToString());
-            else if (channel == ADC_Channel.BANK2_Coil_Current) OutputCalib_DMM_Data.Add(((int)21).ToString());
-            else if (channel == ADC_Channel.BANK3_Programmable_Gain_0_Rectified_Voltage) OutputCalib_DMM_Data.Add(((int)22).ToString());
-            else if (channel == ADC_Channel.BANK3_Rectified_Current_High_Side) OutputCalib_DMM_Data.Add(((int)23).ToString());
+            if (channel == ADC_Channel.BANK1_Coil_Voltage && eXT_Coil_ == EXT_Coil_Voltage.Minus) OutputCalib_DMM_Data.Add(19.ToString());
+            else if (channel == ADC_Channel.BANK1_Coil_Voltage && eXT_Coil_ == EXT_Coil_Voltage.Plus) OutputCalib_DMM_Data.Add(18.ToString());
+            else if (channel == ADC_Channel.BANK2_Coil_Current) OutputCalib_DMM_Data.Add(21.ToString());
+            else if (channel == ADC_Channel.BANK3_Programmable_Gain_0_Rectified_Voltage) OutputCalib_DMM_Data.Add(22.ToString());
+            else if (channel == ADC_Channel.BANK3_Rectified_Current_High_Side) OutputCalib_DMM_Data.Add(23.ToString());
         }
         #endregion Private function
     }
