@@ -1275,7 +1275,7 @@ namespace LordeLix
 
                             amsg.F_operatingFreq_kHz = (1.0 / (LowWord * (4.0 / 1000000000))) / 1000;
 
-                            double value = ((double)(LowWord - HignWord) / (double)LowWord) * 100;
+                            double value = ((LowWord - HignWord) / (double)LowWord) * 100;
 
                             amsg.dutyCycle = Math.Round(value, 3);
                             amsg.msgCategory = MsgCategory.FW_Assertion;
@@ -1335,7 +1335,7 @@ namespace LordeLix
                                 intdesc += "0X" + HighByte[intwd].ToString("X").PadLeft(2, '0') + " ";
                             }
 
-                            uint streamer3bitvalue = ((((uint)HighByte[2]) << 16) | (((uint)HighByte[1]) << 8) | ((uint)HighByte[0]));
+                            uint streamer3bitvalue = ((((uint)HighByte[2]) << 16) | (((uint)HighByte[1]) << 8) | HighByte[0]);
                             amsg.MsgInterruptDesc = ((Interrupt_Assertion)streamer3bitvalue).ToString() + ", " + intdesc;
                             amsg.msgCategory = MsgCategory.FW_Assertion;
                             amsg.msgType = MsgType.InterruptAssertionValue;
@@ -1420,7 +1420,7 @@ namespace LordeLix
                                             Fop.Add(((1.0 / (LowWord * (4.0 / 1000000000.0))) / 1000));
 
                                             int value = LowWord - HighWord;
-                                            double value2 = ((double)((double)value / (double)(((double)(HighWord) + (double)(value)))));
+                                            double value2 = ((double)(value / (double)((HighWord + (double)(value)))));
                                             dutycyclelog.Add(value2);
                                         }
                                         else
