@@ -69,7 +69,7 @@ namespace ElteNor
                 PPDEAvailbit = qIMsg.PktByteList[1];
                 // The whole byte is reported as is, so any value other than 0 or 1 also shows up
                 // verbatim in the text.
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PPDE_Avail, (Int32)PPDEAvailbit, (double)PPDEAvailbit, "PPDE Available:" + PPDEAvailbit.ToString(), ByteInd.ByteInd3, Valbits));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PPDE_Avail, (Int32)PPDEAvailbit, PPDEAvailbit, "PPDE Available:" + PPDEAvailbit.ToString(), ByteInd.ByteInd3, Valbits));
             }
 
             return iMsgElements;
@@ -92,11 +92,11 @@ namespace ElteNor
                 // Two distinct IDs both map to the newer charger type; any other value is still
                 // emitted, labelled as unknown, so the field is never dropped.
                 if (IDValue == 0xA1 || IDValue == 0xB0)
-                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FsaTest, (Int32)IDValue, (double)IDValue, "FWC 2.0 Support", ByteInd.ByteInd3, Valbits)); }
+                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FsaTest, (Int32)IDValue, IDValue, "FWC 2.0 Support", ByteInd.ByteInd3, Valbits)); }
                 else if (IDValue == 0xE1)
-                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FsaTest, (Int32)IDValue, (double)IDValue, "FWC 1.0 Support", ByteInd.ByteInd3, Valbits)); }
+                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FsaTest, (Int32)IDValue, IDValue, "FWC 1.0 Support", ByteInd.ByteInd3, Valbits)); }
                 else
-                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FsaTest, (Int32)IDValue, (double)IDValue, "Unknown Type", ByteInd.ByteInd3, Valbits)); }
+                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FsaTest, (Int32)IDValue, IDValue, "Unknown Type", ByteInd.ByteInd3, Valbits)); }
             }
 
             return iMsgElements;
@@ -118,11 +118,11 @@ namespace ElteNor
                 // raw number for later inspection.
                 SetValue = qiMsg.PktByteList[1];
                 if ( SetValue == 0x4B )
-                    { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SetDecode, (Int32)SetValue, (double)SetValue, "Start Power Transfer FWC 1.0", ByteInd.ByteInd3, Valbits)); }
+                    { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SetDecode, (Int32)SetValue, SetValue, "Start Power Transfer FWC 1.0", ByteInd.ByteInd3, Valbits)); }
                 else if ( SetValue == 0x96 )
-                    { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SetDecode, (Int32)SetValue, (double)SetValue, "Start Power Transfer FWC 2.0", ByteInd.ByteInd3, Valbits)); }
+                    { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SetDecode, (Int32)SetValue, SetValue, "Start Power Transfer FWC 2.0", ByteInd.ByteInd3, Valbits)); }
                 else
-                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SetDecode, (Int32)SetValue, (double)SetValue, "Unknown Type", ByteInd.ByteInd3, Valbits)); }
+                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SetDecode, (Int32)SetValue, SetValue, "Unknown Type", ByteInd.ByteInd3, Valbits)); }
             }
 
             return iMsgElements;
@@ -145,13 +145,13 @@ namespace ElteNor
                 // raw byte stays visible in the decode.
                 StopReason = qiMsg.PktByteList[1];
                 if (StopReason == 0x12)
-                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PPDEStop, (Int32)StopReason, (double)StopReason, "Over Temperature Protection", ByteInd.ByteInd3, Valbits)); }
+                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PPDEStop, (Int32)StopReason, StopReason, "Over Temperature Protection", ByteInd.ByteInd3, Valbits)); }
                 else if (StopReason == 0x13)
-                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PPDEStop, (Int32)StopReason, (double)StopReason, "Over Current Protection", ByteInd.ByteInd3, Valbits)); }
+                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PPDEStop, (Int32)StopReason, StopReason, "Over Current Protection", ByteInd.ByteInd3, Valbits)); }
                 else if (StopReason == 0x21)
-                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PPDEStop, (Int32)StopReason, (double)StopReason, "FOD", ByteInd.ByteInd3, Valbits)); }
+                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PPDEStop, (Int32)StopReason, StopReason, "FOD", ByteInd.ByteInd3, Valbits)); }
                 else
-                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PPDEStop, (Int32)StopReason, (double)StopReason, "Unknown Type", ByteInd.ByteInd3, Valbits)); }
+                { iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PPDEStop, (Int32)StopReason, StopReason, "Unknown Type", ByteInd.ByteInd3, Valbits)); }
             }
             return iMsgElements;
         }

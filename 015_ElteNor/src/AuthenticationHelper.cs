@@ -90,21 +90,21 @@ namespace ElteNor
             if (authMsg.Payload.Count > 1)
             {
 
-                int MsgElementVal = ( (int)authMsg.Payload[0]>> 4 ) & 0xF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, (double)MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0,strbits));
+                int MsgElementVal = ( authMsg.Payload[0]>> 4 ) & 0xF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0,strbits));
 
                
-                MsgElementVal = (int)authMsg.Payload[0]  & 0xF;
+                MsgElementVal = authMsg.Payload[0]  & 0xF;
                  strbits="[3:0]";
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Get_Digests, MsgElementVal, (double)MsgElementVal, "Get_Digests", ByteInd.B0,strbits));
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Get_Digests, MsgElementVal, MsgElementVal, "Get_Digests", ByteInd.B0,strbits));
 
                  strbits="[7:4]" ;
-                MsgElementVal = (int)authMsg.Payload[1]>> 4 & 0xF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, MsgElementVal, (double)MsgElementVal, "Reserved", ByteInd.B1,strbits));
+                MsgElementVal = authMsg.Payload[1]>> 4 & 0xF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, MsgElementVal, MsgElementVal, "Reserved", ByteInd.B1,strbits));
 
                  strbits="[3:0]";
-                MsgElementVal = (int)authMsg.Payload[1]  & 0xF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Slot_Mask, MsgElementVal, (double)MsgElementVal, "Slot Mask:" + MsgElementVal.ToString(), ByteInd.B1,strbits));
+                MsgElementVal = authMsg.Payload[1]  & 0xF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Slot_Mask, MsgElementVal, MsgElementVal, "Slot Mask:" + MsgElementVal.ToString(), ByteInd.B1,strbits));
 
             }
 
@@ -117,21 +117,21 @@ namespace ElteNor
             if (authMsg.Payload.Count > 1)
             {
 
-                int MsgElementVal = ((int)authMsg.Payload[0] >> 4) & 0xF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, (double)MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0,strbits));
+                int MsgElementVal = (authMsg.Payload[0] >> 4) & 0xF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0,strbits));
 
                
-                MsgElementVal = (int)authMsg.Payload[0] & 0xF;
+                MsgElementVal = authMsg.Payload[0] & 0xF;
                  strbits="[3:0]";
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Digests, MsgElementVal, (double)MsgElementVal, "Digests", ByteInd.B0,strbits));
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Digests, MsgElementVal, MsgElementVal, "Digests", ByteInd.B0,strbits));
 
                  strbits="[7:4]" ;
-                MsgElementVal = (int)authMsg.Payload[1] >> 4 & 0xF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Slots_Populated_Mask, MsgElementVal, (double)MsgElementVal, "Slots_Populated_Mask: " + MsgElementVal.ToString(), ByteInd.B1,strbits));
+                MsgElementVal = authMsg.Payload[1] >> 4 & 0xF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Slots_Populated_Mask, MsgElementVal, MsgElementVal, "Slots_Populated_Mask: " + MsgElementVal.ToString(), ByteInd.B1,strbits));
 
                  strbits="[3:0]";
-                MsgElementVal = (int)authMsg.Payload[1] & 0xF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Slots_Returned_Mask, MsgElementVal, (double)MsgElementVal, "Slots_Returned_Mask:" + MsgElementVal.ToString(), ByteInd.B1, strbits));
+                MsgElementVal = authMsg.Payload[1] & 0xF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Slots_Returned_Mask, MsgElementVal, MsgElementVal, "Slots_Returned_Mask:" + MsgElementVal.ToString(), ByteInd.B1, strbits));
 
             }
 
@@ -157,34 +157,34 @@ namespace ElteNor
             if (authMsg.Payload.Count > 3)
             {
                
-                int MsgElementVal = ((int)authMsg.Payload[0] >> 4) & 0xF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, (double)MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0, strbits));
+                int MsgElementVal = (authMsg.Payload[0] >> 4) & 0xF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0, strbits));
 
 
-                MsgElementVal = (int)authMsg.Payload[0] & 0xF;
+                MsgElementVal = authMsg.Payload[0] & 0xF;
                 strbits = "[3:0]";
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Get_Certificate, MsgElementVal, (double)MsgElementVal, "Get_Certificate", ByteInd.B0, strbits));
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Get_Certificate, MsgElementVal, MsgElementVal, "Get_Certificate", ByteInd.B0, strbits));
 
                 strbits = "[7:5]";
                 // OffsetA8 is the top three bits of B1 and LengthA8 the next three. Each ranges
                 // from 0 to 7 and supplies the high bits of the 11-bit offset and length.
-                MsgElementVal = ((int)authMsg.Payload[1] >> 5) & 0x07;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.OffsetA8, MsgElementVal, (double)MsgElementVal, "OffsetA8:" + MsgElementVal.ToString(), ByteInd.B1, strbits));
+                MsgElementVal = (authMsg.Payload[1] >> 5) & 0x07;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.OffsetA8, MsgElementVal, MsgElementVal, "OffsetA8:" + MsgElementVal.ToString(), ByteInd.B1, strbits));
 
                 strbits = "[4:2]";
-                MsgElementVal = ((int)authMsg.Payload[1] >> 2) & 0x07;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.LengthA8, MsgElementVal, (double)MsgElementVal, "LengthA8: " + MsgElementVal.ToString(), ByteInd.B1, strbits));
+                MsgElementVal = (authMsg.Payload[1] >> 2) & 0x07;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.LengthA8, MsgElementVal, MsgElementVal, "LengthA8: " + MsgElementVal.ToString(), ByteInd.B1, strbits));
 
                 strbits = "[1:0]";
-                MsgElementVal = (int)authMsg.Payload[1]   & 0x03;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Slot_Number, MsgElementVal, (double)MsgElementVal, "Slot No : " + MsgElementVal.ToString(), ByteInd.B1, strbits));
+                MsgElementVal = authMsg.Payload[1]   & 0x03;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Slot_Number, MsgElementVal, MsgElementVal, "Slot No : " + MsgElementVal.ToString(), ByteInd.B1, strbits));
 
                 strbits = "[7:0]";
-                MsgElementVal = (int)authMsg.Payload[2] ;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Offset70, MsgElementVal, (double)MsgElementVal, "Offset70: " + MsgElementVal.ToString(), ByteInd.B2, strbits));
+                MsgElementVal = authMsg.Payload[2] ;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Offset70, MsgElementVal, MsgElementVal, "Offset70: " + MsgElementVal.ToString(), ByteInd.B2, strbits));
 
-                MsgElementVal = (int)authMsg.Payload[3] ;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Length70, MsgElementVal, (double)MsgElementVal, "Length70: " + MsgElementVal.ToString(), ByteInd.B3, strbits));
+                MsgElementVal = authMsg.Payload[3] ;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Length70, MsgElementVal, MsgElementVal, "Length70: " + MsgElementVal.ToString(), ByteInd.B3, strbits));
 
 
                 //Used in decoding cert response to identify a) mfr chain, b) product unit cert
@@ -201,13 +201,13 @@ namespace ElteNor
             // of it.
             if (authMsg.Payload.Count > 0)
             {
-                int MsgElementVal = ((int)authMsg.Payload[0] >> 4) & 0xF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, (double)MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0, strbits));
+                int MsgElementVal = (authMsg.Payload[0] >> 4) & 0xF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0, strbits));
 
 
-                MsgElementVal = (int)authMsg.Payload[0] & 0xF;
+                MsgElementVal = authMsg.Payload[0] & 0xF;
                 strbits = "[3:0]";
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Certificate, MsgElementVal, (double)MsgElementVal, "Certificate", ByteInd.B0, strbits));
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Certificate, MsgElementVal, MsgElementVal, "Certificate", ByteInd.B0, strbits));
 
             }
        
@@ -231,7 +231,7 @@ namespace ElteNor
                         // 0x01 0xF4 gives 500. Reading index 1 needs at least two payload bytes
                         // after B0.
                         int CertificateLength = MsgElement.PayloadBytes[0] << 8 | MsgElement.PayloadBytes[1];
-                        QIMsgElement LengthMsgElement = new QIMsgElement(MsgDecodedEnum.Length, CertificateLength, (double)CertificateLength, "Length ", "B1_B2", strbits);
+                        QIMsgElement LengthMsgElement = new QIMsgElement(MsgDecodedEnum.Length, CertificateLength, CertificateLength, "Length ", "B1_B2", strbits);
                         authMsg.msgElements.Add(LengthMsgElement);
 
 
@@ -326,21 +326,21 @@ namespace ElteNor
             if (authMsg.Payload.Count > 1)
             {
 
-                int MsgElementVal = ((int)authMsg.Payload[0] >> 4) & 0xF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, (double)MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0, strbits));
+                int MsgElementVal = (authMsg.Payload[0] >> 4) & 0xF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0, strbits));
 
 
-                MsgElementVal = (int)authMsg.Payload[0] & 0xF;
+                MsgElementVal = authMsg.Payload[0] & 0xF;
                 strbits = "[3:0]";
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Challenge, MsgElementVal, (double)MsgElementVal, "Challenge", ByteInd.B0, strbits));
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Challenge, MsgElementVal, MsgElementVal, "Challenge", ByteInd.B0, strbits));
 
                 strbits = "[7:2]";
-                MsgElementVal = (int)authMsg.Payload[1] >> 2 & 0x3F;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, MsgElementVal, (double)MsgElementVal, "Reserved", ByteInd.B1, strbits));
+                MsgElementVal = authMsg.Payload[1] >> 2 & 0x3F;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, MsgElementVal, MsgElementVal, "Reserved", ByteInd.B1, strbits));
 
                 strbits = "[1:0]";
-                MsgElementVal = (int)authMsg.Payload[1] & 0x03;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Slot_Number, MsgElementVal, (double)MsgElementVal, "Slot_Number: " + MsgElementVal.ToString(), ByteInd.B1, strbits));
+                MsgElementVal = authMsg.Payload[1] & 0x03;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Slot_Number, MsgElementVal, MsgElementVal, "Slot_Number: " + MsgElementVal.ToString(), ByteInd.B1, strbits));
 
             }
 
@@ -364,24 +364,24 @@ namespace ElteNor
             if (authMsg.Payload.Count > 2)
             {
 
-                int MsgElementVal = ((int)authMsg.Payload[0] >> 4) & 0xF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, (double)MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0, strbits));
+                int MsgElementVal = (authMsg.Payload[0] >> 4) & 0xF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0, strbits));
 
-                MsgElementVal = (int)authMsg.Payload[0] & 0xF;
+                MsgElementVal = authMsg.Payload[0] & 0xF;
                 strbits = "[3:0]";
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Challenge_Auth, MsgElementVal, (double)MsgElementVal, "Challenge_Auth", ByteInd.B0, strbits));
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Challenge_Auth, MsgElementVal, MsgElementVal, "Challenge_Auth", ByteInd.B0, strbits));
 
                 strbits = "[7:4]";
-                MsgElementVal = (int)authMsg.Payload[1] >> 4 & 0xF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Use_Maximum_Authentication_Protocol_Version, MsgElementVal, (double)MsgElementVal, "Maximum_Authentication_Protocol_Version: " + MsgElementVal.ToString(), ByteInd.B1, strbits));
+                MsgElementVal = authMsg.Payload[1] >> 4 & 0xF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Use_Maximum_Authentication_Protocol_Version, MsgElementVal, MsgElementVal, "Maximum_Authentication_Protocol_Version: " + MsgElementVal.ToString(), ByteInd.B1, strbits));
 
                 strbits = "[3:0]";
-                MsgElementVal = (int)authMsg.Payload[1] & 0xF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Slots_Populated_Mask, MsgElementVal, (double)MsgElementVal, "Slots_Populated_Mask:" + MsgElementVal.ToString(), ByteInd.B1, strbits));
+                MsgElementVal = authMsg.Payload[1] & 0xF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Slots_Populated_Mask, MsgElementVal, MsgElementVal, "Slots_Populated_Mask:" + MsgElementVal.ToString(), ByteInd.B1, strbits));
 
                 strbits = "[7:0]";
-                MsgElementVal = (int)authMsg.Payload[2];
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Cert_Chain_Hash, MsgElementVal, (double)MsgElementVal, "Certificate_Chain_Hash_LSB: " + MsgElementVal.ToString(), ByteInd.B2, strbits));
+                MsgElementVal = authMsg.Payload[2];
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Cert_Chain_Hash, MsgElementVal, MsgElementVal, "Certificate_Chain_Hash_LSB: " + MsgElementVal.ToString(), ByteInd.B2, strbits));
 
 
             }
@@ -407,20 +407,20 @@ namespace ElteNor
             if (authMsg.Payload.Count > 2)
             {
 
-                int MsgElementVal = ((int)authMsg.Payload[0] >> 4) & 0xF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, (double)MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0, strbits));
+                int MsgElementVal = (authMsg.Payload[0] >> 4) & 0xF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0, strbits));
 
 
-                MsgElementVal = (int)authMsg.Payload[0] & 0xF;
+                MsgElementVal = authMsg.Payload[0] & 0xF;
                 strbits = "[3:0]";
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Error, MsgElementVal, (double)MsgElementVal, "Error", ByteInd.B0, strbits));
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Error, MsgElementVal, MsgElementVal, "Error", ByteInd.B0, strbits));
 
                 strbits = "[7:0]";
-                MsgElementVal = (int)authMsg.Payload[1] ;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Error_Code, MsgElementVal, (double)MsgElementVal, "Error_Code: " + MsgElementVal.ToString(), ByteInd.B1, strbits));
+                MsgElementVal = authMsg.Payload[1] ;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Error_Code, MsgElementVal, MsgElementVal, "Error_Code: " + MsgElementVal.ToString(), ByteInd.B1, strbits));
 
-                MsgElementVal = (int)authMsg.Payload[2];
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Error_Data, MsgElementVal, (double)MsgElementVal, "Error_Data:" + MsgElementVal.ToString(), ByteInd.B1, strbits));
+                MsgElementVal = authMsg.Payload[2];
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Error_Data, MsgElementVal, MsgElementVal, "Error_Data:" + MsgElementVal.ToString(), ByteInd.B1, strbits));
 
             }
 
@@ -432,13 +432,13 @@ namespace ElteNor
             if (authMsg.Payload.Count > 1)
             {
 
-                int MsgElementVal = ((int)authMsg.Payload[0] >> 4) & 0xF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, (double)MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0, strbits));
+                int MsgElementVal = (authMsg.Payload[0] >> 4) & 0xF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication_Protocol_Version, MsgElementVal, MsgElementVal, "Auth Protocol Ver:" + MsgElementVal.ToString(), ByteInd.B0, strbits));
 
 
-                MsgElementVal = (int)authMsg.Payload[0] & 0xF;
+                MsgElementVal = authMsg.Payload[0] & 0xF;
                 strbits = "[3:0]";
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, MsgElementVal, (double)MsgElementVal, "Reserved", ByteInd.B0, strbits));
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, MsgElementVal, MsgElementVal, "Reserved", ByteInd.B0, strbits));
 
             }
             // Every byte after B0 becomes its own Reserved row, shown in hex. This happens even
@@ -471,16 +471,16 @@ namespace ElteNor
                 MsgElement.PayloadBytes.AddRange(authMsg.Payload.GetRange(0,40));
                 authMsg.msgElements.Add(MsgElement);
 
-                int MsgElementVal = (int)authMsg.Payload[40] & 0xFF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Padding, MsgElementVal, (double)MsgElementVal, "Padding:" + MsgElementVal.ToString(), "B40", strbits));
+                int MsgElementVal = authMsg.Payload[40] & 0xFF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Padding, MsgElementVal, MsgElementVal, "Padding:" + MsgElementVal.ToString(), "B40", strbits));
 
                 MsgElement = new QIMsgElement(MsgDecodedEnum.Signature_r_Value, -1, -1, "Signature r Values:", "B41_B60", strbits);
                 MsgElement.PayloadBytes.AddRange(authMsg.Payload.GetRange(41, 20));
                 authMsg.msgElements.Add(MsgElement);
 
 
-                MsgElementVal = (int)authMsg.Payload[61] & 0xFF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Padding, MsgElementVal, (double)MsgElementVal, "Padding:" + MsgElementVal.ToString(), "B61", strbits));
+                MsgElementVal = authMsg.Payload[61] & 0xFF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Padding, MsgElementVal, MsgElementVal, "Padding:" + MsgElementVal.ToString(), "B61", strbits));
 
                 MsgElement = new QIMsgElement(MsgDecodedEnum.Signature_s_Value, -1, -1, "Signature s Value:", "B62_B81", strbits);
                 MsgElement.PayloadBytes.AddRange(authMsg.Payload.GetRange(62, 20));
@@ -518,16 +518,16 @@ namespace ElteNor
             if (authMsg.Payload.Count > 43)
             {
 
-                int MsgElementVal = (int)authMsg.Payload[0] & 0xFF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Padding, MsgElementVal, (double)MsgElementVal, "Padding:" + MsgElementVal.ToString(), "B0", strbits));
+                int MsgElementVal = authMsg.Payload[0] & 0xFF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Padding, MsgElementVal, MsgElementVal, "Padding:" + MsgElementVal.ToString(), "B0", strbits));
 
 
                 QIMsgElement MsgElement = new QIMsgElement(MsgDecodedEnum.Signature_r_Value, -1, -1, "Signature r Values:", "B1_B20", strbits);
                 MsgElement.PayloadBytes.AddRange(authMsg.Payload.GetRange(1, 20));
                 authMsg.msgElements.Add(MsgElement);
                                
-                MsgElementVal = (int)authMsg.Payload[21] & 0xFF;
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Padding, MsgElementVal, (double)MsgElementVal, "Padding:" + MsgElementVal.ToString(), "B21", strbits));
+                MsgElementVal = authMsg.Payload[21] & 0xFF;
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Padding, MsgElementVal, MsgElementVal, "Padding:" + MsgElementVal.ToString(), "B21", strbits));
 
                 MsgElement = new QIMsgElement(MsgDecodedEnum.Signature_s_Value, -1, -1, "Signature s Value:", "B22_B41", strbits);
                 MsgElement.PayloadBytes.AddRange(authMsg.Payload.GetRange(22, 20));

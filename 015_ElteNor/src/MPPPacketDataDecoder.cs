@@ -247,11 +247,11 @@ namespace ElteNor
                 // range is shown by casting to SpecificRequestField_MPP. If the enum has no member
                 // for that number, ToString prints the number itself.
                 if (Hbyte >= (byte)PktBytHDefFields.Reserved_Start && Hbyte <= (byte)PktBytHDefFields.Reserved_End)
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST, Hbyte, (double)Hbyte, "Reserved " + "", ByteInd.B1, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST, Hbyte, Hbyte, "Reserved " + "", ByteInd.B1, byteIndexString));
                 else if (Hbyte >= (byte)PktBytHDefFields.Selected_Frequency_Value_Reqst && Hbyte <= (byte)PktBytHDefFields.Cloak_Detect_Ping)
                     qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST, Hbyte, Hbyte, ((SpecificRequestField_MPP)Hbyte).ToString(), ByteInd.B1, byteIndexString));
                 else
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST, Hbyte, (double)Hbyte, "Unknown", ByteInd.B1, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST, Hbyte, Hbyte, "Unknown", ByteInd.B1, byteIndexString));
 
 
                 // Only the kinds listed below add a second element for byte 2. Any other byte 1
@@ -1446,7 +1446,7 @@ namespace ElteNor
                 byteIndexString = "[7:0]";
                 byte x2 = (byte)(qi_Msg.PktByteList[7] & 0x07);
                 // The low 3 bits of byte 7 and bytes 8 and 9 form a 19-bit reserved value.
-                UInt32 val32d = (((UInt32)x2 << 16) | ((UInt32)qi_Msg.PktByteList[8] << 8) | ((UInt32)qi_Msg.PktByteList[9]));
+                UInt32 val32d = (((UInt32)x2 << 16) | ((UInt32)qi_Msg.PktByteList[8] << 8) | qi_Msg.PktByteList[9]);
                 qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)val32d, val32d, "Reserved: " + val32d.ToString(), ByteInd._7_40, byteIndexString));
             }
             return qIMsgElements;
@@ -1558,7 +1558,7 @@ namespace ElteNor
                 val = qi_Msg.PktByteList[9];
                 byteIndexString = "[7:0]";
                 // Bytes 8 and 9 form a big-endian 16-bit reserved value.
-                UInt32 val32b = (((UInt32)x << 8) | ((UInt32)val));
+                UInt32 val32b = (((UInt32)x << 8) | val);
                 qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)val32b, val32b, "Reserved: " + val32b.ToString(), ByteInd._9_41, byteIndexString));
             }
             return qIMsgElements;

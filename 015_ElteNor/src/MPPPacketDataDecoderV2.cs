@@ -225,7 +225,7 @@ namespace ElteNor
                 // The reserved field is the remaining 11 bits: the low 3 bits of byte 6 followed
                 // by all of byte 7.
                 valn = (byte)(qi_Msg.PktByteList[6] & 0x7);
-                uint num3 = (uint)(valn << 8) | (uint)(qi_Msg.PktByteList[7]);
+                uint num3 = (uint)(valn << 8) | qi_Msg.PktByteList[7];
                 dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)num3, num3, ("Reserved: " + num3.ToString()), ByteInd.B_38, bitField));
             }
             return dataLi;
@@ -1299,7 +1299,7 @@ namespace ElteNor
                 byte valn1 = qi_Msg.PktByteList[3];
                 // The inverter voltage is 14 bits: the low 6 bits of byte 2 followed by byte 3. It
                 // is shown unscaled.
-                uint num7 = (uint)(valn2 << 8) | (uint)(valn1);
+                uint num7 = (uint)(valn2 << 8) | valn1;
                 dataLi.Add(new QIMsgElement(MsgDecodedEnum.Inverter_Voltage, (int)num7, num7, num7.ToString(), ByteInd.B_26, bitField));
             }
             return dataLi;
@@ -1730,7 +1730,7 @@ namespace ElteNor
 
                 val = qi_Msg.PktByteList[8];
                 bitField = "[7:0]";
-                byte val9 = (byte)(val);
+                byte val9 = val;
                 uint val10 = (uint)(val9 << 8) | qi_Msg.PktByteList[9];
                 dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)val10, val10, ("Reserved: " + val10.ToString()), ByteInd.B_41, bitField));
             }

@@ -770,7 +770,7 @@ namespace ElteNor
             {
                 // Both checks can fire, and the length message is appended after the OID message.
                 if (field.ReceivedOID != field.OID)
-                    field.ErrorMessage = "Invalid Issuer, received OID is " + ((CertificateFieldElement)field).ReceivedOID + ", Expected OID is " + ((CertificateFieldElement)field).OID + ". \n";
+                    field.ErrorMessage = "Invalid Issuer, received OID is " + field.ReceivedOID + ", Expected OID is " + field.OID + ". \n";
                 // The 7 bytes are PTMC- plus two alphanumeric characters.
                 if (field.Value.Count != 7)
                     field.ErrorMessage += string.Format("Invalid Issuer, received {0}, Expected 7bytes, PTMC-  (two arbitrary alpha-numeric characters).", field.Value.Count);
@@ -887,7 +887,7 @@ namespace ElteNor
             if (field != null)
             {
                 if (field.ReceivedOID != field.OID)
-                    field.ErrorMessage = "Invalid subject.attribute1, received OID is " + ((CertificateFieldElement)field).ReceivedOID + ", Expected OID is " + ((CertificateFieldElement)field).OID + ". \n";
+                    field.ErrorMessage = "Invalid subject.attribute1, received OID is " + field.ReceivedOID + ", Expected OID is " + field.OID + ". \n";
                 // When Value is null, the null-conditional comparison is false and the null branch
                 // below runs.
                 if (field.Value?.Count < 6)
@@ -920,7 +920,7 @@ namespace ElteNor
             if (field != null)
             {
                 if (field.ReceivedOID != field.OID)
-                    field.ErrorMessage = "Invalid subject.attribute2, received OID is " + ((CertificateFieldElement)field).ReceivedOID + ", Expected OID is " + ((CertificateFieldElement)field).OID + ". \n";
+                    field.ErrorMessage = "Invalid subject.attribute2, received OID is " + field.ReceivedOID + ", Expected OID is " + field.OID + ". \n";
                 // Allows 1 to 32 bytes. Zero bytes and more than 32 bytes are both rejected.
                 if (field.Value?.Count > 32)
                     field.ErrorMessage += string.Format("Invalid subject.attribute2, received {0}, Expected upto 32 arbitrary bytes ", field.Value.Count);
@@ -936,7 +936,7 @@ namespace ElteNor
             if (field != null)
             {
                 if (field.ReceivedOID != field.OID)
-                    field.ErrorMessage = "Invalid subject.attribute3, received OID is " + ((CertificateFieldElement)field).ReceivedOID + ", Expected OID is " + ((CertificateFieldElement)field).OID + ". \n";
+                    field.ErrorMessage = "Invalid subject.attribute3, received OID is " + field.ReceivedOID + ", Expected OID is " + field.OID + ". \n";
                 if (field.Value?.Count > 32)
                     field.ErrorMessage += string.Format("Invalid subject.attribute3, received {0}, Expected upto 32 arbitrary bytes ", field.Value.Count);
                 else if ((field.Value == null))

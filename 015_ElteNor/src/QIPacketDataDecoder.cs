@@ -600,7 +600,7 @@ namespace ElteNor
                 // Only mode 0 is given a name from FODModeFieldValues. All other mode values are
                 // shown as reserved.
                 if (modval == 0x00)
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FODModevalue, modval, (byte)modval, "Mode:" + ((FODModeFieldValues)modval).ToString(), ByteInd.B1, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FODModevalue, modval, modval, "Mode:" + ((FODModeFieldValues)modval).ToString(), ByteInd.B1, byteArray));
                 else
                     decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FODModevalue, modval, modval, "Reserved", ByteInd.B1, byteArray));
 
@@ -640,7 +640,7 @@ namespace ElteNor
                 // Raw received power is big-endian over bytes 2 and 3, ranging 0 to 65535.
                 UInt32 receivedpow = (UInt32)byte_u8_ChargeStatusvalue << 8;
                 byte_u8_ChargeStatusvalue = qIMsg.PktByteList[3];
-                receivedpow |= (UInt32)byte_u8_ChargeStatusvalue;
+                receivedpow |= byte_u8_ChargeStatusvalue;
 
                 double basepow = MaximumPowerValue;
                 if (basepow > 15.0)

@@ -213,10 +213,10 @@ namespace ElteNor
                     nextstartindex = 2;
                     // The high nibble is the protocol version, and the low nibble selects the
                     // message kind. For example, 0x19 gives version 1 and kind 9, Get_Digests.
-                    int authprotocol = (int)((qIMsg.PktByteList[1] >> 4) & 0x0F);
+                    int authprotocol = (qIMsg.PktByteList[1] >> 4) & 0x0F;
                     iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_59, authprotocol, authprotocol, "Auth Protocol Ver:" + authprotocol.ToString(), ByteInd.B1, bitmaskrange));
                     bitmaskrange = "[3:0]";
-                    authprotocol = (int)(qIMsg.PktByteList[1] & 0x0F);
+                    authprotocol = qIMsg.PktByteList[1] & 0x0F;
                     // These message-kind values have no parameter layout here. They are labelled
                     // Reserved, and raw data starts at byte 2.
                     if (authprotocol == 0 || authprotocol >= 4 && authprotocol <= 6 || authprotocol == 8 || authprotocol >= 12 && authprotocol <= 15)
@@ -256,7 +256,7 @@ namespace ElteNor
 
                             iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_67, slotmask2, slotmask2, "Slots_Populated_Mask:" + slotmask2.ToString(), ByteInd.B2, bitmaskrange));
                             bitmaskrange = "[7:0]";
-                            slotmask = (byte)(qIMsg.PktByteList[3]);
+                            slotmask = qIMsg.PktByteList[3];
 
                             iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_76, slotmask, slotmask, "Certificate_Chain_Hash_LSB: " + slotmask.ToString(), ByteInd.B3, bitmaskrange));
                         }
@@ -271,9 +271,9 @@ namespace ElteNor
                         {
                             bitmaskrange = "[7:0]";
                             nextstartindex = 4;
-                            int slotmask = (byte)(qIMsg.PktByteList[2]);
+                            int slotmask = qIMsg.PktByteList[2];
                             iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_82, slotmask, slotmask, "Error_Code: " + slotmask.ToString(), ByteInd.B2, bitmaskrange));
-                            int slotmask2 = (byte)(qIMsg.PktByteList[3]);
+                            int slotmask2 = qIMsg.PktByteList[3];
                             iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_83, slotmask2, slotmask2, "Error_Data:" + slotmask2.ToString(), ByteInd.B2, bitmaskrange));
                         }
 
@@ -314,9 +314,9 @@ namespace ElteNor
                             slotmask = (byte)(qIMsg.PktByteList[2] & 0x3);
                             iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_63, slotmask, slotmask, "Slot No : " + slotmask.ToString(), ByteInd.B2, bitmaskrange));
                             bitmaskrange = "[7:0]";
-                            slotmask = (byte)(qIMsg.PktByteList[3]);
+                            slotmask = qIMsg.PktByteList[3];
                             iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_64, slotmask, slotmask, "Offset70: " + slotmask.ToString(), ByteInd.B3, bitmaskrange));
-                            slotmask = (byte)(qIMsg.PktByteList[4]);
+                            slotmask = qIMsg.PktByteList[4];
                             iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_65, slotmask, slotmask, "Length70: " + slotmask.ToString(), ByteInd.B4, bitmaskrange));
                         }
                     }
@@ -329,7 +329,7 @@ namespace ElteNor
                         {
                             nextstartindex = 3;
                             bitmaskrange = "[7:2]";
-                            int slotmask = (int)((qIMsg.PktByteList[2] >> 2) & 0x3F);
+                            int slotmask = (qIMsg.PktByteList[2] >> 2) & 0x3F;
                             iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, slotmask, slotmask, "Reserved", ByteInd.B2, bitmaskrange));
                             bitmaskrange = "[1:0]";
                             slotmask = (byte)(qIMsg.PktByteList[2] & 0x3);
@@ -811,7 +811,7 @@ namespace ElteNor
                 bitmaskrange = "[7:0]";
                 receivedpower = qIMsg.PktByteList[2];
                 // For example, bytes 0x40 0x00 give an estimate of 16384.
-                int rp_estimate = (((int)receivedpower) << 8) | qIMsg.PktByteList[3];
+                int rp_estimate = (receivedpower << 8) | qIMsg.PktByteList[3];
 
                 // This fallback runs once, and only when no configuration or reference-power
                 // packet has set the maximum power. It picks a power from the rectified power.

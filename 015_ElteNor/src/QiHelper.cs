@@ -327,9 +327,9 @@ namespace ElteNor
                 for (int iIter = 0; iIter < iNoOfBits; iIter++)
                 {
                     uint uiMask = 0x01;
-                    uint uiVal = (uint)((iInput >> iIter) & uiMask);
+                    uint uiVal = (iInput >> iIter) & uiMask;
                     // Bit iIter moves to position iNoOfBits-1-iIter.
-                    uiRetVal |= (uint)(uiVal << (iNegCnt));
+                    uiRetVal |= uiVal << (iNegCnt);
                     iNegCnt--;
                 }
             }
@@ -454,12 +454,12 @@ namespace ElteNor
             if ((rawValue & 0x80) == 0)
             {
                 // MSB is clear, 7 bit value is simple binary value
-                return (int)rawValue;
+                return rawValue;
             }
             else
             {
                 // MSB is set, 7 bit value in twos compliment format
-                return (int)((byte)(~(rawValue - 0x01)) * -1);
+                return (byte)(~(rawValue - 0x01)) * -1;
             }
         }
 

@@ -350,7 +350,7 @@ namespace ElteNor.MPP
                 // this class.
                 for (int i = start_index; i < qIMsg.PktByteList.Count - 1; i++)
                 {
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Auxilary_Data_Transport, qIMsg.PktByteList[i], (double)qIMsg.PktByteList[i],
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Auxilary_Data_Transport, qIMsg.PktByteList[i], qIMsg.PktByteList[i],
                          "ADT Data : " + qIMsg.PktByteList[i].ToString(), (ByteInd)i, bits));
                 }
 
@@ -406,7 +406,7 @@ namespace ElteNor.MPP
                 // 255 is the only value with its own text. Every other value is shown in hex.
                 if (curValue == 255)
                     msg = "Charge Status : load does not contain battery";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ChargeStatus, (int)curValue, curValue, msg, ByteInd.OneByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ChargeStatus, curValue, curValue, msg, ByteInd.OneByte, bits));
             }
             return qIMsgElements;
         }
@@ -422,7 +422,7 @@ namespace ElteNor.MPP
                 /* MSB Starts here*/
                 byte MSB = qIMsg.PktByteList[(int)ByteInd.OneByte];
                 byte PowerClass = (byte)((MSB >> 6) & 0x03);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Power_class1, (int)PowerClass, PowerClass, "Power Class :" + PowerClass.ToString(), ByteInd.OneByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Power_class1, PowerClass, PowerClass, "Power Class :" + PowerClass.ToString(), ByteInd.OneByte, bits));
 
                 bits = "[5:0]";
                 byte Present_Max_Power = (byte)(MSB & 0x3F);
@@ -431,7 +431,7 @@ namespace ElteNor.MPP
                 // The result replaces the shared reference power, so it changes how later
                 // received-power packets decode.
                 MaximumPowerValue = Math.Round(Present_Max_Power / 2.0 * Math.Pow(10, PowerClass), 2);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Power_Val, (int)Present_Max_Power, MaximumPowerValue,
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Power_Val, Present_Max_Power, MaximumPowerValue,
                      "Maximum Power Value :" + MaximumPowerValue.ToString() + "W",
                     ByteInd.OneByte, bits));
 
@@ -439,33 +439,33 @@ namespace ElteNor.MPP
 
                 /*Second byte Starts here*/
                 MSB = qIMsg.PktByteList[(int)ByteInd.TwoByte];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)MSB, MSB, "Reserved", ByteInd.TwoByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, MSB, MSB, "Reserved", ByteInd.TwoByte, bits));
 
                 /*Third Byte Starts Here*/
                 bits = "[7:7]";
                 MSB = qIMsg.PktByteList[(int)ByteInd.ThreeByte];
                 byte ZERO = (byte)((MSB >> 7) & 0x01);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Zero, (int)ZERO, ZERO, "ZERO", ByteInd.ThreeByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Zero, ZERO, ZERO, "ZERO", ByteInd.ThreeByte, bits));
                 bits = "[6:6]";
                 byte Authentication = (byte)((MSB >> 6) & 0x01);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication, (int)Authentication, Authentication, "Authentication", ByteInd.ThreeByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication, Authentication, Authentication, "Authentication", ByteInd.ThreeByte, bits));
                 bits = "[5:5]";
                 byte Reserved1 = (byte)((MSB >> 5) & 0x01);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)Reserved1, Reserved1, "Reserved", ByteInd.ThreeByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, Reserved1, Reserved1, "Reserved", ByteInd.ThreeByte, bits));
 
 
                 bits = "[4:4]";
                 byte OutofBand = (byte)((MSB >> 4) & 0x01);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.OutofBand, (int)OutofBand, OutofBand, "OutofBand", ByteInd.ThreeByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.OutofBand, OutofBand, OutofBand, "OutofBand", ByteInd.ThreeByte, bits));
 
                 bits = "[3:3]";
                 byte ZERO2 = (byte)((MSB >> 3) & 0x01);
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Zero, (int)ZERO2, ZERO2, "ZERO", ByteInd.ThreeByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Zero, ZERO2, ZERO2, "ZERO", ByteInd.ThreeByte, bits));
 
                 bits = "[2:0]";
                 byte Count = (byte)(MSB & 0x07);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Count, (int)Count, Count, "Count: " + Count.ToString(), ByteInd.ThreeByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Count, Count, Count, "Count: " + Count.ToString(), ByteInd.ThreeByte, bits));
 
                 /*FourthByte Starts Here*/
                 bits = "[7:3]";
@@ -475,12 +475,12 @@ namespace ElteNor.MPP
                 byte WindowSize = (byte)((MSB >> 3) & 0x1F);
                 // Window size and offset are counted in 4 ms units. A raw size of 5 shows as 20
                 // ms.
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Window_Size, (int)WindowSize, WindowSize * 4, "Window size :" + (WindowSize * 4) + "mSecs",
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Window_Size, WindowSize, WindowSize * 4, "Window size :" + (WindowSize * 4) + "mSecs",
                     ByteInd.FourByte, bits));
 
                 bits = "[2:0]";
                 byte WindowOffset = (byte)(MSB & 0x07);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Window_Offset, (int)WindowOffset, WindowOffset * 4, "Window Offset :" + (WindowOffset * 4) + "mSecs",
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Window_Offset, WindowOffset, WindowOffset * 4, "Window Offset :" + (WindowOffset * 4) + "mSecs",
                     ByteInd.ThreeByte, bits));
 
 
@@ -496,7 +496,7 @@ namespace ElteNor.MPP
                 else
                     negstatus = "NEG: Enabled";
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Neg, (int)NEG, NEG, negstatus, ByteInd.FiveByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Neg, NEG, NEG, negstatus, ByteInd.FiveByte, bits));
 
                 bits = "[6:6]";
                 byte Polarity = (byte)((MSB >> 6) & 0x01);
@@ -507,19 +507,19 @@ namespace ElteNor.MPP
                 else
                     polarity = "Polarity: Negative";
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Foreign_Object_Detection_Polarity, (int)Polarity, Polarity, polarity, ByteInd.FiveByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Foreign_Object_Detection_Polarity, Polarity, Polarity, polarity, ByteInd.FiveByte, bits));
 
                 bits = "[5:4]";
                 byte Depth = (byte)((MSB >> 4) & 0x03);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Depth, (int)Depth, Depth, "Depth: " + Depth.ToString(), ByteInd.FiveByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Depth, Depth, Depth, "Depth: " + Depth.ToString(), ByteInd.FiveByte, bits));
 
                 bits = "[3:1]";
                 byte BufferSize = (byte)((MSB >> 1) & 0x07);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Buffer_Size, (int)BufferSize, BufferSize, "Buffer Size", ByteInd.FiveByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Buffer_Size, BufferSize, BufferSize, "Buffer Size", ByteInd.FiveByte, bits));
 
                 bits = "[0:0]";
                 byte Dup = (byte)(MSB & 0x01);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Dup, (int)Dup, Dup, "Dup", ByteInd.FiveByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Dup, Dup, Dup, "Dup", ByteInd.FiveByte, bits));
 
             }
             return qIMsgElements;
@@ -571,35 +571,35 @@ namespace ElteNor.MPP
                 byte curValue = qIMsg.PktByteList[1];
                 #region
                 string Msg = "";
-                if (curValue == (byte)0)
+                if (curValue == 0)
                     Msg += "EPT null";
-                else if (curValue == (byte)1)
+                else if (curValue == 1)
                     Msg += "Charge Complete";
-                else if (curValue == (byte)2)
+                else if (curValue == 2)
                     Msg += "Internal fault";
-                else if (curValue == (byte)3)
+                else if (curValue == 3)
                     Msg += "Over Temperature";
-                else if (curValue == (byte)4)
+                else if (curValue == 4)
                     Msg += "Over Voltage";
-                else if (curValue == (byte)5)
+                else if (curValue == 5)
                     Msg += "Over Current";
-                else if (curValue == (byte)6)
+                else if (curValue == 6)
                     Msg += "Battery Failure";
-                else if (curValue == (byte)7)
+                else if (curValue == 7)
                     Msg += "Reserved";
-                else if (curValue == (byte)8)
+                else if (curValue == 8)
                     Msg += "No Response";
-                else if (curValue == (byte)9)
+                else if (curValue == 9)
                     Msg += "Reserved";
-                else if (curValue == (byte)10)
+                else if (curValue == 10)
                     Msg += "Abort Negotiation";
-                else if (curValue == (byte)11)
+                else if (curValue == 11)
                     Msg += "Restart Power Transfer";
-                else if (curValue == (byte)12)
+                else if (curValue == 12)
                     Msg += "Re-ping";
-                else if (curValue == (byte)13)
+                else if (curValue == 13)
                     Msg += "EPT RFID/NFC";
-                else if ((curValue == (byte)14))
+                else if ((curValue == 14))
                 {
                     // Code 14 is named only when the app mode is EPTDueToNFCTagDectect. Otherwise
                     // it shows as Reserved, the same as 7, 9 and every value above 14.
@@ -646,7 +646,7 @@ namespace ElteNor.MPP
                 string bits = "[7:2]";
                 byte MSB = qIMsg.PktByteList[1];
                 byte MSB2_Bits_7_to_2 = (byte)((MSB >> 2) & 0x3F);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)MSB2_Bits_7_to_2, MSB2_Bits_7_to_2, "Reserved", ByteInd.OneByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, MSB2_Bits_7_to_2, MSB2_Bits_7_to_2, "Reserved", ByteInd.OneByte, bits));
 
                 bits = "[1:0]";
                 byte MSB2_Bits_1_to_0 = (byte)(MSB & 0x03);
@@ -654,7 +654,7 @@ namespace ElteNor.MPP
 
                 bits = "[7:0]";
                 MSB = qIMsg.PktByteList[2];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FOD_support_data, (int)MSB, MSB, "FOD Support data" + MSB.ToString(), ByteInd.TwoByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FOD_support_data, MSB, MSB, "FOD Support data" + MSB.ToString(), ByteInd.TwoByte, bits));
             }
             return qIMsgElements;
         }
@@ -711,7 +711,7 @@ namespace ElteNor.MPP
                 byte MSB2 = qIMsg.PktByteList[4];
                 byte Ext = (byte)((MSB2 >> 7) & 0x01);
                 byte MSB2_Bits_6_to_0 = (byte)(MSB2 & 0x7F);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Ext, (int)Ext, Ext, "Ext : " + Ext.ToString(), ByteInd.ThirtyByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Ext, Ext, Ext, "Ext : " + Ext.ToString(), ByteInd.ThirtyByte, bits));
 
                 bits = "[6:0]";
                 byte MSB2_mid1 = qIMsg.PktByteList[5];
@@ -719,7 +719,7 @@ namespace ElteNor.MPP
                 byte LSB2 = qIMsg.PktByteList[7];
                 // The device identifier is 31 bits: the low seven bits of byte 4 followed by bytes
                 // 5 to 7. Bit 7 of byte 4 is the separate Ext flag.
-                curValue = ((uint)MSB2_Bits_6_to_0 << 24 | (uint)MSB2_mid1 << 16 | (uint)MSB2_mid2 << 8 | (uint)LSB2);
+                curValue = ((uint)MSB2_Bits_6_to_0 << 24 | (uint)MSB2_mid1 << 16 | (uint)MSB2_mid2 << 8 | LSB2);
                 qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Basic_Device_identifier, (int)curValue, curValue, "Basic Device Identifier: 0x" + curValue.ToString("X"), ByteInd.ThirtyByte, bits));
             }
             return qIMsgElements;
@@ -732,7 +732,7 @@ namespace ElteNor.MPP
             {
                 string bits = "[7:0]";
                 byte curValue = qIMsg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PowerControlHoldoffValue, (int)curValue,
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PowerControlHoldoffValue, curValue,
                      curValue, "Power Control Hold-off Time : " + curValue.ToString() + " milli seconds", ByteInd.OneByte, bits));
             }
             return qIMsgElements;
@@ -767,12 +767,12 @@ namespace ElteNor.MPP
                     // this gives 2.5 W. The V12 branch computes this value but shows the raw byte
                     // as a percentage instead.
                     ReceivedPowerValue = Math.Round((curValue / 128.0) * MaximumPowerValue, 2);
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Received_Power_Value, (int)curValue, curValue, "Received Power Value : " + curValue.ToString() + "%", ByteInd.OneByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Received_Power_Value, curValue, curValue, "Received Power Value : " + curValue.ToString() + "%", ByteInd.OneByte, bits));
                 }
                 else
                 {
                     ReceivedPowerValue = Math.Round((curValue / 128.0) * MaximumPowerValue, 2);
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Received_Power_Value, (int)curValue, ReceivedPowerValue, "Received Power Value : " + ReceivedPowerValue.ToString() + "W", ByteInd.OneByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Received_Power_Value, curValue, ReceivedPowerValue, "Received Power Value : " + ReceivedPowerValue.ToString() + "W", ByteInd.OneByte, bits));
                 }
                 // Any received-power packet of at least two bytes marks calibration as done,
                 // whatever the spec version.
@@ -788,23 +788,23 @@ namespace ElteNor.MPP
                 string bits = "[7:3]";
                 byte MSB = qIMsg.PktByteList[1];
                 byte MSB1_Bits_7_to_3 = (byte)((MSB >> 3) & 0x1F);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)MSB1_Bits_7_to_3, MSB1_Bits_7_to_3, "Reserved", ByteInd.OneByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, MSB1_Bits_7_to_3, MSB1_Bits_7_to_3, "Reserved", ByteInd.OneByte, bits));
 
                 byte MSB1_Bits_2_to_0 = (byte)(MSB & 0x07);
 
                 bits = "[2:0]";
                 if (MSB1_Bits_2_to_0 == (byte)ADC_Operating_mode_STATUS.RP0)
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Adc_Operating_mode_Status, (int)MSB1_Bits_2_to_0, MSB1_Bits_2_to_0, "RP/0 : ", ByteInd.OneByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Adc_Operating_mode_Status, MSB1_Bits_2_to_0, MSB1_Bits_2_to_0, "RP/0 : ", ByteInd.OneByte, bits));
                 else if (MSB1_Bits_2_to_0 == (byte)ADC_Operating_mode_STATUS.RP1)
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Adc_Operating_mode_Status, (int)MSB1_Bits_2_to_0, MSB1_Bits_2_to_0, "RP/1 : ", ByteInd.OneByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Adc_Operating_mode_Status, MSB1_Bits_2_to_0, MSB1_Bits_2_to_0, "RP/1 : ", ByteInd.OneByte, bits));
                 else if (MSB1_Bits_2_to_0 == (byte)ADC_Operating_mode_STATUS.RP2)
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Adc_Operating_mode_Status, (int)MSB1_Bits_2_to_0, MSB1_Bits_2_to_0, "RP/2 : ", ByteInd.OneByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Adc_Operating_mode_Status, MSB1_Bits_2_to_0, MSB1_Bits_2_to_0, "RP/2 : ", ByteInd.OneByte, bits));
                 else if (MSB1_Bits_2_to_0 == (byte)ADC_Operating_mode_STATUS.RP3)
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Adc_Operating_mode_Status, (int)MSB1_Bits_2_to_0, MSB1_Bits_2_to_0, "RP/3 : ", ByteInd.OneByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Adc_Operating_mode_Status, MSB1_Bits_2_to_0, MSB1_Bits_2_to_0, "RP/3 : ", ByteInd.OneByte, bits));
                 else if (MSB1_Bits_2_to_0 == (byte)ADC_Operating_mode_STATUS.RP4)
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Adc_Operating_mode_Status, (int)MSB1_Bits_2_to_0, MSB1_Bits_2_to_0, "RP/4 : ", ByteInd.OneByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Adc_Operating_mode_Status, MSB1_Bits_2_to_0, MSB1_Bits_2_to_0, "RP/4 : ", ByteInd.OneByte, bits));
                 else
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Adc_Operating_mode_Status, (int)MSB1_Bits_2_to_0, MSB1_Bits_2_to_0, "Reserved", ByteInd.OneByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Adc_Operating_mode_Status, MSB1_Bits_2_to_0, MSB1_Bits_2_to_0, "Reserved", ByteInd.OneByte, bits));
 
                 // Only the RP0 and RP4 modes mark calibration as done. The other modes leave the
                 // flag as it was.
@@ -844,7 +844,7 @@ namespace ElteNor.MPP
             {
                 string bits = "[7:0]";
                 byte curValue = qIMsg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.RequestVal, (int)curValue,
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.RequestVal, curValue,
                      curValue, "Reserved :" + curValue.ToString(), ByteInd.OneByte, bits));
             }
             return qIMsgElements;
@@ -856,7 +856,7 @@ namespace ElteNor.MPP
             {
                 string bits = "[7:0]";
                 byte curValue = qIMsg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Signal_Strength_value, (int)curValue, curValue, "Signal Strength Value : " + curValue.ToString(), ByteInd.OneByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Signal_Strength_value, curValue, curValue, "Signal Strength Value : " + curValue.ToString(), ByteInd.OneByte, bits));
             }
             return qIMsgElements;
         }
@@ -872,16 +872,16 @@ namespace ElteNor.MPP
                 // to SRQ_RCS range. Outside that range the label is Reserved or Proprietary,
                 // depending on which range the value falls in.
                 if (MSB >= (byte)SpecificRequestField_1_3.SRQ_EN && MSB <= (byte)SpecificRequestField_1_3.SRQ_RCS)
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SRQInformationField, (int)MSB, MSB,
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SRQInformationField, MSB, MSB,
                         ((SpecificRequestField_1_3)MSB).ToString(), ByteInd.OneByte, bits));
                 else if (MSB > 0x06 && MSB <= 0xEF)
                     qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SRQInformationField, MSB, MSB, "Reserved", ByteInd.OneByte, bits));
                 else if (MSB >= 0xF0 && MSB <= 0xFF)
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SRQInformationField, (int)MSB, MSB, "Proprietary", ByteInd.OneByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SRQInformationField, MSB, MSB, "Proprietary", ByteInd.OneByte, bits));
 
                 if (MSB == (byte)SpecificRequestField_1_3.SRQ_EN)
                 {
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SRQParameterValue, (int)LSB, LSB, "SRQ/en : " + LSB.ToString(), ByteInd.TwoByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SRQParameterValue, LSB, LSB, "SRQ/en : " + LSB.ToString(), ByteInd.TwoByte, bits));
                     // A specific request for SRQ_EN marks the MPP negotiation phase as done.
                     QIHelper.isMPPNegPhaseCompleted = true;
                 }
@@ -889,22 +889,22 @@ namespace ElteNor.MPP
                 {
                     bits = "[7:6]";
                     byte reserved1 = (byte)((LSB >> 6) & 0x03);
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)reserved1, reserved1, "Reserved", ByteInd.TwoByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, reserved1, reserved1, "Reserved", ByteInd.TwoByte, bits));
                     bits = "[5:0]";
                     byte Guaranteed_Power = (byte)((LSB) & 0x3F);
                     // Guaranteed power is in 0.5 W steps. Raw 20 shows as 10 W.
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Guaranteed_Power_Value, (int)Guaranteed_Power, Guaranteed_Power * 0.5, "Guaranteed Power Value : " + (Guaranteed_Power * 0.5).ToString("#0.##"), ByteInd.TwoByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Guaranteed_Power_Value, Guaranteed_Power, Guaranteed_Power * 0.5, "Guaranteed Power Value : " + (Guaranteed_Power * 0.5).ToString("#0.##"), ByteInd.TwoByte, bits));
                 }
                 else if (MSB == (byte)SpecificRequestField_1_3.SRQ_RPH)
                 {
                     bits = "[7:0]";
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Received_Power_Packet_Header, (int)LSB, LSB, "Received Power Packet Header : " + LSB.ToString(), ByteInd.TwoByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Received_Power_Packet_Header, LSB, LSB, "Received Power Packet Header : " + LSB.ToString(), ByteInd.TwoByte, bits));
                 }
                 else if (MSB == (byte)SpecificRequestField_1_3.SRQ_FOD)
                 {
                     bits = "[7:3]";
                     byte reserved1 = (byte)((LSB >> 3) & 0x01F);
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)reserved1, reserved1, "Reserved", ByteInd.TwoByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, reserved1, reserved1, "Reserved", ByteInd.TwoByte, bits));
 
                     bits = "[2:2]";
                     byte FOD_Detect_Polarity = (byte)((LSB >> 2) & 0x01);
@@ -914,52 +914,52 @@ namespace ElteNor.MPP
                     else
                         msg = "Polarity : Reserved";
 
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Foreign_Object_Detection_Polarity, (int)FOD_Detect_Polarity, FOD_Detect_Polarity, msg, ByteInd.TwoByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Foreign_Object_Detection_Polarity, FOD_Detect_Polarity, FOD_Detect_Polarity, msg, ByteInd.TwoByte, bits));
 
                     bits = "[1:0]";
                     byte FOD_depth = (byte)((LSB) & 0x03);
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Depth, (int)FOD_depth, FOD_depth, "Depth : " + FOD_depth.ToString(), ByteInd.TwoByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Depth, FOD_depth, FOD_depth, "Depth : " + FOD_depth.ToString(), ByteInd.TwoByte, bits));
                 }
                 else if (MSB == (byte)SpecificRequestField_1_3.SRQ_PTx)
                 {
                     bits = "[7:6]";
                     byte reserved1 = (byte)((LSB >> 6) & 0x03);
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)reserved1, reserved1, "Reserved", ByteInd.TwoByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, reserved1, reserved1, "Reserved", ByteInd.TwoByte, bits));
 
                     bits = "[5:0]";
                     byte new_Reference_Power = (byte)((LSB) & 0x3F);
                     // Sets the shared reference power in 0.5 W steps. Raw 20 gives 10 W, which
                     // later received-power packets then use.
                     MaximumPowerValue = Math.Round(new_Reference_Power * 0.5, 2);
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.NewReferencePower, (int)new_Reference_Power, new_Reference_Power * 0.5,
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.NewReferencePower, new_Reference_Power, new_Reference_Power * 0.5,
                          " New Reference power value is :" + (new_Reference_Power * 0.5).ToString("#0.##"), ByteInd.TwoByte, bits));
                 }
                 else if (MSB == (byte)SpecificRequestField_1_3.SRQ_REP)
                 {
                     bits = "[7:6]";
                     byte reserved1 = (byte)((LSB >> 6) & 0x03);
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)reserved1, reserved1, "Reserved", ByteInd.TwoByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, reserved1, reserved1, "Reserved", ByteInd.TwoByte, bits));
 
                     bits = "[5:0]";
                     byte New_Re_Ping_value = (byte)((LSB) & 0x3F);
                     // The re-ping time is shown as raw times 0.2. Raw 10 shows as 2.
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SRQ_RE_Ping_value, (int)New_Re_Ping_value, New_Re_Ping_value, "SRQ/Re-Ping value : " + New_Re_Ping_value.ToString("#0.##") + "T_reping : " + (New_Re_Ping_value * 0.2).ToString("#0.##"), ByteInd.TwoByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SRQ_RE_Ping_value, New_Re_Ping_value, New_Re_Ping_value, "SRQ/Re-Ping value : " + New_Re_Ping_value.ToString("#0.##") + "T_reping : " + (New_Re_Ping_value * 0.2).ToString("#0.##"), ByteInd.TwoByte, bits));
                 }
                 else if (MSB == (byte)SpecificRequestField_1_3.SRQ_RCS)
                 {
                     bits = "[7:0]";
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)LSB,
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, LSB,
                         LSB, " SRQ/RCS : " + LSB.ToString(), ByteInd.TwoByte, bits));
                 }
                 else if ((MSB > 0x07) && (MSB < 0xEF))
                 {
                     bits = "[7:0]";
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)LSB, LSB, "Reserved : " + LSB.ToString(), ByteInd.TwoByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, LSB, LSB, "Reserved : " + LSB.ToString(), ByteInd.TwoByte, bits));
                 }
                 else if (MSB >= 0xF0 && MSB <= 0xFF)
                 {
                     bits = "[7:0]";
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Proprietary_Data, (int)LSB, LSB, "Proprietary : " + LSB.ToString(), ByteInd.TwoByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Proprietary_Data, LSB, LSB, "Proprietary : " + LSB.ToString(), ByteInd.TwoByte, bits));
                 }
             }
             return qIMsgElements;
@@ -976,7 +976,7 @@ namespace ElteNor.MPP
                 byte MSB1_Bits_7_to_0 = qIMsg.PktByteList[1];
                 byte MSB2_Bits_7_to_0 = qIMsg.PktByteList[2];
                 byte LSB_Bits_7_to_0 = qIMsg.PktByteList[3];
-                uint curValue = ((uint)MSB1_Bits_7_to_0 << 16 | (uint)MSB2_Bits_7_to_0 << 8 | (uint)LSB_Bits_7_to_0);
+                uint curValue = ((uint)MSB1_Bits_7_to_0 << 16 | (uint)MSB2_Bits_7_to_0 << 8 | LSB_Bits_7_to_0);
                 qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.WPID, (int)curValue, curValue, "WPID : 0x" + curValue.ToString("X"), ByteInd.ThirtyOne, bits));
 
                 /*0x29*/
@@ -1037,7 +1037,7 @@ namespace ElteNor.MPP
             {
                 string bits = "[7:0]";
                 byte curValue = qIMsg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)curValue, curValue, " Reserved ", ByteInd.OneByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, curValue, curValue, " Reserved ", ByteInd.OneByte, bits));
             }
             return qIMsgElements;
         }
@@ -1049,7 +1049,7 @@ namespace ElteNor.MPP
                 string bits = "[7:4]";
                 byte MSB1_Bits_7_to_4 = qIMsg.PktByteList[1];
                 byte MSB1_Bits_7_to_4_Value = (byte)((MSB1_Bits_7_to_4 >> 4) & 0x0f);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.MajorVer, (int)MSB1_Bits_7_to_4_Value, MSB1_Bits_7_to_4_Value, "Major Version : " + MSB1_Bits_7_to_4_Value.ToString(), ByteInd.OneByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.MajorVer, MSB1_Bits_7_to_4_Value, MSB1_Bits_7_to_4_Value, "Major Version : " + MSB1_Bits_7_to_4_Value.ToString(), ByteInd.OneByte, bits));
 
                 bits = "[3:0]";
                 byte MSB1_Bits_3_to_0 = (byte)(MSB1_Bits_7_to_4 & 0x0f);
@@ -1074,43 +1074,43 @@ namespace ElteNor.MPP
                 string bits = "[7:6]";
                 byte MSB1_bits_7_to_6 = qIMsg.PktByteList[1];
                 byte reserved1 = (byte)((MSB1_bits_7_to_6 >> 6) & 0x03);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Power_class1, (int)reserved1, reserved1, "Reserved" + reserved1.ToString(), ByteInd.OneByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Power_class1, reserved1, reserved1, "Reserved" + reserved1.ToString(), ByteInd.OneByte, bits));
                 bits = "[5:0]";
                 MSB1_bits_7_to_6 = qIMsg.PktByteList[1];
                 byte MSB1_bits_Value = (byte)(MSB1_bits_7_to_6 & 0x3F);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Guaranteed_Power_Value, (int)MSB1_bits_Value, MSB1_bits_Value, "Negotiable Load Power : " + MSB1_bits_Value.ToString(), ByteInd.OneByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Guaranteed_Power_Value, MSB1_bits_Value, MSB1_bits_Value, "Negotiable Load Power : " + MSB1_bits_Value.ToString(), ByteInd.OneByte, bits));
 
                 bits = "[7:6]";
                 byte MSB2_bits_7_to_6 = qIMsg.PktByteList[2];
                 byte reserved2 = (byte)((MSB2_bits_7_to_6 >> 6) & 0x03);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)reserved2, reserved2, " Reserved " + reserved2.ToString(), ByteInd.TwoByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, reserved2, reserved2, " Reserved " + reserved2.ToString(), ByteInd.TwoByte, bits));
                 bits = "[5:0]";
                 MSB2_bits_7_to_6 = qIMsg.PktByteList[2];
                 byte MSB2_bits_Value = (byte)(MSB2_bits_7_to_6 & 0x3F);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Potential_Load_Power, (int)MSB2_bits_Value, MSB2_bits_Value, "Potential Load Power : " + MSB2_bits_Value.ToString(), ByteInd.TwoByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Potential_Load_Power, MSB2_bits_Value, MSB2_bits_Value, "Potential Load Power : " + MSB2_bits_Value.ToString(), ByteInd.TwoByte, bits));
 
                 bits = "[7:7]";
                 byte MSB3_bits_7 = qIMsg.PktByteList[3];
                 byte DUP = (byte)((MSB3_bits_7 >> 7) & 0x01);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Dup, (int)DUP, DUP, "DUP : " + DUP.ToString(), ByteInd.ThreeByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Dup, DUP, DUP, "DUP : " + DUP.ToString(), ByteInd.ThreeByte, bits));
 
                 bits = "[6:6]";
                 byte AR = (byte)((MSB3_bits_7 >> 6) & 0x01);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication, (int)AR, AR, "AR : " + AR.ToString(), ByteInd.ThreeByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication, AR, AR, "AR : " + AR.ToString(), ByteInd.ThreeByte, bits));
 
                 bits = "[5:5]";
                 byte OB_ = (byte)((MSB3_bits_7 >> 5) & 0x01);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.OutofBand, (int)OB_, OB_, "OB : " + OB_.ToString(), ByteInd.ThreeByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.OutofBand, OB_, OB_, "OB : " + OB_.ToString(), ByteInd.ThreeByte, bits));
 
                 bits = "[4:2]";
                 byte Buffer_Size_ = (byte)((MSB3_bits_7 >> 2) & 0x07);
                 // The displayed buffer size is 16 times two to the power of the field. A raw value
                 // of 3 shows as 128, while the element keeps the raw value.
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Buffer_Size, (int)Buffer_Size_, Buffer_Size_, "Buffer size : " + (16 * (int)Math.Pow(2, Buffer_Size_)).ToString(), ByteInd.ThreeByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Buffer_Size, Buffer_Size_, Buffer_Size_, "Buffer size : " + (16 * (int)Math.Pow(2, Buffer_Size_)).ToString(), ByteInd.ThreeByte, bits));
 
                 bits = "[1:1]";
                 byte WPIDSUP = (byte)((MSB3_bits_7 >> 1) & 0x01);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.WPID, (int)WPIDSUP, WPIDSUP, "WPID :" + WPIDSUP.ToString(), ByteInd.ThreeByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.WPID, WPIDSUP, WPIDSUP, "WPID :" + WPIDSUP.ToString(), ByteInd.ThreeByte, bits));
 
                 bits = "[0:0]";
                 byte NRS = (byte)(MSB3_bits_7 & 0x01);
@@ -1143,7 +1143,7 @@ namespace ElteNor.MPP
                 else if (MSB2_bits_3_1 == 0)
                     Msg = "Not Supported";
                 qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.TPS_Bits,
-                    (int)MSB2_bits_3_1, MSB2_bits_3_1, "TPS(" + Msg + "):" + MSB2_bits_3_1.ToString(), ByteInd.TwoByte, bits));
+                    MSB2_bits_3_1, MSB2_bits_3_1, "TPS(" + Msg + "):" + MSB2_bits_3_1.ToString(), ByteInd.TwoByte, bits));
 
                 bits = "[2:2]";
                 MSB1_bits_7_to_6_1 = qIMsg.PktByteList[2];
@@ -1154,7 +1154,7 @@ namespace ElteNor.MPP
                 else if (MSB2_bits_3_2 == 0)
                     Msg = "Not Executed";
                 qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.TDE_Bits,
-                    (int)MSB2_bits_3_2, MSB2_bits_3_2, "TDE(" + Msg + "):" + MSB2_bits_3_2.ToString(), ByteInd.TwoByte, bits));
+                    MSB2_bits_3_2, MSB2_bits_3_2, "TDE(" + Msg + "):" + MSB2_bits_3_2.ToString(), ByteInd.TwoByte, bits));
 
                 bits = "[1:0]";
                 MSB1_bits_7_to_6_1 = qIMsg.PktByteList[2];
@@ -1169,7 +1169,7 @@ namespace ElteNor.MPP
                 else
                     Msg = "Reserved";
                 qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.TDS_Bits,
-                    (int)MSB2_bits_1_0, MSB2_bits_1_0, "TDS(" + Msg + "):" + MSB2_bits_1_0.ToString(), ByteInd.TwoByte, bits));
+                    MSB2_bits_1_0, MSB2_bits_1_0, "TDS(" + Msg + "):" + MSB2_bits_1_0.ToString(), ByteInd.TwoByte, bits));
 
                 bits = "[7:0]";
                 MSB1_bits_7_to_6_1 = qIMsg.PktByteList[3];
