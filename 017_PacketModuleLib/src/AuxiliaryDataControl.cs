@@ -28,14 +28,14 @@ namespace PacketModuleLib
         public bool Add_B0_Request(uint iBit_Req)
         {         
             // 3,4,5,6_7 bit.
-            iBit_Req = (uint)(iBit_Req & 0x1F);  // 5 LSB
+            iBit_Req = iBit_Req & 0x1F;  // 5 LSB
             // Bits 3..7 only, so this never collides with the three parameter bits that
             // Add_B0_B1_Parameter ORs into byte 0.
             iBit_Req = iBit_Req << 3;
 
             // Adding Request type.
-            uint _header = (uint)m_AuxiliaryDataControlPacketObj[0];
-            _header = _header | (uint)iBit_Req;
+            uint _header = m_AuxiliaryDataControlPacketObj[0];
+            _header = _header | iBit_Req;
 
             // Added to packet payload.
             m_AuxiliaryDataControlPacketObj[0] = (byte)_header;
@@ -52,7 +52,7 @@ namespace PacketModuleLib
             // B_L -> B_L&0FF (7..0) -> B1
             // B_H -> B_H&007 (10..8) -> B0
             byte byte0 = (byte)(iBit_Param & 0xFF);
-            m_AuxiliaryDataControlPacketObj[1] = (byte)(byte0);
+            m_AuxiliaryDataControlPacketObj[1] = byte0;
 
             byte byte1 = (byte)((iBit_Param >> 8) & 0x7);            
             m_AuxiliaryDataControlPacketObj[0] = (byte)(m_AuxiliaryDataControlPacketObj[0] | byte1);

@@ -32,13 +32,13 @@ namespace PacketModuleLib
         public bool Add_B0_PowerClass(uint iBit_6_7_PowerClass)
         {
             // 6,7 bit.           
-            iBit_6_7_PowerClass = (uint)(iBit_6_7_PowerClass & 0x03);  // 2 LSB
+            iBit_6_7_PowerClass = iBit_6_7_PowerClass & 0x03;  // 2 LSB
             // The power class goes into bits 6 and 7, so 3 becomes 0xC0.
             iBit_6_7_PowerClass = iBit_6_7_PowerClass << 6; // Last two bits. 
 
             // Adding power class.
-            uint _header = (uint)m_ConfigurationPacketObj[0];
-            _header = _header | (uint)iBit_6_7_PowerClass;
+            uint _header = m_ConfigurationPacketObj[0];
+            _header = _header | iBit_6_7_PowerClass;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[0] = (byte)_header;
@@ -64,11 +64,11 @@ namespace PacketModuleLib
         /// </summary>
         public bool Add_B2_Count(uint iBit_0_2_Count)
         {         
-            iBit_0_2_Count = (uint)(iBit_0_2_Count & 0x07);  // 3 LSB
+            iBit_0_2_Count = iBit_0_2_Count & 0x07;  // 3 LSB
 
             // Adding count.
-            uint _header = (uint)m_ConfigurationPacketObj[2];
-            _header = _header | (uint)iBit_0_2_Count;
+            uint _header = m_ConfigurationPacketObj[2];
+            _header = _header | iBit_0_2_Count;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[2] = (byte)_header;
@@ -80,12 +80,12 @@ namespace PacketModuleLib
         /// </summary>
         public bool Add_B2_Zero(uint iBit_3_Zero)
         {
-            iBit_3_Zero = (uint)(iBit_3_Zero & 0x01); // 1 LSB. 
+            iBit_3_Zero = iBit_3_Zero & 0x01; // 1 LSB. 
             iBit_3_Zero = iBit_3_Zero << 3;
 
             // Adding Zero.
-            uint _header = (uint)m_ConfigurationPacketObj[2];
-            _header = _header | (uint)iBit_3_Zero;
+            uint _header = m_ConfigurationPacketObj[2];
+            _header = _header | iBit_3_Zero;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[2] = (byte)_header;
@@ -95,12 +95,12 @@ namespace PacketModuleLib
         public bool Add_B2_Reserved(uint iBit_4_6_Reserved)
         {
             // 4,5,6 bit.
-            iBit_4_6_Reserved = (uint)(iBit_4_6_Reserved & 0x07);  // 3 LSB
+            iBit_4_6_Reserved = iBit_4_6_Reserved & 0x07;  // 3 LSB
             iBit_4_6_Reserved = iBit_4_6_Reserved << 4;
 
             // Adding reserved.
-            uint _header = (uint)m_ConfigurationPacketObj[2];
-            _header = _header | (uint)iBit_4_6_Reserved;
+            uint _header = m_ConfigurationPacketObj[2];
+            _header = _header | iBit_4_6_Reserved;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[2] = (byte)_header;
@@ -109,12 +109,12 @@ namespace PacketModuleLib
 
         public bool Add_B2_Prop(uint iBit_7_Prop)
         {
-            iBit_7_Prop = (uint)(iBit_7_Prop & 0x01);  // 1 LSB. 
+            iBit_7_Prop = iBit_7_Prop & 0x01;  // 1 LSB. 
             iBit_7_Prop = iBit_7_Prop << 7; // Last bit. 
 
             // Adding Prop.
-            uint _header = (uint)m_ConfigurationPacketObj[2];
-            _header = _header | (uint)iBit_7_Prop;
+            uint _header = m_ConfigurationPacketObj[2];
+            _header = _header | iBit_7_Prop;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[2] = (byte)_header;
@@ -129,10 +129,10 @@ namespace PacketModuleLib
         {   
             // For 5W - it is implicit. 0,1,2
             iBit_0_2_WindowOffset = iBit_0_2_WindowOffset / 4;
-            iBit_0_2_WindowOffset = (uint)(iBit_0_2_WindowOffset & 0x07);  // 3 LSB
+            iBit_0_2_WindowOffset = iBit_0_2_WindowOffset & 0x07;  // 3 LSB
 
-            uint _header = (uint)m_ConfigurationPacketObj[3];
-            _header = _header | (uint)iBit_0_2_WindowOffset;
+            uint _header = m_ConfigurationPacketObj[3];
+            _header = _header | iBit_0_2_WindowOffset;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[3] = (byte)_header;
@@ -147,11 +147,11 @@ namespace PacketModuleLib
         {  
             // For 5W - it is implicit. 3,4,5,6,7
             iBit_3_7_WindowSize = iBit_3_7_WindowSize / 4;
-            iBit_3_7_WindowSize = (uint)(iBit_3_7_WindowSize & 0x1F);  // 5 LSB
+            iBit_3_7_WindowSize = iBit_3_7_WindowSize & 0x1F;  // 5 LSB
             iBit_3_7_WindowSize = iBit_3_7_WindowSize << 3;
 
-            uint _header = (uint)m_ConfigurationPacketObj[3];
-            _header = _header | (uint)iBit_3_7_WindowSize;
+            uint _header = m_ConfigurationPacketObj[3];
+            _header = _header | iBit_3_7_WindowSize;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[3] = (byte)_header;
@@ -164,11 +164,11 @@ namespace PacketModuleLib
         public bool Add_B4_Reserved(uint iBit_0_3_Reserved)
         {
             // 0,1,2,3 bit.
-            iBit_0_3_Reserved = (uint)(iBit_0_3_Reserved & 0x0F); // 4 bits. 
+            iBit_0_3_Reserved = iBit_0_3_Reserved & 0x0F; // 4 bits. 
 
             // Adding Reserved.
-            uint _header = (uint)m_ConfigurationPacketObj[4];
-            _header = _header | (uint)iBit_0_3_Reserved;
+            uint _header = m_ConfigurationPacketObj[4];
+            _header = _header | iBit_0_3_Reserved;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[4] = (byte)_header;
@@ -181,12 +181,12 @@ namespace PacketModuleLib
         public bool Add_B4_Depth(uint iBit_4_5_Depth)
         {
             // 4,5 bit.
-            iBit_4_5_Depth = (uint)(iBit_4_5_Depth & 0x03);  // 2 LSB
+            iBit_4_5_Depth = iBit_4_5_Depth & 0x03;  // 2 LSB
             iBit_4_5_Depth = iBit_4_5_Depth << 4;
 
             // Adding Depth.
-            uint _header = (uint)m_ConfigurationPacketObj[4];
-            _header = _header | (uint)iBit_4_5_Depth;
+            uint _header = m_ConfigurationPacketObj[4];
+            _header = _header | iBit_4_5_Depth;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[4] = (byte)_header;
@@ -196,12 +196,12 @@ namespace PacketModuleLib
         public bool Add_B4_Pol(uint iBit_6_Pol)
         {
             // 6 bit.
-            iBit_6_Pol = (uint)(iBit_6_Pol & 0x01);  // 1 LSB
+            iBit_6_Pol = iBit_6_Pol & 0x01;  // 1 LSB
             iBit_6_Pol = iBit_6_Pol << 6;
 
             // Adding Pol.
-            uint _header = (uint)m_ConfigurationPacketObj[4];
-            _header = _header | (uint)iBit_6_Pol;
+            uint _header = m_ConfigurationPacketObj[4];
+            _header = _header | iBit_6_Pol;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[4] = (byte)_header;
@@ -214,12 +214,12 @@ namespace PacketModuleLib
         public bool Add_B4_Neg(uint iBit_7_Neg)
         {
             // 7 bit.
-            iBit_7_Neg = (uint)(iBit_7_Neg & 0x01);  // 1 LSB
+            iBit_7_Neg = iBit_7_Neg & 0x01;  // 1 LSB
             iBit_7_Neg = iBit_7_Neg << 7;
 
             // Adding Neg.
-            uint _header = (uint)m_ConfigurationPacketObj[4];
-            _header = _header | (uint)iBit_7_Neg;
+            uint _header = m_ConfigurationPacketObj[4];
+            _header = _header | iBit_7_Neg;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[4] = (byte)_header;

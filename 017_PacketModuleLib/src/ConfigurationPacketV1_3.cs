@@ -43,12 +43,12 @@ namespace PacketModuleLib
         public bool Add_B0_00(uint iBit_6_7_PowerClass)
         {
             // 6,7 bit.           
-            iBit_6_7_PowerClass = (uint)(iBit_6_7_PowerClass & 0x03);  // 2 LSB
+            iBit_6_7_PowerClass = iBit_6_7_PowerClass & 0x03;  // 2 LSB
             iBit_6_7_PowerClass = iBit_6_7_PowerClass << 6; // Last two bits. 
 
             // Adding power class.
-            uint _header = (uint)m_ConfigurationPacketObj[0];
-            _header = _header | (uint)iBit_6_7_PowerClass;
+            uint _header = m_ConfigurationPacketObj[0];
+            _header = _header | iBit_6_7_PowerClass;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[0] = (byte)_header;
@@ -75,11 +75,11 @@ namespace PacketModuleLib
         /// </summary>
         public bool Add_B2_Count(uint iBit_0_2_Count)
         {          
-            iBit_0_2_Count = (uint)(iBit_0_2_Count & 0x07);  // 3 LSB
+            iBit_0_2_Count = iBit_0_2_Count & 0x07;  // 3 LSB
 
             // Adding Count.
-            uint _header = (uint)m_ConfigurationPacketObj[2];
-            _header = _header | (uint)iBit_0_2_Count;
+            uint _header = m_ConfigurationPacketObj[2];
+            _header = _header | iBit_0_2_Count;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[2] = (byte)_header;
@@ -88,12 +88,12 @@ namespace PacketModuleLib
 
         public bool Add_B2_Zero(uint iBit_3_Zero)
         {
-            iBit_3_Zero = (uint)(iBit_3_Zero & 0x01); // 1 LSB. 
+            iBit_3_Zero = iBit_3_Zero & 0x01; // 1 LSB. 
             iBit_3_Zero = iBit_3_Zero << 3;
 
             // Adding Zero.
-            uint _header = (uint)m_ConfigurationPacketObj[2];
-            _header = _header | (uint)iBit_3_Zero;
+            uint _header = m_ConfigurationPacketObj[2];
+            _header = _header | iBit_3_Zero;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[2] = (byte)_header;
@@ -102,12 +102,12 @@ namespace PacketModuleLib
 
         public bool Add_B2_OB(uint iBit_OB)
         {            
-            iBit_OB = (uint)(iBit_OB & 0x01); // 1 LSB. 
+            iBit_OB = iBit_OB & 0x01; // 1 LSB. 
             iBit_OB = iBit_OB << 4;
 
             // Adding OB.
-            uint _header = (uint)m_ConfigurationPacketObj[2];
-            _header = _header | (uint)iBit_OB;
+            uint _header = m_ConfigurationPacketObj[2];
+            _header = _header | iBit_OB;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[2] = (byte)_header;
@@ -120,12 +120,12 @@ namespace PacketModuleLib
         public bool Add_B2_Reserved(uint iBit_Reserved)
         {
             // 5 bit.
-            iBit_Reserved = (uint)(iBit_Reserved & 0x01);  // 1 LSB
+            iBit_Reserved = iBit_Reserved & 0x01;  // 1 LSB
             iBit_Reserved = iBit_Reserved << 5;
 
             // Adding Reserved.
-            uint _header = (uint)m_ConfigurationPacketObj[2];
-            _header = _header | (uint)iBit_Reserved;
+            uint _header = m_ConfigurationPacketObj[2];
+            _header = _header | iBit_Reserved;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[2] = (byte)_header;
@@ -134,12 +134,12 @@ namespace PacketModuleLib
 
         public bool Add_B2_AI(uint iBit_Ai)
         {
-            iBit_Ai = (uint)(iBit_Ai & 0x01);  // 1 LSB
+            iBit_Ai = iBit_Ai & 0x01;  // 1 LSB
             iBit_Ai = iBit_Ai << 6;
 
             // Adding AI.
-            uint _header = (uint)m_ConfigurationPacketObj[2];
-            _header = _header | (uint)iBit_Ai;
+            uint _header = m_ConfigurationPacketObj[2];
+            _header = _header | iBit_Ai;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[2] = (byte)_header;
@@ -151,12 +151,12 @@ namespace PacketModuleLib
         /// </summary>
         public bool Add_B2_Zero_bit7(uint iBit_Zero)
         {
-            iBit_Zero = (uint)(iBit_Zero & 0x01);  // 1 LSB
+            iBit_Zero = iBit_Zero & 0x01;  // 1 LSB
             iBit_Zero = iBit_Zero << 7; // Last bit. 
 
             // Adding Zero.
-            uint _header = (uint)m_ConfigurationPacketObj[2];
-            _header = _header | (uint)iBit_Zero;
+            uint _header = m_ConfigurationPacketObj[2];
+            _header = _header | iBit_Zero;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[2] = (byte)_header;
@@ -170,11 +170,11 @@ namespace PacketModuleLib
         {   
             // For 5W - it is implicit. 0,1,2
             iBit_0_2_WindowOffset = iBit_0_2_WindowOffset / 4;
-            iBit_0_2_WindowOffset = (uint)(iBit_0_2_WindowOffset & 0x07);  // 3 LSB
+            iBit_0_2_WindowOffset = iBit_0_2_WindowOffset & 0x07;  // 3 LSB
 
             // Adding Window offset.
-            uint _header = (uint)m_ConfigurationPacketObj[3];
-            _header = _header | (uint)iBit_0_2_WindowOffset;
+            uint _header = m_ConfigurationPacketObj[3];
+            _header = _header | iBit_0_2_WindowOffset;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[3] = (byte)_header;
@@ -188,12 +188,12 @@ namespace PacketModuleLib
         {   
             // For 5W - it is implicit. 3,4,5,6,7
             iBit_3_7_WindowSize = iBit_3_7_WindowSize / 4;
-            iBit_3_7_WindowSize = (uint)(iBit_3_7_WindowSize & 0x1F);  // 5 LSB
+            iBit_3_7_WindowSize = iBit_3_7_WindowSize & 0x1F;  // 5 LSB
             iBit_3_7_WindowSize = iBit_3_7_WindowSize << 3;
 
             // Adding Window size.
-            uint _header = (uint)m_ConfigurationPacketObj[3];
-            _header = _header | (uint)iBit_3_7_WindowSize;
+            uint _header = m_ConfigurationPacketObj[3];
+            _header = _header | iBit_3_7_WindowSize;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[3] = (byte)_header;
@@ -207,11 +207,11 @@ namespace PacketModuleLib
         public bool Add_B4_Dup(uint iBit_0_Dup)
         {
             // 0 bit.
-            iBit_0_Dup = (uint)(iBit_0_Dup & 0x1); // 1 LSB.
+            iBit_0_Dup = iBit_0_Dup & 0x1; // 1 LSB.
 
             // Adding Dup.
-            uint _header = (uint)m_ConfigurationPacketObj[4];
-            _header = _header | (uint)iBit_0_Dup;
+            uint _header = m_ConfigurationPacketObj[4];
+            _header = _header | iBit_0_Dup;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[4] = (byte)_header;
@@ -224,12 +224,12 @@ namespace PacketModuleLib
         public bool Add_B4_BufferSize(uint iBit_1_3_Buffersize)
         {
             // 1, 2 and 3 bit.            
-            iBit_1_3_Buffersize = (uint)(iBit_1_3_Buffersize & 0x07);  // 3 LSB
+            iBit_1_3_Buffersize = iBit_1_3_Buffersize & 0x07;  // 3 LSB
             iBit_1_3_Buffersize = iBit_1_3_Buffersize << 1;
 
             // Adding Buffer size.
-            uint _header = (uint)m_ConfigurationPacketObj[4];
-            _header = _header | (uint)iBit_1_3_Buffersize;
+            uint _header = m_ConfigurationPacketObj[4];
+            _header = _header | iBit_1_3_Buffersize;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[4] = (byte)_header;
@@ -239,12 +239,12 @@ namespace PacketModuleLib
         public bool Add_B4_Depth(uint iBit_4_5_Depth)
         {            
             // 4,5 bit.
-            iBit_4_5_Depth = (uint)(iBit_4_5_Depth & 0x03);  // 2 LSB
+            iBit_4_5_Depth = iBit_4_5_Depth & 0x03;  // 2 LSB
             iBit_4_5_Depth = iBit_4_5_Depth << 4;
 
             // Adding Depth.
-            uint _header = (uint)m_ConfigurationPacketObj[4];
-            _header = _header | (uint)iBit_4_5_Depth;
+            uint _header = m_ConfigurationPacketObj[4];
+            _header = _header | iBit_4_5_Depth;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[4] = (byte)_header;
@@ -253,12 +253,12 @@ namespace PacketModuleLib
         public bool Add_B4_Pol(uint iBit_6_Pol)
         {   
             // 6 bit.
-            iBit_6_Pol = (uint)(iBit_6_Pol & 0x01);  // 1 LSB
+            iBit_6_Pol = iBit_6_Pol & 0x01;  // 1 LSB
             iBit_6_Pol = iBit_6_Pol << 6;
 
             // Adding Pol.
-            uint _header = (uint)m_ConfigurationPacketObj[4];
-            _header = _header | (uint)iBit_6_Pol;
+            uint _header = m_ConfigurationPacketObj[4];
+            _header = _header | iBit_6_Pol;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[4] = (byte)_header;
@@ -267,12 +267,12 @@ namespace PacketModuleLib
         public bool Add_B4_Neg(uint iBit_7_Neg)
         {            
             // 7 bit.
-            iBit_7_Neg = (uint)(iBit_7_Neg & 0x01);  // 1 LSB
+            iBit_7_Neg = iBit_7_Neg & 0x01;  // 1 LSB
             iBit_7_Neg = iBit_7_Neg << 7;
 
             // Adding Neg.
-            uint _header = (uint)m_ConfigurationPacketObj[4];
-            _header = _header | (uint)iBit_7_Neg;
+            uint _header = m_ConfigurationPacketObj[4];
+            _header = _header | iBit_7_Neg;
 
             // Added to packet payload.
             m_ConfigurationPacketObj[4] = (byte)_header;

@@ -33,11 +33,11 @@ namespace PacketModuleLib
         /// </summary>
         public bool Add_B0_Type(uint iBit_0_1_Mode)
         {
-            iBit_0_1_Mode = (uint)(iBit_0_1_Mode & 0x03);  // 2 LSB
+            iBit_0_1_Mode = iBit_0_1_Mode & 0x03;  // 2 LSB
 
             // Adding Mode.
-            uint _header = (uint)m_FOD_StatusPacketObj[0];
-            _header = _header | (uint)iBit_0_1_Mode;
+            uint _header = m_FOD_StatusPacketObj[0];
+            _header = _header | iBit_0_1_Mode;
 
             // Added to packet payload.
             m_FOD_StatusPacketObj[0] = (byte)_header;
@@ -47,13 +47,13 @@ namespace PacketModuleLib
         public bool Add_B0_Reserved(uint iBit_2_7_Reserved)
         {
             // 2,3,4,5,6_7 bit.
-            iBit_2_7_Reserved = (uint)(iBit_2_7_Reserved & 0x3F);  // 6 LSB
+            iBit_2_7_Reserved = iBit_2_7_Reserved & 0x3F;  // 6 LSB
             // Six bits shifted to 2..7: 0x3F becomes 0xFC.
             iBit_2_7_Reserved = iBit_2_7_Reserved << 2;
 
             // Adding Reserved.
-            uint _header = (uint)m_FOD_StatusPacketObj[0];
-            _header = _header | (uint)iBit_2_7_Reserved;
+            uint _header = m_FOD_StatusPacketObj[0];
+            _header = _header | iBit_2_7_Reserved;
 
             // Added to packet payload.
             m_FOD_StatusPacketObj[0] = (byte)_header;

@@ -22,7 +22,7 @@ namespace PacketModuleLib
                 // B_L -> B_L&0FF (7..0) -> B0
                 byte byte0 = (byte)iByte_0_RPT;
                 // Overwrites; the argument is truncated to its low 8 bits.
-                m_GeneralRequestPacketObj[0] = (byte)(byte0);
+                m_GeneralRequestPacketObj[0] = byte0;
                 
                 return true;            
         }

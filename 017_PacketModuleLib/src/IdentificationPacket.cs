@@ -20,11 +20,11 @@ namespace PacketModuleLib
         public bool Add_B0_MinorVersion_ID(uint iBit_0_3_MinorVersion)
         {
             // 0,1,2,3 bit.
-            iBit_0_3_MinorVersion = (uint)(iBit_0_3_MinorVersion & 0x0F); // 4 LSB
+            iBit_0_3_MinorVersion = iBit_0_3_MinorVersion & 0x0F; // 4 LSB
             
             // Adding MId.
-            uint _header = (uint)m_IdentificationPacketObj[0];
-            _header = _header | (uint)iBit_0_3_MinorVersion;
+            uint _header = m_IdentificationPacketObj[0];
+            _header = _header | iBit_0_3_MinorVersion;
 
             // Added to packet payload.
             m_IdentificationPacketObj[0] = (byte)_header;
@@ -37,12 +37,12 @@ namespace PacketModuleLib
         public bool Add_B0_MajorVersion_ID(uint iBit_4_7_MajorVersion)
         {   
             // 4,5,6_7 bit.
-            iBit_4_7_MajorVersion = (uint)(iBit_4_7_MajorVersion & 0x0F);  // 4 LSB, MSB clear.
+            iBit_4_7_MajorVersion = iBit_4_7_MajorVersion & 0x0F;  // 4 LSB, MSB clear.
             iBit_4_7_MajorVersion = iBit_4_7_MajorVersion << 4;
             
             // Adding MId.
-            uint _header = (uint)m_IdentificationPacketObj[0];
-            _header = _header | (uint)iBit_4_7_MajorVersion;
+            uint _header = m_IdentificationPacketObj[0];
+            _header = _header | iBit_4_7_MajorVersion;
 
             // Added to packet payload.
             m_IdentificationPacketObj[0] = (byte)_header;

@@ -42,13 +42,13 @@ namespace PacketModuleLib
         public bool Add_B1_FSKParam_Reserved(uint iByte_3_7_Reserved)
         {
             // 3,4,5,6_7 bit.
-            iByte_3_7_Reserved = (uint)(iByte_3_7_Reserved & 0x1F);  // 5 LSB
+            iByte_3_7_Reserved = iByte_3_7_Reserved & 0x1F;  // 5 LSB
             // Bits 3..7; combined with polarity in bit 2 and depth in bits 0..1, this fills byte
             // 1.
             iByte_3_7_Reserved = iByte_3_7_Reserved << 3;
 
-            uint _req_para = (uint)m_SpecificRequestPacketObj[1];
-            _req_para = _req_para | (uint)iByte_3_7_Reserved;
+            uint _req_para = m_SpecificRequestPacketObj[1];
+            _req_para = _req_para | iByte_3_7_Reserved;
 
             // Added to packet payload.
             m_SpecificRequestPacketObj[1] = (byte)_req_para;
@@ -59,11 +59,11 @@ namespace PacketModuleLib
         public bool Add_B1_FSKParam_Polarity(uint iByte_2_Polarity)
         {
             // 2 bit.
-            iByte_2_Polarity = (uint)(iByte_2_Polarity & 0x01);   // 0000_0001
+            iByte_2_Polarity = iByte_2_Polarity & 0x01;   // 0000_0001
             iByte_2_Polarity = iByte_2_Polarity << 2;
 
-            uint _req_para = (uint)m_SpecificRequestPacketObj[1];
-            _req_para = _req_para | (uint)iByte_2_Polarity;
+            uint _req_para = m_SpecificRequestPacketObj[1];
+            _req_para = _req_para | iByte_2_Polarity;
 
             // Added to packet payload.
             m_SpecificRequestPacketObj[1] = (byte)_req_para;
@@ -77,10 +77,10 @@ namespace PacketModuleLib
         public bool Add_B1_Depth(uint iByte_0_1_Depth)
         {
             // 0,1 bit.
-            iByte_0_1_Depth = (uint)(iByte_0_1_Depth & 0x03);    //0000_0011
+            iByte_0_1_Depth = iByte_0_1_Depth & 0x03;    //0000_0011
                                                                  // Adding Depth.
-            uint _req_para = (uint)m_SpecificRequestPacketObj[1];
-            _req_para = _req_para | (uint)iByte_0_1_Depth;
+            uint _req_para = m_SpecificRequestPacketObj[1];
+            _req_para = _req_para | iByte_0_1_Depth;
 
             // Added to packet payload.
             m_SpecificRequestPacketObj[1] = (byte)_req_para;
@@ -93,10 +93,10 @@ namespace PacketModuleLib
         /// </summary>
         public bool Add_B1_GuranteedPowerValue(uint iByte_0_5_GuarPowVal)
         {
-            iByte_0_5_GuarPowVal = (uint)(iByte_0_5_GuarPowVal & 0x3F);
+            iByte_0_5_GuarPowVal = iByte_0_5_GuarPowVal & 0x3F;
 
-            uint _req_para = (uint)m_SpecificRequestPacketObj[1];
-            _req_para = _req_para | (uint)iByte_0_5_GuarPowVal;
+            uint _req_para = m_SpecificRequestPacketObj[1];
+            _req_para = _req_para | iByte_0_5_GuarPowVal;
 
             // Added to packet payload.
             m_SpecificRequestPacketObj[1] = (byte)_req_para;
@@ -107,11 +107,11 @@ namespace PacketModuleLib
         public bool Add_B1_GP_Reserved(uint iByte_6_7)
         {
             //6,7 bit.
-            iByte_6_7 = (uint)(iByte_6_7 & 0x3);   // 0000_0011
+            iByte_6_7 = iByte_6_7 & 0x3;   // 0000_0011
             iByte_6_7 = iByte_6_7 << 6;
 
-            uint _req_para = (uint)m_SpecificRequestPacketObj[1];
-            _req_para = _req_para | (uint)iByte_6_7;
+            uint _req_para = m_SpecificRequestPacketObj[1];
+            _req_para = _req_para | iByte_6_7;
 
             // Added to packet payload.
             m_SpecificRequestPacketObj[1] = (byte)_req_para;
@@ -124,10 +124,10 @@ namespace PacketModuleLib
         /// </summary>
         public bool Add_B1_MaximumPower(uint iByte_0_5_GuarPowVal)
         {
-            iByte_0_5_GuarPowVal = (uint)(iByte_0_5_GuarPowVal & 0x3F);
+            iByte_0_5_GuarPowVal = iByte_0_5_GuarPowVal & 0x3F;
 
-            uint _req_para = (uint)m_SpecificRequestPacketObj[1];
-            _req_para = _req_para | (uint)iByte_0_5_GuarPowVal;
+            uint _req_para = m_SpecificRequestPacketObj[1];
+            _req_para = _req_para | iByte_0_5_GuarPowVal;
 
             // Added to packet payload.
             m_SpecificRequestPacketObj[1] = (byte)_req_para;
@@ -138,12 +138,12 @@ namespace PacketModuleLib
         public bool Add_B1_MP_Reserved(uint iByte_6_7)
         {
             //6,7 bit.
-            iByte_6_7 = (uint)(iByte_6_7 & 0x3);   // 0000_0011
+            iByte_6_7 = iByte_6_7 & 0x3;   // 0000_0011
             // Reserved value 2 becomes 0x80.
             iByte_6_7 = iByte_6_7 << 6;
 
-            uint _req_para = (uint)m_SpecificRequestPacketObj[1];
-            _req_para = _req_para | (uint)iByte_6_7;
+            uint _req_para = m_SpecificRequestPacketObj[1];
+            _req_para = _req_para | iByte_6_7;
 
             // Added to packet payload.
             m_SpecificRequestPacketObj[1] = (byte)_req_para;

@@ -48,7 +48,7 @@ namespace PacketModuleLib
             // Fields in byte 1 are ORed in, never cleared, so calling a setter twice or with a new
             // value can only add bits; to lower a field, start again with a new object or write
             // the whole byte through Add_B1_Parameter.
-            uiTempVar = (uint)m_SpecificRequestPacketObj[1] | (iByte_3_7_Reserved);
+            uiTempVar = m_SpecificRequestPacketObj[1] | (iByte_3_7_Reserved);
             m_SpecificRequestPacketObj[1] = (byte)uiTempVar;
             fnRetStatus = true;
             return fnRetStatus;
@@ -59,7 +59,7 @@ namespace PacketModuleLib
             uint uiTempVar;
             // A single bit moved to bit 2, e.g. 1 gives 0x04; any higher input bits are dropped.
             iByte_2_Pol = (iByte_2_Pol & 0x1) << 2;
-            uiTempVar = (uint)m_SpecificRequestPacketObj[1] | (iByte_2_Pol);
+            uiTempVar = m_SpecificRequestPacketObj[1] | (iByte_2_Pol);
             m_SpecificRequestPacketObj[1] = (byte)uiTempVar;
             fnRetStatus = true;
             return fnRetStatus;
@@ -70,7 +70,7 @@ namespace PacketModuleLib
             uint uiTempVar;
             // Two bits fill bits 0..1, e.g. 6 is cut to 2.
             iByte_0_1_Depth = (iByte_0_1_Depth) & 0x3;
-            uiTempVar = (uint)m_SpecificRequestPacketObj[1] | (iByte_0_1_Depth);
+            uiTempVar = m_SpecificRequestPacketObj[1] | (iByte_0_1_Depth);
             m_SpecificRequestPacketObj[1] = (byte)uiTempVar;
             fnRetStatus = true;
             return fnRetStatus;
@@ -82,7 +82,7 @@ namespace PacketModuleLib
             // Three bits go to bits 5..7, e.g. 5 gives 0xA0, overlapping the range
             // Add_B1_FSKParam_Reserved writes.
             iByte_5_7_Reserved = (iByte_5_7_Reserved & 0x7) << 5;
-            uiTempVar = (uint)m_SpecificRequestPacketObj[1] | (iByte_5_7_Reserved);
+            uiTempVar = m_SpecificRequestPacketObj[1] | (iByte_5_7_Reserved);
             m_SpecificRequestPacketObj[1] = (byte)uiTempVar;
             fnRetStatus = true;
             return fnRetStatus;
@@ -94,7 +94,7 @@ namespace PacketModuleLib
             // Two bits go to bits 3..4, e.g. 3 gives 0x18; bits 5..7 are left to
             // Add_B1_FSKParam_Reserved_201.
             iByte_3_4_NCycle = (iByte_3_4_NCycle & 0x3) << 3;
-            uiTempVar = (uint)m_SpecificRequestPacketObj[1] | (iByte_3_4_NCycle);
+            uiTempVar = m_SpecificRequestPacketObj[1] | (iByte_3_4_NCycle);
             m_SpecificRequestPacketObj[1] = (byte)uiTempVar;
             fnRetStatus = true;
             return fnRetStatus;
@@ -104,7 +104,7 @@ namespace PacketModuleLib
             bool fnRetStatus = false;
             uint uiTempVar;
             iByte_2_Pol = (iByte_2_Pol & 0x1) << 2;
-            uiTempVar = (uint)m_SpecificRequestPacketObj[1] | (iByte_2_Pol);
+            uiTempVar = m_SpecificRequestPacketObj[1] | (iByte_2_Pol);
             m_SpecificRequestPacketObj[1] = (byte)uiTempVar;
             fnRetStatus = true;
             return fnRetStatus;
@@ -114,7 +114,7 @@ namespace PacketModuleLib
             bool fnRetStatus = false;
             uint uiTempVar;
             iByte_0_1_Depth = (iByte_0_1_Depth) & 0x3;
-            uiTempVar = (uint)m_SpecificRequestPacketObj[1] | (iByte_0_1_Depth);
+            uiTempVar = m_SpecificRequestPacketObj[1] | (iByte_0_1_Depth);
             m_SpecificRequestPacketObj[1] = (byte)uiTempVar;
             fnRetStatus = true;
             return fnRetStatus;
@@ -126,7 +126,7 @@ namespace PacketModuleLib
             // Six bits fill bits 0..5, e.g. 70 (0x46) is cut to 6; the upper two bits are left for
             // the matching reserved setter.
             iByte_0_5_GuarPowVal = (iByte_0_5_GuarPowVal) & 0x3F;
-            uiTempVar = (uint)m_SpecificRequestPacketObj[1] | (iByte_0_5_GuarPowVal);
+            uiTempVar = m_SpecificRequestPacketObj[1] | (iByte_0_5_GuarPowVal);
             m_SpecificRequestPacketObj[1] = (byte)uiTempVar;
             fnRetStatus = true;
             return fnRetStatus;
@@ -136,7 +136,7 @@ namespace PacketModuleLib
             bool fnRetStatus = false;
             uint uiTempVar;
             iByte_6_7 = (iByte_6_7 & 0x3) << 6;
-            uiTempVar = (uint)m_SpecificRequestPacketObj[1] | (iByte_6_7);
+            uiTempVar = m_SpecificRequestPacketObj[1] | (iByte_6_7);
             m_SpecificRequestPacketObj[1] = (byte)uiTempVar;
             fnRetStatus = true;
             return fnRetStatus;
@@ -155,7 +155,7 @@ namespace PacketModuleLib
             bool fnRetStatus = false;
             uint uiTempVar;
             iByte_0_5_RePingDelVal = (iByte_0_5_RePingDelVal) & 0x3F;
-            uiTempVar = (uint)m_SpecificRequestPacketObj[1] | (iByte_0_5_RePingDelVal);
+            uiTempVar = m_SpecificRequestPacketObj[1] | (iByte_0_5_RePingDelVal);
             m_SpecificRequestPacketObj[1] = (byte)uiTempVar;
             fnRetStatus = true;
             return fnRetStatus;
@@ -165,7 +165,7 @@ namespace PacketModuleLib
             bool fnRetStatus = false;
             uint uiTempVar;
             iByte_Res = (iByte_Res & 0x3) << 6;
-            uiTempVar = (uint)m_SpecificRequestPacketObj[1] | (iByte_Res);
+            uiTempVar = m_SpecificRequestPacketObj[1] | (iByte_Res);
             m_SpecificRequestPacketObj[1] = (byte)uiTempVar;
             fnRetStatus = true;
             return fnRetStatus;
@@ -177,7 +177,7 @@ namespace PacketModuleLib
             bool fnRetStatus = false;
             uint uiTempVar;
             iByte_0_5_RefPower = (iByte_0_5_RefPower) & 0x3F;
-            uiTempVar = (uint)m_SpecificRequestPacketObj[1] | (iByte_0_5_RefPower);
+            uiTempVar = m_SpecificRequestPacketObj[1] | (iByte_0_5_RefPower);
             m_SpecificRequestPacketObj[1] = (byte)uiTempVar;
             fnRetStatus = true;
             return fnRetStatus;
@@ -187,7 +187,7 @@ namespace PacketModuleLib
             bool fnRetStatus = false;
             uint uiTempVar;
             iByte_Res = (iByte_Res & 0x3) << 6;
-            uiTempVar = (uint)m_SpecificRequestPacketObj[1] | (iByte_Res);
+            uiTempVar = m_SpecificRequestPacketObj[1] | (iByte_Res);
             m_SpecificRequestPacketObj[1] = (byte)uiTempVar;
             fnRetStatus = true;
             return fnRetStatus;
@@ -198,7 +198,7 @@ namespace PacketModuleLib
             bool fnRetStatus = false;
             uint uiTempVar;
             iByte_6_7_Reserved = (iByte_6_7_Reserved & 0x3) << 6;
-            uiTempVar = (uint)m_SpecificRequestPacketObj[1] | (iByte_6_7_Reserved);
+            uiTempVar = m_SpecificRequestPacketObj[1] | (iByte_6_7_Reserved);
             m_SpecificRequestPacketObj[1] = (byte)uiTempVar;
             fnRetStatus = true;
             return fnRetStatus;
@@ -210,7 +210,7 @@ namespace PacketModuleLib
             // Three bits go to bits 3..5, e.g. 7 gives 0x38, so this field sits just under the
             // reserved bits 6..7.
             iByte_3_5_Ncycles = (iByte_3_5_Ncycles & 0x7) << 3;
-            uiTempVar = (uint)m_SpecificRequestPacketObj[1] | (iByte_3_5_Ncycles);
+            uiTempVar = m_SpecificRequestPacketObj[1] | (iByte_3_5_Ncycles);
             m_SpecificRequestPacketObj[1] = (byte)uiTempVar;
             fnRetStatus = true;
             return fnRetStatus;

@@ -41,10 +41,10 @@ namespace PacketModuleLib
             // If this message is not understood by the recipiend, the message shall be silently ignored.
 
             // Adding Mode.
-            uint _header = (uint)m_24BitReceivedPowerPacketObj[0];
+            uint _header = m_24BitReceivedPowerPacketObj[0];
             // OR keeps bits 3..7 set by Add_B0_Reserved, so the two methods can run in either
             // order.
-            _header = _header | (uint)iBit_0_2_Mode;
+            _header = _header | iBit_0_2_Mode;
 
             // Added to packet payload.
             m_24BitReceivedPowerPacketObj[0] = (byte)_header;
@@ -53,14 +53,14 @@ namespace PacketModuleLib
         public bool Add_B0_Reserved(uint iBit_3_7_Reserved)
         {
             // 3,4,5,6_7 bit.
-            iBit_3_7_Reserved = (uint)(iBit_3_7_Reserved & 0x1F);  // 5 LSB
+            iBit_3_7_Reserved = iBit_3_7_Reserved & 0x1F;  // 5 LSB
             // Only the low 5 bits are kept, so 0x1F becomes 0xF8 after the shift and 0x20 becomes
             // 0.
             iBit_3_7_Reserved = iBit_3_7_Reserved << 3;
 
             // Adding Reserved.
-            uint _header = (uint)m_24BitReceivedPowerPacketObj[0];
-            _header = _header | (uint)iBit_3_7_Reserved;
+            uint _header = m_24BitReceivedPowerPacketObj[0];
+            _header = _header | iBit_3_7_Reserved;
 
             // Added to packet payload.
             m_24BitReceivedPowerPacketObj[0] = (byte)_header;

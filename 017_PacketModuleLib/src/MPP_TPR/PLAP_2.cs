@@ -72,7 +72,7 @@ namespace PacketModuleLib.MPP_TPR
         {
             // Reserved is masked to five bits and shifted into bits 7..3, so it never overlaps the
             // VRECT bits.
-            UInt32 lByteObj = (UInt32)(i_B7_Bit_3_7_Reserved & 0x1F);
+            UInt32 lByteObj = i_B7_Bit_3_7_Reserved & 0x1F;
             UInt32 lByteObjectFinal = m_PLAPPacketObj[7];
             lByteObjectFinal = (lByteObj << 3 | lByteObjectFinal);
             m_PLAPPacketObj[7] = (byte)(lByteObjectFinal);

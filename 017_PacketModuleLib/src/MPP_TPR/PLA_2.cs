@@ -65,7 +65,7 @@ namespace PacketModuleLib.MPP_TPR
         {
             // Masked to four bits before shifting to bits 7..4 so it cannot reach the IRECT
             // nibble.
-            UInt32 lByteObj = (UInt32)(i_Byte7_bit4_7_Reserved & 0xF);
+            UInt32 lByteObj = i_Byte7_bit4_7_Reserved & 0xF;
             UInt32 lByteObj_2 = m_PLAPacketObj[7];
             lByteObj_2 = (lByteObj << 4 | lByteObj_2);
             m_PLAPacketObj[7] = (byte)(lByteObj_2);

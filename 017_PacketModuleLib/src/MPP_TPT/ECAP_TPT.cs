@@ -66,7 +66,7 @@ namespace PacketModuleLib.MPP_TPT
         {
             // ORs into the low nibble and keeps the selector that add_B0_7_4_Selector placed in
             // the high nibble.
-            this.m_PowerTransmitterCapabilitiesObj[0] = (byte)(this.m_PowerTransmitterCapabilitiesObj[0] | (byte)(i_Bytes1_3_0_reserved & (byte)0x0F));
+            this.m_PowerTransmitterCapabilitiesObj[0] = (byte)(this.m_PowerTransmitterCapabilitiesObj[0] | (byte)(i_Bytes1_3_0_reserved & 0x0F));
             return true;
         }
 

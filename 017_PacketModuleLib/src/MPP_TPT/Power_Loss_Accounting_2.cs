@@ -37,7 +37,7 @@ namespace PacketModuleLib.MPP_TPT
         public bool Add_B0_b0_7_Reserved(uint iByte_Bit0_7)
         {
         // Assigns the whole byte, keeping the low eight bits of the value.
-        this.Pla_2[0]= (byte)(iByte_Bit0_7 & (byte)0xFF);
+        this.Pla_2[0]= (byte)(iByte_Bit0_7 & 0xFF);
         return true;
         }
 

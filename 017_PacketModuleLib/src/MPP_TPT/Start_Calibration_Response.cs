@@ -104,7 +104,7 @@ namespace PacketModuleLib.MPP_TPT
         public bool Add_B2_b0_7_ParameterB(uint iByte_0_7)
         {
             // Assigns all of byte 2, keeping the low eight bits.
-            StartCalibration[2] = (byte)(iByte_0_7 & (byte)0xFF);
+            StartCalibration[2] = (byte)(iByte_0_7 & 0xFF);
             return true;
         }
 
