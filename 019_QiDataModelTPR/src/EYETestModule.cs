@@ -119,7 +119,7 @@ namespace QiDataModelTPR
                         edges.Add(QiEdgeMarkerRising);
                     }
 
-                    m_EyeDiagEngine = new EyeDiagramMaker(eyeSignalData.QISignal.m_Signal, eyeSignalData.dAvgBitInt_32Bits, 0.0, (double)eyeSignalData.QISignal.m_Signal.DataChunkBuffer.Length, eyeSignalData.QISignal.m_Signal.MinValue, eyeSignalData.QISignal.m_Signal.MaxValue, true, HalfBitCycles);
+                    m_EyeDiagEngine = new EyeDiagramMaker(eyeSignalData.QISignal.m_Signal, eyeSignalData.dAvgBitInt_32Bits, 0.0, eyeSignalData.QISignal.m_Signal.DataChunkBuffer.Length, eyeSignalData.QISignal.m_Signal.MinValue, eyeSignalData.QISignal.m_Signal.MaxValue, true, HalfBitCycles);
                     m_EyeDiagEngine.PlotEyeDiagram(edges, eyeSignalData.dAvgBitInt_32Bits, true, HalfBitCycles);
 
                     int iEyeBitmapHeight = CommonHelper.EYE_DIAG_HEIGHT;

@@ -95,16 +95,16 @@ namespace QiDataModelTPR
             lane1Rise.m_Signal.DataChunkBuffer = (timeperiodslist.First().Timeperiods.ToArray());
             lane1Rise.m_Signal.MaxValue = timeperiodslist.First().MaxTimeperiod;
             lane1Rise.m_Signal.MinValue = timeperiodslist.First().MinTimeperiod;
-            lane1Rise.m_Signal.RecordLength = ((long)timeperiodslist.First().Timeperiods.Count);
+            lane1Rise.m_Signal.RecordLength = timeperiodslist.First().Timeperiods.Count;
             lane1Rise.m_Signal.ChunkStartIndex = 0;
-            lane1Rise.m_Signal.ChunkEndIndex = ((long)timeperiodslist.First().Timeperiods.Count);
+            lane1Rise.m_Signal.ChunkEndIndex = timeperiodslist.First().Timeperiods.Count;
 
             // Edge detection runs on the full record. The chunk bounds are set again afterwards so
             // later steps see the whole buffer.
             lane1Rise.UpdateEdgeCrossings(lane1Rise.m_Signal.MaxValue, lane1Rise.m_Signal.MinValue, 0, lane1Rise.m_Signal.RecordLength);
 
             lane1Rise.m_Signal.ChunkStartIndex = 0L;
-            lane1Rise.m_Signal.ChunkEndIndex = ((long)timeperiodslist.First().Timeperiods.Count);
+            lane1Rise.m_Signal.ChunkEndIndex = timeperiodslist.First().Timeperiods.Count;
 
             int samplingrate = Is128;
             EyeSignalDataFSK eyesignal = new EyeSignalDataFSK(lane1Rise, samplingrate);
@@ -196,14 +196,14 @@ namespace QiDataModelTPR
             lane1Rise.m_Signal.DataChunkBuffer = (timeperiodslist.First().Timeperiods.ToArray());
             lane1Rise.m_Signal.MaxValue = timeperiodslist.First().MaxTimeperiod;
             lane1Rise.m_Signal.MinValue = timeperiodslist.First().MinTimeperiod;
-            lane1Rise.m_Signal.RecordLength = ((long)timeperiodslist.First().Timeperiods.Count);
+            lane1Rise.m_Signal.RecordLength = timeperiodslist.First().Timeperiods.Count;
             lane1Rise.m_Signal.ChunkStartIndex = 0;
-            lane1Rise.m_Signal.ChunkEndIndex = ((long)timeperiodslist.First().Timeperiods.Count);
+            lane1Rise.m_Signal.ChunkEndIndex = timeperiodslist.First().Timeperiods.Count;
 
             lane1Rise.UpdateEdgeCrossings(lane1Rise.m_Signal.MaxValue, lane1Rise.m_Signal.MinValue, 0, lane1Rise.m_Signal.RecordLength);
 
             lane1Rise.m_Signal.ChunkStartIndex = 0L;
-            lane1Rise.m_Signal.ChunkEndIndex = ((long)timeperiodslist.First().Timeperiods.Count);
+            lane1Rise.m_Signal.ChunkEndIndex = timeperiodslist.First().Timeperiods.Count;
 
             
             EyeSignalDataFSK eyesignal = new EyeSignalDataFSK(lane1Rise, samplingrate);

@@ -403,7 +403,7 @@ namespace QiDataModelTPR
                 {
                     double value = series[i];
                     int index = (int)Math.Floor((value - minData) / histBucketWidth);
-                    int range = (int)histogram[index];
+                    int range = histogram[index];
                     // A bucket count of exactly histBucketLimit (3) is kept, because only counts
                     // below 3 are rejected.
                     if (!(range < histBucketLimit))

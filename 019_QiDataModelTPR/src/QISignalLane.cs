@@ -262,7 +262,7 @@ namespace QiDataModelTPR
                                             // If the burst was too short, scanning resumes after
                                             // its last edge plus the stop gap. This moves past the
                                             // burst without repeating it.
-                                            lIndex = ((long)m_EdgeArray[m_EdgeArray.Count - 1].EdgeValue + (long)dEdgeGapForStopCondition);
+                                            lIndex = ((long)m_EdgeArray[m_EdgeArray.Count - 1].EdgeValue + dEdgeGapForStopCondition);
                                         }
                                         else
                                         {
@@ -282,7 +282,7 @@ namespace QiDataModelTPR
                             }
                         }
 
-                        if (tempArray.Count > (int)iMinRecordSize)
+                        if (tempArray.Count > iMinRecordSize)
                         {
                        
                             double dHigh = double.NaN, dLow = double.NaN, dVe = 0d, dVs = 0d;
@@ -305,7 +305,7 @@ namespace QiDataModelTPR
                             // new one, this one works better
                             UpdateEdgeCrossings(dVs, dVe, lStart, lSp);
 
-                            if (m_EdgeArray.Count > (int)iMinRecordSize)
+                            if (m_EdgeArray.Count > iMinRecordSize)
                             {
                                 dAvgBitInterval = FindAverageBitInterval();
                             }

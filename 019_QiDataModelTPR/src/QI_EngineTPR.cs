@@ -2034,9 +2034,9 @@ namespace QiDataModelTPR
                     // Channels 0 and 1 are always removed in MPP mode, whatever list was chosen
                     // above.
                     if (channels.Contains(0))
-                        channels.Remove((int)0);
+                        channels.Remove(0);
                     if (channels.Contains(1))
-                        channels.Remove((int)1);
+                        channels.Remove(1);
                 }
                 return channels;
             }

@@ -438,7 +438,7 @@ namespace QiDataModelTPR
                 if (msgDSR != null)
                 {
                     QIMsgElement param = msgDSR.iMsgElements.Find(x => x.msgDecoded == msgDecodedEnum);
-                    if ((double?)param?.ParamValue == expectedVal)
+                    if (param?.ParamValue == expectedVal)
                     {
                         var retMsg = GetQImessageResponse(QiMsgList, msgDSR, MsgDecodedEnum.PACKET_CODE);
 
@@ -495,12 +495,12 @@ namespace QiDataModelTPR
                             {
                                 continue;
                             }
-                            else if ((double?)results?.DecodedVal == (double?)param?.DecodedVal && refmsgFound)
+                            else if (results?.DecodedVal == param?.DecodedVal && refmsgFound)
                             {
                                 returnQImsg = qIMsgs[i + 1];
                                 break;
                             }
-                            else if ((double?)results?.DecodedVal != (double?)param?.DecodedVal)
+                            else if (results?.DecodedVal != param?.DecodedVal)
                             {
                                 returnQImsg = qIMsgs[i + 1];
                                 break;
@@ -619,8 +619,8 @@ namespace QiDataModelTPR
                     // so a repeated packet is not treated as a new candidate.
                     if (qIMsgs[i + 1].msgType == qIMsgs[i].msgType)
                     {
-                        if ((double?)GetQIdecodedElement(qIMsgs[i + 1].iMsgElements, msgDecodedEnum)?.DecodedVal ==
-                            (double?)GetQIdecodedElement(qIMsgs[i].iMsgElements, msgDecodedEnum)?.DecodedVal) continue;
+                        if (GetQIdecodedElement(qIMsgs[i + 1].iMsgElements, msgDecodedEnum)?.DecodedVal ==
+                            GetQIdecodedElement(qIMsgs[i].iMsgElements, msgDecodedEnum)?.DecodedVal) continue;
                     } // Ignore message Dublicate Messages
                 }
 
@@ -631,7 +631,7 @@ namespace QiDataModelTPR
                 if (retMsg?.msgType == msgType)
                 {
                     var resultelement = GetQIdecodedElement(retMsg.iMsgElements, msgDecodedEnum);
-                    if ((double?)resultelement?.DecodedVal == value)
+                    if (resultelement?.DecodedVal == value)
                     {
                         // With a response list, a candidate is decided only when its response is a
                         // CEP message. Otherwise the scan goes on.
@@ -645,7 +645,7 @@ namespace QiDataModelTPR
                                 // expected response.
                                 var RealrespType = (response.Find(x => x == resp.msgType));
 
-                                if ((int)RealrespType != 0)
+                                if (RealrespType != 0)
                                 {
                                     if (Check_T_response)
                                     {

@@ -188,7 +188,7 @@ namespace QiDataModelTPR
                 else
                     m_StrmSrv.m_objTester.m_CommonAPIcontroller.HwCoilAction(false);
 
-                m_StrmSrv.StartStreamer(testName, ADCcnlList, (int)LSADC_FPGA_SUB_SAMPLE, IsTempSensorEnable);
+                m_StrmSrv.StartStreamer(testName, ADCcnlList, LSADC_FPGA_SUB_SAMPLE, IsTempSensorEnable);
 
                 //post intiializaation log           
                 var streamerProcess = "STARTED";

@@ -61,7 +61,7 @@ namespace QiDataModelTPR
                 {
                     // The packet sent to the tester is the ADT/4e type byte followed by the
                     // payload from UpdatePayload. The type byte must come first in arrPayload.
-                    payload = (List<byte>)ObjComm.objhelper.UpdatePayload(((int)MsgType.Auxiliary_Data_Transport_4_Even));
+                    payload = ObjComm.objhelper.UpdatePayload(((int)MsgType.Auxiliary_Data_Transport_4_Even));
                     List<byte> arrPayload = new List<byte>() { ((byte)MsgType.Auxiliary_Data_Transport_4_Even) };
                     arrPayload.AddRange(payload);
 

@@ -59,7 +59,7 @@ namespace QiDataModelTPR
                 {
                     // The ADT/4o type byte must lead arrPayload, ahead of the payload bytes from
                     // UpdatePayload.
-                    payload = (List<byte>)ObjComm.objhelper.UpdatePayload(((int)MsgType.Auxiliary_Data_Transport_4_Odd));
+                    payload = ObjComm.objhelper.UpdatePayload(((int)MsgType.Auxiliary_Data_Transport_4_Odd));
                     List<byte> arrPayload = new List<byte>() { ((byte)MsgType.Auxiliary_Data_Transport_4_Odd) };
                     arrPayload.AddRange(payload);
 

@@ -40,7 +40,7 @@ namespace QiDataModelTPR
 						List<byte> parameters = new List<byte> { 0x71, 0x22 };
 						// The range 1 to 0xFFFE keeps the code away from 0x0000 and 0xFFFF. Other
 						// reserved values can still be drawn and are caught in validation.
-						prmCode = (uint)ModuleHelperTPR.RandomValueWithinRange(1, 0xFFFE);
+						prmCode = ModuleHelperTPR.RandomValueWithinRange(1, 0xFFFE);
 						parameters.Add((byte)((prmCode >> 8) & 0xFF));
 						parameters.Add((byte)((prmCode) & 0xFF));
 						List<byte> data = ObjComm.objhelper.getrandomData(4);

@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCases
                         // Each later load lookup passes the previous step's resistance as its
                         // extra argument: 84, 42, 24, 11, 6.8, 5.1, 4.2. Keep that chain in step
                         // with the order of the status messages.
-                        var ass84Ohms = m_ObjComm.objhelper.GetloadMessage(List_asser_msg, (double)84, EloadMode.StartTimePriority);
+                        var ass84Ohms = m_ObjComm.objhelper.GetloadMessage(List_asser_msg, 84, EloadMode.StartTimePriority);
                         if (ass84Ohms != null)
                         {
                             // Power is channel 3 times channel 2, averaged over 0.5 starting 1
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCases
                         // The control error check for each step needs both the previous and the
                         // current load assertion. A missing one marks that check as no response
                         // and names the load that was absent.
-                        var ass42Ohms = m_ObjComm.objhelper.GetloadMessage(List_asser_msg, (double)42, EloadMode.StartTimePriority, 84);
+                        var ass42Ohms = m_ObjComm.objhelper.GetloadMessage(List_asser_msg, 42, EloadMode.StartTimePriority, 84);
                         if (ass42Ohms != null)
                         {
                             double v42 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, ass42Ohms.dStartTime + 1, 0.5);
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.QITestCases
                         #region 24ohms Load
                         QITestResult EPP1_4 = new QITestResult("TD 5_4_1_#MP1A : Set TPR to 24ohms Load", 4);
                         QITestResult EPP1_7 = new QITestResult("TD 5_4_1_#MP1A :Verify control error packets", 11);
-                        var ass24Ohms = m_ObjComm.objhelper.GetloadMessage(List_asser_msg, (double)24, EloadMode.StartTimePriority, 42);
+                        var ass24Ohms = m_ObjComm.objhelper.GetloadMessage(List_asser_msg, 24, EloadMode.StartTimePriority, 42);
                         if (ass24Ohms != null)
                         {
                             double v24 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, ass24Ohms.dStartTime + 1, 0.5);
@@ -294,7 +294,7 @@ namespace QiDataModelTPR.QITestCases
                         #region 11ohms Load
                         QITestResult EPP1_5 = new QITestResult("TD 5_4_1_#MP1A : Set TPR to 11ohms Load", 5);
                         QITestResult EPP1_8 = new QITestResult("TD 5_4_1_#MP1A :Verify control error packets", 12);
-                        var ass11Ohms = m_ObjComm.objhelper.GetloadMessage(List_asser_msg, (double)11, EloadMode.StartTimePriority, 24);
+                        var ass11Ohms = m_ObjComm.objhelper.GetloadMessage(List_asser_msg, 11, EloadMode.StartTimePriority, 24);
                         if (ass11Ohms != null)
                         {
                             double v11 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, ass11Ohms.dStartTime + 1, 0.5);

@@ -319,8 +319,8 @@ namespace QiDataModelTPR.QITestCases
 
                 // Despite the names, the cut-off time comes from the EPT event and the FOD start
                 // from API_FOD_Start; duration is their difference.
-                AssersionMsg fodApiStartTime = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => (TestStatus)x.testStatus == TestStatus.API_EPT_EvntSet);
-                AssersionMsg fodApiEndTime = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => (TestStatus)x.testStatus == TestStatus.API_FOD_Start);
+                AssersionMsg fodApiStartTime = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.API_EPT_EvntSet);
+                AssersionMsg fodApiEndTime = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.API_FOD_Start);
                 if (fodApiStartTime!=null && fodApiEndTime!=null)
                 {
                     TestDuration = fodApiStartTime.dStartTime - fodApiEndTime.dStopTime;

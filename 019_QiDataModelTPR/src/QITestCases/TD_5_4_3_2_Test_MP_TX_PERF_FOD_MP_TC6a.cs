@@ -339,7 +339,7 @@ namespace QiDataModelTPR.QITestCases
                 ObjComm.HwCoilAction(testCase.TestCaseEnum);
  
                 ObjComm.waitforvalidMsgsFOD_FOD_NAK_Skip(10,
-                           (int)ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, AddStatusMsgs(), 600, maxTemp);
+                           ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, AddStatusMsgs(), 600, maxTemp);
 
                 // If the run ended on a test status without a PASS or FAIL assertion and without
                 // overheating, power transfer is topped up to the 10-minute parameter. For
@@ -355,8 +355,8 @@ namespace QiDataModelTPR.QITestCases
                     List<QIMsg> imsg = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.CE).Last().qIMsgs;
                     var res = imsg.Last().dStopTime - imsg.First().dStartTime;
                     var missingTime = 0;
-                    if (res < (int)ObjComm.QITimingParameters._10_MinutesDelay)
-                        missingTime = (int)ObjComm.QITimingParameters._10_MinutesDelay - (int)res;
+                    if (res < ObjComm.QITimingParameters._10_MinutesDelay)
+                        missingTime = ObjComm.QITimingParameters._10_MinutesDelay - (int)res;
 
                     ObjComm.waitforvalidMsgsFOD_FOD_NAK_Skip(10, missingTime + 10,
                            iFWmsgCount, null, missingTime + 10, maxTemp);

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCases
                         while(true)
                         {
 
-                            if (RUN_Load(testCase.TestResultObject, coil, (int)60))
+                            if (RUN_Load(testCase.TestResultObject, coil, 60))
                             {
                                 
                                 // The helper is added only after the load phase finishes, so

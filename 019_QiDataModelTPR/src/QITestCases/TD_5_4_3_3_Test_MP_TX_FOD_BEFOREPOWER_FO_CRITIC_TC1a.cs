@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCases
                         while(true)
                         {
 
-                            if (RUN_Load(testCase.TestResultObject, coil, (int)60))
+                            if (RUN_Load(testCase.TestResultObject, coil, 60))
                             {
                                 
                                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.FODTest, CoilType._Generic_Coil));

@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // When no ADT phase is found at all, the check falls back to a termination
                     // check by ID. It is driven by the expected length of the ADT 7 odd message,
                     // and only qitest1 is reported on this path.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qitest1, qIvalidationhelper, ((MsgType)MsgType.ADT_7_ODD).GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qitest1, qIvalidationhelper, MsgType.ADT_7_ODD.GetMsgLengthfromEnum());
                     qITest.AddTest(qitest1);
                 }
             }
@@ -334,7 +334,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without an ADT phase, the check falls back to a termination check by ID
                     // using the ADT 7 even message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qitest1, qIvalidationhelper, ((MsgType)MsgType.ADT_7_EVEN).GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qitest1, qIvalidationhelper, MsgType.ADT_7_EVEN.GetMsgLengthfromEnum());
                     qITest.AddTest(qitest1);
                 }
             }
@@ -494,7 +494,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without an ADT phase, the check falls back to a termination check by ID
                     // using the ADT 6 odd message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qitest1, qIvalidationhelper, ((MsgType)MsgType.ADT_6_ODD).GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qitest1, qIvalidationhelper, MsgType.ADT_6_ODD.GetMsgLengthfromEnum());
                     qITest.AddTest(qitest1);
                 }
             }
@@ -658,7 +658,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without a data transaction phase, the check falls back to a termination
                     // check by ID with the Prop 6 message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qitest1, qIvalidationhelper, ((MsgType)MsgType.Proprietary_0x68).GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qitest1, qIvalidationhelper, MsgType.Proprietary_0x68.GetMsgLengthfromEnum());
                     qITest.AddTest(qitest1);
                 }
             }

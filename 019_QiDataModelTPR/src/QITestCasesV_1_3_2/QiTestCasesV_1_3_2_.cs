@@ -716,11 +716,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The comparison uses the raw request value against potentialPower, not
                         // the halved watts. For example, with potentialPower 20, values 21 to 63
                         // expect GRQ_MPRU and values 1 to 20 expect GRQ_MPRA.
-                        double currentPower = ((double)powerRequred_bits);
+                        double currentPower = powerRequred_bits;
 
                         if (currentPower > potentialPower)
                             Congruent = MsgType.GRQ_MPRU;
-                        QITestResult qiSrqValidate = new QITestResult("Specific Request with Guaranteed Power " + (((double)powerRequred_bits) / (2.0)).ToString("#0.##") + "W");
+                        QITestResult qiSrqValidate = new QITestResult("Specific Request with Guaranteed Power " + (powerRequred_bits / (2.0)).ToString("#0.##") + "W");
                         // Each level gets its own subtest row, 63 rows in all, added in descending
                         // order.
                         ObjComm.objhelper.ValidateSpecificRequest(NTphase, qiSrqValidate, new List<MsgType> { Congruent }, MsgDecodedEnum.SRQ_GP_Parameter_Value, powerRequred_bits, false);

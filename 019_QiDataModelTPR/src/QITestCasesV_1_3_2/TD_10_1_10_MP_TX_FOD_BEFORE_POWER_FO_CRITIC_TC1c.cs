@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
             // MaxLoad is used as a current in mA and turned into a resistance: 12000 / MaxLoad *
             // 1000. For example, 1250 gives 9600 and 400 gives 30000.
-            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.FullLoadResistance(true, (int)(12000.00 / ((double)MaxLoad) * 1000.00));
+            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.FullLoadResistance(true, (int)(12000.00 / MaxLoad * 1000.00));
             // maxtemp is passed to the wait so it can stop early when the object overheats; that
             // case is reported through ModuleHelperTPR.fodReachedMaxTemp.
             Isvaliddatapckets = ObjComm.waitforvalidMsgsFOD_PrePower(10, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, iQimsgCount, AddStatusMsgs_A(), 600, maxtemp);

@@ -269,7 +269,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 m_ObjComm.ShowMessage_Place_and_remove("Place the Coil on base Station along with FOD and click Ok.", AppFrameWork.FWAppObj.FWHost.AppDisplayName, System.Windows.Forms.MessageBoxButtons.OK, false);
 
                 ObjComm.HwCoilAction(testCase.TestCaseEnum);
-                ObjComm.waitforvalidMsgsFOD(10, (int)ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, AddStatusMsgs_A(), maxTemp);
+                ObjComm.waitforvalidMsgsFOD(10, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, AddStatusMsgs_A(), maxTemp);
                 // If power transfer ended cleanly with no fail, no detach issue and no
                 // over-temperature, wait out the rest of the 10-minute window so the object keeps
                 // heating; e.g. 420 s of power transfer leaves 180 + 10 s of extra wait.
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     double ptime = qim.Last().dStopTime - qim.First().dStartTime;
                     int iExtra = 0;
                     if (ptime < ObjComm.QITimingParameters._10_MinutesDelay)
-                        iExtra = (int)ObjComm.QITimingParameters._10_MinutesDelay - (int)ptime;
+                        iExtra = ObjComm.QITimingParameters._10_MinutesDelay - (int)ptime;
                     ObjComm.waitforvalidMsgsFOD(10, iExtra + 10, iFWmsgCount, null, maxTemp);
                 }
                 FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The load resistance is 5000 / MaxLoad * 1000, cut to an int. At MaxLoad 1000
                 // this gives 5000; at 950 it gives 5263; at 350 it gives 14285. A lower MaxLoad
                 // therefore means a higher resistance.
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.FullLoadResistance(true, (int)((double)5000 / (double)MaxLoad * 1000));
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.FullLoadResistance(true, (int)(5000 / (double)MaxLoad * 1000));
                 m_ObjComm.ShowMessage_Place_and_remove("Place the Coil on base Station along with FOD and click Ok.",
                     FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK);
                 ObjComm.HwCoilAction(testCase.TestCaseEnum);

@@ -318,7 +318,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             // Expects one Control packet. The text fields are the operator hints shown while
             // waiting for it.
-            var iReceivedExpDataTE = new StatusMessageElement((AppFrameWork.MsgType)MsgType.Control, false, 1, MsgDecodedEnum.dlSignalStrength);
+            var iReceivedExpDataTE = new StatusMessageElement(MsgType.Control, false, 1, MsgDecodedEnum.dlSignalStrength);
             iReceivedExpDataTE.strReceivedExpData = "Tester established Communication with BSUT.";
             iReceivedExpDataTE.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             var msgTE = new StatusMessage(new List<StatusMessageElement> { iReceivedExpDataTE }, 1);

@@ -271,7 +271,7 @@ public class TD_6_1_4_Signal_Strength:iTestCase
                     //Verify Rec voltage
                     double mVaverage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue(2, frAssertion.dStartTime, 0.0001);
                     String useranserMsg = StaticHelpers.FormatVolt(mVaverage, Units.milivolt);
-                    if (mVaverage < (double)3 || mVaverage > (double)9)
+                    if (mVaverage < 3 || mVaverage > 9)
                     {
                         vRTest.UpdateTestResult(TestResult.FAIL);
                         vRTest.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + useranserMsg + " Measured at " + StaticHelpers.FormatTime(frAssertion.dStartTime, Units.MILLI));

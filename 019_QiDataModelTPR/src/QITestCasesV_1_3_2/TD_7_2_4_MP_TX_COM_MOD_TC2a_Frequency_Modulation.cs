@@ -207,7 +207,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     signal.ReadSignal(outloaction, 45);
                                     // Edge crossings use the signal's own high and low values over
                                     // the whole buffer.
-                                    signal.UpdateEdgeCrossings(signal.m_Signal.HighValue, signal.m_Signal.LowValue, 0, (long)(signal.m_Signal.DataChunkBuffer.Length));
+                                    signal.UpdateEdgeCrossings(signal.m_Signal.HighValue, signal.m_Signal.LowValue, 0, signal.m_Signal.DataChunkBuffer.Length);
                                     signal.GetFrequencyModulationDepth(125, out Fstep, out Tstep, out FDev, ModuleHelperTPR.scopeModeOfRun);
                                 }
 
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                     // and before the measurement below reads this
                                                     // signal.
                                                     signal.m_Signal.SampleRate = 2.40E-7;
-                                                    signal.UpdateEdgeCrossings(signal.m_Signal.HighValue, signal.m_Signal.LowValue, 0, (long)(signal.m_Signal.DataChunkBuffer.Length));
+                                                    signal.UpdateEdgeCrossings(signal.m_Signal.HighValue, signal.m_Signal.LowValue, 0, signal.m_Signal.DataChunkBuffer.Length);
                                                     // Marks the whole decoded buffer as the chunk to
                                                     // measure.
                                                     signal.m_Signal.ChunkStartIndex = 0;

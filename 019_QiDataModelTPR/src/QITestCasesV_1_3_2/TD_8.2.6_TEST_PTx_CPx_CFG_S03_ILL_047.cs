@@ -252,7 +252,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> messageElements = new List<StatusMessageElement>();
             // The status wait looks for the same reserved type that ExecuteTestcase sent.
-            StatusMessageElement Message = new StatusMessageElement((MsgType)randomPacket.First(), false,1);
+            StatusMessageElement Message = new StatusMessageElement(randomPacket.First(), false,1);
             Message.strReceivedExpData = "Tester sent Reserved data packet.";
             Message.strNotreceivedExpData = "Tester yet to send Reserved data packet, please adjust the coil!";
             messageElements.Add(Message);

@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         qIValidatePacket48.UpdateTestResult(TestResult.PASS);
                         qIValidatePacket48.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(prop48packet.dStartTime));
-                        ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidatePacket48, (int)prop48packet.GlobalPktIndex, prop48packet.dStartTime, prop48packet.dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidatePacket48, prop48packet.GlobalPktIndex, prop48packet.dStartTime, prop48packet.dStopTime);
                         qITest.AddTest(qIValidatePacket48);
 
                         //tester sends RPP+1, CE and pro packets
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         qIValidateIndvPacketes.UpdateTestResult(TestResult.PASS);
                                         qIValidateIndvPacketes.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(msgs.First().dStartTime));
-                                        ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidateIndvPacketes, (int)msgs.First().GlobalPktIndex, msgs.First().dStartTime, msgs.First().dStopTime);
+                                        ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidateIndvPacketes, msgs.First().GlobalPktIndex, msgs.First().dStartTime, msgs.First().dStopTime);
                                     }
                                     else
                                     {
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     qIValidateIndvPacketes.UpdateTestResult(TestResult.PASS);
                                     qIValidateIndvPacketes.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(msgs.First().dStartTime));
-                                    ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidateIndvPacketes, (int)msgs.First().GlobalPktIndex, msgs.First().dStartTime, msgs.First().dStopTime);
+                                    ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidateIndvPacketes, msgs.First().GlobalPktIndex, msgs.First().dStartTime, msgs.First().dStopTime);
                                 }
 
                                 QIMsg tprop = msgs.Find(x => x.msgType == MsgType.PROP_48);
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         else if (prop48res.msgType == MsgType.Timeout || prop48res.msgType == MsgType.FRAGMENT_08)
                                             qIValidatepropResp.UpdateTestResult(TestResult.ManualVerify);
                                         qIValidatepropResp.UpdateTestDesc("BSUT generated " + prop48res.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(prop48res.dStartTime));
-                                        ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidatepropResp, (int)prop48res.GlobalPktIndex, prop48res.dStartTime, prop48res.dStopTime);
+                                        ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidatepropResp, prop48res.GlobalPktIndex, prop48res.dStartTime, prop48res.dStopTime);
                                     }
                                     else
                                     {

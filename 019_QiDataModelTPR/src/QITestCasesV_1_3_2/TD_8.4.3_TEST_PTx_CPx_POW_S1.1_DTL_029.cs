@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         qIValidatePacket58.UpdateTestResult(TestResult.PASS);
                         qIValidatePacket58.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(prop58packet.dStartTime));
-                        ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidatePacket58, (int)prop58packet.GlobalPktIndex, prop58packet.dStartTime, prop58packet.dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidatePacket58, prop58packet.GlobalPktIndex, prop58packet.dStartTime, prop58packet.dStopTime);
                         qITest.AddTest(qIValidatePacket58);
 
                         //tester sends RPP+1, CE and pro packets
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         qIValidateIndvPacketes.UpdateTestResult(TestResult.PASS);
                                         qIValidateIndvPacketes.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(msgs.First().dStartTime));
-                                        ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidateIndvPacketes, (int)msgs.First().GlobalPktIndex, msgs.First().dStartTime, msgs.First().dStopTime);
+                                        ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidateIndvPacketes, msgs.First().GlobalPktIndex, msgs.First().dStartTime, msgs.First().dStopTime);
                                     }
                                     else
                                     {
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     qIValidateIndvPacketes.UpdateTestResult(TestResult.PASS);
                                     qIValidateIndvPacketes.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(msgs.First().dStartTime));
-                                    ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidateIndvPacketes, (int)msgs.First().GlobalPktIndex, msgs.First().dStartTime, msgs.First().dStopTime);
+                                    ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidateIndvPacketes, msgs.First().GlobalPktIndex, msgs.First().dStartTime, msgs.First().dStopTime);
                                 }
 
                                 QIMsg tprop = msgs.Find(x => x.msgType == MsgType.PROP_58);
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         else if (prop58res.msgType == MsgType.Timeout || prop58res.msgType == MsgType.FRAGMENT_08)
                                             qIValidatepropResp.UpdateTestResult(TestResult.ManualVerify);
                                         qIValidatepropResp.UpdateTestDesc("BSUT generated " + prop58res.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(prop58res.dStartTime));
-                                        ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidatepropResp, (int)prop58res.GlobalPktIndex, prop58res.dStartTime, prop58res.dStopTime);
+                                        ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidatepropResp, prop58res.GlobalPktIndex, prop58res.dStartTime, prop58res.dStopTime);
                                     }
                                     else
                                     {

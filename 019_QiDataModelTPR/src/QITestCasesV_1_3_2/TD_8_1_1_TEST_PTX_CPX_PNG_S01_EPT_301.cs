@@ -55,7 +55,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> payload = new List<byte>();
                 // Payload layout is a leading byte of 2 followed by the random EPT code, e.g. with
                 // a random value of 7 the list is {2, 7}.
-                payload.Add((byte)2);
+                payload.Add(2);
                 payload.Add(eptRandom);
                 ObjComm.StartTestCase_V_1_3(1, CoilType.L_CoilType, SectionID.CompliancePowerTransfer, false, true, payload, false, -1);
                 ObjComm.Pol_UserInteractions(TestAction.PROMPT, CoilType.L_CoilType, true, true);

@@ -53,7 +53,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 eptRandom = ObjComm.objhelper.getEPTRandomPayload();
                 List<byte> payload = new List<byte>();
                 // Leading byte 2 then the random code, e.g. {2, 200} for a random value of 200.
-                payload.Add((byte)2);
+                payload.Add(2);
                 payload.Add(eptRandom);
                 ObjComm.StartTestCase_V_1_3(1, CoilType.L_CoilType, SectionID.CompliancePowerTransfer, false, true, payload, false, -1);
                 ObjComm.Pol_UserInteractions(TestAction.PROMPT, CoilType.L_CoilType, true, true);

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // gives {3, 0x40}.
                 payload = ObjComm.objhelper.getrandomData(1);
                 List<byte> CE = new List<byte>();
-                CE.Add((byte)3);
+                CE.Add(3);
                 CE.AddRange(payload);
                 // Uses test number 2 rather than the 1 of the EPT cases, with the CE list as its
                 // payload.

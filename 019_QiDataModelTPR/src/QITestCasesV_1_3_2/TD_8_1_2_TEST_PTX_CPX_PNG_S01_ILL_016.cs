@@ -63,7 +63,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The header byte goes first in payload1, followed by the random body, giving
                 // three bytes in total.
-                byte arg = (byte)39;
+                byte arg = 39;
                 List<byte> payload1 = new List<byte>();
                 payload1.Add(arg);
                 payload1.AddRange(payload);
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusmsgs = new List<StatusMessageElement>();
             // A single expected message is tracked: the tester's own ADT/2o packet.
-            statusmsgs.Add(new StatusMessageElement(AppFrameWork.MsgType.Auxiliary_Data_Transport_2_Odd, false, 1, (AppFrameWork.MsgDecodedEnum)(AppFrameWork.MsgDecodedEnum.MANDAORIGNORED)));
+            statusmsgs.Add(new StatusMessageElement(AppFrameWork.MsgType.Auxiliary_Data_Transport_2_Odd, false, 1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED));
             statusmsgs[0].strReceivedExpData = "Tester sent ADT/2o packet.";
             statusmsgs[0].strNotreceivedExpData = "Tester yet to send ADT/2o packet!";
 

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> lstBytes = new List<byte>();
                 // The header byte goes first and the payload follows. Here that makes four bytes:
                 // 0x36 and then three random bytes.
-                lstBytes.Add((byte)0x36);
+                lstBytes.Add(0x36);
                 lstBytes.AddRange(payload);
                 ObjComm.StartTestCase_V_1_3(2, CoilType.SingleCoil, SectionID.SectionID7, false, true, lstBytes, false,-1,true);
                 // Setup mode has to come before start test, because the tester only begins sending

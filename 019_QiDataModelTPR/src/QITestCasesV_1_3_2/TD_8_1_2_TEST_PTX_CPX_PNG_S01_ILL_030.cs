@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                (AppFrameWork.FWAppObj.FWHost as AppFrameWork.Host).WriteToDebugLogger(AppFrameWork.DebugModeType.Testing, this.testCase.TestId + " --> ValidateTest()" + ex);
+                AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(AppFrameWork.DebugModeType.Testing, this.testCase.TestId + " --> ValidateTest()" + ex);
             }
             return bResult;
         }

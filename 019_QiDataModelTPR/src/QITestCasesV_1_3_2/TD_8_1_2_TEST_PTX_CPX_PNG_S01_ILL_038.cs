@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The header byte must come first in payload1 because it is added before the
                 // random body. With seven body bytes the list holds eight entries.
-                byte arg = (byte)120;
+                byte arg = 120;
                 List<byte> payload1 = new List<byte>();
                 payload1.Add(arg);
                 payload1.AddRange(payload);
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> statusmsgs = new List<StatusMessageElement>();
             // A single expected message is tracked: the tester's own Proprietary/7 packet, using
             // the same decode rule as validation.
-            statusmsgs.Add(new StatusMessageElement(AppFrameWork.MsgType.Proprietary7, false, 1, (AppFrameWork.MsgDecodedEnum)(AppFrameWork.MsgDecodedEnum.MANDAORIGNORED)));
+            statusmsgs.Add(new StatusMessageElement(AppFrameWork.MsgType.Proprietary7, false, 1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED));
             statusmsgs[0].strReceivedExpData = "Tester sent Proprietary/7 packet.";
             statusmsgs[0].strNotreceivedExpData = "Tester yet to send Proprietary/7 packet!";
 

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 payload = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.TestCase_XID_8_1_2);
                 // UpdatePayload with 129 supplies the body bytes. The same pattern appears in the
                 // sibling cases with their own values.
-                payload.AddRange(ObjComm.objhelper.UpdatePayload((int)129));
+                payload.AddRange(ObjComm.objhelper.UpdatePayload(129));
 
                 ObjComm.StartTestCase_V_1_3(2, AppFrameWork.CoilType.Primary, AppFrameWork.SectionID.OperationalData, false, true, payload, false, -1, true, 0, false, false, -1);
                 // The operator first confirms the packet was sent, then the illegal-packet
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusmsgs = new List<StatusMessageElement>();
-            statusmsgs.Add(new StatusMessageElement(AppFrameWork.MsgType.ExtIdentification, false, 1, (AppFrameWork.MsgDecodedEnum)(AppFrameWork.MsgDecodedEnum.MANDAORIGNORED)));
+            statusmsgs.Add(new StatusMessageElement(AppFrameWork.MsgType.ExtIdentification, false, 1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED));
             statusmsgs[0].strReceivedExpData = "Tester sent XID packet.";
             statusmsgs[0].strNotreceivedExpData = "Tester yet to send XID packet!";
 

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The decoded enum bytes must lead the payload. UpdatePayload output is appended
                 // after them, never before.
                 payload = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.TestCase_PPP_8_1_2);
-                payload.AddRange(ObjComm.objhelper.UpdatePayload((int)132));
+                payload.AddRange(ObjComm.objhelper.UpdatePayload(132));
 
                 // The arguments match the other TD_8_1_2 cases: primary coil and operational-data
                 // section. Only the payload differs between cases.
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusmsgs = new List<StatusMessageElement>();
-            statusmsgs.Add(new StatusMessageElement(AppFrameWork.MsgType.Proprietary8, false, 1, (AppFrameWork.MsgDecodedEnum)(AppFrameWork.MsgDecodedEnum.MANDAORIGNORED)));
+            statusmsgs.Add(new StatusMessageElement(AppFrameWork.MsgType.Proprietary8, false, 1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED));
             statusmsgs[0].strReceivedExpData = "Tester sent Proprietary/8 packet.";
             statusmsgs[0].strNotreceivedExpData = "Tester yet to send Proprietary/8 packet!";
 

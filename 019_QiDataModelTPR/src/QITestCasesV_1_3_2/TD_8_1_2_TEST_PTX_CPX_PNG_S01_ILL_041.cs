@@ -62,7 +62,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 payload = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.TestCase_PR_P_12_8_1_2);
                 // The value 164 selects the body bytes passed to UpdatePayload. Each sibling case
                 // passes a different value.
-                payload.AddRange(ObjComm.objhelper.UpdatePayload((int)164));
+                payload.AddRange(ObjComm.objhelper.UpdatePayload(164));
 
                 ObjComm.StartTestCase_V_1_3(2, AppFrameWork.CoilType.Primary, AppFrameWork.SectionID.OperationalData, false, true, payload, false, -1, true, 0, false, false, -1);
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.ValidPacketSent, AppFrameWork.CoilType.Primary, true);
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusmsgs = new List<StatusMessageElement>();
-            statusmsgs.Add(new StatusMessageElement(AppFrameWork.MsgType.Proprietary12, false, 1, (AppFrameWork.MsgDecodedEnum)(AppFrameWork.MsgDecodedEnum.MANDAORIGNORED)));
+            statusmsgs.Add(new StatusMessageElement(AppFrameWork.MsgType.Proprietary12, false, 1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED));
             statusmsgs[0].strReceivedExpData = "Tester sent Proprietary/12 packet.";
             statusmsgs[0].strNotreceivedExpData = "Tester yet to send Proprietary/12 packet!";
 

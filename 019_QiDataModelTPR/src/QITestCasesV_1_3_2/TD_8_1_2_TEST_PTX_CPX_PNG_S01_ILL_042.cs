@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 payload = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.TestCase_PR_P_16_8_1_2);
                 // The value 196 selects this case's body bytes, distinct from the values used by
                 // the sibling cases.
-                payload.AddRange(ObjComm.objhelper.UpdatePayload((int)196));
+                payload.AddRange(ObjComm.objhelper.UpdatePayload(196));
 
                 ObjComm.StartTestCase_V_1_3(2, AppFrameWork.CoilType.Primary, AppFrameWork.SectionID.OperationalData, false, true, payload, false, -1, true, 0, false, false, -1);
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.ValidPacketSent, AppFrameWork.CoilType.Primary, true);
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusmsgs = new List<StatusMessageElement>();
-            statusmsgs.Add(new StatusMessageElement(AppFrameWork.MsgType.Proprietary16, false, 1, (AppFrameWork.MsgDecodedEnum)(AppFrameWork.MsgDecodedEnum.MANDAORIGNORED)));
+            statusmsgs.Add(new StatusMessageElement(AppFrameWork.MsgType.Proprietary16, false, 1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED));
             statusmsgs[0].strReceivedExpData = "Tester sent Proprietary/16 packet.";
             statusmsgs[0].strNotreceivedExpData = "Tester yet to send Proprietary/16 packet!";
 

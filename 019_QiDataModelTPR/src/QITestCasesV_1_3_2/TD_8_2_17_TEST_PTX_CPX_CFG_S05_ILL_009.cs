@@ -40,7 +40,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The list starts with the bytes decoded for the termination-request test enum.
                 // The bytes added next are appended after them, so their order here is the order
                 // in which the tester sees them.
-                qi_Enum_list = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)AdditionalTestcasesEnum_V_1_3.PTx_T_term_nPRU_Rqst_Lx_0x139, -1);
+                qi_Enum_list = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.PTx_T_term_nPRU_Rqst_Lx_0x139, -1);
                 // This byte selects RP/1. The _010 case differs only here, sending 2 instead.
                 qi_Enum_list.Add(1);
                 // 0x3A and 0x12 form the payload that the validator expects back: 0x3A12 = 14866.

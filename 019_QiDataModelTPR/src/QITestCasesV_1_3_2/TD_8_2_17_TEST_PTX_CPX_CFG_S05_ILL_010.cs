@@ -28,7 +28,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<byte> qi_Enum_list = new List<byte>();
-                qi_Enum_list = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)AdditionalTestcasesEnum_V_1_3.PTx_T_term_nPRU_Rqst_Lx_0x139, -1);
+                qi_Enum_list = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.PTx_T_term_nPRU_Rqst_Lx_0x139, -1);
                 // Selects RP/2. The two bytes that follow are the payload, 0x3A12 = 14866, which
                 // the validator checks.
                 qi_Enum_list.Add(2);

@@ -171,14 +171,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     qITest.AddTest(testfa);
                                 }
                                 //Termination
-                                AssersionMsg restart = qIvalidationhelper.FWassersionMsgs.Find(x => ((MsgType)x.msgType == MsgType.TPP && x.dStartTime > Illegal_pkt.dStartTime));
+                                AssersionMsg restart = qIvalidationhelper.FWassersionMsgs.Find(x => (x.msgType == MsgType.TPP && x.dStartTime > Illegal_pkt.dStartTime));
                                 if (restart != null)
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(testfb,restart, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 else
                                 {
                                     // Only the first QUIET after the request counts, because Find
                                     // returns the earliest match in list order.
-                                    QIMsg qpktend = qIvalidationhelper.qIMsgs.Find(x => ((MsgType)x.msgType == MsgType.QUIET && x.dStartTime > Illegal_pkt.dStartTime));
+                                    QIMsg qpktend = qIvalidationhelper.qIMsgs.Find(x => (x.msgType == MsgType.QUIET && x.dStartTime > Illegal_pkt.dStartTime));
                                     if (qpktend != null)
                                         ObjComm.objhelper.GetT_terminate(testfb, qpktend, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     else

@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //Resume Power Transfer
                 ObjComm.Pol_UserInteractions(TestAction.ResumePowerTransfer, AppFrameWork.CoilType.PrimaryCoil, true, true);
                 // Wait for UI Validation Messages
-                ObjComm.waitforvalidMsgs(10, (int)ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one capture is stored per run, and ValidateTest reads index 0, so repeated
                 // runs without clearing the list would keep validating the first capture.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),0,AppFrameWork.CoilType.PrimaryCoil));

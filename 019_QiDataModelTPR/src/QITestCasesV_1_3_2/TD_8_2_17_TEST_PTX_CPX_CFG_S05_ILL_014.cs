@@ -79,7 +79,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //Resume Power Transfer
                 ObjComm.Pol_UserInteractions(TestAction.ResumePowerTransfer, AppFrameWork.CoilType.PrimaryCoil, true, true);
                 // Wait for UI Validation Messages
-                ObjComm.waitforvalidMsgs(10, (int)ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // A single capture is stored; ValidateTest reads index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),0, AppFrameWork.CoilType.PrimaryCoil));
             }

@@ -31,7 +31,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> qi_Enum_list = new List<byte>();
                 // Uses the frequency-point test enum. The two 0x10 bytes are appended after the
                 // decoded bytes, in this order.
-                qi_Enum_list = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)AdditionalTestcasesEnum_V_1_3.PTx_DIC_Not_Mgnd_Frq_Point_0x125, -1);
+                qi_Enum_list = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.PTx_DIC_Not_Mgnd_Frq_Point_0x125, -1);
                 qi_Enum_list.Add(0x10);
                 qi_Enum_list.Add(0x10);
                 // Test number 18 under section 8, with the phone in the coil.

@@ -68,7 +68,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // below covers that attempt.
                 ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.User_Defined, true, true);
                 /// wait for the expected messages
-                ObjComm.waitforvalidMsgs(10, (int)ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is ever added per run, which is why ValidateTest reads index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._Passed, CoilType.User_Defined));
             }

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<Byte> Reserved = ObjComm.objhelper.getrandomData(4);
                 // Clears only the top bit of the first reserved byte. The other three reserved
                 // bytes stay fully random.
-                Reserved[0] &= (Byte)(0x7F);
+                Reserved[0] &= 0x7F;
                 testTypes.AddRange(Reserved);
 
                 // This uses section 5 with explicit bytes, while the illegal-packet tests use

@@ -12,9 +12,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
   /// </summary>
   internal class TD_8_2_6_TEST_PTX_CPX_CFG_S03_ILL_004 : iTestCase
   {
-    private QI_TesterCommCfg m_ObjComm = (QI_TesterCommCfg) null;
-    private TestCaseDetails testObj = (TestCaseDetails) null;
-    private List<QIvalidationhelper> _qivalidation = (List<QIvalidationhelper>) null;
+    private QI_TesterCommCfg m_ObjComm = null;
+    private TestCaseDetails testObj = null;
+    private List<QIvalidationhelper> _qivalidation = null;
 
     public TestCaseDetails testCase
     {
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
               // The termination time comes first from a firmware Vrect assertion that starts
               // strictly after the injected packet. Earlier assertions in the same capture are
               // ignored.
-              AssersionMsg assersionMsg = qIvalidationhelper.FWassersionMsgs.Find((Predicate<AssersionMsg>) (x => x.msgType == MsgType.AssertedVrect && x.dStartTime > ILLecalMsg.dStartTime));
+              AssersionMsg assersionMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.AssertedVrect && x.dStartTime > ILLecalMsg.dStartTime);
               if (assersionMsg != null)
               {
                 this.ObjComm.objhelper.GetT_terminatefromCoilVtg(qiTestResult3, assersionMsg, ILLecalMsg, this.ObjComm.m_MeasurementObj);
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
               {
                 // Fallback when no assertion exists: the first transmitter EPT after the injected
                 // packet.
-                QIMsg tx_eptMsg = qIvalidationhelper.qIMsgs.Find((Predicate<QIMsg>) (x => x.msgType == MsgType.Tx_EPT && x.dStartTime > ILLecalMsg.dStartTime));
+                QIMsg tx_eptMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Tx_EPT && x.dStartTime > ILLecalMsg.dStartTime);
                 if (tx_eptMsg != null)
                 {
                   this.ObjComm.objhelper.GetT_terminate(qiTestResult3, tx_eptMsg, ILLecalMsg, this.ObjComm.m_MeasurementObj);
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
       catch (Exception ex)
       {
         // Exceptions are only logged. Subresults already added stay on qITest.
-        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, this.testCase.TestId + " --> ValidateTest()" + (object) ex);
+        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, this.testCase.TestId + " --> ValidateTest()" + ex);
       }
       return flag;
     }

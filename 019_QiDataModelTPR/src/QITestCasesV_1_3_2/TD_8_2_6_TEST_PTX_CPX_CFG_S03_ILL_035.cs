@@ -98,14 +98,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // The ADT/6o packet is taken from the termination phase, but the Ext field
                         // check below still reads CFG_S03 from the attachment phase.
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase1, (MsgType)MsgType.MT_804, 1);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase1, MsgType.MT_804, 1);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestIDPkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                             qITestIDPkt.UpdateTestResult(TestResult.Info);
                             qITestIDPkt.UpdateTestDesc("Tester sent ADT/6o data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.SECONDS));
                             qITest.AddTest(qITestIDPkt);
-                            QIMsg msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, (MsgType)MsgType.MT_SUP_PE_PTX_CPX_CFG_S03, 1);
+                            QIMsg msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.MT_SUP_PE_PTX_CPX_CFG_S03, 1);
                             ObjComm.objhelper.VerifyIdentificationPacket(qITestIDPktExtfield, msg, 1);
                             qITest.AddTest(qITestIDPktExtfield);
 

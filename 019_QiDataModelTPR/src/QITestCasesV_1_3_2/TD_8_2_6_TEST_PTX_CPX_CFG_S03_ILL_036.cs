@@ -97,14 +97,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The packet the tester sent acts as the time origin for both termination
                     // measurements below.
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, (MsgType)MsgType.MT_802, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.MT_802, 1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestIDPkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITestIDPkt.UpdateTestResult(TestResult.Info);
                         qITestIDPkt.UpdateTestDesc("Tester sent Prop/6 data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.SECONDS));
                         qITest.AddTest(qITestIDPkt);
-                        QIMsg msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, (MsgType)MsgType.MT_SUP_PE_PTX_CPX_CFG_S03, 1);
+                        QIMsg msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.MT_SUP_PE_PTX_CPX_CFG_S03, 1);
                         ObjComm.objhelper.VerifyIdentificationPacket(qITestIDPktExtfield, msg, 1);
                         qITest.AddTest(qITestIDPktExtfield);
 

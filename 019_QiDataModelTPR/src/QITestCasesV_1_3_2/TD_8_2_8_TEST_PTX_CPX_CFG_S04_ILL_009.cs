@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The expected message length for AUX_DATA_1E is passed so the helper can find
                     // the packet without the phase lookup.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(StrTest1, qIvalidationhelper,EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.AUX_DATA_1E));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(StrTest1, qIvalidationhelper,EnumHelper.GetMsgLengthfromEnum(MsgType.AUX_DATA_1E));
                     qITest.AddTest(StrTest1, true);
                 }
 

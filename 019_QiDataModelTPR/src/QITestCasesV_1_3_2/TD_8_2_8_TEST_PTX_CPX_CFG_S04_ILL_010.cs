@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The helper gets the AUX_DATA_1O message length so it can search the capture
                     // itself when the phase was not found.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(StrTest1, qIvalidationhelper,EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.AUX_DATA_1O));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(StrTest1, qIvalidationhelper,EnumHelper.GetMsgLengthfromEnum(MsgType.AUX_DATA_1O));
                     qITest.AddTest(StrTest1, true);
                 }
 

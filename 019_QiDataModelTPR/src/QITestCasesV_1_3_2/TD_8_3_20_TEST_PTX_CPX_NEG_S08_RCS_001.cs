@@ -55,8 +55,8 @@ internal class TD_8_3_20_TEST_PTX_CPX_NEG_S08_RCS_001 : iTestCase
             addeddecodevalues = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.SpecificRequest);
             // The two request bytes are added after the SpecificRequest decode bytes; the tester
             // reads the list in this order.
-            addeddecodevalues.Add((byte)0x06);
-            addeddecodevalues.Add((byte)0x00);
+            addeddecodevalues.Add(0x06);
+            addeddecodevalues.Add(0x00);
 
             ObjComm.StartTestCase_V_1_3(20, CoilType.PTU_CPX_COIL, SectionID.EXT1_EPP5, false, true, addeddecodevalues);
             ObjComm.Pol_UserInteractions(TestAction.START_TXN, CoilType.BSS_TPX_COIL);

@@ -55,7 +55,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Waits until the status message for the reserved packet is satisfied or the
                 // one-minute delay runs out; the helper is added afterwards in either case, so a
                 // timeout still reaches validation.
-                ObjComm.waitforvalidMsgs(10, (int)ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.QI_tester_Protocol_Verification, CoilType.FATpPddTxCoil));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);

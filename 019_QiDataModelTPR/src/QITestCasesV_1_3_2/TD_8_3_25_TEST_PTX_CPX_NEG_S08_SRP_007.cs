@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // field and a random data byte. Four reserved plus two proprietary packets
                     // give 24 bytes in all.
                     SrpData.Add((byte)MsgType.Specific_Request);
-                    SrpData.Add((byte)0x02);
+                    SrpData.Add(0x02);
                     SrpData.Add(randomSrqReservedHeaders[x]);
                     // Random.Next treats its upper bound as exclusive, so the data byte falls in 0
                     // to 254.
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 for (int x = 0; x < 2; x++)
                 {
                     SrpData.Add((byte)MsgType.Specific_Request);
-                    SrpData.Add((byte)0x02);
+                    SrpData.Add(0x02);
                     SrpData.Add(randomSrqPropHeaders[x]);
                     SrpData.Add((byte)rnd.Next(0, 255));
                 }

@@ -504,7 +504,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> statusMessageElement = new List<StatusMessageElement>();
             // The GRQ type with this decoded value is what the wait in ExecuteTestcase looks for
             // before it stops waiting.
-            StatusMessageElement statuspassmsg = new StatusMessageElement((MsgType)MsgType.PT2PR_MSG_GRQ, false, (int)1, MsgDecodedEnum.Op_Freq, null);
+            StatusMessageElement statuspassmsg = new StatusMessageElement(MsgType.PT2PR_MSG_GRQ, false, 1, MsgDecodedEnum.Op_Freq, null);
             statuspassmsg.strReceivedExpData = $"Tester sent sequence of GRQ data packets.";
             statuspassmsg.strNotreceivedExpData = $"Tester yet to send sequence of GRQ packets, please adjust the coil!";
             statusMessageElement.Add(statuspassmsg);

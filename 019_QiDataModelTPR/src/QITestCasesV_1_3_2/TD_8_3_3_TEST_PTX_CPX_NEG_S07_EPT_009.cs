@@ -58,7 +58,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<Byte> enumData = new List<Byte>();
                 // The enum value chooses which EPT reason the tester sends; it must match the
                 // transmission type checked in ValidateTest.
-                enumData = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)(AdditionalTestcasesEnum_V_1_3.TESTCASES_TD8_3_3_PTX_S07_EPT_2_1_9));
+                enumData = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TESTCASES_TD8_3_3_PTX_S07_EPT_2_1_9);
                 ObjComm.StartTestCase_V_1_3(3, CoilType.PTx,
                       SectionID.Negotiation_Phase, false, true, enumData);
                 // The CPX side is locked and the PTx side unlocked so that only the PTx coil takes

@@ -53,7 +53,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 List<Byte> enumData = new List<Byte>();
                 // This enum value must match the transmission type 11 checked in ValidateTest.
-                enumData = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)(AdditionalTestcasesEnum_V_1_3.TESTCASES_TD8_3_3_PTX_S07_EPT_2_1_10));
+                enumData = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TESTCASES_TD8_3_3_PTX_S07_EPT_2_1_10);
                 ObjComm.StartTestCase_V_1_3(3, CoilType.PTx,
                       SectionID.Negotiation_Phase, false, true, enumData);
                 ObjComm.Pol_UserInteractions(TestAction.Lock, CoilType.CPX);

@@ -33,8 +33,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Builds the illegal auxiliary packet payload and appends two extra 0x10 bytes to
                 // it before starting the test case.
                 payload = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Illegal_FSI, -1);
-                payload.Add((byte)0x10);
-                payload.Add((byte)0x10);
+                payload.Add(0x10);
+                payload.Add(0x10);
                 // Previous tester configuration is cleared before the new case is loaded, so
                 // settings from the last case do not carry over.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();

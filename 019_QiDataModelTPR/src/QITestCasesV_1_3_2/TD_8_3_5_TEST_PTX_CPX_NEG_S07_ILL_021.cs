@@ -48,7 +48,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
         public TD_8_3_5_TEST_PTX_CPX_NEG_S07_ILL_021()
         {
-            m_ObjComm = (QI_TesterCommCfg)QI_TesterCommCfg.GetTesterCommCfgObject();
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
             _qivalidation = new List<QIvalidationhelper>();
         }
 
@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The payload starts with the 0x76 header byte, followed by the bytes
                 // UpdatePayload builds for that same header; both must change together.
-                List<byte> PayLoad = new List<byte>() {(byte)0x76 };
+                List<byte> PayLoad = new List<byte>() {0x76 };
                 PayLoad.AddRange(ObjComm.objhelper.UpdatePayload(0x76));
 
 

@@ -46,7 +46,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
         public TD_8_3_5_TEST_PTX_CPX_NEG_S07_ILL_022()
         {
-            m_ObjComm = (QI_TesterCommCfg)QI_TesterCommCfg.GetTesterCommCfgObject();
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
             _qivalidation = new List<QIvalidationhelper>();
         }
 
@@ -63,7 +63,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The payload starts with the 0x77 header byte, followed by the bytes
                 // UpdatePayload builds for that same header; both must change together.
-                List<byte> PayLoad = new List<byte>() { (byte)0x77 };
+                List<byte> PayLoad = new List<byte>() { 0x77 };
                 PayLoad.AddRange(ObjComm.objhelper.UpdatePayload(0x77));
 
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();

@@ -102,7 +102,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Accepts a negotiation phase only when it holds a specific-request packet with
                 // the index value 156, the same value passed to VerifyFODPacket below.
                 QIPhaseControl iNegoPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.iNegotiationPhase,
-                                                                                                  MsgType.QI_VAL_SPECIFIC_REQUEST_P, (int)156, MsgDecodedEnum.INDEX);
+                                                                                                  MsgType.QI_VAL_SPECIFIC_REQUEST_P, 156, MsgDecodedEnum.INDEX);
                 if (iNegoPhase != null)
                 {
                     qINego.UpdateTestResult(TestResult.PASS);

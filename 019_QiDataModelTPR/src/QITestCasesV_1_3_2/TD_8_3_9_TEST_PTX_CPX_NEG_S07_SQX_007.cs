@@ -74,7 +74,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> Px = new List<byte>();
                 // The request header comes first and the random payload is appended after it. The
                 // packet sent is the header bytes followed by payload[0] and payload[1].
-                Px = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)AdditionalTestcasesEnum_V_1_3.SRQ, -1);
+                Px = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.SRQ, -1);
                  
 
                  payload = ObjComm.objhelper.getrandomData(2);

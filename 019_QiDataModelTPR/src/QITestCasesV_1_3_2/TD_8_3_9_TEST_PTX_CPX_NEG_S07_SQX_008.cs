@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> Px = new List<byte>();
                 // Header from the request enum with the random payload appended. Two payload bytes
                 // make header plus 2 bytes in all.
-                Px = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)AdditionalTestcasesEnum_V_1_3.SRQ, -1);
+                Px = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.SRQ, -1);
                 payload = ObjComm.objhelper.getrandomData(2);
                 Px.AddRange(payload);
                 ObjComm.StartTestCase_V_1_3(9, CoilType.POL_4PPR, SectionID._2, false, true, Px);

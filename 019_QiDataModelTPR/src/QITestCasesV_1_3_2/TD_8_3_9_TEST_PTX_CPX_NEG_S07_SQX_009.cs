@@ -62,7 +62,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<byte> Px = new List<byte>();
-                Px = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)AdditionalTestcasesEnum_V_1_3.SRQ, -1);
+                Px = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.SRQ, -1);
                 // Request byte fixed at 0xF0, which the validation below matches. The random
                 // second byte is not kept and is never checked.
                 Px.Add(0xf0);

@@ -68,9 +68,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // The packet to inject is the 0xE2 header followed by the payload the helper
                 // builds for that header; the header must come first.
-                List<byte> headerfor_0xE2 = new List<byte>() {   (byte)0xE2, };
-                headerfor_0xE2.AddRange(ObjComm.objhelper.UpdatePayload((byte)0xE2));
-                ObjComm.StartTestCase_V_1_3((int)9, CoilType.NA, SectionID.Section_vii_B_1, false, true, headerfor_0xE2);
+                List<byte> headerfor_0xE2 = new List<byte>() { 0xE2, };
+                headerfor_0xE2.AddRange(ObjComm.objhelper.UpdatePayload(0xE2));
+                ObjComm.StartTestCase_V_1_3(9, CoilType.NA, SectionID.Section_vii_B_1, false, true, headerfor_0xE2);
                 ObjComm.Pol_UserInteractions(TestAction.Plugin_Tester, CoilType.Invalid);
                 ObjComm.Pol_UserInteractions(TestAction.Integrity_Coil, CoilType.NA, true, true);
                 // Waits until the 0xE2 status element is seen or the one minute limit passes, then
@@ -114,8 +114,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             try
             {
-                QITestResult testobj_PTX_0xE2 = new QITestResult("TD_8_3_9 : Verify Proprietary/20 packet", (byte)1);
-                QITestResult testobj_msgresp = new QITestResult("TD_8_3_9 : Verify the Response of Proprietary/20 packet", (byte)2);
+                QITestResult testobj_PTX_0xE2 = new QITestResult("TD_8_3_9 : Verify Proprietary/20 packet", 1);
+                QITestResult testobj_msgresp = new QITestResult("TD_8_3_9 : Verify the Response of Proprietary/20 packet", 2);
 
                 // Only the first 0xE2 packet whose nearest earlier incoming message is the
                 // configuration packet is accepted. Earlier 0xE2 packets that follow something

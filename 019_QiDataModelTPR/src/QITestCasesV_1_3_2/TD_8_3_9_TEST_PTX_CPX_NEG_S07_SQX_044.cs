@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             ObjComm.Start_Service(testCase.TestId.ToString());
             if (testCase.TestResultObject.m_IsSelected)
             {
-                List<byte> reservedforSQX_043 = new List<byte>() { (byte)0x20, };
+                List<byte> reservedforSQX_043 = new List<byte>() { 0x20, };
 
                 // Packet is 0x20, one random request byte, then a random trailing byte. The list
                 // only grows, so index 0 stays the first run's byte.
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 Random random = new Random();
                 // The upper bound is exclusive, so this byte is 0 to 254.
                 reservedforSQX_043.Add((byte)random.Next(0, 255));
-                ObjComm.StartTestCase_V_1_3((int)9, CoilType.NA, SectionID.Section_vii_B_1, false, true, reservedforSQX_043);
+                ObjComm.StartTestCase_V_1_3(9, CoilType.NA, SectionID.Section_vii_B_1, false, true, reservedforSQX_043);
                 ObjComm.Pol_UserInteractions(TestAction.Plugin_Tester, CoilType.Invalid);
                 ObjComm.Pol_UserInteractions(TestAction.Integrity_Coil, CoilType.NA, true, true);
                 // Waits up to one minute for a 0x20 packet with the chosen identifier.
@@ -114,8 +114,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             try
             {
-                QITestResult testobj_PTX_0xE3 = new QITestResult("TD_8_3_9 : Verify Reserved packet", (byte)1);
-                QITestResult testobj_msgresp = new QITestResult("TD_8_3_9 : Verify the Response of Reserved packet", (byte)2);
+                QITestResult testobj_PTX_0xE3 = new QITestResult("TD_8_3_9 : Verify Reserved packet", 1);
+                QITestResult testobj_msgresp = new QITestResult("TD_8_3_9 : Verify the Response of Reserved packet", 2);
 
                 List<QIMsg> qImsgs_0x20 = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.Capabilities_poll_Action_ep_Ecosystem_0x20);
                 QIMsg qInextCFgmsg = null;
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
 
-            StatusMessageElement Ptxmsg = new StatusMessageElement(MsgType.Capabilities_poll_Action_ep_Ecosystem_0x20, false, (byte)MsgCategory.INCOMING, MsgDecodedEnum.Ecosystem_ID_Array_checkbits_parsedvalue_0x20, (int)ReservedHeader[0])
+            StatusMessageElement Ptxmsg = new StatusMessageElement(MsgType.Capabilities_poll_Action_ep_Ecosystem_0x20, false, (byte)MsgCategory.INCOMING, MsgDecodedEnum.Ecosystem_ID_Array_checkbits_parsedvalue_0x20, ReservedHeader[0])
             {
                 strReceivedExpData = "Tester sent Reserved data packet.",
                 strNotreceivedExpData = "Tester yet to send Reserved data packet, please adjust the coil!"

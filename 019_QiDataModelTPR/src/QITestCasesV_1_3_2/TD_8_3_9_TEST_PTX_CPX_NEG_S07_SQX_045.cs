@@ -84,7 +84,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 //Build decoded structure message
-                List<byte> MsgData = new List<byte>() { (byte)32 };
+                List<byte> MsgData = new List<byte>() { 32 };
                 // The header is kept in a field because the capture matcher in ValidateTest and
                 // the status element in AddStatusMsgs both read ReservedHeader[0]; it must be
                 // filled here before either of those runs.
@@ -353,7 +353,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 //Build decoded structure message
-                List<byte> MsgData = new List<byte>() { (byte)32 };
+                List<byte> MsgData = new List<byte>() { 32 };
                 ReservedHeader.AddRange(ObjComm.objhelper.getRandomSrqRequest(1, true));
                 MsgData.AddRange(ReservedHeader);
 

@@ -200,7 +200,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     
                                     // Either ACK/FF or ACK/03 passes; any other response type is
                                     // recorded as Info, not Fail.
-                                    if (ackmsg != null && (MsgType)ackmsg.msgType == MsgType.Msg_ACK_FF || (ackmsg != null && (MsgType)ackmsg.msgType == MsgType.Msg_Ack_03))
+                                    if (ackmsg != null && ackmsg.msgType == MsgType.Msg_ACK_FF || (ackmsg != null && ackmsg.msgType == MsgType.Msg_Ack_03))
                                         tcres3.UpdateTestResult(TestResult.PASS);
                                     else
                                         tcres3.UpdateTestResult(TestResult.Info);

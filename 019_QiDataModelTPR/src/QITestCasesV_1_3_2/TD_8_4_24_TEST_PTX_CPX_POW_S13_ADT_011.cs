@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                         // ACK/FF and ACK/03 both count as Pass; another response
                                         // type is Info only.
-                                        if (ackmsg != null && (MsgType)ackmsg.msgType == MsgType.Msg_ACK_FF || (ackmsg != null && (MsgType)ackmsg.msgType == MsgType.Msg_Ack_03))
+                                        if (ackmsg != null && ackmsg.msgType == MsgType.Msg_ACK_FF || (ackmsg != null && ackmsg.msgType == MsgType.Msg_Ack_03))
                                             tcres3.UpdateTestResult(TestResult.PASS);
                                         else
                                             tcres3.UpdateTestResult(TestResult.Info);

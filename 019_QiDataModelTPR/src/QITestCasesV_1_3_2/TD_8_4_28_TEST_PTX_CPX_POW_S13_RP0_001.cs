@@ -50,7 +50,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3(28, CoilType.Primary, SectionID.Input_voltage, true, true, null, false, -1, true, 0, false,false,-1);
                 ObjComm.Pol_UserInteractions(TestAction.AppPing, CoilType.Secondary, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.QiComplianceVerification, CoilType.Primary, true, true, false);
-                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, (int)ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ComplianceTesting, CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             elem.strReceivedExpData = "Tester sent RP/0 data packet.";
             elem.strNotreceivedExpData = "Tester yet to send RP/0 data packet, please adjust the coil!";
             elements.Add(elem);
-            return new StatusMessage(elements, (int)2);
+            return new StatusMessage(elements, 2);
         }
     }
 }

@@ -54,13 +54,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     List<byte> payload = new List<byte>();
                     payload = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.MA_MPS_Present,-1);
-                    payload.Add((byte)3);
-                    payload.Add((byte)0);
+                    payload.Add(3);
+                    payload.Add(0);
 
                     ObjComm.StartTestCase_V_1_3(29, CoilType.Primary, SectionID.Input_voltage, true, true, payload, false, -1, true, 0, false,false,-1);
                     ObjComm.Pol_UserInteractions(TestAction.AppPing, CoilType.Secondary, true, true, false);
                     ObjComm.Pol_UserInteractions(TestAction.QiComplianceVerification, CoilType.Primary, true, true, false);
-                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, (int)ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ComplianceTesting, CoilType.Primary));
                 }
                 else
@@ -68,7 +68,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ObjComm.StartTestCase_V_1_3(29, CoilType.Primary, SectionID.Input_voltage, true, true, null, false, -1, true, 0, false,false,-1);
                     ObjComm.Pol_UserInteractions(TestAction.AppPing, CoilType.Secondary, true, true, false);
                     ObjComm.Pol_UserInteractions(TestAction.QiComplianceVerification, CoilType.Primary, true, true, false);
-                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, (int)ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ComplianceTesting, CoilType.Primary));
                 }
             }
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             elem.strReceivedExpData = "Tester sent RP/1 data packet.";
             elem.strNotreceivedExpData = "Tester yet to send RP/1 data packet, please adjust the coil!";
             elements.Add(elem);
-            return new StatusMessage(elements, (int)2);
+            return new StatusMessage(elements, 2);
         }
     }
 }

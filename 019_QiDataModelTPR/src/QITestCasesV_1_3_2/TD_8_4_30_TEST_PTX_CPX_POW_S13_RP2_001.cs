@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.QiComplianceVerification, CoilType.Primary, true, true, false);
                 // Waits until the two status elements from AddStatusMsgs are seen, with 180 given
                 // as a literal where the sibling cases use the two-minute timing parameter.
-                ObjComm.waitforvalidMsgs(10, 180, (int)ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only the first helper is read by ValidateTest, so running this twice without
                 // clearing the list leaves the later capture unused.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ComplianceTesting, CoilType.Primary));
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             elem.strReceivedExpData = "Tester sent RP/2 data packet.";
             elem.strNotreceivedExpData = "Tester yet to send RP/2 data packet, please adjust the coil!";
             elements.Add(elem);
-            return new StatusMessage(elements, (int)2);
+            return new StatusMessage(elements, 2);
         }
     }
 }

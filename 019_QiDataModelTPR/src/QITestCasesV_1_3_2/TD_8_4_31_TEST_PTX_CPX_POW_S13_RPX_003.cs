@@ -65,7 +65,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 bytedata = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.ReplacementOfRPPacket_S13);
                 // Mode byte 6 must match the mode value checked in ValidateTest and AddStatusMsgs;
                 // changing one alone makes every check fail.
-                bytedata.Add((byte)6);
+                bytedata.Add(6);
                 bytedata.AddRange(ObjComm.objhelper.getrandomData(2));
                 var CoilSelection = CoilType.Medium;
                 ObjComm.StartTestCase_V_1_3(31, CoilSelection, SectionID.SID_10, false, true, bytedata, false);

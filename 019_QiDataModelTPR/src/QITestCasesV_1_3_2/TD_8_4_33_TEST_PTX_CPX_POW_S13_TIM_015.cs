@@ -51,7 +51,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // payload for that same header, so both values must change together.
                 template.Add(118); //ADT packet
 
-                template.AddRange(ObjComm.objhelper.UpdatePayload(((byte)(118))));
+                template.AddRange(ObjComm.objhelper.UpdatePayload(118));
 
 
                 CoilType coiltype = CoilType.MA1_A11nominal;

@@ -47,7 +47,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // from the 118 used for ADT/7e.
                 template.Add(119); //ADT packet
 
-                template.AddRange(ObjComm.objhelper.UpdatePayload(((byte)(119))));
+                template.AddRange(ObjComm.objhelper.UpdatePayload(119));
 
 
                 CoilType coiltype = CoilType.MA1_A11nominal;

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Starts from the encoded header bytes for this test case; the two bytes appended
                 // below complete the ADC/rst request the tester injects.
                 additionalData = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_004_L1);
-                additionalData.Add((byte)(0x28));
+                additionalData.Add(0x28);
                 additionalData.Add(0x00);
                 CoilType TestCoil = CoilType.Test_A13;
                 // The coil type and the additional data must match what AddStatusMsgs and

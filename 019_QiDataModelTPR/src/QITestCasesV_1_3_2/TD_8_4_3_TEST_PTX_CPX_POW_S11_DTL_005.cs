@@ -64,7 +64,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     List<byte> additionalData = new List<byte> { 0x25 };
                     // The property code goes in the upper five bits of the byte, so only codes 0
                     // to 31 survive the shift; for example code 3 gives 0x18.
-                    var temp = (byte)(((byte)unSupportedADCProp.First()) << 3 | 0x00);
+                    var temp = (byte)(unSupportedADCProp.First() << 3 | 0x00);
 
                     // The payload that follows the property byte is one random byte, so the
                     // injected data differs from run to run.

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The payload sent to the tester is derived from this test's own enum value. The
                 // 027 class differs only in this value and in the proprietary packet type it
                 // checks.
-                payload = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)AdditionalTestcasesEnum_V_1_3.TEST_PTX_CPX_POW_S11_DTL_026);
+                payload = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TEST_PTX_CPX_POW_S11_DTL_026);
                 CoilType coilType = CoilType.TPR_1D;
                 ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.SecionIDAll, true, true, payload, false, -1, true, 0, false);
                 // The user is asked to adjust the small coil first and then place the TPR_1D coil.
@@ -348,7 +348,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<byte> payload = new List<byte>();
-                payload = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)AdditionalTestcasesEnum_V_1_3.TEST_PTX_CPX_POW_S11_DTL_027);
+                payload = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TEST_PTX_CPX_POW_S11_DTL_027);
                 CoilType coilType = CoilType.TPR_1D;
                 ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.SecionIDAll, true, true, payload, false, -1, true, 0, false);
                 ObjComm.Pol_UserInteractions(TestAction.AdjustCoil, CoilType.small, true, true, false);

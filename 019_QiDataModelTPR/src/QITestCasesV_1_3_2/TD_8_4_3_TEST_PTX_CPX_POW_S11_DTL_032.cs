@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Blocks until the status messages from AddStatusMsgs are seen or the two-minute
                 // limit passes. Whatever was captured by then is what gets validated.
-                ObjComm.waitforvalidMsgs(10, (int)ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 //Validate the logger
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.FULL_POWER, coil));

@@ -216,7 +216,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 double dTimestamp = -1;
                                 // Dividing by 1e8 turns the last real-time sample's timestamp into
                                 // the seconds used by packet times.
-                                double dCurrentTimestamp = (double)AppFrameWork.FWAppObj.FWHost.RTDataManager.RTDataStore_Rect.Last().TimeStamp / 1e8;
+                                double dCurrentTimestamp = AppFrameWork.FWAppObj.FWHost.RTDataManager.RTDataStore_Rect.Last().TimeStamp / 1e8;
                                 AssersionMsg TNextPingStart = qIvalidationhelper.FWassersionMsgs.Find(x => x.testStatus == TestStatus.TNextPingStart);
 
                                 if (TNextPingStart != null)

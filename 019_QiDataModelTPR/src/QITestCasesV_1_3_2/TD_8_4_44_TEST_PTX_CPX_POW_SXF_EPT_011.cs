@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult_8_4_44, CCmsg.GlobalPktIndex, CCmsg.dStartTime, CCmsg.dStartTime);
                         // Reason code 13 is what this case expects; a different code gives
                         // Nottested, not Failed.
-                        if ((int)DecodedElement.ParamValue == 13)
+                        if (DecodedElement.ParamValue == 13)
                         {
                             qITestResult_8_4_44.UpdateTestResult(TestResult.PASS);
                             qITestResult_8_4_44.UpdateTestDesc("Tester sent EPT/nfc data packet at " + StaticHelpers.FormatTime(CCmsg.dStartTime, Units.SECONDS));
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 double diff = -1;
                                 // The last rectifier sample timestamp is divided by 1e8 so it is
                                 // in the same seconds units as the message times.
-                                double testStopTime = (double)FWAppObj.FWHost.RTDataManager.RTDataStore_Rect.Last().TimeStamp / 100000000.0;
+                                double testStopTime = FWAppObj.FWHost.RTDataManager.RTDataStore_Rect.Last().TimeStamp / 100000000.0;
                                 var assertion = qIvalidationhelper.FWassersionMsgs.Find(x => x.testStatus == TestStatus.Timeout);
                                 if (assertion != null)
                                 {

@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         QIMsgElement DecodedElement = ObjComm.objhelper.GetQIdecodedElement(CCmsg.iMsgElements, MsgDecodedEnum.DecodedCC);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult_8_4_44, CCmsg.GlobalPktIndex, CCmsg.dStartTime, CCmsg.dStartTime);
-                        if ((int)DecodedElement.ParamValue == 8)// 8 is for EPT/Nr
+                        if (DecodedElement.ParamValue == 8)// 8 is for EPT/Nr
                         {
                             qITestResult_8_4_44.UpdateTestResult(TestResult.PASS);
                             qITestResult_8_4_44.UpdateTestDesc("Tester sent EPT/nr data packet at " + StaticHelpers.FormatTime(CCmsg.dStartTime, Units.SECONDS));
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 double diff = -1;
                                 // Divided by 1e8 to put the rectifier timestamp in seconds,
                                 // matching the message times.
-                                double testStopTime = (double)FWAppObj.FWHost.RTDataManager.RTDataStore_Rect.Last().TimeStamp / 100000000.0;
+                                double testStopTime = FWAppObj.FWHost.RTDataManager.RTDataStore_Rect.Last().TimeStamp / 100000000.0;
                                 var assertion = qIvalidationhelper.FWassersionMsgs.Find(x => x.testStatus == TestStatus.Timeout);
                                 if (assertion != null)
                                 {

@@ -45,7 +45,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 // Queues the packet on the tester before the case starts so it is ready when
                 // communication begins.
-                ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, 0, (List<QiPacket>)pkts);
+                ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, 0, pkts);
 
                 ObjComm.StartTestCase_V_1_3(4, CoilType.Primary, SectionID.S11, false, false, null, false, -1, true, 0, false, false, -1);
                 // Stop followed by start power-cycles the primary coil to begin capture from a

@@ -45,7 +45,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 // The packet list is loaded before StartTestCase so the tester already holds it
                 // when the case begins.
-                ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, 0, (List<QiPacket>)pkts);
+                ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, 0, pkts);
 
                 ObjComm.StartTestCase_V_1_3(4, CoilType.Primary, SectionID.S11, false, false, null, false, -1, true, 0, false, false, -1);
                 // Stop then start restarts the primary coil so the capture begins from a fresh

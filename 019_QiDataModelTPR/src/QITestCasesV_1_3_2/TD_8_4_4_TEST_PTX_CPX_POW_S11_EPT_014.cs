@@ -63,7 +63,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // MsgType.illegal_packet in the capture.
                 QiPacket illegalpkt = new QiPacket(5, 0x00, 0x02, 0, false, false);
                 // The payload is a single byte, the random value stored above.
-                illegalpkt.payload = new List<byte>() { (byte)eptRandom };
+                illegalpkt.payload = new List<byte>() { eptRandom };
                 // The preamble count is set to zero explicitly after construction.
                 illegalpkt.PreambleCount = 0;
                 IllegalPacket.Add(illegalpkt);

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Header 102 with a payload from UpdatePayload(102); random payload is turned on
                 // and the preamble count is zeroed after construction, so these settings override
                 // the constructor defaults.
-                QiPacket IllegalRP_pkt = new QiPacket(5, 0x00, (byte)102, 0, false, false);
+                QiPacket IllegalRP_pkt = new QiPacket(5, 0x00, 102, 0, false, false);
                 IllegalRP_pkt.payload = new List<byte>();
                 IllegalRP_pkt.payload.AddRange(ObjComm.objhelper.UpdatePayload(102));
                 IllegalRP_pkt.PreambleCount = 0;

@@ -52,7 +52,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<QiPacket> qiPackets = new List<QiPacket>();
                 // Header 103 with a payload from UpdatePayload(103); random payload is enabled and
                 // the preamble count zeroed after construction.
-                QiPacket IllegalRP_pkt = new QiPacket(5, 0x00, (byte)103, 0, false, false);
+                QiPacket IllegalRP_pkt = new QiPacket(5, 0x00, 103, 0, false, false);
                 IllegalRP_pkt.payload = new List<byte>();
                 IllegalRP_pkt.payload.AddRange(ObjComm.objhelper.UpdatePayload(103));
                 IllegalRP_pkt.PreambleCount = 0;

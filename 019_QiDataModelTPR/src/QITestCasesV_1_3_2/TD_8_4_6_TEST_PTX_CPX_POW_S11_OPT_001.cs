@@ -57,11 +57,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 List<QiPacket> listQiPackets = new List<QiPacket>();
 
-                QiPacket qiPacket0x5 = new QiPacket(5, 0, (byte)0x05, 0x0, false, false); //Send Optional CHS packet
+                QiPacket qiPacket0x5 = new QiPacket(5, 0, 0x05, 0x0, false, false); //Send Optional CHS packet
                 qiPacket0x5.payload = new List<byte>();
                 // Charge status value 50; VerifyChargeStatusPacket is given the same 50, so both
                 // must change together.
-                qiPacket0x5.payload.Add((byte)50);
+                qiPacket0x5.payload.Add(50);
                 qiPacket0x5.PreambleCount = 0;
 
 

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 List<QiPacket> listQiPackets = new List<QiPacket>();
 
-                QiPacket qiPacket0x18 = new QiPacket(5, 0, (byte)0x18, 0x0, false, false); //Send optional proprietary 0x18 packet
+                QiPacket qiPacket0x18 = new QiPacket(5, 0, 0x18, 0x0, false, false); //Send optional proprietary 0x18 packet
                 qiPacket0x18.payload = new List<byte>();
                 qiPacket0x18.payload.AddRange(ObjComm.objhelper.UpdatePayload(0x18));
                 qiPacket0x18.PreambleCount = 0;

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Passed as MPPControlMode despite the name.
                 int powerTransferTime = 6;
 
-                ObjComm.StartTestCase_V_1_3((int)powerTransferTime, CoilType.PTx_Simulator, SectionID.TPT_2_9);
+                ObjComm.StartTestCase_V_1_3(powerTransferTime, CoilType.PTx_Simulator, SectionID.TPT_2_9);
                 ObjComm.Pol_UserInteractions(TestAction.TEXTS, CoilType.PTx_Simulator, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.VALIDATEPACKETS, CoilType.PTx_Simulator, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());

@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.PTx, textsendQipackets);
                 // This value is passed as MPPControlMode even though the local is named as a time.
                 int powerTransferTime = 6; 
-                ObjComm.StartTestCase_V_1_3((int)powerTransferTime,CoilType.PTx_Simulator,SectionID.TPT_2_9);
+                ObjComm.StartTestCase_V_1_3(powerTransferTime,CoilType.PTx_Simulator,SectionID.TPT_2_9);
                 ObjComm.Pol_UserInteractions(TestAction.TEXTS, CoilType.PTx_Simulator, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.VALIDATEPACKETS, CoilType.PTx_Simulator, true, true, false);
                 // This blocks until the status messages from AddStatusMsgs are seen; 10 and 180

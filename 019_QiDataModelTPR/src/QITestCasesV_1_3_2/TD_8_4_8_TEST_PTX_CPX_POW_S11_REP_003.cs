@@ -56,8 +56,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // These two values are the ones step 2 expects to decode back from the SRQ/rep
                 // packet. The 5 is also the value the status wait looks for, so changing them here
                 // means changing ValidateTest and AddStatusMsgs too.
-                list_Prop.Add((byte)5);
-                list_Prop.Add((byte)25);
+                list_Prop.Add(5);
+                list_Prop.Add(25);
                 List<QiPacket> PingList = new List<QiPacket>();
                 QiPacket pingPacket = new QiPacket(5d, 0, 2, 0, false, false);
                 // This payload value is the same one the status wait and step 5 expect in the

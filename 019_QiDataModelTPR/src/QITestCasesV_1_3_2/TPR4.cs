@@ -23,7 +23,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         List<QIvalidationhelper> _qivalidation = null;
         public TPR4()
         {
-            m_ObjComm = (QI_TesterCommCfg)QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
 
             _qivalidation = new List<QIvalidationhelper>();
 

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 payload = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.UnknownForeignObjectRejectionData, -1);
                 // This 2 is the value the validation searches for in Poll_application_profile_ID.
                 // Change both places together, or no captured packet will match.
-                payload.Add((byte)2);
+                payload.Add(2);
                 payload.Add(ObjComm.objhelper.getrandomData(1)[0]);
                 // The payload goes in as the last argument, so it must be fully built before this
                 // call.
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 payload = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.UnknownForeignObjectRejectionData, -1);
                 // This 3 must match the value compared in Poll_application_profile_ID during
                 // validation.
-                payload.Add((byte)3);
+                payload.Add(3);
                 payload.Add(ObjComm.objhelper.getrandomData(1)[0]);
                 ObjComm.StartTestCase_V_1_3(9, CoilType.mC1, SectionID._8_3_9, false, true, payload);
                 //Step 8

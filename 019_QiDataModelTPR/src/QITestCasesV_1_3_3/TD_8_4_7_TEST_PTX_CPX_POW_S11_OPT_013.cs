@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<byte> byDatalist = new List<byte>();
-                byDatalist.Add((byte)0xA4);//164
+                byDatalist.Add(0xA4);//164
                 // The first byte and the value passed to UpdatePayload must stay equal, or the
                 // packet header will not match its payload.
                 byDatalist.AddRange(ObjComm.objhelper.UpdatePayload(0xA4));

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 // reported as RP/0. If it is missing, test00 fails and no other sub-test is
                 // recorded.
                 QIPhaseControl expphase_Power_Transfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase,
-                 (int)(0), 0, MsgType.CCD_GP);
+                 0, 0, MsgType.CCD_GP);
                 if (expphase_Power_Transfer != null)
                 {
                     test00.UpdateTestResult(TestResult.PASS);

@@ -96,9 +96,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // bytes appended after it are passed on unchanged as parameters for
                         // StartTestCase_V_1_3.
                         param = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Freq_of_Modulation, -1);
-                        param.Add((byte)3);
+                        param.Add(3);
 
-                        param.Add((byte)16);
+                        param.Add(16);
                         ObjComm.StartTestCase_V_1_3(1, coilType, SectionID.Section6, true, true, param, false, -1, true);
                         // The tester first continues with the no-load coil, then stops on the
                         // HCoil. This order is kept the same in the scope branch.
@@ -146,8 +146,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(isEnableLowerRailtrigger: false, MsgType.SSP_Msg_Others_Packet_Stream, isEnableSpecificRequest: false);
 
                         List<byte> scopeParam = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Freq_of_Modulation, -1);
-                        scopeParam.Add((byte)3);
-                        scopeParam.Add((byte)16);
+                        scopeParam.Add(3);
+                        scopeParam.Add(16);
                         ObjComm.StartTestCase_V_1_3(1, scopeCoil, SectionID.Section6, true, true, scopeParam, false, -1, true);
                         ObjComm.Pol_UserInteractions(TestAction.Continue, CoilType.NoLoadCoil);
                         ObjComm.Pol_UserInteractions(TestAction.Stop, scopeCoil);

@@ -89,14 +89,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // The packet trigger is armed on RP/1 before the test case starts, and
                             // it is cleared by passing 0 after the waveform location is known. The
                             // trigger has to be cleared before the service is stopped.
-                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.RP1, false, (GeneralRequest)GeneralRequest.Wait, (SpecificRequest)SpecificRequest.Continue);
+                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.RP1, false, GeneralRequest.Wait, SpecificRequest.Continue);
                             List<byte> TestPolilcyVerifiction = new List<byte>();
                             TestPolilcyVerifiction = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TD_5_2_1);
                             // Two bytes are appended to the decoded TD_5_2_1 policy before
                             // StartTestCase_V_1_3. The tester sequence depends on their order.
                             TestPolilcyVerifiction.Add(3);
                             TestPolilcyVerifiction.Add(23);
-                            ObjComm.StartTestCase_V_1_3(1, (CoilType)coil, SectionID.ExtraTestCases, true, true, TestPolilcyVerifiction);
+                            ObjComm.StartTestCase_V_1_3(1, coil, SectionID.ExtraTestCases, true, true, TestPolilcyVerifiction);
 
                             #region ConneGoodPlacement
                             // Coil A is removed first and then coil E is placed, so that a fresh
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 outloaction = FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                             }
                             ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, 0,
-                           false, (GeneralRequest)GeneralRequest.Wait, (SpecificRequest)SpecificRequest.Continue);
+                           false, GeneralRequest.Wait, SpecificRequest.Continue);
 
                             ObjComm.Stop_Service(testObj.TestId);
                         }
@@ -138,12 +138,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 ObjComm.Start_Service(testObj.TestId);
                                 ObjComm.ScopeObj.RunSingle();
                                 ObjComm.ScopeObj.Wait();
-                                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.RP1, false, (GeneralRequest)GeneralRequest.Wait, (SpecificRequest)SpecificRequest.Continue);
+                                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.RP1, false, GeneralRequest.Wait, SpecificRequest.Continue);
                                 List<byte> TestPolilcyVerifiction = new List<byte>();
                                 TestPolilcyVerifiction = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TD_5_2_1);
                                 TestPolilcyVerifiction.Add(3);
                                 TestPolilcyVerifiction.Add(23);
-                                ObjComm.StartTestCase_V_1_3(1, (CoilType)coil, SectionID.ExtraTestCases, true, true, TestPolilcyVerifiction);
+                                ObjComm.StartTestCase_V_1_3(1, coil, SectionID.ExtraTestCases, true, true, TestPolilcyVerifiction);
 
                                 #region ConneGoodPlacement
                                 ObjComm.Pol_UserInteractions(TestAction.Remove_Coil, CoilType.CoilA, true, true);
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 }
                                 ObjComm.ScopeObj.Wait();
                                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, 0,
-                               false, (GeneralRequest)GeneralRequest.Wait, (SpecificRequest)SpecificRequest.Continue);
+                               false, GeneralRequest.Wait, SpecificRequest.Continue);
 
                                 ObjComm.Stop_Service(testObj.TestId);
                             }

@@ -84,8 +84,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         additionalByte = m_ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.PTx_MP_TC4c);
                         // The bytes 3 and 31 are appended after the decoded test-case bytes. Their
                         // order matters to StartTestCase_V_1_3.
-                        additionalByte.Add((byte)3);
-                        additionalByte.Add((byte)31);
+                        additionalByte.Add(3);
+                        additionalByte.Add(31);
                         this.m_ObjComm.StartTestCase_V_1_3(1, coil, SectionID.Physical_Layer, true, true, additionalByte,false);
                         this.m_ObjComm.Pol_UserInteractions(TestAction.Start, CoilType.CoilA11);
                         this.m_ObjComm.Pol_UserInteractions(TestAction.Send_FSK_Long_Packets, coil);
@@ -125,8 +125,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                             List<byte> additionalByte = new List<byte>();
                             additionalByte = m_ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.PTx_MP_TC4c);
-                            additionalByte.Add((byte)3);
-                            additionalByte.Add((byte)31);
+                            additionalByte.Add(3);
+                            additionalByte.Add(31);
                             this.m_ObjComm.StartTestCase_V_1_3(1, coil, SectionID.Physical_Layer, true, true, additionalByte,false);
                             this.m_ObjComm.Pol_UserInteractions(TestAction.Start, CoilType.CoilA11);
                             this.m_ObjComm.Pol_UserInteractions(TestAction.Send_FSK_Long_Packets, coil);

@@ -77,7 +77,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // and the two bytes added below are appended after it, so their order matters to
                 // the tester.
                 llADTSpecificFields = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TD_8_4_33_TEST_PTX_CPX_POW_S13_TIM_001);
-                llADTSpecificFields.Add((byte)3);//AdditionalPktID
+                llADTSpecificFields.Add(3);//AdditionalPktID
                 // This byte is still sent even though it is ignored for these tests, keeping the
                 // field layout fixed.
                 llADTSpecificFields.Add(0x00); //S12/S13 indicator, it don't care for CLX tests.

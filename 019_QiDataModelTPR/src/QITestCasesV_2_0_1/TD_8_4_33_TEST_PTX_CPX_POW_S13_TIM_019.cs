@@ -346,7 +346,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 StaticHelpers.FormatTime(PositiveSRQRPs[0][0].dStopTime, Units.unit_ms));
                                 QITest2.UpdateTestDesc("Response received for RP/0 packet is " + correpondingresp.msgType.ToString()
                                     + " at " + StaticHelpers.FormatTime(correpondingresp.dStartTime, Units.unit_ms));
-                                ModuleHelperTPR.Map_TestResult_Index_Timing(QITest2, (int)(correpondingresp.GlobalPktIndex), correpondingresp.dStartTime, correpondingresp.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(QITest2, correpondingresp.GlobalPktIndex, correpondingresp.dStartTime, correpondingresp.dStopTime);
 
                             }
                             else
@@ -381,7 +381,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                 QITest2.UpdateTestDesc("Response received for RP/1 packet is " + correpondingresp.msgType.ToString()
                                     + " at " + StaticHelpers.FormatTime(correpondingresp.dStartTime, Units.unit_ms));
-                                ModuleHelperTPR.Map_TestResult_Index_Timing(QITest2, (int)(correpondingresp.GlobalPktIndex), correpondingresp.dStartTime, correpondingresp.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(QITest2, correpondingresp.GlobalPktIndex, correpondingresp.dStartTime, correpondingresp.dStopTime);
                             }
                             else
                             {
@@ -414,7 +414,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 StaticHelpers.FormatTime(NeutralSRQRPs[0][0].dStopTime, Units.unit_ms));
                                 QITest2.UpdateTestDesc("Response received for RP/2 packet is " + correpondingresp.msgType.ToString()
                                     + " at " + StaticHelpers.FormatTime(correpondingresp.dStartTime, Units.unit_ms));
-                                ModuleHelperTPR.Map_TestResult_Index_Timing(QITest2, (int)(correpondingresp.GlobalPktIndex), correpondingresp.dStartTime, correpondingresp.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(QITest2, correpondingresp.GlobalPktIndex, correpondingresp.dStartTime, correpondingresp.dStopTime);
                             }
                             else
                             {
@@ -451,7 +451,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 StaticHelpers.FormatTime(CopyOfSRQRPs[0].dStopTime, Units.unit_ms));
                                 QITest2.UpdateTestDesc("Response received for RP/2 packet is " + correpondingresp.msgType.ToString() + " at " +
                                     StaticHelpers.FormatTime(correpondingresp.dStartTime, Units.unit_ms));
-                                ModuleHelperTPR.Map_TestResult_Index_Timing(QITest2, (int)(correpondingresp.GlobalPktIndex), correpondingresp.dStartTime, correpondingresp.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(QITest2, correpondingresp.GlobalPktIndex, correpondingresp.dStartTime, correpondingresp.dStopTime);
                             }
                             else
                             {

@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                 QITest2.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(DsrPackets.dStartTime, Units.unit_ms) +
                                     " Limits[ " + StaticHelpers.FormatTime(PingRpp.dStartTime + 1, Units.unit_ms) + "~" + StaticHelpers.FormatTime(PingRpp.dStartTime + 5, Units.unit_ms) + " ]");
-                                ModuleHelperTPR.Map_TestResult_Index_Timing(QITest2, (int)(DsrPackets.GlobalPktIndex), DsrPackets.dStartTime, DsrPackets.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(QITest2, DsrPackets.GlobalPktIndex, DsrPackets.dStartTime, DsrPackets.dStopTime);
                             }
                             else
                             {
@@ -297,7 +297,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                     QITest3.UpdateTestDesc("Measured T_response for DSR/poll packet is " + StaticHelpers.FormatTime(resp, Units.unit_ms) + " at " +
                                         StaticHelpers.FormatTime(DsrPackets1[i].dStartTime, Units.unit_ms));
-                                    ModuleHelperTPR.Map_TestResult_Index_Timing(QITest3, (int)(correpondingresp.GlobalPktIndex), correpondingresp.dStartTime, correpondingresp.dStopTime);
+                                    ModuleHelperTPR.Map_TestResult_Index_Timing(QITest3, correpondingresp.GlobalPktIndex, correpondingresp.dStartTime, correpondingresp.dStopTime);
 
 
                                 }

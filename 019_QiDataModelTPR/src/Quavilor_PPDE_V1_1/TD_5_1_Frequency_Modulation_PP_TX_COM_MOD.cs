@@ -188,7 +188,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     if (fSKEye != null && fSKEye.Timeperiods.Count > 0)
                                     {
                                         lane.GetFrequencyModulationDepth((int)PwrThreshold.mW, out PwrfreDeviation,
-                                            out F1rate_upsweepSR, out F1rate_downsweepSR, (ModeOfRunningScope)ModuleHelperTPR.scopeModeOfRun, fSKEye);
+                                            out F1rate_upsweepSR, out F1rate_downsweepSR, ModuleHelperTPR.scopeModeOfRun, fSKEye);
                                     }
                                     else
                                     {
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     lane.ReadSignal(this.outloaction, 45);
                                     lane.UpdateEdgeCrossings(lane.m_Signal.HighValue, lane.m_Signal.LowValue, 0, lane.m_Signal.DataChunkBuffer.Length);
                                     lane.GetFrequencyModulationDepth((int)PwrThreshold.mW, out PwrfreDeviation, out F1rate_upsweepSR,
-                                        out F1rate_downsweepSR, (ModeOfRunningScope)ModuleHelperTPR.scopeModeOfRun);
+                                        out F1rate_downsweepSR, ModuleHelperTPR.scopeModeOfRun);
                                 }
 
                                 // The measured deviation is sign-flipped here so it reads as T1 −

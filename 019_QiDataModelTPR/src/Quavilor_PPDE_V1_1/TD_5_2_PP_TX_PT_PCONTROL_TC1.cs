@@ -57,7 +57,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 ObjComm.Pol_UserInteractions(TestAction.AssertPP_Set_and_SwitchLoad_to_1A, CoilType.Reference_TPR);
 
                 //Wait for 60sec & Once the reported errors are processed, wait for 5 minutes
-                ObjComm.waitforvalidMsgs(60, (int)ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(60, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Only one capture is stored per run, and ValidateTest reads only index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Reference_TPR));

@@ -440,7 +440,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 if (qIphase_CE != null)
                 {
                     //VRvalidation
-                    ObjComm.objhelper.validateVR(qITest_CE as QITestResult, qIphase_CE.qIMsgs, 5.0, 5);
+                    ObjComm.objhelper.validateVR(qITest_CE, qIphase_CE.qIMsgs, 5.0, 5);
                     qITest.AddTest(qITest_CE);
                     if (qITest_CE.TestResult == TestResult.PASS)
                     {
@@ -517,7 +517,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     qITest.AddTest(qITest_Prop28062Cvalue2C);
 
                                     //VRvalidation
-                                    ObjComm.objhelper.validateVR(qITest_VolRegulation10V as QITestResult, qIphase_CE.qIMsgs.FindAll(x => x.dStartTime >= Prop28062C.dStartTime && x.dStartTime <= qIphase_CE.qIMsgs.Last().dStartTime), 10.0, 5);
+                                    ObjComm.objhelper.validateVR(qITest_VolRegulation10V, qIphase_CE.qIMsgs.FindAll(x => x.dStartTime >= Prop28062C.dStartTime && x.dStartTime <= qIphase_CE.qIMsgs.Last().dStartTime), 10.0, 5);
                                     qITest.AddTest(qITest_VolRegulation10V);
                                 }
                                 else

@@ -285,7 +285,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     ObjComm.HwCoilAction(testCase.TestCaseEnum);
                     // Waits up to ten minutes for packets of type 0x0A. maxTemp lets the wait stop
                     // early on over-temperature.
-                    ObjComm.waitforvalidMsgsFOD((int)0x0A, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, AddStatusMsgs_A(),maxTemp,true);
+                    ObjComm.waitforvalidMsgsFOD(0x0A, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, AddStatusMsgs_A(),maxTemp,true);
                     var lastmsg = ObjComm.m_StrmSrv.QiMsgList.Last();
 
                     // If the capture ended on a signal-strength packet with no fault or shutdown
@@ -303,7 +303,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         int rescount = 0;
                         if (lastphasetime < ObjComm.QITimingParameters._10_MinutesDelay)
                             rescount = ObjComm.QITimingParameters._10_MinutesDelay -(int) lastphasetime;
-                        ObjComm.waitforvalidMsgsFOD((int)0x0A, rescount + 10, iFWmsgCount, null, maxTemp,false);
+                        ObjComm.waitforvalidMsgsFOD(0x0A, rescount + 10, iFWmsgCount, null, maxTemp,false);
                     }
                     // The peak is read only after max tracking is switched off, so it covers this
                     // run alone. ResetDataManager earlier clears the previous run's value.

@@ -34,7 +34,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
         private double lastCoiltemp = -1;
         public TD_6_3_PP_TX_POW_TEMP()
         {
-            m_ObjComm = (QI_TesterCommCfg)QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
 
             _qivalidation = new List<QIvalidationhelper>();
         }
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false, false);
                                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(coilType, true, true);
                                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.idMinorVersion(QISpecVersion.V_1_3);
-                                ObjComm.startTestCaseQuavilorPpdeV110((int)1, coilType, SectionID_PPDE_1_0.PPDE_10_MTPR, true, false, false);
+                                ObjComm.startTestCaseQuavilorPpdeV110(1, coilType, SectionID_PPDE_1_0.PPDE_10_MTPR, true, false, false);
                                 // Party_Approved is sent on an R16 coil while the test itself uses
                                 // R20.
                                 ObjComm.Pol_UserInteractions(TestAction.Party_Approved, CoilType.R16, true, true, false);

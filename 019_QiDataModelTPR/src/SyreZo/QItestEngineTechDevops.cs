@@ -60,7 +60,7 @@ namespace QiDataModelTPR.SyreZo
                 //For QI Testcases
                 for (int i = 0; i < CommonHelper.sortedTestcasesWrtCoil.Count; i++)
                 {
-                    TestCaseDetails testObj = (TestCaseDetails)CommonHelper.sortedTestcasesWrtCoil[i];
+                    TestCaseDetails testObj = CommonHelper.sortedTestcasesWrtCoil[i];
                     if (testObj.IsSelected)
                     {
                         Assembly assembly = Assembly.GetExecutingAssembly();

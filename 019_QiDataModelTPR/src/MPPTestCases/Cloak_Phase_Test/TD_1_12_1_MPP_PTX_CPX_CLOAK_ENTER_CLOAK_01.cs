@@ -96,7 +96,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                 {
                     // Takes the last DATA_SRQ in the cloak phase whose EOP reason decodes to 245;
                     // an earlier matching request in the same phase is ignored.
-                    QIMsg QIMSG_EOP = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase_CloakPhase.qIMsgs, MsgType.DATA_SRQ, MsgDecodedEnum.FIXED_EOP_REASON, (double)245);
+                    QIMsg QIMSG_EOP = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase_CloakPhase.qIMsgs, MsgType.DATA_SRQ, MsgDecodedEnum.FIXED_EOP_REASON, 245);
                     if (QIMSG_EOP != null)
                     {
                         // The delay is read from the residual control error field of that request

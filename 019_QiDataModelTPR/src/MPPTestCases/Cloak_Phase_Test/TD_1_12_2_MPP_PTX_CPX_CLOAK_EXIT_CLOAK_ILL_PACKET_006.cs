@@ -80,7 +80,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                 ObjComm.Pol_UserInteractions(TestAction.TestStart, testAntenna, true);
                 // Waits for firmware message updates, counting from the current update count so
                 // that only messages from this run are collected.
-                ObjComm.waitforvalidMsgs((int)10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Exactly one helper is added per run, and ValidateTest reads index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
                     ComplianceSubtestEnum.NONE, testAntenna));

@@ -29,7 +29,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
         #region "public Declarations"
         public QiDataResultsModel.TestCaseDetails testCase
         {
-            get { return (QiDataResultsModel.TestCaseDetails)this.testObj; }
+            get { return this.testObj; }
             set { this.testObj = value; }
         }
         public QI_TesterCommCfg ObjComm
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     ValidProtocol.UpdateTestResult(TestResult.PASS);
                     ValidProtocol.UpdateTestDesc("Tester entered ID & Config phase Phase");
 
-                    QIMsg expectedIdPacket = (QIMsg)ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDAndConfigPhase1.qIMsgs, MsgType.ID_71, MsgDecodedEnum.Identification_Packet_16, -1);
+                    QIMsg expectedIdPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDAndConfigPhase1.qIMsgs, MsgType.ID_71, MsgDecodedEnum.Identification_Packet_16, -1);
                     if (expectedIdPacket != null)
                     {
 
@@ -154,14 +154,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                             // The extended ID packet is checked against the expected values 254
                             // and 0. The helper writes the result into ValidProtocol1.
-                            ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(ValidProtocol1, (QIMsg)ExtendedIdPktMsg, 254, 0);
+                            ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(ValidProtocol1, ExtendedIdPktMsg, 254, 0);
                             testobj.AddTest(ValidProtocol1);
 
                             QIPhaseControl NegotiationPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.EPT_1FF301, 0);
                             // ExpectedReqBit is looked up only when the negotiation phase exists.
                             // The null checks that follow rely on this guard, which avoids
                             // dereferencing NegotiationPhase1.qIMsgs when the phase is absent.
-                            QIMsg ExpectedReqBit = NegotiationPhase1 != null ? (QIMsg)ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegotiationPhase1.qIMsgs, MsgType.SET_FreqSel_20, MsgDecodedEnum.Freq_Selection_Packet_25, 240) : null;
+                            QIMsg ExpectedReqBit = NegotiationPhase1 != null ? ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegotiationPhase1.qIMsgs, MsgType.SET_FreqSel_20, MsgDecodedEnum.Freq_Selection_Packet_25, 240) : null;
 
                             if (NegotiationPhase1 != null)
                             {
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 // as the last argument. That difference is what
                                                 // separates the end-of-negotiation packet from the
                                                 // frequency-select request.
-                                                QIMsg ExpectedEndNeg = (QIMsg)ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegotiationPhase1.qIMsgs, MsgType.SET_FreqSel_20, MsgDecodedEnum.Freq_Selection_Packet_25, 0);
+                                                QIMsg ExpectedEndNeg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegotiationPhase1.qIMsgs, MsgType.SET_FreqSel_20, MsgDecodedEnum.Freq_Selection_Packet_25, 0);
                                                 if (ExpectedEndNeg != null)
                                                 {
                                                     QIMsg EndNegatiaonPktResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(NegotiationPhase1.qIMsgs, ExpectedEndNeg, MsgDecodedEnum.Response_2060);
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                                             if (PTTransferPhase1 != null)
                                                             {
-                                                                QIMsg ExpectedEPT = (QIMsg)ObjComm.obj_MPPhelper.GetExpectedQIMessage(PTTransferPhase1.qIMsgs, MsgType.EPT_02, MsgDecodedEnum.End_Power_Transfer_0B, 12);
+                                                                QIMsg ExpectedEPT = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PTTransferPhase1.qIMsgs, MsgType.EPT_02, MsgDecodedEnum.End_Power_Transfer_0B, 12);
                                                                 if (ExpectedEPT != null)
                                                                 {
 
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                                                     if (IDAndConfigPhase2 != null)
                                                                     {
-                                                                        QIMsg expectedIdPacket360 = (QIMsg)ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDAndConfigPhase2.qIMsgs, MsgType.ID_71, MsgDecodedEnum.Identification_Packet_16, -1);
+                                                                        QIMsg expectedIdPacket360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDAndConfigPhase2.qIMsgs, MsgType.ID_71, MsgDecodedEnum.Identification_Packet_16, -1);
                                                                         if (expectedIdPacket360 != null)
                                                                         {
 
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                             if (ExtendedIdPktMsg360 != null)
                                                                             {
 
-                                                                                ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(ValidProtocol6, (QIMsg)ExtendedIdPktMsg360, 254, 0);
+                                                                                ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(ValidProtocol6, ExtendedIdPktMsg360, 254, 0);
                                                                                 testobj.AddTest(ValidProtocol6);
 
                                                                                 // Despite its name, this variable holds the second
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                     // The ECAP message is looked up with the
                                                                                     // Response_2060 decoded kind and no index filter
                                                                                     // (-1).
-                                                                                    QIMsg ExpectedLastEPTECAP = (QIMsg)ObjComm.obj_MPPhelper.GetExpectedQIMessage(PowerTransferPhase2.qIMsgs, MsgType.ECAP_FF01, MsgDecodedEnum.Response_2060, -1);
+                                                                                    QIMsg ExpectedLastEPTECAP = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PowerTransferPhase2.qIMsgs, MsgType.ECAP_FF01, MsgDecodedEnum.Response_2060, -1);
 
                                                                                     if (ExpectedLastEPTECAP != null)
                                                                                     {

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
 
                         infovad.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(infovad);
-                        var allxce = pt.qIMsgs.FindAll(x => (MsgType)x.msgType == MsgType.CEV);
+                        var allxce = pt.qIMsgs.FindAll(x => x.msgType == MsgType.CEV);
 
 
                         // At least 100 CEV packets are required. With fewer, tResponse is recorded
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
 
                         infovad.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(infovad);
-                        var allxce = pt.qIMsgs.FindAll(x => (MsgType)x.msgType == MsgType.CEV);
+                        var allxce = pt.qIMsgs.FindAll(x => x.msgType == MsgType.CEV);
 
 
                         // Requires 100 CEV packets. The loop below checks at most 101 of them:
@@ -382,7 +382,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
 
                         // Collects CEV packets whose message index lies after the assertion. The
                         // first of them, lastCEV[0], is the timing start point.
-                        var lastCEV = pt.qIMsgs.FindAll(x => x.iMsgInd > loadRampEndAssertion.iMsgInd && (MsgType)x.msgType == MsgType.CEV);
+                        var lastCEV = pt.qIMsgs.FindAll(x => x.iMsgInd > loadRampEndAssertion.iMsgInd && x.msgType == MsgType.CEV);
 
                         //---------------------------XCE Timeout-BSUT EPT ------------------------------------------
                         if (lastCEV.Count > 0)

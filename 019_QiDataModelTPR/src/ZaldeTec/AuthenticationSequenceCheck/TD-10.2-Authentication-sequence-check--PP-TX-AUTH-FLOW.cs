@@ -38,9 +38,9 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                 ObjComm.startTestCaseZaldeTec(8, CoilType.TPR_PP1A, SectionID_PPDE_2_0.TX, true, true, true, null, false, -1);
                 // Coil placement is set before the voltage setup prompt, and the 500ms wait sits
                 // between the two prompts.
-                ObjComm.Pol_UserInteractions((TestAction)(TestAction.SetCoilPosition), CoilType.QUAVILOR_RTX, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.SetCoilPosition, CoilType.QUAVILOR_RTX, true, true, false);
                 ObjComm.WaitFor(500, null, false, 0, null, false);
-                ObjComm.Pol_UserInteractions((TestAction)(TestAction.SetVoltage), CoilType.TPR_PP1A, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.SetVoltage, CoilType.TPR_PP1A, true, true, false);
                 // This blocks for up to the five minute delay until the expected messages arrive.
                 // AddStatusMsgs supplies the prompts shown while it waits.
                 ObjComm.waitforvalidMsgs(0x3c, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

@@ -44,8 +44,8 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                 // Proprietary header bytes 2 and 3 are passed to the tester as an exclusion list
                 // for this run.
                 List<byte> proprietaryMessageExclutionList = new List<byte>();
-                proprietaryMessageExclutionList.Add((byte)2);
-                proprietaryMessageExclutionList.Add((byte)3);
+                proprietaryMessageExclutionList.Add(2);
+                proprietaryMessageExclutionList.Add(3);
                 ObjComm.startTestCaseZaldeTec(3, CoilType.WPC_MP_15W, SectionID_PPDE_2_0.BSUT_ERRORCHECK_POWERERROR_TC2, true, true, true, proprietaryMessageExclutionList);
                 // The start and stop interactions are half a second apart, and each uses a
                 // different coil type.

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 CoilType coilType = CoilType.Auto_PTX;
                 // Sub-test 1 of the negotiation phase, using the Auto_PTX coil. The sub-test id
                 // passed here comes from the test case enum.
-                ObjComm.startTestCase_MPP(1, coilType,MPP_TestCase_Phase.Negotiation_Phase,true,true,null, EnumHelper.GetSubTestIDFromENUM((Enum)testCase.TestCaseEnum));
+                ObjComm.startTestCase_MPP(1, coilType,MPP_TestCase_Phase.Negotiation_Phase,true,true,null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
                 // The coil is removed and then placed again so the capture starts from a fresh
                 // ping rather than from a transfer already running.
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoilFromCharger);

@@ -230,77 +230,77 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             List<byte> illegelPackts = new List<byte>();
             if (testCaseID == 0)
             {
-                illegelPackts.Add((byte)0x03);
-                illegelPackts.Add((byte)0xFF); //Invalid check byte
+                illegelPackts.Add(0x03);
+                illegelPackts.Add(0xFF); //Invalid check byte
             }
             else if (testCaseID == 1)
             {
-                illegelPackts.Add((byte)0x31);
-                illegelPackts.Add((byte)0xFF);
-                illegelPackts.Add((byte)0xFF);
-                illegelPackts.Add((byte)0xFF);
+                illegelPackts.Add(0x31);
+                illegelPackts.Add(0xFF);
+                illegelPackts.Add(0xFF);
+                illegelPackts.Add(0xFF);
 
             }
             else if (testCaseID == 2)
             {
-                illegelPackts.Add((byte)0x04);
+                illegelPackts.Add(0x04);
 
-                illegelPackts.Add((byte)0xFF); //Invalid check byte
+                illegelPackts.Add(0xFF); //Invalid check byte
             }
             else if (testCaseID == 3)
             {
 
-                illegelPackts.Add((byte)0x01); // signal strength 
+                illegelPackts.Add(0x01); // signal strength 
 
-                illegelPackts.Add((byte)0xFF); // invalid check byte
+                illegelPackts.Add(0xFF); // invalid check byte
             }
 
             else if (testCaseID == 4)
             {
-                illegelPackts.Add((byte)0x71);
-                illegelPackts.Add((byte)0x71);
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
+                illegelPackts.Add(0x71);
+                illegelPackts.Add(0x71);
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
 
             }
             else if (testCaseID == 5)
             {
-                illegelPackts.Add((byte)0x81);
-                illegelPackts.Add((byte)0x81);
-                illegelPackts.Add((byte)0xFE);
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
+                illegelPackts.Add(0x81);
+                illegelPackts.Add(0x81);
+                illegelPackts.Add(0xFE);
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
             }
             else if (testCaseID == 6)
             {
-                illegelPackts.Add((byte)0x06);
-                illegelPackts.Add((byte)0x06);
+                illegelPackts.Add(0x06);
+                illegelPackts.Add(0x06);
 
-                illegelPackts.Add((byte)0x10);
+                illegelPackts.Add(0x10);
             }
             else if (testCaseID == 7)
             {
-                illegelPackts.Add((byte)0x51);
-                illegelPackts.Add((byte)0x51); 
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
-                illegelPackts.Add((byte)0x10);
+                illegelPackts.Add(0x51);
+                illegelPackts.Add(0x51); 
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
+                illegelPackts.Add(0x10);
 
             }
             else
-                illegelPackts.Add((byte)0x00);
+                illegelPackts.Add(0x00);
 
 
             return illegelPackts;

@@ -312,7 +312,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                     // with the 360 window; the sum resets when the frequency falls below the
                     // window and stops once it is inside it.
                     ulong itotperiod = (ulong)timperiods[0];
-                    temptot.Add((int)timperiods[0]);
+                    temptot.Add(timperiods[0]);
                     // The last period in the input is never examined.
                     for (int i = 1; i < timperiods.Count - 1; i++)
                     {

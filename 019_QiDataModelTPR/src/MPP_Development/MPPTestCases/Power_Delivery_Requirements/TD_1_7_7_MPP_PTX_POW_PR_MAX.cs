@@ -55,14 +55,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                 CoilType primcoil = CoilType.NW_24_D50_10T_RHS_ITZ;
 
                 List<byte> test = new List<byte>();
-                test.Add((byte)0x28);
-                test.Add((byte)0x00);
-                test.Add((byte)0x02);
-                test.Add((byte)0x28);
-                test.Add((byte)0x00);
-                test.Add((byte)0x02);
+                test.Add(0x28);
+                test.Add(0x00);
+                test.Add(0x02);
+                test.Add(0x28);
+                test.Add(0x00);
+                test.Add(0x02);
 
-                ObjComm.startTestCase_MPP((byte)8, primcoil, MPP_TestCase_Phase.Ping, false, true, test, 0, 0, false, true);
+                ObjComm.startTestCase_MPP(8, primcoil, MPP_TestCase_Phase.Ping, false, true, test, 0, 0, false, true);
 
                 // The device is removed or placed on a different coil first, then placed on
                 // primcoil. This ordering is what gives the capture a fresh ping and negotiation.

@@ -211,7 +211,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                         bool isActive = (AppController.projectConfiguration.TesterConfigurationModel.valmedex?.TryGetValue(ValmedexNumber.Valmedex5, out valmedex5) ?? false) && valmedex5.isActive;
                         // The 1/µlo check runs only in Standard Qi mode and only while Valmedex5 is
                         // inactive.
-                        if (AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<QIAppMode>(ESDFElement.Qi1_0FuncEnDis, (Enum)null) == QIAppMode.Standard && !isActive)
+                        if (AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<QIAppMode>(ESDFElement.Qi1_0FuncEnDis, null) == QIAppMode.Standard && !isActive)
                             μLO_Measured_Quantity(itest4, eyeplotSignalData);
                         // µlo minus µhi should come out negative. The allowed window is -56.8 to
                         // -46.2 ns.

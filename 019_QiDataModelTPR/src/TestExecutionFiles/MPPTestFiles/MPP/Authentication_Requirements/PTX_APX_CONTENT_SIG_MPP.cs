@@ -50,7 +50,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 {
                     CoilType ptCoil = CoilType.PTU_A11;
 
-                    ObjComm.startTestCase_MPP(7, (CoilType)ptCoil, MPP_TestCase_Phase.Phase3_2_4_Power_Tx_Supporting_Authentication_5W, true, true);
+                    ObjComm.startTestCase_MPP(7, ptCoil, MPP_TestCase_Phase.Phase3_2_4_Power_Tx_Supporting_Authentication_5W, true, true);
 
                     // Caching doesn't work in collect data scenario. The same start packet messages are sent to Apx
                     if (QIHelper.QIAppmode == QIAppMode.Rec_WatchAndSave_mode)

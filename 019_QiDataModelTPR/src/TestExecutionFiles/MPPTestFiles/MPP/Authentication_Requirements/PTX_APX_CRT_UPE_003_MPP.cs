@@ -53,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     CoilType ptCoil = CoilType.PTU_A11;
                     // The 2 passed last differs from the other two authentication tests, which
                     // start with 7 and no trailing arguments.
-                    ObjComm.startTestCase_MPP(6, (CoilType)ptCoil, MPP_TestCase_Phase.Phase3_2_4_Power_Tx_Supporting_Authentication_5W, true, true, null, 2);
+                    ObjComm.startTestCase_MPP(6, ptCoil, MPP_TestCase_Phase.Phase3_2_4_Power_Tx_Supporting_Authentication_5W, true, true, null, 2);
                     //wait till user places APx on the PTx
                     ObjComm.Pol_UserInteractions(TestAction.Trigger_UserAction, CoilType.PRU_Base, true, true);
                     // place the APX on to Coil A11.

@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     //>> 4.2.Verifying: ASK modulation clock rate
                     List<AssersionMsg> multyplewindows;
                     // Only measured-value messages are searched for the clock rate measurement.
-                    multyplewindows = QIPktData.allmgs.FindAll(assrmsg => (MsgCategory)assrmsg.msgCategory == MsgCategory.MeasuredValue).Cast<AssersionMsg>().ToList();
+                    multyplewindows = QIPktData.allmgs.FindAll(assrmsg => assrmsg.msgCategory == MsgCategory.MeasuredValue).Cast<AssersionMsg>().ToList();
                     if (multyplewindows.Count > 0)
                     {
                         AssersionMsg request = multyplewindows.Find(x=> x.msgType == MsgType.MPP_FCLK);

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
                                 // bits 1:0 so only the Mfg Rsvd field in bits 7:2 is compared,
                                 // e.g. 0x05 >> 2 = 1 passes while 0x06 >> 2 = 1 also passes and
                                 // 0x08 >> 2 = 2 fails.
-                                byte mfgRsvd = (byte)((int)msgElement_LegacyValue.ParamValue >> 2);
+                                byte mfgRsvd = (byte)(msgElement_LegacyValue.ParamValue >> 2);
                                 if (mfgRsvd == 1)
                                 {
                                     QITest_XID_chk.UpdateTestDesc("Mfg Rsvd field value in Byte2: " + mfgRsvd + ", expected : 1");

@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             if (testCase.TestResultObject.m_IsSelected)
             {
                 var coltype = CoilType.RefinedCoil;
-                ObjComm.startTestCase_MPP(5, coltype, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, EnumHelper.GetSubTestIDFromENUM((Enum)testCase.TestCaseEnum), 0, false, true, -1);
+                ObjComm.startTestCase_MPP(5, coltype, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum), 0, false, true, -1);
                 ObjComm.Pol_UserInteractions(TestAction.DisplayMessage, coltype, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.WaitVerification, coltype, true, true, false);
                 // Blocks until valid messages arrive or the wait limits run out. Whatever was

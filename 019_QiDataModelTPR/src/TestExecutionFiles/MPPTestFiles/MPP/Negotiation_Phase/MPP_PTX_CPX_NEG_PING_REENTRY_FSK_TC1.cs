@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 var coltype = CoilType.RefinedCoil;
                 // Differs from TC2 only in the first argument, 6 instead of 5, which selects a
                 // different tester sequence.
-                ObjComm.startTestCase_MPP(6, coltype, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, EnumHelper.GetSubTestIDFromENUM((Enum)testCase.TestCaseEnum), 0, false, true, -1);
+                ObjComm.startTestCase_MPP(6, coltype, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum), 0, false, true, -1);
                 ObjComm.Pol_UserInteractions(TestAction.DisplayMessage, coltype, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.WaitVerification, coltype, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));

@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             QIMsg xid_pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(id_idle_config_mpp.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.MPP_ManufactureCode, 1);
                             if (xid_pkt != null)
                             {
-                                ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(_ID_Pkt_obj, xid_pkt, (int)0xFE, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
+                                ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(_ID_Pkt_obj, xid_pkt, 0xFE, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
                             }
                             else
                             {

@@ -195,8 +195,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                             AssersionMsg result3 = ObjComm.obj_MPPhelper.GetUroAssertions(QiPktData.allmgs, pkt, recheck_pt_ent, 0.0005, false);
                                             if (result3 != null)
                                             {
-                                                double vin = (double)result3.rmsVoltage;
-                                                double vin_1 = (double)result2.rmsVoltage;
+                                                double vin = result3.rmsVoltage;
+                                                double vin_1 = result2.rmsVoltage;
                                                 // The difference is rounded to 3 decimals and
                                                 // compared against 100. Both the limit and the
                                                 // report treat the value as millivolts. For example,

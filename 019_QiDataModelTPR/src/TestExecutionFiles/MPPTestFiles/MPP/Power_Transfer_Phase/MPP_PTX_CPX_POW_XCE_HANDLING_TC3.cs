@@ -199,8 +199,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                     AssersionMsg result3 = ObjComm.obj_MPPhelper.GetUroAssertions(QiPktData.allmgs, xce, (PTEntryTimeValidation + rectifier_stabilization), 0.0005, false);
                                                     if (result3 != null)
                                                     {
-                                                        double vin = (double)result3.rmsVoltage;
-                                                        double vin_1 = (double)result2.rmsVoltage;
+                                                        double vin = result3.rmsVoltage;
+                                                        double vin_1 = result2.rmsVoltage;
                                                         // The value is rounded to 3 decimals and compared in
                                                         // millivolts against 100. For example, readings of
                                                         // 4980 and 5070 give 90, which passes.

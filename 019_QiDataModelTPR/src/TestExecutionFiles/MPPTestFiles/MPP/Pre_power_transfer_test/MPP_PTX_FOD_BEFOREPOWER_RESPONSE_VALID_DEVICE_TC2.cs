@@ -44,7 +44,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
 
                 // The sub-test id carried by the test case enum is the load percentage of
                 // potential power that the tester is configured with.
-                percentOfPP = (int)EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum);
+                percentOfPP = EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum);
                 ObjComm.objTester.ObjTesterAPI.configureMPP_LoadForPTXPotentialPower(percentOfPP);
                 ObjComm.startTestCase_MPP(4, type, MPP_TestCase_Phase.MPP_BASIC_PING);
                 // The popup setting is saved and turned off only around the detach and place

@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 var identificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 if (identificationPhase != null)
                 {
-                    var idPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, (MsgType)MsgType.Identification, MsgDecodedEnum.ExtField);
+                    var idPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.ExtField);
                     if (idPacket != null)
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(itest6, idPacket, -1, -1, -1, 1);
                     else
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
                     testobj.AddTest(itest6);
 
-                    var XID_Packet = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, (MsgType)MsgType.Extended_Identification, MsgDecodedEnum.MPPSupportedFeatures);
+                    var XID_Packet = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.MPPSupportedFeatures);
                     if (XID_Packet != null)
                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(itest7, XID_Packet, 254, 0);
                     else
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
             var powerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhase_Neg.index, 0, MsgType.End_Power_Transfer);
             if (powerTransferPhase != null)
             {
-                var EPT_rep = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(powerTransferPhase.qIMsgs, (MsgType)MsgType.End_Power_Transfer, MsgDecodedEnum.endofSentAfter_switchingFreq, 12);
+                var EPT_rep = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(powerTransferPhase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.endofSentAfter_switchingFreq, 12);
                 if (EPT_rep != null)
                 {
                     var qIPhase_Ping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ManualPing, powerTransferPhase.index, 0, MsgType.S_Reping);

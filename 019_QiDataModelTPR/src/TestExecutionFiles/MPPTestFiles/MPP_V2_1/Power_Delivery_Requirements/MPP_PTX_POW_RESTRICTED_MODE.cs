@@ -121,13 +121,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                 // the negotiation phase that carries an XID packet. If no negotiation phase was
                 // found, the search bound falls back to the last phase index, so every phase is
                 // considered.
-                QIPhaseControl Identification_Phase360 = QiPktData.QIPhaseControl.FindLast(x => (x.index <= negoPhaseIndex) && x.PhaseType == Phase_Type.eIdenConfigPhase && x.qIMsgs.Find(y => (MsgType)y.msgType == MsgType.eXID_2p) != null);
+                QIPhaseControl Identification_Phase360 = QiPktData.QIPhaseControl.FindLast(x => (x.index <= negoPhaseIndex) && x.PhaseType == Phase_Type.eIdenConfigPhase && x.qIMsgs.Find(y => y.msgType == MsgType.eXID_2p) != null);
                 dPhIndex = Identification_Phase360 != null ? Identification_Phase360.index : QiPktData.QIPhaseControl.Count - 1;
 
                 // The 128kHz identification phase is the last qualifying phase strictly before the
                 // 360kHz one. Searching backwards from the 360kHz index relies on the scripted
                 // session pinging at 128kHz first and then re-pinging at 360kHz.
-                QIPhaseControl Identification_Phase128 = QiPktData.QIPhaseControl.FindLast(x => (x.index < dPhIndex) && x.PhaseType == Phase_Type.eIdenConfigPhase && x.qIMsgs.Find(y => (MsgType)y.msgType == MsgType.eXID_2p) != null);
+                QIPhaseControl Identification_Phase128 = QiPktData.QIPhaseControl.FindLast(x => (x.index < dPhIndex) && x.PhaseType == Phase_Type.eIdenConfigPhase && x.qIMsgs.Find(y => y.msgType == MsgType.eXID_2p) != null);
                 // When only one identification phase exists, it is treated as the 128kHz sequence
                 // and the 360kHz result is left unset. The 360kHz check then reports a log error
                 // instead of passing on the wrong phase.
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                         // current session, so the initial detect records stay available. The list
                         // is reassigned, so later searches in this method see only the filtered
                         // assertions.
-                        QiPktData.FWassersionMsgs = QiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > Ilim_phase.qIMsgs.First().iMsgInd || ((MsgType)x.msgType == MsgType.eQIVersionMsg && (x.testAction == TestAction.eDetect || x.testAction == TestAction.eRemoveDetect)));
+                        QiPktData.FWassersionMsgs = QiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > Ilim_phase.qIMsgs.First().iMsgInd || (x.msgType == MsgType.eQIVersionMsg && (x.testAction == TestAction.eDetect || x.testAction == TestAction.eRemoveDetect)));
                         // The initial load must regulate to exactly 400mA in current-limit mode.
                         // Without it, no target-voltage or stability check is attempted.
                         AssersionMsg Msg_Ilim = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 400, EloadMode.eRegulateILIM);
@@ -247,13 +247,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                             // The first current-block assertion after negotiation starts marks the
                             // initial rectified-current setup. Both the 40 CE window and the
                             // stable-point search start from it.
-                            AssersionMsg init_Irect = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > NegotiationPhase1.qIMsgs.First().iMsgInd && (MsgType)x.msgType == MsgType.eCurrentBlockMsgs);
+                            AssersionMsg init_Irect = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > NegotiationPhase1.qIMsgs.First().iMsgInd && x.msgType == MsgType.eCurrentBlockMsgs);
                             if (init_Irect != null)
                             {
                                 // The first ideal-voltage assertion after that current setup
                                 // closes the window in which control errors are expected to
                                 // settle.
-                                AssersionMsg msg_xce_idealLast = QiPktData.FWassersionMsgs.Find(x => (MsgType)x.msgType == MsgType.IdealVoltageMsg && x.iMsgInd > init_Irect.iMsgInd);
+                                AssersionMsg msg_xce_idealLast = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.IdealVoltageMsg && x.iMsgInd > init_Irect.iMsgInd);
 
                                 if (msg_xce_idealLast != null)
                                 {
@@ -424,7 +424,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                             }
                                             else if (Power_Signals != null)
                                             {
-                                                QIMsg reping = Power_Signals.qIMsgs.Find(x => (MsgType)x.msgType == MsgType.eMsgStop);
+                                                QIMsg reping = Power_Signals.qIMsgs.Find(x => x.msgType == MsgType.eMsgStop);
                                                 // Removal within 120 time units of the first RP8
                                                 // after the final ramp fails. Power must stay on for
                                                 // the full two-minute hold.

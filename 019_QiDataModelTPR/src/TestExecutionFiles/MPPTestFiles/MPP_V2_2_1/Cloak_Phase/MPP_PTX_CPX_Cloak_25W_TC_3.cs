@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Cloak_Phase
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType coilTobeUsed = CoilType.PTX_cloak_P940;
-                ObjComm.startTestCase_MPP_25W((int)3, coilTobeUsed, MPP_TestCase_Phase_25W.Power_Transfer_at_CPx_cloak_phase, true, true, null, 0, 0, false, true);
+                ObjComm.startTestCase_MPP_25W(3, coilTobeUsed, MPP_TestCase_Phase_25W.Power_Transfer_at_CPx_cloak_phase, true, true, null, 0, 0, false, true);
 
                 //If Coil-B is used, Put RX back on TX
                 ObjComm.Pol_UserInteractions(TestAction.Place_u_on_T, CoilType.Tester, true, true, false);

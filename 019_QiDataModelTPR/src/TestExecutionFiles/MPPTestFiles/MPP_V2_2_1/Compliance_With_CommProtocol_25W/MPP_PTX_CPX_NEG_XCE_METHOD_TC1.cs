@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 CoilType coilTobeUsed = CoilType.PTX_P9025AC_REV1;
                 // The sequence number chooses the scripted variant. TC2 uses 3 with the same coil
                 // and phase.
-                ObjComm.startTestCase_MPP_25W((int)2, coilTobeUsed, MPP_TestCase_Phase_25W.Power_Transfer_at_BPP_Mode, true, true, null, 0, 0, false, true);
+                ObjComm.startTestCase_MPP_25W(2, coilTobeUsed, MPP_TestCase_Phase_25W.Power_Transfer_at_BPP_Mode, true, true, null, 0, 0, false, true);
 
                 //If Coil-B is used, Put RX back on TX
                 ObjComm.Pol_UserInteractions(TestAction.Place_u_on_T, CoilType.Tester, true, true, false);

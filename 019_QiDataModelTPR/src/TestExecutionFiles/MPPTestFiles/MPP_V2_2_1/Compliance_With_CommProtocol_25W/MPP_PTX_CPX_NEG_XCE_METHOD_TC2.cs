@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             {
                 CoilType coilTobeUsed = CoilType.PTX_P9025AC_REV1;
                 // Sequence 3, where TC1 uses 2. The coil and phase are the same.
-                ObjComm.startTestCase_MPP_25W((int)3, coilTobeUsed, MPP_TestCase_Phase_25W.Power_Transfer_at_BPP_Mode, true, true, null, 0, 0, false, true);
+                ObjComm.startTestCase_MPP_25W(3, coilTobeUsed, MPP_TestCase_Phase_25W.Power_Transfer_at_BPP_Mode, true, true, null, 0, 0, false, true);
 
                 //If Coil-B is used, Put RX back on TX
                 ObjComm.Pol_UserInteractions(TestAction.Place_u_on_T, CoilType.Tester, true, true, false);

@@ -21,7 +21,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
 			ObjComm.Start_Service(testCase.TestId);
 			
 			if (testCase.TestResultObject.m_IsSelected) {
-				AppFrameWork.CoilType qb = (AppFrameWork.CoilType)CoilType.QB;
+				AppFrameWork.CoilType qb = CoilType.QB;
 				
 				// Runs sequence 8 on the QB coil, then waits for the operator to remove and
 				// replace the coil before collecting messages.

@@ -24,7 +24,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
 			ObjComm.Start_Service(testCase.TestId);
 			
 			if (testCase.TestResultObject.m_IsSelected) {
-				AppFrameWork.CoilType qa = (AppFrameWork.CoilType)CoilType.QA;
+				AppFrameWork.CoilType qa = CoilType.QA;
 				// Runs sequence 1 on the QA coil; this is the 128 kHz HPM ping.
 				ObjComm.startTestCase_MPP_25W(1, qa, MPP_TestCase_Phase_25W.PING);
 				ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.UserRemoveCoil);

@@ -24,7 +24,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
 
             if (testCase.TestResultObject.m_IsSelected)
             {
-                AppFrameWork.CoilType qa = (AppFrameWork.CoilType)CoilType.QA;
+                AppFrameWork.CoilType qa = CoilType.QA;
                 // Runs sequence 13 on the QA coil; the trailing flags and the sub-test ID looked
                 // up from the test-case enum select the 360 kHz variant of the ping sequence.
                 ObjComm.startTestCase_MPP_25W(13, qa, MPP_TestCase_Phase_25W.PING,true,true, SubTestID: AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.SubTestID));

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 // Looks for the 360 kHz negotiation phase by its IDENTIFICATION packet. Without it
                 // no sub-test can be judged, so all four are marked Not_Evaluated and the method
                 // returns early. The finally block still runs on that return.
-                QIPhaseControl _360Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase((List<QIPhaseControl>)QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.Identification, 1);
+                QIPhaseControl _360Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.Identification, 1);
                 if (_360Neg == null)
                 {
                     string description = "360kHz negotiation phase not found. Verify setup and rerun";

@@ -27,7 +27,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType L_CoilType = CoilType.L5_Ref;
-                ObjComm.startTestCase_MPP((int)MsgType.Signal_Strength, L_CoilType, MPP_TestCase_Phase.Negotiation_Phase, true, true, null, (int)EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
+                ObjComm.startTestCase_MPP((int)MsgType.Signal_Strength, L_CoilType, MPP_TestCase_Phase.Negotiation_Phase, true, true, null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
                 ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.L1, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Set, L_CoilType, true, true);
                 // Waits with 180 as the second argument, against 600 in the ping cases.

@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Ping_and_Con
             {
                 CoilType L_CoilType = CoilType.L4;
                 // Case is armed for the ping phase ahead of the placement and set actions.
-                ObjComm.startTestCase_MPP_25W((int)MsgType.IdentificationRequest, L_CoilType, MPP_TestCase_Phase_25W.Ping, true, true, null, (int)EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
+                ObjComm.startTestCase_MPP_25W((int)MsgType.IdentificationRequest, L_CoilType, MPP_TestCase_Phase_25W.Ping, true, true, null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
                 // L1 placement must come before setting the coil under test.
                 ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.L1, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Set, L_CoilType, true, true);

@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Ping_and_Con
                 CoilType L_CoilType = CoilType.L4;
                 // Arm the case for the ping phase before the user actions; the sub-test id comes
                 // from the test case enum.
-                ObjComm.startTestCase_MPP_25W((int)MsgType.IdentificationRequest, L_CoilType, MPP_TestCase_Phase_25W.Ping, true, true, null, (int)EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
+                ObjComm.startTestCase_MPP_25W((int)MsgType.IdentificationRequest, L_CoilType, MPP_TestCase_Phase_25W.Ping, true, true, null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
                 // Placement uses L1 first, then the coil under test is set, so this order must
                 // hold.
                 ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.L1, true, true);

@@ -37,15 +37,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Delive
                 CoilType coilType = CoilType.HBW_VALDATION_PTU_STDONLY;
                 // First argument 2 selects this test's flow; the trailing arguments differ from
                 // the mode capability tests, which pass the sub-test ID instead of 0.
-                ObjComm.startTestCase_MPP_25W(2, (AppFrameWork.CoilType)coilType, MPP_TestCase_Phase_25W.DEFAULT, true, true, null, 0, 0, false, true);
+                ObjComm.startTestCase_MPP_25W(2, coilType, MPP_TestCase_Phase_25W.DEFAULT, true, true, null, 0, 0, false, true);
                 // PRMC is fixed for the whole run and pushed to the tester before any operator
                 // step, so the receiver reports it from coil placement onward.
                 ushort PRMC = GetPRMCValues(testCase.TestCaseEnum);
                 this.ObjComm.objTester.ObjTesterAPI.configurePRMC(PRMC);
                 // The unpowered helper coil is removed first, then the test coil is placed;
                 // reversing the two would leave the helper on the pad during capture.
-                ObjComm.Pol_UserInteractions((AppFrameWork.TestAction)((int)TestAction.RemoveFake), (AppFrameWork.CoilType)CoilType.HELPER_UNPOWERED, true, true);
-                ObjComm.Pol_UserInteractions((AppFrameWork.TestAction)((int)TestAction.PlaceCoil), (AppFrameWork.CoilType)coilType, true, true);
+                ObjComm.Pol_UserInteractions((AppFrameWork.TestAction)((int)TestAction.RemoveFake), CoilType.HELPER_UNPOWERED, true, true);
+                ObjComm.Pol_UserInteractions((AppFrameWork.TestAction)((int)TestAction.PlaceCoil), coilType, true, true);
                 // Uses the guaranteed power variant of the wait, with the same 10 and 600
                 // arguments as the other tests.
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Delive
         private ushort GetPRMCValues(ComplianceTestEnum testEnum)
         {         
             // 66 is returned only if an exception is thrown before the switch assigns a value.
-            ushort PRMC = (ushort)66; // default value
+            ushort PRMC = 66; // default value
             try
             {
                 bool IsPRMCAssigned = false;
@@ -156,28 +156,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Delive
 
                     case ComplianceTestEnum.MPP_PTX_POW_GUARANTEED_POWER_25W_T2:
                         IsPRMCAssigned = true;
-                        PRMC = (ushort)66;
+                        PRMC = 66;
                         break;
 
                     case ComplianceTestEnum.MPP_PTX_POW_GUARANTEED_POWER_25W_T3:
                         IsPRMCAssigned = true;
-                        PRMC = (ushort)90;
+                        PRMC = 90;
                         break;
 
                     case ComplianceTestEnum.MPP_PTX_POW_GUARANTEED_POWER_25W_T4:
                         IsPRMCAssigned = true;
-                        PRMC = (ushort)110;
+                        PRMC = 110;
                         break;
 
                     case ComplianceTestEnum.MPP_PTX_POW_GUARANTEED_POWER_25W_T5:
                         IsPRMCAssigned = true;
-                        PRMC = (ushort)142;
+                        PRMC = 142;
                         break;
 
                     // T7 is listed before T6; case order does not matter in a switch.
                     case ComplianceTestEnum.MPP_PTX_POW_GUARANTEED_POWER_25W_T7:
                         IsPRMCAssigned = true;
-                        PRMC = (ushort)345;
+                        PRMC = 345;
                         break;
 
                     case ComplianceTestEnum.MPP_PTX_POW_GUARANTEED_POWER_25W_T6:

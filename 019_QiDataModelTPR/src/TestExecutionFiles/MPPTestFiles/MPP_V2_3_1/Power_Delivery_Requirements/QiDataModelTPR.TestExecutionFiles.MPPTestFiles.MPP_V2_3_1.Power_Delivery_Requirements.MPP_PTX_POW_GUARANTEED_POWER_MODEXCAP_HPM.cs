@@ -39,9 +39,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Delive
                 CoilType coilType = CoilType.HBW_VALDATION_PTU_STDONLY;
                 // Flow 1 with the enum's sub-test ID; apart from the database entry, this is the
                 // only value that differs between the mode tests.
-                ObjComm.startTestCase_MPP_25W(1, (AppFrameWork.CoilType)coilType, MPP_TestCase_Phase_25W.DEFAULT, true, true, null, AppFrameWork.EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum),0, false, true);
-                ObjComm.Pol_UserInteractions((AppFrameWork.TestAction)((int)TestAction.RemoveFake), (AppFrameWork.CoilType)CoilType.HELPER_UNPOWERED, true, true);
-                ObjComm.Pol_UserInteractions((AppFrameWork.TestAction)((int)TestAction.PlaceCoil), (AppFrameWork.CoilType)coilType, true, true);
+                ObjComm.startTestCase_MPP_25W(1, coilType, MPP_TestCase_Phase_25W.DEFAULT, true, true, null, AppFrameWork.EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum),0, false, true);
+                ObjComm.Pol_UserInteractions((AppFrameWork.TestAction)((int)TestAction.RemoveFake), CoilType.HELPER_UNPOWERED, true, true);
+                ObjComm.Pol_UserInteractions((AppFrameWork.TestAction)((int)TestAction.PlaceCoil), coilType, true, true);
                 // Capture starts only after the operator steps above, so the recorded messages
                 // cover the coil placement.
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));

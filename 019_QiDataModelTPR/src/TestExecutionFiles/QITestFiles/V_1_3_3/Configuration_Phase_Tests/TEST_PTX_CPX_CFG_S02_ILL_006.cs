@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             if (qIvalidationhelpers.Count > 0)
             {
                 bRes = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
-                testCase.TestResultObject.UpdateTestResult((TestResult)testCase.TestResultObject.TestResult);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
             else
             {

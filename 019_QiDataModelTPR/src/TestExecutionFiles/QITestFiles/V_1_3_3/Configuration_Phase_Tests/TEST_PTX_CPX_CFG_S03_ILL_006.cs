@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No matching sequence at all: termination is judged against the expected
                     // length of the illegal packet instead.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.PTx_ILLEGAL_PKT));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PTx_ILLEGAL_PKT));
                     qITest.AddTest(qITestResult1);
                 }
             }

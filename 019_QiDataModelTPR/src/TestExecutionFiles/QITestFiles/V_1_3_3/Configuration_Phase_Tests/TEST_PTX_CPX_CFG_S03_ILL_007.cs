@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No sequence found: termination is checked against the expected length of the
                     // GRQ message.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.ID_PKT_GER_CPX));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ID_PKT_GER_CPX));
                     qITest.AddTest(qITestResult1);
                 }
             }

@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Without a matching sequence, termination is checked using the expected
                     // length of the negotiation message.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.Renegotiate));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Renegotiate));
                     qITest.AddTest(qITestResult1);
                 }
             }

@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIVerify_Illegal_DSR_Packet, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Only a payload of 0xFF counts as the illegal packet; any other value is
                         // reported as TestNotDone, not Fail.
-                        if (element.ParamValue == (int)255)
+                        if (element.ParamValue == 255)
                         {
                             qIVerify_Illegal_DSR_Packet.UpdateTestResult(TestResult.PASS);
                             qIVerify_Illegal_DSR_Packet.UpdateTestDesc("Tester sent DSR data packet with payload as 0x" + element.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));

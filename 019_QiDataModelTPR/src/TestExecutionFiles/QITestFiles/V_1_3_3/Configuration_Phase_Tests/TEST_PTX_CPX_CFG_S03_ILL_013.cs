@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // Decimal 25 is both the header byte and the key for UpdatePayload; the two values
                 // must stay equal.
                 payload = ObjComm.objhelper.UpdatePayload(25);
-                List<byte> byteCmd = new List<byte>() {(byte) 25 };
+                List<byte> byteCmd = new List<byte>() { 25 };
                 byteCmd.AddRange(payload);
                 ObjComm.StartTestCase_V_1_3(6, CoilType.Low_Power, SectionID.HIDDEN_SECTION_ID, false, true, byteCmd);
 

@@ -23,7 +23,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 pattern = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.DSR_PAYLOAD_FF, -1);
                 // The pattern built above is the packet the tester injects; Post_ADT is the phase
                 // searched for it later in ValidateSubTest.
-                ObjComm.StartTestCase_V_1_3((byte)8, CoilType.TPR_MP1, SectionID.Configuration_Phase, false, true, pattern, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
+                ObjComm.StartTestCase_V_1_3(8, CoilType.TPR_MP1, SectionID.Configuration_Phase, false, true, pattern, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
                 ObjComm.Pol_UserInteractions(TestAction.QI_POWERUP, CoilType.TPR_MP1, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.QI_ADD_BSS, CoilType.TPR_MP1, true, true, false);
                 // Blocks until the DSR packet listed in AddStatusMsgs is seen or the one-minute

@@ -22,7 +22,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_1_Odd);
                 List<byte> pattern = new List<byte>() { (byte)MsgType.Auxiliary_Data_Transport_1_Odd };
                 pattern.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3((byte)8, CoilType.TPR_MP1, SectionID.Configuration_Phase, false, true, pattern, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
+                ObjComm.StartTestCase_V_1_3(8, CoilType.TPR_MP1, SectionID.Configuration_Phase, false, true, pattern, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
                 ObjComm.Pol_UserInteractions(TestAction.QI_POWERUP, CoilType.TPR_MP1, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.QI_ADD_BSS, CoilType.TPR_MP1, true, true, false);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

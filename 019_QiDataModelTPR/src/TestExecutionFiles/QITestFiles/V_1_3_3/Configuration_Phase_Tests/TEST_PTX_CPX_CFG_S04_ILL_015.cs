@@ -40,9 +40,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // make sure provide the action as stop and start for individual test cases
                 // below code are called after the service started
 
-                ObjComm.Pol_UserInteractions((TestAction)TestAction.Power_Off_PTx, CoilType.PRIMARY_COIL);
+                ObjComm.Pol_UserInteractions(TestAction.Power_Off_PTx, CoilType.PRIMARY_COIL);
                 // provide the TPP as required.
-                ObjComm.Pol_UserInteractions((TestAction)TestAction.Power_On_PTx, CoilType.PRIMARY_COIL);
+                ObjComm.Pol_UserInteractions(TestAction.Power_On_PTx, CoilType.PRIMARY_COIL);
                 // below code are called when ready to collect the messages - minimum 1 min
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // validation is called after the messages updated from the service

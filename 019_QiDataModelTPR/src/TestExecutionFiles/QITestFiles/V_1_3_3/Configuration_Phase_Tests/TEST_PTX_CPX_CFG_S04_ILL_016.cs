@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult _T_terminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2); 
                 // Looks up the expected phase by a fixed phase type and index; a null result sends
                 // validation down the absence check in the else branch.
-                QIPhaseControl _Prequalification = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, (byte)0, 1, MsgType.NONE);
+                QIPhaseControl _Prequalification = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 1, MsgType.NONE);
                 if (_Prequalification != null)
                 {
                     // Pkt to check RP
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // When the expected phase never appeared, the check instead uses the packet's
                     // message length to decide how termination is judged.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_illegal_pkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)MsgType._16_bit_Received_Power)); //Validate for absence of respective packet.
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_illegal_pkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType._16_bit_Received_Power)); //Validate for absence of respective packet.
                     qITest.AddTest(_illegal_pkt, true);
                 }
             }

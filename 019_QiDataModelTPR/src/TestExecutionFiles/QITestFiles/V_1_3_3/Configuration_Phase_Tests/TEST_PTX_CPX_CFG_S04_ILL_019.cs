@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // Check if Tester sent Illegal pkt as per its spec version.
                 QITestResult _illegal_pkt = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT/4e packet", 1);
                 QITestResult _T_terminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2); //New testresult added  to validate Tterminate value.
-                QIPhaseControl _Prequalification = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, (byte)0, 1, MsgType.NONE);
+                QIPhaseControl _Prequalification = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 1, MsgType.NONE);
                 if (_Prequalification != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_Prequalification, MsgType.Auxiliary_Data_Transport_4_Even, 1);
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     // The phase is absent, so the check uses the packet's length instead.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_illegal_pkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.Auxiliary_Data_Transport_4_Even)); //Validate for absence of respective packet.
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_illegal_pkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_4_Even)); //Validate for absence of respective packet.
                     qITest.AddTest(_illegal_pkt, true);
                 }
             }

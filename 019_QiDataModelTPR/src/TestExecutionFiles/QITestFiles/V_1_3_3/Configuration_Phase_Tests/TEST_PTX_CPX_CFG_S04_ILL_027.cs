@@ -27,7 +27,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // manufacturer code and four random bytes.
                 List<byte> initreqdata = new List<byte> { 0x71, 0x13 };
                 // The range leaves out 0x0000 and 0xFFFF, so those two codes are never drawn.
-                mancode= (uint)ModuleHelperTPR.RandomValueWithinRange(0x0001, 0xFFFE);
+                mancode= ModuleHelperTPR.RandomValueWithinRange(0x0001, 0xFFFE);
                 // The code is written high byte first; for example, 0x1234 becomes 0x12 then 0x34.
                 initreqdata.Add((byte)((mancode >> 8) & 0xFF));
                 initreqdata.Add((byte)((mancode) & 0xFF));

@@ -232,7 +232,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No CFG phase was captured. The helper judges termination from the illegal
                     // register packet length alone.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(RPIllegalpackethelper, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.B1IllegalRegisterPkt));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(RPIllegalpackethelper, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.B1IllegalRegisterPkt));
                     qITest.AddTest(RPIllegalpackethelper);
                 }
             }

@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // found above.
                         if (Next_Previous_QIPh != null && Illegal_pkt != null)
                         {
-                            QIMsg cfg_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Next_Previous_QIPh, (MsgType)MsgType.Configuration);
+                            QIMsg cfg_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Next_Previous_QIPh, MsgType.Configuration);
                             if (cfg_pkt != null)
                             {
                                 QIMsg ConfigMsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, cfg_pkt, true, MsgDecodedEnum.Timestamp);

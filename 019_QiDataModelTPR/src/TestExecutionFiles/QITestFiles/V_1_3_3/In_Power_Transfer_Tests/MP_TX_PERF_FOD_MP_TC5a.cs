@@ -152,10 +152,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
 
                     qITestResult.UpdateTestResult(TestResult.FAIL);
-                    qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)",(object)FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
+                    qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)",FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
                     // The timestamp of the first captured message, if any, is recorded with the
                     // peak temperature at the forced stop.
-                    testCase.m_MeasurementObj.Add((ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FO_Temperature, ObjComm?.m_StrmSrv?.QiMsgList?.FirstOrDefault()?.dStartTime.ToString(), (double)FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.degC, Measurement_Unit_Prefix.n)));
+                    testCase.m_MeasurementObj.Add((ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FO_Temperature, ObjComm?.m_StrmSrv?.QiMsgList?.FirstOrDefault()?.dStartTime.ToString(), FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.degC, Measurement_Unit_Prefix.n)));
 
                     return true; //to break out while loop
 

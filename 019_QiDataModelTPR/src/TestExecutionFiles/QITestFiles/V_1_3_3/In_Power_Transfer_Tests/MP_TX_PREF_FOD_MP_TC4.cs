@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         DialogResult res = DialogResult.None;
                         // The capture is stopped before the prompt, so cooling time is not
                         // recorded. OK means run again 50 lower, and Cancel records Aborted.
-                        res = CoolDownFOD((double)MaxLoad);
+                        res = CoolDownFOD(MaxLoad);
                         if (res == DialogResult.OK)
                         {
                             MaxLoad -= 50;

@@ -52,7 +52,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     // Start current = PotentialPowerValue * 1000 / 12000 * 1000. A potential power
                     // of 15 gives 1250, and 6 gives 500.
-                    MaxLoad = ((double)LIB.QIHelper.PotentialPowerValue * (double)1000 / (double)12000) * (double)1000;
+                    MaxLoad = (LIB.QIHelper.PotentialPowerValue * 1000 / 12000) * 1000;
                     QiDataResultsModel.CommonHelper.IsSkip_testCase = false;
                     // RUN_Load returns false only after the operator confirms cool-down and
                     // MaxLoad has dropped by 50.
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.rPMultiRangeOffset(true, new List<int>() { 335, 500, 750 }, new List<double>() { 0, -0.3, -0.3 });
                 // The resistance here is 12000 / MaxLoad * 1000. With MaxLoad 1250 it is 9600, and
                 // with 1200 it is 10000.
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.FullLoadResistance(true, (int)((((double)12000 / (double)MaxLoad)) * (double)1000));
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.FullLoadResistance(true, (int)(((12000 / MaxLoad)) * 1000));
                 #endregion
                 ObjComm.ShowMessage_Place_and_remove("Place the Coil on base Station along with FOD and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK);
                 #region run
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         DialogResult res = DialogResult.None;
                         // The capture is stopped before the operator waits for ambient
                         // temperature. Only OK continues to the lower load.
-                        res = CoolDownFOD((double)MaxLoad);
+                        res = CoolDownFOD(MaxLoad);
                         if (res == DialogResult.OK)
                         {
                             MaxLoad -= 50;

@@ -292,7 +292,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     // detachCurrent is the load active when power was removed.
                     for (int i = aser_Start.iMsgInd - 1; i > 0; i--)
                     {
-                        if ((MsgType)ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == MsgType.CurrentLastUpdated)
+                        if (ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == MsgType.CurrentLastUpdated)
                         {
                             detachCurrent = ObjComm.m_StrmSrv.FWAserMsgList[i].EloadValue;
                             break;
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
-                            if ((MsgType)ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == MsgType.CurrentLastUpdated)
+                            if (ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == MsgType.CurrentLastUpdated)
                             {
                                 detachCurrent = ObjComm.m_StrmSrv.FWAserMsgList[i].EloadValue;
                                 if (ObjComm.m_StrmSrv.FWAserMsgList[i].eloadMode == EloadMode.Power)

@@ -292,7 +292,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     // Without an end message the configured maximum is the default detach current,
                     // replaced by the last 4076 message if one is found.
-                    detachCurrent = (double)dmaxcurrent_mA;
+                    detachCurrent = dmaxcurrent_mA;
                     if (stariMsg != null)
                     {
                         if (ObjComm.m_StrmSrv.AllQImsgs.Any())
@@ -323,7 +323,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             }
             else
             {
-                detachCurrent = (double)dmaxcurrent_mA;
+                detachCurrent = dmaxcurrent_mA;
                 result = false;
             }
 

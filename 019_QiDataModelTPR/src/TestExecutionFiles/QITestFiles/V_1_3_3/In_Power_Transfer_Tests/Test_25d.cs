@@ -141,14 +141,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                         // The reported run number is the first run whose peak
                                         // equals the maximum. When runs tie, the earliest one is
                                         // named.
-                                        qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C " + "in run" + (((KeyValuePair<int, double>)itempvalues.FirstOrDefault(x => x.Value == dmaxtemp)).Key).ToString() + ", Spec Limit is [ <" +
+                                        qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C " + "in run" + (itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key).ToString() + ", Spec Limit is [ <" +
                                                         maxtemp.ToString() + " °C]");
                                     }
                                     else
 
                                     {
                                         qITestResult.UpdateTestResult(TestResult.FAIL);
-                                        qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C " + "in run" + (((KeyValuePair<int, double>)itempvalues.FirstOrDefault(x => x.Value == dmaxtemp)).Key).ToString() + ", Spec Limit is [ <" +
+                                        qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C " + "in run" + (itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key).ToString() + ", Spec Limit is [ <" +
                                                            maxtemp.ToString() + " °C]");
                                     }
 
@@ -192,13 +192,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             if (dmaxtemp <= 80)
                             {
                                 qITestResult.UpdateTestResult(TestResult.PASS);
-                                qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C " + "in run" + (((KeyValuePair<int, double>)itempvalues.FirstOrDefault(x => x.Value == dmaxtemp)).Key).ToString() + ", Spec Limit is [ <" +
+                                qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C " + "in run" + (itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key).ToString() + ", Spec Limit is [ <" +
                                                         maxtemp.ToString() + " °C]");
                             }
                             else
                             {
                                 qITestResult.UpdateTestResult(TestResult.FAIL);
-                                qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C " + "in run" + (((KeyValuePair<int, double>)itempvalues.FirstOrDefault(x => x.Value == dmaxtemp)).Key).ToString() + ", Spec Limit is [ <" +
+                                qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C " + "in run" + (itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key).ToString() + ", Spec Limit is [ <" +
                                                                            maxtemp.ToString() + " °C]");
                             }
 

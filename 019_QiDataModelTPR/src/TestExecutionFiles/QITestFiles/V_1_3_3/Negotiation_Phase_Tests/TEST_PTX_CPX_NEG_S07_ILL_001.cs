@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();                       
                 // Sets the packet-to-packet gap as 78 minus the SS packet length, so the total
                 // span from one SS start to the next is 78.
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing((Int32)78 - (Int32)ObjComm.QITimingParameters.SS_Pkt_length);
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (Int32)ObjComm.QITimingParameters.SS_Pkt_length);
                 ObjComm.StartTestCase_V_1_3(5, CoilType.CPX, SectionID.A5, false, false, QITimingAdditionalTestCaseParamval);
                 ObjComm.Pol_UserInteractions(TestAction.Placement, CoilType.POLTX);
                 ObjComm.Pol_UserInteractions(TestAction.Removal, CoilType.CPX);                

@@ -30,8 +30,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 payload = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Test_PTx_Neg_S07_ILL_008);
                 // The two appended 0x10 bytes follow the encoded test payload and are sent as part
                 // of the injected message.
-                payload.Add((byte)0x10);
-                payload.Add((byte)0x10);
+                payload.Add(0x10);
+                payload.Add(0x10);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false, false);
                 // The packet-to-packet gap is 78 minus the ADC packet length, so a longer packet
                 // leaves less idle time before the next one.

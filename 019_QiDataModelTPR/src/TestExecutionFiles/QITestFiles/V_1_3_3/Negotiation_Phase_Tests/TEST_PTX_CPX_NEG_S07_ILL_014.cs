@@ -28,9 +28,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // builds for that same header.
                 List<byte> PayLoad = new List<byte>
                 {
-                    (byte) 0x47
+                    0x47
                 };
-                PayLoad.AddRange(ObjComm.objhelper.UpdatePayload((byte)0x47));
+                PayLoad.AddRange(ObjComm.objhelper.UpdatePayload(0x47));
 
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
 

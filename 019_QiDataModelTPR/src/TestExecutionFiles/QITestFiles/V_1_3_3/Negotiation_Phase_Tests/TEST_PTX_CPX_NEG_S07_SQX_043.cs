@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         {
             List<StatusMessageElement> Elements = new List<StatusMessageElement>();
             //Add msgs to wait for
-            StatusMessageElement maxpoweroffer1 = new StatusMessageElement(MsgType.PTXCMD0, false, 1, MsgDecodedEnum.QI_PTX_CMD, (int)ReservedHeader[0]);
+            StatusMessageElement maxpoweroffer1 = new StatusMessageElement(MsgType.PTXCMD0, false, 1, MsgDecodedEnum.QI_PTX_CMD, ReservedHeader[0]);
             maxpoweroffer1.strReceivedExpData = $"Tester sent Reserved data packet.";
             maxpoweroffer1.strNotreceivedExpData = "Tester yet to send Reserved data packet, please adjust the coil!";
 

@@ -185,23 +185,23 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
 
             // Phase entry is detected from an FOD_Status packet.
-            StatusMessageElement mElementEntry = new StatusMessageElement(MsgType.FOD_Status, false, (byte)1, MsgDecodedEnum.Type);
+            StatusMessageElement mElementEntry = new StatusMessageElement(MsgType.FOD_Status, false, 1, MsgDecodedEnum.Type);
             mElementEntry.strReceivedExpData = "BSUT entered into Negotiation Phase.";
             mElementEntry.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             statusMsgElements.Add(mElementEntry);
 
-            mElementEntry = new StatusMessageElement(MsgType.General_Request, false, (byte)2, MsgDecodedEnum.Type);
+            mElementEntry = new StatusMessageElement(MsgType.General_Request, false, 2, MsgDecodedEnum.Type);
             mElementEntry.strReceivedExpData = "Tester sent GRQ data packet.";
             mElementEntry.strNotreceivedExpData = "Tester yet to send GRQ data packet, please adjust the coil!";
             statusMsgElements.Add(mElementEntry);
 
-            mElementEntry = new StatusMessageElement(MsgType.Start_Rx, false, (byte)3, MsgDecodedEnum.Type);
+            mElementEntry = new StatusMessageElement(MsgType.Start_Rx, false, 3, MsgDecodedEnum.Type);
             mElementEntry.strReceivedExpData = "Tester sent SRQ data packet.";
             mElementEntry.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
             statusMsgElements.Add(mElementEntry);
 
 
-            return new StatusMessage(statusMsgElements, (byte)3);
+            return new StatusMessage(statusMsgElements, 3);
         }
         public override void PreExecutionCheck()
         {

@@ -197,17 +197,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         {
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
 
-            StatusMessageElement mElementEntry = new StatusMessageElement(MsgType.Ptc, false, (byte)1, MsgDecodedEnum.Type);
+            StatusMessageElement mElementEntry = new StatusMessageElement(MsgType.Ptc, false, 1, MsgDecodedEnum.Type);
             mElementEntry.strReceivedExpData = "BSUT sent PTC data packet.";
             mElementEntry.strNotreceivedExpData = "BSUT yet to send PTC data packet, please adjust the coil!";
             statusMsgElements.Add(mElementEntry);
 
-            mElementEntry = new StatusMessageElement(MsgType.Start_Rx, false, (byte)2, MsgDecodedEnum.Type);
+            mElementEntry = new StatusMessageElement(MsgType.Start_Rx, false, 2, MsgDecodedEnum.Type);
             mElementEntry.strReceivedExpData = "Tester sent packet SRQ/gp data packet.";
             mElementEntry.strNotreceivedExpData = "Tester yet to send SRQ/gp data packet, please adjust the coil!";
             statusMsgElements.Add(mElementEntry);
 
-            return new StatusMessage(statusMsgElements, (byte)2);
+            return new StatusMessage(statusMsgElements, 2);
 
         }
         public override void PreExecutionCheck()

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             {
                                 del = this.ObjComm.objhelper.GetQIdecodedElement(RespMsg.iMsgElements, MsgDecodedEnum.Guaranteed_Capacity_PTU);
                                 // The transmitter's guaranteed capacity from its capability reply.
-                                potentialpower = (double)del.DecodedVal;
+                                potentialpower = del.DecodedVal;
                                 TestModel2.UpdateTestResult(TestResult.PASS);
                                 TestModel2.UpdateTestDesc("Potential power obtained from PT_CAP data packet is " + potentialpower.ToString("0.##"));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(TestModel2, RespMsg.GlobalPktIndex, RespMsg.dStartTime, RespMsg.dStopTime);
@@ -147,13 +147,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         {
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
 
-            StatusMessageElement mElementEntry = new StatusMessageElement(MsgType.Start_Rx, false, (byte)1, MsgDecodedEnum.Type); ;
+            StatusMessageElement mElementEntry = new StatusMessageElement(MsgType.Start_Rx, false, 1, MsgDecodedEnum.Type); ;
             mElementEntry.strReceivedExpData = "Tester sent SRQ data packets.";
             mElementEntry.strNotreceivedExpData = "Tester yet to send SRQ data packets, please adjust the coil!";
             statusMsgElements.Add(mElementEntry);
 
             // One element, so the count is 1.
-            return new StatusMessage(statusMsgElements, (byte)1);
+            return new StatusMessage(statusMsgElements, 1);
         }
         public override void PreExecutionCheck()
         {

@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 adder = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Tester_Sends_Legacy_Alert_Packets);
                 // The same 4 is matched later as the POINTER value of the captured general
                 // request.
-                adder.Add((byte)4);//Add extra byte for Selecting Message from Config file
+                adder.Add(4);//Add extra byte for Selecting Message from Config file
 
                 //Testcase Information 
                 ObjComm.StartTestCase_V_1_3(30, CoilType.NegotiationCoil, SectionID.CPx_Sec_9, false, true, adder, false, -1, true, 0, false, false, -1, QISpecVersion.v1_4);

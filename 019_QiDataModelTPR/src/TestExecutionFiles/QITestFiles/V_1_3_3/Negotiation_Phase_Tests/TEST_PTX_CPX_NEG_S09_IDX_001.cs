@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // Finds the negotiation phase that holds a GRQ packet with the id request; null
                 // means the tester's request was never seen.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.QPPMessage, (int)GRQ.v_1_3.id, MsgDecodedEnum.GRQPacket, false);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.QPPMessage, GRQ.v_1_3.id, MsgDecodedEnum.GRQPacket, false);
                 if (qIPhaseControl != null)
                 {
                     tcquestion_results.UpdateTestResult(TestResult.PASS);

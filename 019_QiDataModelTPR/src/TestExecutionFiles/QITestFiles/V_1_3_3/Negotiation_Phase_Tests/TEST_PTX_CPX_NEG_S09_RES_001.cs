@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // Finds the negotiation phase holding a GRQ/null request; null here means the
                 // request was not captured.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.QPPMessage, (int)GRQ.v_1_3.Null, MsgDecodedEnum.GRQPacket, false);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.QPPMessage, GRQ.v_1_3.Null, MsgDecodedEnum.GRQPacket, false);
                 if (qIPhaseControl != null)
                 {
                     tcquestion_results.UpdateTestResult(TestResult.PASS);

@@ -37,15 +37,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // after. This matches the order the validation expects.
                 for (int i=0;i< 2; i++)
                 {                   
-                    PowerTxseqpacketData.Add((byte)7); 
-                    PowerTxseqpacketData.Add((byte)1);                    
+                    PowerTxseqpacketData.Add(7); 
+                    PowerTxseqpacketData.Add(1);                    
                     PowerTxseqpacketData.Add(randomGrqPropHeaders[i]);
                 }
 
                 for (int i = 0; i < 4; i++)
                 {
-                    PowerTxseqpacketData.Add((byte)7);
-                    PowerTxseqpacketData.Add((byte)1);
+                    PowerTxseqpacketData.Add(7);
+                    PowerTxseqpacketData.Add(1);
                     PowerTxseqpacketData.Add(randomGrqReservedHeaders[i]);
                 }
                 

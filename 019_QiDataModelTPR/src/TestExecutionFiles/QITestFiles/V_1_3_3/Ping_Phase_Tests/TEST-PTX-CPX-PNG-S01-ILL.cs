@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 List<byte> lstRes = new List<byte>();
                 // The header byte must come first: lstRes is always two bytes, header then
                 // payload, e.g. { 0x03, 0x5A } for a random byte of 0x5A.
-                lstRes.Add((byte)0x03);
+                lstRes.Add(0x03);
                 lstRes.AddRange(payload);
 
                 // Capture and validation below assume the firmware host is already running this

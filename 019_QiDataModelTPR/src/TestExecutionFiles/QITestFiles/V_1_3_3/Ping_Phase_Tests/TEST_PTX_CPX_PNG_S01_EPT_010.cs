@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
             List<StatusMessageElement> statusMsg = new List<StatusMessageElement>();
             // There is one status step, the tester's own EPT, and the total of 1 passed below must
             // match the number of steps.
-            StatusMessageElement step1 = new StatusMessageElement(MsgType.End_Power_Transfer, false, (byte)1, MsgDecodedEnum.Others);
+            StatusMessageElement step1 = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.Others);
             step1.strReceivedExpData = "Tester sent EPT packet.";
             step1.strNotreceivedExpData = "Tester yet to send EPT packet!";
             statusMsg.Add(step1);

@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 List<byte> payloads = new List<byte>();
                 // The payload is built by hand as the byte 2 followed by the random reason, so the
                 // reason is always the second byte.
-                payloads.Add((byte)2);
+                payloads.Add(2);
                 payloads.Add(eptRandom);
 
                 ObjComm.StartTestCase_V_1_3(1, CoilType.ParallelPrimaryCoil, SectionID.QI1_3_3_PING_PHASE, AdditionalBytes: payloads);
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
             List<StatusMessageElement> statusMsg = new List<StatusMessageElement>();
             // There is one status step, the tester's own EPT, and the total of 1 passed below must
             // match the number of steps.
-            StatusMessageElement step1 = new StatusMessageElement(MsgType.End_Power_Transfer, false, (byte)1, MsgDecodedEnum.Others);
+            StatusMessageElement step1 = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.Others);
             step1.strReceivedExpData = "Tester sent EPT packet.";
             step1.strNotreceivedExpData = "Tester yet to send EPT packet!";
             statusMsg.Add(step1);

@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 List<byte> ADT7Msg = new List<byte> { 0x71, 0x13 };
                 // Bounds of 1 and 65534 keep the code within 16 bits so the two bytes below carry
                 // it exactly.
-                mancode = RandomValueWithinRange(1, (int)UInt16.MaxValue-1);
+                mancode = RandomValueWithinRange(1, UInt16.MaxValue-1);
                 // High byte first, so a code of 0x1234 is sent as 0x12 and then 0x34.
                 ADT7Msg.Add((byte)((mancode & 0xFF00) >>8));
                 ADT7Msg.Add((byte)((mancode & 0x00FF)));

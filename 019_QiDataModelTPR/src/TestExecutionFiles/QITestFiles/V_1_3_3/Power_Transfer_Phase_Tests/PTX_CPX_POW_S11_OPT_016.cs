@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The packet to inject is header byte 228 followed by the payload built for that
                 // header.
                 List<byte> RPP_228 = new List<byte>();
-                RPP_228.Add((byte)228);
+                RPP_228.Add(228);
                 RPP_228.AddRange(ObjComm.objhelper.UpdatePayload(228));
 
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false, false);

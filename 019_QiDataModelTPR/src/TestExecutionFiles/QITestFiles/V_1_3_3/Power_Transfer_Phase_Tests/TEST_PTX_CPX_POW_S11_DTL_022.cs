@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // and adds two steps for each occurrence.
                         for (int i = 0; i < 4; i++)
                         {
-                            List<QIMsg> SequenceMessages = (List<QIMsg>)ObjComm.objhelper.GetQImsgSequencefromList(qIPhaseControl.qIMsgs, RPCEADT7eo, out DistinctsequenceMessages, i, true);
+                            List<QIMsg> SequenceMessages = ObjComm.objhelper.GetQImsgSequencefromList(qIPhaseControl.qIMsgs, RPCEADT7eo, out DistinctsequenceMessages, i, true);
 
                             InsertPacketTest = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify " + StaticHelpers.nthDescription(i + 1) + " Inserted Packet sequence", TestStepIndex.VerifyInsertedPackets);
                             ADT7eResponseTest = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of " + StaticHelpers.nthDescription(i + 1) + " ADT/7o Packet", TestStepIndex.VerifyResponseofAnalogPckt);

@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // The cast result is used without a null check. If
                                         // CMD_Data cannot be decoded, the exception is caught
                                         // below, and the remaining passes are skipped.
-                                        QIMsgElement decodedElement = (QIMsgElement)ObjComm.objhelper.GetQIdecodedElement(foundmsgsequence[0].iMsgElements, MsgDecodedEnum.CMD_Data); //RP
+                                        QIMsgElement decodedElement = ObjComm.objhelper.GetQIdecodedElement(foundmsgsequence[0].iMsgElements, MsgDecodedEnum.CMD_Data); //RP
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(t3, foundmsgsequence[0].GlobalPktIndex, foundmsgsequence[0].dStartTime, foundmsgsequence[0].dStopTime);
                                         if (decodedElement.ParamValue == 0)
                                         {
@@ -175,11 +175,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             // Any other response type leaves t4 at its initial
                                             // result, but still records the description and
                                             // timing.
-                                            if ((MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP1 || (MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP3)
+                                            if (ResponseMsg.msgType == MsgType.APP_CE_OP1 || ResponseMsg.msgType == MsgType.APP_CE_OP3)
                                             {
                                                 t4.UpdateTestResult(TestResult.PASS);
                                             }
-                                            else if ((MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP0 || (MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP2)
+                                            else if (ResponseMsg.msgType == MsgType.APP_CE_OP0 || ResponseMsg.msgType == MsgType.APP_CE_OP2)
                                             {
                                                 t4.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             }

@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // The cast result is used without a null check. If
                                         // CMD_Data cannot be decoded, the exception ends
                                         // validation through the catch below.
-                                        QIMsgElement decodedElement = (QIMsgElement)ObjComm.objhelper.GetQIdecodedElement(foundmsgsequence[0].iMsgElements, MsgDecodedEnum.CMD_Data); //RP
+                                        QIMsgElement decodedElement = ObjComm.objhelper.GetQIdecodedElement(foundmsgsequence[0].iMsgElements, MsgDecodedEnum.CMD_Data); //RP
                                         if (decodedElement.ParamValue == 0)
                                         {
                                             t3.UpdateTestResult(TestResult.PASS);
@@ -169,11 +169,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             // OP1 or OP3 passes, and OP0 or OP2 is Inconclusive.
                                             // Other response types keep t4's initial result, but
                                             // the description and timing are still recorded.
-                                            if ((MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP1 || (MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP3)
+                                            if (ResponseMsg.msgType == MsgType.APP_CE_OP1 || ResponseMsg.msgType == MsgType.APP_CE_OP3)
                                             {
                                                 t4.UpdateTestResult(TestResult.PASS);
                                             }
-                                            else if ((MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP0 || (MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP2)
+                                            else if (ResponseMsg.msgType == MsgType.APP_CE_OP0 || ResponseMsg.msgType == MsgType.APP_CE_OP2)
                                             {
                                                 t4.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             }

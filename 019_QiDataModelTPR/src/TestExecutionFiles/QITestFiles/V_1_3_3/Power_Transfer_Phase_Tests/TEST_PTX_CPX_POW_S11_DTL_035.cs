@@ -44,7 +44,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 				// length passed on is the encoded part plus 20.
 				for (int i = 0; i < 20; i++)
 				{
-					parameter.Add((byte)0);
+					parameter.Add(0);
 				}
 				//to start test case and do pol interactive
 				icoil = CoilType.WPC_Flat;

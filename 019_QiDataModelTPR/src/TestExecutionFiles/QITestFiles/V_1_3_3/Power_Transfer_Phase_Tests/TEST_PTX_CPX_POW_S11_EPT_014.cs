@@ -17,7 +17,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         /// Set in ExecuteTestcase and read again in ValidateSubTest, so both must run on the same
         /// instance, in that order.
         /// </summary>
-        byte eptRandom = (byte)0x00;
+        byte eptRandom = 0x00;
         public override bool ExecuteTestcase()
         {
 
@@ -98,9 +98,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             try
             {
 
-                QITestResult GotEPTResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify EPT/resreved packet", (int)QITestResultTypeEnum.CreateNewTestCase);
-                QITestResult MeasureGot = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Measure timing of EPT/resreved packet", (int)QITestResultTypeEnum.TestValueInfo);
-                QITestResult GotTterminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify T-terminate", (int)QITestResultTypeEnum.TestValueFailinfo);
+                QITestResult GotEPTResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify EPT/resreved packet", QITestResultTypeEnum.CreateNewTestCase);
+                QITestResult MeasureGot = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Measure timing of EPT/resreved packet", QITestResultTypeEnum.TestValueInfo);
+                QITestResult GotTterminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify T-terminate", QITestResultTypeEnum.TestValueFailinfo);
 
                 double dFirstpwrAppliedTime = 0.00;
 

@@ -78,9 +78,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             try
             {
-                QITestResult Got_CE_Pkt = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify Control Error packet", (int)QITestResultTypeEnum.CreateNewTestCase);
-                QITestResult Got_SS_Pkt = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify Signal Strength packet", (int)QITestResultTypeEnum.TestValueFailinfo);
-                QITestResult Got_PktForSSTterm = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify T-terminate", (int)QITestResultTypeEnum.TestValueInfo);
+                QITestResult Got_CE_Pkt = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify Control Error packet", QITestResultTypeEnum.CreateNewTestCase);
+                QITestResult Got_SS_Pkt = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify Signal Strength packet", QITestResultTypeEnum.TestValueFailinfo);
+                QITestResult Got_PktForSSTterm = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify T-terminate", QITestResultTypeEnum.TestValueInfo);
 
                 double dFirstpwrAppliedTime = 0.00;
 

@@ -16,7 +16,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<QiPacket> lPacketSettings = new List<QiPacket>();
-                QiPacket QI_Pow = new QiPacket(5.0, 0, (byte)0x76, 0);
+                QiPacket QI_Pow = new QiPacket(5.0, 0, 0x76, 0);
                 QI_Pow.payload = new List<byte>();
                 QI_Pow.payload.AddRange(ObjComm.objhelper.UpdatePayload(0x76));
                 QI_Pow.PreambleCount = 0;

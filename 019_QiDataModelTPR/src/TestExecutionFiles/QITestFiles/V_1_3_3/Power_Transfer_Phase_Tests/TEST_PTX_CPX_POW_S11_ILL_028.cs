@@ -26,7 +26,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 List<QiPacket> qipacketList = new List<QiPacket>();
 
-                QiPacket qiPacket = new QiPacket(Convert.ToDouble(5), (byte)0, (byte)MsgType.Illegal, 0);
+                QiPacket qiPacket = new QiPacket(Convert.ToDouble(5), 0, (byte)MsgType.Illegal, 0);
                 qiPacket.payload = new List<byte>();
                 qiPacket.payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Illegal));
                 qiPacket.PreambleCount = 0;

@@ -21,7 +21,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 List<QiPacket> qipacketList = new List<QiPacket>();
 
-                QiPacket qiPacket = new QiPacket(Convert.ToDouble(5), (byte)0, (byte)MsgType.Charge_Status,0);
+                QiPacket qiPacket = new QiPacket(Convert.ToDouble(5), 0, (byte)MsgType.Charge_Status,0);
                 // The value 50 sent here must match the value that VerifyChargeStatusPacket
                 // expects further down.
                 qiPacket.payload = new List<byte> { 50 };

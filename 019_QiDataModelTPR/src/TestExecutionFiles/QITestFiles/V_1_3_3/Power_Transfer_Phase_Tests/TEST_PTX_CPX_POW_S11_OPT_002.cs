@@ -21,7 +21,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 List<QiPacket> qipacketList = new List<QiPacket>();
 
-                QiPacket qiPacket = new QiPacket(Convert.ToDouble(5), (byte)0, (byte)MsgType.Prop0x18,0);
+                QiPacket qiPacket = new QiPacket(Convert.ToDouble(5), 0, (byte)MsgType.Prop0x18,0);
                 qiPacket.payload = new List<byte>();
                 qiPacket.payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Prop0x18));
                 qiPacket.PreambleCount = 0;

@@ -148,14 +148,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             //        Check that the tester sent a valid ADT / 4e packet 1s – 5s after the sentence
                             //        Pass if tester sent a valid ADT / 4e packet in the given time window
                             //        NA if otherwise
-                            if (adt_4e_tester_msg.dStartTime < (adt_4q_sent_msg.dStartTime + (double)TimeoutDuration._5_SecsTimeout) &&
-                                adt_4e_tester_msg.dStartTime > (adt_4q_sent_msg.dStartTime + (double)TimeoutDuration._1_SecTimeout))
+                            if (adt_4e_tester_msg.dStartTime < (adt_4q_sent_msg.dStartTime + TimeoutDuration._5_SecsTimeout) &&
+                                adt_4e_tester_msg.dStartTime > (adt_4q_sent_msg.dStartTime + TimeoutDuration._1_SecTimeout))
                                 test_2.UpdateTestResult(TestResult.PASS);
                             else
                                 test_2.UpdateTestResult(TestResult.NA);
                             test_2.UpdateTestDesc("ADT/4e packet is sent at " + StaticHelpers.FormatTime(adt_4e_tester_msg.dStartTime)
-                                + " Limits[ " + StaticHelpers.FormatTime(adt_4q_sent_msg.dStartTime + (double)TimeoutDuration._1_SecTimeout)
-                                + "~" + StaticHelpers.FormatTime(adt_4q_sent_msg.dStartTime + (double)TimeoutDuration._5_SecsTimeout) + " ]", -1);
+                                + " Limits[ " + StaticHelpers.FormatTime(adt_4q_sent_msg.dStartTime + TimeoutDuration._1_SecTimeout)
+                                + "~" + StaticHelpers.FormatTime(adt_4q_sent_msg.dStartTime + TimeoutDuration._5_SecsTimeout) + " ]", -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test_2, adt_4e_tester_msg.GlobalPktIndex, 
                                 adt_4e_tester_msg.dStartTime, adt_4e_tester_msg.dStopTime);
                             qITest.AddTest(test_2);

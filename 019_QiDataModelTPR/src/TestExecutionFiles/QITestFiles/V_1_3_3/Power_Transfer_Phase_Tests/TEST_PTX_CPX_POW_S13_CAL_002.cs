@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // A mode 0 packet records a Failed sub-result as written, and the packet
                         // is counted toward the total below.
-                        if (iQIMsgElement.DecodedVal == (double)0)
+                        if (iQIMsgElement.DecodedVal == 0)
                         {
                             iQITestResult_4_1_1.UpdateTestResult(TestResult.FAIL);
                             iQITestResult_4_1_1.UpdateTestDesc("Tester sent RP packet with mode " + iQIMsgElement.DecodedVal + " at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.MILLI), -1);
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // Mode 2 stops the scan, so mode 0 packets after the first mode 2 packet
                         // are neither graded nor counted.
-                        if (iQIMsgElement.DecodedVal == (double)2)
+                        if (iQIMsgElement.DecodedVal == 2)
                         {
                             iQITestResult_4_1_1.UpdateTestResult(TestResult.INCOMPLETE);
                             iQITestResult_4_1_1.UpdateTestDesc("Tester sent RP packet with mode " + iQIMsgElement.DecodedVal, -1);

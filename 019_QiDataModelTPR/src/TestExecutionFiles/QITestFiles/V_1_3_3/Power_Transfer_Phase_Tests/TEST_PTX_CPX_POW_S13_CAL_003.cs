@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 
                 // Unlike the other cases, this looks for the calibration phase that holds an RP
                 // packet, not a power transfer phase.
-                QIPhaseControl iQIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, (MsgType)MsgType.RP_Packet_64561, -1, MsgDecodedEnum.Communication, false);
+                QIPhaseControl iQIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.RP_Packet_64561, -1, MsgDecodedEnum.Communication, false);
 
                 if (iQIPhaseControl!=null)
                 {
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // A mode 2 packet records a Failed sub-result as written and is counted in
                         // ListRP_2.
-                        if (iQIMsgElement.DecodedVal == (double)2)
+                        if (iQIMsgElement.DecodedVal == 2)
                         {
                             iQITestResult_4_1_1.UpdateTestResult(TestResult.FAIL);
                             iQITestResult_4_1_1.UpdateTestDesc("Tester sent RP packet with mode " + iQIMsgElement.DecodedVal + " at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.MILLI), -1);
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
 
                         // Mode 1 ends the scan, so any later mode 2 packets are not counted.
-                        if (iQIMsgElement.DecodedVal == (double)1)
+                        if (iQIMsgElement.DecodedVal == 1)
                         {
                             iQITestResult_4_1_1.UpdateTestResult(TestResult.INCOMPLETE);
                             iQITestResult_4_1_1.UpdateTestDesc("Tester sent RP packet with mode " + iQIMsgElement.DecodedVal + " at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.MILLI), -1);

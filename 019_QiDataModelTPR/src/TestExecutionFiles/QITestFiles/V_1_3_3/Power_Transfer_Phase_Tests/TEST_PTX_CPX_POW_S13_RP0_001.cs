@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         // Every RP packet is collected before grading, with no stop on another
                         // mode as in the CAL cases.
-                        if(ObjComm.objhelper.GetQIdecodedElement(ieach.iMsgElements,MsgDecodedEnum.Mode_RP24).DecodedVal == (double)0)
+                        if(ObjComm.objhelper.GetQIdecodedElement(ieach.iMsgElements,MsgDecodedEnum.Mode_RP24).DecodedVal == 0)
                             ListRP_0.Add(ieach);
                     }
 

@@ -26,7 +26,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.Pol_UserInteractions(TestAction.AdjustMUT, CoilType.LoadA11);
                 // Waits up to the three-minute limit until the status messages from AddStatusMsgs
                 // are seen, then the captured messages are stored for validation.
-                ObjComm.waitforvalidMsgs(10, (int)ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Exactly one helper is added per run. ValidateTest reads only index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NotSpecified, CoilType.LoadA11));

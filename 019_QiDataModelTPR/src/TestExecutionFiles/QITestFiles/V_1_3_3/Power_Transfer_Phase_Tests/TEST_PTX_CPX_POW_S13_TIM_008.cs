@@ -27,13 +27,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The packet starts with header byte 0x37 and carries the payload built for that
                 // same header after it.
                 List<byte> ADT3o = new List<byte>() { 0x37 };
-                var temp_adt3is = ObjComm.objhelper.UpdatePayload((int)0x37);
+                var temp_adt3is = ObjComm.objhelper.UpdatePayload(0x37);
                 ADT3o.AddRange(temp_adt3is);
 
                 var Coil_B = CoilType.TPR_DYNAMIC_CALIBRATION;
 
                 //using testcase, testcase Version and SectionID of testcase, reset minCount,resetAtPowerTransferPhase_End
-                ObjComm.StartTestCase_V_1_3((int)0x03, Coil_B, SectionID.PTX, true, true, ADT3o);
+                ObjComm.StartTestCase_V_1_3(0x03, Coil_B, SectionID.PTX, true, true, ADT3o);
 
                 //Coil A placement
                 ObjComm.Pol_UserInteractions(TestAction.AddCoil, CoilType.TPR_HIGH_POWER_DOCK, true, true, false);

@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 EPTrand = ObjComm.objhelper.getEPTRandomPayload();
                 // Code 2 is sent first and the random code is added after it; validation reads
                 // only the last EPT in the phase, so this order decides which code gets checked.
-                List<byte> listOfEPTTerminationCodes = new List<byte>() { (byte)2 };
+                List<byte> listOfEPTTerminationCodes = new List<byte>() { 2 };
                 listOfEPTTerminationCodes.Add(EPTrand);
                 ObjComm.StartTestCase_V_1_3(44, CoilType.Large, SectionID.Power_Transfer_Phase, false, true, listOfEPTTerminationCodes, false, -1, true, 630, false, false, -1, QISpecVersion.V_1_3_3);
                 // The coil-removal prompt comes before the wait so the no-ping fallback in
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 var fwlastTimestamp = AppFrameWork.FWAppObj.FWHost.RTDataManager.RTDataStore_Rect.Last();
                                 // The raw timestamp is divided by 1e8 to put it in seconds; for
                                 // example, 1234500000000 becomes 12345 s.
-                                double Time_Removal = (double)fwlastTimestamp.TimeStamp / 1.0E8;
+                                double Time_Removal = fwlastTimestamp.TimeStamp / 1.0E8;
                                 //After getting the removal move, find the time of 4Vp-p
                                 var FwCapturedAssertion = qIvalidationhelper.FWassersionMsgs.Find(x => x.testStatus == TestStatus.PwrOff_V);
                                 if (FwCapturedAssertion != null)

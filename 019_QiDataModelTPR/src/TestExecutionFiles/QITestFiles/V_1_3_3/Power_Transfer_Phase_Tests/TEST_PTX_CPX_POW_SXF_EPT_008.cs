@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 eptrand = ObjComm.objhelper.getEPTRandomPayload();
                 // Code 2 goes in first and the random code last; validation reads only the last
                 // EPT, so this order decides what gets checked.
-                listOfEPTTerminationCodes.Add((byte)2);
+                listOfEPTTerminationCodes.Add(2);
                 listOfEPTTerminationCodes.Add(eptrand);
 
                 ObjComm.StartTestCase_V_1_3(44, CoilType.Large, SectionID.Power_Transfer_Phase, false, true, listOfEPTTerminationCodes, false, -1, true, 630, false, false, -1, QISpecVersion.V_1_3_3);
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 var fwlastTimestamp = AppFrameWork.FWAppObj.FWHost.RTDataManager.RTDataStore_Rect.Last();
                                 // Dividing by 1e8 gives seconds; for example, 500000000 becomes 5
                                 // s.
-                                double Time_Removal = (double)fwlastTimestamp.TimeStamp / 1.0E8;
+                                double Time_Removal = fwlastTimestamp.TimeStamp / 1.0E8;
                                 var FwCapturedAssertion = qIvalidationhelper.FWassersionMsgs.Find(x => x.testStatus == TestStatus.PwrOff_V);
                                 if (FwCapturedAssertion != null)
                                 {

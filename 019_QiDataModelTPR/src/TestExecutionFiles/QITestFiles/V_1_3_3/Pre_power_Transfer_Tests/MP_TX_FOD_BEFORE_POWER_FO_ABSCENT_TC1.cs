@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 // Expected Q is the calibrated value plus 10 percent, rounded; for
                                 // example, a calibrated 50 gives 55, and anything from 54 to 56
                                 // passes.
-                                int calqFod = (int)ObjComm.objhelper.nearestNumberToDouble((double)dcalQfVal + ((double)dcalQfVal * (double)10) / 100);
+                                int calqFod = ObjComm.objhelper.nearestNumberToDouble((double)dcalQfVal + ((double)dcalQfVal * 10) / 100);
                                 typeofpkt = "FOD/QF";
                                 QIMsgElement Nearestqval = ObjComm.objhelper.GetQIdecodedElement(FodMsg.iMsgElements, MsgDecodedEnum.MSG_PROP_END_POWER_TX_DATA);
                                 // A missing data element leaves the check not tested.

@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             {
                                 // The expected Q is 10 percent above calibration with a plus or
                                 // minus 1 window; for example, 40 gives 44, so 43 to 45 pass.
-                                int calqFod = (int)ObjComm.objhelper.nearestNumberToDouble((double)dcalQfVal + ((double)dcalQfVal * (double)10) / 100);
+                                int calqFod = ObjComm.objhelper.nearestNumberToDouble((double)dcalQfVal + ((double)dcalQfVal * 10) / 100);
                                 typeofpkt = "FOD/QF";
                                 QIMsgElement Nearestqval = ObjComm.objhelper.GetQIdecodedElement(FodMsg.iMsgElements, MsgDecodedEnum.MSG_PROP_END_POWER_TX_DATA);
                                 // A missing data element leaves the check not tested.

@@ -204,7 +204,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                         }
                         // Uses the start time of the first Qi message as the measurement
                         // timestamp; QiMsgList must be non-empty or First() throws.
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MAXIMUM_TEMPERATURE_DETECTED, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), (double)Maxtemp_1, Measurement_Unit.degC, Measurement_Unit_Prefix._UNIT_ONE));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MAXIMUM_TEMPERATURE_DETECTED, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), Maxtemp_1, Measurement_Unit.degC, Measurement_Unit_Prefix._UNIT_ONE));
                         qITestResult.AddTest(TempCheck);
                         Bresult = true;
                         return Bresult;
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                         TempCheck.UpdateTestResult(TestResult.FAIL);
                         TempCheck.UpdateTestDesc("FO reached Max temperature of :" + Maxtemp_2.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                     }
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MAXIMUM_TEMPERATURE_DETECTED, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), (double)Maxtemp_2, Measurement_Unit.degC, Measurement_Unit_Prefix._UNIT_ONE));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MAXIMUM_TEMPERATURE_DETECTED, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), Maxtemp_2, Measurement_Unit.degC, Measurement_Unit_Prefix._UNIT_ONE));
                 }
                 else
                 {

@@ -230,8 +230,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     if (byte_2 == 0x82)
                     {
                         is_len_present = true;
-                        byte length_1 = (byte)CertRawdata.Dequeue();
-                        byte length_2 = (byte)CertRawdata.Dequeue();
+                        byte length_1 = CertRawdata.Dequeue();
+                        byte length_2 = CertRawdata.Dequeue();
                         payloadBytes.Add(length_1);
                         payloadBytes.Add(length_2);
                         int certificate_len = (length_1 << 8) | length_2;
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     else if (byte_2 == 0x81)
                     {
                         is_len_present = true;
-                        byte length = (byte)CertRawdata.Dequeue();
+                        byte length = CertRawdata.Dequeue();
                         payloadBytes.Add(length);
                         payloadBytes.AddRange(DequeCertainBytes(CertRawdata, length));
                     }

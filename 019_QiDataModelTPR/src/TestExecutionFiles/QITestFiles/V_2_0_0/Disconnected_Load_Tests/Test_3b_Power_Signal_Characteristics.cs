@@ -439,13 +439,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                             m_SignalLane.m_Signal.DataChunkBuffer = RtdiD.ToArray();
                             m_SignalLane.m_Signal.MaxValue = RtdiD.Max();
                             m_SignalLane.m_Signal.MinValue = RtdiD.Min();
-                            m_SignalLane.m_Signal.RecordLength = (Int64)RtdiD.Count();
+                            m_SignalLane.m_Signal.RecordLength = RtdiD.Count();
                             // Stores 240 divided by one billion, which is 2.4e-7; a per-sample
                             // interval of 240 ns would be that same number.
                             m_SignalLane.m_Signal.SampleRate = (double)(240) / 1000000000;
 
-                            m_SignalLane.m_Signal.ChunkEndIndex = (long)RtdiD.Count();
-                            m_SignalLane.m_Signal.ChunkStartIndex = (long)0;
+                            m_SignalLane.m_Signal.ChunkEndIndex = RtdiD.Count();
+                            m_SignalLane.m_Signal.ChunkStartIndex = 0;
                             m_SignalLane.UpdateEdgeCrossings(m_SignalLane.m_Signal.MaxValue, m_SignalLane.m_Signal.MinValue, m_SignalLane.m_Signal.ChunkStartIndex, m_SignalLane.m_Signal.DataChunkBuffer.Length);
                             m_SignalLane.m_Signal.ChunkStartIndex = 0;
                             m_SignalLane.m_Signal.ChunkEndIndex = RtdiD.Count;

@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
 
 
-                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection((CoilType)selectedcoil, true, true);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(selectedcoil, true, true);
 
 
                     ObjComm.Start_Service(testCase.TestId);
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         CoilType selectedcoil = CoilType.TX_COIL_121;
 
 
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection((CoilType)selectedcoil, true, true);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(selectedcoil, true, true);
                         ObjComm.Start_Service(testCase.TestId);
                         // The scope is set to single acquisition before the test starts so the
                         // first trigger is held.

@@ -244,7 +244,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // The measurement is keyed by the RP/1 stop time, in
                                                                 // nanoseconds. RP_1_PKT is known to be non-null
                                                                 // here, so the null branch is never taken.
-                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Ttransmitmodulationcycle, ((RP_1_PKT != null) ? RP_1_PKT.dStopTime.ToString() : null), (double)m_traverage, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
+                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Ttransmitmodulationcycle, ((RP_1_PKT != null) ? RP_1_PKT.dStopTime.ToString() : null), m_traverage, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
 
 
                                                                 // The limit is inclusive: 8.0 ns passes and 8.01 ns
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     deviationoftxclktestobj.UpdateTestResult(TestResult.FAIL);
                                                                 }
                                                                 deviationoftxclktestobj.UpdateTestDesc("standard deviation of f_op is :" + dTrdeviation.ToString("#0.0#") + "ns Limit :[<=8ns]");
-                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, ((RP_1_PKT != null) ? RP_1_PKT.dStopTime.ToString() : null), (double)dTrdeviation, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
+                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, ((RP_1_PKT != null) ? RP_1_PKT.dStopTime.ToString() : null), dTrdeviation, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
 
                                                                 // The same inclusive 8 ns limit applies to the f_mod
                                                                 // deviation.
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     deviationofsonictestobj.UpdateTestResult(TestResult.FAIL);
                                                                 }
                                                                 deviationofsonictestobj.UpdateTestDesc("standard deviation of f_mod is :" + dFdeviation.ToString("#0.0#") + "ns Limit :[<=8ns]");
-                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, ((RP_1_PKT != null) ? RP_1_PKT.dStopTime.ToString() : null), (double)dFdeviation, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
+                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, ((RP_1_PKT != null) ? RP_1_PKT.dStopTime.ToString() : null), dFdeviation, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
 
                                                                 // These three results are added only here, after all
                                                                 // three values are computed, so a data failure never
@@ -309,13 +309,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     m_traverage = -m_traverage;
                                                     txclockFrequencytestobj.UpdateTestResult(((m_traverage >= -63.25) && (m_traverage <= -30.25)) ? TestResult.PASS : TestResult.FAIL);
                                                     txclockFrequencytestobj.UpdateTestDesc("Difference of the average cycle lengths is :" + m_traverage.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
-                                                    this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Ttransmitmodulationcycle, RP_1_PKT.dStopTime.ToString(), (double)m_traverage, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
+                                                    this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Ttransmitmodulationcycle, RP_1_PKT.dStopTime.ToString(), m_traverage, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
                                                     deviationoftxclktestobj.UpdateTestResult((dTrdeviation <= 8) ? TestResult.PASS : TestResult.FAIL);
                                                     deviationoftxclktestobj.UpdateTestDesc("standard deviation of f_op is :" + dTrdeviation.ToString("#0.0#") + "ns Limit :[<=8ns]");
-                                                    this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, RP_1_PKT.dStopTime.ToString(), (double)dTrdeviation, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
+                                                    this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, RP_1_PKT.dStopTime.ToString(), dTrdeviation, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
                                                     deviationofsonictestobj.UpdateTestResult((dFdeviation <= 8) ? TestResult.PASS : TestResult.FAIL);
                                                     deviationofsonictestobj.UpdateTestDesc("standard deviation of f_mod is :" + dFdeviation.ToString("#0.0#") + "ns Limit :[<=8ns]");
-                                                    this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, RP_1_PKT.dStopTime.ToString(), (double)dFdeviation, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
+                                                    this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, RP_1_PKT.dStopTime.ToString(), dFdeviation, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
                                                     testCase.TestResultObject.AddTest(txclockFrequencytestobj, true);
                                                     testCase.TestResultObject.AddTest(deviationoftxclktestobj, true);
                                                     testCase.TestResultObject.AddTest(deviationofsonictestobj, true);

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                     //Enable Packet  for TX Peruser, SRQ/fsk; and NPS/pei & STA/done or STA/done-err, and RCP/ack & NOT RCP/ack-err or RCP/nak
                     //Trigger DMA - 3 Specific Packet - at Request of SRQ NPS & STA
-                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, (MsgType)MsgType.SRQ_or_fsk, false, GeneralRequest.STP_dataTrigCondFromPTONowTillFirstSTA, SpecificRequest.MPP_and_PT_NPSTA_PTO_and_PerUserBeforeSRQ);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.SRQ_or_fsk, false, GeneralRequest.STP_dataTrigCondFromPTONowTillFirstSTA, SpecificRequest.MPP_and_PT_NPSTA_PTO_and_PerUserBeforeSRQ);
 
                     // This list comes from the decoded additional-testcase enum. The two abort
                     // bytes are appended after it because they must be the last two arguments.
@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     additionalTCList.Add(8); // AbortMessageType
 
                     //Start-Test Case
-                    ObjComm.StartTestCase_V_1_3((UInt16)1, coilType, SectionID.Power_Transfer_Phase, true, true, additionalTCList, false, -1, true, 0, false, false, -1, QISpecVersion.V_2_0);
+                    ObjComm.StartTestCase_V_1_3(1, coilType, SectionID.Power_Transfer_Phase, true, true, additionalTCList, false, -1, true, 0, false, false, -1, QISpecVersion.V_2_0);
 
 
                     //##### User interactions        
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                         //Enable Packet  for TX Peruser, SRQ/fsk; and NPS/pei & STA/done or STA/done-err, and RCP/ack & NOT RCP/ack-err or RCP/nak
                         //Trigger DMA - 3 Specific Packet - at Request of SRQ NPS & STA
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, (MsgType)MsgType.SRQ_or_fsk, false, GeneralRequest.STP_dataTrigCondFromPTONowTillFirstSTA, SpecificRequest.MPP_and_PT_NPSTA_PTO_and_PerUserBeforeSRQ);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.SRQ_or_fsk, false, GeneralRequest.STP_dataTrigCondFromPTONowTillFirstSTA, SpecificRequest.MPP_and_PT_NPSTA_PTO_and_PerUserBeforeSRQ);
 
                         // Same abort setup as the other branch: the decoded list comes first, then
                         // the two trailing bytes.
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         additionalTCList.Add(8); // AbortMessageType
 
                         //Start-Test Case
-                        ObjComm.StartTestCase_V_1_3((UInt16)1, coilType, SectionID.Power_Transfer_Phase, true, true, additionalTCList, false, -1, true, 0, false, false, -1, QISpecVersion.V_2_0);
+                        ObjComm.StartTestCase_V_1_3(1, coilType, SectionID.Power_Transfer_Phase, true, true, additionalTCList, false, -1, true, 0, false, false, -1, QISpecVersion.V_2_0);
 
 
                         //##### User interactions        
@@ -244,10 +244,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                 // The second SRQ/rpr message must exist before the third one is
                                 // looked up. Only the third one is verified and used as the
                                 // request.
-                                QIMsg qIMsgTmp = ObjComm.objhelper.GetExpectedQIMessage(QIPhaseControlPrevNeg.qIMsgs, MsgType.SRQ_or_rpr, (MsgDecodedEnum)MsgDecodedEnum.SRQ_Data, 2);
+                                QIMsg qIMsgTmp = ObjComm.objhelper.GetExpectedQIMessage(QIPhaseControlPrevNeg.qIMsgs, MsgType.SRQ_or_rpr, MsgDecodedEnum.SRQ_Data, 2);
                                 if (qIMsgTmp is not null)
                                 {
-                                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedQIMessage(QIPhaseControlPrevNeg.qIMsgs, MsgType.SRQ_or_rpr, (MsgDecodedEnum)MsgDecodedEnum.SRQ_Data, 3);
+                                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedQIMessage(QIPhaseControlPrevNeg.qIMsgs, MsgType.SRQ_or_rpr, MsgDecodedEnum.SRQ_Data, 3);
                                     if (qIMsg is not null)
                                     {
 
@@ -308,7 +308,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         if (isresponseValid)
                                         {
                                         //Rpp and Frpp - Calibration phase - RP/1
-                                        QIMsg qIMsgRPP = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControlCal.qIMsgs, MsgType.SRQ_or_fsk, (MsgDecodedEnum)MsgDecodedEnum.mpp_Data, 1);
+                                        QIMsg qIMsgRPP = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControlCal.qIMsgs, MsgType.SRQ_or_fsk, MsgDecodedEnum.mpp_Data, 1);
                                         //verify the DMA-3 package responce
                                         //RP/1
                                         QIMsg QImsgRP1 = null, QImsgRP1resp = null;

@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
             //----- Mapping----
             if (qIvalidationhelpers.Count > 0)
             {
-                PTX_AddAnalysis = ValidateSubTest((QITestResult)testCase.TestResultObject, qIvalidationhelpers[0]);
+                PTX_AddAnalysis = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 // Re-applies the overall result after the sub-tests have been added, so the parent
                 // reflects them.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                             {
                                 // The arguments after the packet differ from FSK_004 only in the
                                 // third number, 2 here against 3 there.
-                                ObjComm.objhelper.VerifySpecificRequest_V2_0(SRQ_FSK, SRQ, (byte)3, -1, 2, 0, 1);
+                                ObjComm.objhelper.VerifySpecificRequest_V2_0(SRQ_FSK, SRQ, 3, -1, 2, 0, 1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(SRQ_FSK, SRQ.GlobalPktIndex, SRQ.dStartTime, SRQ.dStopTime);
                             }
                             else

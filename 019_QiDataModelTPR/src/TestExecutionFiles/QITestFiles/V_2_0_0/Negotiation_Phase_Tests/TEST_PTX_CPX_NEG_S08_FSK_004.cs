@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
             if (qIvalidationhelpers.Count > 0)
             {
                 // Only the first captured helper is graded.
-                PTX_AddAnalysis = ValidateSubTest((QITestResult)testCase.TestResultObject, qIvalidationhelpers[0]);
+                PTX_AddAnalysis = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 // Re-applies the overall result after the sub-tests are added.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                             if (SRQ_Element.DecodedVal == 3)
                             {
                                 // The third number is 3 here, against 2 in FSK_003.
-                                ObjComm.objhelper.VerifySpecificRequest_V2_0(SRQ_FSK, SRQ, (byte)3, -1, 3, 0, 1);
+                                ObjComm.objhelper.VerifySpecificRequest_V2_0(SRQ_FSK, SRQ, 3, -1, 3, 0, 1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(SRQ_FSK, SRQ.GlobalPktIndex, SRQ.dStartTime, SRQ.dStopTime);
                             }
                             else

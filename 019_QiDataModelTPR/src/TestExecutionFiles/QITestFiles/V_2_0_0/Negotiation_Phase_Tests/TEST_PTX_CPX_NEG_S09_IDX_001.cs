@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
             //----- Mapping----
             if (qIvalidationhelpers.Count > 0)
             {
-                PTX_AddAnalysis = ValidateSubTest((QITestResult)testCase.TestResultObject, qIvalidationhelpers[0]);
+                PTX_AddAnalysis = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
             else

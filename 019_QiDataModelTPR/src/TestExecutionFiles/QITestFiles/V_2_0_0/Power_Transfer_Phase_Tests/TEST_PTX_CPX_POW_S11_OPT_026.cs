@@ -29,7 +29,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<Byte> lstByte = new List<Byte>();
-                lstByte.Add((Byte)88);
+                lstByte.Add(88);
                 // The payload follows the leading byte 88, and UpdatePayload is given the same
                 // value, so changing the proprietary packet means changing both numbers together.
                 lstByte.AddRange(ObjComm.objhelper.UpdatePayload(88));

@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 {
                                     // Only an ACK passes; any other response type, including a
                                     // NAK, fails the inserted packet.
-                                    if ((MsgType)SRQFSKresponse.msgType == MsgType.QIMsg20B6_V1_0_ACK)
+                                    if (SRQFSKresponse.msgType == MsgType.QIMsg20B6_V1_0_ACK)
                                         InsertedpktValid.UpdateTestResult(TestResult.PASS);
                                     else
                                         InsertedpktValid.UpdateTestResult(TestResult.FAIL);

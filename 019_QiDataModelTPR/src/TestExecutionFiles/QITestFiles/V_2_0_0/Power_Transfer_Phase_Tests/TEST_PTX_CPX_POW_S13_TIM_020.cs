@@ -24,9 +24,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 // always follow whatever that list contains.
                 InputArgs1 = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.None, -1);
                 // force to control point 3 <- It avoids BSUT entering constant power mode
-                InputArgs1.Add((byte)3);
+                InputArgs1.Add(3);
                 // force control error packet value to 24 <-
-                InputArgs1.Add((byte)24);
+                InputArgs1.Add(24);
                 // Coil PTU, section S13 and spec v2_4 are fixed for this step. The captured data
                 // is later validated against the PTU coil as well.
                 ObjComm.StartTestCase_V_1_3(32, CoilType.PTU, SectionID.S13, false, true, InputArgs1, false, -1, true, 0, false, false, -1, QISpecVersion.v2_4);

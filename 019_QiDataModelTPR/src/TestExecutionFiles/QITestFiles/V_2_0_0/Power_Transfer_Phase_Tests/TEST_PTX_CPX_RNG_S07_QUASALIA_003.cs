@@ -301,7 +301,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 // The signal is read from the file with lane argument 45, and edge crossings are
                 // updated across the whole data buffer.
                 signalLanefsk.ReadSignal(Filelocation, 45);
-                signalLanefsk.UpdateEdgeCrossings(signalLanefsk.m_Signal.HighValue, signalLanefsk.m_Signal.LowValue, (long)0,
+                signalLanefsk.UpdateEdgeCrossings(signalLanefsk.m_Signal.HighValue, signalLanefsk.m_Signal.LowValue, 0,
                                 signalLanefsk.m_Signal.DataChunkBuffer.Length);
                 double differenceAvgCycleLength = 0, standardDeviation_f_op = 0, standardDeviation_f_mod = 0;// difference of the avg cycle lengths only for fsk pp
                 // Here -15 is passed as the first argument; the returned difference is positive

@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                                             out bool isMobileDevice);
 
                                 qIdecodedElement = ObjComm.objhelper.GetQIdecodedElement(qIMsgRes.iMsgElements, MsgDecodedEnum.POWER_TRANS_AR);
-                                uint intValue = isMobileDevice ? (uint)1 : (uint)0;
+                                uint intValue = isMobileDevice ? 1 : (uint)0;
                                 if (qIdecodedElement.ParamValue == intValue)
                                     qITestResult6.UpdateTestResult(TestResult.PASS);
                                 else
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                                             out bool WPIDSupport);
 
                                 qIdecodedElement = ObjComm.objhelper.GetQIdecodedElement(qIMsgRes.iMsgElements, MsgDecodedEnum.POWER_TRANS_WPID_SUPPORT);
-                                uint intValue1 = WPIDSupport ? (uint)1 : (uint)0;
+                                uint intValue1 = WPIDSupport ? 1 : (uint)0;
                                 if (qIdecodedElement.ParamValue == intValue1)
                                     qITestResult8.UpdateTestResult(TestResult.PASS);
                                 else

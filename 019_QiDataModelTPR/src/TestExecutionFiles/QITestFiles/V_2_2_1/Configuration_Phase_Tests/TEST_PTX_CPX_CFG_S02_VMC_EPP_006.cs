@@ -40,8 +40,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 // Kept in a field for the comparison in ValidateSubTest.
                 mancode = ModuleHelperTPR.RandomValueWithinRange(0x01, 0xFFFE);
                 // High byte first; for example, 0x00FF goes out as 0x00 and then 0xFF.
-                payload.Add((byte)((uint)(mancode >> 8) & 0xFF)); // Byte 2 of manufactureer code,Bit15-Bit8
-                payload.Add((byte)((uint)mancode & 0xFF)); // Byte 3 of manufactureer code,Bit7-Bit0
+                payload.Add((byte)(mancode >> 8 & 0xFF)); // Byte 2 of manufactureer code,Bit15-Bit8
+                payload.Add((byte)(mancode & 0xFF)); // Byte 3 of manufactureer code,Bit7-Bit0
 
                 List<byte> randdata = ObjComm.objhelper.getrandomData(4);
                 //Set bit31 to 0 if reqest not received

@@ -38,8 +38,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 // Stored so that validation can match the code in captured messages.
                 mancode = ModuleHelperTPR.RandomValueWithinRange(0x01, 0xFFFE);
                 // Big-endian split; for example, 0x1234 goes out as 0x12 and then 0x34.
-                payload.Add((byte)((uint)(mancode >> 8) & 0xFF)); // Byte 2 of manufactureer code,Bit15-Bit8
-                payload.Add((byte)((uint)mancode & 0xFF)); // Byte 3 of manufactureer code,Bit7-Bit0
+                payload.Add((byte)(mancode >> 8 & 0xFF)); // Byte 2 of manufactureer code,Bit15-Bit8
+                payload.Add((byte)(mancode & 0xFF)); // Byte 3 of manufactureer code,Bit7-Bit0
                 List<byte> randdata = ObjComm.objhelper.getrandomData(4);
                 //Set bit31 to 0 if reqest not received
                 randdata[0] = (byte)(randdata[0] & 0x7F);

@@ -405,11 +405,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                     case 20: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.BadWirelessPowerControlError_QID, -1);
                         expectedDecodedEnum = MsgDecodedEnum.ID;
                         // 105 * 22001 = 2310105.
-                        paramValue1 = (int)105 * 22001;//x = 22001 =  2327505 - 2330273
+                        paramValue1 = 105 * 22001;//x = 22001 =  2327505 - 2330273
                         break;  // Bad Wireless Power Control Error
                     case 21: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.BadWirelesspowercontrolRequest_QID, -1);
                         expectedDecodedEnum = MsgDecodedEnum.ID;
-                        paramValue1 = (int)105 * 22001;//x = 22001 =  2327505 - 2330273
+                        paramValue1 = 105 * 22001;//x = 22001 =  2327505 - 2330273
                         break; // Bad Wireless Power Control Request
                     case 22: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.IllegalRPPModeReqat5WAnalog);
                         // The RPP cases append the mode byte and two fixed bytes, then return

@@ -88,11 +88,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> TempMsgQueue = new List<StatusMessageElement>();
-            StatusMessageElement MSG = new StatusMessageElement(MsgType.RxEPPParameter, false, (int)Constants.DataOne, MsgDecodedEnum.NEGPHASESRQPKT_SENT);
+            StatusMessageElement MSG = new StatusMessageElement(MsgType.RxEPPParameter, false, Constants.DataOne, MsgDecodedEnum.NEGPHASESRQPKT_SENT);
             MSG.strReceivedExpData = "Tester sent SRQ/en data packet.";
             MSG.strNotreceivedExpData = "Tester yet to send SRQ/en data packet, please adjust the coil!";
             TempMsgQueue.Add(MSG);
-            return new StatusMessage(TempMsgQueue, (int)Constants.DataOne);
+            return new StatusMessage(TempMsgQueue, Constants.DataOne);
         }
     }
 }
