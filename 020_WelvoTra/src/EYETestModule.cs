@@ -139,7 +139,7 @@ namespace WelvoTra
                     eyeSignalData.dAvgBitInt_32Bits = bitWidths.Average();
 
                 // This value is not used further on.
-                double dAvgBitTime = (double)((double)eyeSignalData.dAvgBitInt_32Bits * eyeSignalData.QISignal.m_Signal.SampleRate);
+                double dAvgBitTime = (double)(eyeSignalData.dAvgBitInt_32Bits * eyeSignalData.QISignal.m_Signal.SampleRate);
 
                 int signalSize = eyeSignalData.QISignal.m_EdgeArray.Count;
                 if (signalSize > m_iLimitEyeVal)
@@ -226,7 +226,7 @@ namespace WelvoTra
                         {
                             eyeDiagram.Save(imgLocationEye);
 
-                            if (true == FWAppObj.FWHost.PropertyBag.GetPropertyValue((PropertyItem)PropertyItem.OPERATION_MODE))
+                            if (true == FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.OPERATION_MODE))
                                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.LogVerbose, "DMA3 data Eye file saved");
 
                             // Each saved path is added to the shared list of eye images.

@@ -105,8 +105,8 @@ namespace WelvoTra
                         double BitRate = 2000;
 
                         // With BitRate 2000 one UI is 1/(2*2000) = 0.00025, the half-bit time.
-                        double UI = (double)((double)1 / ((double)2 * BitRate));
-                        double UIPam = (double)((double)1 / BitRate);
+                        double UI = (double)(1 / (2 * BitRate));
+                        double UIPam = (double)(1 / BitRate);
 
                         // This step assumes SampleRate is seconds per sample, since samples times
                         // SampleRate gives seconds.
@@ -170,8 +170,8 @@ namespace WelvoTra
 
                         //2) convert from samples to ps
                         double BitRate = 2000;
-                        double UI = (double)((double)1 / ((double)2 * BitRate));
-                        double UIPam = (double)((double)1 / BitRate);
+                        double UI = (double)(1 / (2 * BitRate));
+                        double UIPam = (double)(1 / BitRate);
 
 
                         // Divides by half the average bit interval, so a full bit reads as about

@@ -508,8 +508,8 @@ namespace WelvoTra
                     }
                     // Bin indices are turned back into volts as index * step + start. For example,
                     // bin 50 at 0.02 V per bin from 0 V gives 1.00 V.
-                    dLowLevel = ((double)loind) * vstep + vstart;
-                    dHighLevel = ((double)hiind) * vstep + vstart;
+                    dLowLevel = loind * vstep + vstart;
+                    dHighLevel = hiind * vstep + vstart;
                 }
                 else
                 {

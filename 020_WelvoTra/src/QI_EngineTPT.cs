@@ -94,8 +94,8 @@ namespace WelvoTra
         /// </summary>
         public void ResetconfiguraitonAPIs()
         {
-            ((CommonApiTPT)objtesterComm.objTester).CoilFRAMConfiguration(false);
-            ((CommonApiTPT)objtesterComm.objTester).Calibration_Assertions(true);
+            objtesterComm.objTester.CoilFRAMConfiguration(false);
+            objtesterComm.objTester.Calibration_Assertions(true);
         }
 
         //To update grltestExtentionFile and grlBetatestlist
@@ -210,7 +210,7 @@ namespace WelvoTra
             // The resistive load and the full-load resistance are switched off so the hardware is
             // not left loaded after the stop.
             if (QIHelper.EnabledResistiveLoad)
-                ((CommonApiTPT)objtesterComm.objTester).ResistiveLoadSwitching(false);
+                objtesterComm.objTester.ResistiveLoadSwitching(false);
 
             // These flags tell the running test code to abandon the current case and to skip
             // saving.
@@ -220,7 +220,7 @@ namespace WelvoTra
 
             if (QIHelper.IsFullLoadResistanceApplied)
             {
-                ((CommonApiTPT)objtesterComm.objTester).FullLoadResistance(false, 0);
+                objtesterComm.objTester.FullLoadResistance(false, 0);
                 QIHelper.IsFullLoadResistanceApplied = false;
             }
         }
@@ -1508,7 +1508,7 @@ namespace WelvoTra
         {
             if (QIHelper.IsFullLoadResistanceApplied)
             {
-                ((CommonApiTPT)objtesterComm.objTester).FullLoadResistance(false, 0);
+                objtesterComm.objTester.FullLoadResistance(false, 0);
                 QIHelper.IsFullLoadResistanceApplied = false;
             }
         }

@@ -161,9 +161,9 @@ namespace WelvoTra
                 byte mask_addr_ch = Filedata.enableVctx ? (byte)1 : (byte)0;
 
                 if (Filedata.syntheticFileTestType_BE == TestType.Single)
-                    mask_addr_ch |= (byte)0x18;
+                    mask_addr_ch |= 0x18;
                 else
-                    mask_addr_ch |= (byte)0x1E;
+                    mask_addr_ch |= 0x1E;
                 // testerAPI comes from the constructor. If the helper was null then, this throws
                 // and the exception is only logged.
                 testerAPI.ObjTesterAPI.EyePlotChannelConfig(mask_addr_ch, true, false);                

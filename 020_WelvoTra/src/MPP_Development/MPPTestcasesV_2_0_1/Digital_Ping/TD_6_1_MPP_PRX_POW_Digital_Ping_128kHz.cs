@@ -41,7 +41,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV_2_0_1.Digital_Ping
         {
             // A single wrapped instance serves every run of this adapter.
             this.reflectionTestObj = new WelvoTra.MPP_Development.MPPTestcases.Digital_Ping.TD_1_6_1_MPP_PRX_POW_Digital_Ping_128kHz();
-            this.m_ObjComm = (QI_TesterCommCfg)QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            this.m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
 
         }

@@ -40,7 +40,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV_2_0_1.K_est_requirements
         public TD_7_1_MPP_PRX_POW_K_EST()
         {
             this.reflectionTestObj = new WelvoTra.MPP_Development.MPPTestcases.K_est_requirements.TD_1_7_1_MPP_PRX_POW_K_EST();
-            this.m_ObjComm = (QI_TesterCommCfg)QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            this.m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
 
         }

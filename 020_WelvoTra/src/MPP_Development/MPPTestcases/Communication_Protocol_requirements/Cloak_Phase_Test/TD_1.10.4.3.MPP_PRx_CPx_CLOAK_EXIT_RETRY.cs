@@ -192,7 +192,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             String strDesc = "";
             // Either a control error or a signal strength packet counts as proof of the power
             // transfer phase. Only the first one after the cursor is used.
-            QIMsg entered_pt_phase_msg = QiPktData.qIMsgs.Find(x => (x.iMsgInd > START_INDEX) && x.iMsgInd <= STOP_INDEX && ((MsgType)x.msgType == MsgType.Control_Error || (MsgType)x.msgType == MsgType.PowerTransmitterSignalStrength));
+            QIMsg entered_pt_phase_msg = QiPktData.qIMsgs.Find(x => (x.iMsgInd > START_INDEX) && x.iMsgInd <= STOP_INDEX && (x.msgType == MsgType.Control_Error || x.msgType == MsgType.PowerTransmitterSignalStrength));
             if (entered_pt_phase_msg != null)
             {
                 b_PRx_entered_PT_Phase = true;
@@ -235,7 +235,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
          
             // Counts only receiver-sent cloak packets whose reason decodes to 0, inside the
             // current window.
-            List<QIMsg> cloak_packets = QiPktData.qIMsgs.FindAll(x => (x.iMsgInd > START_INDEX) && x.iMsgInd <= STOP_INDEX && (MsgType)x.msgType == MsgType.CloakReasonMppSpecifc && ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.CLOAK_1_REASON).DecodedVal == 0 && x.msgCategory == MsgCategory.FromPRx);
+            List<QIMsg> cloak_packets = QiPktData.qIMsgs.FindAll(x => (x.iMsgInd > START_INDEX) && x.iMsgInd <= STOP_INDEX && x.msgType == MsgType.CloakReasonMppSpecifc && ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.CLOAK_1_REASON).DecodedVal == 0 && x.msgCategory == MsgCategory.FromPRx);
 
             // At least two such packets are required. A single one is reported as inconclusive,
             // not as a pass.
@@ -286,7 +286,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 // "response is missing" branch.
                 if (report_msg_resend != null && report_msg_resend.msgCategory != MsgCategory.FromPTx)
                 {
-                    if ((MsgType)report_msg_resend.msgType == MsgType.RxID)
+                    if (report_msg_resend.msgType == MsgType.RxID)
                     {
                         double val2 = ObjComm.obj_MPPhelper.GetQIdecodedElement(report_msg_resend.iMsgElements, MsgDecodedEnum.RX_ID).DecodedVal;
                         START_INDEX = report_msg_resend.iMsgInd;
@@ -377,7 +377,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 itest2.UpdateTestDesc($"GET[Ptx XID]: {get_ptx_xid_msg.dStartTime }s", -1);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, get_ptx_xid_msg);
 
-                QIMsg ptx_xid_msg = QiPktData.qIMsgs.Find(x => (x.iMsgInd > START_INDEX && x.iMsgInd <= STOP_INDEX && (MsgType)x.msgType == MsgType.XID_PTx));
+                QIMsg ptx_xid_msg = QiPktData.qIMsgs.Find(x => (x.iMsgInd > START_INDEX && x.iMsgInd <= STOP_INDEX && x.msgType == MsgType.XID_PTx));
 
                 if (ptx_xid_msg != null)
                 {

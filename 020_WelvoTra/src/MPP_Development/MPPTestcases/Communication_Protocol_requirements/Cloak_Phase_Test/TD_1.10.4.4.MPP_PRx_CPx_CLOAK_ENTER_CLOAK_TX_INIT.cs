@@ -150,7 +150,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                             // some other message.
                             QIMsg Prx_Response = ObjComm.obj_MPPhelper.VerifyResponseWithTimeoutLimit(QiPktData, Tx_cloak_start_message, 0.6, MsgCategory.FromPRx, MsgType.CloakReasonMppSpecifc);
 
-                            if (Prx_Response != null && (MsgType)Prx_Response.msgType == MsgType.CloakReasonMppSpecifc && Prx_Response.msgCategory == MsgCategory.FromPRx)
+                            if (Prx_Response != null && Prx_Response.msgType == MsgType.CloakReasonMppSpecifc && Prx_Response.msgCategory == MsgCategory.FromPRx)
                             {
                                 VerifyReasonTptxcloak(itest2, itest5, Tx_cloak_start_message, Prx_Response);
                             }

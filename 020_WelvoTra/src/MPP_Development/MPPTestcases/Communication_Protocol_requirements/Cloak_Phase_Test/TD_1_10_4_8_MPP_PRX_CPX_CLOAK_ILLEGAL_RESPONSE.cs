@@ -260,7 +260,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         var DeviceIden = ObjComm.obj_MPPhelper.GetQIdecodedElement(res3.iMsgElements, MsgDecodedEnum.ASK_RESPID_PTX_XID_OPERATING_MODE_Device_Identifier);
                         // Throws if the identifier element is absent. The catch below then logs
                         // the error and returns whatever was assigned before.
-                        DeviceIdentifier = (double)(DeviceIden.DecodedVal);
+                        DeviceIdentifier = DeviceIden.DecodedVal;
                         // -1 doubles as "no reference", so a real identifier equal to -1 would be
                         // treated as a first read.
                         if (refdeviceId == -1)

@@ -214,7 +214,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 // Fails only when more than 5% of intervals exceed 1000ms; e.g. 5 of 100 (5%)
                 // passes, 6 of 100 fails.
-                if ((double)failCount / (double)(passCount + failCount) > 0.05)
+                if (failCount / (double)(passCount + failCount) > 0.05)
                 {
                     testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("[FAIL]:More than 5% of measured txce_interval > 1000ms");

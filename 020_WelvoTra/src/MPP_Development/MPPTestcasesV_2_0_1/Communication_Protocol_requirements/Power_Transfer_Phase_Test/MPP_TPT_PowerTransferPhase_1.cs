@@ -47,7 +47,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV_2_0_1.Communication_Protocol_re
             this.reflectionTestObj = new WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Power_Transfer_Phase_Test.TD_1_10_3_1_MPP_PRX_CPX_POW_XCEP_HANDLING();
             // Only returned by ObjComm. The wrapped test never receives it, so setting ObjComm
             // does not redirect it.
-            this.m_ObjComm = (QI_TesterCommCfg)QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            this.m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
 
         }
@@ -115,7 +115,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV_2_0_1.Communication_Protocol_re
         public TD_10_3_2_MPP_PRX_CPX_POW_XCEP_INTERVAL()
         {
             this.reflectionTestObj = new WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Power_Transfer_Phase_Test.TD_1_10_3_2_MPP_PRX_CPX_POW_XCEP_INTERVAL();
-            this.m_ObjComm = (QI_TesterCommCfg)QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            this.m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
 
         }
@@ -180,7 +180,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV_2_0_1.Communication_Protocol_re
         public TD_10_3_3_MPP_PRX_CPX_POW_PLA_HANDLING()
         {
             this.reflectionTestObj = new WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Power_Transfer_Phase_Test.TD_1_10_3_3_MPP_PRX_CPX_POW_PLA_HANDLING();
-            this.m_ObjComm = (QI_TesterCommCfg)QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            this.m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
 
         }

@@ -417,8 +417,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConnectedLoad
                             {
                                 for (int i = 0; i < rTData.ChannelInfo[0].Data.Count; i++) //0 - vRMS
                                 {
-                                    vRMSlist.Add((int)rTData.ChannelInfo[0].Data[i]); // byte to int
-                                    dvRMSlist.Add(FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(0, (int)rTData.ChannelInfo[0].Data[i]));
+                                    vRMSlist.Add(rTData.ChannelInfo[0].Data[i]); // byte to int
+                                    dvRMSlist.Add(FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(0, rTData.ChannelInfo[0].Data[i]));
 
                                     sw1.WriteLine(String.Format("{0},{1},{2},{3}", curTimeinSec, ticksPerSample, vRMSlist.Last(), dvRMSlist.Last()));
                                 }
@@ -455,8 +455,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConnectedLoad
                             {
                                 for (int i = 0; i < rTData.ChannelInfo[1].Data.Count; i++) //1 - iRMS
                                 {
-                                    vRMSlist.Add((int)rTData.ChannelInfo[1].Data[i]); // byte to int
-                                    dvRMSlist.Add(FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(1, (int)rTData.ChannelInfo[1].Data[i]));
+                                    vRMSlist.Add(rTData.ChannelInfo[1].Data[i]); // byte to int
+                                    dvRMSlist.Add(FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(1, rTData.ChannelInfo[1].Data[i]));
 
                                     sw2.WriteLine(String.Format("{0},{1},{2},{3}", curTimeinSec, ticksPerSample, vRMSlist.Last(), dvRMSlist.Last()));
                                 }
@@ -493,11 +493,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConnectedLoad
                             {
                                 for (int i = 0; i < rTData.ChannelInfo[1].Data.Count; i++)
                                 {
-                                    vRMSlist.Add((int)rTData.ChannelInfo[1].Data[i]); // byte to int
+                                    vRMSlist.Add(rTData.ChannelInfo[1].Data[i]); // byte to int
                                     // Iact is decoded from the raw current sample. It is then
                                     // scaled by 1000 and truncated to int before the second
                                     // decode, so 0.4567 becomes 456.
-                                    Iact = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(20, (int)rTData.ChannelInfo[1].Data[i]);
+                                    Iact = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(20, rTData.ChannelInfo[1].Data[i]);
                                     Iloss = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(19, (int)(Iact * 1000));
 
                                     sw2.WriteLine(String.Format("{0},{1},{2},{3},{4}", curTimeinSec, ticksPerSample, vRMSlist.Last(), Iact, Iloss));
@@ -537,8 +537,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConnectedLoad
                             {
                                 for (int i = 0; i < rTData.ChannelInfo[2].Data.Count; i++)
                                 {
-                                    vRMSlist.Add((int)rTData.ChannelInfo[2].Data[i]); // byte to int
-                                    dvRMSlist.Add(FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(2, (int)rTData.ChannelInfo[2].Data[i]));
+                                    vRMSlist.Add(rTData.ChannelInfo[2].Data[i]); // byte to int
+                                    dvRMSlist.Add(FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(2, rTData.ChannelInfo[2].Data[i]));
 
                                     sw1.WriteLine(String.Format("{0},{1},{2},{3}", curTimeinSec, ticksPerSample, vRMSlist.Last(), dvRMSlist.Last()));
                                 }
@@ -573,8 +573,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConnectedLoad
                             {
                                 for (int i = 0; i < rTData.ChannelInfo[3].Data.Count; i++)
                                 {
-                                    vRMSlist.Add((int)rTData.ChannelInfo[3].Data[i]); // byte to int
-                                    dvRMSlist.Add(FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(3, (int)rTData.ChannelInfo[3].Data[i]));
+                                    vRMSlist.Add(rTData.ChannelInfo[3].Data[i]); // byte to int
+                                    dvRMSlist.Add(FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(3, rTData.ChannelInfo[3].Data[i]));
 
                                     sw1.WriteLine(String.Format("{0},{1},{2},{3}", curTimeinSec, ticksPerSample, vRMSlist.Last(), dvRMSlist.Last()));
                                 }

@@ -193,7 +193,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                          
                         // The total is at least 1 because of the SRQ/en interval, so there is no
                         // division by zero.
-                        double iTotalCount = (double)(iPassCount + iFailCount);
+                        double iTotalCount = iPassCount + iFailCount;
                         int iper80 = (int)((100 * iPassCount) / iTotalCount);
                         // Integer truncation: 2 failures out of 10 give 20, which is not above 20,
                         // so the test passes. 3 out of 10 give 30, so it does not pass.

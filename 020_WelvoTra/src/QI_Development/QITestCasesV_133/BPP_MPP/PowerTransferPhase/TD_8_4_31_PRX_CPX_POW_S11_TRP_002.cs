@@ -244,7 +244,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 int totalCount = TreceivedIntervallst.Count(x => x * 1000 <= 2050.0);
                 // Example: 3 of 4 intervals within the limit gives 75%, which passes. Exactly 50%
                 // fails, because the check is strictly greater than 50.
-                double treceivePassPercentage = (((double)totalCount / (double)TreceivedIntervallst.Count) * 100);
+                double treceivePassPercentage = ((totalCount / (double)TreceivedIntervallst.Count) * 100);
                 ObjComm.objhelper.UpdateTestResultswithMapping(itest1, RP2Msgs.Last().GlobalPktIndex, RP2Msgs.First().dStartTime,
                     RP2Msgs.Last().dStopTime, "");
                 if (treceivePassPercentage > 50)

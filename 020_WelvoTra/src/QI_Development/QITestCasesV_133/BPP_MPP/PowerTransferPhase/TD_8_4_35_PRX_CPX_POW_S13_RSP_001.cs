@@ -150,7 +150,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                             {
                                 // Each response pattern is located in the full qIMsgs list, not in
                                 // dMs, so the next packet may fall outside the chosen span.
-                                var resp = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, msg as QIMsg);
+                                var resp = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, msg);
                                 if (resp != null)
                                 {
                                     var PRpacketIndex = QiPktData.qIMsgs.IndexOf(resp);
@@ -224,7 +224,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         for (int k = 0; k < Msgs.Count; k++)
                         {
                             var bit = Msgs[k];
-                            var resp = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, bit as QIMsg);
+                            var resp = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, bit);
                             if (resp != null)
                             {
                                 bool isAtn = resp.msgType == MsgType.ATN;

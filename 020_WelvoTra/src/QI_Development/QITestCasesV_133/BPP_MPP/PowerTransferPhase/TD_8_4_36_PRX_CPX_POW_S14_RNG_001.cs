@@ -176,7 +176,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                     {
                                         // A following SRQ whose request type decodes to 2 is
                                         // reported separately as SRQ/rpr and counts as non-pass.
-                                        if (!(nextmsg.msgType == MsgType.Specific_Request && (nextmsg as QIMsg).iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.NEGO_Request_Type).DecodedVal == 2))
+                                        if (!(nextmsg.msgType == MsgType.Specific_Request && nextmsg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.NEGO_Request_Type).DecodedVal == 2))
                                         {
                                             bool CheckMaxPackets = CheckRequiredPackets(nextmsg);
                                             if (CheckMaxPackets)

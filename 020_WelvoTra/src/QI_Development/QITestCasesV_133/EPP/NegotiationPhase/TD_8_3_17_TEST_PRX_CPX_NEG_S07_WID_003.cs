@@ -221,7 +221,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 else
                                 {
                                     case1_result.UpdateTestResult(TestResult.NotSelected);
-                                    ObjComm.objhelper.UpdateTestResultswithMapping(case1_result, capresponse, "TPT responded with " + EnumHelper.GetEnumDescription((Enum)capresponse.msgType, true) + " for GRQ/CAP data packet");
+                                    ObjComm.objhelper.UpdateTestResultswithMapping(case1_result, capresponse, "TPT responded with " + EnumHelper.GetEnumDescription(capresponse.msgType, true) + " for GRQ/CAP data packet");
                                     testobj.AddTest(case1_result, true);
                                 }
                             }
@@ -273,7 +273,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                         else
                                         {
                                             case3_result.UpdateTestResult(TestResult.NotSelected);
-                                            ObjComm.objhelper.UpdateTestResultswithMapping(case3_result, capresponse, "TPT responded with " + EnumHelper.GetEnumDescription((Enum)capresponse.msgType, true) + " for WPID packet");
+                                            ObjComm.objhelper.UpdateTestResultswithMapping(case3_result, capresponse, "TPT responded with " + EnumHelper.GetEnumDescription(capresponse.msgType, true) + " for WPID packet");
                                         }
                                     }
                                     else

@@ -46,7 +46,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.ConfigurationPhase
         {
             bool retValue = false;
             // Gives the delegate the data gathered here before it validates.
-            ModuleHelperTPT.updateRefObjInMainCs(testObj, (iTestCase)reflectionTestObj, _qivalidation);
+            ModuleHelperTPT.updateRefObjInMainCs(testObj, reflectionTestObj, _qivalidation);
             reflectionTestObj.ValidateTest();
             return retValue;
         }

@@ -49,7 +49,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.ConfigurationPhase
         {
             bool retValue = false;
             // Pushes the details and messages into the delegate ahead of validation.
-            ModuleHelperTPT.updateRefObjInMainCs(testObj, (iTestCase)reflectionTestObj, _qivalidation);
+            ModuleHelperTPT.updateRefObjInMainCs(testObj, reflectionTestObj, _qivalidation);
             reflectionTestObj.ValidateTest();
             return retValue;
         }

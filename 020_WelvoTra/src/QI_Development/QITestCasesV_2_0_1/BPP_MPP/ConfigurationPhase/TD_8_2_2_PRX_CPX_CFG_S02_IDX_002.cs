@@ -47,7 +47,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.ConfigurationPhase
         {
             bool retValue = false;
             // Must run before the delegate validates so it sees this data.
-            ModuleHelperTPT.updateRefObjInMainCs(testObj, (iTestCase)reflectionTestObj, _qivalidation);
+            ModuleHelperTPT.updateRefObjInMainCs(testObj, reflectionTestObj, _qivalidation);
             reflectionTestObj.ValidateTest();
             return retValue;
         }

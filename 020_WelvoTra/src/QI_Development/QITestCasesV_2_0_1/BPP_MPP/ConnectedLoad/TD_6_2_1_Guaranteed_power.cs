@@ -49,7 +49,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.ConnectedLoad
             bool retValue = false;
             // Must run before ValidateTest so the delegate validates the messages and details held
             // here.
-            ModuleHelperTPT.updateRefObjInMainCs(testObj, (iTestCase)reflectionTestObj, _qivalidation);
+            ModuleHelperTPT.updateRefObjInMainCs(testObj, reflectionTestObj, _qivalidation);
             reflectionTestObj.ValidateTest();
             return retValue;
         }

@@ -52,7 +52,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.DisconnectedLoad
             bool retValue = false;
             // Pushes the test details and collected messages into the delegate before it
             // validates, so it judges the data gathered here.
-            ModuleHelperTPT.updateRefObjInMainCs(testObj, (iTestCase)reflectionTestObj, _qivalidation);
+            ModuleHelperTPT.updateRefObjInMainCs(testObj, reflectionTestObj, _qivalidation);
             reflectionTestObj.ValidateTest();
             return retValue;
         }

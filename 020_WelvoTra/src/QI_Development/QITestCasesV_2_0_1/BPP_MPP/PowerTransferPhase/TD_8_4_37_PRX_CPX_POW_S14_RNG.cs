@@ -64,7 +64,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
         {
             bool validateStatus = false;
             // Hands over the record and current list before the wrapped validation.
-            ModuleHelperTPT.updateRefObjInMainCs(testObj,(iTestCase)reflectionTestObj, _qivalidation);
+            ModuleHelperTPT.updateRefObjInMainCs(testObj,reflectionTestObj, _qivalidation);
             reflectionTestObj.ValidateTest();
 
             return validateStatus;

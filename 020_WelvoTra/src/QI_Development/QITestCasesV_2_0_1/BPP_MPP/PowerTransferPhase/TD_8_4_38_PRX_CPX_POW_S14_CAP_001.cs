@@ -63,7 +63,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
         {   
             bool validateStatus = false;
              // Called before the wrapped ValidateTest with this record and the current list.
-             ModuleHelperTPT.updateRefObjInMainCs(testObj,(iTestCase)reflectionTestObj,_qivalidation);
+             ModuleHelperTPT.updateRefObjInMainCs(testObj,reflectionTestObj,_qivalidation);
 
             reflectionTestObj.ValidateTest();
             

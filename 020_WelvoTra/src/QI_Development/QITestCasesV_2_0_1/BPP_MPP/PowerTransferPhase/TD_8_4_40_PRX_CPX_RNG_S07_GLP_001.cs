@@ -65,7 +65,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
             bool validateStatus = false;
             // This record and the current list are handed to the helper before the wrapped
             // validation.
-            ModuleHelperTPT.updateRefObjInMainCs(testObj, (iTestCase)reflectionTestObj, _qivalidation);
+            ModuleHelperTPT.updateRefObjInMainCs(testObj, reflectionTestObj, _qivalidation);
             reflectionTestObj.ValidateTest();
 
             return validateStatus;

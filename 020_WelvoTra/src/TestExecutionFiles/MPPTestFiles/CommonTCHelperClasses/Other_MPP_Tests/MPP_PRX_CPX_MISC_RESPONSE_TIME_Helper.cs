@@ -217,8 +217,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Other_M
                     // The denominator is the expected count, not the number of measured groups.
                     // For example, 38 in range out of 40 gives 95%, which passes at the 95 limit,
                     // while 37 gives 92.5%, which fails.
-                    double PassPercantag = ((double)cRecePkts / (double)this.expectedPtxPktCount) * 100.00;
-                    double FailPercentage = ((double)cNotRecPkts / (double)this.expectedPtxPktCount) * 100.00;
+                    double PassPercantag = (cRecePkts / (double)this.expectedPtxPktCount) * 100.00;
+                    double FailPercentage = (cNotRecPkts / (double)this.expectedPtxPktCount) * 100.00;
                     if (PassPercantag >= this.passLimit)
                     {
                         itest1.UpdateTestResult(TestResult.PASS);

@@ -38,7 +38,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             int iWaitTimeinSec = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel;
             CoilType bistatic = CoilType.Bistatic_MPP_NFC;
             ObjComm.startTestCase_MPP((int)ComplianceTestCaseEnum.MPP_PRX_CPX_CLOAK_EXIT_CLOAK_TX_INIT,
-                (int)MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.HSK_MPPXXX, false, 0);
+                MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.HSK_MPPXXX, false, 0);
 
             //Wait till FWmsupdateCount toggles
             ObjComm.waitforvalidMsgs(10, iWaitTimeinSec, ObjComm.iFWmsupdateCount);

@@ -195,7 +195,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             // Only packets of the chosen type in the PTx category are counted, and only between
             // the power transfer phase and the test stop index.
             PROP_list = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > START_INDEX && x.iMsgInd < STOP_INDEX && x.msgType == prop_packet && x.msgCategory == MsgCategory.XPlrReduced);
-            List<QIMsg> atnlst = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > START_INDEX && x.iMsgInd < STOP_INDEX && (MsgType)x.msgType == MsgType.ATN && x.msgCategory == MsgCategory.XPlrReduced);
+            List<QIMsg> atnlst = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > START_INDEX && x.iMsgInd < STOP_INDEX && x.msgType == MsgType.ATN && x.msgCategory == MsgCategory.XPlrReduced);
             if (PROP_list.Count > 0)
             {
                 // Fewer than 10 packets make itest2 Incomplete, but the packets that were found

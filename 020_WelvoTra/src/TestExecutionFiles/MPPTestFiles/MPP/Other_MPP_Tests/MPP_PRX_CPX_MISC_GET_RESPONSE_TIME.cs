@@ -275,7 +275,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             try
             {
                 // Get all Get Request Assertion sequences
-                var assertions = qiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > startIdx && x.iMsgInd < stopIdx && (MsgType)x.msgType == MsgType.ExtCapsError && x.msgCategory == MsgCategory.Capabilities);
+                var assertions = qiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > startIdx && x.iMsgInd < stopIdx && x.msgType == MsgType.ExtCapsError && x.msgCategory == MsgCategory.Capabilities);
 
                 // Check if at least 4 assertions are present
                 if (assertions.Count < TotalSelectedCnt)

@@ -118,7 +118,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                         var ForceResSt = SpInd;
                         if (ForceResAssr != null)
                         {
-                            ForceResSt = (ForceResAssr as AppFrameWork.AssersionMsg).iMsgInd;
+                            ForceResSt = ForceResAssr.iMsgInd;
                         }
 
                         bool VoltageSt = true;
@@ -146,10 +146,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
 
                             if (ForceResAssr != null)
                             {
-                                StInd = (ForceResAssr as AppFrameWork.AssersionMsg).iMsgInd;
-                                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Both, "Received Force response change assertion at " + StaticHelpers.FormatTime((ForceResAssr as AppFrameWork.AssersionMsg).dStartTime));
+                                StInd = ForceResAssr.iMsgInd;
+                                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Both, "Received Force response change assertion at " + StaticHelpers.FormatTime(ForceResAssr.dStartTime));
 
-                                StInd = (ForceResAssr as AppFrameWork.AssersionMsg).iMsgInd;
+                                StInd = ForceResAssr.iMsgInd;
                                 // P1 and V1 are passed on so the post-change power can be compared
                                 // against them.
                                 ValAfterVtgChange(QiPktData, itest3, ref StInd, SpInd, PCERT1Val, V1);
@@ -217,7 +217,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                     var XCEPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(allmgs, MsgType.PowerControlRuntimeDataReportRPP2, StInd, SpInd);
                     if (XCEPkt != null)
                     {
-                        StInd = (XCEPkt as QIMsg).iMsgInd;
+                        StInd = XCEPkt.iMsgInd;
                         itest1.UpdateTestDesc("System enterted power transfer phase");
 
                         // A return of -1 means control did not stabilise; any other value is the

@@ -100,7 +100,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                         AssersionMsg _voltageChangeAssertion = ObjComm.obj_MPPhelper.GetExpectedAssertionMsg(QiPktData.allmgs, MsgType.Voltage_Change, StInd, SpInd);
                         if (_voltageChangeAssertion != null)
                         {
-                            ForceResSt = (_voltageChangeAssertion as AppFrameWork.AssersionMsg).iMsgInd;
+                            ForceResSt = _voltageChangeAssertion.iMsgInd;
                         }
                         bool VoltageSt = false;
                         var res1 = ObjComm.obj_MPPhelper.GetPRECTTValue(QiPktData.allmgs, ref StInd, ForceResSt, itest2, false, out VoltageSt, "Prect1");
@@ -116,8 +116,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
 
                             if (_voltageChangeAssertion != null)
                             {                                
-                                StInd = (_voltageChangeAssertion as AppFrameWork.AssersionMsg).iMsgInd;
-                                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Both, "Received voltage change assertion at " + StaticHelpers.FormatTime((_voltageChangeAssertion as AppFrameWork.AssersionMsg).dStartTime));
+                                StInd = _voltageChangeAssertion.iMsgInd;
+                                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Both, "Received voltage change assertion at " + StaticHelpers.FormatTime(_voltageChangeAssertion.dStartTime));
                                 
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, _voltageChangeAssertion, "");
 
@@ -209,7 +209,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                 var XCEPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(allmgs, MsgType.PowerControlRuntimeDataReportRPP2, StInd, SpInd);
                 if (XCEPkt != null)
                 {
-                    StInd = (XCEPkt as QIMsg).iMsgInd;
+                    StInd = XCEPkt.iMsgInd;
                     itest1.UpdateTestDesc("System enterted power transfer phase");
 
                     int res1 = ObjComm.obj_MPPhelper.VerifyControlStatbilizes(StInd, allmgs, itest1, out AssersionMsg assertMsg, SpInd);

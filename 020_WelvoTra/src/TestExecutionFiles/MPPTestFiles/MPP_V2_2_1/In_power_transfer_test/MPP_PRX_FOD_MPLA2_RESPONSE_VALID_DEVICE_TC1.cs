@@ -113,7 +113,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                         double prectVal, pfoLossAvg;
                         List<double> pfoLossList;
                         bool recorded = ObjComm.obj_MPPhelper_2_2.RecordPLAAndPFOLoss(ptPhase.qIMsgs, ptPhase.assertMsgs, xceStabilized.iMsgInd, requiredPLA2Count, pfoAvgTest, pfoValuesTest, out prectVal, out pfoLossAvg, out pfoLossList);
-                        ((Dictionary<string, object>)testCase.testDependencyFields)[EnumHelper.GetEnumDescription(TestCaseDependencyFieldName.PFO_LOSS_AVG, true)] = pfoLossAvg;
+                        testCase.testDependencyFields[EnumHelper.GetEnumDescription(TestCaseDependencyFieldName.PFO_LOSS_AVG, true)] = pfoLossAvg;
                         // The null-conditional check treats a null list like an empty one, so
                         // neither range check runs.
                         if (recorded && pfoLossList?.Count > 0)

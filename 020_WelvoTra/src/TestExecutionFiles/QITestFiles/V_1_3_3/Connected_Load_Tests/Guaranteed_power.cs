@@ -388,7 +388,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
                         {
                             // Each row holds the chunk time, ticks per sample, raw ADC count and
                             // decoded value. Every sample in a chunk shares the same time column.
-                            int iRaw = (int)sample;
+                            int iRaw = sample;
                             double dValue = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(0, iRaw);
                             writer.WriteLine(string.Format("{0},{1},{2},{3}", dTime, iTicks, iRaw, dValue));
                         }
@@ -416,7 +416,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
 
                         foreach (var sample in chunk.ChannelInfo[1].Data)
                         {
-                            int iRaw = (int)sample;
+                            int iRaw = sample;
                             double dValue = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(1, iRaw);
                             writer.WriteLine(string.Format("{0},{1},{2},{3}", dTime, iTicks, iRaw, dValue));
                         }
@@ -446,7 +446,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
 
                         foreach (var sample in chunk.ChannelInfo[1].Data)
                         {
-                            int iRaw = (int)sample;
+                            int iRaw = sample;
                             double dIAct = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(20, iRaw);
                             // The loss is decoded from the actual current scaled by 1000 and
                             // truncated, e.g. IAct 0.2507 gives an input of 250.
@@ -479,7 +479,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
 
                         foreach (var sample in chunk.ChannelInfo[2].Data)
                         {
-                            int iRaw = (int)sample;
+                            int iRaw = sample;
                             double dValue = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(2, iRaw);
                             writer.WriteLine(string.Format("{0},{1},{2},{3}", dTime, iTicks, iRaw, dValue));
                         }
@@ -507,7 +507,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
 
                         foreach (var sample in chunk.ChannelInfo[3].Data)
                         {
-                            int iRaw = (int)sample;
+                            int iRaw = sample;
                             double dValue = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(3, iRaw);
                             writer.WriteLine(string.Format("{0},{1},{2},{3}", dTime, iTicks, iRaw, dValue));
                         }

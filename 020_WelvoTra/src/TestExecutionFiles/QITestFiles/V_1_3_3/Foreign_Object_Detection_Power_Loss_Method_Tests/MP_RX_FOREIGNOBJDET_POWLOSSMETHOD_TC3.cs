@@ -36,10 +36,10 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Foreign_Object_Detecti
             {
 
                 //TPT: Execute default PTx configuration
-                ObjComm.startTestCase_V201(SectionID_V201.ForeignObjectDetectionPowerLossMethod, 1, 1, (CoilType)testCase.TestResultObject.TestCoilType);
+                ObjComm.startTestCase_V201(SectionID_V201.ForeignObjectDetectionPowerLossMethod, 1, 1, testCase.TestResultObject.TestCoilType);
 
                 //wait for 10 mins
-                ObjComm.waitforvalidMsgs(1, (int)ObjComm.QITimingParameters._10_MinutesDelay, this.ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(1, ObjComm.QITimingParameters._10_MinutesDelay, this.ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // The captured messages are stored as one mandatory helper, and only index 0 is
                 // ever validated.

@@ -55,7 +55,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_keying
                 ObjComm.startTestCase_V201(SectionID_V201.FrequencyShiftKeying, 1, 1, CoilType.MP_MCA_A6);
 
                 //wait for 10 mins
-                ObjComm.waitforvalidMsgs(10, (int)ObjComm.QITimingParameters._10_MinutesDelay, this.ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, this.ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // The mandatory capture is stored at index 0, where ValidateTest reads it.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Mandatory, this.testCase.TestResultObject.TestCoilType));

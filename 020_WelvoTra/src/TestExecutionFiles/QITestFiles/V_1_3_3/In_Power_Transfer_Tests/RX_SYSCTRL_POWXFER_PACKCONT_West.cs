@@ -42,7 +42,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                 ObjComm.startTestCase_V201(SectionID_V201.InPowerTransfer, 3, 1, CoilType.MP_MCA_A6);
 
                 //wait for 10 mins
-                ObjComm.waitforvalidMsgs(10, (int)ObjComm.QITimingParameters._10_MinutesDelay, this.ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, this.ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // The captured messages are stored as one mandatory helper tagged with the result
                 // object's coil type. ValidateTest reads only index 0.

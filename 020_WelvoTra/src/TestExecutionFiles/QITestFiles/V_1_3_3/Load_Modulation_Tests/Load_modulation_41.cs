@@ -213,8 +213,8 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                                 {
                                     for (var i = 0; i < data.ChannelInfo[0].Data.Count; i++)
                                     {
-                                        rawDataMinsVoltageList.Add((int)data.ChannelInfo[0].Data[i]);
-                                        convertedDataVolt.Add(FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(0, (int)data.ChannelInfo[0].Data[i]));
+                                        rawDataMinsVoltageList.Add(data.ChannelInfo[0].Data[i]);
+                                        convertedDataVolt.Add(FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(0, data.ChannelInfo[0].Data[i]));
                                         // The format already ends in \n, and AppendLine adds
                                         // another, so the Ch0 file has a blank line between rows.
                                         if (isCsvReq)
@@ -247,8 +247,8 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                                 {
                                     for (var i = 0; i < data.ChannelInfo[1].Data.Count; i++)
                                     {
-                                        rawDataMinsCurrent0List.Add((int)data.ChannelInfo[1].Data[i]);
-                                        convertedDataCurr.Add(FWAppObj.FWHost.RTDataManager.Decode_CoilCurrent_BPP_TPT((int)data.ChannelInfo[1].Data[i], true));
+                                        rawDataMinsCurrent0List.Add(data.ChannelInfo[1].Data[i]);
+                                        convertedDataCurr.Add(FWAppObj.FWHost.RTDataManager.Decode_CoilCurrent_BPP_TPT(data.ChannelInfo[1].Data[i], true));
                                         if (isCsvReq)
                                             sb.AppendLine(string.Format("{0},{1}, {2}", rawDataMinsCurrent0List.Last(), convertedDataCurr.Last(), FWAppObj.FWHost.RTDataManager.GetTimeForTicks(data.TimeStamp)));
                                     }
@@ -1615,18 +1615,18 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                         {
                             for (var i = 0; i < dataChunk.ChannelInfo[channelIndex].Data.Count; i++)
                             {
-                                rawDataMins.Add((int)dataChunk.ChannelInfo[channelIndex].Data[i]);
+                                rawDataMins.Add(dataChunk.ChannelInfo[channelIndex].Data[i]);
                                 double decodedVal = 0;
                                 double decodedDivVal = 0;
                                 // Channels 13 and 16 (current) decode with ADC setting 56, and
                                 // channel 15 (voltage) with 0. Any other index decodes to 0.
                                 if (channelIndex == 13 || channelIndex == 16)
                                 {
-                                    decodedVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(56, (int)dataChunk.ChannelInfo[channelIndex].Data[i]);
+                                    decodedVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(56, dataChunk.ChannelInfo[channelIndex].Data[i]);
                                 }
                                 else if (channelIndex == 15)
                                 {
-                                    decodedVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(0, (int)dataChunk.ChannelInfo[channelIndex].Data[i]);
+                                    decodedVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(0, dataChunk.ChannelInfo[channelIndex].Data[i]);
                                 }
                                 // Scales every channel by 1000, so current is in mA and voltage in
                                 // mV. The FPGA-path limits (15 and 200) depend on this scaling.

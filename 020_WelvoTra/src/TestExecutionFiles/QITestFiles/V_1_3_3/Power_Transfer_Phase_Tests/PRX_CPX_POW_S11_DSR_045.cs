@@ -34,7 +34,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                ObjComm.startTestCase_V201(SectionID_V201.Section_7_2, 19, 512, CoilType.NONE);
 
                 //status messages captured during execution phase
-               ObjComm.waitforvalidMsgs((int)QITimingParameters._10_MinutesDelay, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+               ObjComm.waitforvalidMsgs(QITimingParameters._10_MinutesDelay, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 //collecting validation helper
                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NotAvailable, testCase.TestResultObject.TestCoilType));
             }

@@ -83,7 +83,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 // Reference point is the first Control Error whose decoded error code is 0; later
                 // packets are counted from its index.
                 QIMsg SRQEnQIMsg = QiPktData.qIMsgs.Where(x => x.msgType == MsgType.Control_Error)
-                    .Select(x => new { Msg = x, Element = (QIMsgElement)ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.ControlErrorCode_2071_Decoded) })
+                    .Select(x => new { Msg = x, Element = ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.ControlErrorCode_2071_Decoded) })
                     .Where(x => x.Element != null && x.Element.ParamValue == 0).Select(x => x.Msg).FirstOrDefault();
                 if (SRQEnQIMsg != null)
                     {
@@ -92,7 +92,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     List<QIMsg> RP1QIMsgWORPx = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.ReceivedPower && x.iMsgInd > SRQEnQIMsg.iMsgInd);
                     List<QIMsg> firstRP1QIMsgs = RP1QIMsgWORPx?.Where(msg =>
                     {
-                        QIMsgElement ele = (QIMsgElement)ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.RPPacketDecoded_2072_Decoded);
+                        QIMsgElement ele = ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.RPPacketDecoded_2072_Decoded);
                         return ele == null ? false : ele.DecodedVal == 1;
                     }).ToList();
                     if (firstRP1QIMsgs != null && firstRP1QIMsgs.Count > 0)

@@ -62,7 +62,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             try
             {
                 // The limit is in milliseconds: 700 ms.
-                double time = (double)700;
+                double time = 700;
                 // The number of response patterns handed to the helper as its wait count.
                 int WaitresPatternCnt = 10;
 

@@ -70,7 +70,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 if (testApplicableCheck)
                 {
                     // The limit is in milliseconds: 2050 ms.
-                    double time = (double)2050;
+                    double time = 2050;
                     int WaitresPatternCnt = 10;
 
                     //fetch the response pattern

@@ -190,12 +190,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
             // CHS is given subtest number 2 to match the CHS check in ValidateSubtest, and the
             // message count of 2 equals the two elements.
-            StatusMessageElement element2 = new StatusMessageElement(MsgType.Charge_Status, false, (int)2, MsgDecodedEnum.PING, null);
+            StatusMessageElement element2 = new StatusMessageElement(MsgType.Charge_Status, false, 2, MsgDecodedEnum.PING, null);
             element2.strReceivedExpData = $"TPT logged CHS packet";
             element2.strNotreceivedExpData = $"TPT yet to log CHS packet, please wait until PRx sends CHS packet!";
             StatusElements.Add(element2);
 
-            StatusMessage Statusmsgs = new StatusMessage(StatusElements, (int)2);
+            StatusMessage Statusmsgs = new StatusMessage(StatusElements, 2);
 
             return Statusmsgs;
         }
@@ -463,7 +463,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
         {
             List<StatusMessageElement> StatusElements = new List<StatusMessageElement>();
 
-            StatusMessage Statusmsgs = new StatusMessage(StatusElements, (int)1);
+            StatusMessage Statusmsgs = new StatusMessage(StatusElements, 1);
 
             return Statusmsgs;
         }
