@@ -113,7 +113,7 @@ namespace QiDataModelTPR
             {
                 return displayData;
             }
-            double ratio = (double)(adjStartPoint - adjEndPoint) / (double)(lookAtPoints - adjEndPoint);
+            double ratio = (adjStartPoint - adjEndPoint) / (double)(lookAtPoints - adjEndPoint);
             maxDisplayPoints = (int)(maxDisplayPoints * ratio);
             long timeTracking = 0;
             int bigdata = TekScopewfmFIle.DataChunkBuffer.Length;

@@ -579,7 +579,7 @@ namespace QiDataModelTPR
                 double max_intrp = 250 - (EnumHelper.GetMsgLengthfromEnum((MsgType)(MSG_ID.MSG_MPP_SRQ_POSTNEG))
                     + GlobalParams.QiMediaInitTimeoutInms
                     + helperMethods_MPP.GetPktduration((MsgType)list_msg.First().Header));
-                QiPacket packet = new QiPacket(max_intrp, 0, (byte)0x19); // PRU sync pulse administers the communication window.uses (byte)0x19 PRU sync pulse byte value.
+                QiPacket packet = new QiPacket(max_intrp, 0, 0x19); // PRU sync pulse administers the communication window.uses (byte)0x19 PRU sync pulse byte value.
                 list_msg.Add(packet);
             }
             if (list_msg?.Count > 0)

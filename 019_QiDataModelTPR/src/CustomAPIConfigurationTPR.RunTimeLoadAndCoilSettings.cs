@@ -92,7 +92,7 @@ namespace QiDataModelTPR
 
                 // Count, strength and checksum are cast to byte, so anything above 255 wraps
                 // without an error. For example, a count of 300 becomes 44.
-                QiPacket qipacket_CPP = new QiPacket(qiPacketInfo.RunTime[i].T_Start, (byte)(qiPacketInfo.RunTime[i].PacketCount), (byte)packetstrength, (byte)(qiPacketInfo.RunTime[i].Checksum_Value), false, false);
+                QiPacket qipacket_CPP = new QiPacket(qiPacketInfo.RunTime[i].T_Start, (byte)(qiPacketInfo.RunTime[i].PacketCount), packetstrength, (byte)(qiPacketInfo.RunTime[i].Checksum_Value), false, false);
                 qipacket_CPP.Phase_Type = AppFrameWork.Phase_Type.PT3_Phase_PwrTrans;
                 qipacket_CPP.packetInd = qiPacketInfo.RunTime[i].repetmsgindex;
                 // One packet object can be added to several lists: checksum, preamble, payload and

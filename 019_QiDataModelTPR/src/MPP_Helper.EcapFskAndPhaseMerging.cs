@@ -259,15 +259,15 @@ namespace QiDataModelTPR {
             if (IsNextPkt)
             {
                 if (IsVolt_lesserthanExpectedVolt)
-                    CoilVolt = msglist.Find(x => x.msgType == MsgType.Assertion_Volt_Op_Peak_To_Peak && x.iMsgInd > msgInd && x.voltRegulationVal_mV <= (int)expectedVolt_mV);
-                else CoilVolt = msglist.Find(x => x.msgType == MsgType.Assertion_Volt_Op_Peak_To_Peak && x.iMsgInd > msgInd && x.voltRegulationVal_mV >= (int)expectedVolt_mV);
+                    CoilVolt = msglist.Find(x => x.msgType == MsgType.Assertion_Volt_Op_Peak_To_Peak && x.iMsgInd > msgInd && x.voltRegulationVal_mV <= expectedVolt_mV);
+                else CoilVolt = msglist.Find(x => x.msgType == MsgType.Assertion_Volt_Op_Peak_To_Peak && x.iMsgInd > msgInd && x.voltRegulationVal_mV >= expectedVolt_mV);
 
             }
             else
             {
                 if (IsVolt_lesserthanExpectedVolt)
-                    CoilVolt = msglist.Find(x => x.msgType == MsgType.Assertion_Volt_Op_Peak_To_Peak && x.iMsgInd < msgInd && x.voltRegulationVal_mV <= (int)expectedVolt_mV);
-                else CoilVolt = msglist.Find(x => x.msgType == MsgType.Assertion_Volt_Op_Peak_To_Peak && x.iMsgInd < msgInd && x.voltRegulationVal_mV >= (int)expectedVolt_mV);
+                    CoilVolt = msglist.Find(x => x.msgType == MsgType.Assertion_Volt_Op_Peak_To_Peak && x.iMsgInd < msgInd && x.voltRegulationVal_mV <= expectedVolt_mV);
+                else CoilVolt = msglist.Find(x => x.msgType == MsgType.Assertion_Volt_Op_Peak_To_Peak && x.iMsgInd < msgInd && x.voltRegulationVal_mV >= expectedVolt_mV);
             }
 
 

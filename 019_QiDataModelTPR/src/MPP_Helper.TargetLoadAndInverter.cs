@@ -380,7 +380,7 @@ namespace QiDataModelTPR
         {
             try
             {
-                if ((dynamic)FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.EnableCoilVoltLogIntoCSV, false))
+                if (FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.EnableCoilVoltLogIntoCSV, false))
                 {
                     double chunkTime = 0;
                     // Widens the window by one time unit on each side so chunks at the edges are
@@ -403,7 +403,7 @@ namespace QiDataModelTPR
                                         // once per file.
                                         if (sampleIndex == 0)
                                             writer.WriteLine("TimeStamp, coilVoltage");
-                                        double coilVoltage = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(0, (int)chunk.ChannelInfo[0].Data[sampleIndex]);
+                                        double coilVoltage = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue(0, chunk.ChannelInfo[0].Data[sampleIndex]);
                                         // Every sample in a chunk is written with the chunk
                                         // timestamp; per-sample times are not derived.
                                         writer.WriteLine(string.Format("{0}, {1}", FWAppObj.FWHost.RTDataManager.GetTimeForTicks(chunk.TimeStamp), coilVoltage));

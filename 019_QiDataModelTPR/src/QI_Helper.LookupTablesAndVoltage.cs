@@ -274,7 +274,7 @@ namespace QiDataModelTPR
             long lcrossstarttime = 0;
             // The window opens 30 ms before the search start, but tick counts are later added to
             // dsearchStartTime, not to the window's own start. This offset is taken as it stands.
-            List<double> xsamples = FWAppObj.FWHost.RTDataManager.GetSamples((long)2,
+            List<double> xsamples = FWAppObj.FWHost.RTDataManager.GetSamples(2,
                                                                           dsearchStartTime - 0.03,
                                                                           stopmsg.dStopTime - dsearchStartTime);
             if (xsamples.Count > 0)
@@ -292,13 +292,13 @@ namespace QiDataModelTPR
                     // above it, the count equals the sample count.
                     lcrossstarttime++;
                 }
-                double dcrossstarttime = FWAppObj.FWHost.RTDataManager.GetTimeForTicks((long)lcrossstarttime);
+                double dcrossstarttime = FWAppObj.FWHost.RTDataManager.GetTimeForTicks(lcrossstarttime);
                 dcrossstarttime = dcrossstarttime + dsearchStartTime;
 
                 long lcrossstoptime = 0;
                 // The second window runs 100 ms before to 100 ms after stopmsg's stop time and is
                 // scanned backwards from its end to find the last sample above the threshold.
-                List<double> xsamplesS = FWAppObj.FWHost.RTDataManager.GetSamples((long)2,
+                List<double> xsamplesS = FWAppObj.FWHost.RTDataManager.GetSamples(2,
                                                                               stopmsg.dStopTime - 0.1,
                                                                               0.2);
 
@@ -311,7 +311,7 @@ namespace QiDataModelTPR
                     lcrossstoptime++;
                 }
 
-                double dcrossstoptime = FWAppObj.FWHost.RTDataManager.GetTimeForTicks((long)lcrossstoptime);
+                double dcrossstoptime = FWAppObj.FWHost.RTDataManager.GetTimeForTicks(lcrossstoptime);
                 dcrossstoptime = (stopmsg.dStopTime + 0.1) - dcrossstoptime;
 
                 // Math.Abs keeps the result non-negative even when the two crossing times come out
@@ -374,7 +374,7 @@ namespace QiDataModelTPR
                 if (qIMsgs[index].msgType == MsgType.Control_Error
                     && qIMsgs[index].dStartTime >= qIMsgs[0].dStartTime + time)
                 {
-                    double value = FWAppObj.FWHost.RTDataManager.GetAverageValue((long)2, qIMsgs[index].dStartTime + 0.05, 0.05, "");
+                    double value = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, qIMsgs[index].dStartTime + 0.05, 0.05, "");
                     if (value > (ddesiredRectVolt - dtolerance) && value < (ddesiredRectVolt + dtolerance))
                     {
                         measuredRectVolt = value;
@@ -398,7 +398,7 @@ namespace QiDataModelTPR
             {
                 if (qIMsgs[index].dStartTime >= qIMsgs[0].dStartTime + time)
                 {
-                    double value = FWAppObj.FWHost.RTDataManager.GetAverageValue((long)2, qIMsgs[index].dStartTime + 0.05, 0.05, "");
+                    double value = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, qIMsgs[index].dStartTime + 0.05, 0.05, "");
                     if (value > (ddesiredRectVolt - dtolerance) && value < (ddesiredRectVolt + dtolerance))
                     {
                         msg = qIMsgs[index];
@@ -431,7 +431,7 @@ namespace QiDataModelTPR
                         //>5 for 5W cases
                         if (icontrolError > 5 || icontrolError < -5)
                         {
-                            double value = FWAppObj.FWHost.RTDataManager.GetAverageValue((long)2, qIMsgs[index].dStartTime + 0.05, 0.05, "");
+                            double value = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, qIMsgs[index].dStartTime + 0.05, 0.05, "");
                             if (value > (ddesiredRectVolt - dtolerance) && value < (ddesiredRectVolt + dtolerance))
                             {
                                 measuredRectVolt = value;
@@ -466,7 +466,7 @@ namespace QiDataModelTPR
                             if (icontrolError > 4 || icontrolError < -4)
                             {
                                 // Current validation for 5W only.
-                                double value = FWAppObj.FWHost.RTDataManager.GetAverageValue((long)3,
+                                double value = FWAppObj.FWHost.RTDataManager.GetAverageValue(3,
                                                                                              qIMsgs[index].dStopTime + 0.1, 0.01, "");
                                 // The 5W branch stops at the first current outside 1.14 to 1.26
                                 // (1.18 - 0.04 to 1.18 + 0.08), the reverse of the voltage
@@ -486,7 +486,7 @@ namespace QiDataModelTPR
                         {
                             if (icontrolError > 5 || icontrolError < -5)
                             {
-                                double value = FWAppObj.FWHost.RTDataManager.GetAverageValue((long)2, qIMsgs[index].dStartTime + 0.05, 0.05, "");
+                                double value = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, qIMsgs[index].dStartTime + 0.05, 0.05, "");
                                 if (value > (ddesiredRectVolt - dtolerance) && value < (ddesiredRectVolt + dtolerance))
                                 {
                                     measuredRectVoltOrCurrent = value;
@@ -562,7 +562,7 @@ namespace QiDataModelTPR
                                     // The voltage is averaged over 10 ms starting 15 ms before the
                                     // packet start, so the reading comes from before the packet
                                     // itself.
-                                    double dControlErrorRectVoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue((long)2, qIMsg.dStartTime - 0.015, 0.01, "");
+                                    double dControlErrorRectVoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, qIMsg.dStartTime - 0.015, 0.01, "");
                                    
                                     if (dControlErrorRectVoltage > (dRectifedVoltage - dtolerance) &&
                                        dControlErrorRectVoltage < (dRectifedVoltage + dtolerance))
@@ -597,7 +597,7 @@ namespace QiDataModelTPR
                                 if (icontrolError == 0)
                                 {
                                     isControlpacketTested = true;
-                                    double dControlErrorRectVoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue((long)2, qIMsg.dStartTime - 0.015, 0.01, "");
+                                    double dControlErrorRectVoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, qIMsg.dStartTime - 0.015, 0.01, "");
 
                                     if (dControlErrorRectVoltage > (dRectifedVoltage - dtolerance) &&
                                        dControlErrorRectVoltage < (dRectifedVoltage + dtolerance))

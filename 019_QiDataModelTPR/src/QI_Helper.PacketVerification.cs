@@ -86,7 +86,7 @@ namespace QiDataModelTPR
                     // Lifted nullable comparison. When no PRMC element was decoded, the left side
                     // is null and never equals the expected code, so the check falls to the
                     // failure branch.
-                    if ((long?)ele?.ParamValue == (long?)uiPRMCcode )
+                    if (ele?.ParamValue == uiPRMCcode )
                     {
                         // Codes of 0x0100 and above print as their own hex digits. Smaller codes
                         // get a literal "00" prefix instead, so 0x1A is recorded as "0x001A".

@@ -331,7 +331,7 @@ namespace QiDataModelTPR
             {
                 // 104 is 0x68, the same fixed fallback getUnsupportedPropPacket returns when every
                 // code is supported.
-                packetBytes.Add((byte)104);
+                packetBytes.Add(104);
             }
             else if (supportedProps.Count > 0)
             {

@@ -504,7 +504,7 @@ namespace QiDataModelTPR
                                         // value.
                                         if (_data.decoded_Value != null)
                                         {
-                                            if ((double?)_data.decoded_Value == availabledata.DecodedVal)
+                                            if (_data.decoded_Value == availabledata.DecodedVal)
                                             {
                                                 flag = true;
                                                 break;

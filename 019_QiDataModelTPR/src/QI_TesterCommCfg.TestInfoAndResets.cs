@@ -156,7 +156,7 @@ namespace QiDataModelTPR
                     ObjToolconfig.RePingDelay = 12600;
                 #endregion
 
-                ObjToolconfig.QfValue = (Double)LordeLix.QIHelper.FOD_Qf;
+                ObjToolconfig.QfValue = LordeLix.QIHelper.FOD_Qf;
                 ObjToolconfig.PotentialPowerValue = CommonHelper.PotentialPowerValue;
                 ObjToolconfig.RPOffsetValue = 0;
 

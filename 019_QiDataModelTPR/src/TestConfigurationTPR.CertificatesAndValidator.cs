@@ -62,7 +62,7 @@ namespace QiDataModelTPR
             // The coil is moved off the base, the user is prompted, then it is placed back. This
             // forces a fresh authentication exchange to capture.
             ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.Pol_UserInteractions(TestAction.AUTO_PLACEMENT_OUT_OF_QI_BASE, CoilType.NON_AUTH_A11_COIL, false, true, false);
-            ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.WaitFor(500, (List<AssersionMsg>)null, false, 0, (StatusMessage)null, false);
+            ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.WaitFor(500, null, false, 0, null, false);
             FWAppObj.FWHost.ShowMessage("Please remove and place the Coil to Read Certificates.", FWAppObj.FWHost.AppDisplayName, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk, System.Windows.Forms.MessageBoxDefaultButton.Button1, System.Windows.Forms.MessageBoxOptions.DefaultDesktopOnly, true, null, false, -1, false, "");
             ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.Pol_UserInteractions(TestAction.AUTO_PLACEMENT_ON_QI_BASE, CoilType.NON_AUTH_A11_COIL, false, true, false);
 

@@ -475,7 +475,7 @@ namespace QiDataModelTPR
             for (int i = 0; i < ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.m_StrmSrv.AuthMsgList.Count; i++)
             {
                 if (ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.m_StrmSrv.AuthMsgList[i].AuthMsgType == AuthenticationMsgType.CDMsgCertRead)
-                    ReceivedAuthMsg = (AuthMsg)ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.m_StrmSrv.AuthMsgList[i];
+                    ReceivedAuthMsg = ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.m_StrmSrv.AuthMsgList[i];
             }
             if (ReceivedAuthMsg != null)
                 completePath = certificateEngine.CreateCertificates(ReceivedAuthMsg, CertificateEngine.DUTName,true);

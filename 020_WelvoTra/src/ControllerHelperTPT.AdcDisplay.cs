@@ -83,7 +83,7 @@ namespace WelvoTra
             var totalCount = lastDataIdx - firstDataIdx;
             var finalCount = lastDataIdx - firstDataIdx;
 
-            var calDiff = (double)totalCount / (double)finalCount;
+            var calDiff = totalCount / (double)finalCount;
             displayCount = (int)(displayCount * calDiff);
 
             long totalSearchTimeCount = 0;
@@ -99,7 +99,7 @@ namespace WelvoTra
                 if (searchIdx_fr < 0 || searchIdx_to > TekScopewfmFIle.DataChunkBuffer.Length)
                     return displayChunk;
 
-                var averageCnt = (double)(searchIdx_to - searchIdx_fr) / (double)displayCount;
+                var averageCnt = (searchIdx_to - searchIdx_fr) / (double)displayCount;
 
                 if (averageCnt < 1)
                     averageCnt = 1;
@@ -216,7 +216,7 @@ namespace WelvoTra
 
                                     adcData.Add(data);
 
-                                    double dutyCycle = ((double)data.OFFtime / ((double)data.OFFtime + (double)data.ONtime)*100);
+                                    double dutyCycle = (data.OFFtime / (data.OFFtime + (double)data.ONtime)*100);
                                     double freq = (1/(Temp * 4e-9))/1000;
 
                                     cs.WriteLine(string.Format("{0},{1},{2},{3},{4}",(data.ONtime * 4),(data.OFFtime * 4),((data.OFFtime+data.ONtime)*4),freq.ToString("0.##"), dutyCycle.ToString("0.##")));

@@ -719,7 +719,7 @@ namespace WelvoTra
                 // The window opens strictly after the cloak ends and closes MaxTimereq seconds
                 // later, inclusive. For example, with a stop time of 3.0 s and a limit of 0.6, a
                 // start time of 3.6 s still counts.
-                var AllNextPktsAfterFSKCloak = QiPktData.allmgs.FindAll(x => x.dStartTime > FSKCloak.dStopTime && x.dStartTime <= VerifyUntil) as List<iMsg>;
+                var AllNextPktsAfterFSKCloak = QiPktData.allmgs.FindAll(x => x.dStartTime > FSKCloak.dStopTime && x.dStartTime <= VerifyUntil);
 
                 // allmgs is assumed to be in time order, so the first match is the earliest reply
                 // in the window.

@@ -110,7 +110,7 @@ namespace WelvoTra
                 }
 
                 //Searching Configuration Phase
-                QIPhaseControl qIPhase_CFG_128k = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, (int)qiPhase_128k.index, 0, MsgType.ConfigCap640mW, 0);
+                QIPhaseControl qIPhase_CFG_128k = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qiPhase_128k.index, 0, MsgType.ConfigCap640mW, 0);
 
                 if (qIPhase_CFG_128k != null)
                 {
@@ -613,7 +613,7 @@ namespace WelvoTra
                 }
 
                 //Negotiation Phase
-                QIPhaseControl qiNeg_Phase_360k = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, (int)qiIDCFG_Phase_360k.index, 0, MsgType.Default, 0);
+                QIPhaseControl qiNeg_Phase_360k = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qiIDCFG_Phase_360k.index, 0, MsgType.Default, 0);
                 if (qiNeg_Phase_360k != null)
                 {
                     QIMsg msgXCAPPkt = GetExpectedQIMessage(qiNeg_Phase_360k.qIMsgs, MsgType.NegotiationStart, MsgDecodedEnum.CepBitXcap, (-1));

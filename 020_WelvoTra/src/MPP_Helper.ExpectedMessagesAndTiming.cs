@@ -416,8 +416,8 @@ namespace WelvoTra
                             }
                             var decodVal_11 = GetQIdecodedElement(msg.iMsgElements, msgDecodedEnum);
                             var decodVal_12 = GetQIdecodedElement(qIMsg.iMsgElements, msgDecodedEnum);
-                            double? msgval1 = (decodVal_11 != null) ? decodVal_11.DecodedVal : (double?)null;
-                            double? msgval2 = (decodVal_12 != null) ? decodVal_12.DecodedVal : (double?)null;
+                            double? msgval1 = (decodVal_11 != null) ? decodVal_11.DecodedVal : null;
+                            double? msgval2 = (decodVal_12 != null) ? decodVal_12.DecodedVal : null;
                             // Two nulls compare equal here, so a retry lacking the element counts
                             // as a repeat of an original that also lacks it.
                             if (msgval1 == msgval2)

@@ -33,13 +33,13 @@ namespace WelvoTra
                         foreach (QIMsg i in observedSequence)
                         {
                             existMsgElment = i.iMsgElements.Find(x => x.msgDecoded == enType && x.ParamValue == paramVal);
-                            if ((object)existMsgElment != null)
+                            if (existMsgElment != null)
                             {
                                 break;
                             }
                         }
                         //Enters when we either didn't get observed sequan expected or unexpected Sequence.
-                        if ((object)existMsgElment == null)
+                        if (existMsgElment == null)
                             ErrorFound = true;
                     }
                     else
@@ -47,7 +47,7 @@ namespace WelvoTra
                         // Find takes the earliest qualifying message, leaving later ones for later
                         // expected entries.
                         foundMsg = observedSequence.Find(x => x.msgType == expectedMsg.msgType && x.iMsgInd > prevMsgInd);
-                        if ((object)foundMsg != null)
+                        if (foundMsg != null)
                         {
                             prevMsgInd = foundMsg.iMsgInd;
                         }

@@ -65,14 +65,14 @@ namespace QiDataResultsModel
 
                                 streamWriter.WriteLine("");
                                 streamWriter.WriteLine("Controller and Instrument Information");
-                                this.propTable = (IResultsTable)this.HostRef.ResultsKeeper.GetTable("PropertyListAfterTestRun");
+                                this.propTable = this.HostRef.ResultsKeeper.GetTable("PropertyListAfterTestRun");
                                 if (this.propTable != null)
                                 {
                                     long totalRows = this.propTable.GetTotalRows();
                                     ArrayList rowData = new ArrayList();
                                     // Column 1 of each property row is written as the name and
                                     // column 2 as the value. A null row is skipped.
-                                    for (int row = 0; (long)row < totalRows; ++row)
+                                    for (int row = 0; row < totalRows; ++row)
                                     {
                                         rowData = this.propTable.GetTableRow(row);
                                         if (rowData != null)
@@ -391,7 +391,7 @@ namespace QiDataResultsModel
                             }
                             else
                             {
-                                var shortName = EnumHelper.GetTestCaseShortNameFromEnum((Enum)testcaseResult.testcaseDetails.TestCaseEnum);
+                                var shortName = EnumHelper.GetTestCaseShortNameFromEnum(testcaseResult.testcaseDetails.TestCaseEnum);
                                 // The trace path is DirTempreport\<short>\<short>.grltrace, inside
                                 // the folder that is set as the individual test folder on the next
                                 // line.
@@ -591,12 +591,12 @@ namespace QiDataResultsModel
 
                                     streamWriter.WriteLine("");
                                     streamWriter.WriteLine("Controller and Instrument Information");
-                                    this.propTable = (IResultsTable)this.HostRef.ResultsKeeper.GetTable("PropertyListAfterTestRun");
+                                    this.propTable = this.HostRef.ResultsKeeper.GetTable("PropertyListAfterTestRun");
                                     if (this.propTable != null)
                                     {
                                         long totalRows = this.propTable.GetTotalRows();
                                         ArrayList rowData = new ArrayList();
-                                        for (int row = 0; (long)row < totalRows; ++row)
+                                        for (int row = 0; row < totalRows; ++row)
                                         {
                                             rowData = this.propTable.GetTableRow(row);
                                             if (rowData != null)

@@ -315,8 +315,8 @@ namespace QiDataResultsModel
             try
             {
                 int test_id = DBHelper.GetDBInfoFromEnum(testEnum, TestCaseAttributes.SequenceNumber);
-                var valmedexMapping = ((TableInfoModel)AppController.DatabaseQueriedData).GetValmedexMappingDB();
-                var notalinfo = ((TableInfoModel)AppController.DatabaseQueriedData).GetValmedexViewInfoDB();
+                var valmedexMapping = AppController.DatabaseQueriedData.GetValmedexMappingDB();
+                var notalinfo = AppController.DatabaseQueriedData.GetValmedexViewInfoDB();
 
                 if (valmedexMapping.TryGetValue(test_id, out var testid_ValmedexNumbers))
                 {

@@ -183,13 +183,13 @@ namespace QiDataResultsModel
                     // Clamping to 1 keeps an empty test list at 0% for every bucket instead of
                     // NaN. For example, 7 passed out of 20 gives 7 / 20 * 100 = 35.00%.
                     int denominator = totalTestCount > 0 ? totalTestCount : 1;
-                    passPerc = ((double)passTestCount / (double)denominator) * 100;
-                    failPerc = ((double)failTestCount / (double)denominator) * 100;
-                    incPerc = ((double)inconclusiveTestCount / (double)denominator) * 100;
+                    passPerc = (passTestCount / (double)denominator) * 100;
+                    failPerc = (failTestCount / (double)denominator) * 100;
+                    incPerc = (inconclusiveTestCount / (double)denominator) * 100;
                     // "Not run" includes the other-result tests, so the four percentages always
                     // add up to 100% when there is at least one test. For example, 2 not run and 1
                     // other out of 20 gives 15.00%.
-                    notTestedPerc = ((double)(notRunTestCount + otherTestCount) / (double)denominator) * 100;
+                    notTestedPerc = ((notRunTestCount + otherTestCount) / (double)denominator) * 100;
 
                     objpdfInfoClass.passCount = passTestCount;
                     objpdfInfoClass.failCount = failTestCount;
@@ -215,10 +215,10 @@ namespace QiDataResultsModel
                     // Same clamping as the parent branch: an empty selection shows 00.00%
                     // everywhere rather than dividing by zero.
                     int denominator = totalTestCount > 0 ? totalTestCount : 1;
-                    passPerc = ((double)passTestCount / (double)denominator) * 100;
-                    failPerc = ((double)failTestCount / (double)denominator) * 100;
-                    incPerc = ((double)inconclusiveTestCount / (double)denominator) * 100;
-                    notTestedPerc = ((double)(notRunTestCount + otherTestCount) / (double)denominator) * 100;
+                    passPerc = (passTestCount / (double)denominator) * 100;
+                    failPerc = (failTestCount / (double)denominator) * 100;
+                    incPerc = (inconclusiveTestCount / (double)denominator) * 100;
+                    notTestedPerc = ((notRunTestCount + otherTestCount) / (double)denominator) * 100;
 
                     objpdfInfoClass.passCount = passTestCount;
                     objpdfInfoClass.failCount = failTestCount;

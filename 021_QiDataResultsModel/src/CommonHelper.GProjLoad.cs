@@ -355,7 +355,7 @@ namespace QiDataResultsModel
                 {
                     foreach (JObject jzitem in jarr1)
                     {
-                        var tmp1 = (jzitem as JToken).ToObject<MOIConfiguration.CoilOptimumModel>();
+                        var tmp1 = jzitem.ToObject<MOIConfiguration.CoilOptimumModel>();
                         if (tmp1 != null)
                             CoilOptData.Add(tmp1);
                     }

@@ -64,7 +64,7 @@ namespace QiDataResultsModel
             }
             // The final order of the positions comes from the database table, not from the order
             // in the result files.
-            PositionFilter = ((TableInfoModel)AppController.DatabaseQueriedData).GetPositionInOrder(fileSourcePositions);
+            PositionFilter = AppController.DatabaseQueriedData.GetPositionInOrder(fileSourcePositions);
         }
 
         /// <summary>
@@ -314,7 +314,7 @@ namespace QiDataResultsModel
         /// </summary>
         public static List<T> SortChaptersBySequenceOrder<T>(List<T> collections)
         {
-            var chapterSeq = ((TableInfoModel)AppController.DatabaseQueriedData).GetCustoumChapterSequenceDetails();
+            var chapterSeq = AppController.DatabaseQueriedData.GetCustoumChapterSequenceDetails();
             CTS_Version CurrCertifiaction = AppController.DatabaseQueriedData.GetCTS_Version(DecodeHelper.DecodedAppmode);
             List<T> retVal = new List<T>(); ;
             try

@@ -321,16 +321,16 @@ namespace QiDataResultsModel
         public static readonly Dictionary<string, (byte pktType, MsgType msgType)> CompleteGRQPropMap = 
             new Dictionary<string, (byte pktType, MsgType msgType)>
         {
-            { MsgType.Proprietary_0x1E.GetEnumDescription(), ((byte)0x1e, MsgType.Proprietary_0x1E) },
-            { MsgType.Proprietary_0x1F.GetEnumDescription(), ((byte)0x1f, MsgType.Proprietary_0x1F) },
-            { MsgType.Proprietary_0x2E.GetEnumDescription(), ((byte)0x2e, MsgType.Proprietary_0x2E) },
-            { MsgType.Proprietary_0x2F.GetEnumDescription(), ((byte)0x2f, MsgType.Proprietary_0x2F) },
-            { MsgType.Proprietary_0x3F.GetEnumDescription(), ((byte)0x3f, MsgType.Proprietary_0x3F) },
-            { MsgType.Proprietary_0x4F.GetEnumDescription(), ((byte)0x4f, MsgType.Proprietary_0x4F) },
-            { MsgType.Proprietary_0x5F.GetEnumDescription(), ((byte)0x5f, MsgType.Proprietary_0x5F) },
-            { MsgType.Proprietary_0x6F.GetEnumDescription(), ((byte)0x6f, MsgType.Proprietary_0x6F) },
-            { MsgType.Proprietary_0x7F.GetEnumDescription(), ((byte)0x7f, MsgType.Proprietary_0x7F) },
-            { MsgType.Proprietary_0x8F.GetEnumDescription(), ((byte)0x8f, MsgType.Proprietary_0x8F) }
+            { MsgType.Proprietary_0x1E.GetEnumDescription(), (0x1e, MsgType.Proprietary_0x1E) },
+            { MsgType.Proprietary_0x1F.GetEnumDescription(), (0x1f, MsgType.Proprietary_0x1F) },
+            { MsgType.Proprietary_0x2E.GetEnumDescription(), (0x2e, MsgType.Proprietary_0x2E) },
+            { MsgType.Proprietary_0x2F.GetEnumDescription(), (0x2f, MsgType.Proprietary_0x2F) },
+            { MsgType.Proprietary_0x3F.GetEnumDescription(), (0x3f, MsgType.Proprietary_0x3F) },
+            { MsgType.Proprietary_0x4F.GetEnumDescription(), (0x4f, MsgType.Proprietary_0x4F) },
+            { MsgType.Proprietary_0x5F.GetEnumDescription(), (0x5f, MsgType.Proprietary_0x5F) },
+            { MsgType.Proprietary_0x6F.GetEnumDescription(), (0x6f, MsgType.Proprietary_0x6F) },
+            { MsgType.Proprietary_0x7F.GetEnumDescription(), (0x7f, MsgType.Proprietary_0x7F) },
+            { MsgType.Proprietary_0x8F.GetEnumDescription(), (0x8f, MsgType.Proprietary_0x8F) }
         };
 
         public static readonly List<MsgType> allReservedMessageList = new List<MsgType>

@@ -365,39 +365,39 @@ namespace QiDataModelTPR.Helpers
             {
                 if (qiPacketInfoModel.msgType == MsgType.MSGCustMpp_ReadCap_Req)
                 {
-                    messageType = (byte)0x81;
+                    messageType = 0x81;
                 }
                 else if (qiPacketInfoModel.msgType == MsgType.MSGCustMpp_Get_PLUS)
                 {
-                    messageType = (byte)0x28;
+                    messageType = 0x28;
                 }
                 else if (qiPacketInfoModel.msgType == MsgType.MSGCustMpp_Control_PDL_Read)
                 {
-                    messageType = (byte)0x84;
+                    messageType = 0x84;
                 }
                 else if (qiPacketInfoModel.msgType == MsgType.MSGCustMpp_Control_PDL_Update)
                 {
-                    messageType = (byte)0x86;
+                    messageType = 0x86;
                 }
                 else if (qiPacketInfoModel.msgType == MsgType.MSGCustMpp_Authenticate_1)
                 {
-                    messageType = (byte)0x19;
+                    messageType = 0x19;
                 }
                 else if (qiPacketInfoModel.msgType == MsgType.MSGCustMpp_Control_ID_PDL_read_req)
                 {
-                    messageType = (byte)0x78;
+                    messageType = 0x78;
                 }
                 else if (qiPacketInfoModel.msgType == MsgType.MSGCustMpp_Auth_Cert_1)
                 {
-                    messageType = (byte)0x29;
+                    messageType = 0x29;
                 }
                 else if (qiPacketInfoModel.msgType == MsgType.MSGCustMpp_Control_Profile_PDL_read || qiPacketInfoModel.msgType == MsgType.MSGCustMpp_Control_Profile_PDL_read_value)
                 {
-                    messageType = (byte)0x58;
+                    messageType = 0x58;
                 }
                 else if (qiPacketInfoModel.msgType == MsgType.MSGCustMpp_NewPowerRequest)
                 {
-                    messageType = (byte)0xA8;
+                    messageType = 0xA8;
                 }
                 else if (isS_ADT(qiPacketInfoModel.msgType) || qiPacketInfoModel.msgType == MsgType.MSGCustMpp_STA_Req || qiPacketInfoModel.msgType == MsgType.MSGCustMpp_SECC_Req)
                 {
@@ -406,23 +406,23 @@ namespace QiDataModelTPR.Helpers
                 }
                 else if (qiPacketInfoModel.msgType == MsgType.MessageLibrary_Version)
                 {
-                    messageType = (byte)0x13;
+                    messageType = 0x13;
                 }
                 else if (qiPacketInfoModel.msgType == MsgType.AlignmentAssessment)
                 {
-                    messageType = (byte)0x2C;
+                    messageType = 0x2C;
                 }
                 else if (qiPacketInfoModel.msgType == MsgType.Authentication_status)
                 {
-                    messageType = (byte)0x2D;
+                    messageType = 0x2D;
                 }
                 else if (qiPacketInfoModel.msgType == MsgType.MSGCustMpp_Power_Mode_Transition)
                 {
-                    messageType = (byte)0x96;
+                    messageType = 0x96;
                 }
                 else if (qiPacketInfoModel.msgType == MsgType.ProprietaryHeader_23)
                 {
-                    messageType = (byte)0x23;
+                    messageType = 0x23;
                 }
                 else
                 {

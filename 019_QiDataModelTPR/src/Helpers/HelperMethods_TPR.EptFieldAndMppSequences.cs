@@ -22,7 +22,7 @@ namespace QiDataModelTPR.Helpers
             QiPacketField PayloadData = new QiPacketField();
             PayloadData.FieldName = "End Power Transfer Code";
             PayloadData.FieldDisplayString = "End Power Transfer Code (B0-b7:0)";
-            PayloadData.FieldType = (int)QIFieldType.Both;
+            PayloadData.FieldType = QIFieldType.Both;
             PayloadData.DefaultValue = "";
             PayloadData.Units = "";
             PayloadData.MinValue = "";
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.Helpers
             packID.Phase_Type = Phase_Type.Ping_Phase;
             packID.packetInd = 0;
 
-            packID.payload = new List<byte>() { (byte)0x20, 0x00, 0x5A, 0x8C, 0x1C, 0xD8, 0x6F };
+            packID.payload = new List<byte>() { 0x20, 0x00, 0x5A, 0x8C, 0x1C, 0xD8, 0x6F };
 
             _Packets.Add(packID);
 
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.Helpers
             // single payload byte of the acknowledge packet sent only at that frequency.
             if (Freq == "360")
             {
-                packXID.payload[7] = (byte)20;
+                packXID.payload[7] = 20;
             }
 
             _Packets.Add(packXID);

@@ -30,7 +30,7 @@ namespace QiDataModelTPR.Helpers
             // The text in brackets gives the byte and bit span of the field. "B0-b7:0" means all
             // eight bits of byte 0, which is why the range below is 0 to 255.
             RequestPacket.FieldDisplayString = "Request(B0-b7:0)";
-            RequestPacket.FieldType = ((Int32)FieldType.ComboBox);
+            RequestPacket.FieldType = FieldType.ComboBox;
             RequestPacket.DefaultValue = "";
             RequestPacket.Units = "";
             RequestPacket.MinValue = "0";
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.Helpers
                 GuranteedPowerPacket.FieldName = "Guranteed Power Value";
                 // "B1-b5:0" means the low six bits of byte 1.
                 GuranteedPowerPacket.FieldDisplayString = "Guranteed Power Value(B1-b5:0)";
-                GuranteedPowerPacket.FieldType = ((Int32)FieldType.HexTextBox);
+                GuranteedPowerPacket.FieldType = FieldType.HexTextBox;
                 GuranteedPowerPacket.DefaultValue = Request_Param;
                 GuranteedPowerPacket.Units = "";
                 GuranteedPowerPacket.MinValue = "0";
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.Helpers
                 ReservedPacket.FieldName = "Reserved";
                 // "B1-b7:6" is the top two bits of byte 1, so the range is 0 to 3 (binary 11).
                 ReservedPacket.FieldDisplayString = "Reserved(B1-b7:6)";
-                ReservedPacket.FieldType = ((Int32)FieldType.HexTextBox);
+                ReservedPacket.FieldType = FieldType.HexTextBox;
                 ReservedPacket.DefaultValue = "0";
                 ReservedPacket.Units = "hex";
                 ReservedPacket.MinValue = "0";
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.Helpers
                 RequestParameterPacket.FieldName = "Request Parameter";
                 // "B1-b7:0" means the whole of byte 1, range 0 to 255.
                 RequestParameterPacket.FieldDisplayString = "Request Parameter(B1-b7:0)";
-                RequestParameterPacket.FieldType = ((Int32)FieldType.HexTextBox);
+                RequestParameterPacket.FieldType = FieldType.HexTextBox;
                 RequestParameterPacket.DefaultValue = Request_Param;
                 RequestParameterPacket.Units = "";
                 RequestParameterPacket.MinValue = "0";
@@ -288,7 +288,7 @@ namespace QiDataModelTPR.Helpers
                 DepthPacket.FieldName = "Depth";
                 // "B1-b1:0" means the low two bits of byte 1. The limits below are still 0 to 255.
                 DepthPacket.FieldDisplayString = "Depth(B1-b1:0)";
-                DepthPacket.FieldType = ((Int32)FieldType.HexTextBox);
+                DepthPacket.FieldType = FieldType.HexTextBox;
                 DepthPacket.DefaultValue = Request_Param;
                 DepthPacket.Units = "";
                 DepthPacket.MinValue = "0";
@@ -309,7 +309,7 @@ namespace QiDataModelTPR.Helpers
                 PolarityPacket.FieldName = "Polarity";
                 // "B1-b2" means the single bit 2 of byte 1. The limits are still 0 to 255.
                 PolarityPacket.FieldDisplayString = "Polarity(B1-b2)";
-                PolarityPacket.FieldType = ((Int32)FieldType.HexTextBox);
+                PolarityPacket.FieldType = FieldType.HexTextBox;
                 PolarityPacket.DefaultValue = Request_Param;
                 PolarityPacket.Units = "";
                 PolarityPacket.MinValue = "0";
@@ -331,7 +331,7 @@ namespace QiDataModelTPR.Helpers
                 // "B1-b7:3" means bits 3 to 7 of byte 1, the part left over after depth and
                 // polarity.
                 ReservedPacket1.FieldDisplayString = "Reserved(B1-b7:3)";
-                ReservedPacket1.FieldType = ((Int32)FieldType.HexTextBox);
+                ReservedPacket1.FieldType = FieldType.HexTextBox;
                 ReservedPacket1.DefaultValue = "0";
                 ReservedPacket1.Units = "hex";
                 ReservedPacket1.MinValue = "0";
@@ -356,7 +356,7 @@ namespace QiDataModelTPR.Helpers
                 // The maximum power value uses the same six-bit span, "B1-b5:0", as the guaranteed
                 // power value.
                 MaximumPowerValuePacket.FieldDisplayString = "Maximum Power Value(B1-b5:0)";
-                MaximumPowerValuePacket.FieldType = ((Int32)FieldType.HexTextBox);
+                MaximumPowerValuePacket.FieldType = FieldType.HexTextBox;
                 MaximumPowerValuePacket.DefaultValue = Request_Param;
                 MaximumPowerValuePacket.Units = "";
                 MaximumPowerValuePacket.MinValue = "0";
@@ -382,7 +382,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField DepthPacket1 = new QiPacketField();
                 DepthPacket1.FieldName = "Depth";
                 DepthPacket1.FieldDisplayString = "Depth(B1-b1:0)";
-                DepthPacket1.FieldType = ((Int32)FieldType.HexTextBox);
+                DepthPacket1.FieldType = FieldType.HexTextBox;
                 DepthPacket1.DefaultValue = Request_Param;
                 DepthPacket1.Units = "";
                 DepthPacket1.MinValue = "0";
@@ -404,7 +404,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField PolarityPacket1 = new QiPacketField();
                 PolarityPacket1.FieldName = "Polarity";
                 PolarityPacket1.FieldDisplayString = "Polarity(B1-b2)";
-                PolarityPacket1.FieldType = ((Int32)FieldType.HexTextBox);
+                PolarityPacket1.FieldType = FieldType.HexTextBox;
                 PolarityPacket1.DefaultValue = Request_Param;
                 PolarityPacket1.Units = "";
                 PolarityPacket1.MinValue = "0";
@@ -427,7 +427,7 @@ namespace QiDataModelTPR.Helpers
                 // reserved in bits 7:3.
                 ReservedPacket3.FieldName = "Reserved";
                 ReservedPacket3.FieldDisplayString = "Reserved(B1-b7:3)";
-                ReservedPacket3.FieldType = ((Int32)FieldType.HexTextBox);
+                ReservedPacket3.FieldType = FieldType.HexTextBox;
                 ReservedPacket3.DefaultValue = "0";
                 ReservedPacket3.Units = "hex";
                 ReservedPacket3.MinValue = "0";
@@ -449,7 +449,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField MaximumPowerValuePacket1 = new QiPacketField();
                 MaximumPowerValuePacket1.FieldName = "Maximum Power Value";
                 MaximumPowerValuePacket1.FieldDisplayString = "Maximum Power Value(B1-b5:0)";
-                MaximumPowerValuePacket1.FieldType = ((Int32)FieldType.HexTextBox);
+                MaximumPowerValuePacket1.FieldType = FieldType.HexTextBox;
                 MaximumPowerValuePacket1.DefaultValue = Request_Param;
                 MaximumPowerValuePacket1.Units = "";
                 MaximumPowerValuePacket1.MinValue = "0";
@@ -471,7 +471,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField ReservedPacket4 = new QiPacketField();
                 ReservedPacket4.FieldName = "Reserved";
                 ReservedPacket4.FieldDisplayString = "Reserved(B1-b7:6)";
-                ReservedPacket4.FieldType = ((Int32)FieldType.HexTextBox);
+                ReservedPacket4.FieldType = FieldType.HexTextBox;
                 ReservedPacket4.DefaultValue = "0";
                 ReservedPacket4.Units = "hex";
                 ReservedPacket4.MinValue = "0";
@@ -494,7 +494,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField GuranteedPowerPacket1 = new QiPacketField();
                 GuranteedPowerPacket1.FieldName = "Guranteed Power Value";
                 GuranteedPowerPacket1.FieldDisplayString = "Guranteed Power Value(B1-b5:0)";
-                GuranteedPowerPacket1.FieldType = ((Int32)FieldType.HexTextBox);
+                GuranteedPowerPacket1.FieldType = FieldType.HexTextBox;
                 GuranteedPowerPacket1.DefaultValue = Request_Param;
                 GuranteedPowerPacket1.Units = "";
                 GuranteedPowerPacket1.MinValue = "0";
@@ -514,7 +514,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField RequestParameterPacket1 = new QiPacketField();
                 RequestParameterPacket1.FieldName = "Request Parameter";
                 RequestParameterPacket1.FieldDisplayString = "Request Parameter(B1-b7:0)";
-                RequestParameterPacket1.FieldType = ((Int32)FieldType.HexTextBox);
+                RequestParameterPacket1.FieldType = FieldType.HexTextBox;
                 RequestParameterPacket1.DefaultValue = Request_Param;
                 RequestParameterPacket1.Units = "";
                 RequestParameterPacket1.MinValue = "0";
@@ -537,7 +537,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField MaximumPowerValuePacket2 = new QiPacketField();
                 MaximumPowerValuePacket2.FieldName = "Maximum Power Value";
                 MaximumPowerValuePacket2.FieldDisplayString = "Maximum Power Value(B1-b5:0)";
-                MaximumPowerValuePacket2.FieldType = ((Int32)FieldType.HexTextBox);
+                MaximumPowerValuePacket2.FieldType = FieldType.HexTextBox;
                 MaximumPowerValuePacket2.DefaultValue = Request_Param;
                 MaximumPowerValuePacket2.Units = "";
                 MaximumPowerValuePacket2.MinValue = "0";
@@ -558,7 +558,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField ReservedPacket5 = new QiPacketField();
                 ReservedPacket5.FieldName = "Reserved";
                 ReservedPacket5.FieldDisplayString = "Reserved(B1-b7:6)";
-                ReservedPacket5.FieldType = ((Int32)FieldType.HexTextBox);
+                ReservedPacket5.FieldType = FieldType.HexTextBox;
                 ReservedPacket5.DefaultValue = "0";
                 ReservedPacket5.Units = "hex";
                 ReservedPacket5.MinValue = "0";
@@ -580,7 +580,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField GuranteedPowerPacket2 = new QiPacketField();
                 GuranteedPowerPacket2.FieldName = "Guranteed Power Value";
                 GuranteedPowerPacket2.FieldDisplayString = "Guranteed Power Value(B1-b5:0)";
-                GuranteedPowerPacket2.FieldType = ((Int32)FieldType.HexTextBox);
+                GuranteedPowerPacket2.FieldType = FieldType.HexTextBox;
                 GuranteedPowerPacket2.DefaultValue = Request_Param;
                 GuranteedPowerPacket2.Units = "";
                 GuranteedPowerPacket2.MinValue = "0";
@@ -601,7 +601,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField DepthPacket2 = new QiPacketField();
                 DepthPacket2.FieldName = "Depth";
                 DepthPacket2.FieldDisplayString = "Depth(B1-b1:0)";
-                DepthPacket2.FieldType = ((Int32)FieldType.HexTextBox);
+                DepthPacket2.FieldType = FieldType.HexTextBox;
                 DepthPacket2.DefaultValue = Request_Param;
                 DepthPacket2.Units = "";
                 DepthPacket2.MinValue = "0";
@@ -621,7 +621,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField PolarityPacket2 = new QiPacketField();
                 PolarityPacket2.FieldName = "Polarity";
                 PolarityPacket2.FieldDisplayString = "Polarity(B1-b2)";
-                PolarityPacket2.FieldType = ((Int32)FieldType.HexTextBox);
+                PolarityPacket2.FieldType = FieldType.HexTextBox;
                 PolarityPacket2.DefaultValue = Request_Param;
                 PolarityPacket2.Units = "";
                 PolarityPacket2.MinValue = "0";
@@ -641,7 +641,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField ReservedPacket6 = new QiPacketField();
                 ReservedPacket6.FieldName = "Reserved";
                 ReservedPacket6.FieldDisplayString = "Reserved(B1-b7:3)";
-                ReservedPacket6.FieldType = ((Int32)FieldType.HexTextBox);
+                ReservedPacket6.FieldType = FieldType.HexTextBox;
                 ReservedPacket6.DefaultValue = "0";
                 ReservedPacket6.Units = "hex";
                 ReservedPacket6.MinValue = "0";
@@ -663,7 +663,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField RequestParameterPacket2 = new QiPacketField();
                 RequestParameterPacket2.FieldName = "Request Parameter";
                 RequestParameterPacket2.FieldDisplayString = "Request Parameter(B1-b7:0)";
-                RequestParameterPacket2.FieldType = ((Int32)FieldType.HexTextBox);
+                RequestParameterPacket2.FieldType = FieldType.HexTextBox;
                 RequestParameterPacket2.DefaultValue = Request_Param;
                 RequestParameterPacket2.Units = "";
                 RequestParameterPacket2.MinValue = "0";
@@ -688,7 +688,7 @@ namespace QiDataModelTPR.Helpers
                 // first and is the field left valid.
                 RequestParameterPacket4.FieldName = "Request Parameter";
                 RequestParameterPacket4.FieldDisplayString = "Request Parameter(B1-b7:0)";
-                RequestParameterPacket4.FieldType = ((Int32)FieldType.HexTextBox);
+                RequestParameterPacket4.FieldType = FieldType.HexTextBox;
                 RequestParameterPacket4.DefaultValue = Request_Param;
                 RequestParameterPacket4.Units = "";
                 RequestParameterPacket4.MinValue = "0";
@@ -709,7 +709,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField GuranteedPowerPacket4 = new QiPacketField();
                 GuranteedPowerPacket4.FieldName = "Guranteed Power Value";
                 GuranteedPowerPacket4.FieldDisplayString = "Guranteed Power Value(B1-b5:0)";
-                GuranteedPowerPacket4.FieldType = ((Int32)FieldType.HexTextBox);
+                GuranteedPowerPacket4.FieldType = FieldType.HexTextBox;
                 GuranteedPowerPacket4.DefaultValue = Request_Param;
                 GuranteedPowerPacket4.Units = "";
                 GuranteedPowerPacket4.MinValue = "0";
@@ -730,7 +730,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField ReservedPacket8 = new QiPacketField();
                 ReservedPacket8.FieldName = "Reserved";
                 ReservedPacket8.FieldDisplayString = "Reserved(B1-b7:6)";
-                ReservedPacket8.FieldType = ((Int32)FieldType.HexTextBox);
+                ReservedPacket8.FieldType = FieldType.HexTextBox;
                 ReservedPacket8.DefaultValue = "0";
                 ReservedPacket8.Units = "hex";
                 ReservedPacket8.MinValue = "0";
@@ -753,7 +753,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField DepthPacket3 = new QiPacketField();
                 DepthPacket3.FieldName = "Depth";
                 DepthPacket3.FieldDisplayString = "Depth(B1-b1:0)";
-                DepthPacket3.FieldType = ((Int32)FieldType.HexTextBox);
+                DepthPacket3.FieldType = FieldType.HexTextBox;
                 DepthPacket3.DefaultValue = Request_Param;
                 DepthPacket3.Units = "";
                 DepthPacket3.MinValue = "0";
@@ -773,7 +773,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField PolarityPacket3 = new QiPacketField();
                 PolarityPacket3.FieldName = "Polarity";
                 PolarityPacket3.FieldDisplayString = "Polarity(B1-b2)";
-                PolarityPacket3.FieldType = ((Int32)FieldType.HexTextBox);
+                PolarityPacket3.FieldType = FieldType.HexTextBox;
                 PolarityPacket3.DefaultValue = Request_Param;
                 PolarityPacket3.Units = "";
                 PolarityPacket3.MinValue = "0";
@@ -793,7 +793,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField ReservedPacket7 = new QiPacketField();
                 ReservedPacket7.FieldName = "Reserved";
                 ReservedPacket7.FieldDisplayString = "Reserved(B1-b7:3)";
-                ReservedPacket7.FieldType = ((Int32)FieldType.HexTextBox);
+                ReservedPacket7.FieldType = FieldType.HexTextBox;
                 ReservedPacket7.DefaultValue = "0";
                 ReservedPacket7.Units = "hex";
                 ReservedPacket7.MinValue = "0";
@@ -814,7 +814,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketField MaximumPowerValuePacket3 = new QiPacketField();
                 MaximumPowerValuePacket3.FieldName = "Maximum Power Value";
                 MaximumPowerValuePacket3.FieldDisplayString = "Maximum Power Value(B1-b5:0)";
-                MaximumPowerValuePacket3.FieldType = ((Int32)FieldType.HexTextBox);
+                MaximumPowerValuePacket3.FieldType = FieldType.HexTextBox;
                 MaximumPowerValuePacket3.DefaultValue = Request_Param;
                 MaximumPowerValuePacket3.Units = "";
                 MaximumPowerValuePacket3.MinValue = "0";
