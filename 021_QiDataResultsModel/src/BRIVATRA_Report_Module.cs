@@ -330,11 +330,11 @@ namespace QiDataResultsModel
                 // Every percentage uses Selected as its base, so they add up to 100 only when each
                 // selected test has one of the five outcomes. A zero base gives 0 instead of
                 // dividing by zero. For example, 7 passed of 20 selected gives 35.
-                double qiPassPercentage = (testResultsData.Selected == 0) ? 0 : (((double)testResultsData.Pass / (double)testResultsData.Selected) * 100);
-                double qiFailPercentage = (testResultsData.Selected == 0) ? 0 : (((double)testResultsData.Fail / (double)testResultsData.Selected) * 100);
-                double qiInconclusivePercentage = (testResultsData.Selected == 0) ? 0 : (((double)testResultsData.Inconclusive / (double)testResultsData.Selected) * 100);
-                double qiNotRunPercentage = (testResultsData.Selected == 0) ? 0 : (((double)testResultsData.NotRun / (double)testResultsData.Selected) * 100);
-                double qiOtherPercentage = (testResultsData.Selected == 0) ? 0 : (((double)testResultsData.Other / (double)testResultsData.Selected) * 100);
+                double qiPassPercentage = (testResultsData.Selected == 0) ? 0 : ((testResultsData.Pass / (double)testResultsData.Selected) * 100);
+                double qiFailPercentage = (testResultsData.Selected == 0) ? 0 : ((testResultsData.Fail / (double)testResultsData.Selected) * 100);
+                double qiInconclusivePercentage = (testResultsData.Selected == 0) ? 0 : ((testResultsData.Inconclusive / (double)testResultsData.Selected) * 100);
+                double qiNotRunPercentage = (testResultsData.Selected == 0) ? 0 : ((testResultsData.NotRun / (double)testResultsData.Selected) * 100);
+                double qiOtherPercentage = (testResultsData.Selected == 0) ? 0 : ((testResultsData.Other / (double)testResultsData.Selected) * 100);
 
                 pdfInfo.passCount = testResultsData.Pass;
                 pdfInfo.failCount = testResultsData.Fail;

@@ -17,7 +17,7 @@ namespace QiDataResultsModel
         public enum TestDescResultIndex { FREE_TEXT = -1 }
 		#region Public Variables & properties
 
-		public const double GProjVersion = (double)2;
+		public const double GProjVersion = 2;
 
 
 		public static DateTimeOffset captureStartTime;
