@@ -29,7 +29,7 @@ namespace AppFrameWork
                 // An element the enum does not know, or that the project has no value for, fails.
                 if (!Enum.TryParse(property.Name, out element) || !m_EsdfValues.TryGetValue(element, out value) || value == null)
                     return false;
-                IEnumerable<JToken> allowed = property.Value is JArray array ? (IEnumerable<JToken>)array : new[] { property.Value };
+                IEnumerable<JToken> allowed = property.Value is JArray array ? array : new[] { property.Value };
                 // A field the UI sends as a list (several choices) holds when any of its items does.
                 IEnumerable<string> held = value is JArray list ? list.Select(x => x.ToString()) : new[] { value.ToString() };
                 if (!allowed.Any(x => held.Any(h => string.Equals(x.ToString(), h, StringComparison.OrdinalIgnoreCase))))

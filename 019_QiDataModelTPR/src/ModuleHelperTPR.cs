@@ -169,7 +169,7 @@ namespace QiDataModelTPR
                 Certification = AppController.DatabaseQueriedData.GetCTS_Version(QIHelper.QIAppmode),
                 PowerProfile = AppController.DatabaseQueriedData.GetPowerProfile(QIHelper._dutProfile),
                 SupportedPowerProfiles = sp_struct.supportedProfiles,
-                requiredESDFValues = (Dictionary<ESDFElement, object>)AppController.projectConfiguration.EsdfConfigurationModel.AllESDFFields,
+                requiredESDFValues = AppController.projectConfiguration.EsdfConfigurationModel.AllESDFFields,
                 IsEsdfFilterRequired = true
             };
         }

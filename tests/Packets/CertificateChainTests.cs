@@ -113,7 +113,7 @@ namespace Tests.Packets
             var decoder = new BRIVATRAAuthASN1Decoder(product, 0);
             AuthTree tree = new AuthTree { Header = decoder.GetHeader(), Payload = decoder.GetPayload(), RawData = decoder.GetRawData(), pOffset = decoder.Offset, IsTreeEnd = decoder.IsConstructed };
             BRIVATRAAuthASN1Decoder.UpdateAuthTree(decoder, tree);
-            byte[] value = new ConvertASN1Bytes().EncodeGeneric(serial.DataType, (object)"1193046");
+            byte[] value = new ConvertASN1Bytes().EncodeGeneric(serial.DataType, "1193046");
             List<byte> element = new List<byte> { serial.TagHeader[0], (byte)value.Length };
             element.AddRange(value);
             decoder.SaveEditedCertificateChanges(tree, serial.DataType, element.ToArray(), serial.OffSet, serial.TotalBytesLength);
