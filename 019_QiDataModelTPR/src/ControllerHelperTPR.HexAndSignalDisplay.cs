@@ -237,10 +237,10 @@ namespace QiDataModelTPR
                                     // This value is the off share of the period. With on 50 and
                                     // off 50 it is 50.
                                     double dutycycle = (((double)timeset.OFFtime / (timeset.OFFtime + timeset.ONtime)) * 100);
-                                    // The frequency treats a count as 4 ns and divides by 1000. A
-                                    // total of 100 gives 1 / 400 ns / 1000 = 2500.
-                                    double dFreq = (1.0 / (totalPeriod * 4e-09)) / 1000;
-                                    sr1.WriteLine($"{timeset.ONtime*4},{timeset.OFFtime*4},{(timeset.OFFtime + timeset.ONtime)*4},{dFreq.ToString("0.##")},{dutycycle.ToString("0.##")}");
+                                    // The frequency also treats a count as 5 ns and divides by 1000.
+                                    // A total of 100 gives 1 / 500 ns / 1000 = 2000.
+                                    double dFreq = (1.0 / (totalPeriod * 5e-09)) / 1000;
+                                    sr1.WriteLine($"{timeset.ONtime*5},{timeset.OFFtime*5},{(timeset.OFFtime + timeset.ONtime)*5},{dFreq.ToString("0.##")},{dutycycle.ToString("0.##")}");
                                 }
                             }
                         }

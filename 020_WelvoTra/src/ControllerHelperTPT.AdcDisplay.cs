@@ -217,9 +217,9 @@ namespace WelvoTra
                                     adcData.Add(data);
 
                                     double dutyCycle = (data.OFFtime / (data.OFFtime + (double)data.ONtime)*100);
-                                    double freq = (1/(Temp * 4e-9))/1000;
+                                    double freq = (1/(Temp * 5e-9))/1000;
 
-                                    cs.WriteLine(string.Format("{0},{1},{2},{3},{4}",(data.ONtime * 4),(data.OFFtime * 4),((data.OFFtime+data.ONtime)*4),freq.ToString("0.##"), dutyCycle.ToString("0.##")));
+                                    cs.WriteLine(string.Format("{0},{1},{2},{3},{4}",(data.ONtime * 5),(data.OFFtime * 5),((data.OFFtime+data.ONtime)*5),freq.ToString("0.##"), dutyCycle.ToString("0.##")));
                                 }
                             }
                         }
