@@ -356,9 +356,8 @@ namespace QiDataModelTPR
                     List<double> SBuff = new List<double>();
                     //eye measurement in between start & stop bit
                     int StopStrtIntervalsPts = (int)(bitdata.StopBitIndex - bitdata.StartBitIndex)/4;
-                    // Lines is computed from StopBitTime_s, not from an index, and the second
-                    // search uses it directly as a buffer index.
-                    int Lines = (int)( bitdata.StopBitTime_s-StopStrtIntervalsPts);
+                    // The stop search starts a quarter bit before StopBitIndex.
+                    int Lines = (int)( bitdata.StopBitIndex-StopStrtIntervalsPts);
 
                     bool bFirstDetected = true;
 
@@ -394,7 +393,7 @@ namespace QiDataModelTPR
 
 
                     bFirstDetected = true;
-                    for (int j = Lines; j < (bitdata.StopBitTime_s+Margin); j++)
+                    for (int j = Lines; j < (bitdata.StopBitIndex+Margin); j++)
                     {
                         if (j == Lines)
                         {
