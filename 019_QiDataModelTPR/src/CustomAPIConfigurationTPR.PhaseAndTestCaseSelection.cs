@@ -100,10 +100,11 @@ namespace QiDataModelTPR
             // The tester is switched to CTS mode before any test case runs, even when the name
             // matches no case for the current version.
             testerAPI.ObjTesterAPI.ObjCommonAPILib.SetTester_CTS_Mode();   //QCRD-174457
-            if (QIHelper.CustomVer == CustomModeVersion.V_1_2_4)
+            if (QIHelper.CustomVer != CustomModeVersion.V_1_3 && QIHelper.CustomVer != CustomModeVersion.V_1_3_3)
             {
-                // The 1.2.4 names are dispatched only under 1.2.4, and every other version uses
-                // the 6.x/8.x set. A name from the wrong set does nothing after the mode switch.
+                // The versions are split as in GetContollerSettingsTestCase: 1.3 and 1.3.3 use
+                // the 6.x/8.x set and every other version the 1.2.4 set. A name from the wrong
+                // set does nothing after the mode switch.
                 if (selectedTestCase == "TC_5_4_10") Run_5_4_10_TestCase();
                 else if (selectedTestCase == "TC_5_4_11(2)") Run_5_4_11_2_TestCase();
                 else if (selectedTestCase == "TC_5_4_11(3)") Run_5_4_11_3_TestCase();
@@ -153,8 +154,8 @@ namespace QiDataModelTPR
         {
             var list = new List<string>() { "TC_5_4_10", "TC_5_4_11(2)", "TC_5_4_11(3)" };
             // Only 1.3 and 1.3.3 list the 6.x/8.x cases. Every other version, including 2.x and
-            // MPP, gets the 1.2.4 list, whereas PutSelectedControllerSettingsTestCase dispatches
-            // only 1.2.4 to those cases.
+            // MPP, gets the 1.2.4 list, and PutSelectedControllerSettingsTestCase dispatches them
+            // the same way.
             if (QIHelper.CustomVer == CustomModeVersion.V_1_3 || QIHelper.CustomVer == CustomModeVersion.V_1_3_3)
                 list = new List<string>() { "TC_6_2_18", "TC_6_2_19", "TC_6_2_20", "TC_6_2_21(1)", "TC_6_2_21(2)", "TC_6_2_22", "TC_6_2_23", "TC_6_2_24", "TC_8_4_17" };
             return list;
