@@ -119,7 +119,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     var IsXCEresponseFound = false;
                     var IsPLAresponseFound = false;
                     //do validation for max guaranteed load
-                    var msgList_XCE = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Identification);
+                    var msgList_XCE = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error);
                     IsXCEresponseFound = VerifyXCEResponse(testobj, qIPhase_PT360, IsXCEresponseFound, msgList_XCE);
 
                     //verify the responses to the PLA messages
