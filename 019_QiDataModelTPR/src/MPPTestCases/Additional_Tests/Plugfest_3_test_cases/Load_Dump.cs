@@ -104,9 +104,9 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
                                 QIMsg qiMsg = qIPhaseControl.qIMsgs.FindLast(x => x.msgType == MsgType.ALL_QIbinaries_RECEIVED && x.iMsgInd < msgLoad_100mA.iMsgInd);
                                 if (qiMsg != null)
                                 {
-                                    // Unlike Load_Step, this window is anchored on the message's
-                                    // start time, not its stop time, plus 2 s.
-                                    double average = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue(2, qiMsg.dStartTime + 2, 0.05, out _, out _);
+                                    // As in Load_Step, this window is anchored on the message's
+                                    // stop time, plus 2 s.
+                                    double average = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue(2, qiMsg.dStopTime + 2, 0.05, out _, out _);
 
                                     if (velocitytweak)
                                         average = average + 0.8;
