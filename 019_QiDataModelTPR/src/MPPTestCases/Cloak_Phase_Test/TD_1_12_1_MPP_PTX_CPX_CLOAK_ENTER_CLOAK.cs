@@ -121,10 +121,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                             var lowDelayValue = elementForCloakLowDelayControl.DecodedVal;
                             if (lowDelayValue == 0.5)
                             {
-                                // The pass result is logged but never added to testobj. Only the
-                                // Error branches for this check add it.
                                 testobj_SRQCloakDelay.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj_SRQCloakDelay, qIMsg_SRQ, "SRQ/Cloakl packet with 500ms delay configuration was found at " + StaticHelpers.FormatTime(qIMsg_SRQ.dStartTime, Units.MILLI));
+                                testobj.AddTest(testobj_SRQCloakDelay);
 
                                 // This is the first cloak phase. Its EOP has to carry reason code
                                 // 0 before any timing is measured. Each check below only runs when

@@ -131,6 +131,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                 ResultSRQcloak.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResultSRQcloak, msg, "SRQ/Cloakl packet with 500ms delay configuration was found at " +
                                      StaticHelpers.FormatTime(msg.dStartTime, Units.MILLI));
+                                testobj.AddTest(ResultSRQcloak);
 
                                 //Cloak enter cloak only settings.
                                 QIPhaseControl power = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_power, 0,
