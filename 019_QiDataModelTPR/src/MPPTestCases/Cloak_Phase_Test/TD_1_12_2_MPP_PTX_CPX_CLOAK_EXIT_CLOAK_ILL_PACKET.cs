@@ -118,8 +118,8 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                             // as not tested rather than failed.
                             if (PTxIllegalBytes_o.Count == 2)
                             {
-                                // Without the firmware assertion, tr2 is recorded a second time
-                                // with a fail result, after it was already added as a pass above.
+                                // Without the firmware assertion, the illegal packet check (tr3)
+                                // is recorded as a fail.
                                 if (IllegalPacket_o != null)
                                 {
                                     // The search for the detach starts at the ping phase index, so
@@ -161,9 +161,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                 }
                                 else
                                 {
-                                    tr2.UpdateTestResult(TestResult.FAIL);
-                                    tr2.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet");
-                                    testobj.AddTest(tr2);
+                                    tr3.UpdateTestResult(TestResult.FAIL);
+                                    tr3.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet");
+                                    testobj.AddTest(tr3);
                                 }
                             }
                             else
@@ -322,11 +322,11 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                 }
                                 else
                                 {
-                                    // With no firmware assertion, tr2 is added again as a fail,
-                                    // alongside its earlier pass.
-                                    tr2.UpdateTestResult(TestResult.FAIL);
-                                    tr2.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet");
-                                    testobj.AddTest(tr2);
+                                    // With no firmware assertion, the illegal packet check (tr3)
+                                    // is added as a fail.
+                                    tr3.UpdateTestResult(TestResult.FAIL);
+                                    tr3.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet");
+                                    testobj.AddTest(tr3);
                                 }
                             }
                             else
@@ -483,11 +483,11 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                 }
                                 else
                                 {
-                                    // With no firmware assertion, tr2 is added again as a fail,
-                                    // even though it was added earlier as a pass.
-                                    tr2.UpdateTestResult(TestResult.FAIL);
-                                    tr2.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet");
-                                    testobj.AddTest(tr2);
+                                    // With no firmware assertion, the illegal packet check (tr3)
+                                    // is added as a fail.
+                                    tr3.UpdateTestResult(TestResult.FAIL);
+                                    tr3.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet");
+                                    testobj.AddTest(tr3);
                                 }
                             }
                             else
