@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using AppFrameWork;
 using QiDataModelTPR;
 using QiDataModelTPR.MPPTestCases.Cloak_Phase_Test;
+using QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_and_Identification_Phase;
 using QiDataResultsModel;
 using Xunit;
 
@@ -62,6 +63,23 @@ namespace Tests.QiDataModelTPR
             QITestResult delay = result.TestList.Find(t => t.TestName == "TD_1_12_1: Verify SRQ/cloakl delay");
             Assert.NotNull(delay);
             Assert.Equal(TestResult.PASS, delay.TestResult);
+        }
+
+        // The identification test grades the packets of the ID and configuration phase: here the
+        // configuration packet is ACKed there.
+        [Fact]
+        public void IdentificationTc3GradesTheIdentificationPhase()
+        {
+            QIvalidationhelper capture = Capture(
+                Phase(Phase_Type.Ping_Phase, Packet(MsgType.Signal_Strength)),
+                Phase(Phase_Type.Identification_And_Configuration_Phase, Packet(MsgType.Configuration), Packet(MsgType.ACK, MsgCategory.RESPONSE)));
+            QITestResult result = new QITestResult("TD_1_10_2_3", 0);
+
+            new TD_1_10_2_3_MPP_PTX_CPX_PNG_RX_IDENTIFICATION_TC3().ValidateSubtest(result, capture);
+
+            QITestResult ack = result.TestList.Find(t => t.TestName == "TD_1_10_2_3 : Verify MPP ACK FSK pattern");
+            Assert.NotNull(ack);
+            Assert.Equal(TestResult.Compliant, ack.TestResult);
         }
     }
 }

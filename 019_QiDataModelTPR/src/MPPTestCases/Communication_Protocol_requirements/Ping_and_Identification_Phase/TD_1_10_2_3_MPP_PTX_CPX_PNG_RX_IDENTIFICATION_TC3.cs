@@ -142,7 +142,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                 QiDataResultsModel.QITestResult _subtest3 = new QiDataResultsModel.QITestResult("TD_1_10_2_3 : Verify MPP ACK FSK pattern", 3);
                 // Without an identification phase only subtest 1 is reported, so subtests 2 and 3
                 // never appear in the results.
-                QIPhaseControl qIPhase_Identification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Pusdphase);
+                QIPhaseControl qIPhase_Identification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 if (qIPhase_Identification != null)
                 {
                     QIMsg idt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Identification.qIMsgs, MsgType.IDPACKET, MsgDecodedEnum.IDPRMRYVRSNMNRVRSNEXTKWN);

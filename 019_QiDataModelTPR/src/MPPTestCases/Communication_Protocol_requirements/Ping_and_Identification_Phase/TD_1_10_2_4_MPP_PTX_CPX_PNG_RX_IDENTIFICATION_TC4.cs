@@ -230,7 +230,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                     }
                     // The identification check runs whether or not the negotiation checks
                     // succeeded, and looks only at phases after the 128 kHz power transfer.
-                    QIPhaseControl qIPhase_Identification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Pusdphase, qIPhase_PT128KHz.index);
+                    QIPhaseControl qIPhase_Identification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIPhase_PT128KHz.index);
                     if (qIPhase_Identification != null)
                     {
                         QIMsg idt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Identification.qIMsgs, MsgType.IDPACKET, MsgDecodedEnum.IDPRMRYVRSNMNRVRSNEXTKWN);
