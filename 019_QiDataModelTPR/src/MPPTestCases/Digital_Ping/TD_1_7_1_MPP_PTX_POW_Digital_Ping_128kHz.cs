@@ -172,10 +172,8 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                             int cnt = 0;
                             foreach (var item in Expectedphase3)
                             {
-                                // Every iteration samples the same window, 10 ms after the CPOP
-                                // packet, so the average equals that one reading whenever at least
-                                // one phase matched.
-                                vrect_g += FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, Signal_message.dStartTime + 0.010, 0.003);
+                                // Each ping phase is sampled 10 ms after its own CPOP packet.
+                                vrect_g += FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(item, MsgType.CPOP_Mask, 1).dStartTime + 0.010, 0.003);
                                 cnt++;
                             }
                             // If no ping phase matches, cnt is 0 and the division gives NaN, and
