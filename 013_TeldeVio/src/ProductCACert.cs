@@ -416,9 +416,10 @@ namespace TeldeVio
                 }
                 iCertifcateField1 = certificates.Dequeue();
                 iCertifcateField = certificates.Dequeue();
-                // decoding SubjectSignatureTag
+                // decoding SubjectSignatureTag: the signature BIT STRING ends the data, so
+                // GetCertificateFieldElement leaves it untyped (NULL); the INTEGER after it is r.
                 if ((iCertifcateField.DataType == CertificateAsn1Type.ASN1_INT) &&
-                    (iCertifcateField1.DataType == CertificateAsn1Type.ASN1_NULL))
+                    (iCertifcateField1.DataType == CertificateAsn1Type.NULL))
                 {
                     UpdateFileds(16, authMsgele, iCertifcateField);
                 }
