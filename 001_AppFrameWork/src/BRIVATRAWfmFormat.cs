@@ -150,7 +150,7 @@ namespace AppFrameWork
                 }
 
                 // The first sample seeds both min and max, so the loop below starts at index 1.
-                double min = m_FileReader.ReadSingle();
+                double min = m_BRIVATRAWaveformHeader.SampleMemorySize == 2 ? m_FileReader.ReadInt16() : m_FileReader.ReadSingle();
                 double max = min;
 
                 dataBuffer[0] = min;
@@ -158,9 +158,9 @@ namespace AppFrameWork
 
                 for (int index = 1; index < chunkLength; index++)
                 {
-                    // Samples are read as 4-byte singles, independent of SampleMemorySize, which
-                    // only sizes the seek above.
-                    dataBuffer[index] = m_FileReader.ReadSingle();
+                    // Samples are read with the width SampleMemorySize gives, as the seek above:
+                    // 2-byte samples as Int16 counts, others as 4-byte singles.
+                    dataBuffer[index] = m_BRIVATRAWaveformHeader.SampleMemorySize == 2 ? m_FileReader.ReadInt16() : m_FileReader.ReadSingle();
                     if (updateMinMaxAndChecksum)
                     {
                         if (dataBuffer[index] < min) min = dataBuffer[index];
