@@ -15,26 +15,25 @@ namespace AppFrameWork
     public static partial class ExtraMethods
     {
         /// <summary>
-        /// Bit masks tested against a response code; together 1, 3, 6 and 7 cover the low three
-        /// bits.
+        /// Status values, held in the low three bits of a response code, that mark a fast response.
         /// </summary>
         public static List<int> FASTPMEstatusList = new List<int>{ 1,3,6,7 };
 
         /// <summary>
-        /// Masks 2, 4 and 5 also cover the low three bits.
+        /// Status values 2, 4 and 5 mark a slow response.
         /// </summary>
         public static List<int> SLOWPMEstatusList = new List<int> { 2,4,5 };
 
 
         /// <summary>
-        /// Returns true when the code shares any bit with a mask in the fast list. Example: 2
-        /// returns true because 2 &amp; 3 is 2; 8 returns false.
+        /// Returns true when the low three bits of the code equal a value in the fast list. Example: 3
+        /// returns true; 2 and 8 return false.
         /// </summary>
         public static bool IsResponseCodeFoundHeaderFastPME(this int responsecode)
         {
             foreach (int i in FASTPMEstatusList)
             {
-                if ((responsecode & i) != 0)
+                if ((responsecode & 7) == i)
                 {
                     return true;
                 }
@@ -44,14 +43,13 @@ namespace AppFrameWork
         }
 
         /// <summary>
-        /// Same test with the slow list. Example: 1 returns true because 1 &amp; 5 is 1; 8 returns
-        /// false.
+        /// Same test with the slow list. Example: 2 returns true; 1 and 8 return false.
         /// </summary>
         public static bool IsResponseCodeFoundHeaderSlowPME(this int responsecode)
         {
             foreach (int i in SLOWPMEstatusList)
             {
-                if ((responsecode & i) != 0)
+                if ((responsecode & 7) == i)
                 {
                     return true;
                 }

@@ -51,5 +51,18 @@ namespace Tests.AppFrameWork
             Assert.Equal(new double[] { 30, 40, 50, 60 }, signal.DataChunkBuffer.Take(4));
         }
 
+        [Theory]
+        [InlineData(1, true)]
+        [InlineData(2, false)]
+        [InlineData(3, true)]
+        [InlineData(4, false)]
+        [InlineData(5, false)]
+        [InlineData(6, true)]
+        [InlineData(7, true)]
+        public void PmeStatusIsFastOrSlowButNotBoth(int responseCode, bool fast)
+        {
+            Assert.Equal(fast, responseCode.IsResponseCodeFoundHeaderFastPME());
+            Assert.Equal(!fast, responseCode.IsResponseCodeFoundHeaderSlowPME());
+        }
     }
 }
