@@ -8,14 +8,14 @@ namespace DorvoNor
         public Helper(){ }
 
         /// <summary>
-        /// Maps each message type to its own single-bit flag (1, 2, 4, ... 2^32) so flags can be
+        /// Maps each message type to its own single-bit flag (1, 2, 4, ... 2^33) so flags can be
         /// OR-ed into one mask; a type not listed returns 0.
         /// </summary>
         public long GetPicoScopepacketindex(MsgType msgType)
         {
             long packetindex = 0;
-            // The return type is long because the last flag, 4294967296 (bit 32), does not fit in
-            // an int.
+            // The return type is long because the last flags, 4294967296 (bit 32) and 8589934592
+            // (bit 33), do not fit in an int.
             if (msgType == MsgType.TestExecutionRequest)
                 packetindex = 1;
             else if (msgType == MsgType.SystemActionRequest)
@@ -83,7 +83,7 @@ namespace DorvoNor
             else if (msgType == MsgType.RefreshDRP)
                 packetindex = 4294967296;
             else if (msgType == MsgType.ResetRp)
-                packetindex = 0x2;
+                packetindex = 8589934592;
             // The chain stops at the first match, so a type listed twice only ever gets its first
             // value.
             return packetindex;
