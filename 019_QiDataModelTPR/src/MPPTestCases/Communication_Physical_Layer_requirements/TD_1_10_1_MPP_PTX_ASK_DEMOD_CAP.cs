@@ -108,7 +108,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
             if (objqiPhase_PT128 != null)
             {
                 // The result is used as the 360kHz phase for every later CE-packet window.
-                QIPhaseControl objqiPhase_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT128, objqiPhase_PT128.index, 0, MsgType.Control_Error);
+                QIPhaseControl objqiPhase_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT360, objqiPhase_PT128.index, 0, MsgType.Control_Error);
                 if (objqiPhase_PT360 != null)
                 {
                     testSubStep1.UpdateTestResult(TestResult.PASS);
@@ -275,8 +275,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 else
                 {
                     testSubStep1.UpdateTestResult(TestResult.TERMINATED);
-                    // The text says 360KHz, but the lookup above requested Phase_Type.PT128 with a
-                    // start index and CE type.
+                    // No 360kHz phase with a CE packet follows the 128kHz phase.
                     testSubStep1.UpdateTestDesc($"360KHz PTPhase packet sequence was not found, Verify setup and rerun");
                     testobj.AddTest(testSubStep1);
                 }
