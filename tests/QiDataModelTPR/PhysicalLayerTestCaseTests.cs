@@ -25,6 +25,7 @@ namespace Tests.QiDataModelTPR
         // established, so the first sub-step passes (the load steps are not in the capture).
         [Theory]
         [InlineData(typeof(TD_1_10_1_MPP_PTX_ASK_DEMOD_CAP))]
+        [InlineData(typeof(TD_1_10_1_MPP_PTX_ASK_DEMOD_ILOAD))]
         public void The360kHzPhaseAfterThe128kHzPhaseEstablishesCommunication(Type testClass)
         {
             QIvalidationhelper capture = new QIvalidationhelper(new List<iMsg>());

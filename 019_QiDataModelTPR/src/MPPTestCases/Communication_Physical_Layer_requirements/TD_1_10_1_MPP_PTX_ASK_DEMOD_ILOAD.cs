@@ -95,7 +95,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
             QIPhaseControl objqiPhase_PT128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT128);
             if (objqiPhase_PT128 != null)
             {
-                QIPhaseControl objqiPhase_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT128, objqiPhase_PT128.index, 0, MsgType.Control_Error);
+                QIPhaseControl objqiPhase_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT360, objqiPhase_PT128.index, 0, MsgType.Control_Error);
                 if (objqiPhase_PT360 != null)
                 {
                     testSubStep1.UpdateTestResult(TestResult.PASS);
