@@ -131,13 +131,10 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     // The power transfer phase here is the one marked by a PTX_SRQ packet, not the
                     // measurement packet used for phasectrlPT.
                     QIPhaseControl phasectrlPTx = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.PTX_SRQ);
-                    // Pre-set to Passed before the check, yet a passing ID result is never added,
-                    // because the result is added only when the check returns false.
-                    VerifypreambleLengthID.UpdateTestResult(TestResult.PASS);
                     if (phasectrlID != null)
                     {
-                        if (!Verify_ASKPreambleLength(phasectrlID.qIMsgs, VerifypreambleLengthID))
-                            testobj.AddTest(VerifypreambleLengthID);
+                        Verify_ASKPreambleLength(phasectrlID.qIMsgs, VerifypreambleLengthID);
+                        testobj.AddTest(VerifypreambleLengthID);
                     }
                     else
                     {
@@ -147,8 +144,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     }
                     if (phasectrlNEG != null)
                     {
-                        if (!Verify_ASKPreambleLength(phasectrlNEG.qIMsgs, VerifypreambleLengthNEG))
-                            testobj.AddTest(VerifypreambleLengthNEG);
+                        Verify_ASKPreambleLength(phasectrlNEG.qIMsgs, VerifypreambleLengthNEG);
+                        testobj.AddTest(VerifypreambleLengthNEG);
                     }
                     else
                     {
@@ -158,8 +155,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     }
                     if (phasectrlPTx != null)
                     {
-                        if (!Verify_ASKPreambleLength(phasectrlPTx.qIMsgs, VerifypreambleLengthPT))
-                            testobj.AddTest(VerifypreambleLengthPT);
+                        Verify_ASKPreambleLength(phasectrlPTx.qIMsgs, VerifypreambleLengthPT);
+                        testobj.AddTest(VerifypreambleLengthPT);
 
                         // The second ID and negotiation phases are searched from the PTX_SRQ phase
                         // index onwards, so they come after the first power transfer phase.
@@ -170,8 +167,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         QIPhaseControl phasectrlPT1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.WS_SS_PTMeasurements);
                         if (phasectrlID1 != null)
                         {
-                            if (!Verify_ASKPreambleLength(phasectrlID1.qIMsgs, VerifyIDphase))
-                                testobj.AddTest(VerifyIDphase);
+                            Verify_ASKPreambleLength(phasectrlID1.qIMsgs, VerifyIDphase);
+                            testobj.AddTest(VerifyIDphase);
                         }
                         else
                         {
@@ -182,8 +179,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                         if (phasectrlNEG1 != null)
                         {
-                            if (!Verify_ASKPreambleLength(phasectrlNEG1.qIMsgs, VerifyNEGphase))
-                                testobj.AddTest(VerifyNEGphase);
+                            Verify_ASKPreambleLength(phasectrlNEG1.qIMsgs, VerifyNEGphase);
+                            testobj.AddTest(VerifyNEGphase);
                         }
                         else
                         {
@@ -194,8 +191,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                         if (phasectrlPT1 != null)
                         {
-                            if (!Verify_ASKPreambleLength(phasectrlPT1.qIMsgs, VerifyPTphase))
-                                testobj.AddTest(VerifyPTphase);
+                            Verify_ASKPreambleLength(phasectrlPT1.qIMsgs, VerifyPTphase);
+                            testobj.AddTest(VerifyPTphase);
                             AssersionMsg laodRampEnd = QIPktData.FWassersionMsgs.Find(x => x.msgType == (MsgType)MsgType.TDMM_LoadTestRend);
                             if (laodRampEnd != null)
                             {
@@ -273,7 +270,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
         /// <summary>
         /// Returns true only if every ASK packet in the list has a preamble count of 10; non-ASK
-        /// packets are skipped and an empty list or one with no ASK packets returns false.
+        /// packets are skipped and an empty list or one with no ASK packets returns false. The
+        /// verdict is set on testres: Passed, or Inconclusive when a packet fails or none is found.
         /// </summary>
         private bool Verify_ASKPreambleLength(List<QIMsg> msgList, QITestResult testres)
         {
@@ -294,6 +292,13 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         break;
                     }
                 }
+            }
+            if (iStatus)
+                testres.UpdateTestResult(TestResult.PASS);
+            else if (testres.TestResult != TestResult.INCONCLUSIVE)
+            {
+                testres.UpdateTestResult(TestResult.INCONCLUSIVE);
+                testres.UpdateTestDesc("ASK packet was not found, Verify setup and rerun");
             }
             return iStatus;
         }
