@@ -111,10 +111,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                     QIPhaseControl Neg360phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Get_ASKPckt_360KHZ);
                     if (idandConfigPhase != null)
                     {
-                        // Verify_ASKPreambleLength returns false both on a mismatch and when a
-                        // list has no ASK packets, so the subtest is added then with no result set
-                        // by this method.
-                        if (!Verify_ASKPreambleLength(idandConfigPhase.qIMsgs, ASKPreambleLength_128)) testobj.AddTest(ASKPreambleLength_128);
+                        Verify_ASKPreambleLength(idandConfigPhase.qIMsgs, ASKPreambleLength_128);
+                        testobj.AddTest(ASKPreambleLength_128);
                     }
                     else
                     {
@@ -124,7 +122,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                     }
                     if (NegPhase != null)
                     {
-                        if (!Verify_ASKPreambleLength(NegPhase.qIMsgs, ASKPreambleLength_Neg128)) testobj.AddTest(ASKPreambleLength_Neg128);
+                        Verify_ASKPreambleLength(NegPhase.qIMsgs, ASKPreambleLength_Neg128);
+                        testobj.AddTest(ASKPreambleLength_Neg128);
                     }
                     else
                     {
@@ -134,7 +133,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                     }
                     if (Neg360phase != null)
                     {
-                        if (!Verify_ASKPreambleLength(Neg360phase.qIMsgs, ASKPreambleLength_128_PT)) testobj.AddTest(ASKPreambleLength_128_PT);
+                        Verify_ASKPreambleLength(Neg360phase.qIMsgs, ASKPreambleLength_128_PT);
+                        testobj.AddTest(ASKPreambleLength_128_PT);
 
                         // For 360KHz Phase
                         QIPhaseControl idandConfigPhase360KHZ = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Neg360phase.index, 0, MsgType.ExtndSignStrgth);
@@ -144,7 +144,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                         QIPhaseControl PT360KHZPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.OperatingPoint);
                         if (idandConfigPhase360KHZ != null)
                         {
-                            if (!Verify_ASKPreambleLength(idandConfigPhase360KHZ.qIMsgs, ASKPreambleLength_360)) testobj.AddTest(ASKPreambleLength_360);
+                            Verify_ASKPreambleLength(idandConfigPhase360KHZ.qIMsgs, ASKPreambleLength_360);
+                            testobj.AddTest(ASKPreambleLength_360);
                         }
                         else
                         {
@@ -154,7 +155,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                         }
                         if (Neg360PhasePkts != null)
                         {
-                            if (!Verify_ASKPreambleLength(Neg360PhasePkts.qIMsgs, ASKPreambleLength_Neg360)) testobj.AddTest(ASKPreambleLength_Neg360);
+                            Verify_ASKPreambleLength(Neg360PhasePkts.qIMsgs, ASKPreambleLength_Neg360);
+                            testobj.AddTest(ASKPreambleLength_Neg360);
                         }
                         else
                         {
@@ -164,7 +166,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                         }
                         if (PT360KHZPhase != null)
                         {
-                            if (!Verify_ASKPreambleLength(PT360KHZPhase.qIMsgs, ASKPreambleLength_360_PT)) testobj.AddTest(ASKPreambleLength_360_PT);
+                            Verify_ASKPreambleLength(PT360KHZPhase.qIMsgs, ASKPreambleLength_360_PT);
+                            testobj.AddTest(ASKPreambleLength_360_PT);
                             // To updte Operating point & Vrect ,Prect value
                             AssersionMsg loadRamp = QIPktData.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.Load_Ramp_Control_Request);
                             if (loadRamp != null)
@@ -245,6 +248,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
         /// <summary>
         /// Returns true only if the list has at least one ASK packet and every ASK packet has
         /// PreambleCount 26. It stops at the first mismatch after recording it against testres.
+        /// The verdict is set on testres: Passed, or ResultNotFound when a packet fails or none is
+        /// found.
         /// </summary>
         private bool Verify_ASKPreambleLength(List<QIMsg> msgList, QITestResult testres)
         {
@@ -265,6 +270,13 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                         break;
                     }
                 }
+            }
+            if (result)
+                testres.UpdateTestResult(TestResult.PASS);
+            else if (testres.TestResult != TestResult.ResultNotFound)
+            {
+                testres.UpdateTestResult(TestResult.ResultNotFound);
+                testres.UpdateTestDesc("ASK packet was not found, Verify setup and rerun");
             }
             return result;
         }
