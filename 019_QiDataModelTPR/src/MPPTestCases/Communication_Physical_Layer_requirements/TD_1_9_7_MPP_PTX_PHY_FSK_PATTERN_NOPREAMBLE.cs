@@ -160,8 +160,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                     lstMppTestpackets.AddRange(lstResponce);
 
                                     // Only MPP response types go through the preamble check;
-                                    // lstTest must not be empty, because First() and Last() are
-                                    // called on it below.
+                                    // lstTest may be empty, and then no window is mapped from it.
                                     List<QIMsg> lstTest = lstMppTestpackets.FindAll(x => x.msgCategory == MsgCategory.Response && (x.msgType == MsgType.MPP_ACK || x.msgType == MsgType.MPPPing || x.msgType == MsgType.MPPACKNoParity || x.msgType == MsgType.MPPACKTimingAchr || x.msgType == MsgType.MPPPingInvalid));
 
                                     var flag = false;
@@ -185,7 +184,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                     else
                                     {
                                         test5.UpdateTestDesc($"FSK response pattern with incorrect preamble count is {cnt}");
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test5, lstTest.First().GlobalPktIndex, lstTest.First().dStartTime, lstTest.Last().dStartTime);
+                                        if (lstTest.Count > 0)
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test5, lstTest.First().GlobalPktIndex, lstTest.First().dStartTime, lstTest.Last().dStartTime);
                                     }
                                     testobj.AddTest(test5);
 
@@ -206,7 +206,9 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                     // Npass is the number of MPP-type responses, whatever their
                                     // preamble result.
                                     test7.UpdateTestResult(lstTest.Count >= expectedPassCount ? TestResult.PASS : TestResult.FAIL);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test7, lstTest.First().GlobalPktIndex, lstTest.First().dStartTime, lstTest.Last().dStartTime,$"Npass count is {lstTest.Count} , Limit[Npass ≥ max( floor(Ntotal * 95%), 1 )]");
+                                    test7.UpdateTestDesc($"Npass count is {lstTest.Count} , Limit[Npass ≥ max( floor(Ntotal * 95%), 1 )]");
+                                    if (lstTest.Count > 0)
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test7, lstTest.First().GlobalPktIndex, lstTest.First().dStartTime, lstTest.Last().dStartTime);
                                     testobj.AddTest(test7);
                                 }
                                 else
