@@ -160,10 +160,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     else
                                     {
                                         MPPresponsepass.UpdateTestDesc($"FSK response pattern with incorrect preamble count is {preamcount}");
-                                        // fskresps is not checked for emptiness here; First()
-                                        // throws when none of the responses has an MPP type, and
-                                        // the catch then only logs.
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPresponsepass, fskresps.First().GlobalPktIndex, fskresps.First().dStartTime, fskresps.Last().dStartTime);
+                                        // No window is mapped when none of the responses has an
+                                        // MPP type.
+                                        if (fskresps.Count > 0)
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPresponsepass, fskresps.First().GlobalPktIndex, fskresps.First().dStartTime, fskresps.Last().dStartTime);
                                     }
                                     testobj.AddTest(MPPresponsepass);
 
@@ -180,7 +180,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     if (minpasscount < 1)
                                         minpasscount = 1;
                                     Npasscount.UpdateTestResult(fskresps.Count >= minpasscount ? TestResult.PASS : TestResult.FAIL);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Npasscount, fskresps.First().GlobalPktIndex, fskresps.First().dStartTime, fskresps.Last().dStartTime,$"Npass count is {fskresps.Count} , Limit[Npass ≥ max( floor(Ntotal * 95%), 1 )]");
+                                    Npasscount.UpdateTestDesc($"Npass count is {fskresps.Count} , Limit[Npass ≥ max( floor(Ntotal * 95%), 1 )]");
+                                    if (fskresps.Count > 0)
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Npasscount, fskresps.First().GlobalPktIndex, fskresps.First().dStartTime, fskresps.Last().dStartTime);
                                     testobj.AddTest(Npasscount);
                                 }
                                 else
