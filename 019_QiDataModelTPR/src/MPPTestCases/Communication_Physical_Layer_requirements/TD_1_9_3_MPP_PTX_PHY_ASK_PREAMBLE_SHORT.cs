@@ -177,13 +177,10 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     // uses ReceivedPower_P1.
                     QIPhaseControl PT_config_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_P2, 0x00, ExpectedmsginPhase: MsgType.End_Power_Transfer);
 
-                    // Preset to PASS; it is added to the report only when Verify_ASKPreambleLength
-                    // returns false or the phase is missing.
-                    Result_TD_1_9_3_Preamble_Length_ID_phase.UpdateTestResult(TestResult.PASS);
                     if (ID_config_phase != null)
                     {
-                        if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(ID_config_phase.qIMsgs, Result_TD_1_9_3_Preamble_Length_ID_phase))
-                            testobj.AddTest(Result_TD_1_9_3_Preamble_Length_ID_phase);
+                        ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(ID_config_phase.qIMsgs, Result_TD_1_9_3_Preamble_Length_ID_phase);
+                        testobj.AddTest(Result_TD_1_9_3_Preamble_Length_ID_phase);
                     }
                     else
                     {
@@ -194,8 +191,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                     if (NEG_config_phase != null)
                     {
-                        if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(NEG_config_phase.qIMsgs, Result_TD_1_9_3_Preamble_Length_NEG_phase))
-                            testobj.AddTest(Result_TD_1_9_3_Preamble_Length_NEG_phase);
+                        ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(NEG_config_phase.qIMsgs, Result_TD_1_9_3_Preamble_Length_NEG_phase);
+                        testobj.AddTest(Result_TD_1_9_3_Preamble_Length_NEG_phase);
                     }
                     else
                     {
@@ -206,8 +203,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                     if (PT_config_phase != null)
                     {
-                        if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(PT_config_phase.qIMsgs, Result_TD_1_9_3_Preamble_Length_PT_phase))
-                            testobj.AddTest(Result_TD_1_9_3_Preamble_Length_PT_phase);
+                        ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(PT_config_phase.qIMsgs, Result_TD_1_9_3_Preamble_Length_PT_phase);
+                        testobj.AddTest(Result_TD_1_9_3_Preamble_Length_PT_phase);
 
                         // The second ID and negotiation searches start from PT_config_phase.index,
                         // so they find phases after the first power transfer.
@@ -219,8 +216,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                         if (ID_config_phase_360KHz != null)
                         {
-                            if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(ID_config_phase_360KHz.qIMsgs, Result_TD_1_9_3_Fclk_506KHz))
-                                testobj.AddTest(Result_TD_1_9_3_Fclk_506KHz);
+                            ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(ID_config_phase_360KHz.qIMsgs, Result_TD_1_9_3_Fclk_506KHz);
+                            testobj.AddTest(Result_TD_1_9_3_Fclk_506KHz);
                         }
                         else
                         {
@@ -231,8 +228,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                         if (NEG_config_phase_360KHz != null)
                         {
-                            if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(NEG_config_phase_360KHz.qIMsgs, Result_TD_1_9_3_Fclk_128KHz))
-                                testobj.AddTest(Result_TD_1_9_3_Fclk_128KHz);
+                            ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(NEG_config_phase_360KHz.qIMsgs, Result_TD_1_9_3_Fclk_128KHz);
+                            testobj.AddTest(Result_TD_1_9_3_Fclk_128KHz);
                         }
                         else
                         {
@@ -243,8 +240,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                         if (PTPhaseControls_360KHz != null)
                         {
-                            if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(PTPhaseControls_360KHz.qIMsgs, Result_TD_1_9_3_Fclk_360KHz))
-                                testobj.AddTest(Result_TD_1_9_3_Fclk_360KHz);
+                            ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(PTPhaseControls_360KHz.qIMsgs, Result_TD_1_9_3_Fclk_360KHz);
+                            testobj.AddTest(Result_TD_1_9_3_Fclk_360KHz);
 
                             // Unlike the earlier search, this finds the first ramp end in the
                             // whole capture, with no ordering against the load assertion.

@@ -184,11 +184,10 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
 
                     if (IDphase != null)
                     {
-                        // The helper is expected to record a passing result itself. The result is
-                        // added here only when the helper returns false, with 26 as the preamble
-                        // value passed in every phase.
-                        if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(IDphase.qIMsgs, Res_2, 26))
-                            testobj.AddTest(Res_2);
+                        // The helper records the verdict, with 26 as the preamble value passed in
+                        // every phase.
+                        ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(IDphase.qIMsgs, Res_2, 26);
+                        testobj.AddTest(Res_2);
                     }
                     else
                     {
@@ -199,8 +198,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
 
                     if (Negphase128Khz != null)
                     {
-                        if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(Negphase128Khz.qIMsgs, Res_3, 26))
-                            testobj.AddTest(Res_3);
+                        ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(Negphase128Khz.qIMsgs, Res_3, 26);
+                        testobj.AddTest(Res_3);
                     }
                     else
                     {
@@ -213,8 +212,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                     {
                         #region Get 360 KHZ Phases
                         //Result from 128KHz PT phase
-                        if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(PTphase128Khz.qIMsgs, Res_4, 26))
-                            testobj.AddTest(Res_4);
+                        ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(PTphase128Khz.qIMsgs, Res_4, 26);
+                        testobj.AddTest(Res_4);
 
                         //360KHz phases
                         //Get 360KHZ ID phase
@@ -228,8 +227,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
 
                         if (IDphase360Khz != null)
                         {
-                            if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(IDphase360Khz.qIMsgs, Res_5, 26))
-                                testobj.AddTest(Res_5);
+                            ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(IDphase360Khz.qIMsgs, Res_5, 26);
+                            testobj.AddTest(Res_5);
                         }
                         else
                         {
@@ -240,8 +239,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
 
                         if (Negphase360Khz != null)
                         {
-                            if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(Negphase360Khz.qIMsgs, Res_6, 26))
-                                testobj.AddTest(Res_6);
+                            ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(Negphase360Khz.qIMsgs, Res_6, 26);
+                            testobj.AddTest(Res_6);
                         }
                         else
                         {
@@ -265,8 +264,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                             double dur = 0;
                             double last_xcev_time = 0;
 
-                            if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(PTphase360Khz.qIMsgs, Res_7, 26))
-                                testobj.AddTest(Res_7);
+                            ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(PTphase360Khz.qIMsgs, Res_7, 26);
+                            testobj.AddTest(Res_7);
 
                             AppFrameWork.QIMsg XCEPkt = null;
                             // Takes the first EPTS assertion without tying it to the Irect step

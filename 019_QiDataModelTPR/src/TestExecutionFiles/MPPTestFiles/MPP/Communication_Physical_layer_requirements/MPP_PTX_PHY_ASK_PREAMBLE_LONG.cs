@@ -151,13 +151,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                     if (ConFigPktDetails128k != null)
                     {
-                        // 26 is the expected preamble length. The result is added here only when
-                        // the helper returns false, so on success the helper is relied on to
-                        // record the result itself.
-                        if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(ConFigPktDetails128k.qIMsgs, TestResultPwrTxType, 26))
-                        {
-                            testobj.AddTest(TestResultPwrTxType);
-                        }
+                        // 26 is the expected preamble length; the helper records the verdict.
+                        ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(ConFigPktDetails128k.qIMsgs, TestResultPwrTxType, 26);
+                        testobj.AddTest(TestResultPwrTxType);
                     }
                     else
                     {
@@ -169,10 +165,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                     if (CollPktDetails128k != null)
                     {
-                        if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(CollPktDetails128k.qIMsgs, TestResultConfigCollation, 26))
-                        {
-                            testobj.AddTest(TestResultConfigCollation);
-                        }
+                        ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(CollPktDetails128k.qIMsgs, TestResultConfigCollation, 26);
+                        testobj.AddTest(TestResultConfigCollation);
 
                     }
                     else
@@ -187,10 +181,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     // attempted when that phase was found.
                     if (CpReqPktDetails128k != null)
                     {
-                        if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(CpReqPktDetails128k.qIMsgs, TestResultcursentCollation, 26))
-                        {
-                            testobj.AddTest(TestResultcursentCollation);
-                        }
+                        ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(CpReqPktDetails128k.qIMsgs, TestResultcursentCollation, 26);
+                        testobj.AddTest(TestResultcursentCollation);
 
                         // The search starts at the 128kHz PT phase index, so the configuration and
                         // negotiation phases are the ones after the frequency switch.
@@ -202,10 +194,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                         if (ConFigPktDetails360k != null)
                         {
-                            if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(ConFigPktDetails360k.qIMsgs, TestResultPollingFrequency, 26))
-                            {
-                                testobj.AddTest(TestResultPollingFrequency);
-                            }
+                            ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(ConFigPktDetails360k.qIMsgs, TestResultPollingFrequency, 26);
+                            testobj.AddTest(TestResultPollingFrequency);
 
                         }
                         else
@@ -218,10 +208,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                         if (CollPktDetails360k != null)
                         {
-                            if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(CollPktDetails360k.qIMsgs, TestResultConRContrl, 26))
-                            {
-                                testobj.AddTest(TestResultConRContrl);
-                            }
+                            ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(CollPktDetails360k.qIMsgs, TestResultConRContrl, 26);
+                            testobj.AddTest(TestResultConRContrl);
 
                         }
                         else
@@ -234,10 +222,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                         if (CpReqPktDetails360k != null)
                         {
-                            if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(CpReqPktDetails360k.qIMsgs, TestResultHostAckTime, 26))
-                            {
-                                testobj.AddTest(TestResultHostAckTime);
-                            }
+                            ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(CpReqPktDetails360k.qIMsgs, TestResultHostAckTime, 26);
+                            testobj.AddTest(TestResultHostAckTime);
 
                             #region Configured Load vs RecVtge / Recieved Power
                             // This lookup takes the first Rx_IloadasInstructed in the whole

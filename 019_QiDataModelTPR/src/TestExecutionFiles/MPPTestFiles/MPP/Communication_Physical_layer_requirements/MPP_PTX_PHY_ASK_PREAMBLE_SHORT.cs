@@ -118,16 +118,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     // The first power transfer phase is chosen by CC packets, separating it from
                     // the later XCE-based phase used for the second set of checks.
                     QIPhaseControl PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER_INDEX, 0, 0, MsgType.CC);
-                    // Pass is set before checking; the helper is expected to change it to Fail
-                    // when it finds a wrong preamble.
-                    testresForPreambleLength_ID.UpdateTestResult(TestResult.PASS);
                     #region 128kHz ID Phase
                     if (ID_Phase != null)
                     {
-                        // A result is added only when Verify_ASKPreambleLength returns false, so a
-                        // true return leaves that preamble check out of the report.
-                        if(!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(ID_Phase.qIMsgs, testresForPreambleLength_ID, 10))
-                            testobj.AddTest(testresForPreambleLength_ID, true);
+                        ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(ID_Phase.qIMsgs, testresForPreambleLength_ID, 10);
+                        testobj.AddTest(testresForPreambleLength_ID, true);
                     }
                     else
                     {
@@ -139,8 +134,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     #region 128kHz Neg Phase
                     if (NEGO_Phase != null)
                     {
-                        if(!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(NEGO_Phase.qIMsgs, testresForPreambleLength_NEG, 10))
-                            testobj.AddTest(testresForPreambleLength_NEG, true);
+                        ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(NEGO_Phase.qIMsgs, testresForPreambleLength_NEG, 10);
+                        testobj.AddTest(testresForPreambleLength_NEG, true);
                     }
                     else
                     {
@@ -153,8 +148,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     #region 128kHz PT phase
                     if (PT_Phase != null)
                     {
-                        if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(PT_Phase.qIMsgs, testresForPreambleLength_PT, 10))
-                            testobj.AddTest(testresForPreambleLength_PT, true);
+                        ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(PT_Phase.qIMsgs, testresForPreambleLength_PT, 10);
+                        testobj.AddTest(testresForPreambleLength_PT, true);
 
                         // Second ID and negotiation phases are searched from PT_Phase.index on, so
                         // they are the ones after the first power transfer phase.
@@ -169,8 +164,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         {
                             // The result named 144kHz is titled like the 128 kHz ID result; only
                             // its id 6 tells them apart in the report.
-                            if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(ID_Phase_360kHz.qIMsgs, testresForPreambleLength_ID_144kHz, 10))
-                                testobj.AddTest(testresForPreambleLength_ID_144kHz, true);
+                            ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(ID_Phase_360kHz.qIMsgs, testresForPreambleLength_ID_144kHz, 10);
+                            testobj.AddTest(testresForPreambleLength_ID_144kHz, true);
                         }
                         else
                         {
@@ -182,8 +177,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         #region 360kHz Neg Phase
                         if (NEGO_Phase_360kHz != null)
                         {
-                            if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(NEGO_Phase_360kHz.qIMsgs, testresForPreambleLength_NEG_360kHz, 10))
-                                testobj.AddTest(testresForPreambleLength_NEG_360kHz, true);
+                            ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(NEGO_Phase_360kHz.qIMsgs, testresForPreambleLength_NEG_360kHz, 10);
+                            testobj.AddTest(testresForPreambleLength_NEG_360kHz, true);
                         }
                         else
                         {
@@ -196,8 +191,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         #region 360kHz PT Phase
                         if (PT_Phase_360kHz != null)
                         {
-                            if (!ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(PT_Phase_360kHz.qIMsgs, testresForPreambleLength_PT_360kHz, 10))
-                                testobj.AddTest(testresForPreambleLength_PT_360kHz, true);
+                            ObjComm.obj_MPPhelper.Verify_ASKPreambleLength(PT_Phase_360kHz.qIMsgs, testresForPreambleLength_PT_360kHz, 10);
+                            testobj.AddTest(testresForPreambleLength_PT_360kHz, true);
 
                             //find First xCE after 1071mA in powertransfer phase
 
