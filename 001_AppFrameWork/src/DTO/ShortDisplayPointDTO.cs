@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace AppFrameWork.DTO
@@ -7,6 +8,7 @@ namespace AppFrameWork.DTO
     /// whole data range (ticks), the y-axis limits, and the state of the channel's display buffer
     /// (sample multiplier, whether it changed, and the index the next read resumes from).
     /// </summary>
+    [Serializable]
     public class ShortDisplayPointDTO
     {
         public List<double> DisplayDataChunk { get; set; } = new List<double>();
