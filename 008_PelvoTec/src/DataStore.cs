@@ -903,7 +903,7 @@ namespace PelvoTec
                 if (Directory.Exists(strTempFolder))
                 {
                     string pktFilename = strTempFolder + "\\CClineData.bin";
-                    IFormatter formatter = new BinaryFormatter();
+                    IFormatter formatter = new BinaryFormatter { Binder = new TraceEntryBinder() };
                     StatusWindow.UpdateTestStepStatus("Packet header decode : 25%");
 
                     if (File.Exists(pktFilename))
@@ -1050,7 +1050,7 @@ namespace PelvoTec
                     {
                         //reset DMA3 Data storage
                         FWAppObj.FWHost.RTDataManager.ResetMPPTPTDMA3Data();
-                        IFormatter formatter = new BinaryFormatter();
+                        IFormatter formatter = new BinaryFormatter { Binder = new TraceEntryBinder() };
                         //Read MemBank incase of MPP Eye Mode
                         string memBankFileName = folderName + "\\MemBankData.bin";
                         if (File.Exists(memBankFileName))
@@ -1145,7 +1145,7 @@ namespace PelvoTec
 
                 if (Directory.Exists(strTempFolder))
                 {
-                    IFormatter formatter = new BinaryFormatter();
+                    IFormatter formatter = new BinaryFormatter { Binder = new TraceEntryBinder() };
 
                     string[] sourceFileNames = Directory.GetFiles(strTempFolder, "*_PS_S*");
 
@@ -1225,7 +1225,7 @@ namespace PelvoTec
 
                 string[] sourceFileNames = Directory.GetFiles(folderName, "*_DS.bin");
                 string[] DataFileNames = Directory.GetFiles(folderName, "*_DF_*");
-                IFormatter formatter = new BinaryFormatter();
+                IFormatter formatter = new BinaryFormatter { Binder = new TraceEntryBinder() };
                 RTDataChunk rtdata = new RTDataChunk(0, 4000, 0);
 
                 Dictionary<int, RTDataChunk> rtDataStoreDict = new Dictionary<int, RTDataChunk>();
@@ -1884,6 +1884,46 @@ namespace PelvoTec
         }
 
         #endregion
+
+        /// <summary>
+        /// Binds what the trace entries hold (the channel DataStreams, the packet list and the
+        /// MemBank list) only to the types the program writes into them. Any other type stops the
+        /// load, so a trace file from elsewhere cannot have the formatter build other objects.
+        /// </summary>
+        private sealed class TraceEntryBinder : SerializationBinder
+        {
+            private static readonly HashSet<Type> m_TraceTypes = new HashSet<Type>
+            {
+                typeof(DataStream), typeof(FileBuffer), typeof(MemoryBuffer), typeof(BasePoint),
+                typeof(AppFrameWork.DTO.ShortDisplayPointDTO), typeof(Gradientinfo), typeof(QIPktData),
+                typeof(CalibLibrary.VSB_CalibrationChannels), typeof(CalibLibrary.SysData.ADCDataType),
+                typeof(CalibLibrary.SysData.Data.BaseClass.ChannelCalibrationData),
+                typeof(CalibLibrary.SysData.Data.BaseClass.ChannelElement),
+                typeof(System.Collections.SortedList), typeof(System.Collections.Comparer),
+                typeof(System.Globalization.CompareInfo), typeof(List<>), typeof(Dictionary<,>), typeof(KeyValuePair<,>),
+                EqualityComparer<int>.Default.GetType().GetGenericTypeDefinition(),
+                EqualityComparer<CalibLibrary.VSB_CalibrationChannels>.Default.GetType().GetGenericTypeDefinition()
+            };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !IsTraceType(type))
+                    throw new SerializationException("Trace file holds a type that traces do not carry: " + typeName);
+                return type;
+            }
+
+            private static bool IsTraceType(Type type)
+            {
+                if (type.IsArray)
+                    return IsTraceType(type.GetElementType());
+                if (type.IsPrimitive || type == typeof(string))
+                    return true;
+                if (type.IsGenericType)
+                    return m_TraceTypes.Contains(type.GetGenericTypeDefinition()) && type.GetGenericArguments().All(IsTraceType);
+                return m_TraceTypes.Contains(type);
+            }
+        }
 
     }
 }

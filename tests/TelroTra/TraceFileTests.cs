@@ -22,9 +22,11 @@ namespace Tests.TelroTra
             }
         }
 
-        // A saved trace carries each channel's DataStream with the MemBank calibration in it.
+        // A saved trace carries each channel's DataStream with the MemBank calibration in it; a
+        // calibration point whose value is of a type the program never puts there stops the load.
         [Theory]
         [InlineData(false, true)]
+        [InlineData(true, false)]
         public void SavedTraceLoadsBackOnlyWithTheTypesATraceCarries(bool foreignValue, bool loads)
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
