@@ -1102,7 +1102,7 @@ namespace PelvoTec
         /// <param name="foldername">Path to load the file</param>
         public bool LoadPicoScopeTraceFile(string foldername, out string Errormsg)
         {
-            bool retVal = false;
+            bool retVal = true;
             Errormsg = "";
 
             try
@@ -1159,7 +1159,7 @@ namespace PelvoTec
                             using (DataStream channelData = (DataStream)formatter.Deserialize(stream))
                             {
                                 string[] strChannleNo = strFileName.Split('_');
-                                string dataFileName = GetRawDataFile(dataFileNames, strChannleNo[0] + "_PS_Ch_R");
+                                string dataFileName = GetRawDataFile(dataFileNames, strChannleNo[0] + "_PS_Ch_R" + strChannleNo[0]);
                                 int _strchNo = 0;
                                 Int32.TryParse(strChannleNo[0], out _strchNo);
                                 bool _flag = channelData.LoadPicoScopeTrace(dataFileName);
@@ -1201,6 +1201,7 @@ namespace PelvoTec
             }
             catch (Exception)
             {
+                retVal = false;
                 SignalLoadstate = HostState.ERROR;
             }
 

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using AppFrameWork;
 using CalibLibrary;
 using CalibLibrary.SysData.Data.BaseClass;
@@ -57,6 +59,37 @@ namespace Tests.TelroTra
                 FWAppObj.FWHost.RTDataManager.m_MemBank_MPP = memBank;
                 saved.ClearAllData();
                 loaded.ClearAllData();
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void HighSampleTraceThatLoadsReportsSuccess()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            string trace = Path.Combine(dir, "traceHighsampleCapture.grltrace");
+            // The capture's channel 0 as the PicoScope save writes it: its DataStream and its samples.
+            DataStream stream = new DataStream("0_PS_Ch_R0.bin", 11, 500000, 1000000, 50000, dir);
+            stream.AddData(Enumerable.Range(0, 10).Select(i => (ushort)i).ToList(), 1);
+            stream.Close();
+            using (Stream file = new FileStream(Path.Combine(dir, "0_PS_S.bin"), FileMode.Create))
+                new BinaryFormatter().Serialize(file, stream);
+            using (ZipArchive zip = ZipFile.Open(trace, ZipArchiveMode.Create))
+            {
+                zip.CreateEntryFromFile(Path.Combine(dir, "0_PS_S.bin"), "0_PS_S.bin");
+                zip.CreateEntryFromFile(stream.RawFileName, "0_PS_Ch_R0.bin");
+            }
+            DataStore store = new DataStore();
+            try
+            {
+                string error;
+                Assert.True(store.LoadPicoScopeTraceFile(trace, out error), error);
+                Assert.True(store.ChannelData.ContainsKey(0));
+            }
+            finally
+            {
+                store.ClearAllData();
                 Directory.Delete(dir, true);
             }
         }
