@@ -118,13 +118,14 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
         }
 
         /// <summary>
-        /// Indexes qIvalidationhelpers[0] without a count check, unlike the ping cases.
+        /// Skipped when no capture was added, e.g. the position popup was cancelled.
         /// </summary>
         public bool ValidateTest()
         {
             bool result = false;
 
-            ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0], EnumHelper.GetRFOPositionsFromENUM(testCase.TestCaseEnum));
+            if (qIvalidationhelpers.Count > 0)
+                ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0], EnumHelper.GetRFOPositionsFromENUM(testCase.TestCaseEnum));
 
             return result;
         }

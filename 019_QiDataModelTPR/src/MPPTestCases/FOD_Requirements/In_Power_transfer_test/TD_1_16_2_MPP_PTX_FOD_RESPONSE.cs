@@ -476,7 +476,8 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 		public bool ValidateTest()
 		{
 			bool rc = false;
-			ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
+			if (qIvalidationhelpers.Count > 0)
+				ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
 			return rc;
 		}
 
