@@ -132,7 +132,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                                     FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
                                     // Nothing is added to qIvalidationhelpers if either prompt is
                                     // not confirmed with OK or no positions are found, and
-                                    // ValidateTest then fails on index 0.
+                                    // ValidateTest then skips validation.
                                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, coilAuto));
                                 }
                             }
@@ -157,13 +157,14 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
         }
 
         /// <summary>
-        /// Always returns false; reads only the first captured helper, so ExecuteTestcase must have
-        /// added one.
+        /// Always returns false; reads only the first captured helper, and is skipped when
+        /// ExecuteTestcase added none.
         /// </summary>
         public bool ValidateTest()
         {
             bool result = false;
-            ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0], EnumHelper.GetRFOPositionsFromENUM(testCase.TestCaseEnum));
+            if (qIvalidationhelpers.Count > 0)
+                ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0], EnumHelper.GetRFOPositionsFromENUM(testCase.TestCaseEnum));
             return result;
         }
 
