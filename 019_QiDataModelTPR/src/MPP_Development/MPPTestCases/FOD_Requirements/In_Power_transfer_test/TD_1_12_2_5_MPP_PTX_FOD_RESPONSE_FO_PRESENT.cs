@@ -311,8 +311,6 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TR_PTx_Disconnect, NAK2.GlobalPktIndex, PTharwr[0].dStopTime, NAK2.dStopTime, "BSUT took "+ StaticHelpers.FormatTime(tiemegap, Units.mSec) + " to Shutdown after Inserting RFO, Limit: 8Sec");
                                         }
 
-                                        TR_PTx_Disconnect.UpdateTestResult(TestResult.FAIL);
-                                        TR_PTx_Disconnect.UpdateTestDesc("BSUT disconnects power delivery after RFO Insertion, verify setup and rerun ");
                                         testobj.AddTest(TR_PTx_Disconnect);
                                     }
                                 }
