@@ -334,8 +334,6 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(LimitCheck3, FO_RenegComplete.GlobalPktIndex, NAKMsg[0].dStopTime, FO_RenegComplete.dStopTime, "BSUT took " + StaticHelpers.FormatTime(difference_time) + " to Shutdown after Inserting RFO, Limit: 8Sec" );
 
                                         }
-                                        LimitCheck3.UpdateTestResult(TestResult.FAIL);
-                                        LimitCheck3.UpdateTestDesc("BSUT disconnects power delivery after RFO Insertion, verify setup and rerun ");
                                         testobj.AddTest(LimitCheck3);
                                     }
                                 }
