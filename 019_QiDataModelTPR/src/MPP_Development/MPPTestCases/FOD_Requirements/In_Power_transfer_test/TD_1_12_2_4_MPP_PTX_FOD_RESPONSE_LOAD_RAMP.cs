@@ -323,7 +323,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 {
                                                     // The GPP shown as evidence is the first one that
                                                     // starts before the last PLA in the 50 mA window.
-                                                    QIMsg gppFod = fod.qIMsgs.Find(x => x.msgType == MsgType.GPP && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null).dStartTime);
+                                                    QIMsg gppFod = fod.qIMsgs.Find(x => x.msgType == MsgType.GPP && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null)?.dStartTime);
                                                     AckVar.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(AckVar, gppFod, $"PTx removed power signal before Power Transfer stabilized");
                                                     testobj.AddTest(AckVar, true);
@@ -629,7 +629,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 {
                                                     // The GPP shown as evidence is the first one that
                                                     // starts before the last PLA in the 50 mA window.
-                                                    QIMsg gppFod = fod.qIMsgs.Find(x => x.msgType == MsgType.GPP && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null).dStartTime);
+                                                    QIMsg gppFod = fod.qIMsgs.Find(x => x.msgType == MsgType.GPP && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null)?.dStartTime);
                                                     AckVar.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(AckVar, gppFod, $"PTx removed power signal before Power Transfer stabilized");
                                                     testobj.AddTest(AckVar, true);

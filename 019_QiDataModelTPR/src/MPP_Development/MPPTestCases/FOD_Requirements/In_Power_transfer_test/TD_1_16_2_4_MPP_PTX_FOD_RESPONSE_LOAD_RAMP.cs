@@ -175,11 +175,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                         QIPhaseControl PowerTransfer_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, PowerTransferPhase.index, 0, MsgType.End_Power_Transfer);
                                         if (PowerTransfer_Phase != null)
                                         {
-                                            // FindLast on an empty PLA list returns null, so
-                                            // .dStartTime throws and the catch ends validation. An
-                                            // EPT that starts before the last PLA counts as
-                                            // removing power too early.
-                                            QIMsg lastpowertransfermsg = PowerTransfer_Phase.qIMsgs.Find(x => (uint)x.msgType == (uint)MsgType.End_Power_Transfer && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null).dStartTime);
+                                            // With no PLA in the window no EPT matches. An EPT
+                                            // that starts before the last PLA counts as removing
+                                            // power too early.
+                                            QIMsg lastpowertransfermsg = PowerTransfer_Phase.qIMsgs.Find(x => (uint)x.msgType == (uint)MsgType.End_Power_Transfer && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null)?.dStartTime);
                                             if (lastpowertransfermsg != null)
                                             {
                                                 subtest7.UpdateTestResult(TestResult.FAIL);

@@ -356,10 +356,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                             QIPhaseControl qIPT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTxIdent, qIXCEPhase1.index, 0, MsgType.Shutdown);
                                             if (qIPT_Phase != null)
                                             {
-                                                // FindLast on an empty list returns null and the
-                                                // property access throws; this is reached when no
-                                                // PLA was seen after 50 mA.
-                                                var PT_Ident = qIPT_Phase.qIMsgs.Find(x => x.msgType == MsgType.Shutdown && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null).dStartTime);
+                                                // With no PLA after 50 mA no packet matches and the
+                                                // fail is reported without a packet.
+                                                var PT_Ident = qIPT_Phase.qIMsgs.Find(x => x.msgType == MsgType.Shutdown && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null)?.dStartTime);
 
                                                 testPTx_Doesnotremovepowersignal.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testPTx_Doesnotremovepowersignal, PT_Ident, "PTx removed power signal before Power Transfer stabilized");
