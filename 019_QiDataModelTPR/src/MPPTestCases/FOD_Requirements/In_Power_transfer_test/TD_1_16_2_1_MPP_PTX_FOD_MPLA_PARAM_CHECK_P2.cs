@@ -137,9 +137,8 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             // is recorded whatever the verdicts are.
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest2, msgPLAX, "TPR initiated PLAPX packet at " + msgPLAX.dStartTime.FormatTime());
 
-                            // The three field checks write the same subtest in turn; the last
-                            // check decides the final result, so a later pass can overwrite an
-                            // earlier error.
+                            // The three field checks write the same subtest in turn; an error
+                            // from any of them stays, so the subtest passes only when all match.
                             if (Alphavalue != null)
                             {
                                 if (Alphavalue.ParamValue == 26)
@@ -159,16 +158,16 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             if (AlphaDC != null)
                             {
                                 if (AlphaDC.ParamValue == 408)
-                                    subtest2.UpdateTestResult(TestResult.PASS);
+                                    subtest2.UpdateTestResult(subtest2.TestResult == TestResult.ValidationError ? TestResult.ValidationError : TestResult.PASS);
                                 else
                                 {
-                                    subtest2.UpdateTestResult(TestResult.ValidationError);
+                                    subtest2.TestResult = TestResult.ValidationError;
                                     subtest2.UpdateTestDesc("Alpha_FM_DC field was not updated with default value");
                                 }
                             }
                             else
                             {
-                                subtest2.UpdateTestResult(TestResult.ValidationError);
+                                subtest2.TestResult = TestResult.ValidationError;
                                 subtest2.UpdateTestDesc("AlphaFM_DC data not found, verify setup and rerun");
                             }
 
@@ -177,16 +176,16 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                 // 50000 is the expected G_Coil_Tx value; the description calls it
                                 // five times the default.
                                 if (GCoil.ParamValue == 50000)
-                                    subtest2.UpdateTestResult(TestResult.PASS);
+                                    subtest2.UpdateTestResult(subtest2.TestResult == TestResult.ValidationError ? TestResult.ValidationError : TestResult.PASS);
                                 else
                                 {
-                                    subtest2.UpdateTestResult(TestResult.ValidationError);
+                                    subtest2.TestResult = TestResult.ValidationError;
                                     subtest2.UpdateTestDesc("G_Coil_Tx field was not updated with 5x default value");
                                 }
                             }
                             else
                             {
-                                subtest2.UpdateTestResult(TestResult.ValidationError);
+                                subtest2.TestResult = TestResult.ValidationError;
                                 subtest2.UpdateTestDesc("G_Coil_Tx data not found, verify setup and rerun");
                             }
 
