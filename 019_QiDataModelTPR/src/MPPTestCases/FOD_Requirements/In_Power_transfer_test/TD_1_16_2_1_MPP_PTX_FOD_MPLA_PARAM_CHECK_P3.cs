@@ -150,10 +150,8 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             var alphaFm = ExtensionMethods.GetMsgElement(qiMsgadeRequest.iMsgElements, MsgDecodedEnum.WriteAlphaFMrq);
                             var alphafn_dc= ExtensionMethods.GetMsgElement(qiMsgadeRequest.iMsgElements, MsgDecodedEnum.WriteAlphaFMDCrq);
                             var gcoil_tx = ExtensionMethods.GetMsgElement(qiMsgadeRequest.iMsgElements, MsgDecodedEnum.SysOpWrCoilG);
-                            // All three checks write to the same sub-result, so later updates
-                            // overwrite earlier ones. For example, if Alpha_FM fails but the other
-                            // two match, the final result is Passed, and only the description
-                            // still shows the failure.
+                            // All three checks write to the same sub-result; an Incomplete from
+                            // any of them stays, so it is Passed only when all three match.
                             if (alphaFm != null)
                             {
                                 if (alphaFm.ParamValue == 260)
@@ -173,16 +171,16 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             if (alphafn_dc != null)
                             {
                                 if (alphafn_dc.ParamValue == 4080)
-                                    testaderesp.UpdateTestResult(TestResult.PASS);
+                                    testaderesp.UpdateTestResult(testaderesp.TestResult == TestResult.INCOMPLETE ? TestResult.INCOMPLETE : TestResult.PASS);
                                 else
                                 {
-                                    testaderesp.UpdateTestResult(TestResult.INCOMPLETE);
+                                    testaderesp.TestResult = TestResult.INCOMPLETE;
                                     testaderesp.UpdateTestDesc("Alpha_FM_DC field was not updated with default value");
                                 }
                             }
                             else
                             {
-                                testaderesp.UpdateTestResult(TestResult.INCOMPLETE);
+                                testaderesp.TestResult = TestResult.INCOMPLETE;
                                 testaderesp.UpdateTestDesc("AlphaFM_DC data not found, verify setup and rerun");
                             }
 
@@ -191,16 +189,16 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                 // The expected gain is 10000. The failure text calls this five
                                 // times the default, which would make the default 2000.
                                 if (gcoil_tx.ParamValue == 10000)
-                                    testaderesp.UpdateTestResult(TestResult.PASS);
+                                    testaderesp.UpdateTestResult(testaderesp.TestResult == TestResult.INCOMPLETE ? TestResult.INCOMPLETE : TestResult.PASS);
                                 else
                                 {
-                                    testaderesp.UpdateTestResult(TestResult.INCOMPLETE);
+                                    testaderesp.TestResult = TestResult.INCOMPLETE;
                                     testaderesp.UpdateTestDesc("G_Coil_Tx field was not updated with 5x default value");
                                 }
                             }
                             else
                             {
-                                testaderesp.UpdateTestResult(TestResult.INCOMPLETE);
+                                testaderesp.TestResult = TestResult.INCOMPLETE;
                                 testaderesp.UpdateTestDesc("G_Coil_Tx data not found, verify setup and rerun");
                             }
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testaderesp, qiMsgadeRequest, "TPR initiated PLAPX packet at " + StaticHelpers.FormatTime(qiMsgadeRequest.dStartTime, Units.MILLI));
