@@ -403,10 +403,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 var PtIdealMsgs = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(ptPhase.qIMsgs, mppXceIdeal);
                                 if (PtIdealMsgs != null)
                                 {
-                                    // The g_Coil_tx entry is set to pass whenever this packet
-                                    // exists, replacing the result set earlier from the parameter
-                                    // packet.
-                                    PLA_Packet_g_Coil_tx.UpdateTestResult(TestResult.ValidationPass);
+                                    // The g_Coil_tx entry is set to pass when this packet exists,
+                                    // unless the parameter packet check above failed it.
+                                    if (PLA_Packet_g_Coil_tx.TestResult != TestResult.ValidationFail) PLA_Packet_g_Coil_tx.UpdateTestResult(TestResult.ValidationPass);
                                     double temp2 = -1, dVrect = -1, dPwrStart = -1, dPwrDuration = -1;
                                     // The first out value is taken as Vrect. The other outputs are
                                     // read but only the power start and duration are used, to mark
@@ -731,7 +730,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 var PtIdealMsgs = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(ptPhase.qIMsgs, mppXceIdeal);
                                 if (PtIdealMsgs != null)
                                 {
-                                    PLA_Packet_g_Coil_tx.UpdateTestResult(TestResult.ValidationPass);
+                                    if (PLA_Packet_g_Coil_tx.TestResult != TestResult.ValidationFail) PLA_Packet_g_Coil_tx.UpdateTestResult(TestResult.ValidationPass);
                                     double temp2 = -1, temp3 = -1, dPwrStart = -1, dPwrDuration = -1;
                                     ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(PtIdealMsgs.dStartTime, out temp3, out temp2, out temp1, out dPwrStart, out dPwrDuration);
 
@@ -1038,7 +1037,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 var PtIdealMsgs = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(ptPhase.qIMsgs, mppXceIdeal);
                                 if (PtIdealMsgs != null)
                                 {
-                                    PLA_Packet_g_Coil_tx.UpdateTestResult(TestResult.ValidationPass);
+                                    if (PLA_Packet_g_Coil_tx.TestResult != TestResult.ValidationFail) PLA_Packet_g_Coil_tx.UpdateTestResult(TestResult.ValidationPass);
                                     double temp2 = -1, temp3 = -1, dPwrStart = -1, dPwrDuration = -1;
                                     ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(PtIdealMsgs.dStartTime, out temp3, out temp2, out temp1, out dPwrStart, out dPwrDuration);
 
