@@ -273,10 +273,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                                 var placecoilMute_Time = placeCoil.dStopTime;
                                                                 var digitalping_Time = tDetection.dStartTime;
                                                                 // This is measured from the end of the place-coil
-                                                                // prompt to the first signal-strength packet; it
-                                                                // must be under 15 to pass.
+                                                                // prompt to the first signal-strength packet, in
+                                                                // seconds; it must be under 5 (5000 ms) to pass.
                                                                 var tD_dif = digitalping_Time - placecoilMute_Time;
-                                                                TDetect_TestDetection.UpdateTestResult(tD_dif < 15 ? TestResult.PASS : TestResult.FAIL);
+                                                                TDetect_TestDetection.UpdateTestResult(tD_dif < 5 ? TestResult.PASS : TestResult.FAIL);
                                                                 if (TDetect_TestDetection.TestResult == TestResult.PASS)
                                                                     TDetect_TestDetection.UpdateTestDesc("Measured t-detect is with in 5000 mSec", -1);
                                                                 else
