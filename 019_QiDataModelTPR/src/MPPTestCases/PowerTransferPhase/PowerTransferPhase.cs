@@ -408,13 +408,13 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                     cal = (lastPLA.dStopTime - lastCEV[0].dStartTime) / 1000;
                                     // Passes only strictly between 2000 and 2100. A value of
                                     // exactly 2000 or 2100 fails.
-                                    test4.UpdateTestResult(cal > 2000 && cal < 2100 ? TestResult.PASS : TestResult.FAIL);
+                                    infovadEPt.UpdateTestResult(cal > 2000 && cal < 2100 ? TestResult.PASS : TestResult.FAIL);
 
                                     // The mapping spans from the start of the CEV to the end of
                                     // the LPT, the same interval used for cal.
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test4, lastCEV[0].GlobalPktIndex, lastCEV[0].dStartTime, lastPLA.dStopTime, "Measured pla_timeout is " + cal.FormatTime());
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(infovadEPt, lastCEV[0].GlobalPktIndex, lastCEV[0].dStartTime, lastPLA.dStopTime, "Measured pla_timeout is " + cal.FormatTime());
 
-                                    testobj.AddTest(test4);
+                                    testobj.AddTest(infovadEPt);
 
                                 }
                                 else
