@@ -66,5 +66,23 @@ namespace Tests.QiDataModelTPR
             Assert.NotNull(timeout);
             Assert.Equal(TestResult.FAIL, timeout.TestResult);
         }
+
+        // A signal strength of 0 in the negotiation means power settled, so the renegotiation is
+        // looked at next.
+        [Fact]
+        public void TnegTransitionTimeoutGoesOnToRenegotiationOnceSettled()
+        {
+            QIvalidationhelper capture = Capture(
+                Phase(Phase_Type.S1_Phase, Packet(MsgType.Extended_Identification)),
+                Phase(Phase_Type.S1_Phase, Packet(MsgType.Extended_Identification)),
+                Phase(Phase_Type.Negotiation_phase, Packet(MsgType.Signal_Strength, new QIMsgElement(MsgDecodedEnum.SSSigStrength, 0, 0))),
+                Phase(Phase_Type.Re_negotiation, Packet(MsgType.ConfigExtended)));
+            QITestResult result = new QITestResult("TD_1_11_23", 0);
+
+            new TD_1_11_23_MPP_PTX_CPX_POW_TNEGTRANSITION_TIMEOUT().ValidateSubtest(result, capture);
+
+            Assert.Null(result.TestList.Find(t => t.TestName == "TD_1_11_23 : Verify PT Phase"));
+            Assert.NotNull(result.TestList.Find(t => t.TestName == "TD_1_11_23 : Verify Renegotiation Phase"));
+        }
     }
 }

@@ -156,11 +156,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     QIPhaseControl psnNegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, S1QIPhase.index, 0, MsgType.Signal_Strength);
                     if (psnNegotiation != null)
                     {
-                        // A signal strength between -3 and 3 inclusive means power settled, which
-                        // is treated as a setup error here; the renegotiation path runs only when
-                        // no such packet exists.
+                        // A signal strength between -3 and 3 inclusive means power settled; the
+                        // renegotiation path runs only then, and no such packet is a setup error.
                         QIMsg SSEcapend = psnNegotiation.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SSSigStrength).DecodedVal <= 3 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SSSigStrength).DecodedVal >= -3);
-                        if (SSEcapend == null)
+                        if (SSEcapend != null)
                         {
                             QIPhaseControl Renegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Re_negotiation, psnNegotiation.index, 0, MsgType.ConfigExtended);
                             if (Renegotiation != null)
