@@ -188,10 +188,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         QiDataResultsModel.QITestResult roundAPLATest = null;
                                         int index = 0;
 
-                                        // The loop stops at Count - 1, so the last PLA packet is
-                                        // never graded. A single PLA packet adds no Uro subtest at
-                                        // all.
-                                        for (int i = 0; i < PLAPackets.Count - 1; i++)
+                                        // Every PLA packet after the metal assertion is graded.
+                                        for (int i = 0; i < PLAPackets.Count; i++)
                                         {
 
                                             QIMsg plaPacket = PLAPackets[i];
