@@ -190,11 +190,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
 
                                                         if (QImsg_Resp_SRQen != null)
                                                         {
-                                                            // A NAK to SRQ/en passes. The result is mapped but
-                                                            // never added to testobj on this path, and only the
-                                                            // not-found branches add it.
+                                                            // A NAK to SRQ/en passes; any other response fails.
                                                             ErrStatus_SrqEN.UpdateTestResult((uint)QImsg_Resp_SRQen.msgType == (uint)MsgType.NAK ? TestResult.PASS : TestResult.FAIL);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ErrStatus_SrqEN, QImsg_Resp_SRQen, "response for SRQ/en packet was found at " + QImsg_Resp_SRQen.dStartTime.FormatTime());
+                                                            testobj.AddTest(ErrStatus_SrqEN);
 
                                                             // Searched from the Negotiation phase index,
                                                             // anchored on EPT, so the EPT found belongs to this
