@@ -8,8 +8,8 @@ using QiDataResultsModel;
 namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 {
     /// <summary>
-    /// Unlike 007 and 008, this test locates the injected packet as the unilateral ID packet just
-    /// before negotiation.
+    /// Like 007 and 008, this test locates the injected illegal packet in negotiation; here it is
+    /// the 0x51 packet.
     /// </summary>
     public class TD_1_11_15_MPP_PTX_CPX_NEG_ILL_009 : iTestCase
     {
@@ -105,14 +105,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 var PhaseIdentification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.MSG_ID_PING, 0);
                 if (PhaseIdentification != null)
                 {
-                    // Search for the identification phase, starting from the negotiation phase's
-                    // index, that holds the unilateral ID packet.
-                    var PreviousPhaseIdentification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, PhaseIdentification.index, 0, MsgType.MSG_ID_UNILATERAL_ID, 0);
+                    // Search, from the negotiation phase found above, for the negotiation phase
+                    // that holds the injected 0x51 illegal packet.
+                    var PreviousPhaseIdentification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, PhaseIdentification.index, 0, MsgType.IllegalPktX51, 0);
                     if (PreviousPhaseIdentification != null)
                     {
-                        // The unilateral ID packet stands in as the illegal packet for all the
-                        // timing below.
-                        QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(PreviousPhaseIdentification, MsgType.MSG_ID_UNILATERAL_ID, 1);
+                        // The injected illegal packet is the reference for all the timing below.
+                        QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(PreviousPhaseIdentification, MsgType.IllegalPktX51, 1);
 
                         //Illegal Value observed on Message
                         TestResult_10.UpdateTestResult(TestResult.Compliant);
@@ -124,8 +123,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                         x.msgType == MsgType.MSG_ID_SHUTDOWN);
                         if (MsgShutdown != null)
                         {
-                            // The time runs from the end of the unilateral ID packet to the start
-                            // of shutdown, in seconds; 0.030 s would fail.
+                            // The time runs from the end of the illegal packet to the start of
+                            // shutdown, in seconds; 0.030 s would fail.
                             double terminate_time = MsgShutdown.dStartTime - Illegal_Pkt.dStopTime;
 
                             // A shutdown phase holding a power transfer descriptor makes the run
@@ -184,8 +183,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                     else
                     {
-                        // No identification phase with a unilateral ID was found before
-                        // negotiation.
+                        // No negotiation phase with the injected illegal packet was found.
                         TestResult_10.UpdateTestResult(TestResult.Error);
                         TestResult_10.UpdateTestDesc("Illegal data packet was not found, verify & rerun", -1);
                         testobj.AddTest(TestResult_10);
