@@ -50,5 +50,29 @@ namespace Tests.QiDataModelTPR
             Assert.NotNull(timing);
             Assert.Equal(TestResult.Compliant, timing.TestResult);
         }
+
+        // The illegal packet is found but no shutdown follows it: the illegal-packet check keeps
+        // its pass, once, and the timing check is reported as not measured.
+        [Fact]
+        public void Ill002ReportsTheTimingWhenNoShutdownFollows()
+        {
+            QIMsg standard = Packet(MsgType.eMsgStandardCompliant, 0, 0.100, 0.120);
+            QIMsg illegal = Packet(MsgType.ePropPacketVersion, 1, 0.300, 0.320);
+            QIvalidationhelper capture = new QIvalidationhelper(new List<iMsg>());
+            capture.qIMsgs.AddRange(new[] { standard, illegal });
+            QIPhaseControl negPhase = new QIPhaseControl { PhaseType = Phase_Type.Negotiation_phase, index = 0 };
+            negPhase.qIMsgs.Add(standard);
+            QIPhaseControl cfgPhase = new QIPhaseControl { PhaseType = Phase_Type.Identification_And_Configuration_Phase, index = 1 };
+            cfgPhase.qIMsgs.Add(illegal);
+            capture.QIPhaseControl.AddRange(new[] { negPhase, cfgPhase });
+            QITestResult result = new QITestResult("TD_1_11_15", 0);
+
+            new TD_1_11_15_MPP_PTX_CPX_NEG_ILL_002().ValidateSubtest(result, capture);
+
+            Assert.Single(result.TestList.FindAll(t => t.TestName == "TD_1_11_15 : Verify illegal packet"));
+            QITestResult timing = result.TestList.Find(t => t.TestName == "TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet");
+            Assert.NotNull(timing);
+            Assert.Equal(TestResult.Undefined, timing.TestResult);
+        }
     }
 }
