@@ -246,7 +246,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         }                            
                                         
                                         //-->Step 8
-                                        QIPhaseControl _Neg_Phase_afterPing = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, _qIPhase_ID.index, 0, MsgType.SetResourceQuery, 0);
+                                        QIPhaseControl _Neg_Phase_afterPing = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, _qIPhase_ID1.index, 0, MsgType.SetResourceQuery, 0);
                                         if(_Neg_Phase_afterPing!=null)
                                         {
                                             //SRQ freqsel packet and RESP

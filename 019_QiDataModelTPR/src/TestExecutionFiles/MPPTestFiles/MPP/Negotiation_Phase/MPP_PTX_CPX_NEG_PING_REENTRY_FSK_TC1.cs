@@ -206,11 +206,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                             testobj.AddTest(TestResult5);
                                         }
 
-                                        // This search starts from the first ID phase, not from the
-                                        // second ID phase, and requires an SRQ message. It may
-                                        // therefore match a negotiation phase earlier than the
+                                        // This search starts from the second ID phase and requires
+                                        // an SRQ message, so it matches the negotiation after the
                                         // re-ping.
-                                        QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ExplicitPowerControl, qIPhase_ID1.index, 0, MsgType.Specific_Request);
+                                        QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ExplicitPowerControl, qIPhase_ID2.index, 0, MsgType.Specific_Request);
                                         if (qIPhase_Neg != null)
                                         {
                                             // The argument 1 restricts this to the last SRQ whose

@@ -248,7 +248,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
 
                                         //overtemperature modulation SRQ/freq sel
-                                        var QiPhase_id5 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, NegotiationPhase.index, 0, MsgType.RenewPowerPTX);
+                                        var QiPhase_id5 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, IdentificationPhase_reping.index, 0, MsgType.RenewPowerPTX);
 
                                         if (QiPhase_id5 != null)
                                         {
