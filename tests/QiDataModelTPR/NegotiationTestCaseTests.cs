@@ -67,5 +67,21 @@ namespace Tests.QiDataModelTPR
             Assert.NotNull(freqsel);
             Assert.Equal(TestResult.PASS, freqsel.TestResult);
         }
+
+        // An identification phase with no negotiation phase after it is reported on the GET
+        // PTx XID step, not on the identification step a second time.
+        [Theory]
+        [InlineData(typeof(TD_1_11_11_MPP_PTX_CPX_NEG_PING_REENTRY_FSK), "TD_1_11_11 : Verify GET request PTx XID and its response")]
+        [InlineData(typeof(TD_1_10_3_6_MPP_PTX_CPX_NEG_PING_REENTRY_FSK_TC1), "TD_1_10_3_6 : Verify GET request for PTx XID and its response")]
+        public void PingReentryReportsAMissingNegotiationOnTheGetStep(System.Type testCase, string getStep)
+        {
+            QIvalidationhelper capture = Capture(Phase(Phase_Type.Identification_And_Configuration_Phase));
+            QITestResult result = new QITestResult("PING_REENTRY", 0);
+
+            testCase.GetMethod("ValidateSubtest").Invoke(System.Activator.CreateInstance(testCase), new object[] { result, capture });
+
+            Assert.Contains(result.TestList, t => t.TestName == getStep);
+            Assert.Equal(3, result.TestList.Count);
+        }
     }
 }

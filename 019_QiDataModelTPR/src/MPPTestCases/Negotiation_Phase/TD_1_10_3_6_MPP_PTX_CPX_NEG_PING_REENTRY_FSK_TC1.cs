@@ -402,12 +402,12 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     }
                     else
                     {
-                        _Item1.UpdateTestResult(TestResult.NotCompleted);
+                        _Item3.UpdateTestResult(TestResult.NotCompleted);
                         // This message belongs to the branch where the negotiation phase after the
                         // first identification was not found. That outcome is recorded against
-                        // item 1, so item 1 is added a second time.
-                        _Item1.UpdateTestDesc("BSUT did not enter negotiation phase. Verify setup and rerun.");
-                        testobj.AddTest(_Item1);
+                        // item 3, the step that needs that phase.
+                        _Item3.UpdateTestDesc("BSUT did not enter negotiation phase. Verify setup and rerun.");
+                        testobj.AddTest(_Item3);
                     }
                 }
                 else

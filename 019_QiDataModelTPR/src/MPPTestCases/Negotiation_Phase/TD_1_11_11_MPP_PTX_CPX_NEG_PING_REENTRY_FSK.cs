@@ -287,11 +287,11 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     }
                     else
                     {
-                        // A missing negotiation phase is reported on subtest 1, which was already
-                        // added above, so subtest 1 is added twice.
-                        subteststep1.UpdateTestResult(TestResult.Invalid);
-                        subteststep1.UpdateTestDesc("BSUT failed to enter Negotiation Phase, verify setup and rerun");
-                        testobj.AddTest(subteststep1);
+                        // A missing negotiation phase is reported on subtest 3, the step that
+                        // needs that phase.
+                        subteststep3.UpdateTestResult(TestResult.Invalid);
+                        subteststep3.UpdateTestDesc("BSUT failed to enter Negotiation Phase, verify setup and rerun");
+                        testobj.AddTest(subteststep3);
 
                     }
 

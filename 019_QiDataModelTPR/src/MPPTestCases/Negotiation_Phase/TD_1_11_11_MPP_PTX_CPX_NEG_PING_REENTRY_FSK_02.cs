@@ -248,9 +248,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     }
                     else
                     {
-                        XID_Packet.UpdateTestResult(TestResult.NA);
-                        XID_Packet.UpdateTestDesc("BSUT failed to enter Negotiation Phase, verify setup and rerun");
-                        testobj.AddTest(XID_Packet);
+                        XID_Req_Packet.UpdateTestResult(TestResult.NA);
+                        XID_Req_Packet.UpdateTestDesc("BSUT failed to enter Negotiation Phase, verify setup and rerun");
+                        testobj.AddTest(XID_Req_Packet);
                     }
                 }
                 else

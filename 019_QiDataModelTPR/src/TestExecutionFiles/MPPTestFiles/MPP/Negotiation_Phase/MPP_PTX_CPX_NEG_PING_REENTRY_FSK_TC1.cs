@@ -368,9 +368,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     }
                     else
                     {
-                        TestResult1.UpdateTestResult(TestResult.Aborted);
-                        TestResult1.UpdateTestDesc("PTx did not enter negotiation phase. Verify setup and rerun.");
-                        testobj.AddTest(TestResult1);
+                        TestResult3.UpdateTestResult(TestResult.Aborted);
+                        TestResult3.UpdateTestDesc("PTx did not enter negotiation phase. Verify setup and rerun.");
+                        testobj.AddTest(TestResult3);
                     }
                 }
                 else
