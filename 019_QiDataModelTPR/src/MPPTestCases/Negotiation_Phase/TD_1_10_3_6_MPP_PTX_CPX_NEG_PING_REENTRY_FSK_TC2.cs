@@ -128,7 +128,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 						testobj.AddTest(result3, true);
 
 						// The "failed to enter Negotiation Phase" outcome below is recorded under
-						// result2, which has already been added once above.
+						// result4, the GET step that needs that phase.
 						var iQXPhaseNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, iQXPhase.index);
 						if (iQXPhaseNeg != null)
 						{
@@ -233,9 +233,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 						}
 						else
 						{
-							result2.UpdateTestResult(TestResult.Unavailable);
-							result2.UpdateTestDesc("BSUT failed to enter Negotiation Phase, verify setup and rerun");
-							testobj.AddTest(result2, true);
+							result4.UpdateTestResult(TestResult.Unavailable);
+							result4.UpdateTestDesc("BSUT failed to enter Negotiation Phase, verify setup and rerun");
+							testobj.AddTest(result4, true);
 						}
 					}
 					else

@@ -236,9 +236,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                         }
                         else
                         {
-                            resultTest2.UpdateTestResult(TestResult.NOT_RUN);
-                            resultTest2.UpdateTestDesc("PTx failed to enter Negotiation Phase, verify setup and rerun");
-                            testobj.AddTest(resultTest2);
+                            resultTest4.UpdateTestResult(TestResult.NOT_RUN);
+                            resultTest4.UpdateTestDesc("PTx failed to enter Negotiation Phase, verify setup and rerun");
+                            testobj.AddTest(resultTest4);
                         }
                     }
                     else

@@ -254,9 +254,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                         }
                         else
                         {
-                            testResult_ID_MSG_XID_BIT.UpdateTestResult(TestResult.TC_INCONCLUSIVE);
-                            testResult_ID_MSG_XID_BIT.UpdateTestDesc("PTx failed to enter Negotiation Phase, verify setup and rerun");
-                            testobj.AddTest(testResult_ID_MSG_XID_BIT, true);
+                            testResult_GET_REQ.UpdateTestResult(TestResult.TC_INCONCLUSIVE);
+                            testResult_GET_REQ.UpdateTestDesc("PTx failed to enter Negotiation Phase, verify setup and rerun");
+                            testobj.AddTest(testResult_GET_REQ, true);
                         }
 
                     }
