@@ -1,8 +1,11 @@
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataModelTPR;
+using QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase;
 using QiDataModelTPR.MPPTestCases.Cloak_Phase_Test;
 using QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_and_Identification_Phase;
+using QiDataModelTPR.MPPTestCases.Negotiation_Phase;
+using QiDataModelTPR.MPPTestCases.PowerTransferPhase;
 using QiDataResultsModel;
 using Xunit;
 
@@ -80,6 +83,86 @@ namespace Tests.QiDataModelTPR
             QITestResult ack = result.TestList.Find(t => t.TestName == "TD_1_10_2_3 : Verify MPP ACK FSK pattern");
             Assert.NotNull(ack);
             Assert.Equal(TestResult.Compliant, ack.TestResult);
+        }
+
+        // The SRQ/freqsel check grades the negotiation after the re-ping, not an SRQ in the first
+        // negotiation.
+        [Fact]
+        public void PingReentryTc1GradesTheSrqOfTheReentryNegotiation()
+        {
+            QIvalidationhelper capture = Capture(
+                Phase(Phase_Type.Identification_And_Configuration_Phase),
+                Phase(Phase_Type.Negotiation_phase,
+                    Packet(MsgType.ControlByte, MsgCategory.RPP, new QIMsgElement(MsgDecodedEnum.Decoded_Get_PTX_XID, 0)),
+                    Packet(MsgType.AckBytePTX, MsgCategory.RESPONSE), Packet(MsgType.SetResourceQuery)),
+                Phase(Phase_Type.Ping_Phase, Packet(MsgType.AnalogPing)),
+                Phase(Phase_Type.Identification_And_Configuration_Phase),
+                Phase(Phase_Type.Negotiation_phase,
+                    Packet(MsgType.SetResourceQuery, MsgCategory.RPP, new QIMsgElement(MsgDecodedEnum.Decoded_SRQ_SetFrequency, 1)),
+                    Packet(MsgType.MPPfskResponse, MsgCategory.RESPONSE)));
+            QITestResult result = new QITestResult("TD_1_10_3_6", 0);
+
+            new TD_1_10_3_6_MPP_PTX_CPX_NEG_PING_REENTRY_FSK_TC1().ValidateSubtest(result, capture);
+
+            QITestResult freqsel = result.TestList.Find(t => t.TestName == "TD_1_10_3_6 : Verify SRQ/freq sel and its response");
+            Assert.NotNull(freqsel);
+            Assert.Equal(TestResult.PASS, freqsel.TestResult);
+        }
+
+        // An identification phase with no negotiation phase after it is reported on the GET
+        // PTx XID step, not on the identification step a second time.
+        [Theory]
+        [InlineData(typeof(TD_1_11_11_MPP_PTX_CPX_NEG_PING_REENTRY_FSK), "TD_1_11_11 : Verify GET request PTx XID and its response")]
+        [InlineData(typeof(TD_1_10_3_6_MPP_PTX_CPX_NEG_PING_REENTRY_FSK_TC1), "TD_1_10_3_6 : Verify GET request for PTx XID and its response")]
+        public void PingReentryReportsAMissingNegotiationOnTheGetStep(System.Type testCase, string getStep)
+        {
+            QIvalidationhelper capture = Capture(Phase(Phase_Type.Identification_And_Configuration_Phase));
+            QITestResult result = new QITestResult("PING_REENTRY", 0);
+
+            testCase.GetMethod("ValidateSubtest").Invoke(System.Activator.CreateInstance(testCase), new object[] { result, capture });
+
+            Assert.Contains(result.TestList, t => t.TestName == getStep);
+            Assert.Equal(3, result.TestList.Count);
+        }
+
+        // One CEV after the load ramp, then the LPT 3000 later: the power signal was removed, but
+        // too late, so the Ttimeout subtest fails while the removal subtest stays passed.
+        [Fact]
+        public void XceTimeoutReportsTheTimeoutApartFromThePowerRemoval()
+        {
+            QIMsg cev = Packet(MsgType.CEV);
+            cev.iMsgInd = 2;
+            QIMsg lpt = Packet(MsgType.LPT);
+            lpt.dStopTime = 3000000;
+            QIvalidationhelper capture = Capture(Phase(Phase_Type.Power_transfer_Phase, cev), Phase(Phase_Type.BSUT_Power_Signal, lpt));
+            capture.FWassersionMsgs.Add(new AssersionMsg { msgType = MsgType.Load_Ramp_End, iMsgInd = 1 });
+            QITestResult result = new QITestResult("TD_1_11_18_1", 0);
+
+            new TD_1_11_18_1_MPP_PTX_CPX_POW_XCE_TIMEOUT().ValidateSubtest(result, capture);
+
+            QITestResult removal = result.TestList.Find(t => t.TestName == "TD_1_11_18_1 : Verify BSUT removed Power Signal");
+            QITestResult timeout = result.TestList.Find(t => t.TestName == "TD_1_11_18_1 : Verify Ttimeout for Last XCE packet");
+            Assert.Equal(TestResult.PASS, removal.TestResult);
+            Assert.NotNull(timeout);
+            Assert.Equal(TestResult.FAIL, timeout.TestResult);
+        }
+
+        // A signal strength of 0 in the negotiation means power settled, so the renegotiation is
+        // looked at next.
+        [Fact]
+        public void TnegTransitionTimeoutGoesOnToRenegotiationOnceSettled()
+        {
+            QIvalidationhelper capture = Capture(
+                Phase(Phase_Type.S1_Phase, Packet(MsgType.Extended_Identification)),
+                Phase(Phase_Type.S1_Phase, Packet(MsgType.Extended_Identification)),
+                Phase(Phase_Type.Negotiation_phase, Packet(MsgType.Signal_Strength, MsgCategory.RPP, new QIMsgElement(MsgDecodedEnum.SSSigStrength, 0, 0))),
+                Phase(Phase_Type.Re_negotiation, Packet(MsgType.ConfigExtended)));
+            QITestResult result = new QITestResult("TD_1_11_23", 0);
+
+            new TD_1_11_23_MPP_PTX_CPX_POW_TNEGTRANSITION_TIMEOUT().ValidateSubtest(result, capture);
+
+            Assert.Null(result.TestList.Find(t => t.TestName == "TD_1_11_23 : Verify PT Phase"));
+            Assert.NotNull(result.TestList.Find(t => t.TestName == "TD_1_11_23 : Verify Renegotiation Phase"));
         }
     }
 }
