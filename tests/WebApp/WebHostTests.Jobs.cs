@@ -110,6 +110,25 @@ namespace Tests.WebApp
             });
         }
 
+        // A signal file word holds the on count (high 16 bits) and the period count (low 16 bits)
+        // of the tester's 5 ns clock: the CSV shows the same times as the stored period times. The
+        // plot control reads the file through the running host's TPR helper.
+        [Fact]
+        public void SignalFileCsvUsesTheSameCountTimeAsTheStoredPeriods()
+        {
+            WithConnectedTprHost((client, api, server) =>
+            {
+                Directory.CreateDirectory(FWAppObj.FWHost.AppDataFolder + "SignalFiles");
+                File.WriteAllText(FWAppObj.FWHost.AppDataFolder + @"SignalFiles\SignalFile.txt", "00320064\n");
+
+                List<QiDataResultsModel.UIModels.ADCTimePeriods> periods = global::QiDataModelTPR.ModuleHelperTPR.m_controllerHelper.decodeADCtimeperiod();
+
+                Assert.Equal(250.0, periods[0].dONtime_ns);
+                string[] rows = File.ReadAllLines(FWAppObj.FWHost.AppDataFolder + @"SignalFiles\SignalFile.csv");
+                Assert.Equal("250,250,500,2000,50", rows[1]);
+            });
+        }
+
         [Fact]
         public void AppPanelGivesTheVersionAndTheDebugLog()
         {
