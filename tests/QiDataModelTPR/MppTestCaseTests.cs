@@ -2,10 +2,12 @@ using System.Collections.Generic;
 using AppFrameWork;
 using QiDataModelTPR;
 using QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase;
+using QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirements;
 using QiDataModelTPR.MPPTestCases.Cloak_Phase_Test;
 using QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_and_Identification_Phase;
 using QiDataModelTPR.MPPTestCases.Negotiation_Phase;
 using QiDataModelTPR.MPPTestCases.PowerTransferPhase;
+using QiDataModelTPR.TestExecutionFiles;
 using QiDataResultsModel;
 using Xunit;
 
@@ -163,6 +165,41 @@ namespace Tests.QiDataModelTPR
 
             Assert.Null(result.TestList.Find(t => t.TestName == "TD_1_11_23 : Verify PT Phase"));
             Assert.NotNull(result.TestList.Find(t => t.TestName == "TD_1_11_23 : Verify Renegotiation Phase"));
+        }
+
+        // Negotiation, then power transfer with the CE packets around the load ramp: the stable
+        // CE packet is looked for in the power transfer phase, so power transfer is found stable.
+        [Theory]
+        [InlineData(typeof(TD_1_7_9_MPP_PTX_POW_RESTRICTED_MODE), MsgType.Control_Error, MsgType.RamU, MsgType.XCE_I, EloadMode.CC_Mode)]
+        [InlineData(typeof(global::QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery_Requirements.MPP_PTX_POW_RESTRICTED_MODE), MsgType.ePTx_XCE, MsgType.eCurrentBlockMsgs, MsgType.IdealVoltageMsg, EloadMode.eRegulateILIM)]
+        public void RestrictedModeFindsPowerTransferStableInThePowerTransferPhase(System.Type testCase, MsgType ce, MsgType ramp, MsgType ideal, EloadMode mode)
+        {
+            QIMsg config = Packet(MsgType.Configuration);
+            QIMsg nego = Packet(MsgType.Signal_Strength);
+            QIMsg ce1 = Packet(ce);
+            QIMsg ce2 = Packet(ce);
+            config.iMsgInd = 0; nego.iMsgInd = 1; ce1.iMsgInd = 3; ce2.iMsgInd = 5;
+            QIvalidationhelper capture = Capture(
+                Phase(Phase_Type.Identification_And_Configuration_Phase, config),
+                Phase(Phase_Type.Negotiation_phase, nego),
+                Phase(Phase_Type.Power_transfer_Phase, ce1, ce2));
+            capture.FWassersionMsgs.Add(new AssersionMsg { msgCategory = MsgCategory.ETest, eloadMode = mode, EloadValue = 400, iMsgInd = 2 });
+            capture.FWassersionMsgs.Add(new AssersionMsg { msgType = ramp, iMsgInd = 4 });
+            capture.FWassersionMsgs.Add(new AssersionMsg { msgType = ideal, iMsgInd = 6 });
+            QITestResult result = new QITestResult("TD_1_7_9", 0);
+
+            object validation = System.Activator.CreateInstance(testCase);
+            if (validation is TCExecutionAbstract execution)
+            {
+                execution.testCase = new TestCaseDetails { m_TestDetailsfromSpecVersion = new TestChangeData("TD_1_7_9", "", "", "") };
+                execution.ValidateSubTest(result, capture);
+            }
+            else
+                testCase.GetMethod("ValidateSubtest").Invoke(validation, new object[] { result, capture });
+
+            QITestResult stable = result.TestList.Find(t => t.TestName == "TD_1_7_9 : Verify Power transfer stabilize");
+            Assert.NotNull(stable);
+            Assert.Equal(TestResult.PASS, stable.TestResult);
         }
     }
 }

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
             try
             {
                 int qIPhase_ID_360 = 0;
-                QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
+                QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 int ptPhase_index;
                 ptPhase_index = (PT_Phase_1 != null) ? PT_Phase_1.index : QiPktData.QIPhaseControl.Count - 1;
                 // Takes the last identification phase at or before the power-transfer phase that

@@ -112,13 +112,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
             try
             {
                 int dPhIndex = 0;
-                // The first negotiation phase containing a PTx XCE packet anchors the 360kHz
+                // The first power-transfer phase containing a PTx XCE packet anchors the 360kHz
                 // identification search and all of the power-transfer checks.
-                QIPhaseControl NegotiationPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.ePTx_XCE);
+                QIPhaseControl NegotiationPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.ePTx_XCE);
                 int negoPhaseIndex = NegotiationPhase1 != null ? NegotiationPhase1.index : QiPktData.QIPhaseControl.Count - 1;
 
                 // The 360kHz identification phase is the last identification phase at or before
-                // the negotiation phase that carries an XID packet. If no negotiation phase was
+                // the power-transfer phase that carries an XID packet. If no power-transfer phase was
                 // found, the search bound falls back to the last phase index, so every phase is
                 // considered.
                 QIPhaseControl Identification_Phase360 = QiPktData.QIPhaseControl.FindLast(x => (x.index <= negoPhaseIndex) && x.PhaseType == Phase_Type.eIdenConfigPhase && x.qIMsgs.Find(y => y.msgType == MsgType.eXID_2p) != null);
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                     if (Ilim_phase != null)
                     {
                         // This drops every firmware assertion that comes before the phase
-                        // preceding negotiation. It keeps only the version messages tied to detect
+                        // preceding power transfer. It keeps only the version messages tied to detect
                         // or remove-detect actions. This narrows the 400mA load search to the
                         // current session, so the initial detect records stay available. The list
                         // is reassigned, so later searches in this method see only the filtered
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                         AssersionMsg Msg_Ilim = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 400, EloadMode.eRegulateILIM);
                         if (Msg_Ilim != null)
                         {
-                            // The first current-block assertion after negotiation starts marks the
+                            // The first current-block assertion after power transfer starts marks the
                             // initial rectified-current setup. Both the 40 CE window and the
                             // stable-point search start from it.
                             AssersionMsg init_Irect = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > NegotiationPhase1.qIMsgs.First().iMsgInd && x.msgType == MsgType.eCurrentBlockMsgs);
@@ -303,7 +303,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
 
                                             // This is the last RP8 packet before the ideal-voltage
                                             // assertion. It is searched over all session messages,
-                                            // not only the negotiation phase, so an RP8 sent just
+                                            // not only the power-transfer phase, so an RP8 sent just
                                             // before the phase boundary still counts.
                                             QIMsg me_rp8 = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < msg_xce_idealLast.iMsgInd && x.msgType == MsgType.eReceivedPowerPkt8);
                                             if (me_rp8 != null)
