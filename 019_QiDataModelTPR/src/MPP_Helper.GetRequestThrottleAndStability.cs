@@ -526,8 +526,8 @@ namespace QiDataModelTPR
 
                 
             var executionCount = assersion.FindLast(x => x.msgType == MsgType.Execution_Count);
-            var Tesstop = assersion.Find(x => x.testStatus == TestStatus.Test_Stop);
-            // Keeps assertions from the last Execution_Count to the first TestStop, inclusive;
+            var Tesstop = assersion.Find(x => x.testStatus == TestStatus.Test_Stop && x.dStartTime >= (executionCount?.dStartTime ?? assersion.FirstOrDefault().dStartTime));
+            // Keeps assertions from the last Execution_Count to the first TestStop after it, inclusive;
             // either missing bound falls back to the first or last assertion, so the list must be
             // non-empty.
             assersions = assersion.FindAll(x => x.dStartTime >= (executionCount?.dStartTime ?? assersion.FirstOrDefault().dStartTime) && x.dStartTime <= (Tesstop?.dStartTime ?? assersion.LastOrDefault().dStartTime));

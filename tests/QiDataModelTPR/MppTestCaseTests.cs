@@ -8,6 +8,7 @@ using QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_and_I
 using QiDataModelTPR.MPPTestCases.Negotiation_Phase;
 using QiDataModelTPR.MPPTestCases.PowerTransferPhase;
 using QiDataModelTPR.TestExecutionFiles;
+using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping;
 using QiDataResultsModel;
 using Xunit;
 
@@ -200,6 +201,33 @@ namespace Tests.QiDataModelTPR
             QITestResult stable = result.TestList.Find(t => t.TestName == "TD_1_7_9 : Verify Power transfer stabilize");
             Assert.NotNull(stable);
             Assert.Equal(TestResult.PASS, stable.TestResult);
+        }
+
+        // Two executions, each ending with a test stop: the assertions of the last execution are
+        // used, so the configuration packet after the 128kHz ping is graded.
+        [Fact]
+        public void Ping128HpmGradesTheLastExecution()
+        {
+            QIMsg ping = Packet(MsgType.Signal_Strength);
+            ping.dStartTime = 0.5;
+            QIvalidationhelper capture = Capture(Phase(Phase_Type.Power_transfer_Phase), Phase(Phase_Type.Ping_Phase, ping));
+            QIMsg cfg = Packet(MsgType.Configuration);
+            cfg.iMsgInd = 10; cfg.dStartTime = 0.6;
+            QIMsg nak = Packet(MsgType.NAK, MsgCategory.RESPONSE);
+            nak.iMsgInd = 11; nak.dStartTime = 0.7;
+            capture.qIMsgs.AddRange(new[] { cfg, nak });
+            capture.FWassersionMsgs.Add(new AssersionMsg { msgType = MsgType.Execution_Count, dStartTime = 0.1 });
+            capture.FWassersionMsgs.Add(new AssersionMsg { testStatus = TestStatus.Test_Stop, dStartTime = 0.2 });
+            capture.FWassersionMsgs.Add(new AssersionMsg { msgType = MsgType.Execution_Count, dStartTime = 0.3 });
+            capture.FWassersionMsgs.Add(new AssersionMsg { testStatus = TestStatus.Test_Stop, dStartTime = 0.9 });
+            MPP_PTX_POW_Digital_Ping_128_HPM testCase = new MPP_PTX_POW_Digital_Ping_128_HPM();
+            testCase.testCase = new TestCaseDetails { m_TestDetailsfromSpecVersion = new TestChangeData("TD_HPM", "", "", "") };
+            QITestResult result = new QITestResult("TD_HPM", 0);
+
+            testCase.ValidateSubTest(result, capture);
+
+            QITestResult configuration = result.TestList.Find(t => t.TestName == "TD_HPM :Verify configuration response");
+            Assert.Equal(TestResult.PASS, configuration.TestResult);
         }
     }
 }
