@@ -334,6 +334,22 @@ namespace QiDataModelTPR
                     }
                 }
 
+                //For PRMC
+                if (PRMC >= 0)
+                {
+                    QIMsgElement qiMsgElementPRMC = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.PRMC);
+
+                    if (qiMsgElementPRMC != null && qiMsgElementPRMC.ParamValue == PRMC)
+                    {
+                        testobj.UpdateTestDesc("PRMC field value: " + qiMsgElementPRMC.ParamValue + ", expected : " + (PRMC), -1);
+                        testobj.UpdateTestResult(TestResult.PASS);
+                    }
+                    else
+                    {
+                        testobj.UpdateTestResult(TestResult.FAIL);
+                        testobj.UpdateTestDesc("PRMC field value: " + (PRMC) + " is not found", -1);
+                    }
+                }
 
 
                 //For Ext

@@ -354,6 +354,20 @@ namespace WelvoTra
                         testobj.UpdateTestDesc("PTx failed to set Minor version as " + minorVer.ToString());
                     }
                 }
+                if (PRMC >= 0)
+                {
+                    var PRMC_ele = GetQIdecodedElement(ind.iMsgElements, MsgDecodedEnum.PRMC);
+                    if (PRMC_ele != null && PRMC_ele.ParamValue == PRMC)
+                    {
+                        testobj.UpdateTestDesc("PTx set PRMC field as " + PRMC_ele.ParamValue.ToString() + ", expected : " + PRMC.ToString());
+                        testobj.UpdateTestResult(TestResult.PASS);
+                    }
+                    else
+                    {
+                        testobj.UpdateTestResult(TestResult.FAIL);
+                        testobj.UpdateTestDesc("PTx failed to set PRMC field as " + PRMC.ToString());
+                    }
+                }
 
                 if (Ext >= 0)
                 {

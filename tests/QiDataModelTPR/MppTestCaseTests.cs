@@ -229,5 +229,25 @@ namespace Tests.QiDataModelTPR
             QITestResult configuration = result.TestList.Find(t => t.TestName == "TD_HPM :Verify configuration response");
             Assert.Equal(TestResult.PASS, configuration.TestResult);
         }
+
+        // An identification packet whose PRMC is not the expected one fails its check, in both
+        // copies of the identification check.
+        [Fact]
+        public void IdentificationCheckFailsAWrongPrmc()
+        {
+            QIMsg id = Packet(MsgType.Identification, MsgCategory.RPP,
+                new QIMsgElement(MsgDecodedEnum.MajorVer, 2, 2), new QIMsgElement(MsgDecodedEnum.PRMC, 0x5B, 0x5B));
+            id.iMsgInd = 1;
+            QITestResult result = new QITestResult("ID", 0);
+            global::WelvoTra.QIvalidationhelper welvoCapture = new global::WelvoTra.QIvalidationhelper(new List<iMsg>(), ComplianceSubtestEnum.Undefined);
+            welvoCapture.qIMsgs.Add(id);
+            QITestResult welvoResult = new QITestResult("ID", 0);
+
+            new MPP_Helper().Verify_MPP_IdentificationPacket(result, id, 2, -1, 0x5A);
+            new global::WelvoTra.MPP_Helper().Verify_MPP_IdentificationPacket(welvoResult, welvoCapture, 0, 2, -1, -1, 0x5A);
+
+            Assert.Equal(TestResult.FAIL, result.TestResult);
+            Assert.Equal(TestResult.FAIL, welvoResult.TestResult);
+        }
     }
 }
