@@ -101,7 +101,7 @@ namespace QiDataModelTPR
                     QIPhaseControl phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.START_TP, 0, 0, MsgType.End_Power_Transfer);
                     if (phase != null)
                     {
-                        QIPhaseControl neotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, phase.index, 0, 0);
+                        QIPhaseControl neotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, phase.index, 0, MsgType.MsgInvalidMsg);
                         if (neotiationPhase != null)
                         {
                             // Every occurrence of the injected packet type in negotiation is
