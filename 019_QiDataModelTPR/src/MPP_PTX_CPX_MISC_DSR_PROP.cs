@@ -105,7 +105,7 @@ namespace QiDataModelTPR
                         if (neotiationPhase != null)
                         {
                             // Every occurrence of the injected packet type in negotiation is
-                            // checked. The loop stops at the first one with a non-ACK answer or no
+                            // checked. The loop stops at the first one with a non-ND answer or no
                             // answer at all.
                             var listofQiMsgs = neotiationPhase.qIMsgs.FindAll(x => x.msgType == illegalMsgtype);
                             if (listofQiMsgs.Count > 0)
@@ -116,9 +116,9 @@ namespace QiDataModelTPR
 
                                     if (responsePacket != null)
                                     {
-                                        // ACK is the only answer that passes. Any other response
+                                        // ND is the only answer that passes. Any other response
                                         // type is downgraded to Warning, not Fail.
-                                        testobj2.UpdateTestResult((int)responsePacket.msgType == (int)MsgType.ACK ? TestResult.PASS : TestResult.Warning);
+                                        testobj2.UpdateTestResult((int)responsePacket.msgType == (int)MsgType.ND ? TestResult.PASS : TestResult.Warning);
                                         if (testobj2.TestResult == TestResult.Warning)
                                         {
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj2, responsePacket, $@"{responsePacket.msgType} response for Prop Packet was not found");
@@ -138,7 +138,7 @@ namespace QiDataModelTPR
                                 testobj2.UpdateTestResult(TestResult.FAIL);
                                 testobj2.UpdateTestDesc($@"Expected PROP Packet was not found in Negotiation phase");
                             }
-                            // This block is reached only when every injected packet got an ACK.
+                            // This block is reached only when every injected packet got an ND.
                             // The mapping spans from the first injected packet to the last one.
                             if (testobj2.TestResult == TestResult.PASS)
                             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataModelTPR;
+using QiDataModelTPR.MPP_Development.MPPTestCases.Other_MPP_Test;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests;
 using QiDataResultsModel;
 using SQLiteORM;
@@ -35,6 +36,24 @@ namespace Tests.QiDataModelTPR
             QITestResult result = Validate(typeof(MPP_PTX_CPX_MISC_DSR_PROP), ComplianceTestEnum.MPP_PTX_CPX_MISC_DSR_PROP, "MPP_PTX_CPX_MISC_DSR_PROP", capture);
 
             Assert.Contains(result.TestList, t => t.TestName == "MPP_PTX_CPX_MISC_DSR_PROP: Verify Prop packet - _128KPT_PROP_SEL in Negotiation phase");
+        }
+
+        // The transmitter answers the proprietary packet injected in negotiation with ND, the
+        // expected answer, so the negotiation check passes.
+        [Theory]
+        [InlineData(typeof(MPP_PTX_CPX_MISC_DSR_PROP), ComplianceTestEnum.MPP_PTX_CPX_MISC_DSR_PROP, Phase_Type.START_TP, MsgType.End_Power_Transfer, MsgType._128KPT_PROP_SEL)]
+        [InlineData(typeof(TD_1_10_7_3_MPP_PTX_CPX_MISC_DSR_PROP), ComplianceTestEnum.TD_1_10_7_3_MPP_PTX_CPX_MISC_DSR_PROP, Phase_Type.Power_transfer_Phase, MsgType.Power_Transfer, MsgType.Extended_Configuration_ID_Packet)]
+        public void DsrPropPassesAnNdAnswerInNegotiation(Type testClass, ComplianceTestEnum test, Phase_Type powerPhase, MsgType powerPacket, MsgType prop)
+        {
+            QIvalidationhelper capture = Capture(
+                Phase(powerPhase, Packet(powerPacket)),
+                Phase(Phase_Type.Negotiation_phase, Packet(MsgType.Configuration), Packet(prop), Packet(MsgType.ND, MsgCategory.RESPONSE)));
+
+            QITestResult result = Validate(testClass, test, "TD_1_10_7_3", capture);
+
+            QITestResult negotiation = result.TestList.Find(t => t.TestName == "TD_1_10_7_3: Verify Prop packet - " + prop + " in Negotiation phase");
+            Assert.NotNull(negotiation);
+            Assert.Equal(TestResult.PASS, negotiation.TestResult);
         }
 
         /// <summary>A capture already split into phases, as the validation gets it.</summary>

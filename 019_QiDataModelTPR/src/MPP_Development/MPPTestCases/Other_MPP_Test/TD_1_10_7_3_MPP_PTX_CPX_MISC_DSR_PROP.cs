@@ -162,13 +162,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Other_MPP_Test
                         {
                             foreach(QIMsg prop_pkt in prop_pkt_in_360)
                             {
-                                // Every proprietary packet must be answered with a
-                                // Notification_Packet. The first wrong or missing reply stops the
-                                // loop, so later packets are not checked.
+                                // Every proprietary packet must be answered with an ND. The
+                                // first wrong or missing reply stops the loop, so later packets
+                                // are not checked.
                                 QIMsg res_nd = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhaseControl_Power_Transfer.qIMsgs, prop_pkt, MsgDecodedEnum.MessageType);
                                 if(res_nd !=null)
                                 {
-                                    newTest1.UpdateTestResult(res_nd.msgType == MsgType.Notification_Packet ? TestResult.PASS : TestResult.FAIL);
+                                    newTest1.UpdateTestResult(res_nd.msgType == MsgType.ND ? TestResult.PASS : TestResult.FAIL);
                                     if(newTest1.TestResult== TestResult.FAIL)
                                     {
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(newTest1, res_nd, string.Format("{0} response for Prop Packet was not found", res_nd.msgType));
@@ -192,8 +192,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Other_MPP_Test
                             newTest1.UpdateTestDesc("Expected PROP Packet was not found in Negotiation phase", -1);
                         }
 
-                        // PASS only if every packet had a Notification_Packet reply. The mapping
-                        // then spans from the first to the last such packet.
+                        // PASS only if every packet had an ND reply. The mapping then spans
+                        // from the first to the last such packet.
                         if(newTest1.TestResult==TestResult.PASS)
                         {
                             newTest1.UpdateTestDesc("ND response for Prop Packet in negotiation phase was found", -1);
