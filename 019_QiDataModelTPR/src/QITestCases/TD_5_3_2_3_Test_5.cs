@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCases
                 // Finds the first tester phase holding a CommandSSE message, searching from index
                 // 0, and then steps back to the BSUT phase before it, which should hold the
                 // digital ping.
-                QIPhaseControl qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TESTER_WPC,0, (int)MsgType.CommandSSE);
+                QIPhaseControl qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TESTER_WPC,0, 0, MsgType.CommandSSE);
                 if (qIPhaseControl != null)
                 {
                     qIPhaseControl = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.BSUT_WPC, qIPhaseControl.index);
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCases
                         qITest.AddTest(test2, true);
                         // The search for the Identification phase starts at the BSUT phase index,
                         // so it finds the tester Ident phase after that ping.
-                        qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TESTER_WPC, qIPhaseControl.index, (int)MsgType.Identification);
+                        qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TESTER_WPC, qIPhaseControl.index, 0, MsgType.Identification);
                         QIMsg objQimsg2 = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Identification, 1);
                         // The gap from the ping to the Identification packet is checked as 0.014 s
                         // plus or minus 0.00025 s, so 13.75 ms to 14.25 ms passes.

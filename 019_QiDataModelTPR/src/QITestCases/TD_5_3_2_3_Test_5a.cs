@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCases
                 QITestResult test5 = new QITestResult("5.3.2.3 : Measure V(r) of DC signal ", 5);
 
                 QIMsg objQimsg = null;
-                QIPhaseControl qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TESTER_WPC,0, (int)MsgType.CommandSSE);
+                QIPhaseControl qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TESTER_WPC,0, 0, MsgType.CommandSSE);
                 if (qIPhaseControl != null)
                 {
                     qIPhaseControl = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.BSUT_WPC, qIPhaseControl.index);
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCases
                         m_ObjComm.objhelper.ValidatePreamble(test2, qIPhaseControl, 11);
                         qITest.AddTest(test1, true);
                         qITest.AddTest(test2, true);
-                        qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TESTER_WPC, qIPhaseControl.index, (int)MsgType.Identification);
+                        qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TESTER_WPC, qIPhaseControl.index, 0, MsgType.Identification);
                         QIMsg objQimsg2 = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Identification, 1);
                         // The gap from the ping to the Identification packet must be 14 ms within
                         // 0.25 ms.
