@@ -76,5 +76,19 @@ namespace Tests.QiDataModelTPR
 
             Assert.Contains(result.TestList, t => t.TestName == "5.3.2.3 : 11 bit Preamble checking");
         }
+
+        // A command phase with no BSUT ping phase before it is reported on the identification
+        // and configuration step, not left out of the result.
+        [Theory]
+        [InlineData(typeof(TD_5_3_2_3_Test_5))]
+        [InlineData(typeof(TD_5_3_2_3_Test_5a))]
+        public void Test5ReportsAMissingPingPhase(Type testClass)
+        {
+            QITestResult result = Validate5323(testClass, Capture(Phase(Phase_Type.TESTER_WPC, MsgType.CommandSSE)));
+
+            QITestResult identification = result.TestList.Find(t => t.TestName == "5.3.2.3 : Verify Identification and Configuration packet");
+            Assert.NotNull(identification);
+            Assert.Equal(TestResult.Error, identification.TestResult);
+        }
     }
 }

@@ -250,10 +250,11 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        // Reached when no BSUT phase precedes the CommandSSE phase; test3 is
-                        // marked but not added to qITest, so this result is not recorded.
+                        // Reached when no BSUT phase precedes the CommandSSE phase; the error is
+                        // recorded on test3.
                         test3.UpdateTestResult(TestResult.Error);
                         test3.UpdateTestDesc("BSUT not entered into Ping phase, verify setup and re-run");
+                        qITest.AddTest(test3, true);
                     }
                 }
                 else

@@ -238,10 +238,9 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        // test3 is marked but never added to qITest, so this outcome is not
-                        // recorded.
                         test3.UpdateTestResult(TestResult.Error);
                         test3.UpdateTestDesc("BSUT not entered into Ping phase, verify setup and re-run");
+                        qITest.AddTest(test3, true);
                     }
                 }
                 else
