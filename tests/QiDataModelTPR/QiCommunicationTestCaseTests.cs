@@ -90,5 +90,24 @@ namespace Tests.QiDataModelTPR
             Assert.NotNull(identification);
             Assert.Equal(TestResult.Error, identification.TestResult);
         }
+
+        private static QITestResult Validate13(params QIPhaseControl[] phases)
+        {
+            QITestResult result = new QITestResult("5.3.3.4_#13", 0);
+            ((TD_5_3_3_4_Test_13)TestCase(typeof(TD_5_3_3_4_Test_13))).ValidateSubtest1(result, Capture(phases));
+            return result;
+        }
+
+        // A plain capture: the ping phase, then an ID/config phase with no undecoded packet, and
+        // the BSUT keeps the power on. All eight steps are graded.
+        [Fact]
+        public void Test13GradesAnIdConfigPhaseWithoutUndecodedPackets()
+        {
+            QITestResult result = Validate13(
+                Phase(Phase_Type.DIGITAL_PING_PHASE, MsgType.CROSSED_THE_LINE_PING, MsgType.SIGNAL_STRENGH),
+                Phase(Phase_Type.Identification_And_Configuration_Phase, MsgType.Identification, MsgType.Power_Control_Hold_off, MsgType.Configuration));
+
+            Assert.Equal(8, result.TestList.Count);
+        }
     }
 }

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCases
             // The ID/config phase with the most messages is the anchor. The ping phase before it
             // and the phases after it are all found from its index, so the order of these lookups
             // matters.
-            QIPhaseControl Initiationphase = m_ObjComm.objhelper.GetMaxPhaseMsgs(QipktData, Phase_Type.Identification_And_Configuration_Phase, MsgType.Unknown);
+            QIPhaseControl Initiationphase = m_ObjComm.objhelper.GetMaxPhaseMsgs(QipktData, Phase_Type.Identification_And_Configuration_Phase);
             if (Initiationphase != null)
             {
                 // The value 40 is the 40 ms delay named in Test1's title.
