@@ -109,5 +109,23 @@ namespace Tests.QiDataModelTPR
 
             Assert.Equal(8, result.TestList.Count);
         }
+
+        // The BSUT ends the power, but the ping or the charge-hold packet is not in the capture:
+        // T_Packettiming cannot be measured, so that step fails.
+        [Theory]
+        [InlineData(false, true)]
+        [InlineData(true, false)]
+        public void Test13FailsPacketTimingWhenItsPacketIsMissing(bool ping, bool chargeHold)
+        {
+            QITestResult result = Validate13(
+                ping ? Phase(Phase_Type.DIGITAL_PING_PHASE, MsgType.CROSSED_THE_LINE_PING, MsgType.SIGNAL_STRENGH)
+                     : Phase(Phase_Type.DIGITAL_PING_PHASE, MsgType.SIGNAL_STRENGH),
+                Phase(Phase_Type.Identification_And_Configuration_Phase, MsgType.Identification, MsgType.Power_Control_Hold_off, MsgType.Configuration),
+                Phase(Phase_Type.INITIATION_PHASE, chargeHold ? MsgType.CHARGE_HOLD : MsgType.SIGNAL_STRENGH));
+
+            QITestResult packetTiming = result.TestList.Find(t => t.TestName == "5.3.3.4_#13(3) : Verify time T_Packettiming");
+            Assert.NotNull(packetTiming);
+            Assert.Equal(TestResult.FAIL, packetTiming.TestResult);
+        }
     }
 }

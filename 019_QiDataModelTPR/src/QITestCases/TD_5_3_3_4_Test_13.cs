@@ -150,6 +150,13 @@ namespace QiDataModelTPR.QITestCases
                 {
                     double perStable = 0;
                     chrgholdpkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(Initiationphase, MsgType.CHARGE_HOLD);
+                    if (Digitpinginitmsg == null || chrgholdpkt == null)
+                    {
+                        Test8.UpdateTestResult(TestResult.FAIL);
+                        Test8.UpdateTestDesc("Ping or charge hold packet not found, Toutofrange could not be measured.", DEFAULT_PARAMETERS.NONE);
+                        testobj.AddTest(Test8);
+                        return bRtn;
+                    }
                     perStable = m_ObjComm.objhelper.Get50perStabletime(Digitpinginitmsg, chrgholdpkt, false);
                     // The window runs from 0.149 s inclusive to 0.239 s exclusive, so exactly
                     // 0.239 s gives a WARNING.
