@@ -240,11 +240,11 @@ namespace QiDataModelTPR.QITestCases
 
             try
             {
-                // A not-applicable result from ExecuteTestcase is turned into Aborted here and no
+                // A not-applicable result from ExecuteTestcase is kept as it is and no
                 // measurement is attempted.
                 if (testObj.TestResultObject.TestResult == TestResult.NA)
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                     return RetVal;
                 }
 

@@ -155,11 +155,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             try
             {
 
-                // A Not_Applicable result from ExecuteTestcase is turned into Not_Tested, and
+                // A Not_Applicable result from ExecuteTestcase is kept as it is, and
                 // validation stops there.
                 if (testObj.TestResultObject.TestResult == TestResult.NA)
                 {
-                    testObj.TestResultObject.TestResult = TestResult.NotTested;
+                    testObj.TestResultObject.TestResult = TestResult.NA;
                     return false;
                 }
 
