@@ -46,5 +46,15 @@ namespace Tests.QiDataModelTPR
 
             Assert.Equal(TestResult.NA, result.TestResult);
         }
+
+        // A device that is not of the MPP profile is reported not applicable, not passed.
+        [Fact]
+        public void RemovePowerTc3ReportsANonMppDeviceAsNotApplicable()
+        {
+            QITestResult result = Run(new global::QiDataModelTPR.QITestCases.TD_5_3_4_3_Test_MP_TX_SYSCTRL_NEG_RMPOW_TC3(), DutProfile.Base);
+
+            Assert.Equal(TestResult.NA, result.TestResult);
+            Assert.Equal("Test case is not Applicable to Base Power Profile BSUT's.", result.TestDesc);
+        }
     }
 }

@@ -89,9 +89,9 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                // Non-MPP devices are marked Pass with an explanation. ValidateTest then leaves
-                // the Pass intact when no capture exists.
-                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
+                // Non-MPP devices are marked not applicable with an explanation. ValidateTest then
+                // leaves the NA intact when no capture exists.
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.", -1);
 
             }
@@ -118,9 +118,9 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    // Only an earlier Pass, the not-applicable branch, is preserved. Any other
-                    // state becomes NA.
-                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
+                    // An earlier NA, the not-applicable branch, is preserved. Any other state
+                    // becomes NA with a re-run hint.
+                    if (testCase.TestResultObject.TestResult != TestResult.NA)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
