@@ -486,12 +486,13 @@ namespace QiDataModelTPR.QITestCases
 
                     testcase3.UpdateTestDesc("Tester sent EPT packet at " + StaticHelpers.FormatTime(cnt, Units.SECONDS) + " after entering into Power Transfer phase.");
                     testcase3.UpdateTestDesc("Tester sent EPT packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.SECONDS));
-                    // The code check below sets the result again, so a matching code of 11 (0x0B)
-                    // overrides a failed timing check with Passed.
+                    // The code check below sets the result again; a matching code of 11 (0x0B)
+                    // passes only if the timing check has not already failed.
                     var eachdecodedval = ObjComm.objhelper.GetQIdecodedElement(EPT.iMsgElements, MsgDecodedEnum.EPT_bm);
                     if (eachdecodedval != null && eachdecodedval.DecodedVal == 11)
                     {
-                        testcase3.UpdateTestResult(TestResult.PASS);
+                        if (testcase3.TestResult != TestResult.Error)
+                            testcase3.UpdateTestResult(TestResult.PASS);
                         testcase3.UpdateTestDesc("Tester sent EPT packet with 0x0B.");
                         qITest.AddTest(testcase3, true);
                     }
