@@ -292,10 +292,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         // The pass line is strict: a reading equal to MaxTemp fails. With MaxTemp
-                        // 80, 79.999 °C is below the limit and 80.0 °C fails. A reading below the
-                        // limit is recorded as Not_Applicable, not as a pass.
+                        // 80, 79.999 °C is below the limit and passes, and 80.0 °C fails.
                         if (dtemp < MaxTemp)
-                            qITestResult.UpdateTestResult(TestResult.NA);
+                            qITestResult.UpdateTestResult(TestResult.PASS);
                         else
                             qITestResult.UpdateTestResult(TestResult.FAIL);
 
