@@ -150,8 +150,8 @@ namespace QiDataModelTPR.QITestCases
                     qITestResult.UpdateTestResult(TestResult.FAIL);
 
                 qITestResult.UpdateTestDesc("FO's temperature is :" + dMaxTemp.ToString("##.###") + " °C, Spec Limit is [ <" + MaxTemp.ToString() + " °C]");
-                // The logged measurement value is the limit MaxTemp, not the measured peak.
-                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", MaxTemp.ToString(), Measurement_Unit.degreeCelsius, "None"));
+                // The logged measurement value is the measured peak, not the limit MaxTemp.
+                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dMaxTemp.ToString(), Measurement_Unit.degreeCelsius, "None"));
                 ObjComm.Stop_Service(testCase.TestId);
             }
             else
