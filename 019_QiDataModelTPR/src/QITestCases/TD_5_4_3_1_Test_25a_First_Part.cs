@@ -286,10 +286,10 @@ namespace QiDataModelTPR.QITestCases
                 {
                     if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Fault && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.PassPhase2) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.AbotPhase2) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                     {
-                        // Last() throws if no CC-measurement phase exists. The exception is caught in
-                        // RunFOD.
-                        List<QIMsg> phase = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.CCMeasurement).Last().qIMsgs;
-                        double icurmsgs = phase.Last().dStopTime - phase.First().dStartTime;
+                        // With no CC-measurement phase none of the window has passed yet, so the
+                        // whole window is waited.
+                        List<QIMsg> phase = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.CCMeasurement).LastOrDefault()?.qIMsgs;
+                        double icurmsgs = phase == null ? 0 : phase.Last().dStopTime - phase.First().dStartTime;
                         int idelt = 0;
                         // Only the time still missing is waited, plus a margin of 10. Example: if the
                         // phase has run for 7 minutes, the extra wait is 3 minutes plus 10.

@@ -303,12 +303,12 @@ namespace QiDataModelTPR.QITestCases
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TestResult_Failed) == null)
                     && ModuleHelperTPR.fodReachedMaxTemp == false)
                 {
-                    var lphasecontrol = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last();
+                    var lphasecontrol = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).LastOrDefault();
 
 
-                    var Power_Transfer = lphasecontrol.qIMsgs.Last();
+                    var Power_Transfer = lphasecontrol?.qIMsgs.Last();
 
-                    var duration = Power_Transfer.dStopTime - lphasecontrol.qIMsgs.First().dStartTime;
+                    var duration = lphasecontrol == null ? 0 : Power_Transfer.dStopTime - lphasecontrol.qIMsgs.First().dStartTime;
 
                     int waittime = 0;
 

@@ -243,10 +243,10 @@ namespace QiDataModelTPR.QITestCases
                 // still powering, so the run is held on for the rest of the 10-minute window.
                 if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.COMMUNICATION && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.NOT_TESTED) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FAIL) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    List<QIMsg> qIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Ping_Phase).Last().qIMsgs;
+                    List<QIMsg> qIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Ping_Phase).LastOrDefault()?.qIMsgs;
                     // The elapsed time counts from the start of the last ping phase. For example,
                     // if 4 minutes have passed, only the remaining 6 minutes plus 10 are waited.
-                    double currdur = qIMsgs.Last().dStopTime - qIMsgs.First().dStartTime;
+                    double currdur = qIMsgs == null ? 0 : qIMsgs.Last().dStopTime - qIMsgs.First().dStartTime;
                     int tWait = 0;
                     if (currdur < ObjComm.QITimingParameters._10_MinutesDelay)
                         tWait = ObjComm.QITimingParameters._10_MinutesDelay - (int)currdur;

@@ -304,9 +304,9 @@ namespace QiDataModelTPR.QITestCases
           var allPhases = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs());
 
           var phases = allPhases.FindAll(x => x.PhaseType == Phase_Type.RECTIFIED_CALIBRATION_PHASE);
-          var lastPhaseMsgs = phases.Last().qIMsgs;
+          var lastPhaseMsgs = phases.LastOrDefault()?.qIMsgs;
 
-          var maxduration = lastPhaseMsgs.Last().dStopTime - lastPhaseMsgs.First().dStartTime;
+          var maxduration = lastPhaseMsgs == null ? 0 : lastPhaseMsgs.Last().dStopTime - lastPhaseMsgs.First().dStartTime;
           int i2Sec = 0;
           // For example, if the delay is 600 and the last calibration phase lasted 450, the second
           // wait is 150 + 10.

@@ -273,8 +273,8 @@ namespace QiDataModelTPR.QITestCases
                 // example, if calibration spanned 120 of 600, the second wait is 480 + 10.
                 if ((ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Ping) && (ObjComm.m_StrmSrv.FWAserMsgList.Find(e => e.testStatus == TestStatus.Abort) == null) && (ObjComm.m_StrmSrv.FWAserMsgList.Find(e => e.testStatus == TestStatus.Fail) == null) && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    var lqImsgscalibrate = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(e => e.PhaseType == Phase_Type.Calibration1).Last().qIMsgs;
-                    var outTime = lqImsgscalibrate.Last().dStopTime - lqImsgscalibrate.First().dStartTime;
+                    var lqImsgscalibrate = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(e => e.PhaseType == Phase_Type.Calibration1).LastOrDefault()?.qIMsgs;
+                    var outTime = lqImsgscalibrate == null ? 0 : lqImsgscalibrate.Last().dStopTime - lqImsgscalibrate.First().dStartTime;
                     int _10MinTimeOut = 0;
                     // If calibration already took the whole window, _10MinTimeOut stays 0 and only
                     // the extra 10 is waited.

@@ -257,8 +257,8 @@ namespace QiDataModelTPR.QITestCases
                 if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Transmitter && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == AppFrameWork.TestStatus.Success) == null
                     && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == AppFrameWork.TestStatus.Fail) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    var lastphase = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.UnknwonPhase).Last().qIMsgs;
-                    double testtime = lastphase.Last().dStopTime - lastphase.First().dStartTime;
+                    var lastphase = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.UnknwonPhase).LastOrDefault()?.qIMsgs;
+                    double testtime = lastphase == null ? 0 : lastphase.Last().dStopTime - lastphase.First().dStartTime;
                     int additonalwaitforForceStopDchkInterim = 0;
                     // Only the remaining part of the ten-minute window is waited, plus 10 more. If
                     // testtime already exceeds it, only the extra 10 is waited.

@@ -282,10 +282,10 @@ namespace QiDataModelTPR.QITestCases
                     && (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Fulleloadrange) == null) && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
 
-                    List<QIMsg> qIMsgs = (ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs);
+                    List<QIMsg> qIMsgs = (ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).LastOrDefault()?.qIMsgs);
                     // Time spent in the last power transfer phase. Only the part of the 10-minute
                     // window that remains is waited, plus 10.
-                    double fodtime = (qIMsgs.Last().dStopTime) - (qIMsgs.First().dStartTime);
+                    double fodtime = qIMsgs == null ? 0 : (qIMsgs.Last().dStopTime) - (qIMsgs.First().dStartTime);
 
                     int remtimeforNTC = 0;
                     if (fodtime < ObjComm.QITimingParameters._10_MinutesDelay)

@@ -259,11 +259,10 @@ namespace QiDataModelTPR.QITestCases
                 // failure nor overheat.
                 while (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.QiMsg && ObjComm.m_StrmSrv.FWAserMsgList.Find(s => s.testStatus == TestStatus.TestCompleted) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(s => s.testStatus == TestStatus.TestFailed) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    // Times are measured from the last first-power-transfer phase. Last() throws
-                    // if no such phase exists, and the exception is caught in RunFOD, leaving the
-                    // result unset.
-                    List<QIMsg> qiMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.FIRST_POWER_TRANSFER_TYPE).Last().qIMsgs; //First Power transfer is Failing.for test FOD runs
-                    double t = qiMsgs.Last().dStopTime - qiMsgs.First().dStartTime;
+                    // Times are measured from the last first-power-transfer phase. With no such
+                    // phase none of the window has passed yet, so the whole window is waited.
+                    List<QIMsg> qiMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.FIRST_POWER_TRANSFER_TYPE).LastOrDefault()?.qIMsgs; //First Power transfer is Failing.for test FOD runs
+                    double t = qiMsgs == null ? 0 : qiMsgs.Last().dStopTime - qiMsgs.First().dStartTime;
                     int declineTime = 0;
                     // Example: if 420 has elapsed against a 600 limit, the extra wait is 180 + 10.
                     // If the limit is already reached, only 10 is added.

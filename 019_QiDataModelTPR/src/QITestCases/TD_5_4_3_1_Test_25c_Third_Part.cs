@@ -266,8 +266,8 @@ namespace QiDataModelTPR.QITestCases
                 if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.iReceive && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TEMP1) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FOD4) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
 
-                    List<QIMsg> lastphase = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Pinging).Last().qIMsgs;
-                    double dpingduration = lastphase.Last().dStopTime - lastphase.First().dStartTime;
+                    List<QIMsg> lastphase = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Pinging).LastOrDefault()?.qIMsgs;
+                    double dpingduration = lastphase == null ? 0 : lastphase.Last().dStopTime - lastphase.First().dStartTime;
                     int remTime = 0;
                     // If the last pinging phase already lasted the full window, remTime stays 0
                     // and only the extra 10 is waited.

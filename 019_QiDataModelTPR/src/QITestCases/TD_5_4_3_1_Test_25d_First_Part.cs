@@ -286,8 +286,8 @@ namespace QiDataModelTPR.QITestCases
                 // overheat or max-temperature stop was seen.
                 if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Adapt && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.LoadImplementationIssue) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Overheat) == null && ModuleHelperTPR.fodReachedMaxTemp == false)
                 {
-                    List<QIMsg> Qms = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Adapt_Phase).Last().qIMsgs;
-                    double TotalTime = Qms.Last().dStopTime - Qms.First().dStartTime;
+                    List<QIMsg> Qms = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Adapt_Phase).LastOrDefault()?.qIMsgs;
+                    double TotalTime = Qms == null ? 0 : Qms.Last().dStopTime - Qms.First().dStartTime;
                     int iValue = 0;
                     // The second wait covers the rest of the 10-minute window, measured from the
                     // first to the last message of the final Adapt phase, plus 10. If the phase

@@ -269,13 +269,13 @@ namespace QiDataModelTPR.QITestCases
                 // load-programming phase up to the full ten minutes.
                 if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.TxInfoMsg && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.ND_status_error) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.ND_status_timeout) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    // Last() throws if there is no load-programming phase. The outer catch in
-                    // RunFOD then only logs the error, leaving the result unset.
-                    List<QIMsg> _emsg = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.eloadProgramming).Last().qIMsgs;
+                    // With no load-programming phase none of the window has passed yet, so the
+                    // whole window is waited.
+                    List<QIMsg> _emsg = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.eloadProgramming).LastOrDefault()?.qIMsgs;
                     // Elapsed time of the last load-programming phase, in the same units as the
                     // ten-minute delay. Example: if the phase took 420000 and the delay is 600000,
                     // the remaining wait is 180000 plus 10.
-                    double _edelayMs = _emsg.Last().dStopTime - _emsg.First().dStartTime;
+                    double _edelayMs = _emsg == null ? 0 : _emsg.Last().dStopTime - _emsg.First().dStartTime;
                     int _reqDelay = 0;
                     if (_edelayMs < ObjComm.QITimingParameters._10_MinutesDelay) _reqDelay = ObjComm.QITimingParameters._10_MinutesDelay - (int)_edelayMs;
                     ObjComm.waitforvalidMsgsFOD(10, _reqDelay + 10, iFWmsgCount, null, maxTemp);

@@ -315,9 +315,9 @@ namespace QiDataModelTPR.QITestCases
                 // ten-minute window.
                 if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.End_Power_Transfer && ObjComm.m_StrmSrv.FWAserMsgList.Find(x=> x.testStatus== TestStatus.ASER_Pass) == null && (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.ASER_Fail) == null)&& !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    var pingPhases = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs;
+                    var pingPhases = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).LastOrDefault()?.qIMsgs;
 
-                    double timediff = pingPhases.Last().dStopTime - pingPhases.First().dStartTime;
+                    double timediff = pingPhases == null ? 0 : pingPhases.Last().dStopTime - pingPhases.First().dStartTime;
                     int WaitTime = 0;
 
                     // Only the unused part of the window is waited; if transfer already lasted the

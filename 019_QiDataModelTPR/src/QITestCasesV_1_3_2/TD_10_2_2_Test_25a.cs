@@ -231,8 +231,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
                     var list = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Phase3);
-                    var phase3lastinlist= list.Last().qIMsgs;
-                    var timetowait = phase3lastinlist.Last().dStopTime - phase3lastinlist.First().dStartTime;
+                    var phase3lastinlist= list.LastOrDefault()?.qIMsgs;
+                    var timetowait = phase3lastinlist == null ? 0 : phase3lastinlist.Last().dStopTime - phase3lastinlist.First().dStartTime;
                     int remainwait = 0;
                     // remainwait stays 0 when the last Phase3 span already reached the window, and
                     // the wait then lasts only 10 more.

@@ -291,10 +291,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         // gives a further wait of 190.
         if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ((ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.FODdetection) && (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.AnalogPingFail) == null) && (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.CoilDetached) == null) && (ModuleHelperTPR.fodReachedMaxTemp == false)))
         {
-          // Last() throws if no power-transfer phase exists. That exception is caught in RunFOD
-          // and only logged.
-          var Updatedmsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.QiPowerTransfer).Last().qIMsgs;
-          var Duration = Updatedmsgs.Last().dStopTime - Updatedmsgs.First().dStartTime;
+          // With no power-transfer phase none of the window has passed yet, so the whole
+          // window is waited.
+          var Updatedmsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.QiPowerTransfer).LastOrDefault()?.qIMsgs;
+          var Duration = Updatedmsgs == null ? 0 : Updatedmsgs.Last().dStopTime - Updatedmsgs.First().dStartTime;
           int waitingTime = 0;
 
           if (Duration < ObjComm.QITimingParameters._10_MinutesDelay)

@@ -236,11 +236,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                      && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
 
-                    List<QIMsg> qIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs;
+                    List<QIMsg> qIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).LastOrDefault()?.qIMsgs;
                     // The elapsed time of the last power-transfer phase is taken from its first
                     // and last messages. The wait then covers only the remainder of the window,
                     // plus 10.
-                    double duration = qIMsgs.Last().dStopTime - qIMsgs.First().dStartTime;
+                    double duration = qIMsgs == null ? 0 : qIMsgs.Last().dStopTime - qIMsgs.First().dStartTime;
                     int wait = 0;
                     if (duration < ObjComm.QITimingParameters._10_MinutesDelay)
                         wait = ObjComm.QITimingParameters._10_MinutesDelay - (int)duration;

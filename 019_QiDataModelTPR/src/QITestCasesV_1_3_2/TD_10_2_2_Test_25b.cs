@@ -275,10 +275,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // heating; e.g. 420 s of power transfer leaves 180 + 10 s of extra wait.
                 if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.End_Power_Transfer && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Fail) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.DiscoveredIssue) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    // Last() throws if no Power_Transfer phase exists; any exception propagates to
-                    // RunFOD's catch.
-                    List<QIMsg> qim = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs;
-                    double ptime = qim.Last().dStopTime - qim.First().dStartTime;
+                    // With no Power_Transfer phase none of the window has passed yet, so the whole
+                    // window is waited.
+                    List<QIMsg> qim = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).LastOrDefault()?.qIMsgs;
+                    double ptime = qim == null ? 0 : qim.Last().dStopTime - qim.First().dStartTime;
                     int iExtra = 0;
                     if (ptime < ObjComm.QITimingParameters._10_MinutesDelay)
                         iExtra = ObjComm.QITimingParameters._10_MinutesDelay - (int)ptime;

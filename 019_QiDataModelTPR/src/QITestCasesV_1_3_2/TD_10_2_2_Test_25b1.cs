@@ -276,8 +276,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // It is extended by the time still missing from the last calibration phase onward.
                 if(ObjComm.m_StrmSrv.QiMsgList.Count>0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType== MsgType.ReceivedPowerTransferCommand && ObjComm.m_StrmSrv.FWAserMsgList.Find(x=>x.testStatus==TestStatus.END_PT_FO_ERROR_INVALID)==null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.END_POWER_TRANSFER) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    List<QIMsg> ListSet1 = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Calibration_Phase).Last().qIMsgs;
-                    var TimeDur = ListSet1.Last().dStopTime - ListSet1.First().dStartTime;
+                    List<QIMsg> ListSet1 = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Calibration_Phase).LastOrDefault()?.qIMsgs;
+                    var TimeDur = ListSet1 == null ? 0 : ListSet1.Last().dStopTime - ListSet1.First().dStartTime;
                     int calcDelayTime = 0;
                     // Example: if the last calibration phase began 400 time units ago against a
                     // 600-unit window, the extra wait is 200 plus a 10-unit margin. If the window

@@ -273,10 +273,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     !ModuleHelperTPR.fodReachedMaxTemp)
                 {
                     List<QIMsg> q;
-                    // Last() throws if no max-power phase exists; such an exception is caught in
-                    // RunFOD.
-                    q = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.MaxPowerPhase).Last().qIMsgs;
-                    double diff = q.Last().dStopTime - q.First().dStartTime;
+                    // With no max-power phase none of the window has passed yet, so the whole
+                    // window is waited.
+                    q = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.MaxPowerPhase).LastOrDefault()?.qIMsgs;
+                    double diff = q == null ? 0 : q.Last().dStopTime - q.First().dStartTime;
                     int Delay = 0;
                     if (diff < ObjComm.QITimingParameters._10_MinutesDelay)
                         Delay = ObjComm.QITimingParameters._10_MinutesDelay - (int)diff;

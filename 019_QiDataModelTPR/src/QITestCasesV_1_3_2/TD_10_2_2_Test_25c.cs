@@ -303,10 +303,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                            && (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.PowerDetach) == null)
                            && ModuleHelperTPR.fodReachedMaxTemp == false)
                 {
-                    var ch = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Calibration_and_Power_Transfer).Last().qIMsgs;
+                    var ch = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Calibration_and_Power_Transfer).LastOrDefault()?.qIMsgs;
                     // diff is the elapsed time of the last Calibration_and_Power_Transfer phase;
                     // with a 600 delay and a diff of 450 the extra wait is 150 plus 10.
-                    double diff = (ch.Last().dStopTime) - (ch.First().dStartTime);
+                    double diff = ch == null ? 0 : (ch.Last().dStopTime) - (ch.First().dStartTime);
                     int newMinDelay = 0;
 
                     if (diff < ObjComm.QITimingParameters._10_MinutesDelay)

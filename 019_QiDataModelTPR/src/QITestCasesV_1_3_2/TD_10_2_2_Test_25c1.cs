@@ -245,8 +245,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // ten-minute window, plus 10 as margin.
                 if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Charge_Status && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.eFailEPTDetected) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.eFailFOD) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    List<QIMsg> qIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs;
-                    double dduration = qIMsgs.Last().dStopTime - qIMsgs.First().dStartTime;
+                    List<QIMsg> qIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).LastOrDefault()?.qIMsgs;
+                    double dduration = qIMsgs == null ? 0 : qIMsgs.Last().dStopTime - qIMsgs.First().dStartTime;
                     int idelay = 0;
                     // Example: a power-transfer span 120 shorter than the ten-minute delay gives
                     // an extra wait of 120 + 10.

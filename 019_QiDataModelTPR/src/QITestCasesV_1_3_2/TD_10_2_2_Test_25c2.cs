@@ -325,12 +325,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.PT && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Abort_Test) == null &&
                         ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FOD_MAX_TEMPERATERE) == null && ModuleHelperTPR.fodReachedMaxTemp == false)
                     {
-                        List<QIMsg> PT_ = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.ContractingPhase).Last().qIMsgs;
+                        List<QIMsg> PT_ = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.ContractingPhase).LastOrDefault()?.qIMsgs;
 
                         // PT_Time is the span of the last contracting phase; the remaining wait
                         // fills it up to the ten-minute delay, plus 10 of margin, so the object is
                         // loaded for the full period.
-                        double PT_Time = PT_.Last().dStopTime - PT_.First().dStartTime;
+                        double PT_Time = PT_ == null ? 0 : PT_.Last().dStopTime - PT_.First().dStartTime;
                         int delayAfterPT = 0;
 
                         if (PT_Time < ObjComm.QITimingParameters._10_MinutesDelay)

@@ -297,9 +297,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.QI_ND_DIGITALPING && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.MAX_TRIES_REACHED) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.MAX_TPR_TEMP_REACHED) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
                     
-                    List<QIMsg> mQIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs;
+                    List<QIMsg> mQIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).LastOrDefault()?.qIMsgs;
                     
-                    double testduration = mQIMsgs.Last().dStopTime - mQIMsgs.First().dStartTime;
+                    double testduration = mQIMsgs == null ? 0 : mQIMsgs.Last().dStopTime - mQIMsgs.First().dStartTime;
                     int remainingtime = 0;
                     if (testduration < ObjComm.QITimingParameters._10_MinutesDelay)
                         remainingtime = ObjComm.QITimingParameters._10_MinutesDelay - (int)testduration;

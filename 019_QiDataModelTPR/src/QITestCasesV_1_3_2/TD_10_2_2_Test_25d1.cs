@@ -253,10 +253,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.MPP_Long_Bidirection_Packet && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.P1934_FOD_EVENT_PASSED) == null
                     && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.P192X_FOD_PROTECTION_TEST_COMPLETE) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    // Last() throws when there is no digital ping phase. RunFOD's catch then logs
-                    // the exception and returns false.
-                    List<QIMsg> ch = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.DIG_PING).Last().qIMsgs;
-                    double duration = ch.Last().dStopTime - ch.First().dStartTime;
+                    // With no digital ping phase none of the window has passed yet, so the whole
+                    // window is waited.
+                    List<QIMsg> ch = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.DIG_PING).LastOrDefault()?.qIMsgs;
+                    double duration = ch == null ? 0 : ch.Last().dStopTime - ch.First().dStartTime;
                     int t = 0;
                     if (duration < ObjComm.QITimingParameters._10_MinutesDelay)
                         t = (ObjComm.QITimingParameters._10_MinutesDelay - (int)duration);

@@ -259,8 +259,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Fail_Max_Temp_FOD) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
                     var updatedphases = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs());
-                    var dpmphase = (updatedphases.FindAll(x => x.PhaseType == Phase_Type.DigitalPingPhase).Last()).qIMsgs;
-                    var tdur = dpmphase.Last().dStopTime - dpmphase.First().dStartTime;
+                    var dpmphase = (updatedphases.FindAll(x => x.PhaseType == Phase_Type.DigitalPingPhase).LastOrDefault())?.qIMsgs;
+                    var tdur = dpmphase == null ? 0 : dpmphase.Last().dStopTime - dpmphase.First().dStartTime;
                     int itd = 0;
                     if (tdur < ObjComm.QITimingParameters._10_MinutesDelay)
                         itd = ObjComm.QITimingParameters._10_MinutesDelay - (int)tdur;

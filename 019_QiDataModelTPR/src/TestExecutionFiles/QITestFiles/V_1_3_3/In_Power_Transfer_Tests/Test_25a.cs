@@ -299,8 +299,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     if (!ModuleHelperTPR.fodReachedMaxTemp)
                     {
                         var _Selectedmsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs())
-                            .FindAll(x => x.PhaseType == Phase_Type.Identification_And_Configuration_Phase).Last().qIMsgs;
-                        var _TestDuration = _Selectedmsgs.Last().dStopTime - _Selectedmsgs.First().dStartTime;
+                            .FindAll(x => x.PhaseType == Phase_Type.Identification_And_Configuration_Phase).LastOrDefault()?.qIMsgs;
+                        var _TestDuration = _Selectedmsgs == null ? 0 : _Selectedmsgs.Last().dStopTime - _Selectedmsgs.First().dStartTime;
                         int _FinalDeleayTime = 0;
                         // Example: if the delay is 600 s and the configuration phase lasted 480 s,
                         // a further 120 s plus 10 s extra is waited.

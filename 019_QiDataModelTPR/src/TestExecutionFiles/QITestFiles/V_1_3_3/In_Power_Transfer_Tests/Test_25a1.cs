@@ -242,8 +242,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == AppFrameWork.MsgType.PTm && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => (x.testStatus == AppFrameWork.TestStatus.ReachedMaxTemp)) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => (x.testStatus == AppFrameWork.TestStatus.InterruptedHighTemp)) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
                     var list1 = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Startup);
-                    var list = list1.Last().qIMsgs;
-                    double tmp = list.Last().dStopTime - list.First().dStartTime;
+                    var list = list1.LastOrDefault()?.qIMsgs;
+                    double tmp = list == null ? 0 : list.Last().dStopTime - list.First().dStartTime;
                     int dmuch = 0;
                     if (tmp < ObjComm.QITimingParameters._10_MinutesDelay)
                         dmuch = ObjComm.QITimingParameters._10_MinutesDelay - (int)tmp;

@@ -252,10 +252,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 // going so the total reaches ten minutes.
                 if ((ObjComm.m_StrmSrv.QiMsgList.Count > 0) && (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.SSD) && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => (x.testStatus == TestStatus.AssertionFailed)) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => ((x.testStatus == TestStatus.Inconclusive))) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    // The duration is measured over the last EPT phase only. If no EPT phase
-                    // exists, Last() throws and the catch in RunFOD ends the test.
-                    var msgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => (x.PhaseType == Phase_Type.EPT)).Last().qIMsgs;
-                    double duration = msgs.Last().dStopTime - msgs.First().dStartTime;
+                    // The duration is measured over the last EPT phase only. With no EPT phase
+                    // none of the window has passed yet, so the whole window is waited.
+                    var msgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => (x.PhaseType == Phase_Type.EPT)).LastOrDefault()?.qIMsgs;
+                    double duration = msgs == null ? 0 : msgs.Last().dStopTime - msgs.First().dStartTime;
                     int iAdditionalDelay = 0;
 
                     // The padding tops the phase up to ten minutes. For example, a 400 phase with

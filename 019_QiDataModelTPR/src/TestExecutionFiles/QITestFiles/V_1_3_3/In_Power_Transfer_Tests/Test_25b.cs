@@ -262,13 +262,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Aborted) == null &&
                     !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    // Only the last Read_fod phase is measured. Last() throws if there is none,
-                    // and the caller's catch handles that.
-                    List<QIMsg> endPhaseMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Read_fod).Last().qIMsgs;
+                    // Only the last Read_fod phase is measured. With none, none of the window has
+                    // passed yet, so the whole window is waited.
+                    List<QIMsg> endPhaseMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Read_fod).LastOrDefault()?.qIMsgs;
 
                     // The wait is topped up so the read-FOD phase lasts the full _10_MinutesDelay.
                     // If the phase already ran longer, t stays 0 and only the extra 10 is waited.
-                    double schedulrtime = endPhaseMsgs.Last().dStopTime - endPhaseMsgs.First().dStartTime;
+                    double schedulrtime = endPhaseMsgs == null ? 0 : endPhaseMsgs.Last().dStopTime - endPhaseMsgs.First().dStartTime;
                     int t = 0;
                     if (schedulrtime < ObjComm.QITimingParameters._10_MinutesDelay)
                     {

@@ -256,10 +256,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                ModuleHelperTPR.fodReachedMaxTemp == false))
                 {
                     //Wait untill completion of 10 Mins delay.
-                    var phaselist = updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Phase5_Re_Evaluation).Last().qIMsgs;
+                    var phaselist = updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Phase5_Re_Evaluation).LastOrDefault()?.qIMsgs;
                     // Time already spent in the last re-evaluation phase; only the remainder is
                     // waited, plus a margin of 10.
-                    var delay = phaselist.Last().dStopTime - phaselist.First().dStartTime;
+                    var delay = phaselist == null ? 0 : phaselist.Last().dStopTime - phaselist.First().dStartTime;
                     var dly = 0;
                     if (delay < ObjComm.QITimingParameters._10_MinutesDelay)
                         dly = ObjComm.QITimingParameters._10_MinutesDelay - (int)delay;

@@ -237,10 +237,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_Stop) == null &&
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Max) == null && !(ModuleHelperTPR.fodReachedMaxTemp))
                 {
-                    List<QIMsg> ls = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs;
+                    List<QIMsg> ls = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).LastOrDefault()?.qIMsgs;
                     // The elapsed time is measured over the last power-transfer phase only, from
                     // its first message start to its last message stop.
-                    double pwDuration = ls.Last().dStopTime - ls.First().dStartTime;
+                    double pwDuration = ls == null ? 0 : ls.Last().dStopTime - ls.First().dStartTime;
                     int timeOut = 0;
                     if (pwDuration < ObjComm.QITimingParameters._10_MinutesDelay)
                         timeOut = ObjComm.QITimingParameters._10_MinutesDelay - (int)pwDuration;

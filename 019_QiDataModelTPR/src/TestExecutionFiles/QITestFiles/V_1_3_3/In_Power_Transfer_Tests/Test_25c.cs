@@ -297,11 +297,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     )
                 {
 
-                    List<QIMsg> phasemsglst = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == AppFrameWork.Phase_Type.Display_Popup_For_FOD_Run1).Last().qIMsgs;
+                    List<QIMsg> phasemsglst = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == AppFrameWork.Phase_Type.Display_Popup_For_FOD_Run1).LastOrDefault()?.qIMsgs;
                     // The elapsed time of the last FOD Run1 phase is measured from the first
                     // message start to the last message stop, and the second wait tops it up to
                     // the full ten-minute window.
-                    double expecteddifftime = phasemsglst.Last().dStopTime - phasemsglst.First().dStartTime;
+                    double expecteddifftime = phasemsglst == null ? 0 : phasemsglst.Last().dStopTime - phasemsglst.First().dStartTime;
                     int mindtime = 0;
                     // Example: if the phase has run for 4 minutes of the 10-minute delay, mindtime
                     // is the remaining 6 minutes, and 10 more is added as margin, in the same

@@ -325,10 +325,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     // wait for next test control error message
                     List<QIMsg> objdev_qi_Msgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(
-                        x => x.PhaseType == Phase_Type.CE).Last().qIMsgs;
+                        x => x.PhaseType == Phase_Type.CE).LastOrDefault()?.qIMsgs;
 
                     // duration of the last control error phase
-                    double dlastcetimewithpadding = objdev_qi_Msgs.Last().dStopTime - objdev_qi_Msgs.First().dStartTime;
+                    double dlastcetimewithpadding = objdev_qi_Msgs == null ? 0 : objdev_qi_Msgs.Last().dStopTime - objdev_qi_Msgs.First().dStartTime;
 
                     int imissingtime = 0;
                     // Example: if the delay constant is 600 and the last CE phase lasted 450, the

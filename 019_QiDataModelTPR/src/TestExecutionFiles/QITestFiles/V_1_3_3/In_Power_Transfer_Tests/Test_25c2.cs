@@ -261,12 +261,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Pass) == null
                      && ModuleHelperTPR.fodReachedMaxTemp == false)
                 {
-                    List<QIMsg> aserQimsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs;
+                    List<QIMsg> aserQimsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).LastOrDefault()?.qIMsgs;
 
                     // The elapsed time covers the last power-transfer phase. For example, if that
                     // phase took 7 minutes against a 10-minute window, the remaining wait is 3
                     // plus the 10 added below.
-                    var stopTimeTotal = aserQimsgs.Last().dStopTime - aserQimsgs.First().dStartTime;
+                    var stopTimeTotal = aserQimsgs == null ? 0 : aserQimsgs.Last().dStopTime - aserQimsgs.First().dStartTime;
                     int _10MinsdelaywaitMinutes = 0;
                     if (stopTimeTotal < ObjComm.QITimingParameters._10_MinutesDelay)
                         _10MinsdelaywaitMinutes = ObjComm.QITimingParameters._10_MinutesDelay - (int)stopTimeTotal;

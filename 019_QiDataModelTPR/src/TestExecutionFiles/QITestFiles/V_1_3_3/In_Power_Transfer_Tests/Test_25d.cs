@@ -318,13 +318,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     // if no detach code , wait for the remaining part of the 10 mins.
                     
                        
-                        var phaseobj = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x=>x.PhaseType == Phase_Type.Power_transfer_Phase).Last();
-                        var lastlist = phaseobj.qIMsgs.ToList();
+                        var phaseobj = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x=>x.PhaseType == Phase_Type.Power_transfer_Phase).LastOrDefault();
+                        var lastlist = phaseobj?.qIMsgs.ToList();
                         // The time already spent in the last power-transfer phase is subtracted
                         // from the 10-minute budget. The second wait therefore brings the total
                         // near 10 minutes, plus 10 extra units. Example: if the budget is 600 and
                         // 450 has passed, the wait is 160.
-                        double time1 = lastlist.Last().dStopTime - lastlist.First().dStartTime;
+                        double time1 = lastlist == null ? 0 : lastlist.Last().dStopTime - lastlist.First().dStartTime;
                         int fodwaittimeper = 0;
                         if (time1 < ObjComm.QITimingParameters._10_MinutesDelay)
                             fodwaittimeper = ObjComm.QITimingParameters._10_MinutesDelay - (int)time1;

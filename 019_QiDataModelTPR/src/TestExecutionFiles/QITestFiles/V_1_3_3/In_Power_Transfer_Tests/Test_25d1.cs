@@ -221,8 +221,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 // the last ping delay phase reaches the ten-minute window.
                 if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.SystemStart && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Error) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FODSensorMaxTempExceeded) == null && ModuleHelperTPR.fodReachedMaxTemp == false)
                 {
-                    List<QIMsg> qds = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.PhaseType_Pin_Delay).Last().qIMsgs;
-                    double duration = qds.Last().dStopTime - qds.First().dStartTime;
+                    List<QIMsg> qds = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.PhaseType_Pin_Delay).LastOrDefault()?.qIMsgs;
+                    double duration = qds == null ? 0 : qds.Last().dStopTime - qds.First().dStartTime;
                     int iWaittime = 0;
                     // The remainder is the ten-minute delay minus the time already spent in the
                     // ping delay phase, plus 10 as margin. If the phase already ran past the

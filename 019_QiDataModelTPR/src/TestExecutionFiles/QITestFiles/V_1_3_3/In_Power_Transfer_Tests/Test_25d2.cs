@@ -297,11 +297,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.dxCapability_ThermalError) == null
                     && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    // Last() throws if no Equilibrium_Stage phase exists. The catch in RunFOD
-                    // would then end the retry loop.
-                    var lastphasemsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Equilibrium_Stage).Last().qIMsgs;
+                    // With no Equilibrium_Stage phase none of the window has passed yet, so the
+                    // whole window is waited.
+                    var lastphasemsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Equilibrium_Stage).LastOrDefault()?.qIMsgs;
 
-                    var t = lastphasemsgs.Last().dStopTime - lastphasemsgs.First().dStartTime;
+                    var t = lastphasemsgs == null ? 0 : lastphasemsgs.Last().dStopTime - lastphasemsgs.First().dStartTime;
 
 
                     int remainingtime = 0;
