@@ -317,15 +317,15 @@ namespace QiDataModelTPR.QITestCases
             // This block runs only if the last message is a transmitter status and no
             // high-temperature or max-temperature assertion was seen, meaning power transfer is
             // still going. In that case it waits out the rest of the ten-minute window.
-            if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.MsgType_PowerTransmitterStatus &&
+            if (ObjComm.m_StrmSrv.QiMsgList.Any() && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.MsgType_PowerTransmitterStatus &&
                 ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TESTRESULT_INTERMEDIATE_HIGH_TEMP) == null &&
                 ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TESTRESULT_MAX_TEMPERATURE_EXEEDED) == null && !ModuleHelperTPR.fodReachedMaxTemp
                 )
             {
-                List<QIMsg> lst = (from l in ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()) where l.PhaseType == Phase_Type.Power_transfer_Phase select l).Last().qIMsgs;
+                List<QIMsg> lst = (from l in ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()) where l.PhaseType == Phase_Type.Power_transfer_Phase select l).LastOrDefault()?.qIMsgs ?? new List<QIMsg>();
                 // Elapsed power-transfer time, from the first to the last message of the latest
                 // power-transfer phase.
-                double starttime = lst.Last().dStopTime - lst.First().dStartTime;
+                double starttime = lst.Count > 0 ? lst.Last().dStopTime - lst.First().dStartTime : ObjComm.QITimingParameters._10_MinutesDelay;
                 int x = 0;
                 // Worked example: if the window is 600 and 450 has already passed, the wait is 150
                 // plus 10. If the window is already used up, only the 10 margin remains.

@@ -348,16 +348,16 @@ namespace QiDataModelTPR.QITestCases
                 //#===========test case specific end
 
 
-                bool chkCoolDown = (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.End_Power_Transfer && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TEST_NOT_COMPLETED) == null &&
+                bool chkCoolDown = (ObjComm.m_StrmSrv.QiMsgList.Any() && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.End_Power_Transfer && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TEST_NOT_COMPLETED) == null &&
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.MAXALLOWEDTEMP_REACHED) == null) && !ModuleHelperTPR.fodReachedMaxTemp;
 
                 if (chkCoolDown)
                 {
                     // The most recent COOLDOWN phase is used, and its first and last message span
                     // how long the transmitter has already held off.
-                    List<QIMsg> qseqlst = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.COOLDOWN).Last().qIMsgs;
+                    List<QIMsg> qseqlst = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.COOLDOWN).LastOrDefault()?.qIMsgs ?? new List<QIMsg>();
 
-                    double ttim = qseqlst.Last().dStopTime - qseqlst.First().dStartTime;
+                    double ttim = qseqlst.Count > 0 ? qseqlst.Last().dStopTime - qseqlst.First().dStartTime : ObjComm.QITimingParameters._10_MinutesDelay;
                     //check if TPR waits for 10 Mins cool down
                     int totalDelaySec = 0;
                     // The wait is topped up to the full 10-minute delay plus a 10-second margin.

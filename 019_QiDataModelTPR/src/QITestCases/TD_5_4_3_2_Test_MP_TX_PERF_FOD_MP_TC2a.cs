@@ -344,15 +344,15 @@ namespace QiDataModelTPR.QITestCases
             // The last message is an error, but no FOD or over-temperature assertion was raised
             // and the temperature limit was not hit. The wait then continues for whatever remains
             // of the 10-minute window, measured from the start of the last ping phase.
-            if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.QDef_Error && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FOD) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FODTempExcessPropTX) == null && !ModuleHelperTPR.fodReachedMaxTemp)
+            if (ObjComm.m_StrmSrv.QiMsgList.Any() && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.QDef_Error && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FOD) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FODTempExcessPropTX) == null && !ModuleHelperTPR.fodReachedMaxTemp)
             {
                 List<QIMsg> pingphaseMsg = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs())
                                 .FindAll(x => x.PhaseType == Phase_Type.Ping_Phase)
-                                .Last().qIMsgs;
+                                .LastOrDefault()?.qIMsgs ?? new List<QIMsg>();
 
                 // If the ping phase already lasted the whole window, feildDetachTime stays 0 and
                 // only a 10-unit wait follows.
-                double length = pingphaseMsg.Last().dStopTime - pingphaseMsg.First().dStartTime;
+                double length = pingphaseMsg.Count > 0 ? pingphaseMsg.Last().dStopTime - pingphaseMsg.First().dStartTime : ObjComm.QITimingParameters._10_MinutesDelay;
 
                 int feildDetachTime = 0;
 

@@ -368,12 +368,12 @@ namespace QiDataModelTPR.QITestCases
                 // over-temperature, the load phase ended early. The extra wait tops the last
                 // e-load modulation phase up to the 10-minute window, plus 10. Example: a phase
                 // that lasted 420 against a window of 600 waits 190.
-                if ((ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.RxHi) && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.PASS) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FAIL) == null && !ModuleHelperTPR.fodReachedMaxTemp)
+                if ((ObjComm.m_StrmSrv.QiMsgList.Any() && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.RxHi) && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.PASS) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FAIL) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    // Last() throws if no e-load modulation phase or message exists. Any exception
-                    // ends RunFOD through its catch.
-                    List<QIMsg> Eloadmsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.EloadModulation).Last().qIMsgs;
-                    double testcaseDuration = Eloadmsgs.Last().dStopTime - Eloadmsgs.First().dStartTime;
+                    // Without an e-load modulation phase the window counts as used up, so only the
+                    // 10 margin is waited.
+                    List<QIMsg> Eloadmsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.EloadModulation).LastOrDefault()?.qIMsgs ?? new List<QIMsg>();
+                    double testcaseDuration = Eloadmsgs.Count > 0 ? Eloadmsgs.Last().dStopTime - Eloadmsgs.First().dStartTime : ObjComm.QITimingParameters._10_MinutesDelay;
                     int dSleeptime = 0; ;
                     if (testcaseDuration < ObjComm.QITimingParameters._10_MinutesDelay)
                         dSleeptime = ObjComm.QITimingParameters._10_MinutesDelay - (int)testcaseDuration;

@@ -325,15 +325,15 @@ namespace QiDataModelTPR.QITestCases
                 // If the transmitter went idle with no failed or completed status and no overheat,
                 // it is only waiting to ping again, so the remaining part of the ten-minute ping
                 // window is waited out before the run is judged.
-                if (m_ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.IDLE_Status &&
+                if (m_ObjComm.m_StrmSrv.QiMsgList.Any() && m_ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.IDLE_Status &&
                     m_ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TEST_FAILED) == null &&
                     m_ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TEST_COMPLETED) == null
                     && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    var tempList = ModuleHelperTPR.updatePhasestoList(m_ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.EndSession).Last().qIMsgs;
+                    var tempList = ModuleHelperTPR.updatePhasestoList(m_ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.EndSession).LastOrDefault()?.qIMsgs ?? new List<QIMsg>();
                     // Time already spent in the last end-session phase; subtracted from ten
                     // minutes so the whole wait for the next ping is still ten minutes.
-                    double waitedtime = tempList.Last().dStopTime - tempList.First().dStartTime;
+                    double waitedtime = tempList.Count > 0 ? tempList.Last().dStopTime - tempList.First().dStartTime : m_ObjComm.QITimingParameters._10_MinutesDelay;
                     int temptime = 0;
 
                     if (waitedtime < m_ObjComm.QITimingParameters._10_MinutesDelay) // Wait for ping timer to expire.

@@ -345,11 +345,11 @@ namespace QiDataModelTPR.QITestCases
                 if (ObjComm.m_StrmSrv.QiMsgList.Any() && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Qi_ID && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.test_capture_fail) == null
                     && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.test_stop_fail) == null && ModuleHelperTPR.fodReachedMaxTemp == false)
                 {
-                    List<QIMsg> updatedmessagelist = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Operational_Phase).Last().qIMsgs;
+                    List<QIMsg> updatedmessagelist = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Operational_Phase).LastOrDefault()?.qIMsgs ?? new List<QIMsg>();
 
                     // The elapsed time is measured across the last operational phase only, from
                     // its first message start to its last message stop.
-                    double timeelapsed = updatedmessagelist.Last().dStopTime - updatedmessagelist.First().dStartTime;
+                    double timeelapsed = updatedmessagelist.Count > 0 ? updatedmessagelist.Last().dStopTime - updatedmessagelist.First().dStartTime : ObjComm.QITimingParameters._10_MinutesDelay;
                     int presetTime=0;
                     // For example, if the window is 600 and 400 has elapsed, presetTime becomes
                     // 200 and the wait below runs for 210, which adds a 10 margin. If the full

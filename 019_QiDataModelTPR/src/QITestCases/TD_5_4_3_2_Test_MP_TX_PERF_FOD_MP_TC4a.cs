@@ -311,10 +311,10 @@ namespace QiDataModelTPR.QITestCases
                 if (ObjComm.m_StrmSrv.QiMsgList.Any() && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.QiCTrl && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Aborted) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Failed) == null && !ModuleHelperTPR.fodReachedMaxTemp)
 
                 {
-                    List<QIMsg> allQIControlMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.LoadModulation).Last().qIMsgs;
+                    List<QIMsg> allQIControlMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.LoadModulation).LastOrDefault()?.qIMsgs ?? new List<QIMsg>();
                     // Measured from the start of the first message to the end of the last message
                     // of the final load-modulation phase.
-                    double PhaseTransitionDuration = allQIControlMsgs.Last().dStopTime - allQIControlMsgs.First().dStartTime;
+                    double PhaseTransitionDuration = allQIControlMsgs.Count > 0 ? allQIControlMsgs.Last().dStopTime - allQIControlMsgs.First().dStartTime : ObjComm.QITimingParameters._10_MinutesDelay;
                     int waitTimeOutSpec = 0;
                     // When the phase already took ten minutes or more, the remaining wait stays 0,
                     // plus the 10 added below.

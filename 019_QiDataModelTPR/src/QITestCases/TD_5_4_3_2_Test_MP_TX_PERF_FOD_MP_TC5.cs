@@ -300,10 +300,10 @@ namespace QiDataModelTPR.QITestCases
                 // If the last message is an FOD end-power-transfer with no over-temperature or
                 // cut-off event, wait out the rest of the 10-minute window so the FOD timeout
                 // message is captured.
-                if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.EPT_FOD && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FOD_Temp_Max) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.API_EPT_EvntSet) == null && !ModuleHelperTPR.fodReachedMaxTemp)
+                if (ObjComm.m_StrmSrv.QiMsgList.Any() && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.EPT_FOD && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FOD_Temp_Max) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.API_EPT_EvntSet) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    List<QIMsg> qICromsg = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.FOD).Last().qIMsgs;
-                    double fodtestTime = qICromsg.Last().dStopTime - qICromsg.First().dStartTime;
+                    List<QIMsg> qICromsg = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.FOD).LastOrDefault()?.qIMsgs ?? new List<QIMsg>();
+                    double fodtestTime = qICromsg.Count > 0 ? qICromsg.Last().dStopTime - qICromsg.First().dStartTime : ObjComm.QITimingParameters._10_MinutesDelay;
                     int iextratimeDelay = 0;
                     // E.g. with a 600-unit window and 450 already elapsed, the extra wait is 150
                     // plus a 10 margin.

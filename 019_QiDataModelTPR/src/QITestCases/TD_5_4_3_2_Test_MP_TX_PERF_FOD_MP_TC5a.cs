@@ -312,10 +312,10 @@ namespace QiDataModelTPR.QITestCases
                 // Runs a second wait only when the link ended with an end-power-transfer message
                 // and no FOD-detected, end or over-temperature marker was seen. Without it, an
                 // early drop could be scored on a shortened heating period.
-                if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.END_POWER_TRANFER && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FODDETECTED) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_End) == null && !ModuleHelperTPR.fodReachedMaxTemp)
+                if (ObjComm.m_StrmSrv.QiMsgList.Any() && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.END_POWER_TRANFER && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FODDETECTED) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_End) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    var itempResult = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x=>x.PhaseType==Phase_Type.Power_transfer_Phase).Last().qIMsgs;
-                    double testDuration = itempResult.Last().dStopTime - itempResult.First().dStartTime;
+                    var itempResult = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x=>x.PhaseType==Phase_Type.Power_transfer_Phase).LastOrDefault()?.qIMsgs ?? new List<QIMsg>();
+                    double testDuration = itempResult.Count > 0 ? itempResult.Last().dStopTime - itempResult.First().dStartTime : ObjComm.QITimingParameters._10_MinutesDelay;
                     int extendedtimeoutms = 0;
                     // The extra wait tops the power-transfer phase up to the full ten-minute
                     // delay. For example, a 4-minute phase gets 6 more minutes plus 10 ms. A phase

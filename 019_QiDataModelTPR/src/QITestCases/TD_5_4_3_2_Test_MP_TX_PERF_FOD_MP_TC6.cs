@@ -348,12 +348,12 @@ namespace QiDataModelTPR.QITestCases
                 // The second wait is made only when the last message is a user message, no FAIL or
                 // SKIP assertion was logged, and the temperature limit was not hit. It tops the
                 // calibration phase up to the full ten-minute window.
-                if (m_ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.USER_MSG && m_ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FAIL) == null && m_ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.SKIP) == null && !ModuleHelperTPR.fodReachedMaxTemp)
+                if (m_ObjComm.m_StrmSrv.QiMsgList.Any() && m_ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.USER_MSG && m_ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FAIL) == null && m_ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.SKIP) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    // Last() throws if no calibration phase or no messages were captured. Such an
-                    // exception is caught and logged by RunFOD.
-                    var calphaseMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Calibration_Phase).Last().qIMsgs;
-                    var dTotalCalPhasetime = calphaseMsgs.Last().dStopTime - calphaseMsgs.First().dStartTime;
+                    // Without a calibration phase the window counts as used up, so only the 10
+                    // margin is waited.
+                    var calphaseMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Calibration_Phase).LastOrDefault()?.qIMsgs ?? new List<QIMsg>();
+                    var dTotalCalPhasetime = calphaseMsgs.Count > 0 ? calphaseMsgs.Last().dStopTime - calphaseMsgs.First().dStartTime : ObjComm.QITimingParameters._10_MinutesDelay;
                     int delay = 0;
                     // Example: if the calibration phase took 420 and the constant is 600 in the
                     // same units, the delay is 180, and the wait is given 190 so it ends a little

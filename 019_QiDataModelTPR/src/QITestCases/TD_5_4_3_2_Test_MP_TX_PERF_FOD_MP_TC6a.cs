@@ -345,15 +345,15 @@ namespace QiDataModelTPR.QITestCases
                 // overheating, power transfer is topped up to the 10-minute parameter. For
                 // example, a CE phase lasting 420 against a parameter of 600 waits a further 190 +
                 // 10.
-                if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Test_Status &&
+                if (ObjComm.m_StrmSrv.QiMsgList.Any() && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Test_Status &&
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.PASS) == null &&
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FAIL) == null &&
                     ModuleHelperTPR.fodReachedMaxTemp == false)
                 {
-                    // Only the last CE phase is timed. If there is no CE phase, Last() throws, and
-                    // the exception is caught in RunFOD.
-                    List<QIMsg> imsg = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.CE).Last().qIMsgs;
-                    var res = imsg.Last().dStopTime - imsg.First().dStartTime;
+                    // Only the last CE phase is timed. If there is no CE phase, the window counts
+                    // as used up, so only the 10 margin is waited.
+                    List<QIMsg> imsg = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.CE).LastOrDefault()?.qIMsgs ?? new List<QIMsg>();
+                    var res = imsg.Count > 0 ? imsg.Last().dStopTime - imsg.First().dStartTime : ObjComm.QITimingParameters._10_MinutesDelay;
                     var missingTime = 0;
                     if (res < ObjComm.QITimingParameters._10_MinutesDelay)
                         missingTime = ObjComm.QITimingParameters._10_MinutesDelay - (int)res;
