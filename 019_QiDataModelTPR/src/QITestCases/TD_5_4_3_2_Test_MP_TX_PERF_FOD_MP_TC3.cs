@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCases
                                     var dmaxtemp = itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Undefined);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         // The run number reported is the first key whose value
                                         // equals the peak. Keys are the icount values of each
                                         // attempt, so they count across every RunFOD call on this
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.QITestCases
                             var dmaxtemp = itempvalues.Values.Max();
                             if (dmaxtemp <= maxtemp)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Undefined);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key + ", Spec Limit is [ <" + maxtemp + " °C]");
                             }
                             else

@@ -210,7 +210,7 @@ namespace QiDataModelTPR.QITestCases
                                         var dmaxtemp = itempvalues.Values.Max();
                                         if (dmaxtemp <= (double)maxtemp)
                                         {
-                                            qITestResult.UpdateTestResult(TestResult.NA);
+                                            qITestResult.UpdateTestResult(TestResult.PASS);
                                             // FirstOrDefault finds the run number of the peak. If
                                             // two runs recorded the same peak, the earlier run
                                             // number is reported.
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.QITestCases
                                 var dmaxtemp = itempvalues.Values.Max();
                                 if (dmaxtemp <= (double)maxtemp)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.NA);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                 }
                                 else
