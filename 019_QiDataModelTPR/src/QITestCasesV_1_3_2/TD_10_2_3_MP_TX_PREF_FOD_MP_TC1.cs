@@ -381,14 +381,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // to 46. This matches ConfigureRefQ_Factor(true, 10) in RUN_Load.
                                 int lowerlimitFOD = ObjComm.objhelper.nearestNumberToDouble((IntrinsicQfactor - IntrinsicQfactor * 10 / 100));
                                 QIMsgElement FODElement = ObjComm.objhelper.GetQIdecodedElement(itm.iMsgElements, MsgDecodedEnum.CTL_DECODED_DATA_NEGOTIATED_Q_FACTOR_VALUE);
-                                // With a null element, both lifted compares are false, so the
-                                // result becomes Pass. The description line below then
-                                // dereferences it.
-                                if (FODElement?.DecodedVal < lowerlimitFOD - 1 || FODElement?.DecodedVal > lowerlimitFOD + 1)
+                                // A missing element is graded like an out-of-range value.
+                                if (FODElement == null || FODElement?.DecodedVal < lowerlimitFOD - 1 || FODElement?.DecodedVal > lowerlimitFOD + 1)
                                     CommandTest_RET_ST.UpdateTestResult(TestResult.NA);
                                 else
                                     CommandTest_RET_ST.UpdateTestResult(TestResult.PASS);
-                                CommandTest_RET_ST.UpdateTestDesc("Tester set FOD/QF value to " + FODElement.DecodedVal.ToString("#0.##"));
+                                CommandTest_RET_ST.UpdateTestDesc("Tester set FOD/QF value to " + FODElement?.DecodedVal.ToString("#0.##"));
                             }
                             else if (temptype != null && temptype.DecodedVal == 1)
                             {
@@ -398,11 +396,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // ConfigureResonanse_Freq(false, 2).
                                 int lowerlimitFOD = ObjComm.objhelper.nearestNumberToDouble((IntrinsicResonenseFreq + IntrinsicResonenseFreq * 2 / 100));
                                 QIMsgElement rfElement = ObjComm.objhelper.GetQIdecodedElement(itm.iMsgElements, MsgDecodedEnum.CTL_DECODED_DATA_NEGOTIATED_Q_FACTOR_VALUE);
-                                if (rfElement?.DecodedVal < lowerlimitFOD - 1 || rfElement?.DecodedVal > lowerlimitFOD + 1)
+                                if (rfElement == null || rfElement?.DecodedVal < lowerlimitFOD - 1 || rfElement?.DecodedVal > lowerlimitFOD + 1)
                                     CommandTest_RET_ST.UpdateTestResult(TestResult.NA);
                                 else
                                     CommandTest_RET_ST.UpdateTestResult(TestResult.PASS);
-                                CommandTest_RET_ST.UpdateTestDesc("Tester set FOD/RF value to " + rfElement.DecodedVal.ToString("#0.##"));
+                                CommandTest_RET_ST.UpdateTestDesc("Tester set FOD/RF value to " + rfElement?.DecodedVal.ToString("#0.##"));
                             }
                         }
                     }

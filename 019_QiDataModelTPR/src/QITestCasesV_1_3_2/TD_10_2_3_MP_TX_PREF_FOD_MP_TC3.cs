@@ -380,14 +380,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // example, a Q of 50 expects 45 and accepts 44 to 46.
                                 var tollFOD = ObjComm.objhelper.nearestNumberToDouble(QFexpVal - ((QFexpVal * 10 / 100)));
                                 var tollFODMsg = ObjComm.objhelper.GetQIdecodedElement(compliancemsg.iMsgElements, MsgDecodedEnum.FOD_NAK_ObjectValue);
-                                // If the value element is missing, both comparisons are false with
-                                // null, so the check passes. The following DecodedVal access then
-                                // throws on that null element.
-                                if (tollFODMsg?.DecodedVal < tollFOD - 1 || tollFODMsg?.DecodedVal > (tollFOD + 1))
+                                // A missing value element is graded like an out-of-range value.
+                                if (tollFODMsg == null || tollFODMsg?.DecodedVal < tollFOD - 1 || tollFODMsg?.DecodedVal > (tollFOD + 1))
                                     QINegoChk.UpdateTestResult(TestResult.NA);
                                 else
                                     QINegoChk.UpdateTestResult(TestResult.PASS);
-                                QINegoChk.UpdateTestDesc("Tester set FOD/QF value to " + tollFODMsg.DecodedVal.ToString("#0.##"));
+                                QINegoChk.UpdateTestDesc("Tester set FOD/QF value to " + tollFODMsg?.DecodedVal.ToString("#0.##"));
                             }
                             else if (Objtypemsg != null && Objtypemsg.DecodedVal == (int)FOD_NAK_ObjectTypeEnum.RF)
                             {
@@ -396,11 +394,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // accepts 101 to 103.
                                 var toll = ObjComm.objhelper.nearestNumberToDouble(RFexpVal + (RFexpVal * 2 / 100));
                                 var tollMsg = ObjComm.objhelper.GetQIdecodedElement(compliancemsg.iMsgElements, MsgDecodedEnum.FOD_NAK_ObjectValue);
-                                if (tollMsg?.DecodedVal < toll - 1 || tollMsg?.DecodedVal > toll + 1)
+                                if (tollMsg == null || tollMsg?.DecodedVal < toll - 1 || tollMsg?.DecodedVal > toll + 1)
                                     QINegoChk.UpdateTestResult(TestResult.NA);
                                 else
                                     QINegoChk.UpdateTestResult(TestResult.PASS);
-                                QINegoChk.UpdateTestDesc("Tester set FOD/RF value to " + tollMsg.DecodedVal.ToString("#0.##"));
+                                QINegoChk.UpdateTestDesc("Tester set FOD/RF value to " + tollMsg?.DecodedVal.ToString("#0.##"));
                             }
                         }
                     }

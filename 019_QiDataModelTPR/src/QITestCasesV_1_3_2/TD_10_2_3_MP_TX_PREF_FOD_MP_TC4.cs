@@ -378,11 +378,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsgElement QFactDev = ObjComm.objhelper.GetQIdecodedElement(obj.iMsgElements, MsgDecodedEnum.TxPingFreq);
                                 // A value outside ±1 of the expected value is recorded as Skip,
                                 // not Fail.
-                                if (QFactDev?.DecodedVal < (txpingfreqCal - 1) || QFactDev?.DecodedVal > (txpingfreqCal + 1))
+                                if (QFactDev == null || QFactDev?.DecodedVal < (txpingfreqCal - 1) || QFactDev?.DecodedVal > (txpingfreqCal + 1))
                                     itest1.UpdateTestResult(TestResult.SKIPPED);
                                 else
                                     itest1.UpdateTestResult(TestResult.PASS);
-                                itest1.UpdateTestDesc("Tester set FOD/QF value to " + QFactDev.DecodedVal.ToString("#0.##"));
+                                itest1.UpdateTestDesc("Tester set FOD/QF value to " + QFactDev?.DecodedVal.ToString("#0.##"));
                             }
                             else if (decobj1 != null && decobj1.DecodedVal == 1)
                             {
@@ -391,11 +391,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // accepted.
                                 int InitialPingFO = ObjComm.objhelper.nearestNumberToDouble(savedFreqvalue + (savedFreqvalue * 2 / 100));
                                 QIMsgElement InitialPingFrquency = ObjComm.objhelper.GetQIdecodedElement(obj.iMsgElements, MsgDecodedEnum.TxPingFreq);
-                                if (InitialPingFrquency?.DecodedVal < (InitialPingFO - 1) || InitialPingFrquency?.DecodedVal > (InitialPingFO + 1))
+                                if (InitialPingFrquency == null || InitialPingFrquency?.DecodedVal < (InitialPingFO - 1) || InitialPingFrquency?.DecodedVal > (InitialPingFO + 1))
                                     itest1.UpdateTestResult(TestResult.SKIPPED);
                                 else
                                     itest1.UpdateTestResult(TestResult.PASS);
-                                itest1.UpdateTestDesc("Tester set FOD/RF value to " + InitialPingFrquency.DecodedVal.ToString("#0.##"));
+                                itest1.UpdateTestDesc("Tester set FOD/RF value to " + InitialPingFrquency?.DecodedVal.ToString("#0.##"));
                             }
                         }
                     }

@@ -357,9 +357,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 double minQF;
                                 minQF = ObjComm.objhelper.nearestNumberToDouble((currCoilQFactor - (currCoilQFactor * 10d / 100)));
                                 QIMsgElement innerElement1 = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, (MsgDecodedEnum)tDB_NegotiationPacket.decodedQualityFactor);
-                                // If the quality-factor element is missing, both null-lifted
-                                // comparisons are false, so the result becomes Na.
-                                if ((innerElement1?.DecodedVal < (minQF - 1)) || (innerElement1?.DecodedVal > (minQF + 1)))
+                                // A missing quality-factor element is graded like an
+                                // out-of-range value.
+                                if ((innerElement1 == null || innerElement1?.DecodedVal < (minQF - 1)) || (innerElement1?.DecodedVal > (minQF + 1)))
                                     validationReportItem.UpdateTestResult(TestResult.Warning);
                                 else
                                     validationReportItem.UpdateTestResult(TestResult.NA);
@@ -373,7 +373,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int maxFreqRF = ObjComm.objhelper.nearestNumberToDouble(currResonanceFreq + (currResonanceFreq * 2d / 100d));
                                 QIMsgElement innerElement1 = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, (MsgDecodedEnum)tDB_NegotiationPacket.decodedQualityFactor);
 
-                                if ((innerElement1?.DecodedVal < (maxFreqRF - 1)) || (innerElement1?.DecodedVal > (maxFreqRF + 1)))
+                                if ((innerElement1 == null || innerElement1?.DecodedVal < (maxFreqRF - 1)) || (innerElement1?.DecodedVal > (maxFreqRF + 1)))
                                     validationReportItem.UpdateTestResult(TestResult.Warning);
                                 else
                                     validationReportItem.UpdateTestResult(TestResult.NA);

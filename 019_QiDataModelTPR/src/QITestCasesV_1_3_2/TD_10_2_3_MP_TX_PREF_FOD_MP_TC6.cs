@@ -363,14 +363,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int min = ObjComm.objhelper.nearestNumberToDouble(reference_FOD_Q_Factor - (reference_FOD_Q_Factor * 10d / 100));
                                 var mainele = ObjComm.objhelper.GetQIdecodedElement(pkt.iMsgElements, MsgDecodedEnum.FOD_Param_1);
                                 
-                                // A missing FOD_Param_1 makes both comparisons false, so it is
-                                // graded Not_Tested. The description line then dereferences
-                                // mainele.
-                                if (mainele?.DecodedVal < min - 1 || mainele?.DecodedVal > min + 1)
+                                // A missing FOD_Param_1 is graded like an out-of-range value.
+                                if (mainele == null || mainele?.DecodedVal < min - 1 || mainele?.DecodedVal > min + 1)
                                     QITestResultInitial.UpdateTestResult(TestResult.Observed);
                                 else
                                     QITestResultInitial.UpdateTestResult(TestResult.NotTested);
-                                QITestResultInitial.UpdateTestDesc($"Tester set FOD/QF value to {mainele.DecodedVal:#0.##}");
+                                QITestResultInitial.UpdateTestDesc($"Tester set FOD/QF value to {mainele?.DecodedVal:#0.##}");
                             }
                             else if (pktenum is not null && pktenum.DecodedVal == 1)
                             {
@@ -379,11 +377,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int max = ObjComm.objhelper.nearestNumberToDouble(reference_FOD_Resonsnce_Freq + (reference_FOD_Resonsnce_Freq * 2d / 100));
                                 var mainele = ObjComm.objhelper.GetQIdecodedElement(pkt.iMsgElements, MsgDecodedEnum.FOD_Param_1);
                                 
-                                if (mainele?.DecodedVal < max - 1 || mainele?.DecodedVal > max + 1)
+                                if (mainele == null || mainele?.DecodedVal < max - 1 || mainele?.DecodedVal > max + 1)
                                     QITestResultInitial.UpdateTestResult(TestResult.Observed);
                                 else
                                     QITestResultInitial.UpdateTestResult(TestResult.NotTested);
-                                QITestResultInitial.UpdateTestDesc($"Tester set FOD/RF value to {mainele.DecodedVal:#0.##}");
+                                QITestResultInitial.UpdateTestDesc($"Tester set FOD/RF value to {mainele?.DecodedVal:#0.##}");
                             }
                         }
                     }

@@ -327,14 +327,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // and accepts 44 to 46.
                                 Int32 refVal = ObjComm.objhelper.nearestNumberToDouble(val - (val * 10 / 100));
                                 QIMsgElement FOD_QF = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.GP_SRQ_PENDING);
-                                // If the element is missing, both lifted comparisons are false, so
-                                // the result becomes Passed, and the description line below then
-                                // dereferences null.
-                                if (FOD_QF?.DecodedVal < refVal - 1 || FOD_QF?.DecodedVal > refVal + 1)
+                                // A missing element is graded like an out-of-range value.
+                                if (FOD_QF == null || FOD_QF?.DecodedVal < refVal - 1 || FOD_QF?.DecodedVal > refVal + 1)
                                     _testres.UpdateTestResult(TestResult.SKIPPED);
                                 else
                                     _testres.UpdateTestResult(TestResult.PASS);
-                                _testres.UpdateTestDesc("Tester set FOD/QF value to " + FOD_QF.DecodedVal.ToString("#0.##"), -1);
+                                _testres.UpdateTestDesc("Tester set FOD/QF value to " + FOD_QF?.DecodedVal.ToString("#0.##"), -1);
                             }
                             else if (selectionFactor != null && selectionFactor.DecodedVal == 1)
                             {
@@ -342,11 +340,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // within ±1: for example, 100 gives 102 and accepts 101 to 103.
                                 Int32 refVal = ObjComm.objhelper.nearestNumberToDouble(Rfvalue + (Rfvalue * 2 / 100));
                                 QIMsgElement FOD_QF = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.GP_SRQ_PENDING);
-                                if (FOD_QF?.DecodedVal < refVal - 1 || FOD_QF?.DecodedVal > refVal + 1)
+                                if (FOD_QF == null || FOD_QF?.DecodedVal < refVal - 1 || FOD_QF?.DecodedVal > refVal + 1)
                                     _testres.UpdateTestResult(TestResult.SKIPPED);
                                 else
                                     _testres.UpdateTestResult(TestResult.PASS);
-                                _testres.UpdateTestDesc("Tester set FOD/RF value to " + FOD_QF.DecodedVal.ToString("#0.##"), -1);
+                                _testres.UpdateTestDesc("Tester set FOD/RF value to " + FOD_QF?.DecodedVal.ToString("#0.##"), -1);
                             }
 
                         }

@@ -435,14 +435,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int converted_value = ObjComm.objhelper.nearestNumberToDouble(QFactorVal - QFactorVal * 10.0 / 100.0);
 
                                 QIMsgElement element1 = ObjComm.objhelper.GetQIdecodedElement(instance.iMsgElements, MsgDecodedEnum.QFactor);
-                                if (element1?.DecodedVal < converted_value - 1)
+                                if (element1 == null || element1?.DecodedVal < converted_value - 1)
                                     test1.UpdateTestResult(TestResult.SKIPPED);
                                 else if (element1?.DecodedVal > converted_value + 1)
                                     test1.UpdateTestResult(TestResult.SKIPPED);
                                 else
                                     test1.UpdateTestResult(TestResult.NA);
 
-                                test1.UpdateTestDesc("Tester set FOD/QF value to " + element1.DecodedVal.ToString("#0.##"));
+                                test1.UpdateTestDesc("Tester set FOD/QF value to " + element1?.DecodedVal.ToString("#0.##"));
 
                             }
                             else if (element != null && element.DecodedVal == 1)
@@ -453,14 +453,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int converted_value = ObjComm.objhelper.nearestNumberToDouble(ResonenanceFreqVal + ResonenanceFreqVal * 2.0 / 100.0);
 
                                 QIMsgElement element1 = ObjComm.objhelper.GetQIdecodedElement(instance.iMsgElements, MsgDecodedEnum.QFactor);
-                                if (element1?.DecodedVal < converted_value - 1)
+                                if (element1 == null || element1?.DecodedVal < converted_value - 1)
                                     test1.UpdateTestResult(TestResult.SKIPPED);
                                 else if (element1?.DecodedVal > converted_value + 1)
                                     test1.UpdateTestResult(TestResult.SKIPPED);
                                 else
                                     test1.UpdateTestResult(TestResult.NA);
 
-                                test1.UpdateTestDesc("Tester set FOD/RF value to " + element1.DecodedVal.ToString("#0.##"));
+                                test1.UpdateTestDesc("Tester set FOD/RF value to " + element1?.DecodedVal.ToString("#0.##"));
 
                             }
                         }

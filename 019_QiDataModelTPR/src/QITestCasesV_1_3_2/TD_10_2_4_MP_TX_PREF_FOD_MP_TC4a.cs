@@ -370,9 +370,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // the target is 45, so 44 to 46 pass.
                                 int nearestinteger = ObjComm.objhelper.nearestNumberToDouble(moduleQF - (moduleQF * 10) / 100);
                                 QIMsgElement MStp_fod_resfreqval = ObjComm.objhelper.GetQIdecodedElement(mstp_ntcx.iMsgElements, MsgDecodedEnum.ReferenceQ);
-                                // A missing element makes both lifted comparisons false, so the
-                                // check falls to PASS.
-                                if ((MStp_fod_resfreqval?.DecodedVal < ((nearestinteger - 1)) || (MStp_fod_resfreqval?.DecodedVal) > ((nearestinteger + 1))))
+                                // A missing element is graded like an out-of-range value.
+                                if ((MStp_fod_resfreqval == null || MStp_fod_resfreqval?.DecodedVal < ((nearestinteger - 1)) || (MStp_fod_resfreqval?.DecodedVal) > ((nearestinteger + 1))))
                                     mTresult.UpdateTestResult(TestResult.FAIL);
                                 else
                                     mTresult.UpdateTestResult(TestResult.PASS);
@@ -385,7 +384,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // target is 102.
                                 int nearestinteger = ObjComm.objhelper.nearestNumberToDouble(moduleRF + (moduleRF * 2) / 100);
                                 QIMsgElement MStp_fod_resfreqval = ObjComm.objhelper.GetQIdecodedElement(mstp_ntcx.iMsgElements, MsgDecodedEnum.ReferenceQ);
-                                if ((MStp_fod_resfreqval?.DecodedVal < ((nearestinteger - 1)) || (MStp_fod_resfreqval?.DecodedVal) > ((nearestinteger + 1))))
+                                if ((MStp_fod_resfreqval == null || MStp_fod_resfreqval?.DecodedVal < ((nearestinteger - 1)) || (MStp_fod_resfreqval?.DecodedVal) > ((nearestinteger + 1))))
                                     mTresult.UpdateTestResult(TestResult.FAIL);
                                 else
                                     mTresult.UpdateTestResult(TestResult.PASS);

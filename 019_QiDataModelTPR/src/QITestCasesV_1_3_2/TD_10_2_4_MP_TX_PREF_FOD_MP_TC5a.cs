@@ -386,11 +386,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 // Only decoded values within ±1 of the expected value avoid a
                                 // Blocked result.
-                                if (valpro.DecodedVal < (suboptimal - 1) || valpro.DecodedVal > (suboptimal + 1))
+                                if (valpro == null || valpro.DecodedVal < (suboptimal - 1) || valpro.DecodedVal > (suboptimal + 1))
                                     iTestchild.UpdateTestResult(TestResult.Blocked);
                                 else
                                     iTestchild.UpdateTestResult(TestResult.Untested);
-                                iTestchild.UpdateTestDesc("Tester set FOD/QF value to " + valpro.DecodedVal.ToString("#0.##"));
+                                iTestchild.UpdateTestDesc("Tester set FOD/QF value to " + valpro?.DecodedVal.ToString("#0.##"));
                             }
                             else if (mSetting != null && mSetting.DecodedVal == 1)
                             {
@@ -400,11 +400,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int suboptimal = ObjComm.objhelper.nearestNumberToDouble(Resonencefreq + ((Resonencefreq * 2) / 100));
                                 QIMsgElement valpro = ObjComm.objhelper.GetQIdecodedElement(qimsgs.iMsgElements, MsgDecodedEnum.sQFactor_RF);
 
-                                if (valpro.DecodedVal < (suboptimal - 1) || valpro.DecodedVal > (suboptimal + 1))
+                                if (valpro == null || valpro.DecodedVal < (suboptimal - 1) || valpro.DecodedVal > (suboptimal + 1))
                                     iTestchild.UpdateTestResult(TestResult.Blocked);
                                 else
                                     iTestchild.UpdateTestResult(TestResult.Untested);
-                                iTestchild.UpdateTestDesc("Tester set FOD/RF value to " + valpro.DecodedVal.ToString("#0.##"));
+                                iTestchild.UpdateTestDesc("Tester set FOD/RF value to " + valpro?.DecodedVal.ToString("#0.##"));
                             }
                         }
                     }

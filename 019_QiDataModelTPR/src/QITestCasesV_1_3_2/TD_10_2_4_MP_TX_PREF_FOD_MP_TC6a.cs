@@ -367,14 +367,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int hex = ObjComm.objhelper.nearestNumberToDouble((dQFactor - ((dQFactor * 10) / 100)));
                                 AppFrameWork.QIMsgElement qFactor = ObjComm.objhelper.GetQIdecodedElement(Qi.iMsgElements, MsgDecodedEnum.Q_Value_Present);
 
-                                // If qFactor is null, both lifted comparisons are false, so the
-                                // result becomes NotApplicable, and the description line below
-                                // then dereferences null.
-                                if (qFactor?.DecodedVal < hex - 1 || qFactor?.DecodedVal > hex + 1)
+                                // A missing qFactor element is graded like an out-of-range value.
+                                if (qFactor == null || qFactor?.DecodedVal < hex - 1 || qFactor?.DecodedVal > hex + 1)
                                     _testcasea.UpdateTestResult(TestResult.Error);
                                 else
                                     _testcasea.UpdateTestResult(TestResult.NA);
-                                _testcasea.UpdateTestDesc("Tester set FOD/QF value to " + qFactor.DecodedVal.ToString("#0.##"));
+                                _testcasea.UpdateTestDesc("Tester set FOD/QF value to " + qFactor?.DecodedVal.ToString("#0.##"));
                             }
                             else if (ubd != null && ubd.DecodedVal == 1)
                             {
@@ -383,11 +381,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // pass.
                                 int hexFreq = ObjComm.objhelper.nearestNumberToDouble((dResonenseFreq + ((dResonenseFreq * 2) / 100)));
                                 AppFrameWork.QIMsgElement Frequency = ObjComm.objhelper.GetQIdecodedElement(Qi.iMsgElements, MsgDecodedEnum.Q_Value_Present);
-                                if (Frequency?.DecodedVal < hexFreq - 1 || Frequency?.DecodedVal > hexFreq + 1)
+                                if (Frequency == null || Frequency?.DecodedVal < hexFreq - 1 || Frequency?.DecodedVal > hexFreq + 1)
                                     _testcasea.UpdateTestResult(TestResult.Error);
                                 else
                                     _testcasea.UpdateTestResult(TestResult.NA);
-                                _testcasea.UpdateTestDesc("Tester set FOD/RF value to " + Frequency.DecodedVal.ToString("#0.##"));
+                                _testcasea.UpdateTestDesc("Tester set FOD/RF value to " + Frequency?.DecodedVal.ToString("#0.##"));
                             }
                         }
                     }
