@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using AppFrameWork;
+using LordeLix;
 using QiDataModelTPR;
 using QiDataModelTPR.QITestCasesV_1_3_2;
 using QiDataResultsModel;
@@ -48,6 +50,24 @@ namespace Tests.QiDataModelTPR
             return packet;
         }
 
+        /// <summary>Runs the call and answers each prompt it shows with OK, as the operator would.</summary>
+        private static void AnswerPrompts(Action call)
+        {
+            Task run = Task.Run(call);
+            DateTime giveUp = DateTime.Now.AddSeconds(30);
+            while (!run.Wait(50))
+            {
+                Assert.True(DateTime.Now < giveUp, "the test case still waits for an answer");
+                WebUIMessage shown = FWAppObj.FWHost.UIMessage;
+                WebUIMessageReply reply = FWAppObj.FWHost.UIMessageResponse;
+                if (shown != null && shown.IsValid && reply != null && !reply.HasResponse)
+                {
+                    reply.ResponseButton = ResponseButton.OK;
+                    reply.HasResponse = true;
+                }
+            }
+        }
+
         // The FOD-mode packet is sent without its value field: the check grades it like a value
         // out of range (the copy's own verdict for that), instead of passing it or failing on the
         // description line.
@@ -84,6 +104,32 @@ namespace Tests.QiDataModelTPR
             QITestResult packets = result.TestList.Find(t => t.TestName.EndsWith("Verify FOD data packets"));
             Assert.NotNull(packets);
             Assert.Equal(outOfRange, packets.TestResult);
+        }
+
+        // A medium power (EPP) unit runs the test; it is not marked not applicable as if it were
+        // a base power unit.
+        [Theory]
+        [InlineData(typeof(TD_10_2_4_MP_TX_PREF_FOD_MP_TC4a))]
+        [InlineData(typeof(TD_10_2_4_MP_TX_PREF_FOD_MP_TC5a))]
+        [InlineData(typeof(TD_10_2_4_MP_TX_PREF_FOD_MP_TC6a))]
+        public void MediumPowerUnitRunsTheTest(Type testCase)
+        {
+            DutProfile profile = QIHelper._dutProfile;
+            try
+            {
+                QIHelper._dutProfile = DutProfile.EPP;
+                iTestCase fodTest = (iTestCase)Activator.CreateInstance(testCase);
+                // Not selected: the run stops after the probe prompt, before the tester is driven.
+                fodTest.testCase = new TestCaseDetails();
+
+                AnswerPrompts(() => fodTest.ExecuteTestcase());
+
+                Assert.DoesNotContain("not Applicable", fodTest.testCase.TestResultObject.TestDesc);
+            }
+            finally
+            {
+                QIHelper._dutProfile = profile;
+            }
         }
     }
 }

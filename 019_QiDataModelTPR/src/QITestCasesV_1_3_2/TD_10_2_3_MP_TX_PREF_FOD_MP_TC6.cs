@@ -44,9 +44,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             //Pre-Conditions Start
             bool bStatus = false;
-            // The temperature stream and the FOD flag are switched on only for the Base Power
-            // Profile. The stream is turned off again at the end of this branch.
-            if (QIHelper._dutProfile == DutProfile.Base_Power_Profile)
+            // The temperature stream and the FOD flag are switched on only for the EPP profile.
+            // The stream is turned off again at the end of this branch.
+            if (QIHelper._dutProfile == DutProfile.EPP)
             {
                 FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable = true;
                 QIHelper.IsFODTestEnabled = true;

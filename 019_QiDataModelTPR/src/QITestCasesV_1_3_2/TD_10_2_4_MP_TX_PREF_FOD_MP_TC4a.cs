@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public bool ExecuteTestcase()
         {
             bool exectestcase = false;
-            if (QIHelper._dutProfile == DutProfile.Base_Power_Profile)
+            if (QIHelper._dutProfile == DutProfile.EPP)
             {
                 FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable = true;
                 int stepcount = 0;
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                // Any profile other than Base Power Profile is recorded as PASS without running.
+                // Any profile other than EPP is recorded as PASS without running.
                 testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
             } return exectestcase;

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public bool ExecuteTestcase()
         {
             bool bRes = false;
-            if (QIHelper._dutProfile == DutProfile.Base)
+            if (QIHelper._dutProfile == DutProfile.EPP)
             {
                 FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable = true;
                 int icount = 0;

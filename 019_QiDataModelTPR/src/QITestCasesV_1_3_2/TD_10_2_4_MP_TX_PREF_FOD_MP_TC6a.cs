@@ -51,9 +51,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public bool ExecuteTestcase()
         {
             bool blnResult = false;
-            // Only the BPPU profile runs this test, and every other profile is marked
+            // Only the EPP profile runs this test, and every other profile is marked
             // NotApplicable without touching the tester.
-            if (QIHelper._dutProfile == DutProfile.BPPU)
+            if (QIHelper._dutProfile == DutProfile.EPP)
             {
                 FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable = true;
                 DialogResult dr = FWAppObj.FWHost.ShowMessage("Please connect the Ambient temperature measuring probe to Channel-1 and FOD to Channel-2 of thermomux.", FWAppObj.FWHost.AppDisplayName, System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Information);
