@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Static flag, reset here so it does not leak into the next run or test.
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(String.Format("{0}_Run" + icount, testCase.TestId));
-                    qITestResult.TestResult = TestResult.PASS;
+                    qITestResult.TestResult = TestResult.NA;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                     return true;
                 }

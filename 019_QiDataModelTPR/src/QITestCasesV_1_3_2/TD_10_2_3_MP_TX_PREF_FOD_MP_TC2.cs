@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.TestResult = TestResult.PASS;
+                    qITestResult.TestResult = TestResult.NA;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded",-1);
                     return true;
                 }
