@@ -88,7 +88,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 #region Subtest 1
                 ObjComm.Start_Service(testCase.TestId);
-                CoilType coilType = CoilType.TPR_3;
+                CoilType coilType = CoilType.TPR_7;
 
                 if (testCase.TestResultObject.m_IsSelected)
                 {
