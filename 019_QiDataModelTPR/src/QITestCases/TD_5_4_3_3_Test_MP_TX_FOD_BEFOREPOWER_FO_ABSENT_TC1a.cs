@@ -98,14 +98,13 @@ namespace QiDataModelTPR.QITestCases
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureRefQ_Factor(false, 10);
                     ObjComm.StartTestCase(31, 1, coilType, true, false, false);
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureReceivedPowerOffsetVal(true, 115, true, 0);
+                    // Enabled before the coil is placed, so that the negotiation in the captured trace
+                    // uses potential power. Subtest 4 depends on this.
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.negotiateGuarenteedPowerbasedonPotentialPower(true);
 
                     ObjComm.WaitFor(500);
                     m_ObjComm.ShowMessage_Place_and_remove("Place TPR#MP3 Coil along with 1.5mm spacer without FOD on the base Station and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, false);
                     ObjComm.HwCoilAction(testCase.TestCaseEnum);
-                    // Enabled after the coil action and before the capture wait, so that the
-                    // negotiation in the captured trace uses potential power. Subtest 4 depends on
-                    // this.
-                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.negotiateGuarenteedPowerbasedonPotentialPower(true);
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.MP_BC_FOD_11_Large));
                 }
