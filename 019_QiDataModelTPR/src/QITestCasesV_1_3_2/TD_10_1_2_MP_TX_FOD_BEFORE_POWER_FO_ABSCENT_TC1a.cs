@@ -188,16 +188,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qIMsg_Res != null)
                             {
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qit_2, qIMsg_Res.GlobalPktIndex, qIMsg_Res.dStartTime, qIMsg_Res.dStartTime);
-                                // With no foreign object the expected response is NAK. Any other
-                                // response is only a Warning, and no response is a Fail.
-                                if (qIMsg_Res.msgType == MsgType.NAK_CommunicationError)
+                                // With no foreign object the expected response is ACK. Any other
+                                // response is a Fail, and so is no response.
+                                if (qIMsg_Res.msgType == MsgType.ACK)
                                 {
                                     qit_2.UpdateTestResult(TestResult.PASS);
                                     qit_2.UpdateTestDesc(strFOD + " packet observed at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI) + ", Its response is " + qIMsg_Res.msgType.ToString(), -1);
                                 }
                                 else
                                 {
-                                    qit_2.UpdateTestResult(TestResult.Warning);
+                                    qit_2.UpdateTestResult(TestResult.FAIL);
                                     qit_2.UpdateTestDesc(strFOD + " packet observed at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI) + ", Its response is " + qIMsg_Res.msgType.ToString(), -1);
                                 }
                             }
