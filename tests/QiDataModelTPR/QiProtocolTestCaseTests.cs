@@ -47,11 +47,13 @@ namespace Tests.QiDataModelTPR
             Assert.Equal(TestResult.NA, result.TestResult);
         }
 
-        // A device that is not of the MPP profile is reported not applicable, not passed.
-        [Fact]
-        public void RemovePowerTc3ReportsANonMppDeviceAsNotApplicable()
+        // A device of a profile the case does not apply to is reported not applicable, not passed.
+        [Theory]
+        [InlineData(typeof(global::QiDataModelTPR.QITestCases.TD_5_3_4_3_Test_MP_TX_SYSCTRL_NEG_RMPOW_TC3))]
+        [InlineData(typeof(global::QiDataModelTPR.QITestCasesV_1_3_2.TD_10_2_4_MP_TX_PREF_FOD_MP_TC4a))]
+        public void DeviceOfAnotherProfileIsReportedNotApplicable(System.Type testCase)
         {
-            QITestResult result = Run(new global::QiDataModelTPR.QITestCases.TD_5_3_4_3_Test_MP_TX_SYSCTRL_NEG_RMPOW_TC3(), DutProfile.Base);
+            QITestResult result = Run((iTestCase)System.Activator.CreateInstance(testCase), DutProfile.Base);
 
             Assert.Equal(TestResult.NA, result.TestResult);
             Assert.Equal("Test case is not Applicable to Base Power Profile BSUT's.", result.TestDesc);

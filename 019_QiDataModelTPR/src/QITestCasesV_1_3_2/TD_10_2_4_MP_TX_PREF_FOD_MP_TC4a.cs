@@ -100,8 +100,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                // Any profile other than EPP is recorded as PASS without running.
-                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
+                // Any profile other than EPP is recorded as not applicable without running.
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
             } return exectestcase;
         }
