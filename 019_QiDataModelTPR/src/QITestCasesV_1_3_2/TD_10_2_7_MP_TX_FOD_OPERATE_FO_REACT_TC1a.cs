@@ -108,9 +108,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             bool retValue = false;
 
-            // Only the Base Power Profile takes this path and runs the test. Every other profile
-            // is marked Not_Applicable. The return value is always false.
-            if (QIHelper._dutProfile == DutProfile.BasePowerProfile)
+            // Only the EPP profile takes this path and runs the test. Every other profile is
+            // marked Not_Applicable. The return value is always false.
+            if (QIHelper._dutProfile == DutProfile.EPP)
             {
                 int coilnumber = 0;
                 // The probe prompt is shown before the selection check, so it appears even when
