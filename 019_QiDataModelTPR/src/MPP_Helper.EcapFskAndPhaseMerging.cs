@@ -274,7 +274,7 @@ namespace QiDataModelTPR {
             return CoilVolt;
         }
         /// <summary>
-        /// All three parameters measure from the end of startPkt to the start of endPkt; -1 is
+        /// Each listed parameter measures from the end of startPkt to the start of endPkt; -1 is
         /// returned for any other parameter.
         /// </summary>
         public double VerifyTimingParams(QIMsg startPkt, QIMsg endPkt, MPP_TimingParam timingParam)
@@ -293,6 +293,12 @@ namespace QiDataModelTPR {
                 case MPP_TimingParam.Tinflee:
                     double Tinflee = endPkt.dStartTime - startPkt.dStopTime;
                     durationTemp = Tinflee;
+                    break;
+                case MPP_TimingParam.tReping:
+                case MPP_TimingParam.tNopower:
+                case MPP_TimingParam.TCESS:
+                case MPP_TimingParam.tT_Terminate:
+                    durationTemp = endPkt.dStartTime - startPkt.dStopTime;
                     break;
             }
             return durationTemp;

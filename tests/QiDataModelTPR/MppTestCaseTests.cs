@@ -8,6 +8,7 @@ using QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_and_I
 using QiDataModelTPR.MPPTestCases.Negotiation_Phase;
 using QiDataModelTPR.MPPTestCases.PowerTransferPhase;
 using QiDataModelTPR.TestExecutionFiles;
+using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Phase;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping;
 using QiDataResultsModel;
 using Xunit;
@@ -228,6 +229,31 @@ namespace Tests.QiDataModelTPR
 
             QITestResult configuration = result.TestList.Find(t => t.TestName == "TD_HPM :Verify configuration response");
             Assert.Equal(TestResult.PASS, configuration.TestResult);
+        }
+
+        // The transmitter shuts down and pings again 2.4 s later: Treping is measured from the
+        // shutdown to the ping, and is within its 1.92 s to 2.88 s window.
+        [Fact]
+        public void IdentificationTc4MeasuresTrepingFromTheShutdownToThePing()
+        {
+            QIMsg shutdown = Packet(MsgType.Shutdown);
+            shutdown.dStopTime = 10.0;
+            QIMsg ping = Packet(MsgType.Ping);
+            ping.dStartTime = 12.4;
+            QIvalidationhelper capture = Capture(
+                Phase(Phase_Type.PTnego, Packet(MsgType.Signal_Strength)),
+                Phase(Phase_Type.PT128kHz, Packet(MsgType.End_Power_Transfer)),
+                Phase(Phase_Type.PTshutdown, shutdown),
+                Phase(Phase_Type.Ping_Phase, ping));
+            MPP_PTX_CPX_PNG_RX_IDENTIFICATION_TC4 testCase = new MPP_PTX_CPX_PNG_RX_IDENTIFICATION_TC4();
+            testCase.testCase = new TestCaseDetails { m_TestDetailsfromSpecVersion = new TestChangeData("TD_TC4", "", "", "") };
+            QITestResult result = new QITestResult("TD_TC4", 0);
+
+            testCase.ValidateSubTest(result, capture);
+
+            QITestResult treping = result.TestList.Find(t => t.TestName == "TD_TC4 : Verify Treping");
+            Assert.NotNull(treping);
+            Assert.Equal(TestResult.PASS, treping.TestResult);
         }
 
         // An identification packet whose PRMC is not the expected one fails its check, in both
