@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests.QiDataModelTPR
 {
     [Collection("FWHost")]
-    public class QiTestCaseTests
+    public partial class QiTestCaseTests
     {
         public QiTestCaseTests()
         {
