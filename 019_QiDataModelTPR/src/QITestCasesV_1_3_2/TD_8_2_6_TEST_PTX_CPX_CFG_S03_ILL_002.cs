@@ -102,9 +102,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
           // Strength packet length.
           if (immediateQimsg != null && immediateQimsg.msgType == MsgType.SigStrength)
           {
-            // The injected packet is looked for in a Ping phase after configuration, not a
-            // Black_Packet phase. Here the count argument is 0 and no message type is given.
-            QIPhaseControl expectedQiphase2 = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, expectedQiphase1.index, 0, MsgType.NONE);
+            // The injected packet is looked for in a Black_Packet phase after configuration that
+            // holds a Signal Strength packet.
+            QIPhaseControl expectedQiphase2 = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Black_Packet, expectedQiphase1.index, 1, MsgType.SigStrength);
             if (expectedQiphase2 != null)
             {
               QIMsg ILLecalMsg = this.ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQiphase2, MsgType.SigStrength, 1);
