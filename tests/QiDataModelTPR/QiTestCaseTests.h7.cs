@@ -29,5 +29,18 @@ namespace Tests.QiDataModelTPR
             Assert.Equal(TestResult.PASS, result.TestList.Find(t => t.TestName == "TD_8_2_6 : Verify Signal Strength packet")?.TestResult);
             Assert.Contains(result.TestList, t => t.TestName == "TD_8_2_6 : Measure T_terminate");
         }
+
+        // A PCH packet whose hold-off field is not decoded: the PCH step fails and the Ext bit and
+        // T_terminate steps are still graded.
+        [Fact]
+        public void CfgIll006GradesAPchPacketWithoutItsHoldOffField()
+        {
+            QITestResult result = ValidateCfgNegCase("TD_8_2_6_TEST_PTX_CPX_CFG_S03_ILL_006", Capture(
+                Phase(Phase_Type.Identification_And_Configuration_Phase, MsgType.Identification, MsgType.Power_Control_Hold_off)));
+
+            Assert.Equal(TestResult.FAIL, result.TestList.Find(t => t.TestName == "TD_8_2_6 : Verify PCH packet")?.TestResult);
+            Assert.Contains(result.TestList, t => t.TestName == "TD_8_2_6 : Verify Ext bit field");
+            Assert.Contains(result.TestList, t => t.TestName == "TD_8_2_6 : Measure T_terminate");
+        }
     }
 }

@@ -138,11 +138,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TestCHSpkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
 
-                        // If the decoded element is null, the exception is logged and the
-                        // remaining subtests are skipped.
+                        // A PCH packet whose hold-off field was not decoded is graded as a wrong
+                        // payload, and the remaining subtests still run.
                         QIMsgElement pchvalue = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Power_Control_Hold_Off_Time);
                         // The payload must be exactly 0x0A to pass.
-                        if (pchvalue.ParamValue == 0x0A)
+                        if (pchvalue?.ParamValue == 0x0A)
                         {
                             TestCHSpkt.UpdateTestResult(TestResult.PASS);
                             TestCHSpkt.UpdateTestDesc("Tester sent PCH data packet with payload as 0x" + pchvalue.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             TestCHSpkt.UpdateTestResult(TestResult.FAIL);
-                            TestCHSpkt.UpdateTestDesc("Tester sent PCH data packet with payload as 0x" + pchvalue.ParamValue.ToString("X"));
+                            TestCHSpkt.UpdateTestDesc("Tester sent PCH data packet with payload as 0x" + pchvalue?.ParamValue.ToString("X"));
                             qITest.AddTest(TestCHSpkt, true);
                         }
                         //

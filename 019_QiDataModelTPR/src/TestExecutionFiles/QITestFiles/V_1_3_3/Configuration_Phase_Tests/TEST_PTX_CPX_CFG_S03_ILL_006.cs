@@ -114,10 +114,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         QIMsgElement qiDcPayload = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.TX_PAYLOAD);
-                        // A payload other than 0x0A means the tester did not inject what the case
-                        // needs, so the result is a tester abort, not a fail. The extension-bit
-                        // and timing checks still run after it.
-                        if (qiDcPayload.ParamValue == 0x0A)
+                        // A payload other than 0x0A, or none decoded, means the tester did not
+                        // inject what the case needs, so the result is a tester abort, not a fail.
+                        // The extension-bit and timing checks still run after it.
+                        if (qiDcPayload?.ParamValue == 0x0A)
                         {
                             qITestResult1.UpdateTestResult(TestResult.PASS);
                             qITestResult1.UpdateTestDesc("Tester sent PCH data packet with payload as 0x" + qiDcPayload.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.mS));
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         else
                         {
                             qITestResult1.UpdateTestResult(TestResult.Tester_Abort);
-                            qITestResult1.UpdateTestDesc("Tester sent PCH data packet with payload as 0x" + qiDcPayload.ParamValue.ToString("X"));
+                            qITestResult1.UpdateTestDesc("Tester sent PCH data packet with payload as 0x" + qiDcPayload?.ParamValue.ToString("X"));
                             qITest.AddTest(qITestResult1);
                         }
 
