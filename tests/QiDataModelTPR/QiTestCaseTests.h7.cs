@@ -42,5 +42,18 @@ namespace Tests.QiDataModelTPR
             Assert.Contains(result.TestList, t => t.TestName == "TD_8_2_6 : Verify Ext bit field");
             Assert.Contains(result.TestList, t => t.TestName == "TD_8_2_6 : Measure T_terminate");
         }
+
+        // Configuration, negotiation, then control error packets in the power transfer phase: the
+        // control error step passes.
+        [Fact]
+        public void NegTim001FindsControlErrorsInThePowerTransferPhase()
+        {
+            QITestResult result = ValidateCfgNegCase("TD_8_3_10_TEST_PTX_CPX_NEG_S07_TIM_001", Capture(
+                Phase(Phase_Type.Identification_And_Configuration_Phase, MsgType.Identification, MsgType.Configuration),
+                Phase(Phase_Type.Negotiation_phase, MsgType.Specific_Request),
+                Phase(Phase_Type.Power_transfer_Phase, MsgType.Control_Error, MsgType.Control_Error)));
+
+            Assert.Equal(TestResult.PASS, result.TestList.Find(t => t.TestName == "TD_8_3_10 : Verify Control Error packet")?.TestResult);
+        }
     }
 }

@@ -89,7 +89,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //• Verify that Tester sends (CE) packet.
                 //• Verify that BSUT does not send CE
 
-                QIPhaseControl CE_Phase_CPX_BLM = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase);
+                QIPhaseControl CE_Phase_CPX_BLM = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (CE_Phase_CPX_BLM != null)
                 {
                     qITest_CE_Pkt.UpdateTestResult(TestResult.PASS);
