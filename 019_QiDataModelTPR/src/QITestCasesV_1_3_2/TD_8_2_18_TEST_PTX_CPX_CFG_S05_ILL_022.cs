@@ -52,9 +52,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 List<byte> StratTest = new List<byte>();
                 StratTest = this.ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Input_Power_Event_Type);
-                // This power type is the only payload difference from the sibling cases.
+                // The power type and the mode byte set this payload apart from the sibling cases.
                 StratTest.Add((byte)TypeOfPower.ExtPower1_Iout);
-                StratTest.Add((byte)createConfig_Parameters.illegal_Mod_to_power_loos_delay);
+                StratTest.Add((byte)createConfig_Parameters.illegal_Mod_to_Extpower);
                 StratTest.Add((Byte)FODDetectionMethod.Illegal_pkt);
 
                 ObjComm.StartTestCase_V_1_3(18, CoilType.Reference_Coil, SectionID.FODSection, false, true, StratTest);

@@ -52,8 +52,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 List<byte> StratTest = new List<byte>();
                 StratTest = this.ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Input_Power_Event_Type);
-                // Only this power type byte differs from 022 and 024; the delay and FOD bytes are
-                // the same.
+                // Only this power type byte differs from 024; the delay and FOD bytes are the
+                // same.
                 StratTest.Add((byte)TypeOfPower.Legacy_Qi_5V);
                 StratTest.Add((byte)createConfig_Parameters.illegal_Mod_to_power_loos_delay);
                 StratTest.Add((Byte)FODDetectionMethod.Illegal_pkt);
