@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         primResult.UpdateTestResult(TestResult.PASS);
 
                         //Verify configuration
-                        QIPhaseControl Expected_CFGphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.ANALOG_PING, expected_rp_phase.index);
+                        QIPhaseControl Expected_CFGphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, expected_rp_phase.index);
                         if (Expected_CFGphase != null)
                         {
                             QIMsg ExpectedCFG = ObjComm.objhelper.GetExpectedPacketfromPhase(Expected_CFGphase, MsgType.CFG_RP_CFG, 1);
