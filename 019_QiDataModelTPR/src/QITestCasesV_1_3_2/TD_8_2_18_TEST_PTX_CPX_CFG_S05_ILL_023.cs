@@ -52,10 +52,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 List<byte> StratTest = new List<byte>();
                 StratTest = this.ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Input_Power_Event_Type);
-                // Only this power type byte differs from 024; the delay and FOD bytes are the
-                // same.
+                // The power type and the mode byte set this payload apart from the sibling cases.
                 StratTest.Add((byte)TypeOfPower.Legacy_Qi_5V);
-                StratTest.Add((byte)createConfig_Parameters.illegal_Mod_to_power_loos_delay);
+                StratTest.Add((byte)createConfig_Parameters.illegal_Mod_to_legacy);
                 StratTest.Add((Byte)FODDetectionMethod.Illegal_pkt);
 
                 // The FOD method is passed both as the first argument and as the last payload

@@ -58,8 +58,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The start payload begins with the encoded event type, then power type, delay
                 // parameter and FOD method, in that order.
                 StratTest = this.ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Input_Power_Event_Type);
-                // The power type byte is what sets this case apart from 023; here it is the
-                // illegal-packet value.
+                // The power type and the mode byte set this case apart from 022 and 023; here the
+                // power type is the illegal-packet value.
                 StratTest.Add((byte)TypeOfPower.Illegal_pkt);
                 StratTest.Add((byte)createConfig_Parameters.illegal_Mod_to_power_loos_delay);
                 StratTest.Add((Byte)FODDetectionMethod.Illegal_pkt);
