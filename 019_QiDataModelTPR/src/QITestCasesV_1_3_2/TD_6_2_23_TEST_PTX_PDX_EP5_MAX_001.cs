@@ -233,9 +233,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         break;
                                     }
                                 }
-                                // When nothing exceeded the limit, the last sample taken is stored
-                                // as the measurement.
-                                if (TD6_2_Monitor_Load_voltage.TestResult != TestResult.FAIL)
+                                // When nothing exceeded the limit and the BSUT did not detach early,
+                                // the last sample taken is stored as the measurement.
+                                if (TD6_2_Monitor_Load_voltage.TestResult != TestResult.FAIL && TD6_2_Monitor_Load_voltage.TestResult != TestResult.MANUAL)
                                 {
                                     TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.PASS);
                                     TD6_2_Monitor_Load_voltage.UpdateTestDesc("BSUT does not exceeded 7.5V in Step5.");

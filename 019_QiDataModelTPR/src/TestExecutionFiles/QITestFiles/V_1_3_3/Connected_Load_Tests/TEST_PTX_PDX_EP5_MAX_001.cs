@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         if (CeInRange != null)
                         {
                             // A phase ending within 120 of that CE sets an equipment error, which
-                            // the Pass branch below can overwrite.
+                            // the Pass branch below leaves in place.
                             if (qIPhase.qIMsgs.Last().dStopTime - CeInRange.dStartTime < 120)
                             {
                                 pTx_Task3.UpdateTestResult(TestResult.EquipmentError);
@@ -145,9 +145,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                     break;
                                 }
                             }
-                            // Without a Fail the task passes; an empty Qi list records 0.0 V with
-                            // an empty time.
-                            if (pTx_Task3.TestResult != TestResult.FAIL)
+                            // Without a Fail or an early detach the task passes; an empty Qi list
+                            // records 0.0 V with an empty time.
+                            if (pTx_Task3.TestResult != TestResult.FAIL && pTx_Task3.TestResult != TestResult.EquipmentError)
                             {
                                 pTx_Task3.UpdateTestResult(TestResult.PASS);
                                 pTx_Task3.UpdateTestDesc("BSUT does not exceeded 7.5V in Step5.");
