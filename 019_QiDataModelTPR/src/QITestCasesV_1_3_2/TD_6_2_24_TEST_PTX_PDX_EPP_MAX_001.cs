@@ -250,9 +250,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         break;
                                     }
                                 }
-                                // When no sample exceeded the limit, the last value sampled is
-                                // stored as the measurement.
-                                if (TD6_2_Monitor_Load_voltage.TestResult != TestResult.FAIL)
+                                // When no sample exceeded the limit and the BSUT did not detach
+                                // early, the last value sampled is stored as the measurement.
+                                if (TD6_2_Monitor_Load_voltage.TestResult != TestResult.FAIL && TD6_2_Monitor_Load_voltage.TestResult != TestResult.MANUAL)
                                 {
                                     TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.PASS);
                                     TD6_2_Monitor_Load_voltage.UpdateTestDesc("BSUT does not exceeded 13.7V in Step6.");

@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                             // 29.4 * 4 is 117.6 in the capture's time units. If the power transfer
                             // phase ends sooner than that after the first CE_Complex_Error_3, the
                             // step is marked as an error, but the loop below can still turn it
-                            // into a fail or a pass.
+                            // into a fail.
                             if (qIPhase.qIMsgs.Last().dStopTime - CeInRange.dStartTime < 29.4 * 4)
                             {
                                 qITestStep6.UpdateTestResult(TestResult.Error);
@@ -203,10 +203,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                                     break;
                                 }
                             }
-                            // This check also replaces the error set by the timing check above, so
-                            // a short final step still ends as a pass when no reading exceeds 13.7
-                            // V.
-                            if (qITestStep6.TestResult != TestResult.FAIL)
+                            // The error set by the timing check above is kept, so a short final
+                            // step does not end as a pass when no reading exceeds 13.7 V.
+                            if (qITestStep6.TestResult != TestResult.FAIL && qITestStep6.TestResult != TestResult.Error)
                             {
                                 qITestStep6.UpdateTestResult(TestResult.PASS);
                                 qITestStep6.UpdateTestDesc("BSUT does not exceeded 13.7V in Step6.");
