@@ -86,8 +86,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // to it.
                     ModuleHelperTPR.Map_TestResult_Index_Timing(QI_DATA, qiidpacket.GlobalPktIndex, qiidpacket.dStartTime, qiidpacket.dStopTime);
                     QIMsg qidatapkt = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, qiidpacket);
-                    // A data or inband packet right after the ID packet marks Regression_WOW, but
-                    // finding a power transfer phase below then overwrites the result with Pass.
+                    // A data or inband packet right after the ID packet marks Regression_WOW, and
+                    // finding a power transfer phase below keeps that result instead of Pass.
                     if (qidatapkt?.msgType == MsgType.Data)
                     {
                         QI_DATA.UpdateTestResult(TestResult.Regression_WOW);
@@ -105,8 +105,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (qipwr_phase!=null)
                     {
-                        QI_DATA.UpdateTestResult(TestResult.PASS);
-                        QI_DATA.UpdateTestDesc("No Data Packets are sent after ID Packet");
+                        if (QI_DATA.TestResult != TestResult.Regression_WOW)
+                        {
+                            QI_DATA.UpdateTestResult(TestResult.PASS);
+                            QI_DATA.UpdateTestDesc("No Data Packets are sent after ID Packet");
+                        }
                         qITest.AddTest(QI_DATA);
                         /* For TFR ERR packet.
                          * Because sometimes power transfer is so quick, so even before validating this testing, 

@@ -86,8 +86,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                     }
                     else if(res?.msgCategory == MsgCategory.Data)
                     {
-                        // This result can be overwritten with Pass below when a power-save phase
-                        // is found.
+                        // This result is kept, not replaced with Pass, when a power-save phase is
+                        // found below.
                         QidDataPackets.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                         QidDataPackets.UpdateTestDesc("Data Packets are sent after ID packet");
                     }
@@ -97,8 +97,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                     QIPhaseControl DetachPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Save_Phase, idPhasePacket.index, 0);
                     if (DetachPhase != null)
                     {
-                        QidDataPackets.UpdateTestResult(TestResult.PASS);
-                        QidDataPackets.UpdateTestDesc("No Data Packets are sent after ID Packet");
+                        if (QidDataPackets.TestResult != TestResult.FAIL_INCONCLUSIVE)
+                        {
+                            QidDataPackets.UpdateTestResult(TestResult.PASS);
+                            QidDataPackets.UpdateTestDesc("No Data Packets are sent after ID Packet");
+                        }
                         qITest.AddTest(QidDataPackets);
 
 

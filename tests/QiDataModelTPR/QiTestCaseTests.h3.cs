@@ -1,0 +1,49 @@
+using System;
+using AppFrameWork;
+using QiDataModelTPR;
+using QiDataModelTPR.TestExecutionFiles;
+using QiDataResultsModel;
+using Xunit;
+
+namespace Tests.QiDataModelTPR
+{
+    public partial class QiTestCaseTests
+    {
+        /// <summary>Validates the capture with the named TD_8_1_6 ping-reset case (not public), as the engine does.</summary>
+        private static QITestResult ValidateSxfRst(string testClass, QIvalidationhelper capture)
+        {
+            object testCase = Activator.CreateInstance(typeof(iTestCase).Assembly.GetType("QiDataModelTPR." + testClass, true));
+            TestCaseDetails details = new TestCaseDetails { m_TestDetailsfromSpecVersion = new TestChangeData("TD_8_1_6", "", "", "") };
+            if (testCase is TCExecutionAbstract execution)
+            {
+                execution.testCase = details;
+                execution.qIvalidationhelpers.Add(capture);
+                execution.ValidateTest();
+            }
+            else
+            {
+                iTestCase validation = (iTestCase)testCase;
+                validation.testCase = details;
+                validation.qIvalidationhelpers.Add(capture);
+                validation.ValidateTest();
+            }
+            return details.TestResultObject;
+        }
+
+        // The tester sends a data packet right after the ID packet and the BSUT then detaches:
+        // the data-packet step keeps its not-determined verdict instead of passing.
+        [Fact]
+        public void SxfRst001DataPacketAfterIdIsNotPassed()
+        {
+            QIMsg data = Packet(MsgType.Unknown, 1.02);
+            data.msgCategory = MsgCategory.Data;
+            QITestResult result = ValidateSxfRst("TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests.TEST_PTX_CPX_PNG_SXF_RST_001", Capture(
+                Phase(Phase_Type.Power_transfer_Phase, Packet(MsgType.Identification, 1.0), data),
+                Phase(Phase_Type.Power_Save_Phase, Packet(MsgType.CC, 1.1))));
+
+            QITestResult dataStep = result.TestList.Find(t => t.TestName.EndsWith("Verify not to send data packets after ID packet"));
+            Assert.NotNull(dataStep);
+            Assert.Equal(TestResult.FAIL_INCONCLUSIVE, dataStep.TestResult);
+        }
+    }
+}
