@@ -45,5 +45,19 @@ namespace Tests.QiDataModelTPR
             Assert.NotNull(dataStep);
             Assert.Equal(TestResult.FAIL_INCONCLUSIVE, dataStep.TestResult);
         }
+
+        // The negotiation phase holds no guaranteed-power negotiate packet: the timing step is
+        // reported as not determinable instead of the validation stopping with no step.
+        [Fact]
+        public void SxfRst002NegotiationWithoutNegotiatePacketIsReported()
+        {
+            QITestResult result = ValidateSxfRst("QITestCasesV_1_3_2.TD_8_1_6_TEST_PTX_CPX_PNG_SXF_RST_002", Capture(
+                Phase(Phase_Type.Identification_And_Configuration_Phase, Packet(MsgType.Configuration, 1.0)),
+                Phase(Phase_Type.Negotiation_phase, Packet(MsgType.NONE, 4.0))));
+
+            QITestResult timing = result.TestList.Find(t => t.TestName.StartsWith("TD_8_1_6 : Verify not to send data packets after CFG packet"));
+            Assert.NotNull(timing);
+            Assert.Equal(TestResult.CouldntDetermine, timing.TestResult);
+        }
     }
 }

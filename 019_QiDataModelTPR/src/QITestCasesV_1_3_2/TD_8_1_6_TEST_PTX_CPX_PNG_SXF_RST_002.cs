@@ -114,8 +114,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult TimerController = new QITestResult("TD_8_1_6 : Verify not to send data packets after CFG packet (3000 ± 500)ms", 2);
                 double T_nopower_time = 0;
                 // Each later lookup depends on the previous one; a missing configuration phase,
-                // CFG packet or negotiation phase ends validation at that level with
-                // CouldntDetermine.
+                // CFG packet, negotiation phase or negotiation packet ends validation at that
+                // level with CouldntDetermine.
                 QIPhaseControl Proptn = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Configuration);
                  if (Proptn != null)
                 {
@@ -130,7 +130,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg CCPmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(CCPinPtn, MsgType.NEGOTIATE_Guaentee, 1);
                             // NEGOquiet is the packet just before the negotiation packet and marks
                             // where the tester stopped sending data.
-                            QIMsg NEGOquiet = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, CCPmsg);
+                            QIMsg NEGOquiet = CCPmsg != null ? ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, CCPmsg) : null;
+                            if (NEGOquiet == null)
+                            {
+                                TimerController.UpdateTestResult(TestResult.CouldntDetermine);
+                                TimerController.UpdateTestDesc("Tester data packets not found before the negotiation packet, Verify the setup and rerun");
+                                qITest.AddTest(TimerController);
+                                return retVal;
+                            }
                             // The window is open at both ends, 2.5 to 3.5 after the CFG stop. For
                             // example, a stop at 10.0 accepts starts strictly between 12.5 and
                             // 13.5.

@@ -99,7 +99,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                             // The packet just before CC marks the point where the tester stopped
                             // sending data.
-                            QIMsg PrevPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, CCPacket);
+                            QIMsg PrevPkt = CCPacket != null ? ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, CCPacket) : null;
+                            if (PrevPkt == null)
+                            {
+                                QidDataPackets.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
+                                QidDataPackets.UpdateTestDesc("Tester data packets not found before the CC packet, Verify the setup and rerun");
+                                qITest.AddTest(QidDataPackets);
+                                return bPassed;
+                            }
 
                             // Both bounds are exclusive. If CFG ends at 1.0 s, the packet must
                             // start strictly between 3.5 and 4.5 s.
