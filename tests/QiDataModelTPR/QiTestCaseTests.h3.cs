@@ -59,5 +59,19 @@ namespace Tests.QiDataModelTPR
             Assert.NotNull(timing);
             Assert.Equal(TestResult.CouldntDetermine, timing.TestResult);
         }
+
+        // The tester sends a data packet right after the GRQ/cap packet and power transfer
+        // follows: the data-packet step keeps its verdict instead of passing.
+        [Fact]
+        public void SxfRst003DataPacketAfterGrqCapIsNotPassed()
+        {
+            QITestResult result = ValidateSxfRst("QITestCasesV_1_3_2.TD_8_1_6_TEST_PTX_CPX_PNG_SXF_RST_003", Capture(
+                Phase(Phase_Type.Negotiation_phase, Packet(MsgType.Request, 1.0, new QIMsgElement(MsgDecodedEnum.GRQ_CAP, 49, 49)), Packet(MsgType.Data, 1.05)),
+                Phase(Phase_Type.Power_transfer_Phase, Packet(MsgType.ErrEvent, 2.0))));
+
+            QITestResult dataStep = result.TestList.Find(t => t.TestName == "TD_8_1_6 : Verify not to send data packets after GRQ/cap packet");
+            Assert.NotNull(dataStep);
+            Assert.Equal(TestResult.Regression_WOW, dataStep.TestResult);
+        }
     }
 }

@@ -111,10 +111,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         if (qitfrphase != null)
                         {
-                            // Finding a power transfer phase sets Pass, which replaces any
-                            // Regression_WOW set above.
-                            QI_DATA.UpdateTestResult(TestResult.PASS);
-                            QI_DATA.UpdateTestDesc("No Data Packets are sent after GRQ/cap Packet");
+                            // Finding a power transfer phase sets Pass, unless Regression_WOW was
+                            // set above.
+                            if (QI_DATA.TestResult != TestResult.Regression_WOW)
+                            {
+                                QI_DATA.UpdateTestResult(TestResult.PASS);
+                                QI_DATA.UpdateTestDesc("No Data Packets are sent after GRQ/cap Packet");
+                            }
                             qITest.AddTest(QI_DATA);
                             /* For TFR ERR packet.
                              * Because sometimes power transfer is so quick, so even before validating this testing, 

@@ -126,9 +126,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TestResult1, expectedqimsg.GlobalPktIndex, expectedqimsg.dStartTime, expectedqimsg.dStopTime);
                         //check data packets are being send or not
                         var nextneg_datapkt = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, expectedqimsg, true, MsgDecodedEnum.DataPacket_NotAsserted_AC);
-                        // A data packet after GRQ/cap only sets NOT_TESTED here. If a power
-                        // transfer phase follows, the next step overwrites it with PASS, so this
-                        // outcome is kept only when that phase is missing.
+                        // A data packet after GRQ/cap sets NOT_TESTED here, and a power transfer
+                        // phase that follows keeps it instead of PASS.
                         if ((nextneg_datapkt != null) && (nextneg_datapkt.msgType != MsgType.ACDC_Est_PKT) && (nextneg_datapkt.msgCategory == MsgCategory.DataPacket))
                         {
                             TestResult1.UpdateTestResult(TestResult.NotTested);
@@ -139,8 +138,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                         var phase2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, phase.index, 0, MsgType.Power_Transmitter_Data_Not_Available);
                         if (phase2 != null)
                         {
-                            TestResult1.UpdateTestResult(TestResult.PASS);
-                            TestResult1.UpdateTestDesc("No Data Packets are sent after GRQ/cap Packet", (int)LOGS.LogSelected);
+                            if (TestResult1.TestResult != TestResult.NotTested)
+                            {
+                                TestResult1.UpdateTestResult(TestResult.PASS);
+                                TestResult1.UpdateTestDesc("No Data Packets are sent after GRQ/cap Packet", (int)LOGS.LogSelected);
+                            }
                             qITest.AddTest(TestResult1);
 
                             //check Tnopower
