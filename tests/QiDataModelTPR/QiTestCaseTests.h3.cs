@@ -73,5 +73,19 @@ namespace Tests.QiDataModelTPR
             Assert.NotNull(dataStep);
             Assert.Equal(TestResult.Regression_WOW, dataStep.TestResult);
         }
+
+        // The tester's last data packet starts 3 s after the configuration packet, inside the
+        // 2.5-3.5 s window: the step passes.
+        [Fact]
+        public void SxfRst004DataStopInsideTheWindowPasses()
+        {
+            QITestResult result = ValidateSxfRst("QITestCasesV_1_3_2.TD_8_1_6_TEST_PTX_CPX_PNG_SXF_RST_004", Capture(
+                Phase(Phase_Type.Identification_And_Configuration_Phase, Packet(MsgType.Configuration, 1.0)),
+                Phase(Phase_Type.Power_transfer_Phase, Packet(MsgType.Data, 4.01), Packet(MsgType.ErrEvent, 4.2))));
+
+            QITestResult timing = result.TestList.Find(t => t.TestName.StartsWith("TD_8_1_6 : Verify not to send data packets after CFG packet"));
+            Assert.NotNull(timing);
+            Assert.Equal(TestResult.PASS, timing.TestResult);
+        }
     }
 }

@@ -125,10 +125,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg qidata_msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, qimsg_errpacket);
 
                             // A stop between 2.5 s and 3.5 s after the configuration packet ends
-                            // marks Fail, and anything else marks Regression_WOW. For example,
+                            // marks Pass, and anything else marks Regression_WOW. For example,
                             // with the stop at 10.0 s, the window runs from 12.5 s to 13.5 s.
                             if (qidata_msg.dStartTime < qicfg_msg.dStopTime + 3.500 && qidata_msg.dStartTime > qicfg_msg.dStopTime + 2.500)
-                                QI_T_DATA.UpdateTestResult(TestResult.FAIL);
+                                QI_T_DATA.UpdateTestResult(TestResult.PASS);
                             else
                                 QI_T_DATA.UpdateTestResult(TestResult.Regression_WOW);
                             QI_T_DATA.UpdateTestDesc("Tester stopped sending data packets from " + StaticHelpers.FormatTime(qidata_msg.dStartTime, AppFrameWork.Units.mSec) + " Limits[ " + StaticHelpers.FormatTime((qicfg_msg.dStopTime + 2.500), AppFrameWork.Units.mSec) + "~" + StaticHelpers.FormatTime((qicfg_msg.dStopTime +3.500), AppFrameWork.Units.mSec) + " ]");
