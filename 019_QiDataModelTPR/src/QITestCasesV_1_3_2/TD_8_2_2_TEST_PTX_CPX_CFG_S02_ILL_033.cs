@@ -94,9 +94,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 QITestResult qITest1 = new QITestResult("TD_8_2_2 : Verify Proprietary/5 packet", 1);
                 QITestResult t_terminate = new QITestResult("TD_8_2_2 : Measure T_terminate");
-                // The proprietary packet is looked for in the negotiation phase. The ADT variants
-                // search the not-power-transfer phase instead.
-                QIPhaseControl _qIphasectrl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0);
+                // The proprietary packet is looked for in the identification and configuration
+                // phase, where the tester sends it.
+                QIPhaseControl _qIphasectrl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0);
                 if(_qIphasectrl1 != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_qIphasectrl1, MsgType.QI_REQUEST_PROP);

@@ -111,9 +111,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 var _tvTerm = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate");
 
                 //First
-                QIPhaseControl _qIphaseObj = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_3, 0, 0);
-                // If phase 3 is absent, the test falls back to checking termination by the Prop/5
-                // message length.
+                QIPhaseControl _qIphaseObj = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0);
+                // If the configuration phase is absent, the test falls back to checking termination
+                // by the Prop/5 message length.
                 if (_qIphaseObj != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_qIphaseObj, MsgType.MsgPropPrTx_Type5);
