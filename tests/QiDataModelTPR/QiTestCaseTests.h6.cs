@@ -42,5 +42,23 @@ namespace Tests.QiDataModelTPR
             Assert.Equal(TestResult.PASS, steps.Find(t => t.TestName == "TD_8_2_2 : Verify Proprietary/5 packet")?.TestResult);
             Assert.Equal(TestResult.PASS, steps.Find(t => t.TestName == "TD_8_2_2 : Measure T_terminate")?.TestResult);
         }
+
+        // The tester's identification packet carries manufacturer code 0x1111 while 0x2222 was
+        // sent in the payload: the manufacturer code step fails.
+        [Theory]
+        [InlineData("TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests.TEST_PTX_CPX_CFG_S02_VMC_001")]
+        [InlineData("TestExecutionFiles.QITestFiles.V_2_0_0.Configuration_Phase_Tests.TEST_PTX_CPX_CFG_S02_VMC_001")]
+        public void CfgS02Vmc001FailsAnotherManufacturerCode(string className)
+        {
+            TCExecutionAbstract testCase = CfgS02Case<TCExecutionAbstract>(className, ("mancode", 0x2222u));
+            testCase.testCase = new TestCaseDetails { m_TestDetailsfromSpecVersion = new TestChangeData("TD_8_2_5", "", "", "") };
+            QITestResult result = new QITestResult("TD_8_2_5", 0);
+
+            testCase.ValidateSubTest(result, Capture(Phase(Phase_Type.Identification_And_Configuration_Phase,
+                Packet(MsgType.Digital_Ping, 0.1), Packet(MsgType.Configurationdata, 0.2), Packet(MsgType.Configuration, 0.2),
+                Packet(MsgType.Identification, 0.3, new QIMsgElement(MsgDecodedEnum.Manufacturer_Code, 0x1111, 0x1111)))));
+
+            Assert.Equal(TestResult.FAIL, result.TestList.Find(t => t.TestName == "TD_8_2_5 : Verify Manufacturer code")?.TestResult);
+        }
     }
 }

@@ -118,10 +118,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ObjComm.objhelper.VerifyIdentificationPacket(VfyVerMinorversion, VerMajMinMaxPacket, -1, 0, -1, 0);
                         qITest.AddTest(VfyVerMinorversion);
                         // The values 0, 36, 51914 and 65535 are treated as setup errors. Any other
-                        // PRMC passes without being compared to the captured packet.
+                        // PRMC passes only when the captured ID packet carries it.
                         if (!((mancode != 0) && (mancode != 36) && (mancode != 51914)) || mancode == 65535)
                             VfyManufacturerCode.UpdateTestResult(TestResult.SetupError);
-                        else VfyManufacturerCode.UpdateTestResult(TestResult.PASS);
+                        else VfyManufacturerCode.UpdateTestResult(ObjComm.objhelper.GetQIdecodedElement(VerMajMinMaxPacket.iMsgElements, MsgDecodedEnum.Manufacturer_Code)?.ParamValue == mancode ? TestResult.PASS : TestResult.FAIL);
                         // Codes of 255 or less get a "00" prefix so the text shows four hex
                         // digits. For example, 0x3A is shown as 0x003A.
                         if (mancode > 255)

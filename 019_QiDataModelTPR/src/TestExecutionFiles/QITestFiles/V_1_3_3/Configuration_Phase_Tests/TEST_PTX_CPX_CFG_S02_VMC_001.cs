@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (mancode == 0x00 || mancode == 0x24 || mancode == 0xCABA || mancode == 0xFFFF)
                             prmc.UpdateTestResult(TestResult.COIL_NOT_POSITIONED);
                         else
-                            prmc.UpdateTestResult(TestResult.PASS);
+                            prmc.UpdateTestResult(ObjComm.objhelper.GetQIdecodedElement(minor.iMsgElements, MsgDecodedEnum.Manufacturer_Code)?.ParamValue == mancode ? TestResult.PASS : TestResult.FAIL);
 
                         // Code above 0xFF prints as is. A code at or below 0xFF gets "00" added in
                         // front to make four digits, but a one-digit code such as 0x5 still prints

@@ -120,11 +120,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Configuration_Ph
                         qITest.AddTest(IdResult, true);
 
 
-                        // These code values give Inconclusive instead of Pass.
+                        // These code values give Inconclusive. Any other code passes only when the
+                        // ID packet carries it.
                         if (mancode == 0x00 || mancode == 0x24 || mancode == 51914 || mancode == 0xFFFF)
                             manResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                         else
-                            manResult.UpdateTestResult(TestResult.PASS);
+                            manResult.UpdateTestResult(ObjComm.objhelper.GetQIdecodedElement(IDpacket.iMsgElements, MsgDecodedEnum.Manufacturer_Code)?.ParamValue == mancode ? TestResult.PASS : TestResult.FAIL);
 
                         // Codes up to 0xFF get "00" added in front to pad them. A value such as
                         // 0x5 prints as 0x005.
