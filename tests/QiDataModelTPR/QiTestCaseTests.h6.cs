@@ -60,5 +60,22 @@ namespace Tests.QiDataModelTPR
 
             Assert.Equal(TestResult.FAIL, result.TestList.Find(t => t.TestName == "TD_8_2_5 : Verify Manufacturer code")?.TestResult);
         }
+
+        // The identification response carries manufacturer code 0x1111 while 0x2222 was sent in
+        // the payload: the manufacturer code step fails.
+        [Fact]
+        public void CfgS02Vmc004FailsAnotherManufacturerCode()
+        {
+            iTestCase testCase = CfgS02Case<iTestCase>("QITestCasesV_1_3_2.TD_8_2_5_TEST_PTX_CPX_CFG_S02_VMC_004",
+                ("mancode", 0x2222u), ("MajorMinor", new List<byte> { 0x12 }));
+            testCase.testCase = new TestCaseDetails();
+            testCase.qIvalidationhelpers.Add(Capture(Phase(Phase_Type.TPRDApproachPhase,
+                Packet(MsgType.TPRDiscoveryReq, 0.1), Packet(MsgType.TPRD_Config, 0.2),
+                Packet(MsgType.TPRDQueryResponse, 0.3, new QIMsgElement(MsgDecodedEnum.Manufacturer_Code, 0x1111, 0x1111)))));
+
+            testCase.ValidateTest();
+
+            Assert.Equal(TestResult.FAIL, testCase.testCase.TestResultObject.TestList.Find(t => t.TestName == "TD_8_2_5 : Verify Manufacturer code")?.TestResult);
+        }
     }
 }

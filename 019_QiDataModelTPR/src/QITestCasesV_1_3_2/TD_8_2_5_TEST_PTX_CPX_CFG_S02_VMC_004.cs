@@ -167,15 +167,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ObjComm.objhelper.VerifyIdentificationPacket(qIT_VerMajorMinor, ID_cmplt, -1, MajorMinor.First() & 0x0F, ((MajorMinor.First() >> 4) & 0x0F), 0);
                         qITest.AddTest(qIT_VerMajorMinor);//4
 
-                        // The result is NA when the code is 0, 36, 51914 or 65535, and Pass for
-                        // any other value. The transmitter's reported code is not compared here.
+                        // The result is NA when the code is 0, 36, 51914 or 65535. Any other code
+                        // passes only when the identification response carries it.
                         if (!(mancode != 0 && mancode != 36 && mancode != 51914) || mancode == 65535)
                         {
                             qIT_MC.UpdateTestResult(TestResult.NA);
                         }
                         else
                         {
-                            qIT_MC.UpdateTestResult(TestResult.PASS);
+                            qIT_MC.UpdateTestResult(ObjComm.objhelper.GetQIdecodedElement(ID_cmplt.iMsgElements, MsgDecodedEnum.Manufacturer_Code)?.ParamValue == mancode ? TestResult.PASS : TestResult.FAIL);
                         }
                         // Codes up to 255 get "00" padding so 0x1A prints as "0x001A". Larger
                         // codes print as they are.

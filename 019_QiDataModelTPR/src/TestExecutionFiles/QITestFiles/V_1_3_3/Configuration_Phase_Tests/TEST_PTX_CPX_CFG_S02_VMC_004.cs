@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (mancode == 0x00 || mancode == 0x24 || mancode == 0xCABA || mancode == 0xFFFF)
                             prmc.UpdateTestResult(TestResult.COIL_NOT_POSITIONED);
                         else
-                            prmc.UpdateTestResult(TestResult.PASS);
+                            prmc.UpdateTestResult(ObjComm.objhelper.GetQIdecodedElement(minor.iMsgElements, MsgDecodedEnum.Manufacturer_Code)?.ParamValue == mancode ? TestResult.PASS : TestResult.FAIL);
 
                         // Codes at or below 0xFF get "00" put in front of their hex digits when
                         // printed.
