@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult testResultPoints = new QITestResult("TD_8_1_2 : Verify T-terminate", 1);
                 double tValue = 0;
                 // Validate812 records its outcome on testCase.TestResultObject.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Renegotiate, 0, MsgDecodedEnum.Verify_General_Request_GRQ,ObjComm);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Renegotiate, 0, MsgDecodedEnum.Request,ObjComm);
             }
             catch (Exception ex)
             {

@@ -604,7 +604,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
 
                 // Validates the NEGO message type; 0 is the number passed for this case.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Renegotiate, 0, MsgDecodedEnum.Generic_GRQ, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Renegotiate, 0, MsgDecodedEnum.Request, testCase.m_MeasurementObj);
             }
             catch (System.Exception ex)
             {
