@@ -44,5 +44,18 @@ namespace Tests.QiDataModelTPR
 
             Assert.Equal(TestResult.PASS, result.TestResult);
         }
+
+        // The power transfer phase holds one CE packet and one received power packet: the second
+        // CE check fails, as only CE packets count.
+        [Fact]
+        public void PowerTransferWithOneCePacketFailsTheSecondCeCheck()
+        {
+            QITestResult result = PngCfgValidate("QITestCasesV_1_3_2.TD_8_2_13_TEST_PTX_CPX_CFG_S05_BPX_001",
+                Capture(Phase(Phase_Type.Power_transfer_Phase, MsgType.Control_Error, MsgType._8_bit_Received_Power)));
+
+            QITestResult secondCe = result.TestList.Find(t => t.TestName.EndsWith("Verify Second CE "));
+            Assert.NotNull(secondCe);
+            Assert.Equal(TestResult.FAIL, secondCe.TestResult);
+        }
     }
 }

@@ -118,9 +118,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     childtestResult_QIpkt.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(childtestResult_QIpkt, true);
-                    // Two or more messages in the phase count as repeated control packets. A phase
-                    // with one message fails.
-                    if (expqi_PT_Phase.qIMsgs.Count >= 2)
+                    // Two or more CE packets in the phase pass. A phase with fewer CE packets fails,
+                    // whatever other packets it holds.
+                    if (expqi_PT_Phase.qIMsgs.Count(x => x.msgType == MsgType.Control_Error) >= 2)
                     {
                         
                             childtestResult_MinPackets.UpdateTestResult(TestResult.PASS);

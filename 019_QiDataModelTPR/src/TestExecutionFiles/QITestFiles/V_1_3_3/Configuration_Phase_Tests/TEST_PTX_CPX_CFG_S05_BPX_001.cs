@@ -81,9 +81,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     Phasetest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Phasetest, true);
-                    // Counts every message in the phase, not only control error packets, so two
-                    // messages of any type are enough to pass.
-                    if (CEpwrPhase.qIMsgs.Count >= 2)
+                    // Counts only the control error packets in the phase, so two of them are needed
+                    // to pass.
+                    if (CEpwrPhase.qIMsgs.Count(x => x.msgType == MsgType.Control_Error) >= 2)
                     {
                         SecondCETest.UpdateTestResult(TestResult.PASS);
                         SecondCETest.UpdateTestDesc("BSUT entered into Power Transfer phase with more than one CE packet");
