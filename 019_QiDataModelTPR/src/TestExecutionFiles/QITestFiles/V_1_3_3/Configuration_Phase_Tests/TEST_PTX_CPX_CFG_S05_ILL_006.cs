@@ -129,13 +129,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
 
                                 #region 2
-                                // The same sub-result is overwritten here, so the ordering check
-                                // decides its final result, even after the payload check above. It
-                                // is added to the parent only in this region.
+                                // The same sub-result is updated here; a pass of the ordering check
+                                // keeps a MANUAL of the payload check above. It is added to the
+                                // parent only in this region.
                                 if (msgWPIDIFmsgs?.msgType == Illegal_pkt.msgType) // WPID packet Immediate after CFG packet
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.PASS);
-                                    qITestResult.UpdateTestDesc("WPID packet is sent next immediate to CFG packet");
+                                    if (qITestResult.TestResult == TestResult.PASS)
+                                    {
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
+                                        qITestResult.UpdateTestDesc("WPID packet is sent next immediate to CFG packet");
+                                    }
                                     qITest.AddTest(qITestResult);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult, msgWPIDIFmsgs.GlobalPktIndex, msgWPIDIFmsgs.dStartTime, msgWPIDIFmsgs.dStopTime);
                                 }

@@ -1,0 +1,45 @@
+using System;
+using AppFrameWork;
+using QiDataModelTPR;
+using QiDataModelTPR.TestExecutionFiles;
+using QiDataResultsModel;
+using Xunit;
+
+namespace Tests.QiDataModelTPR
+{
+    public partial class QiTestCaseTests
+    {
+        private static QITestResult CfgIllValidate(string className, QIvalidationhelper capture)
+        {
+            Type testClass = typeof(QI_TesterCommCfg).Assembly.GetType(className);
+            QITestResult result = new QITestResult("CFG_S05_ILL", 0);
+            object testCase = Activator.CreateInstance(testClass);
+            if (testCase is TCExecutionAbstract execution)
+            {
+                execution.testCase = new TestCaseDetails { m_TestDetailsfromSpecVersion = new TestChangeData("CFG_S05_ILL", "", "", "") };
+                execution.ValidateSubTest(result, capture);
+            }
+            else
+                testClass.GetMethod("ValidateTest", new[] { typeof(QITestResult), typeof(QIvalidationhelper) }).Invoke(testCase, new object[] { result, capture });
+            return result;
+        }
+
+        // The tester's WPID/hi packet comes right after the configuration packet but carries the
+        // wrong data: the packet check keeps its MANUAL verdict instead of passing.
+        [Fact]
+        public void CfgIll006KeepsTheVerdictOfAWrongWpidPacket()
+        {
+            QIMsg cfg = Packet(MsgType.CFG_IEC, 0.1, new QIMsgElement(MsgDecodedEnum.PTmr, 0, 0));
+            QIMsg wpid = Packet(MsgType.WPID_HI_IEC, 0.2, new QIMsgElement(MsgDecodedEnum.PTmr, 1, 1),
+                new QIMsgElement(MsgDecodedEnum.Byte_0, 0x111111, 0x111111), new QIMsgElement(MsgDecodedEnum.Byte_1, 21446, 21446));
+            cfg.iMsgInd = 0; wpid.iMsgInd = 1;
+
+            QITestResult result = CfgIllValidate("QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests.TEST_PTX_CPX_CFG_S05_ILL_006",
+                Capture(Phase(Phase_Type.Identification_And_Configuration_Phase, cfg), Phase(Phase_Type.Authentication_Phase, wpid)));
+
+            QITestResult packet = result.TestList.Find(t => t.TestName == "CFG_S05_ILL : Verify WPID/hi packet");
+            Assert.NotNull(packet);
+            Assert.Equal(TestResult.MANUAL, packet.TestResult);
+        }
+    }
+}
