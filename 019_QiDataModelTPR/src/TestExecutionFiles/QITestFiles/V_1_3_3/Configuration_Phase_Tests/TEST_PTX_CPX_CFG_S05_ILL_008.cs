@@ -81,9 +81,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFGPhase, MsgType.AM_IEC, 1);
                     if (Illegal_pkt != null)
                     {
-                        // VerifyRPP writes to the same sub-result first. The payload check and the
-                        // ordering check below then overwrite it, and the ordering check comes
-                        // last.
+                        // VerifyRPP writes to the same sub-result first. A failed payload check
+                        // below replaces its pass, and the ordering check passes only a result
+                        // still passed.
                         ObjComm.objhelper.VerifyRPP(qITestResult, Illegal_pkt); // verify RPP
 
                         QIPhaseControl WPIDphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, CFGPhase.index);
@@ -103,7 +103,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.MANUAL);
+                                    // Set directly, as UpdateTestResult would keep the PASS from VerifyRPP.
+                                    if (qITestResult.TestResult != TestResult.FAIL)
+                                        qITestResult.TestResult = TestResult.MANUAL;
                                     qITestResult.UpdateTestDesc("Tester sent RP data packet with payload as 0x" + CFGPayload?.ParamValue.ToString("X"));
                                 }
                                 #endregion
@@ -115,8 +117,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // configuration packet to pass.
                                 if (msgWPIDIFmsgs?.msgType == Illegal_pkt.msgType) // RP packet Immediate after CFG packet
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.PASS);
-                                    qITestResult.UpdateTestDesc("RP packet is sent next immediate to CFG packet");
+                                    if (qITestResult.TestResult == TestResult.PASS)
+                                    {
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
+                                        qITestResult.UpdateTestDesc("RP packet is sent next immediate to CFG packet");
+                                    }
                                     qITest.AddTest(qITestResult);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult, msgWPIDIFmsgs.GlobalPktIndex, msgWPIDIFmsgs.dStartTime, msgWPIDIFmsgs.dStopTime);
                                 }
