@@ -20,7 +20,10 @@ namespace Tests.QiDataModelTPR
                 execution.ValidateSubTest(result, capture);
             }
             else
+            {
+                ((iTestCase)testCase).testCase = new TestCaseDetails();
                 testClass.GetMethod("ValidateTest", new[] { typeof(QITestResult), typeof(QIvalidationhelper) }).Invoke(testCase, new object[] { result, capture });
+            }
             return result;
         }
 
@@ -40,6 +43,24 @@ namespace Tests.QiDataModelTPR
             QITestResult packet = result.TestList.Find(t => t.TestName == "CFG_S05_ILL : Verify WPID/hi packet");
             Assert.NotNull(packet);
             Assert.Equal(TestResult.MANUAL, packet.TestResult);
+        }
+
+        // The RP/4 packet has the right mode but another packet comes between it and the
+        // configuration packet: the packet check is failed as a setup fault, not passed.
+        [Fact]
+        public void CfgIll025FailsAnRpPacketNotRightAfterTheConfiguration()
+        {
+            QIMsg cfg = Packet(MsgType.Configuration, 0.1, new QIMsgElement(MsgDecodedEnum.Reserved, 0, 0));
+            QIMsg other = Packet(MsgType.Signal_Strength, 0.15, new QIMsgElement(MsgDecodedEnum.Reserved, 1, 1));
+            QIMsg rp = Packet(MsgType.Illegal, 0.2, new QIMsgElement(MsgDecodedEnum.QIdecodedEnum_Mode, 4, 4), new QIMsgElement(MsgDecodedEnum.Mode, 4, 4));
+            cfg.iMsgInd = 0; other.iMsgInd = 1; rp.iMsgInd = 2;
+
+            QITestResult result = CfgIllValidate("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_2_18_TEST_PTX_CPX_CFG_S05_ILL_025",
+                Capture(Phase(Phase_Type.RelaxPhase, cfg), Phase(Phase_Type.Power_transfer_Phase, other, rp)));
+
+            QITestResult packet = result.TestList.Find(t => t.TestName == "TD_8_2_18 : Verify RP/4 packet");
+            Assert.NotNull(packet);
+            Assert.Equal(TestResult.FailedPing, packet.TestResult);
         }
     }
 }

@@ -157,7 +157,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qITest1.UpdateTestResult(TestResult.FailedPing);
+                                    // Set directly, as UpdateTestResult would keep the PASS from VerifyRPP.
+                                    if (qITest1.TestResult != TestResult.FAIL)
+                                        qITest1.TestResult = TestResult.FailedPing;
                                     qITest1.UpdateTestDesc("RP packet is not sent next after to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(qITest1, true);
                                 }
