@@ -163,7 +163,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qITestRes1.UpdateTestResult(TestResult.Aborted);
+                                    // Set directly, as UpdateTestResult would keep the PASS from VerifyRPP.
+                                    if (qITestRes1.TestResult != TestResult.FAIL)
+                                        qITestRes1.TestResult = TestResult.Aborted;
                                     qITestRes1.UpdateTestDesc("RP packet is not sent next after to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(qITestRes1);
 

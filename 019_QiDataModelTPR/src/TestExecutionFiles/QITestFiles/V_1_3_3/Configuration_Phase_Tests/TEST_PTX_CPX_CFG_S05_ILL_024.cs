@@ -137,7 +137,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
                                 else
                                 {
-                                    qITest1.UpdateTestResult(TestResult.TEST_SETUP_FAIL);
+                                    // Set directly, as UpdateTestResult would keep the PASS from VerifyRPP.
+                                    if (qITest1.TestResult != TestResult.FAIL)
+                                        qITest1.TestResult = TestResult.TEST_SETUP_FAIL;
                                     qITest1.UpdateTestDesc("RP packet is not sent next after to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(qITest1);
                                 }
