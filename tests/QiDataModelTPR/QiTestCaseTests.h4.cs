@@ -45,6 +45,25 @@ namespace Tests.QiDataModelTPR
             Assert.Equal(TestResult.MANUAL, packet.TestResult);
         }
 
+        // The WPID/hi packet carries the right data but another packet comes between it and the
+        // configuration packet: the packet check is MANUAL, not passed.
+        [Fact]
+        public void CfgIll006DoesNotPassAWpidPacketNotRightAfterTheConfiguration()
+        {
+            QIMsg cfg = Packet(MsgType.CFG_IEC, 0.1, new QIMsgElement(MsgDecodedEnum.PTmr, 0, 0));
+            QIMsg other = Packet(MsgType.Signal_Strength, 0.15, new QIMsgElement(MsgDecodedEnum.PTmr, 1, 1));
+            QIMsg wpid = Packet(MsgType.WPID_HI_IEC, 0.2, new QIMsgElement(MsgDecodedEnum.PTmr, 2, 2),
+                new QIMsgElement(MsgDecodedEnum.Byte_0, 2330273, 2330273), new QIMsgElement(MsgDecodedEnum.Byte_1, 21446, 21446));
+            cfg.iMsgInd = 0; other.iMsgInd = 1; wpid.iMsgInd = 2;
+
+            QITestResult result = CfgIllValidate("QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests.TEST_PTX_CPX_CFG_S05_ILL_006",
+                Capture(Phase(Phase_Type.Identification_And_Configuration_Phase, cfg), Phase(Phase_Type.Authentication_Phase, other, wpid)));
+
+            QITestResult packet = result.TestList.Find(t => t.TestName == "CFG_S05_ILL : Verify WPID/hi packet");
+            Assert.NotNull(packet);
+            Assert.Equal(TestResult.MANUAL, packet.TestResult);
+        }
+
         // The RP/4 packet has the right mode but another packet comes between it and the
         // configuration packet: the packet check is failed as a setup fault, not passed.
         [Fact]

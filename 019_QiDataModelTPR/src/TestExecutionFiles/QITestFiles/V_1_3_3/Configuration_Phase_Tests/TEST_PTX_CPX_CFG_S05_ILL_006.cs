@@ -144,7 +144,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.MANUAL);
+                                    // Set directly, as UpdateTestResult would keep the PASS of the payload check.
+                                    if (qITestResult.TestResult != TestResult.FAIL)
+                                        qITestResult.TestResult = TestResult.MANUAL;
                                     qITestResult.UpdateTestDesc("WPID packet is not sent next immediate to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(qITestResult);
                                 }
