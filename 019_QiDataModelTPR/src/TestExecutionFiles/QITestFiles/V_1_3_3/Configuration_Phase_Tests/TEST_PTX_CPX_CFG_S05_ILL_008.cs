@@ -81,9 +81,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFGPhase, MsgType.AM_IEC, 1);
                     if (Illegal_pkt != null)
                     {
-                        // VerifyRPP writes to the same sub-result first. A failed payload check
-                        // below replaces its pass, and the ordering check passes only a result
-                        // still passed.
+                        // VerifyRPP writes to the same sub-result first. A failed payload or
+                        // ordering check below replaces its pass, and the ordering check passes
+                        // only a result still passed.
                         ObjComm.objhelper.VerifyRPP(qITestResult, Illegal_pkt); // verify RPP
 
                         QIPhaseControl WPIDphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, CFGPhase.index);
@@ -127,7 +127,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.MANUAL);
+                                    // Set directly, as UpdateTestResult would keep a PASS.
+                                    if (qITestResult.TestResult != TestResult.FAIL)
+                                        qITestResult.TestResult = TestResult.MANUAL;
                                     qITestResult.UpdateTestDesc("RP packet is not sent next immediate to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(qITestResult);
                                 }
